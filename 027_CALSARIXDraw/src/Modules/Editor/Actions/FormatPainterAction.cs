@@ -1,0 +1,124 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.Drawing;
+using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Utilities;
+using CALSARIX.Draw.Nodes;
+
+namespace CALSARIX.Draw.Modules.Editor.Actions
+{
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    public class FormatPainterAction : EditorAction
+    {
+        public FormatPainterAction(GenericEditorModule editor, Rendering.Widget w)
+            : base(editor, w)
+        {
+        }
+
+        /// <summary>
+        /// Captures styling from the selection, or the whole drawing, and switches the editor into
+        /// apply mode with a hand cursor.
+        /// </summary>
+        public override void ActionPerformed(object sender, EventArgs action)
+        {
+            if (Editor.Molecule != null && !Editor.Molecule.IsEmpty())
+            {
+                Molecule mol = Editor.ChemistrySelected()
+                    ? Editor.GetSelectionAsMolecule(Editor.Selection)
+                    : Editor.Molecule;
+
+                if (mol != null)
+                {
+                    var settingsFormattingData = new FormatPainterSettings();
+
+                    settingsFormattingData.AverageBondLength = mol.AverageBondLength;
+                    settingsFormattingData.ForeColor = mol.ForeColor;
+                    CopyPenSettings(mol, ref settingsFormattingData);
+                    CopyAtomSettings(mol, ref settingsFormattingData);
+                    Editor.FormatSettings = settingsFormattingData;
+                    Editor.HasAnyFormatsToApply = true;
+                    Editor.Cursor = Cursors.Hand;
+                    Editor.DrawingPanel.Cursor = Cursors.Hand;
+                    Editor.DrawingPanel.RendererCanvas.Cursor = Cursors.Hand;
+                    System.Windows.Forms.Cursor.Current = Cursors.Hand;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts from defaults so a molecule without bonds gives black, solid, zero width, points.
+        /// </summary>
+        void CopyPenSettings(Molecule mol, ref FormatPainterSettings formats)
+        {
+            formats.PenColor = Color.Black;
+            formats.PenStyle = System.Drawing.Drawing2D.DashStyle.Solid;
+            formats.PenWidth = 0;
+            formats.PenWidthUnit = ChemGraphicsObject.PenWidthUnits.Points;
+
+            int nodeCounter = 0;
+            if (mol.GetChildrenOfType(NodeProperty.OBJECTTYPE_BOND) != null)
+            {
+                foreach (ChemGraphicsObject obj in mol.GetChildrenOfType(NodeProperty.OBJECTTYPE_BOND))
+
+                {
+                    // The first bond sets each pen value; any later mismatch resets that single
+                    // value to its default, so only styling shared by every bond survives.
+                    if (nodeCounter == 0)
+                    {
+                        formats.PenWidth = obj.PenWidth;
+                        formats.PenColor = obj.PenColor;
+                        formats.PenStyle = obj.PenStyle;
+                        formats.PenWidthUnit = obj.PenWidthUnit;
+                    }
+                    else
+                    {
+                        if (formats.PenWidth != obj.PenWidth)
+                        {
+                            formats.PenWidth = 0;
+                        }
+
+                        if (formats.PenColor != obj.PenColor)
+                        {
+                            formats.PenColor = Color.Black;
+                        }
+
+                        if (formats.PenStyle != obj.PenStyle)
+                        {
+                            formats.PenStyle = System.Drawing.Drawing2D.DashStyle.Solid;
+                        }
+
+                        if (formats.PenWidthUnit != obj.PenWidthUnit)
+                        {
+                            formats.PenWidthUnit = ChemGraphicsObject.PenWidthUnits.Points;
+                        }
+                    }
+
+                    nodeCounter++;
+                }
+            }
+        }
+
+        void CopyAtomSettings(Molecule mol, ref FormatPainterSettings formats)
+        {
+            // Reads atoms from the current selection, not from mol, so with no selection these
+            // fields are never set; if several atoms are selected the last one wins.
+            foreach (object obj in Editor.Selection)
+            {
+                ChemGraphicsObject chemObj = obj as ChemGraphicsObject;
+                if (chemObj is Atom)
+                {
+                    if ((chemObj as Atom).Name == "C")
+                    {
+                        // Carbon visibility is copied only from carbon atoms.
+                        formats.AtomCarbonExplicit = (chemObj as Atom).Cexplicit;
+                    }
+                    formats.AtomDisplayHydrogens = (chemObj as Atom).DisplayHydrogens;
+                    formats.AtomHPosition = (chemObj as Atom).HPosition;
+                    formats.AtomSize = (chemObj as Atom).Size;
+                    formats.AtomPenColor = (chemObj as Atom).PenColor;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Windows.Forms;
+using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Modules.Editor.Commands;
+using CALSARIX.Draw.Rendering;
+using CALSARIX.Draw.Utility;
+
+namespace CALSARIX.Draw.Modules.Editor.Tools
+{
+    /// <summary>
+    /// Fixes the bond type to Single; all drawing behaviour comes from BondTool.
+    /// </summary>
+    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
+    public class SingleBondTool : BondTool
+    {
+        public SingleBondTool(GenericEditorModule editor, Widget w)
+            : base(Bond.BondTypeEnum.Single, editor, w)
+        {
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Nodes;
+
+namespace CALSARIX.Draw.Rendering.Chemistry
+{
+    /// <summary>
+    /// Same drawing as the molecule flag, but only for visible fragment stereo flags.
+    /// </summary>
+    class FragStereoFlagRenderer : MolStereoFlagRenderer
+    {
+        public FragStereoFlagRenderer() : base(FragmentStereo.OTYPE)
+        {
+        }
+
+        public override bool ShouldRender(Node obj)
+        {
+            return obj is FragmentStereo && (obj as FragmentStereo).Visible;
+        }
+    }
+}

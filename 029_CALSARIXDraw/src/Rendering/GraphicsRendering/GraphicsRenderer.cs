@@ -1,0 +1,522 @@
+using System;
+using System.Drawing;
+using System.Collections.Generic;
+using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Chemistry.IO;
+using CALSARIX.Draw.Nodes;
+using CALSARIX.Draw.Utils;
+
+namespace CALSARIX.Draw.Rendering.GraphicsRendering
+{
+    #region bracket rect
+
+    /// <summary>
+    /// A bracket pair or box; the INVISIBLE style is passed to the canvas item as a flag, not left
+    /// out.
+    /// </summary>
+    internal class GraphicsBracketRectRenderer : GraphicsObjectRenderer
+    {
+        public GraphicsBracketRectRenderer() : base(GraphicsBracketRect.OTYPE)
+        {
+        }
+
+        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        {
+			List<CanvasObject> ret = new List<CanvasObject>();
+
+			GraphicsBracketRect x_obj = (GraphicsBracketRect)obj;
+
+            Color pen_color = x_obj.PenColor;
+            if (pen_color == Color.Empty)
+            {
+                pen_color = molRenderer.prefs.ForeColor;
+            }
+
+            int pen_width = x_obj.PenWidth;
+            if (pen_width < 1)
+            {
+                pen_width = (int)prefs.LineThickness * 10;
+            }
+
+            CanvasBracketRect white_space = new CanvasBracketRect(
+                x_obj.Coords[0], x_obj.Coords[1], 
+                x_obj.Coords[2], x_obj.Coords[3], 
+                x_obj.ArmsLength, pen_color, x_obj.Style == 
+                GraphicsBracketRect.BracketStyle.INVISIBLE, 
+                pen_width, 
+                x_obj.PenStyle);
+
+            white_space.Selectable = true;
+            // Full edit lets every handle be selected; otherwise only the enclosing box is.
+            white_space.SelectionState = x_obj.bFullEdit ? 
+                CanvasBracketRect.SELECTION_STATE.ALL : 
+                CanvasBracketRect.SELECTION_STATE.BOX_ONLY;
+            white_space.CanvasLayer = x_obj.ZLayer;
+            ret.Add(white_space);
+
+			return ret;
+        }
+    }
+
+    #endregion
+
+
+    #region rectangle
+
+    internal class GraphicsRectangleRenderer : GraphicsObjectRenderer
+    {
+        public GraphicsRectangleRenderer() 
+            : base(GraphicsRectangle.OTYPE)
+        {
+        }
+
+
+        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        {
+            GraphicsRectangle x_obj = (GraphicsRectangle)obj;
+
+            Color pen_color = x_obj.PenColor;
+            if (pen_color == Color.Empty)
+            {
+                pen_color = molRenderer.prefs.ForeColor;
+            }
+
+            int pen_width = x_obj.PenWidth;
+            // These box shapes measure the threshold and default in object units, not the *10
+            // scale used by the other renderers; the default is rounded, not truncated.
+            if (pen_width < (0.1d / SkcWriter.POINTS_PER_OBJECT_UNIT))
+            {
+                pen_width = (int)Math.Round(prefs.LineThickness / SkcWriter.POINTS_PER_OBJECT_UNIT);
+            }
+
+            Point3d[] coords = x_obj.Coords;
+
+            CanvasGraphicsRectangle cr = new CanvasGraphicsRectangle(coords[0], 
+				coords[1], x_obj.RotationAngle, x_obj.IsSingleSelected, 
+				x_obj.FillColor, pen_color, pen_width, x_obj.PenStyle);
+
+			// Called after construction, so the fill style can override the fill colour passed in.
+			SetFillStyle(cr, x_obj);
+
+			cr.Selectable = true;
+            cr.CanvasLayer = x_obj.ZLayer;
+
+
+			return new List<CanvasObject>() { cr };
+        }
+    }
+
+    #endregion
+
+
+    #region rectangle pictureBox
+
+    internal class GraphicsRectanglePictureBoxRenderer : GraphicsObjectRenderer
+    {
+        public GraphicsRectanglePictureBoxRenderer() 
+            : base(GraphicsRectanglePictureBox.OTYPE)
+        {
+        }
+
+
+        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        {
+            GraphicsRectanglePictureBox x_obj = (GraphicsRectanglePictureBox)obj;
+
+            Color pen_color = x_obj.PenColor;
+            if (pen_color == Color.Empty)
+            {
+                pen_color = molRenderer.prefs.ForeColor;
+            }
+
+            int pen_width = x_obj.PenWidth;
+            if (pen_width < (0.1d / SkcWriter.POINTS_PER_OBJECT_UNIT))
+            {
+                pen_width = (int)Math.Round(prefs.LineThickness / SkcWriter.POINTS_PER_OBJECT_UNIT);
+            }
+
+            Point3d[] coords = x_obj.Coords;
+
+            CanvasGraphicsRectanglePictureBox cr = new CanvasGraphicsRectanglePictureBox(x_obj.FillImage, coords[0],
+				coords[1], x_obj.RotationAngle, x_obj.IsSingleSelected, 
+				x_obj.FillColor, pen_color, pen_width, x_obj.PenStyle);
+
+			SetFillStyle(cr, x_obj);
+
+			cr.Selectable = true;
+            cr.CanvasLayer = x_obj.ZLayer;
+
+
+			return new List<CanvasObject>() { cr };
+        }
+    }
+
+    #endregion
+
+
+    #region ellipse
+
+
+    internal class GraphicsEllipseRenderer : GraphicsObjectRenderer
+    {
+        public GraphicsEllipseRenderer() : base(GraphicsEllipse.OTYPE)
+        {
+        }
+
+
+        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        {
+			GraphicsEllipse x_obj = (GraphicsEllipse)obj;
+
+            Point3d[] coords = x_obj.Coords;
+
+            Color pen_color = x_obj.PenColor;
+            if (pen_color == Color.Empty)
+            {
+                pen_color = molRenderer.prefs.ForeColor;
+            }
+
+            int pen_width = x_obj.PenWidth;
+            if (pen_width < 1)
+            {
+                pen_width = (int)prefs.LineThickness * 10;
+            }
+
+            // The rotation is kept only when the width and height of the box differ by more than
+            // 0.1; near-circles are drawn unrotated.
+            float rotation_angle = Math.Abs(Math.Abs(coords[0].x - coords[1].x) - Math.Abs(coords[0].y - coords[1].y)) > 0.1f 
+				? x_obj.RotationAngle : 0;
+
+            // The corners are normalised to min/max, so the two stored points can be in any order.
+            CanvasEllipse ce = new CanvasEllipse(new Point3d(Math.Min(coords[0].x, 
+				coords[1].x), Math.Min(coords[0].y, coords[1].y)), 
+				new Point3d(Math.Max(coords[0].x, coords[1].x), 
+				Math.Max(coords[0].y, coords[1].y)), rotation_angle, 
+				x_obj.IsSingleSelected, x_obj.FillColor, pen_color, pen_width, 
+				x_obj.PenStyle);
+
+			SetFillStyle(ce, x_obj);
+            ce.Selectable = true;
+
+            ce.CanvasLayer = x_obj.ZLayer;
+
+            return new List<CanvasObject>() { ce };
+        }
+    }
+
+    #endregion
+
+
+    #region rounded rectangle
+
+
+    internal class GraphicsRoundedRectangleRenderer : GraphicsObjectRenderer
+    {
+        public GraphicsRoundedRectangleRenderer() 
+            : base(GraphicsRoundedRectangle.OTYPE)
+        {
+        }
+
+
+        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        {
+            GraphicsRoundedRectangle x_obj = (GraphicsRoundedRectangle)obj;
+
+            Point3d[] coords = x_obj.Coords;
+			// The corner curve value is wrapped as a point and passed as the corner arc diameter.
+			Point3d arc_diameter = new Point3d(x_obj.RoundedRectCurve);
+
+            Color pen_color = x_obj.PenColor;
+            if (pen_color == Color.Empty)
+            {
+                pen_color = molRenderer.prefs.ForeColor;
+            }
+
+            int pen_width = x_obj.PenWidth;
+            if (pen_width < 1)
+            {
+                pen_width = (int)prefs.LineThickness * 10;
+            }
+
+            CanvasRoundedRectangle rr = new CanvasRoundedRectangle(coords[0], 
+				coords[1], arc_diameter, x_obj.RotationAngle, 
+				x_obj.IsSingleSelected, x_obj.FillColor, pen_color, 
+				pen_width, x_obj.PenStyle);
+
+			SetFillStyle(rr, x_obj);
+
+			rr.Selectable = true;
+            rr.CanvasLayer = x_obj.ZLayer;
+
+            return new List<CanvasObject>() { rr };
+        }
+    }
+
+    #endregion
+
+
+    #region polygon
+
+
+    internal class GraphicsPolygonRenderer : GraphicsObjectRenderer
+    {
+        public GraphicsPolygonRenderer() : base(GraphicsPolygon.OTYPE)
+        {
+        }
+
+
+        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        {
+			GraphicsPolygon x_obj = (GraphicsPolygon)obj;
+
+            Point3d[] coords = x_obj.PolyPoints;
+
+            Color pen_color = x_obj.PenColor;
+            if (pen_color == Color.Empty)
+            {
+                pen_color = molRenderer.prefs.ForeColor;
+            }
+
+            int pen_width = x_obj.PenWidth;
+            if (pen_width < 1)
+            {
+                pen_width = (int)prefs.LineThickness * 10;
+            }
+
+            // The width and line style are not constructor arguments; they are set afterwards.
+            CanvasGraphicsPolygon gp = new CanvasGraphicsPolygon(coords, x_obj.FillColor, 
+				pen_color, x_obj.Poly_Smoothed);
+
+			SetFillStyle(gp, x_obj);
+            gp.LineWidth = pen_width;
+
+            gp.LineStyle = x_obj.PenStyle;
+            gp.CanvasLayer = x_obj.ZLayer;
+            gp.Selectable = true;
+
+            return new List<CanvasObject>() { gp };
+        }
+    }
+
+    #endregion
+
+
+    #region sk text
+
+
+    internal class GraphicsSkTextRenderer : GraphicsObjectRenderer
+    {
+        public GraphicsSkTextRenderer() 
+            : base(GraphicsSkText.OTYPE)
+        {
+        }
+
+
+        // transfer properties from the graphics object to the canvas object
+		public void Validate(GraphicsSkText sktext, CanvasGraphicsSkText co)
+        {
+            // When printing, auto-resize is always turned off and the cache is left as it is, so
+            // the next screen pass can restore the setting.
+            if (molRenderer.printingcanvas)
+            {
+                if (co.rich_edit.GetAutoResizeFlag())
+                {
+                    co.rich_edit.SetAutoResizeFlag(false);
+                }
+            }
+            else if (sktext.AutoResizeFlag != co.cached_auto_resize_flag)
+            {
+                co.rich_edit.SetAutoResizeFlag(sktext.AutoResizeFlag);
+                co.cached_auto_resize_flag = sktext.AutoResizeFlag;
+            }
+
+
+            if (sktext.rtf_text != co.cached_rtf_text)
+            {
+                co.rich_edit.SetRtf(sktext.rtf_text, false);
+                co.cached_rtf_text = sktext.rtf_text;
+            }
+
+
+            if (sktext.text_align_type != co.cached_text_align_type)
+            {
+                // Alignment codes: 3 right, 2 left, 1 center; unknown values fall back to center.
+                switch (sktext.text_align_type)
+                {
+					case TextAlignType.RIGHT:
+						co.rich_edit.CompleteSetParaAlign(3);
+						break;
+
+					default:
+					case TextAlignType.CENTER:
+						co.rich_edit.CompleteSetParaAlign(1);
+						break;
+
+					case TextAlignType.LEFT:
+						co.rich_edit.CompleteSetParaAlign(2);
+						break;
+                }
+
+                co.cached_text_align_type = sktext.text_align_type;
+            }
+
+
+            if (sktext.formula_mode != co.cached_formula_mode)
+            {
+                // Toggles only if the control's mode differs, since toggling twice would undo it.
+                if (co.rich_edit.persistent_formula_mode != sktext.formula_mode)
+                {
+                    co.rich_edit.CompleteToggleFormulaMode();
+                }
+
+                co.cached_formula_mode = sktext.formula_mode;
+            }
+
+
+            if (sktext.PenColor != co.cached_fg_color)
+            {
+                if (sktext.PenColor == Color.Empty)
+                {
+                    // auto fg color
+                    co.rich_edit.CompleteSetAutoColorPick(true, 0, -1);
+                }
+                else
+                {
+                    co.rich_edit.CompleteSetColorPick(sktext.PenColor, 0, -1);
+                }
+
+                co.cached_fg_color = sktext.PenColor;
+            }
+
+
+            if (sktext.FillColor != co.cached_bg_color)
+            {
+                if (sktext.FillColor == Color.Empty)
+                {
+                    // auto bg color
+                    co.rich_edit.CompleteSetAutoBackColorPick(0, -1);
+                }
+                else
+                {
+                    co.rich_edit.CompleteSetBackColorPick(sktext.FillColor, true, 0, -1);
+                }
+
+                co.cached_bg_color = sktext.FillColor;
+            }
+
+
+            // A scale is applied once and then reset to 1 on the model, so it is not applied
+            // again; changes within 0.1 of 1 are ignored and left in place.
+            if (Math.Abs(sktext.font_scale - 1.000000d) > 0.100000d)
+            {
+                co.rich_edit.CompleteFontScale(sktext.font_scale);
+                sktext.font_scale = 1.000000d;
+            }
+        }
+
+
+        /// <summary>
+        /// An existing text item is updated in place; only when none exists does the base rebuild
+        /// it.
+        /// </summary>
+        public override void ForceValidateFoundationObject(Node obj, bool[] valid)
+        {
+			try
+			{
+				GraphicsSkText x_obj = (GraphicsSkText)obj;
+
+				CanvasGraphicsSkText to = molRenderer.GetCanvasGraphicsSkTextOf(x_obj);
+
+				if (to != null)
+				{
+					// it's already being edited and thus can't be validated by GetCanvasObjects()
+					if (to.rich_edit == null)
+					{
+						return;
+					}
+
+					Validate(x_obj, to);
+
+					Point3d[] coords = x_obj.Coords;
+					to.UpdatePoints(coords[0].x, coords[0].y, coords[1].x, coords[1].y);
+
+					if (to.Selected)
+					{
+						to.Unselect();
+						// Unselecting and then reselecting refreshes the selection marks after the
+						// points have moved.
+						to.Select();
+					}
+
+					to.CanvasLayer = x_obj.ZLayer;
+
+					return;
+				}
+				else
+				{
+					base.ForceValidateFoundationObject(obj, valid);
+				}
+			}
+			catch
+			{
+				// this is an unusual situation, but we need to be able to recover:
+				// Someone tried at some point to edit this label.
+				// In the process something got corrupted (happened a few times).
+				// An exception is thrown when we try to edit ANYTHING in the canvas.
+				// Since the user never closed that in-place edit facility, we couldn't
+				// recover from this situation. Using a naked try-catch seems accept-
+				// able here, because apart from the exception nothing bad will happen.
+			}
+		}
+
+
+        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        {
+            List<CanvasObject> ret = new List<CanvasObject>();
+
+            GraphicsSkText x_obj = (GraphicsSkText)obj;
+            // Set before the edit control is built so that control set-up does not feed
+            // coordinates back into the model; it is not cleared here.
+            x_obj.lock_coords_update = true;
+
+            using (new CWaitCursor())
+            {
+                Point3d[] coords = x_obj.Coords;
+                CanvasGraphicsSkText sktext = new CanvasGraphicsSkText(coords[0].x, coords[0].y, coords[1].x, coords[1].y);
+                sktext.CanvasLayer = x_obj.ZLayer;
+
+                sktext.TheCanvas = molRenderer;
+
+                // If the control cannot be made, the partial item is destroyed and nothing is
+                // drawn.
+                if (!sktext.CreateEditCtrlForTextObject(x_obj) || sktext.rich_edit == null)
+                {
+                    sktext.Destroy();
+                    return ret;
+                }
+
+                Validate(x_obj, sktext);
+                ret.Add(sktext);
+
+                if (molRenderer.HostInstaller.AllowEditFlag)
+                {
+                    // Focus is taken only when editing is allowed, nothing is selected, and this
+                    // control is the active host.
+                    if (molRenderer.selObjectsHash.GetArrayList().Count < 1)
+                    {
+                        if (molRenderer.HostInstaller.GetActiveHst() == sktext.rich_edit)
+                        {
+                            sktext.rich_edit.DoSetFocus();
+                        }
+                    }
+                }
+            }
+
+
+            return ret;
+        }
+    }
+
+    #endregion
+
+}
