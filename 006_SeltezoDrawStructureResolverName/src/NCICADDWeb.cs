@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Xml;
-using CALSARIX.Draw.Editor.EditorControl;
 
 namespace Seltezo.Draw.StructureResolver.NameService.NCICADDWeb
 {

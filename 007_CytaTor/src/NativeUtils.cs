@@ -7,6 +7,9 @@ namespace CytaTor {
     /// pointer and must pass an element count, not a byte count, for the double and int arrays.
     /// </summary>
     internal static class NativeUtils {
+        // Name of the native CaldaDex library in [DllImport] (the others spell it "ppchemapi.dll").
+        public const string caldaDexDll = "ppchemapi";
+
         public static byte[] GetBytesFromIntPtr(IntPtr dataaddress, int size) {
             byte[] retBytes = new byte[size];
             // A zero size returns an empty array before the pointer is checked, so a null pointer

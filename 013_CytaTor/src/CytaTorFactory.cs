@@ -112,5 +112,10 @@ namespace CytaTor
         {
             return new PPExpandSCSRTemplates();
         }
+
+        public static SCSRUtils CreateSCSRUtils()
+        {
+            return new PPSCSRUtils();
+        }
     }
 }

@@ -30,6 +30,8 @@ namespace CytaTor
         [DllImport("ppchemapi.dll")]
         private static extern void PPExactMappingEngine_setPrePerceivedTargetFlag(int handle, bool flag);
         [DllImport("ppchemapi.dll")]
+        private static extern void PPExactMappingEngine_setExpandNonstandardTemplates(int handle, bool flag);
+        [DllImport("ppchemapi.dll")]
         private static extern void PPExactMappingEngine_setTarget(int handle, int ppMol);
         [DllImport("ppchemapi.dll")]
         private static extern void PPExactMappingEngine_setTargetRxn(int handle, int ppRxn);
@@ -87,6 +89,11 @@ namespace CytaTor
         public override void SetPrePerceivedTargetFlag(bool flag)
         {
             PPExactMappingEngine_setPrePerceivedTargetFlag(m_handle, flag);
+        }
+
+        public override void SetExpandNonstandardTemplates(bool flag)
+        {
+            PPExactMappingEngine_setExpandNonstandardTemplates(m_handle, flag);
         }
 
         /// <summary>

@@ -30,6 +30,14 @@ namespace CytaTor
         [DllImport("ppchemapi.dll")]
         private static extern int PPExpandSCSRTemplates_GetExpandLocalOnly(int handle);
         [DllImport("ppchemapi.dll")]
+        private static extern void PPExpandSCSRTemplates_SetExpandNonstandardOnly(int handle, int expandNonstandardOnly);
+        [DllImport("ppchemapi.dll")]
+        private static extern int PPExpandSCSRTemplates_GetExpandNonstandardOnly(int handle);
+        [DllImport("ppchemapi.dll")]
+        private static extern void PPExpandSCSRTemplates_SetRemoveTerminalPhosphates(int handle, int removeTerminalPhosphates);
+        [DllImport("ppchemapi.dll")]
+        private static extern int PPExpandSCSRTemplates_GetRemoveTerminalPhosphates(int handle);
+        [DllImport("ppchemapi.dll")]
         private static extern void PPExpandSCSRTemplates_SetSubstructureMode(int handle, int substructureMode);
         [DllImport("ppchemapi.dll")]
         private static extern int PPExpandSCSRTemplates_GetSubstructureMode(int handle);
@@ -88,6 +96,26 @@ namespace CytaTor
         public override bool GetExpandLocalOnly()
         {
             return PPExpandSCSRTemplates_GetExpandLocalOnly(m_handle) != 0;
+        }
+
+        public override void SetExpandNonstandardOnly(bool expandNonstandardOnly)
+        {
+            PPExpandSCSRTemplates_SetExpandNonstandardOnly(m_handle, expandNonstandardOnly ? 1 : 0);
+        }
+
+        public override bool GetExpandNonstandardOnly()
+        {
+            return PPExpandSCSRTemplates_GetExpandNonstandardOnly(m_handle) != 0;
+        }
+
+        public override void SetRemoveTerminalPhosphates(bool removeTerminalPhosphates)
+        {
+            PPExpandSCSRTemplates_SetRemoveTerminalPhosphates(m_handle, removeTerminalPhosphates ? 1 : 0);
+        }
+
+        public override bool GetRemoveTerminalPhosphates()
+        {
+            return PPExpandSCSRTemplates_GetRemoveTerminalPhosphates(m_handle) != 0;
         }
 
         public override void SetSubstructureMode(bool substructureMode)

@@ -103,6 +103,9 @@ namespace CytaTor
         private static extern void PPGenGroup_addBracket(int handle, [MarshalAs(UnmanagedType.R8)] double x1, [MarshalAs(UnmanagedType.R8)] double y1, [MarshalAs(UnmanagedType.R8)] double x2, [MarshalAs(UnmanagedType.R8)] double y2);
 
         [DllImport("ppchemapi.dll")]
+        private static extern void PPGenGroup_setBracketCoordinates(int handle, [MarshalAs(UnmanagedType.I4)] int index, [MarshalAs(UnmanagedType.R8)] double x1, [MarshalAs(UnmanagedType.R8)] double y1, [MarshalAs(UnmanagedType.R8)] double x2, [MarshalAs(UnmanagedType.R8)] double y2);
+
+        [DllImport("ppchemapi.dll")]
         private static extern void PPGenGroup_addAutoBrackets(int handle, [MarshalAs(UnmanagedType.R8)] double paddingFactor);
 
         [DllImport("ppchemapi.dll")]
@@ -327,6 +330,11 @@ namespace CytaTor
         override public void AddBracket(double x1, double y1, double x2, double y2)
         {
             PPGenGroup_addBracket(m_handle, x1, y1, x2, y2);
+        }
+
+        override public void SetBracketCoordinates(int index, double x1, double y1, double x2, double y2)
+        {
+            PPGenGroup_setBracketCoordinates(m_handle, index, x1, y1, x2, y2);
         }
 
         /// <summary>

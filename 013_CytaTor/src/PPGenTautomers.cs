@@ -78,6 +78,11 @@ namespace CytaTor
         private static extern int PPGenerateTautomers_GetTautomerScoreByIndex_JNA(int handle, [MarshalAs(UnmanagedType.I4)] int index,
                                                                                   [MarshalAs(UnmanagedType.R8)] out double tautomerScore, [MarshalAs(InteropValues.CSOperationSuccessUnmanagedType)] int exceptionHandle);
 
+        [DllImport("ppchemapi.dll")]
+        [return: MarshalAs(UnmanagedType.I4)]
+        private static extern int PPGenerateTautomers_EstimateNumTautomers_JNA(int handle, [MarshalAs(UnmanagedType.I4)] int inputMolHandle,
+                                                                               [MarshalAs(UnmanagedType.R8)] out double numTautomers, [MarshalAs(InteropValues.CSOperationSuccessUnmanagedType)] int exceptionHandle);
+
 
         // Member variables
         private int m_handle;
@@ -168,6 +173,16 @@ namespace CytaTor
             // Reports whether the engine now holds tautomers, not how many. Native reports any
             // nonzero value as true.
             return (engineLoadedWithTautomers != 0);
+        }
+
+        override public double EstimateNumTautomers(Molecule mol)
+        {
+            double numTautomers;
+            PPMolecule ppmol = (PPMolecule)mol;
+            int result = PPGenerateTautomers_EstimateNumTautomers_JNA(m_handle, ppmol.GetHandle(), out numTautomers, m_ppException.GetHandle());
+            if (result == (int)InteropValues.CSOperationStatus.Failure)
+                m_ppException.Throw();
+            return numTautomers;
         }
 
         override public int GetNumTautomers()

@@ -77,6 +77,9 @@ namespace CytaTor
         private static extern void PPMixture_addBracket(int handle, [MarshalAs(UnmanagedType.R8)] double x1, [MarshalAs(UnmanagedType.R8)] double y1, [MarshalAs(UnmanagedType.R8)] double x2, [MarshalAs(UnmanagedType.R8)] double y2);
 
         [DllImport("ppchemapi.dll")]
+        private static extern void PPMixture_setBracketCoordinates(int handle, [MarshalAs(UnmanagedType.I4)] int index, [MarshalAs(UnmanagedType.R8)] double x1, [MarshalAs(UnmanagedType.R8)] double y1, [MarshalAs(UnmanagedType.R8)] double x2, [MarshalAs(UnmanagedType.R8)] double y2);
+
+        [DllImport("ppchemapi.dll")]
         private static extern void PPMixture_addAutoBrackets(int handle, [MarshalAs(UnmanagedType.R8)] double paddingFactor);
 
 
@@ -223,6 +226,11 @@ namespace CytaTor
                                         double x2, double y2 )
         {
             PPMixture_addBracket(m_handle, x1, y1, x2, y2);
+        }
+
+        override public void SetBracketCoordinates(int index, double x1, double y1, double x2, double y2)
+        {
+            PPMixture_setBracketCoordinates(m_handle, index, x1, y1, x2, y2);
         }
 
         /// <summary>

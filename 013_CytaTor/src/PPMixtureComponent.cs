@@ -76,6 +76,9 @@ namespace CytaTor
         private static extern void PPMixtureComponent_addBracket(int handle, double x1, double y1, double x2, double y2);
 
         [DllImport("ppchemapi")]
+        private static extern void PPMixtureComponent_setBracketCoordinates(int handle, int index, double x1, double y1, double x2, double y2);
+
+        [DllImport("ppchemapi")]
         private static extern void PPMixtureComponent_addAutoBrackets(int handle, double paddingFactor);
 
         private int m_handle;
@@ -248,6 +251,11 @@ namespace CytaTor
         public override void AddBracket(double x1, double y1, double x2, double y2)
         {
             PPMixtureComponent_addBracket(m_handle, x1, y1, x2, y2);
+        }
+
+        public override void SetBracketCoordinates(int index, double x1, double y1, double x2, double y2)
+        {
+            PPMixtureComponent_setBracketCoordinates(m_handle, index, x1, y1, x2, y2);
         }
 
         public override void AddAutoBrackets(double paddingFactor)

@@ -379,6 +379,21 @@ namespace CytaTor
 			return PPMolPropCalc_IsCIPTimeout(m_handle);
 		}
 		
+		public override void SetCIPMaxNumShells(int maxNumShells)
+		{
+			PPMolPropCalc_SetCIPMaxNumShells(m_handle, maxNumShells);
+		}
+
+		public override void SetCIPMaxNumNodes(int maxNumNodes)
+		{
+			PPMolPropCalc_SetCIPMaxNumNodes(m_handle, maxNumNodes);
+		}
+
+		public override void SetNumBlockedConnections(int numBlockedConnections)
+		{
+			PPMolPropCalc_SetNumBlockedConnections(m_handle, numBlockedConnections);
+		}
+
 		public override void SetCIPUseMPLabels(bool useMP)
 		{
 			PPMolPropCalc_SetCIPUseMPLabels(m_handle, useMP);
@@ -549,6 +564,15 @@ namespace CytaTor
 		
 		[System.Runtime.InteropServices.DllImport("ppchemapi")]
 		private static extern void PPMolPropCalc_SetCIPUseMPLabels(int handle, bool useMP);
+
+		[System.Runtime.InteropServices.DllImport("ppchemapi")]
+		private static extern void PPMolPropCalc_SetCIPMaxNumShells(int handle, int maxNumShells);
+
+		[System.Runtime.InteropServices.DllImport("ppchemapi")]
+		private static extern void PPMolPropCalc_SetCIPMaxNumNodes(int handle, int maxNumNodes);
+
+		[System.Runtime.InteropServices.DllImport("ppchemapi")]
+		private static extern void PPMolPropCalc_SetNumBlockedConnections(int handle, int numBlockedConnections);
 
 		[System.Runtime.InteropServices.DllImport("ppchemapi")]
 		private static extern void PPMolPropCalc_SetCIPTreatUnspecifiedMassAsZero(int handle, bool treatUnspecifiedMassAsZero);

@@ -60,6 +60,8 @@ namespace CytaTor
         [DllImport("ppchemapi.dll")]
         static extern void    PPMonomer_addBracket(int handle, double x1, double y1, double x2, double y2);
         [DllImport("ppchemapi.dll")]
+        static extern void    PPMonomer_setBracketCoordinates(int handle, int index, double x1, double y1, double x2, double y2);
+        [DllImport("ppchemapi.dll")]
         static extern void    PPMonomer_addAutoBrackets(int handle, double paddingFactor);
         [DllImport("ppchemapi.dll")]
         static extern void    PPMonomer_clearAtoms(int handle);
@@ -197,6 +199,7 @@ namespace CytaTor
         }
         public override void AddBond(int bond) { PPMonomer_addBond(m_handle, bond); }
         public override void AddBracket(double x1, double y1, double x2, double y2) { PPMonomer_addBracket(m_handle, x1, y1, x2, y2); }
+        public override void SetBracketCoordinates(int index, double x1, double y1, double x2, double y2) { PPMonomer_setBracketCoordinates(m_handle, index, x1, y1, x2, y2); }
         /// <summary>
         /// The padding factor goes to the native library unchanged; bracket placement is worked out
         /// there.

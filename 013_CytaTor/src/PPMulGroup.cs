@@ -82,6 +82,8 @@ namespace CytaTor
         [DllImport("ppchemapi.dll")]
         static extern void    PPMulGroup_addBracket(int handle, double x1, double y1, double x2, double y2);
         [DllImport("ppchemapi.dll")]
+        static extern void    PPMulGroup_setBracketCoordinates(int handle, int index, double x1, double y1, double x2, double y2);
+        [DllImport("ppchemapi.dll")]
         static extern void    PPMulGroup_addAutoBrackets(int handle, double paddingFactor);
         [DllImport("ppchemapi.dll")]
         static extern void    PPMulGroup_clearInternalAtoms(int handle);
@@ -256,6 +258,7 @@ namespace CytaTor
             PPMulGroup_setVariableRepeat(m_handle, varRepeatStr, varRepeatStr.Length);
         }
         public override void AddBracket(double x1, double y1, double x2, double y2) { PPMulGroup_addBracket(m_handle, x1, y1, x2, y2); }
+        public override void SetBracketCoordinates(int index, double x1, double y1, double x2, double y2) { PPMulGroup_setBracketCoordinates(m_handle, index, x1, y1, x2, y2); }
         public override void AddAutoBrackets(double paddingFactor) { PPMulGroup_addAutoBrackets(m_handle, paddingFactor); }
 
         public override void ClearInternalAtoms() { PPMulGroup_clearInternalAtoms(m_handle); }

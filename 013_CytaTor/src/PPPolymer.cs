@@ -110,6 +110,10 @@ namespace CytaTor
         static extern void PPPolymer_addBracket(JavaInt handle, JavaDouble x1, JavaDouble y1,
                                                 JavaDouble x2, JavaDouble y2);
 
+        [DllImport(NativeUtils.caldaDexDll, EntryPoint = "PPPolymer_setBracketCoordinates")]
+        static extern void PPPolymer_setBracketCoordinates(JavaInt handle, JavaInt index, JavaDouble x1, JavaDouble y1,
+                                                JavaDouble x2, JavaDouble y2);
+
         [DllImport(NativeUtils.caldaDexDll, EntryPoint = "PPPolymer_addAutoBrackets")]
         static extern void PPPolymer_addAutoBrackets(JavaInt handle, JavaDouble paddingFactor);
 
@@ -363,6 +367,11 @@ namespace CytaTor
         public override void AddBracket(double x1, double y1, double x2, double y2)
         {
             PPPolymer_addBracket(this.m_handle, x1, y1, x2, y2);
+        }
+
+        public override void SetBracketCoordinates(int index, double x1, double y1, double x2, double y2)
+        {
+            PPPolymer_setBracketCoordinates(this.m_handle, index, x1, y1, x2, y2);
         }
 
         /// <summary>

@@ -6,29 +6,18 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using CALSARIX.Draw.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Engines.Layout2D;
-using CALSARIX.Draw.Events;
-using CALSARIX.Draw.Render2D.Utils;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Outputs;
 using CALSARIX.Draw.Renderer.Preferences;
-using CALSARIX.Draw.Debug;
 using CALSARIX.Draw.Editor.Gui;
-using CALSARIX.Draw.Modules.Editor.Align;
-using CALSARIX.Draw.Modules.Editor.Layout;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Modules.Editor.Actions;
-using CALSARIX.Draw.Option;
 using CALSARIX.Draw.Modules.Editor.ClrPicker;
 using WinForms = System.Windows.Forms;
-using CALSARIX.Draw.Convertors;
 using CALSARIX.Draw.Rendering.WindowLessRichEdit;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Gui.Direct2D;
 #endregion
 
 namespace CALSARIX.Draw

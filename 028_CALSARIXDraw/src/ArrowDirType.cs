@@ -9,6 +9,7 @@ namespace CALSARIX.Draw
 		/// No means no arrow head is drawn.
 		/// </summary>
 		No = 0,
+		None = No,
 		AtFirst,
 		AtSecond,
 		AtBoth,

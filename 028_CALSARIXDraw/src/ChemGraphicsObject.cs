@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Globalization;
 using System.ComponentModel;
 using System.Drawing.Drawing2D;
-using LandaTia.OEChem;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
@@ -586,10 +585,10 @@ namespace CALSARIX.Draw
         /// as this is asscoiated with AtomBond rather than MoleculeSymmetry
         /// </summary>
         [XmlArray(ElementName = "Properties")]
-        [XmlArrayItem(typeof(CALSARIX.Draw.Nodes.Property))]
-        [XmlArrayItem(typeof(CALSARIX.Draw.Nodes.ArrayProperty))]
-        [XmlArrayItem(typeof(CALSARIX.Draw.Nodes.ArrayListProperty))]
-        public CALSARIX.Draw.Nodes.BaseProperty[] PropertyList;
+        [XmlArrayItem(typeof(CALSARIX.Draw.Property))]
+        [XmlArrayItem(typeof(CALSARIX.Draw.ArrayProperty))]
+        [XmlArrayItem(typeof(CALSARIX.Draw.ArrayListProperty))]
+        public CALSARIX.Draw.BaseProperty[] PropertyList;
         
         // All chem graphics object should have Coords to 
         // move objects around

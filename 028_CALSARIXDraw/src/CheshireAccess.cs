@@ -6,6 +6,7 @@ using CALSARIX.Cheshire;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
+using Molecule = CALSARIX.Draw.Chemistry.Molecule;
 
 namespace CALSARIX.Draw
 {

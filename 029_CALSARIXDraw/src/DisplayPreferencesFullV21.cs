@@ -7,7 +7,6 @@ using System.Text;
 using System.Xml.Serialization;
 using CALSARIX.Draw.Interfaces;
 using System.Drawing;
-using CALSARIX.Draw.Settings;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;

@@ -28,11 +28,8 @@ using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Editor.Configuration;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Editor.Facade;
-using CALSARIX.Draw.Logging;
-using CALSARIX.Draw.SplashScreen;
 using CALSARIX.Draw.Renditor;
 using License = CALSARIX.Draw.Utils.LicenseKey.License;
 

@@ -6,9 +6,7 @@ using System.Drawing;
 using System.Resources;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using Res = CALSARIX.Draw.Foundation.DrawResourceStrings;
 using CALSARIX.Draw.Foundation;
-using CALSARIX.Draw.Modules.Editor.Core;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Editor

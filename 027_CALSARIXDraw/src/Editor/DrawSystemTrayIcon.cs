@@ -1,9 +1,7 @@
 using System.ComponentModel;
 using System.Resources;
 using System.Windows.Forms;
-using Res = CALSARIX.Draw.Foundation.DrawResourceStrings;
 using CALSARIX.Draw.Foundation;
-using CALSARIX.Draw.Modules.Editor.Core;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Editor

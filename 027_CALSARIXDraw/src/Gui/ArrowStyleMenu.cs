@@ -3,7 +3,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
-using CALSARIX.Draw.Internal;
 
 namespace CALSARIX.Draw.Gui
 {

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 
 using CALSARIX.Draw.Rendering;
 
-using CALSARIX.Draw.DataFormats;
 
 namespace CALSARIX.Draw.Gui
 {

@@ -5,11 +5,8 @@ using System.Runtime.Remoting;
 using System.Windows.Forms;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Resources;
-using CALSARIX.Draw.Commands;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Commands.Selections;
 using CALSARIX.Draw.Modules.Editor.Actions;
 
 namespace CALSARIX.Draw.Gui

@@ -10,7 +10,6 @@ namespace CALSARIX.Draw.Gui
     using System.Drawing.Drawing2D;
     using System.Drawing.Imaging;
     using System.Windows.Forms;
-    using TDce = TD.SandBar;
 
     #endregion
 

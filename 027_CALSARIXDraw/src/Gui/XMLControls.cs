@@ -10,7 +10,6 @@ using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer.Preferences;
-using CALSARIX.Draw.SplashScreen;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Utils.Abbreviations;
 using CALSARIX.Draw.Utils.Win32Util;

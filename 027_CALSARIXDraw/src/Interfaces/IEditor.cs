@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 using CALSARIX.Draw;
 using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Editor.Facade;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Renderer.Preferences;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.SplashScreen;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Modules

@@ -1,7 +1,6 @@
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Editor;
 using CALSARIX.Draw.Modules.Editor;
-using CALSARIX.Draw.Modules.Rendering;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Renderer.Preferences;

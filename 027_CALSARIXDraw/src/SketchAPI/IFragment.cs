@@ -1,5 +1,4 @@
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Platform;
 
 namespace CALSARIX.Draw.SketchAPI
 {

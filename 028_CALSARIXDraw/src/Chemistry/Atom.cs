@@ -17,6 +17,7 @@ namespace CALSARIX.Draw.Chemistry
     {
         public static NodeProperty OTYPE = NodeProperty.Create("atom");
         public const int DIRADICAL = 1;
+        public const int CARBON_TYPE = PTable.C;
         internal int idNumber;
         public const int LINE = 1;
         public const int ISOTOPE_NIM = 100;

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Graphics;
 using System.ComponentModel;
 
 namespace CALSARIX.Draw.Chemistry

@@ -7,9 +7,7 @@ using System.Xml.Serialization;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Graphics;
 using System.ComponentModel;
-using CALSARIX.CsInline;
 
 
 namespace CALSARIX.Draw.Chemistry

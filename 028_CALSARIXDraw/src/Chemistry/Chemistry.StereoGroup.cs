@@ -123,6 +123,7 @@ namespace CALSARIX.Draw.Chemistry
 			Or = 2,
 			And = 3,
 			Implicit = 4,
+			Racemic = And,
 		}
 
 		public enum StereoGroupPurity

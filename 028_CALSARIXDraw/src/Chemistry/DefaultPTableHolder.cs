@@ -3,16 +3,16 @@ namespace CALSARIX.Draw.Chemistry
     /// <summary>
     /// Holds the periodic table used by the drawing code.
     /// </summary>
-    public class IPTableHolder
+    public interface IPTableHolder
     {
-        public virtual PTable ThePTable { get; protected internal set;}
+        PTable ThePTable { get; }
     }
 
     internal class DefaultPTableHolderClass : IPTableHolder
     {
         /// <summary>
-        /// Always returns the shared PTable.Singleton. The setter discards any value assigned.
+        /// Always returns the shared PTable.Singleton.
         /// </summary>
-        public override PTable ThePTable { get { return PTable.Singleton; } protected internal set { } }
+        public PTable ThePTable { get { return PTable.Singleton; } }
     }
 }

@@ -1,8 +1,6 @@
 namespace CALSARIX.Draw.Chemistry
 {
-	using CALSARIX.Draw.Colors;
 	using CALSARIX.Draw.Nodes;
-	using CALSARIX.Draw.Serialization;
 	using System.ComponentModel;
 
 	/// <summary>

@@ -3,15 +3,8 @@ using System.Collections;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
-using CALSARIX.Draw.Chemistry.Drawing;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Constants;
-using CALSARIX.Draw.Data;
-using CALSARIX.Draw.Debug;
-using CALSARIX.Draw.Dialogs.PropertyDialog;
-using CALSARIX.Draw.Help;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Tools;
 using CALSARIX.Draw.Utils;
 using System.Xml.Serialization;
 namespace CALSARIX.Draw.Chemistry

@@ -4,10 +4,6 @@ using System.ComponentModel;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Cheshire.Editor.Annotation;
-using CALSARIX.Cheshire.Datatypes;
-using CALSARIX.Cheshire.View2D;
-using CALSARIX.Draw.Chemistry.Datatypes;
 
 namespace CALSARIX.Draw.Chemistry
 {

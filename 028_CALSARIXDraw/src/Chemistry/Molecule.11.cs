@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using System.Reflection;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Collection;
 using CALSARIX.Draw.Chemistry.IO;
 using Drawing = System.Drawing;
 using ComponentModel = System.ComponentModel;

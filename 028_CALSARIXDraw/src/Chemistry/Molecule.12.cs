@@ -5,8 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using CALSARIX.CsInline;
-using CALSARIX.Cheshire.Util;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;

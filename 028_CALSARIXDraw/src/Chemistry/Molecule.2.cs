@@ -8,7 +8,6 @@ using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using System.Xml.Serialization;
-using CALSARIX.Draw.Styles;
 
 namespace CALSARIX.Draw.Chemistry
 {

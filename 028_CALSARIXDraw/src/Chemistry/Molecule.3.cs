@@ -1,12 +1,7 @@
 using System;
 using System.Collections;
-using CALSARIX.Draw.Chemistry.Elements;
-using CALSARIX.Draw.Misc;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.View;
-using CALSARIX.Cheshire.Dates;
-using cscl = CALSARIX.Draw.CSInline;
 
 namespace CALSARIX.Draw.Chemistry
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using CALSARIX.CsInline;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Chemistry;

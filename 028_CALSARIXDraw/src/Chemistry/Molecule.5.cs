@@ -3,8 +3,6 @@ using System.Collections;
 using CALSARIX.Draw;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.IO;
-using CALSARIX.Draw.Chemistry.Resources;
 
 namespace CALSARIX.Draw.Chemistry
 {

@@ -100,7 +100,7 @@ namespace CALSARIX.Draw.Chemistry {
                 }
                 foreach (Sgroup sgroup in arrayList) {
                     if (sgroup.IsSequenceAbbreviation()) {
-                        Abbreviations.Abbreviation abbreviation = sgroup.ThreeLetterDisplay ? Sgroup.GetAbbreviationWithDisplayName(sgroup.Text, sgroup.SuperatomClass, true, this) : Sgroup.GetAbbreviationWithOneLetterDisplayName(sgroup.Text, sgroup.SuperatomClass, true, this);
+                        Utils.Abbreviations.Abbreviation abbreviation = sgroup.ThreeLetterDisplay ? Sgroup.GetAbbreviationWithDisplayName(sgroup.Text, sgroup.SuperatomClass, true, this) : Sgroup.GetAbbreviationWithOneLetterDisplayName(sgroup.Text, sgroup.SuperatomClass, true, this);
                         bool flag;
                         // Query-only residues have their star-atom name data groups gathered first
                         // and destroyed after the walk. This avoids destroying parents of atoms

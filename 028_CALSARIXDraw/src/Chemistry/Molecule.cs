@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using OEChem;
-using CALSARIX.CsInline;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Chemistry.IO;

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.ClipboardAccess;
-using CALSARIX.Draw.Contexts;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
 

@@ -5,10 +5,8 @@ using System.Drawing;
 using System.Threading;
 using System.Xml.Serialization;
 
-using CALSARIX.Draw.Chemistry.Interfaces;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils.Abbreviations;
-using CALSARIX.Plugin.Global.Cheshire;
 
 namespace CALSARIX.Draw.Chemistry
 {

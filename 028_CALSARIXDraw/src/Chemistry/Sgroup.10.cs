@@ -4,7 +4,6 @@ using System.Collections;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 
-using CALSARIX.Draw.Command;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;

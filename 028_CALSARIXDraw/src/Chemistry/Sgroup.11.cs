@@ -2,13 +2,9 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Xml.Serialization;
-using CALSARIX.CsInline;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Utils.Abbreviations;
-using CALSARIX.Draw.Views;
-using CALSARIX.Draw.Views.AbbreviationStructs;
-using CALSARIX.Draw.Views.Base;
 
 
 namespace CALSARIX.Draw.Chemistry

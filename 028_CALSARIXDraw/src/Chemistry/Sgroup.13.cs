@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using CALSARIX.Cheshire;
-using CALSARIX.Draw.Chemistry.Outline;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;

@@ -1,24 +1,13 @@
 using System;
 using System.Collections;
 
-using CALSARIX.Cheshire;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Dialogs;
-using CALSARIX.Draw.Events;
-using CALSARIX.Draw.Io.Glyphs;
-using CALSARIX.Draw.Io.SGroup;
-using CALSARIX.Draw.Messages;
-using CALSARIX.Draw.Messages.ToolDispatcher;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Utils;
 using System.Linq;
 using CALSARIX.Draw.Utils.Abbreviations;
-using CALSARIX.Draw.Utils.Renderer;
-using CALSARIX.Draw.Renderer.Drawers;
 using System.ComponentModel;
-using CALSARIX.Draw.Extensions;
-using CALSARIX.Draw.Utils.Glyphs;
 
 namespace CALSARIX.Draw.Chemistry
 {

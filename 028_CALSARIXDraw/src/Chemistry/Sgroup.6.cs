@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using CALSARIX.Draw.CoordinateBasedObjects;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
 

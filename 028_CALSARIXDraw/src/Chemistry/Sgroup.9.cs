@@ -6,8 +6,6 @@ using System.ComponentModel;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.ChemistryEdit.UIElements;
-using CALSARIX.Draw.ChemistryEdit.UIElements.VirtualMolecule;
 
 
 namespace CALSARIX.Draw.Chemistry

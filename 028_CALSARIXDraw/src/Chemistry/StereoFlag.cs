@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.Chemistry
 		/// <summary>
 		/// Represents possible stereo modes.
 		/// </summary>
-		public enum StereoModeEnum { Empty = 0, Abs = 1, And = 2, Or = 3, Mixed = 4 }
+		public enum StereoModeEnum { Empty = 0, Abs = 1, And = 2, Or = 3, Mixed = 4, None = Empty }
 		/// <summary>
 		/// Starts as Empty so a flag with no stereo groups reports no mode until UpdateStereoMode
 		/// assigns one.
@@ -541,7 +541,7 @@ namespace CALSARIX.Draw.Chemistry
 					// up, because their stereocenters are not among the fragment's own children.
 					if (sg.IsSequenceAbbreviation() && !sg.ExpandedFlag && sg.AtomCount <= 1)
 					{
-						Abbreviations.Abbreviation abbrev = Sgroup.GetAbbreviationWithDisplayName(sg.Text, sg.SuperatomClass, true, sg.Molecule);
+						Utils.Abbreviations.Abbreviation abbrev = Sgroup.GetAbbreviationWithDisplayName(sg.Text, sg.SuperatomClass, true, sg.Molecule);
 						if (abbrev == null)
 							abbrev = Sgroup.GetAbbreviationWithOneLetterDisplayName(sg.Text, sg.SuperatomClass, true, sg.Molecule);
 						if (abbrev != null)

@@ -7,8 +7,6 @@ using System.Xml.Serialization;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Undo;
 using NodeProperty = CALSARIX.Draw.Nodes.NodeProperty;
-using NodePropertyList = CALSARIX.Draw.Nodes.NodePropertyList;
-using CALSARIX.Draw.Shared;
 
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Chemistry.IO;
@@ -489,7 +487,7 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         if (aGroup.ExpandedFlag == true)
                         {
-                            Node.ChangedMark aMark = aGroup.HasChangedMark();
+                            Sgroup.AbbrevChangeMarks aMark = aGroup.HasChangedMark();
                             // Only expanded abbreviations with a pending change mark are
                             // rechecked. Clearing the marks afterwards keeps the same edit from
                             // being processed twice.

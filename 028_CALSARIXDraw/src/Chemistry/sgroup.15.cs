@@ -9,20 +9,9 @@ namespace CALSARIX.Draw.Chemistry
 	using System.Security ;
 
 	using CALSARIX.Draw.Utils ;
-	using CALSARIX.Draw.Geometry ;
-	using CALSARIX.Draw.Atomdata ;
-	using CALSARIX.Draw.Translation ;
-	using CALSARIX.Draw.ChemDraw ;
-	using CALSARIX.Draw.DocGraphix ;
-	using CALSARIX.Draw.Config ;
-	using CALSARIX.Draw.DrawCrafter ;
 	using CALSARIX.Draw.Nodes ;
-	using CALSARIX.Draw.Displays ;
 	using CALSARIX.Draw.Nodes;
-	using CALSARIX.Draw.MeasuredObject;
-	using CALSARIX.Draw.Btabutils;
 	using CALSARIX.Draw.Utils.Abbreviations ;
-	using CALSARIX.Draw.Localization;
 
 
 	/// <summary>

@@ -9,7 +9,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Undo;
 using CALSARIX.Draw.Utils;
 

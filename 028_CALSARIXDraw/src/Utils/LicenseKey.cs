@@ -84,7 +84,7 @@ namespace CALSARIX.Draw.Utils
                         string seed = GetRandomSeed(); 
 
                         // Encode
-                        string encoded = CSInline.CsEncodeChimeString(seed + plain);
+                        string encoded = CSInline.csEncodeChimeString(seed + plain);
                         key = seed + encoded;
 
                         DrawUtil.SetUserKey(LicenseKeyName, key);
@@ -315,7 +315,7 @@ namespace CALSARIX.Draw.Utils
 
         public const string KeySeparator = ";";
 
-        public readonly static string EditionValue = CALSARIX.Draw.Version.MajorDotMinor;
+        public readonly static string EditionValue = CALSARIX.Draw.Utils.Version.MajorDotMinor;
 
         public enum License
         {

@@ -12,7 +12,6 @@ using System.Xml.XPath;
 
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Chemistry.Drawing;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Rendering.Chemistry;
 using CALSARIX.Draw.Utils;

@@ -27,7 +27,6 @@ using System.Text;
 using System.Xml.Serialization;
 using CALSARIX.Draw.Renderer.Preferences;
 using System.Windows.Forms;
-using DrawFont = CALSARIX.Draw.Renderer.Preferences.DrawFont;
 
 namespace CALSARIX.Draw.Renderer
 {

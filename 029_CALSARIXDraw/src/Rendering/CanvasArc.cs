@@ -388,8 +388,8 @@ namespace CALSARIX.Draw.Rendering
             List<CanvasObject> ret = new List<CanvasObject>();
 
             // BOTH is expanded into FIRST | LAST so the checks below see each end on its own.
-            if ((ArrowHeads & (int)GenericCanvasLine.ARROW_STYLE.BOTH) != 0)
-                ArrowHeads = (int)(GenericCanvasLine.ARROW_STYLE.FIRST | GenericCanvasLine.ARROW_STYLE.LAST);
+            if ((ArrowHeads & (int)ARROW_STYLE.BOTH) != 0)
+                ArrowHeads = (int)(ARROW_STYLE.FIRST | ARROW_STYLE.LAST);
 
 
             if ((ArrowHeads & (int)ARROW_STYLE.FIRST) != 0)

@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.ProgramSupport;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Chemistry.IO;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.NChem2;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Rendering

@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.NChem2;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Rendering
@@ -204,7 +203,7 @@ namespace CALSARIX.Draw.Rendering
 
                 TheCanvas.SetSmoothMode(g);
                 createGP();
-                if (FillBrushType != EnumBrushType.SolidBrush)
+                if (FillBrushType != BrushType.Solid)
                 {
                     // transparency
                     if (RenderedObject != null)

@@ -1,6 +1,5 @@
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.NChem2;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;

@@ -43,7 +43,7 @@ namespace CALSARIX.Draw.Rendering
             float width = (float)this.main_renderer.DocumentWidth * 720;
             float height = (float)this.main_renderer.DocumentHeight * 720;
             float grid_width = 0;
-            if (this.main_renderer.Preferences.StandardBondLengthWithUnit.Unit == BondLengthUnit.POINT)
+            if (this.main_renderer.Preferences.StandardBondLengthWithUnit.Unit == Renderer.Preferences.Units.Point)
                 grid_width = 283.46457f;
             else grid_width = 360f;
 

@@ -20,7 +20,7 @@ namespace CALSARIX.Draw.Editor.Facade
         /// <summary>
         /// Gets/sets the ArrowDirection of the line
         /// </summary>
-        public CALSARIX.Draw.Chemistry.ArrowDirType ArrowDirection
+        public CALSARIX.Draw.ArrowDirType ArrowDirection
         {
             get
             {
@@ -35,7 +35,7 @@ namespace CALSARIX.Draw.Editor.Facade
         /// <summary>
         /// Gets/Sets the ArrowStyle 
         /// </summary>
-        public CALSARIX.Draw.Chemistry.ArrowStyleType ArrowStyle
+        public CALSARIX.Draw.ArrowStyleType ArrowStyle
         {
             get
             {
@@ -62,7 +62,7 @@ namespace CALSARIX.Draw.Editor.Facade
             {
                 // ArrowSizeStruct is copied out, changed and written back; changing the copy alone
                 // would not reach the object.
-                CALSARIX.Draw.Chemistry.ChemGraphicsObject.ArrowSizeStruct ss = _chemgraphicobject.ArrowSize;
+                CALSARIX.Draw.ChemGraphicsObject.ArrowSizeStruct ss = _chemgraphicobject.ArrowSize;
                 // Only the width is changed; the length stays as the copy held it.
                 ss.WidthValue = value;
                 _chemgraphicobject.ArrowSize = ss;
@@ -78,7 +78,7 @@ namespace CALSARIX.Draw.Editor.Facade
             {
                 // The same copy, change and write-back is used for the length, keeping the width
                 // unchanged.
-                CALSARIX.Draw.Chemistry.ChemGraphicsObject.ArrowSizeStruct ss = _chemgraphicobject.ArrowSize;
+                CALSARIX.Draw.ChemGraphicsObject.ArrowSizeStruct ss = _chemgraphicobject.ArrowSize;
                 ss.LengthValue = value;
                 _chemgraphicobject.ArrowSize = ss;
             }

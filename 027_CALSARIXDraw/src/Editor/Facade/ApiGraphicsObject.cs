@@ -89,7 +89,7 @@ namespace CALSARIX.Draw.Editor.Facade
             get
             {
                 // A null crop rect still yields two points, both at the origin, never null.
-                CALSARIX.Draw.Chemistry.ChemGraphicsObject.SkRect r =
+                CALSARIX.Draw.ChemGraphicsObject.SkRect r =
                     _chemgraphicobject.CropCoords;
                 PointF[] c = new PointF[2];
                 if (r != null)
@@ -106,8 +106,8 @@ namespace CALSARIX.Draw.Editor.Facade
             {
                 // Each value is truncated to short, so fractions are lost and values beyond short
                 // range wrap; for example, 12.9 becomes 12.
-                CALSARIX.Draw.Chemistry.ChemGraphicsObject.SkRect r =
-                    new CALSARIX.Draw.Chemistry.ChemGraphicsObject.SkRect(
+                CALSARIX.Draw.ChemGraphicsObject.SkRect r =
+                    new CALSARIX.Draw.ChemGraphicsObject.SkRect(
                         (short)value[0].X, (short)value[0].Y,
                         (short)value[1].X, (short)value[1].Y);
                 // At least two points are needed; a shorter array throws IndexOutOfRangeException

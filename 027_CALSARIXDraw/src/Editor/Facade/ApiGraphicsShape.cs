@@ -49,7 +49,7 @@ namespace CALSARIX.Draw.Editor.Facade
             {
                 // The cast does not check the range; a value outside the enum is passed through
                 // unchanged.
-                _chemgraphicobject.FillStyle = (CALSARIX.Draw.Chemistry.ChemGraphicsObject.FillStyles)value;
+                _chemgraphicobject.FillStyle = (CALSARIX.Draw.ChemGraphicsObject.FillStyles)value;
             }
         }
 

@@ -87,7 +87,7 @@ namespace CALSARIX.Draw.Editor.Facade
             {
                 // SizeStruct is handled as a copy, so it must be written back for the change to
                 // take effect.
-                CALSARIX.Draw.Chemistry.ChemGraphicsObject.SizeStruct s = _chemgraphicobject.ArrowShaftSpace;
+                CALSARIX.Draw.ChemGraphicsObject.SizeStruct s = _chemgraphicobject.ArrowShaftSpace;
                 s.val = value;
                 _chemgraphicobject.ArrowShaftSpace = s;
             }

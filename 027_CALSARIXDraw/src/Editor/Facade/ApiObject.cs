@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Editor.Facade
         /// <summary>
         /// This is readonly, so a wrapper stays bound to one object for its lifetime.
         /// </summary>
-        internal readonly CALSARIX.Draw.Chemistry.ChemGraphicsObject _chemgraphicobject;
+        internal readonly CALSARIX.Draw.ChemGraphicsObject _chemgraphicobject;
 
         /// <summary>
         /// Constructor of the ApiObject Class
@@ -28,7 +28,7 @@ namespace CALSARIX.Draw.Editor.Facade
         {
             // The as cast gives null for any other type, and members then throw
             // NullReferenceException on first use.
-            _chemgraphicobject = chemgraphicobject as CALSARIX.Draw.Chemistry.ChemGraphicsObject;
+            _chemgraphicobject = chemgraphicobject as CALSARIX.Draw.ChemGraphicsObject;
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace CALSARIX.Draw.Editor.Facade
 
         /// <summary>
         /// Constructor to be used internally from the EditorModule.
-        /// This constructor does not create an CALSARIX.Draw.Chemistry.ChemGraphicsObject.
+        /// This constructor does not create an CALSARIX.Draw.ChemGraphicsObject.
         /// Deriving class must use their respective internal constructors.
         /// </summary>
         protected ApiObject()

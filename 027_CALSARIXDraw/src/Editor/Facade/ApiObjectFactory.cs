@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.Editor.Facade
         /// The order matters where types may derive from one another: a more general type checked
         /// earlier would catch a subclass first. An unknown type returns null.
         /// </summary>
-        internal static ApiObject GetAPIObject(CALSARIX.Draw.Chemistry.ChemGraphicsObject o)
+        internal static ApiObject GetAPIObject(CALSARIX.Draw.ChemGraphicsObject o)
         {
             if (o is CALSARIX.Draw.Chemistry.Atom)
             {
@@ -359,7 +359,7 @@ namespace CALSARIX.Draw.Editor.Facade
         /// </summary>
         private ApiObject GetObject(Type t)
         {
-            CALSARIX.Draw.Chemistry.ChemGraphicsObject newChemGraphicsObject = null;
+            CALSARIX.Draw.ChemGraphicsObject newChemGraphicsObject = null;
 
             if (t == typeof(ApiAtom))
             {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Nodes;
 
 namespace CALSARIX.Draw.Editor.Facade
 {

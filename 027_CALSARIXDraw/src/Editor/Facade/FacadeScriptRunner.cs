@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Utils;
-using CALSARIX.CsInlineLib;
 using CALSARIX.Draw.Renderer.Preferences;
 
 

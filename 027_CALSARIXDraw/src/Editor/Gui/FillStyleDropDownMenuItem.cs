@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using TD.SandBar;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Editor.Drawing;
 using CALSARIX.Draw.Gui;
 
 namespace CALSARIX.Draw.Editor.Gui

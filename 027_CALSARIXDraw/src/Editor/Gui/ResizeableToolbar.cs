@@ -8,11 +8,6 @@ using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Editor.Gui
 {
-	public interface IOwnerDraw
-	{
-		void DrawMenuItem(System.Drawing.Graphics graphics, TD.SandBar.IPopupMenuHost host, 
-            int marginWidth, System.Windows.Forms.DrawItemState state, bool drawSpecial);
-	}
 	/// <summary>
 	/// Renderer that draws the standard menu item first, then lets IOwnerDraw items paint their own
 	/// content on top.

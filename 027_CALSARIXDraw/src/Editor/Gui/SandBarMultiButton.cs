@@ -93,6 +93,10 @@ namespace CALSARIX.Draw.Editor.Gui{
 			}
 		}
 
+		internal void Remove(GenericEditorTool toolinstance) {
+			foreach (ToolMenuItem tmi in Items) if (tmi.GenericTool == toolinstance) { Items.Remove(tmi); return; }
+		}
+
 		/// <summary>
 		/// Like mi_Activate but without PerformActivate, so the editor's tool is not changed.
 		/// </summary>

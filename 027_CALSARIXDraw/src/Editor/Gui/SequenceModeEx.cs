@@ -19,6 +19,7 @@ using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils.Abbreviations;
+using CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility;
 
 #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using TD.SandBar;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Modules.Editor.Actions;
 

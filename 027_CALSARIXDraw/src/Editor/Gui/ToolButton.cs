@@ -6,7 +6,6 @@ using System.ComponentModel;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Utils;
 
-using TD.SandBar;
 
 namespace CALSARIX.Draw.Editor.Gui{
 	/// <summary>

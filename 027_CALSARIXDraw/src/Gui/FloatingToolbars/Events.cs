@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 
 using System.Drawing;
-using CALSARIX.Draw.Modules.Editor.MoleculeRenderers;
 using CALSARIX.Draw.Editor;
 
 namespace CALSARIX.Draw.Gui.FloatingToolbars

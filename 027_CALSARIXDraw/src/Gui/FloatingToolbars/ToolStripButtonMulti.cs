@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using CALSARIX.Draw.Commands;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Interfaces;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using CALSARIX.Draw.Commands;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Interfaces;

@@ -10,6 +10,7 @@ using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Modules.Editor.Tools;
+using CALSARIX.Draw.Modules.Editor.Dialogs;
 using System.Text;
 using TD.SandBar;
 

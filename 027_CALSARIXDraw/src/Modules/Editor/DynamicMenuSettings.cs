@@ -12,7 +12,6 @@ using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Editor;
 using CALSARIX.Draw.Modules.Editor.Actions;
 
-using CALSARIX.CsInline;
 
 namespace CALSARIX.Draw.Modules.Editor
 {

@@ -5,33 +5,21 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Windows.Forms;
 
-using OBTAVIK.Graphics;
-using OBTAVIK.Foundation.Interfaces;
-using OBTAVIK.Foundation.HELM;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Chemistry.Collections;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.HeadlessRenderer;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Printing;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Renderer.Preferences;
-using CALSARIX.Draw.SpellCheck.Wrapper;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Utils.Scripting;
 using CALSARIX.Draw.Utils.Abbreviations;
-using CALSARIX.Draw.RXNFileReader;
 
-using ArchDB.IO.FileIO;
 
-using OBTAVIK.Foundation.ManagedPStoreWrapper;
 using GuiResizeEventArgs = CALSARIX.Draw.Editor.Gui.ResizeEventArgs;
 
-using CALSARIX.Draw.Editor.Tools.StockTemplateModule;
-using CALSARIX.Draw.Renderer.Gui;
 using CALSARIX.Draw.Editor.EditorControl;
 using System.Linq;
 

@@ -12,7 +12,6 @@ using System.Drawing.Printing;
 
 using System.Windows.Forms;
 
-using TD.SandBar;
 using TD.SandDock;
 
 
@@ -24,7 +23,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Editor.Gui;
-using CALSARIX.Draw.ApplicationFramework;
 using CALSARIX.Draw.HeadlessRenderer;
 
 using CALSARIX.Draw.Modules.Editor.Actions;
@@ -36,13 +34,8 @@ using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Renditor;
 using CALSARIX.Draw.Interfaces;
 
-using CALSARIX.Draw.OleApplicationFramework;
-using CALSARIX.Draw.Modules.Editor.Constants;
 
-using CALSARIX.Draw.Clipboard;
 
-using nEAL;
-using OBTAVIK.Draw.DGServiceWrapper;
 using CALSARIX.Draw.TextServicesWrapper;
 
 namespace CALSARIX.Draw.Modules.Editor
@@ -57,7 +50,7 @@ namespace CALSARIX.Draw.Modules.Editor
                         ( new string[] { ".skc", ".mol", ".rxn", ".smi", ".cdx", ".xml", ".uniprot", ".txt", ".helm" } );
             private System.ComponentModel.BackgroundWorker _ShowMolWeightWorker = new System.ComponentModel.BackgroundWorker();
             
-            public CALSARIX.Draw.Modules.Editor.Actions.DSVisualizerDlg DSVisualizerDialog
+            public CALSARIX.Draw.Modules.Editor.Dialogs.DSVisualizerDlg DSVisualizerDialog
             {
                 get { return dsDialog; }
                 set { dsDialog = value; }

@@ -8,19 +8,12 @@ using System.Drawing;
 using System.IO;
 using System.Collections.Generic;
 using System.IO.IsolatedStorage;
-using CALSARIX.Draw.Chemistry.Cheshire;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using System.Drawing.Drawing2D;
 using CALSARIX.Draw.Editor.Gui;
 using CALSARIX.Draw.Chemistry.IO;
 using System.Reflection;
-using CALSARIX.Draw.Filter.CALSARIXMol;
-using CALSARIX.Draw.Chemistry.SequenceDisambiguation;
-using CALSARIX.Draw.Chemistry.Abbreviation;
-using CALSARIX.Draw.Selection.Modify;
-using CALSARIX.Draw.Selection;
 using CALSARIX.Draw.Modules.Editor.Tools;
-using CALSARIX.Draw.Clipboard.Conversion;
 using System.ComponentModel.Design;
 
 namespace CALSARIX.Draw.Modules.Editor
@@ -399,7 +392,7 @@ namespace CALSARIX.Draw.Modules.Editor
             ToolStripImageSize = ButtonSize = imageSize;
 
             // Now check if the Enhanced Template mode is activated
-            string enhTemplModeVal = (moduleRoot as Gui.Widget).GetAttributeValue(EnhancedTemplateMode);
+            string enhTemplModeVal = (moduleRoot as Widget).GetAttributeValue(EnhancedTemplateMode);
             if (enhTemplModeVal != null && enhTemplModeVal.Length > 0)
             {
                 EnableEnhancedTemplateMode = CALSARIX.Draw.Utils.DrawUtil.StringToBoolean(enhTemplModeVal);
@@ -430,26 +423,26 @@ namespace CALSARIX.Draw.Modules.Editor
 
            
           
-            MenuStrip theMenu = (MenuStrip)(moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.MENUSTRIP) as Gui.Widget).Component;
+            MenuStrip theMenu = (MenuStrip)(moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.MENUSTRIP) as Widget).Component;
             theMenu.Dock = DockStyle.Top;
             ((Form)integrator).Controls.Add(theMenu);
             ((Form)integrator).MainMenuStrip = theMenu;
 
-            Gui.Widget componentAtom = (Gui.Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.ATOMTOOLBAR);
+            Widget componentAtom = (Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.ATOMTOOLBAR);
             if (componentAtom != null)
             {
                 AtomToolStrip = (AtomToolStrip)componentAtom.Component;
                 AtomToolStrip.Visible = false;
             }
 
-            Gui.Widget componentBond = (Gui.Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.BONDTOOLBAR);
+            Widget componentBond = (Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.BONDTOOLBAR);
             if (componentBond != null)
             {
                 BondToolStrip = (BondToolStrip)componentBond.Component;
                 BondToolStrip.Visible = false;
             }
 
-            Gui.Widget componentArrow = (Gui.Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.ARROWTOOLBAR);
+            Widget componentArrow = (Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.ARROWTOOLBAR);
             if (componentArrow != null)
             {
                 ArrowToolStrip = (ArrowToolStrip)componentArrow.Component;
@@ -465,7 +458,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 ArrowToolStrip.Enabled = false;
             }
 
-            Gui.Widget componentStrip = (Gui.Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.MAINTOOLSTRIP);
+            Widget componentStrip = (Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.MAINTOOLSTRIP);
             if (componentStrip != null)
             {
                 mainToolstrip = (TD.SandBar.ToolBar)componentStrip.Component;
@@ -481,16 +474,16 @@ namespace CALSARIX.Draw.Modules.Editor
                         ((TD.SandBar.ToolbarItemBase)o).Activate += clickHandler;
                 }
 
-                Gui.Widget fontcombobox = (Gui.Widget)componentStrip.GetChild(CALSARIX.Draw.Gui.XMLControls.FONTCOMBOBOX);
+                Widget fontcombobox = (Widget)componentStrip.GetChild(CALSARIX.Draw.Gui.XMLControls.FONTCOMBOBOX);
                 if (fontcombobox != null)
                     textControlModule.RegisterFontComboBox((Gui.FontComboBox)fontcombobox.Component);
 
-                Gui.Widget fontsizecombobox = (Gui.Widget)componentStrip.GetChild(CALSARIX.Draw.Gui.XMLControls.FONTSIZECOMBOBOX);
+                Widget fontsizecombobox = (Widget)componentStrip.GetChild(CALSARIX.Draw.Gui.XMLControls.FONTSIZECOMBOBOX);
                 if (fontsizecombobox != null)
                     textControlModule.RegisterFontSizeComboBox((Gui.FontSizeComboBox)fontsizecombobox.Component);
             }
 
-            Gui.Widget paletteStrip = (Gui.Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.PALETTESTRIP);
+            Widget paletteStrip = (Widget)moduleRoot.GetChild(CALSARIX.Draw.Gui.XMLControls.PALETTESTRIP);
             paletteBar = (ResizableToolbar)paletteStrip.Component;
 
 

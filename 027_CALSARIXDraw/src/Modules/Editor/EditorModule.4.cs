@@ -2,7 +2,6 @@ namespace CALSARIX.Draw.Modules.Editor {
   using CALSARIX.Draw.Chemistry;
   using CALSARIX.Draw.Editor;
   using CALSARIX.Draw.Editor.Gui;
-  using CALSARIX.Draw.Editor.MoleculeToolbar;
   using CALSARIX.Draw.Editor.Properties;
   using CALSARIX.Draw.Gui;
   using CALSARIX.Draw.Interfaces;
@@ -11,7 +10,6 @@ namespace CALSARIX.Draw.Modules.Editor {
   using CALSARIX.Draw.Modules.Editor.Tools;
   using CALSARIX.Draw.Rendering;
   using CALSARIX.Draw.Rendering.WindowLessRichEdit;
-  using CALSARIX.Draw.Sdk.Editor;
   using CALSARIX.Draw.Undo;
   using CALSARIX.Draw.Utils;
   using System;
@@ -22,7 +20,6 @@ namespace CALSARIX.Draw.Modules.Editor {
   using System.IO;
   using System.Text;
   using System.Windows.Forms;
-  using TD.SandBar;
   using TD.SandDock;
   using Renderer;
 

@@ -18,9 +18,7 @@ using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Modules.Editor.Tools;
 
-using TD.SandBar;
 using TD.SandDock;
-using TD.SandDock.Rendering;
 
 
 namespace CALSARIX.Draw.Modules.Editor

@@ -9,35 +9,21 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using Microsoft.Win32;
-using TD.SandBar;
 using TD.SandDock;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Undo;
-using CALSARIX.Draw.Exception;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Editor.Gui;
-using CALSARIX.Draw.Modules.Editor.FileIO;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Modules.Editor.Tools;
-using CALSARIX.Draw.Modules.Editor.Manipulation;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Printing;
-using CALSARIX.Draw.Drawing;
-using CALSARIX.Draw.Clipboard.Serialization;
 using System.Linq;
 using System.Security.Cryptography;
-using CALSARIX.Draw.Modules.Editor.V3KForms;
-using CALSARIX.Draw.Modules.AtomicLabel;
-using CALSARIX.Draw.Chemistry.Atomic;
-using CALSARIX.Draw.Plugins;
-using CALSARIX.Draw.Scripting;
 using Directory = System.IO.Directory;
 using CALSARIX.Draw.Foundation;
-using OBTAVIK.Draw.DGServiceWrapper.Jsonbinding;
 
 //alert future editors, that you must
 //not put methods in here that have anything

@@ -9,16 +9,11 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
-using CALSARIX.OBTAVIK.Draw.DGServiceWrapper;
-using CALSARIX.OBTAVIK.Draw.DGServiceWrapper.DGModel;
 
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Editor.EditorControl;
 using CALSARIX.Draw.Editor.EditorControl.actions;
-using CALSARIX.Draw.Editor.EditorControl.commands;
-using CALSARIX.Draw.Editor.EditorControl.commands.RenderPrefs;
 using CALSARIX.Draw.Editor.Facade;
 using CALSARIX.Draw.Editor.Gui;
 using CALSARIX.Draw.Foundation;
@@ -32,19 +27,13 @@ using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Resources;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Automation;
-using CALSARIX.Draw.Clib.Dataschema;
 
-using CALSARIX.Draw.Editor.AuditTrail;
 
-using EditorToolbarButton = CALSARIX.Draw.Editor.Gui.ImageToolbarButton;
 using Color = System.Drawing.Color;
 using Point = System.Drawing.Point;
 using Font = System.Drawing.Font;
-using SectionData = nalpp.SectionData;
 
 namespace CALSARIX.Draw.Modules.Editor
 {

@@ -11,15 +11,12 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Diagnostics;
 
-using CALSARIX.Draw.Controls;
 using CALSARIX.Draw.Editor.EditorControl.actions;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor.Actions;
-using CALSARIX.Draw.Modules.Editor.Filter.Actions;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering.WindowLessRichEdit;
-using CALSARIX.Draw.SplashScreen;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using SD = System.Windows.Forms;

@@ -5,12 +5,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using CALSARIX.Draw.Foundation.Exceptions;
 using CALSARIX.Draw.Foundation.Interfaces;
-using CALSARIX.Draw.Foundation.Utils;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Localization;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Rendering;

@@ -6,14 +6,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Foundation;
-using CALSARIX.Draw.Foundation.Undo;
-using CALSARIX.Draw.Managers;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Renderer.Preferences;
-using CALSARIX.Draw.Renderer.Visitors;
-using CALSARIX.Draw.Toolkit;
+using CALSARIX.Draw.Modules.Editor.Dialogs;
 
 #endregion
 

@@ -3,7 +3,6 @@ using System.IO;
 using CALSARIX.Draw.Utils;
 using System.Collections.Generic;
 using System.ComponentModel;
-using CALSARIX.Cheshire;
 using CALSARIX.Draw.Foundation.CaldaDexAPI;
 
 

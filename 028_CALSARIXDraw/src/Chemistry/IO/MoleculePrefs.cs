@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using CALSARIX.Cheshire;
 
 namespace CALSARIX.Draw.Chemistry.IO
 {

@@ -8,14 +8,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 
-using CALSARIX.CsInline;
-using CALSARIX.Draw.Envision.DotNetChemistry;
-using CALSARIX.DylibMIOLIB.PInvoke;
-using CALSARIX.DylibMolLib.PInvoke;
-using CALSARIX.Draw.Drawing;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.ReactionSpecific;
-using CALSARIX.Draw.Sgroups;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Chemistry.IO
@@ -31,6 +24,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 		internal Hashtable rgroupNum;
 		internal ArrayList multiSgroups;
 		internal Hashtable pxaTable;
+		internal bool runSequenceBuilding = true;
 
 		internal const bool bCreateHeaderInfoStrs = true;
 
@@ -134,7 +128,8 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 			if (read_Report != MoleculeIO.CTReadReport.Fail && read_Report != MoleculeIO.CTReadReport.EmptyData)
 			{
-				m.ConvertSequenceRepresentationOnRead();
+				if (runSequenceBuilding)
+					m.ConvertSequenceRepresentationOnRead();
 				m.ConvertFixed3D();
 
 				ConvertPXA(m);
@@ -1826,7 +1821,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			}
 		}
 		
-		private void AddAbsGroup(Molecule molecule)
+		internal static void AddAbsGroup(Molecule molecule)
 		{
 			ArrayList atoms = molecule.GetChildrenOfType(Atom.OTYPE);
 			if (atoms != null)
@@ -1857,7 +1852,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			}
 		}
 
-		private void AddImplicitAndGroup(Molecule molecule)
+		internal static void AddImplicitAndGroup(Molecule molecule)
 		{
 			ArrayList atoms = molecule.GetChildrenOfType(Atom.OTYPE);
 			if (atoms != null)

@@ -1,10 +1,7 @@
 using CALSARIX.Draw.Chemistry.IO;
 using System;
 using Chem = CALSARIX.Draw.Chemistry.IO;  // Dont terminate your namespaces with "."
-using ChemRes = CALSARIX.Cheshire.ChemAPIResources;
 using Contracts = System.Diagnostics.Contracts;
-using Geom = CALSARIX.Draw.Geometry;
-using StrConst = CALSARIX.Draw.StringConstantProvider;
 
 namespace CALSARIX.Draw.Chemistry.IO {
     [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never), Serializable()]

@@ -6,10 +6,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using CALSARIX.Draw.Utils;
-using OEChem = LandaTia.OEChem;
-using CALSARIX.Cheshire;
 using CALSARIX.Draw.Foundation;
-using OeCore.Foundation;
 
 namespace CALSARIX.Draw.Chemistry.IO {
     /// <summary>

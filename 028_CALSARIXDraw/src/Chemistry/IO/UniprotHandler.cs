@@ -5,7 +5,6 @@ using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Match;
 using System.Collections.Generic;
 using CALSARIX.Draw.Utils.Abbreviations;
 

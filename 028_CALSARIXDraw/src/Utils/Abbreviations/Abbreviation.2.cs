@@ -5,7 +5,6 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Chemistry.ReactionSchemes.Steps;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
 using System.Xml;

@@ -11,8 +11,6 @@ using System.Globalization;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Layout;
-using CALSARIX.Draw.Chemistry.Display;
 
 namespace CALSARIX.Draw.Utils.Abbreviations
 {

@@ -5,14 +5,9 @@ using System.Drawing.Design;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Common;
-using CALSARIX.Draw.Geometry;
-using CALSARIX.Draw.Glyphs;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Licensing;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Renderer.Preferences.TypeEditors;
-using CALSARIX.Draw.Renderer.Rendering;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Renderer.Preferences

@@ -6,7 +6,6 @@ using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Renderer.Preferences.TypeEditors;
-using CALSARIX.Draw.Utilities;
 
 namespace CALSARIX.Draw.Renderer.Preferences
 {

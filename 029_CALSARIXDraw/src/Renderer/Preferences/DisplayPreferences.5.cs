@@ -5,7 +5,6 @@ using System.Reflection;
 using CALSARIX.Draw.Interfaces;
 using System.Runtime.InteropServices;
 using CALSARIX.Draw.Renderer.Preferences.TypeEditors;     
-using CALSARIX.Draw.Renderer.Preferences.TypeConverters;
 using System.Xml.Serialization;
 using System.Drawing;
 

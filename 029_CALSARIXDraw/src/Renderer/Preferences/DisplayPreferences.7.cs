@@ -5,10 +5,8 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Resources;
 using System.Runtime.InteropServices;
-using CALSARIX.Draw.Chemistry.Drawing;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Chemistry.Compat;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Renderer;
 #endregion Using directives

@@ -15,7 +15,6 @@ using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Interfaces;
 using Drawing = System.Drawing;
 
-using PropertyAttribute = CALSARIX.Draw.Foundation.Attribute<CALSARIX.Draw.Foundation.Property>;
 using CALSARIX.Draw.Renderer.Preferences.TypeEditors;
 
 namespace CALSARIX.Draw.Renderer.Preferences

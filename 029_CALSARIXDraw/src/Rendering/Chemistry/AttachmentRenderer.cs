@@ -98,7 +98,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 }
             }
 
-            if (prefs.DisplayRgroupAttachment == Preferences.RDisplayStyle.R)
+            if (prefs.DisplayRgroupAttachment == Preferences.AttachmentDisplayMode.ArrowAndStar)
             {
                 CanvasText label = new CanvasText(apos.x, apos.y + prefs.LabelHeight * 2.0 * SkcWriter.POINTS_PER_ANGSTROM,
                     (float)prefs.LabelHeight * SkcWriter.POINTS_PER_ANGSTROM, molRenderer, PTable.GetAttachmentLabel(attachmentPoint));
@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 double y1 = basepoint.y;
                 double x2 = a.Xyz.x + 0.9 * pvector.x;
                 double y2 = a.Xyz.y + 0.9 * pvector.y;
-                if (prefs.DisplayRgroupAttachment == Preferences.RDisplayStyle.R)
+                if (prefs.DisplayRgroupAttachment == Preferences.AttachmentDisplayMode.ArrowAndStar)
                 {
                     x1 = basepoint.x + normBondLength * pvector.x;
                     y1 = basepoint.y + normBondLength * pvector.y;
@@ -152,7 +152,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 line.AddTag("attachment" + attachmentPoint);
                 line.FillColor = prefs.ForeColor;
 
-                if (prefs.DisplayRgroupAttachment == Preferences.RDisplayStyle.R)
+                if (prefs.DisplayRgroupAttachment == Preferences.AttachmentDisplayMode.ArrowAndStar)
                 {
                     labelsAndLines.AddRange(line.SetArrowHeads(
                         1,

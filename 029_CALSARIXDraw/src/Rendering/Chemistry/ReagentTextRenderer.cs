@@ -10,7 +10,7 @@ using System.IO;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering.Chemistry;
-using static CALSARIX.Draw.Rendering.Chemistry.MoleculeRenderer;
+using static CALSARIX.Draw.Rendering.MoleculeRenderer;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Rendering.Chemistry

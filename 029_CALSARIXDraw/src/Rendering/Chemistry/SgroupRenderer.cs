@@ -2067,7 +2067,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						}
 						// Atom map numbers and atom numbers each push the label 1.6 times further
 						// out, so with both the factor is 2.56.
-						if (((Atom)o).HasProperty(Atom.ATOMATOMMAPPINGNUMBER) && this.prefs.AtomAtomDisplayMode != Preferences.AtomAtomMapNumDisplayOption.None)
+						if (((Atom)o).HasProperty(Atom.ATOMATOMMAPPINGNUMBER) && this.prefs.AtomAtomDisplayMode != Preferences.AtomAtomMappingDisplayMode.Off)
 						{
 							x *= 1.6;
 							y *= 1.6;

@@ -4,7 +4,7 @@ using System.Drawing;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
-using static CALSARIX.Draw.Chemistry.ChemGraphicsObject;
+using static CALSARIX.Draw.ChemGraphicsObject;
 
 namespace CALSARIX.Draw.Rendering.GraphicsRendering
 {

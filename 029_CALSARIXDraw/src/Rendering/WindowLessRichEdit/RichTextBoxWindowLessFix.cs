@@ -1,4 +1,3 @@
-using CALSARIX.Draw.ControlServices;
 using System;
 using System.ComponentModel;
 using System.Drawing;

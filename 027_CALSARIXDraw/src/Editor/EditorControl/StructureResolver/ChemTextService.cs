@@ -1,5 +1,3 @@
-using Microsoft.Win32;
-using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Editor.EditorControl.StructureResolver
 {

@@ -1,4 +1,3 @@
-using CALSARIX.Draw.Finder;
 
 namespace CALSARIX.Draw.Editor.EditorControl.actions
 {

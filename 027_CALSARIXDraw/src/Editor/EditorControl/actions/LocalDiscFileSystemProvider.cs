@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Interfaces.EditorControl;
 namespace CALSARIX.Draw.Editor.EditorControl.actions
 {
 	/// <summary>

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Renderer.Forms;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Renderer.Preferences.TypeEditors;
 

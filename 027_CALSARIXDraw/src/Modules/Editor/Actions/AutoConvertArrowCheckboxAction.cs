@@ -4,12 +4,8 @@ using System.Windows.Forms;
 
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Base;
-using CALSARIX.Draw.Editor.Dialogs;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Widgets;
 using CALSARIX.Draw.Interfaces;
-using Evvitec.UI;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

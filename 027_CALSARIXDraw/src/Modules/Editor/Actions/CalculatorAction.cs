@@ -4,15 +4,7 @@ using System.Windows.Forms;
 
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Base;
-using CALSARIX.Draw.Editor.Dialogs;
-using CALSARIX.Draw.Widgets;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Widgets.MenuWidgets;
-using MW = CALSARIX.Draw.Widgets.MenuWidgets;
-using Evvitec.UI;
-using Evvitec.Widgets;
-using CALSARIX.Draw.Base.Forms;
 using CALSARIX.Draw.Editor;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions

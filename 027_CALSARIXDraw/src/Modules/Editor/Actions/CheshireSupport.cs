@@ -4,7 +4,7 @@ using System.ComponentModel;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Forms;
+using CALSARIX.Draw.Nodes;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

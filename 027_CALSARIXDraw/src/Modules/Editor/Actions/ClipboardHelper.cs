@@ -5,14 +5,12 @@ using System.Drawing;
 using System.Text;
 
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.ClipboardAccess;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Utils;
 using System;
 using System.Drawing.Imaging;
 using System.Collections;
-using CALSARIX.Draw.Modules.Editor.EditorControl;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

@@ -7,14 +7,10 @@ using System.Windows.Forms;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Datastore;
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Chemistry.IO.V3000;
-using CALSARIX.Draw.ClipboardAccess;
 using CALSARIX.Draw.Modules.Editor.Tools;
-using CALSARIX.Draw.SGroupUtil;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Rendering.WindowLessRichEdit;
 

@@ -3,6 +3,7 @@ using CALSARIX.Draw.Interfaces;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using CALSARIX.Draw.Modules.Editor.Dialogs;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

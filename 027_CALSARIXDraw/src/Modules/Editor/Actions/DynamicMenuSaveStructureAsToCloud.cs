@@ -1,4 +1,3 @@
-using CALSARIX.Draw.Modules.Editor.Base;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Utilities;
 using CALSARIX.Draw.Nodes;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
@@ -11,7 +10,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class FormatPainterAction : EditorAction
     {
-        public FormatPainterAction(GenericEditorModule editor, Rendering.Widget w)
+        public FormatPainterAction(GenericEditorModule editor, Widget w)
             : base(editor, w)
         {
         }

@@ -1,14 +1,11 @@
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Chemistry.Sequence;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using CALSARIX.Draw.Utils;
-using Evvitec.Widgets;
-using Evvitec.UI;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

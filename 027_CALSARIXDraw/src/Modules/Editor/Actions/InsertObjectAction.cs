@@ -4,12 +4,10 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.ClipboardAccess;
 using CALSARIX.Draw.Editor;
 using CALSARIX.Draw.Editor.EditorControl.actions;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
-using CALSARIX.Draw.Modules.Editor.EditorControl;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;

@@ -5,7 +5,6 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Editor;
 using CALSARIX.Draw.Editor.EditorControl.actions;
 using CALSARIX.Draw.Interfaces;
@@ -18,7 +17,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Editor.EditorControl;
-using CALSARIX.Draw.Exceptions;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

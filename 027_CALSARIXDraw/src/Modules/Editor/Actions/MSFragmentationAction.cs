@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor.Dialogs.MSFragmentation;
-using CALSARIX.Draw.Utilities;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry;

@@ -9,14 +9,11 @@ using System.IO;
 using System.Xml.Serialization;
 
 using CALSARIX.Draw;
-using CALSARIX.Draw.ControlUtil;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.ClipboardAccess;
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
-using CALSARIX.Draw.Modules.Editor.UIHandlers;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Utils;

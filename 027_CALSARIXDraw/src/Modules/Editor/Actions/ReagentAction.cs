@@ -30,7 +30,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         /// </summary>
         /// <param name="editor"></param>
         /// <param name="w"></param>
-        public ReagentAction(GenericEditorModule editor, CALSARIX.Draw.Rendering.Widget w)
+        public ReagentAction(GenericEditorModule editor, Widget w)
             : base(editor, w)
         {
         }

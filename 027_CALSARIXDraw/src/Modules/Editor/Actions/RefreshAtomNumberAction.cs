@@ -20,7 +20,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         /// <summary>
         /// Construction
         /// </summary>
-        public RefreshAtomNumberAction(GenericEditorModule Editor, CALSARIX.Draw.Rendering.Widget w) : base(Editor, w)
+        public RefreshAtomNumberAction(GenericEditorModule Editor, Widget w) : base(Editor, w)
         {
             
         }

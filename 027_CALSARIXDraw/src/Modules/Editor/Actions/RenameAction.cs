@@ -21,7 +21,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         /// </summary>
         /// <param name="editor"></param>
         /// <param name="w"></param>
-        public RenameAction(GenericEditorModule editor, CALSARIX.Draw.Rendering.Widget w)
+        public RenameAction(GenericEditorModule editor, Widget w)
             : base(editor, w)
         {
         }

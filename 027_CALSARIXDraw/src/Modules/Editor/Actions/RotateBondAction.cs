@@ -4,12 +4,9 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Editor.EditorControl.actions;
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Modules.Editor.Base;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Rendering.Preferences;
 using CALSARIX.Draw.Renderer;
-using CALSARIX.Draw.TransferFormats;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions

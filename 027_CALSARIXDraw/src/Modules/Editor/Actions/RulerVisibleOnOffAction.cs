@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 
-using CALSARIX.Draw.ClipboardAccess;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Utils;
 

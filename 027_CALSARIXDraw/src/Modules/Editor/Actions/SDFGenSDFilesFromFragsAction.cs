@@ -12,7 +12,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
     {
         ToolStripMenuItem menuItem;
 
-        public SDFGenSDFilesFromFragsAction(GenericEditorModule editor, Rendering.Widget w) : base(editor, w)
+        public SDFGenSDFilesFromFragsAction(GenericEditorModule editor, Widget w) : base(editor, w)
         {
         }
 

@@ -4,9 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Modules.Editor.Base;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Rendering.Preferences;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Utils;
 

@@ -6,17 +6,14 @@ using System.ComponentModel;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Editor.EditorControl;
-using CALSARIX.Draw.Editor.EditorControl.UndoStack;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Modules.Editor.Base;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer;
-using CALSARIX.Draw.Resources;
 using CALSARIX.Draw.Utils;
 using Point = System.Drawing.Point;
 using CALSARIX.Draw.Editor.EditorControl.actions;
-using CALSARIX.Draw.Rendering.Preferences;
+using CALSARIX.Draw.Undo;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {

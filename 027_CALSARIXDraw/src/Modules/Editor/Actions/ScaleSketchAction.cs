@@ -1,8 +1,6 @@
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {
     using CALSARIX.Draw.Chemistry;
-    using CALSARIX.Draw.Exceptions;
-    using CALSARIX.Draw.Graphics;
     using CALSARIX.Draw.Interfaces;
     using CALSARIX.Draw.Modules.Editor;
     using CALSARIX.Draw.Modules.Editor.Dialogs;

@@ -1,8 +1,6 @@
 namespace CALSARIX.Draw.Modules.Editor.Actions
 {
     using CALSARIX.Draw.Chemistry;
-    using CALSARIX.Draw.Exceptions;
-    using CALSARIX.Draw.Graphics;
     using CALSARIX.Draw.Interfaces;
     using CALSARIX.Draw.Modules.Editor;
     using CALSARIX.Draw.Modules.Editor.Dialogs;
@@ -12,7 +10,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
     using System;
     using System.Collections;
     using System.ComponentModel;
-    using CALSARIX.Draw.Modules.Editor.EditOperations;
 
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class SelectAllAction : EditorAction, IMenuPopupListener

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using CALSARIX.Draw.Base;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Editor;

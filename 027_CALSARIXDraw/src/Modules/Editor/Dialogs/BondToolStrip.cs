@@ -8,7 +8,6 @@ using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Modules.Draw;
 
 namespace CALSARIX.Draw.Modules.Editor.Dialogs
 {

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Chemistry.Sgroup;
+using static CALSARIX.Draw.Chemistry.Sgroup;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Utils.Abbreviations;

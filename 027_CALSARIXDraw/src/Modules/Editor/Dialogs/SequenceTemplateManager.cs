@@ -10,7 +10,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Modules.Editor.Actions;
-using CALSARIX.Draw.Modules.Editor.Resources;
 using CALSARIX.Draw.Modules.Editor;
 
 using CALSARIX.Draw.Utils;
@@ -19,14 +18,11 @@ using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Interfaces;
-using CALSARIX.Draw.Base.StringUtils;
-using CALSARIX.Draw.Throwables;
 using CALSARIX.Draw.Nodes;
 
 using CALSARIX.Draw.ClipboardAccess;
 using Clipboard = CALSARIX.Draw.ClipboardAccess.Clipboard;
 
-using OBTAVIK.Draw.DGServiceWrapper;
 
 namespace CALSARIX.Draw.Modules.Editor.Dialogs
 {

@@ -12,7 +12,7 @@ using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Chemistry.Sgroup;
+using static CALSARIX.Draw.Chemistry.Sgroup;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils.Abbreviations;
 using CALSARIX.Draw.Chemistry.IO;

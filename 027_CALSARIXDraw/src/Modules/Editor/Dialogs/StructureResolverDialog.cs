@@ -13,19 +13,15 @@ using System.Xml.Serialization;
 using com.rallebex.csinline;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Chemistry.RGroups;
-using CALSARIX.Draw.Dialog;
-using CALSARIX.Draw.Dialogs;
 using CALSARIX.Draw.Editor.Properties;
 using CALSARIX.Draw.HeadlessRenderer;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
-using CALSARIX.Draw.Rendering.Options;
-using CALSARIX.Draw.Rendering.Repaint;
 using CALSARIX.Draw.StructureConversion;
 using CALSARIX.Draw.StructureResolver;
 using CALSARIX.Draw.Utils;
+using CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility;
 
 namespace CALSARIX.Draw.Modules.Editor.Dialogs;
 

@@ -6,7 +6,7 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Windows.Forms;
-using static CALSARIX.Draw.Modules.Editor.Tools.DeleteSupport;
+using static CALSARIX.Draw.Modules.Editor.DeleteSupport;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -8,7 +8,6 @@ using System.Reflection;
 
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Events;
 
 
 

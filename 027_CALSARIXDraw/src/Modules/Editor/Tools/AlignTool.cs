@@ -1,7 +1,6 @@
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Events;
 
 using System;
 using System.Collections;

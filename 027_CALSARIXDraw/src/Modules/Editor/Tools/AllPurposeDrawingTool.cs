@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using CALSARIX.CsInline;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor;

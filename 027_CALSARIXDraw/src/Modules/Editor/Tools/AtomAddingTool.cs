@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using CALSARIX.Draw.Modules.Editor.Commands;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Renderer.Preferences;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Collections;
-using CALSARIX.Draw.Modules.Editor.Commands;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Chemistry;

@@ -1,9 +1,7 @@
 using System;
 
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Base;
 using CALSARIX.Draw;
-using CALSARIX.Draw.Nodes.Util;
 
 using CALSARIX.Draw.Rendering;
 

@@ -3,7 +3,6 @@ using CALSARIX.Draw;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Rendering.Controls;
 using System.Windows.Forms;
 using System.ComponentModel;
 
@@ -21,20 +20,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 return toolObjectTypes;
             }
         }
-        [CALSARIX.Draw.CleanupHint(CALSARIX.Draw.CleanupHint.Hint.NoChange)]
+        [CleanupHint(CleanupHint.Hint.NoChange)]
         NodeProperty[] toolObjectTypes = new NodeProperty[] { Atom.OTYPE };
 
         double lastX;
         double lastY;
         private int pickedAttachmentPoint = -1;
         BuildingBlockDialog dialog;
-        [CALSARIX.Draw.CleanupHint(CALSARIX.Draw.CleanupHint.Hint.SetNull)]
+        [CleanupHint(CleanupHint.Hint.SetNull)]
         Atom myPickedAtom;
-        [CALSARIX.Draw.CleanupHint(CALSARIX.Draw.CleanupHint.Hint.SetNull)]
+        [CleanupHint(CleanupHint.Hint.SetNull)]
         Atom dummyAtom;
-        [CALSARIX.Draw.CleanupHint(CALSARIX.Draw.CleanupHint.Hint.SetNull)]
+        [CleanupHint(CleanupHint.Hint.SetNull)]
         Atom originalAttachmentAtom;
-        [CALSARIX.Draw.CleanupHint(CALSARIX.Draw.CleanupHint.Hint.SetNull)]
+        [CleanupHint(CleanupHint.Hint.SetNull)]
         internal Rgroup pickedRgroup;
 
         //----------------------------------------------------------------------

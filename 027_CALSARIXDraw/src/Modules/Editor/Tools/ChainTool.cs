@@ -10,8 +10,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Rendering.Objects;
-using CALSARIX.Draw.Rendering.Sgroups;
 using CALSARIX.Draw.Utils;
 
 #endregion 

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Drawing.Text;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Utility;
-using Commands = CALSARIX.Draw.Modules.Editor.Commands;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -10,7 +10,6 @@ using CALSARIX.Draw.Utils;
 using SD = System.Drawing;
 using IO = System.IO;
 
-using CALSARIX.CsInline;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

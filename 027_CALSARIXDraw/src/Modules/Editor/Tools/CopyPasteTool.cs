@@ -11,10 +11,8 @@ using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;
 
 using IO = System.IO;
-using CALSARIX.Draw.Chemistry.Monomes;
 using CALSARIX.Draw.Modules.Editor.ClrPicker;
 using System.Windows.Forms;
-using CALSARIX.Draw.Modules.Editor.Enumerations;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

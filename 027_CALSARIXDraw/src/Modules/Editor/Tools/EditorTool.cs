@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Text;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

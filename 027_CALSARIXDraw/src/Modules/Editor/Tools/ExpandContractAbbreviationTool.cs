@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
-using CALSARIX.Draw.ChemicalLogic;
 using System.Collections;
 using System.ComponentModel;
 using CALSARIX.Draw.Nodes;
@@ -13,11 +12,7 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Editing;
 using CALSARIX.Draw.Utils.Abbreviations;
-using CALSARIX.Draw.Resources;
-using CALSARIX.Draw.Widgets;
-using CALSARIX.Draw.Graphics;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 
@@ -102,7 +97,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         #endregion
 
         #region Methods and Properties
-        public ExpandContractAbbreviationTool(GenericEditorModule editor, CALSARIX.Draw.Widgets.Widget w) 
+        public ExpandContractAbbreviationTool(GenericEditorModule editor, Widget w) 
             : base(editor, w)
         {
         }

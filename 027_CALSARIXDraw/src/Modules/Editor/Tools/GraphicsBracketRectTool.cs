@@ -2,7 +2,6 @@ using System;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Common.Support;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

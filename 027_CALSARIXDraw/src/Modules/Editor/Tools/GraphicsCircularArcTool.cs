@@ -3,7 +3,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
 
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Common.Support;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Common.Support;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -8,7 +8,6 @@ using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Modules;
-using CALSARIX.Draw.Modules.Editor.UndoRedo;
 using CALSARIX.Draw.Modules.Editor.Tools;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

@@ -12,13 +12,11 @@ using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.AtomTypes;
 
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Modules.Editor.ClrPicker;
 using CALSARIX.Draw.Modules.Editor.Actions;
-using CALSARIX.Draw.Exceptions;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

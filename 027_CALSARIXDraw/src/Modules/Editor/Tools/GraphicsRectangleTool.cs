@@ -7,7 +7,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.AtomTypes;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Modules.Integrators;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Renderer.Preferences;

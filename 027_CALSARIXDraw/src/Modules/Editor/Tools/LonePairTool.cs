@@ -6,7 +6,6 @@ using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Clipboard;
 using System.Windows.Forms;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

@@ -5,10 +5,6 @@ using System.ComponentModel;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Keyboard;
-using CALSARIX.Draw.Modules.Editor.CommandObjectUndoRedo;
-using CALSARIX.Draw.Dialogs;
-using CALSARIX.Draw.Mimetypes;
 using CALSARIX.Draw;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

@@ -9,7 +9,6 @@ using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;
-using TD.SandBar;
 
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Nodes.Util;
 using CALSARIX.Draw.Interfaces;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools {

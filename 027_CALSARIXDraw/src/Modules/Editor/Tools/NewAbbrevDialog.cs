@@ -5,8 +5,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Editor;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Editor.Components;
-using CALSARIX.Draw.Modules.Editor.Modules.Tools.Resources.UI;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 { 

@@ -8,9 +8,6 @@ using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Editor;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Editor.Components;
-using CALSARIX.Draw.Modules.Editor.Modules.Tools.Resources.UI;
-using CALSARIX.OBTAVIK.Draw.Plugins;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

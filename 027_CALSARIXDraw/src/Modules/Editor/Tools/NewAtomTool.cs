@@ -6,17 +6,13 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 
-using SDGraphics;
-using SNL;
 
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Renderer;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Utils;
-using Point = CALSARIX.Draw.Utils.Point;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -1,18 +1,14 @@
 using System.Windows.Forms;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Commands;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Geometry;
 using CALSARIX.Draw.Foundation;
 using System.ComponentModel;
-using CALSARIX.Draw.Processors.Attributes;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Gui.FloatingToolbars;
-using CALSARIX.Draw.Modules.Editor.MoleculeRenderers;
 using CALSARIX.Draw.Editor;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

@@ -279,7 +279,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           // non-atom entry is dropped.
           for (int i = transTool.chemGraphicsObjects.Count-1; i>=0; i--)
           {
-            Drawing.ChemGraphicsObject c = (Drawing.ChemGraphicsObject)transTool.chemGraphicsObjects[i];
+            ChemGraphicsObject c = (ChemGraphicsObject)transTool.chemGraphicsObjects[i];
             if (! (c is Atom))
             {
               if (c is Fragment)

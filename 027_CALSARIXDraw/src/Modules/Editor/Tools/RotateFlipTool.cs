@@ -155,7 +155,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         renderer.Add(centerPointObject);
 
         // The centre is stored on centerPoint, so the flood fill knows where the click was.
-        centerPoint.SetProperty(Drawing.ChemGraphicsObject.XYZ, new Point3d(centerX, centerY));
+        centerPoint.SetProperty(ChemGraphicsObject.XYZ, new Point3d(centerX, centerY));
 
         renderer.UpdateContents();
         renderer.ParentComponent.Refresh();

@@ -12,7 +12,6 @@ using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Clipboard;
 using CALSARIX.Draw.Modules.Editor.Actions;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

@@ -4,7 +4,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     using System.Drawing;
     using System.Windows.Forms;
     using CALSARIX.Draw.Modules.Editor.Dialogs;
-    using CALSARIX.Draw.Modules.Editor.Config;
     using CALSARIX.Draw.Nodes;
     using CALSARIX.Draw.Chemistry;
     using CALSARIX.Draw.Rendering;

@@ -5,7 +5,6 @@ using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
-using CALSARIX.Draw.Modules.Editor.Oem.AccelaCrop.EventHandled;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Rendering;
@@ -17,6 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using CALSARIX.Draw.Renderer.Preferences;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -2,10 +2,8 @@ using System.Collections;
 using System.Windows.Forms;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Modules.Editor.Commands;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Utility;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

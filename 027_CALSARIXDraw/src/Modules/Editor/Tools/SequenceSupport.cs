@@ -226,7 +226,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
       public static Molecule SearchTemplate(Sgroup seqSgroup, bool exact, string templateGroupName,TemplateStore tempStore)
 		{
-			Abbreviations.Abbreviation abbrvtn = null;
+			Utils.Abbreviations.Abbreviation abbrvtn = null;
 			// A residue without a superatom class gets no template and returns null. The display
 			// name comes first, then the three- or one-letter text under the original class name.
 			// The exact and templateGroupName arguments are not used here.

@@ -126,7 +126,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				isDelegatingToTemplateTool=value;
 			}
 		}
-		public SequenceTool(GenericEditorModule editor,CALSARIX.Draw.Utils.Widget w):base(editor,w)
+		public SequenceTool(GenericEditorModule editor,Widget w):base(editor,w)
 		{
 			string attrMode=w.GetAttributeValue("mode");
 			if( attrMode!=null && attrMode.Length>0)

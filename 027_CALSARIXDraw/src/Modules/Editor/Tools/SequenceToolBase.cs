@@ -5,7 +5,6 @@ using System.Collections;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using CALSARIX.Draw.DataModel;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Chemistry;
 

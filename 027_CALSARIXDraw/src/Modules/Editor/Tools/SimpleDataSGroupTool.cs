@@ -3,15 +3,11 @@ using System.Collections;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.ComponentModel;
-using CALSARIX.CsInline;
 
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Chemistry.Constants;
-using CALSARIX.Draw.Exceptions;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
-using CALSARIX.Draw.Modules.Editor.Events;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;

@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Modules.Editor.Commands;
 using CALSARIX.Draw.Rendering;
-using CALSARIX.Draw.Utility;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Timers;
 
-using CALSARIX.CsInline;
 
 using CALSARIX.Draw.Foundation;
 using CALSARIX.Draw.Nodes;
@@ -15,7 +14,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Modules.Editor.EventArg;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 

@@ -10,7 +10,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Gui;
-using CALSARIX.Draw.Modules.Editor.EventArg;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.UndoRedo;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {	

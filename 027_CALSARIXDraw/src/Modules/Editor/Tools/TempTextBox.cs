@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Text;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Utility;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -1,8 +1,4 @@
 using CALSARIX.Draw.Chemistry;
-using CALSARIX.Draw.Contracts.Chemistry;
-using CALSARIX.Draw.Contracts.Nodes;
-using CALSARIX.Draw.Contracts.Rendering;
-using CALSARIX.Draw.Drawing.Physical;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Rendering;
@@ -14,6 +10,7 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using CALSARIX.Draw.Nodes;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -15,6 +15,7 @@ using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Utils.Abbreviations;
 using CALSARIX.Draw.Nodes;
+using CALSARIX.Draw.Renderer.Preferences;
 using TD.SandBar;
 
 

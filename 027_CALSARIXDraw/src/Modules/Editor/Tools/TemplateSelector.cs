@@ -13,7 +13,6 @@ using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.HeadlessRenderer;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.ClipboardAccess;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Modules.Editor.Actions;
 

@@ -13,9 +13,7 @@ using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Infrastructure;
-using CALSARIX.Draw.Faces;
-using CALSARIX.Draw.Infrastructure.Facades;
+using CALSARIX.Draw.Utils.Abbreviations;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {

@@ -6,7 +6,6 @@ using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Modules;
-using CALSARIX.Draw.Modules.Editor.UndoRedo;
 using CALSARIX.Draw.Modules.Editor.Actions;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools

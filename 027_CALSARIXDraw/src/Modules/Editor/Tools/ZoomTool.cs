@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
-using CALSARIX.Draw.Modules.Editor.UndoRedo;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Utils;

@@ -6,7 +6,6 @@ using System.Collections;
 
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Maths;
 using CALSARIX.Draw.Chemistry;
 using System.CodeDom.Compiler;
 

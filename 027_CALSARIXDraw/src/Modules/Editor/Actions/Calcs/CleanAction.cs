@@ -9,7 +9,6 @@ using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Modules.Editor.Actions.Structure;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 {

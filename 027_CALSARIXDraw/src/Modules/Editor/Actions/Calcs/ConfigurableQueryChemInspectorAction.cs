@@ -1,4 +1,3 @@
-using CALSARIX.Draw.Modules.Editor.Integration;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -7,7 +6,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
-using CALSARIX.Draw.Modules.Editor.SketchTools;
 namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 {
     /// <summary>

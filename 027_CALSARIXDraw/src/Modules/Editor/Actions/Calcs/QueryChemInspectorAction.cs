@@ -1,4 +1,3 @@
-using CALSARIX.Draw.Modules.Editor.Integration;
 using System;
 using System.Collections;
 using System.ComponentModel;

@@ -6,7 +6,6 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Rendering.Chemistry;
 using CALSARIX.Draw.Utils;
-using CALSARIX.Draw.Electronic.SgroupViz;
 using CALSARIX.Draw.Interfaces;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs

@@ -7,7 +7,7 @@ using System.Net;
 using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
-using CALSARIX.Draw.Chemistry.Sgroup;
+using static CALSARIX.Draw.Chemistry.Sgroup;
 using CALSARIX.Draw.Editor.EditorControl.dialogs;
 using CALSARIX.Draw.Editor.Gui;
 using CALSARIX.Draw.Modules.Editor.Dialogs;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using com.scitegic.proxy;
 using System.Linq;
 using CALSARIX.Draw.Foundation;
-using CALSARIX.CsInline;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
 {

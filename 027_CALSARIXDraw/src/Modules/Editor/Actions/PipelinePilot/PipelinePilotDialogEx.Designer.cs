@@ -1,4 +1,3 @@
-using com.scitegic.proxy;
 using CALSARIX.Draw.Editor.Properties;
 
 namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot

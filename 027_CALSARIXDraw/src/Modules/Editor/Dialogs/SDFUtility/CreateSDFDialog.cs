@@ -7,12 +7,8 @@ using System.Text;
 using System.Windows.Forms;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw;
-using CALSARIX.Draw.UI;
-using CALSARIX.Draw.Base;
-using CALSARIX.Draw.Helpers;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.Chemistry.Reaction;
 
 namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 {

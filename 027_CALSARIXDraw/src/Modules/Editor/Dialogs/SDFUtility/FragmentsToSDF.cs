@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using System.Text;
 using CALSARIX.Draw;
 using CALSARIX.Draw.Nodes;
-using CALSARIX.Draw.Base;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
-using CALSARIX.Draw.UI;
 
 namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 {
@@ -51,7 +49,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 			// suffixes.
 			foreach (object obj in _EditorModule.Selection)
 			{
-				CALSARIX.Draw.Base.ChemGraphicsObject obj1 = obj as CALSARIX.Draw.Base.ChemGraphicsObject;
+				CALSARIX.Draw.ChemGraphicsObject obj1 = obj as CALSARIX.Draw.ChemGraphicsObject;
 				if (obj1 != null)
 				{
 					if (obj1 is CALSARIX.Draw.Chemistry.Fragment)

@@ -605,8 +605,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             this.renSDF.HighlightInfo = "";
             this.renSDF.IsBitmapFromOLE = false;
             this.renSDF.Location = new System.Drawing.Point(-1, 0);
-            molecule1.ArrowDir = ((CALSARIX.Draw.Chemistry.ArrowDirType)(0));
-            molecule1.ArrowStyle = ((CALSARIX.Draw.Chemistry.ArrowStyleType)(0));
+            molecule1.ArrowDir = ((CALSARIX.Draw.ArrowDirType)(0));
+            molecule1.ArrowStyle = ((CALSARIX.Draw.ArrowStyleType)(0));
             molecule1.AtomValenceDisplay = true;
             molecule1.BaseFormBoxSetting = System.Windows.Forms.ButtonBorderStyle.None;
             molecule1.BondLineThickness = 0D;
@@ -623,9 +623,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             molecule1.DisplaySinCys = false;
             molecule1.DisplaySulfurInCysSequence = false;
             molecule1.DoubleBondWidth = 0.18D;
-            molecule1.FailedArrow = ((CALSARIX.Draw.Chemistry.FailedArrowType)(0));
+            molecule1.FailedArrow = ((CALSARIX.Draw.FailedArrowType)(0));
             molecule1.FillColor = System.Drawing.Color.Empty;
-            molecule1.FillStyle = CALSARIX.Draw.Chemistry.ChemGraphicsObject.FillStyles.TRANSPARENT;
+            molecule1.FillStyle = CALSARIX.Draw.ChemGraphicsObject.FillStyles.TRANSPARENT;
             molecule1.ForeColor = System.Drawing.Color.Empty;
             molecule1.ForeColorString = "";
             molecule1.ForSubsequenceQuery = false;
@@ -644,7 +644,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             molecule1.PenStyle = System.Drawing.Drawing2D.DashStyle.Solid;
             molecule1.PenStyleToken = ((byte)(0));
             molecule1.PenWidth = ((byte)(0));
-            molecule1.PenWidthUnit = ((CALSARIX.Draw.Chemistry.ChemGraphicsObject.PenWidthUnits)(0));
+            molecule1.PenWidthUnit = ((CALSARIX.Draw.ChemGraphicsObject.PenWidthUnits)(0));
             molecule1.RefId = 219;
             molecule1.Replaced = false;
             molecule1.RgroupCleeanUpNeeded = false;

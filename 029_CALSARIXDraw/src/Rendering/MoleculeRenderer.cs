@@ -1,0 +1,620 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Drawing.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using System.Xml;
+using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Chemistry.IO;
+using CALSARIX.Draw.Nodes;
+using CALSARIX.Draw.Renderer;
+using CALSARIX.Draw.Renderer.Preferences;
+using CALSARIX.Draw.Rendering.Chemistry;
+using CALSARIX.Draw.Rendering.GraphicsRendering;
+using CALSARIX.Draw.Utils;
+
+namespace CALSARIX.Draw.Rendering
+{
+    /// <summary>
+    /// The canvas of a molecule: owns one ObjectRenderer per kind of node, lets them build the
+    /// CanvasObjects of each node of the molecule (ValidateFoundationObject), keeps which objects
+    /// belong to which node, scales the drawing and paints it.
+    /// </summary>
+    public class MoleculeRenderer : Canvas
+    {
+        public const int LEFT_JUSTIFY_LABEL = 0, RIGHT_JUSTIFY_LABEL = 1, CENTER_JUSTIFY_LABEL = 2;
+        public const int LeftCenter = CanvasText.Left | CanvasText.VerticalCentre;
+        // layers: lower ones are painted first
+        public const int OBJECTS3D_LAYER = 5, SGROUP_LAYER = 10, BOND_LAYER = 20, CHIRAL_LAYER = 30, ATOM_LAYER = 40,
+            ATTACHMENT_LAYER = 45, RGROUPNUMBER_LAYER = 50, REACTION_LAYER = 55, CHEMTEXT_LAYER = 60, NOSTRUCT_LAYER = 65;
+
+        /// <summary>A pattern of reagent/abbreviation text that is shown between two annotation marks.</summary>
+        public class AnnotationPattern
+        {
+            public const string LOCATE_PATTERN = "LocatePattern";
+            public string LocatePattern, BeginAnnotation, EndAnnotation;
+
+            public AnnotationPattern(XmlTextReader reader)
+            {
+                LocatePattern = reader.GetAttribute(LOCATE_PATTERN);
+                BeginAnnotation = reader.GetAttribute("BeginAnnotation");
+                EndAnnotation = reader.GetAttribute("EndAnnotation");
+            }
+        }
+
+        DisplayPreferences _prefs;
+        Molecule _molecule;
+        readonly IPTableHolder _ptableHolder;
+        readonly List<ObjectRenderer> _renderers = new List<ObjectRenderer>();
+        readonly Dictionary<Node, List<CanvasObject>> _nodeObjects = new Dictionary<Node, List<CanvasObject>>();
+        readonly HashSet<long> _validating = new HashSet<long>();
+        readonly Dictionary<Node, int> _ids = new Dictionary<Node, int>();
+        public ArrayList _annotationPatterns;
+        public byte[] skcomment;
+        public bool PaintingToBitmap, IsGeneratingTiffFile, ScalingEnabled = true, isDragging;
+        public Color OutlineColor = Color.Empty;
+        public BorderStyle RendererBorderStyle = BorderStyle.None;
+        public ApplicationMode Mode = ApplicationMode.Ixlarix;
+        public object Owner;
+        public GridRenderer GridRenderer;
+        public bool GridVisible;
+        public event EventHandler AfterContentsUpdate;
+
+        public MoleculeRenderer() : this(PTable.DefaultPTableHolder) { }
+        public MoleculeRenderer(IPTableHolder holder) : this(new DisplayPreferences(), null) { _ptableHolder = holder; }
+        public MoleculeRenderer(DisplayPreferences prefs, object owner)
+        {
+            _ptableHolder = PTable.DefaultPTableHolder;
+            _prefs = prefs ?? new DisplayPreferences();
+            Owner = owner;
+            Background = _prefs.BackColor;
+            Foreground = _prefs.ForeColor;
+            HighlightColor = _prefs.HighlightColor;
+            InitializeRenderers();
+        }
+
+        public DisplayPreferences prefs => _prefs;
+        public DisplayPreferences Preferences
+        {
+            get { return _prefs; }
+            set { if (value != null) { _prefs = value; Reset(); } }
+        }
+        public Molecule Molecule => _molecule;
+        public MoleculeRenderer TheCanvas => this;
+
+        /// <summary>The width of the drawing area in object units.</summary>
+        public double ObjectLength => objectdistance(width > 0 ? width : 400);
+
+        /// <summary>Creates the renderers, one per kind of node, in the order they draw.</summary>
+        public void InitializeRenderers()
+        {
+            foreach (ObjectRenderer r in _renderers) r.molRenderer = null;
+            _renderers.Clear();
+            ObjectRenderer[] all = {
+                new FragmentGroupRenderer(), new FragmentRenderer(), new AtomRenderer(), new OneToManyAtomRenderer(), new BondRenderer(),
+                new AtomNumberRenderer(), new AAMRenderer(), new ConfigLabelRenderer(), new AttachmentRenderer(), new DisulfideRenderer(),
+                new SgroupRenderer(), new STextRenderer(), new SequenceRenderer(), new SequenceUnitRenderer(), new SequenceBoxRenderer(),
+                new TagDataRenderer(), new Feature3DRenderer(), new ChiralRenderer(), new MolStereoFlagRenderer(), new FragStereoFlagRenderer(),
+                new RgroupNumberRenderer(), new RgroupLayoutRenderer(), new RLogicRenderer(), new ReactionArrowRenderer(), new ReactionLayoutRenderer(),
+                new ReactionPlusRenderer(), new ReagentTextRenderer(), new ChemTextRenderer(), new NostructRenderer(),
+                new GraphicsLineRenderer(), new GraphicsArcRenderer(), new GraphicsCircularArcRenderer(), new GraphicsSplineRenderer(),
+                new GraphicsSmoothSplineRenderer(), new GraphicsRectangleRenderer(), new GraphicsRectanglePictureBoxRenderer(),
+                new GraphicsEllipseRenderer(), new GraphicsRoundedRectangleRenderer(), new GraphicsPolygonRenderer(),
+                new GraphicsBracketRectRenderer(), new GraphicsSkTextRenderer(), new GraphicsMetafileRenderer(), new GraphicsOleObjRenderer(),
+            };
+            foreach (ObjectRenderer r in all) { r.molRenderer = this; _renderers.Add(r); }
+        }
+
+        #region molecule and contents
+        public void AddMolecule(Molecule m) { AddMolecule(m, true); }
+        public void AddMolecule(Molecule m, bool update)
+        {
+            Clear();
+            _molecule = m;
+            if (update) UpdateContents();
+        }
+
+        /// <summary>Removes every canvas object and forgets the molecule's objects.</summary>
+        public void Clear()
+        {
+            UnselectAll();
+            CanvasObjects.Clear();
+            _nodeObjects.Clear();
+            _ids.Clear();
+        }
+
+        public void Reset()
+        {
+            Clear();
+            Background = _prefs.BackColor;
+            Foreground = _prefs.ForeColor;
+            HighlightColor = _prefs.HighlightColor;
+            if (_molecule != null) UpdateContents();
+        }
+
+        /// <summary>Builds or rebuilds the canvas objects of every node that is out of date.</summary>
+        public override void UpdateContents()
+        {
+            if (_molecule == null) return;
+            foreach (ObjectRenderer r in _renderers) r.PreRenderHook();
+            List<Node> nodes = CollectNodes(_molecule);
+            foreach (ObjectRenderer r in _renderers)
+                foreach (Node n in nodes)
+                    if (r.ShouldRender(n)) Validate(n, r);
+            AfterContentsUpdate?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void UpdateCachedData_All()
+        {
+            foreach (CanvasObject o in new ArrayList(CanvasObjects)) o.UpdateCachedData();
+        }
+
+        static List<Node> CollectNodes(Node root)
+        {
+            List<Node> result = new List<Node>();
+            HashSet<Node> seen = new HashSet<Node>();
+            Stack<Node> todo = new Stack<Node>();
+            todo.Push(root);
+            while (todo.Count > 0)
+            {
+                Node n = todo.Pop();
+                if (n == null || n is CanvasObject || !seen.Add(n)) continue;
+                if (n != root) result.Add(n);
+                ArrayList types = n.ChildrenTypes;
+                if (types == null) continue;
+                for (int i = types.Count - 1; i >= 0; i--)
+                {
+                    ArrayList children = n.GetChildrenOfType(types[i] as NodeProperty);
+                    if (children == null) continue;
+                    for (int j = children.Count - 1; j >= 0; j--) todo.Push(children[j] as Node);
+                }
+            }
+            return result;
+        }
+
+        int IdOf(Node n)
+        {
+            if (!_ids.TryGetValue(n, out int id)) { id = _ids.Count + 1; _ids[n] = id; }
+            return id;
+        }
+
+        void Validate(Node n, ObjectRenderer r)
+        {
+            long key = ((long)IdOf(n) << 8) | (uint)_renderers.IndexOf(r);
+            if (!_validating.Add(key)) return;   // already being built further up the stack
+            try
+            {
+                bool[] valid = new bool[2];
+                if (!r.IsFoundationObjectValid(n, valid))
+                {
+                    r.ForceValidateFoundationObject(n, valid);
+                    r.MakeFoundationObjectValid(n);
+                    RegisterFoundationObject(n);
+                }
+            }
+            finally { _validating.Remove(key); }
+        }
+
+        /// <summary>Makes sure the canvas objects of a node are up to date for every renderer that draws it.</summary>
+        public void ValidateFoundationObject(Node n)
+        {
+            if (n == null) return;
+            foreach (ObjectRenderer r in _renderers)
+                if (r.ShouldRender(n)) Validate(n, r);
+        }
+
+        public void ValidateFoundationObjectByRendererClass(Node n, Type rendererClass)
+        {
+            if (n == null) return;
+            foreach (ObjectRenderer r in _renderers)
+                if (r.GetType() == rendererClass && r.ShouldRender(n)) Validate(n, r);
+        }
+
+        public void RegisterFoundationObject(Node n)
+        {
+            if (n != null && !_nodeObjects.ContainsKey(n)) _nodeObjects[n] = new List<CanvasObject>();
+        }
+
+        public void AddToCanvasObjects(Node n, List<CanvasObject> objects, ObjectRenderer r)
+        {
+            RegisterFoundationObject(n);
+            List<CanvasObject> list = _nodeObjects[n];
+            foreach (CanvasObject co in objects)
+            {
+                if (co == null) continue;
+                co.renderer = r;
+                if (co.RenderedObject == null) co.RenderedObject = n;
+                co.child_ages[0] = n.GetAge(0);
+                co.child_ages[1] = n.GetAge(1);
+                if (!list.Contains(co)) list.Add(co);
+                Add(co, r);
+            }
+        }
+
+        public override void Remove(CanvasObject o)
+        {
+            base.Remove(o);
+            if (o?.RenderedObject != null && _nodeObjects.TryGetValue(o.RenderedObject, out List<CanvasObject> l)) l.Remove(o);
+            else if (o != null) foreach (List<CanvasObject> v in _nodeObjects.Values) if (v.Remove(o)) break;
+        }
+
+        public List<CanvasObject> GetCanvasObjectsForNode(Node n)
+            => n != null && _nodeObjects.TryGetValue(n, out List<CanvasObject> l) ? l : null;
+
+        public CanvasObject GetFirstCanvasObjectForNode(Node n)
+        {
+            List<CanvasObject> l = GetCanvasObjectsForNode(n);
+            return l != null && l.Count > 0 ? l[0] : null;
+        }
+
+        public CanvasObject GetFirstCanvasObjectOfTypeForNode(Node n, Type t)
+        {
+            List<CanvasObject> l = GetCanvasObjectsForNode(n);
+            if (l != null) foreach (CanvasObject o in l) if (t.IsInstanceOfType(o)) return o;
+            return null;
+        }
+
+        public CanvasGraphicsSkText GetCanvasGraphicsSkTextOf(GraphicsSkText t)
+            => GetFirstCanvasObjectOfTypeForNode(t, typeof(CanvasGraphicsSkText)) as CanvasGraphicsSkText;
+
+        /// <summary>Forgets the canvas objects of a property's node so that they are rebuilt.</summary>
+        public void RemoveKnownProperties(Node n, object propInfo, object oldValue, bool update)
+        {
+            if (n == null) return;
+            foreach (Node c in CollectNodes(n))
+            {
+                List<CanvasObject> l = GetCanvasObjectsForNode(c);
+                if (l != null) foreach (CanvasObject o in new List<CanvasObject>(l)) o.Destroy();
+            }
+            if (update) UpdateContents();
+        }
+
+        public bool HasVisibleObjects(List<CanvasObject> objects)
+        {
+            if (objects != null) foreach (CanvasObject o in objects) if (o != null && o.Visible && o is CanvasText) return true;
+            return false;
+        }
+
+        public bool HasVisibleObjectsNoAttachment(List<CanvasObject> objects)
+        {
+            if (objects != null)
+                foreach (CanvasObject o in objects)
+                    if (o != null && o.Visible && o is CanvasText && !o.HasTagLike("attachment")) return true;
+            return false;
+        }
+
+        public bool HaveVisibleCanvasText(Node n) => HasVisibleObjects(GetCanvasObjectsForNode(n));
+        public bool HaveVisibleCanvasText(Node n, string tag)
+        {
+            List<CanvasObject> l = GetCanvasObjectsForNode(n);
+            if (l != null) foreach (CanvasObject o in l) if (o.Visible && o is CanvasText && o.hasTag(tag)) return true;
+            return false;
+        }
+
+        /// <summary>The visible objects whose box meets the given object's box, or null.</summary>
+        public ArrayList FindVisibleObjectsIntersecting(CanvasObject x)
+        {
+            BoundingBox b = x?.BBox;
+            if (b == null) return null;
+            ArrayList r = new ArrayList();
+            foreach (CanvasObject o in CanvasObjects)
+            {
+                if (o == x || !o.Visible) continue;
+                BoundingBox ob = o.BBox;
+                if (ob != null && ob.Intersects(b)) r.Add(o);
+            }
+            return r.Count > 0 ? r : null;
+        }
+        #endregion
+
+        #region factory of canvas objects
+        void Own(CanvasObject o, Node n, ObjectRenderer r, BoundingBox bbox)
+        {
+            o.RenderedObject = n;
+            o.renderer = r;
+            o.TheCanvas = this;
+            if (bbox != null && o.BBox != null) bbox.IncorporateBoundingBox(o.BBox);
+        }
+
+        public CanvasText GetText(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c, BoundingBox bbox)
+            => GetTextwithStyleAndFamily(n, r, x, y, size, text, justify, c, bbox, FontStyle.Regular, _prefs.ChemLabelFont.FontFamily);
+
+        public CanvasText GetTextwithStyleAndFamily(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c,
+            BoundingBox bbox, FontStyle style, FontFamily family)
+        {
+            CanvasText t = new CanvasText(x, y, size, this, text, justify, family ?? FontFamily.GenericSansSerif, style, c);
+            t.CanvasLayer = ATOM_LAYER;
+            Own(t, n, r, bbox);
+            return t;
+        }
+
+        public CanvasText GetCenteredText(Node n, ObjectRenderer r, double x, double y, float size, string text, Color c)
+            => GetText(n, r, x, y, size, text, CanvasText.Centre, c, null);
+
+        public CanvasText GetCenteredOpaqueText(Node n, ObjectRenderer r, double x, double y, float size, string text, Color c)
+        {
+            CanvasText t = GetCenteredText(n, r, x, y, size, text, c);
+            t.OpaqueBackground = true;
+            return t;
+        }
+
+        public CanvasComplexText GetComplexText(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c,
+            BoundingBox bbox, FontStyle style, FontFamily family)
+        {
+            CanvasComplexText t = new CanvasComplexText(x, y, size, this, text, justify, family ?? FontFamily.GenericSansSerif, style, c);
+            t.CanvasLayer = ATOM_LAYER;
+            Own(t, n, r, bbox);
+            return t;
+        }
+
+        public CanvasLine GetLineObject(Node n, Color c)
+        {
+            CanvasLine l = new CanvasLine(c);
+            l.RenderedObject = n;
+            l.TheCanvas = this;
+            l.LineWidthInPoints = (float)_prefs.BondLineThickness;
+            l.CanvasLayer = BOND_LAYER;
+            return l;
+        }
+
+        public CanvasLine GetStyledLine(Node n, ObjectRenderer r, Color c, double x1, double y1, double x2, double y2)
+            => GetStyledLine(n, r, c, x1, y1, x2, y2, null, null);
+        public CanvasLine GetStyledLine(Node n, ObjectRenderer r, Color c, double x1, double y1, double x2, double y2, double[] dash)
+            => GetStyledLine(n, r, c, x1, y1, x2, y2, dash, null);
+
+        /// <summary>A bond-style line; crossings are the visible (start, end) pieces when other bonds cross it.</summary>
+        public CanvasLine GetStyledLine(Node n, ObjectRenderer r, Color c, double x1, double y1, double x2, double y2, double[] dash, ArrayList crossings)
+        {
+            CanvasLine l = new CanvasLine(x1, y1, x2, y2, c);
+            l.LineWidthInPoints = (float)_prefs.BondLineThickness;
+            l.CanvasLayer = BOND_LAYER;
+            if (dash != null) { l.DashPattern = dash; l.LineStyle = DashStyle.Custom; }
+            if (crossings != null && crossings.Count >= 2)
+            {
+                l.CrossedSectionPoints = new Point3d[crossings.Count / 2, 2];
+                for (int i = 0; i + 1 < crossings.Count; i += 2)
+                {
+                    l.CrossedSectionPoints[i / 2, 0] = (Point3d)crossings[i];
+                    l.CrossedSectionPoints[i / 2, 1] = (Point3d)crossings[i + 1];
+                }
+            }
+            Own(l, n, r, null);
+            return l;
+        }
+
+        public void DrawLine(Graphics g, double x1, double y1, double x2, double y2, Color c, float widthPoints)
+        {
+            using (Pen p = getPen(c, widthPoints)) g.DrawLine(p, (float)x1, (float)y1, (float)x2, (float)y2);
+        }
+
+        public void DrawString(Graphics g, string s, double x, double y, Color c, Font f)
+        {
+            using (Brush b = new SolidBrush(c)) g.DrawString(s, f, b, (float)x, (float)y);
+        }
+
+        /// <summary>
+        /// Shortens the segment from start towards end so that it begins at the edge of the text
+        /// objects (grown by margin) it starts in.
+        /// </summary>
+        public void ClipLineToCanvasText(List<CanvasObject> obstacles, Point3d start, Point3d end, double margin)
+        {
+            if (obstacles == null) return;
+            foreach (CanvasObject o in obstacles)
+            {
+                if (!(o is CanvasText) || !o.Visible || o.Points == null || o.Points.Length < 4) continue;
+                BoundingBox b = new BoundingBox();
+                foreach (Point3d p in o.Points) b.IncorporatePoint(p);
+                b.Grow(margin * 0.1);
+                if (!b.Contains(start.x, start.y)) continue;
+                double dx = end.x - start.x, dy = end.y - start.y, t = 1;
+                if (Math.Abs(dx) > 1e-9) t = Math.Min(t, Math.Max((b.Left - start.x) / dx, (b.Right - start.x) / dx));
+                if (Math.Abs(dy) > 1e-9) t = Math.Min(t, Math.Max((b.Bottom - start.y) / dy, (b.Top - start.y) / dy));
+                if (t > 0 && t < 1) { start.x += t * dx; start.y += t * dy; }
+            }
+        }
+
+        /// <summary>The free direction around an atom: a point at distance bondLength opposite its bonds.</summary>
+        public Point3d FindBestLocationForBoxNearAtom(Atom a, double w, double h, double bondLength)
+        {
+            double vx = 0, vy = 0;
+            for (int i = 0; i < a.BondCount; i++)
+            {
+                Atom b = a.GetBond(i).GetOtherAtom(a);
+                if (b == null) continue;
+                double dx = b.Xyz.x - a.Xyz.x, dy = b.Xyz.y - a.Xyz.y, l = Math.Sqrt(dx * dx + dy * dy);
+                if (l > 1e-9) { vx -= dx / l; vy -= dy / l; }
+            }
+            double vl = Math.Sqrt(vx * vx + vy * vy);
+            if (vl < 1e-9) { vx = 1; vy = -1; vl = Math.Sqrt(2); }
+            double d = bondLength * 0.5 + Math.Max(w, h) / 2;
+            return new Point3d(a.Xyz.x + vx / vl * d, a.Xyz.y + vy / vl * d);
+        }
+
+        /// <summary>
+        /// A point of the drawing area outside the structure: the centre of the emptiest of four
+        /// quadrants of the area (divided in xdiv by ydiv cells), at the given fraction of its extent.
+        /// </summary>
+        public Point3d GetPointInOpenQuadrant(int xdiv, int ydiv, double fraction)
+        {
+            BoundingBox s = GetStructureBoundingBox();
+            double w = WidthObj, h = HeightObj, x0 = XOriginObj - w / 2, y0 = YOriginObj - h / 2;
+            if (s.HasInfiniteBound) return new Point3d(x0 + w * fraction, y0 + h / Math.Max(ydiv, 1));
+            // right of the structure if there is room, else below it
+            double cellW = w / Math.Max(xdiv, 1), cellH = h / Math.Max(ydiv, 1);
+            if (x0 + w - s.Right > cellW) return new Point3d(s.Right + cellW * fraction, s.Bottom + cellH * fraction);
+            return new Point3d(s.Left + cellW * fraction, s.Top + cellH * fraction);
+        }
+
+        public BoundingBox CalcFragmentCanvasBoundingBox(Fragment f)
+        {
+            BoundingBox b = new BoundingBox();
+            if (f == null) return b;
+            foreach (Node n in CollectNodes(f))
+            {
+                ValidateFoundationObject(n);
+                List<CanvasObject> l = GetCanvasObjectsForNode(n);
+                if (l != null) foreach (CanvasObject o in l) if (o.Visible) b.IncorporateBoundingBox(o.BBox);
+            }
+            return b;
+        }
+
+        public BoundingBox CalcStructureCanvasBoundingBox(Molecule m)
+        {
+            if (m != null && m != _molecule) AddMolecule(m);
+            return GetStructureBoundingBox();
+        }
+
+        /// <summary>Moves a fragment so that its drawn box starts at startPt; returns the box width.</summary>
+        public double TranslateFragmentCanvasBoundingBox(Point3d startPt, Fragment f)
+        {
+            BoundingBox b = CalcFragmentCanvasBoundingBox(f);
+            if (b.HasInfiniteBound) return 0;
+            f.Translate(startPt.x - b.Left, startPt.y - b.Center.y);
+            return b.Width;
+        }
+
+        public double TranslateFragmenGroupCanvasBoundingBox(Point3d startPt, ArrayList fragments)
+        {
+            BoundingBox b = new BoundingBox();
+            foreach (Fragment f in fragments) b.IncorporateBoundingBox(CalcFragmentCanvasBoundingBox(f));
+            if (b.HasInfiniteBound) return 0;
+            foreach (Fragment f in fragments) f.Translate(startPt.x - b.Left, startPt.y - b.Center.y);
+            return b.Width;
+        }
+
+        public Point3d GetSulfurInCysPos(Sgroup cys, Atom sulfur) => _molecule.GetSulfurInCysPos(cys, sulfur);
+
+        /// <summary>Wraps each match of an annotation pattern in its begin/end annotation marks.</summary>
+        public string ChangeAnnotation(string text)
+        {
+            if (_annotationPatterns == null || string.IsNullOrEmpty(text)) return text;
+            foreach (AnnotationPattern ap in _annotationPatterns)
+            {
+                if (string.IsNullOrEmpty(ap.LocatePattern)) continue;
+                try { text = Regex.Replace(text, ap.LocatePattern, m => ap.BeginAnnotation + m.Value + ap.EndAnnotation); }
+                catch (ArgumentException) { }
+            }
+            return text;
+        }
+        #endregion
+
+        #region sequences
+        int WrapSize => Math.Max(1, _prefs.SequenceGroupWrapSize);
+        int BlockSize => Math.Max(1, _prefs.SequenceGroupBlockSize);
+
+        /// <summary>Position of a unit in the wrapped, blocked sequence view, from the first unit's position.</summary>
+        public Point3d GetSequenceUnitPosition(SequenceUnit unit, Sequence seq, double textWidth, double spacing, double blockSpacing, double lineSpacing)
+        {
+            int line = seq.GetLineNumber(unit, WrapSize), col = seq.GetColNumber(unit, WrapSize);
+            Point3d origin = SequenceOrigin(seq);
+            return new Point3d(origin.x + (col - 1) * (textWidth + spacing) + ((col - 1) / BlockSize) * blockSpacing,
+                               origin.y + (line - 1) * lineSpacing);
+        }
+
+        Point3d SequenceOrigin(Sequence seq)
+        {
+            BoundingBox b = new BoundingBox();
+            foreach (SequenceUnit u in seq.SequenceList) if (u.Xyz != null) b.IncorporatePoint(u.Xyz);
+            return b.HasInfiniteBound ? new Point3d(0, 0) : new Point3d(b.Left, b.Bottom);
+        }
+
+        public double GetSequenceWidth(Sequence seq, double textWidth, double spacing, double blockSpacing, double lineSpacing)
+        {
+            int n = Math.Min(seq.SequenceList.Count, WrapSize);
+            return n * (textWidth + spacing) + Math.Max(0, (n - 1) / BlockSize) * blockSpacing;
+        }
+
+        public double GetSequenceHeight(Sequence seq, double textWidth, double spacing, double blockSpacing, double lineSpacing)
+        {
+            int lines = seq.SequenceList.Count == 0 ? 0 : seq.GetLineNumber(seq.SequenceList[seq.SequenceList.Count - 1], WrapSize);
+            return Math.Max(1, lines) * lineSpacing;
+        }
+        #endregion
+
+        #region size, scale and painting
+        public void Resize(int w, int h) { width = w; height = h; }
+
+        /// <summary>
+        /// Sets the scale and origin of the MatrixHelper for the structure: ScaleToStdBond shows
+        /// bonds at the standard bond length and shrinks a structure that does not fit,
+        /// ScaleToStdBondAbs never shrinks, ScaleToFitBox fills the area. The structure is centred.
+        /// </summary>
+        public void ScaleMolecule()
+        {
+            if (MatrixHelper == null || width <= 0 || height <= 0) return;
+            BoundingBox b = GetStructureBoundingBox();
+            float actual = activeDPI / OBJECTUNITSPERINCH;
+            double ppu = actual;
+            double avg = _molecule != null ? _molecule.AverageBondLength : 0;
+            if (avg > 0 && _prefs.StandardBondLength > 0) ppu = actual * _prefs.StandardBondLength / avg;
+            if (!b.HasInfiniteBound && ScalingEnabled)
+            {
+                double margin = 0.92;
+                double fit = Math.Min(width * margin / Math.Max(b.Width, 1), height * margin / Math.Max(b.Height, 1));
+                switch (_prefs.StructureScalingMode)
+                {
+                    case StructureScalingMode.ScaleToFitBox: ppu = fit; break;
+                    case StructureScalingMode.ScaleToStdBondAbs: break;
+                    default: ppu = Math.Min(ppu, fit); break;
+                }
+            }
+            MatrixHelper.ControlZoom = (float)(ppu * MatrixHelper.ControlScale);
+            Point3d c = b.HasInfiniteBound ? new Point3d(0, 0) : b.Center;
+            MatrixHelper.ControlOrigin = new PointF((float)(c.x - width / 2.0 / ppu), (float)(c.y - height / 2.0 / ppu));
+        }
+
+        /// <summary>Moves the structure onto the document page (its box inside the page, centred).</summary>
+        public void AdjustStructureToDocument()
+        {
+            BoundingBox b = GetStructureBoundingBox();
+            if (b.HasInfiniteBound || _molecule == null) return;
+            double pw = DocumentWidth * OBJECTUNITSPERINCH, ph = DocumentHeight * OBJECTUNITSPERINCH;
+            _molecule.Translate(pw / 2 - b.Center.x, ph / 2 - b.Center.y);
+            Clear();
+            UpdateContents();
+        }
+
+        public void PaintToImage(Image image) { PaintToImage(image, TextRenderingHint.SystemDefault); }
+
+        /// <summary>Paints the structure on an image with the MatrixHelper's mapping.</summary>
+        public void PaintToImage(Image image, TextRenderingHint hint)
+        {
+            using (Graphics g = Graphics.FromImage(image))
+            {
+                g.TextRenderingHint = hint == TextRenderingHint.SystemDefault ? TextRenderingHint.AntiAlias : hint;
+                g.Clear(Background.IsEmpty ? Color.White : Background);
+                if (MatrixHelper != null) g.Transform = MatrixHelper.ObjectToControl;
+                else g.ScaleTransform(activeDPI / OBJECTUNITSPERINCH, activeDPI / OBJECTUNITSPERINCH);
+                Paint(g);
+            }
+        }
+
+        public override void Paint(Graphics g)
+        {
+            if (_molecule != null && CanvasObjects.Count == 0) UpdateContents();
+            base.Paint(g);
+        }
+
+        /// <summary>Prints the structure fitted into the page's margin bounds.</summary>
+        public void ScaleAndPrint(Graphics g, Rectangle bounds)
+        {
+            BoundingBox b = GetStructureBoundingBox();
+            if (b.HasInfiniteBound) return;
+            GraphicsState st = g.Save();
+            double s = Math.Min(bounds.Width / Math.Max(b.Width, 1), bounds.Height / Math.Max(b.Height, 1));
+            s = Math.Min(s, g.PageUnit == GraphicsUnit.Display ? 100.0 / OBJECTUNITSPERINCH * _prefs.StandardBondLength / Math.Max(_molecule.AverageBondLength, 1) : s);
+            g.TranslateTransform(bounds.Left + bounds.Width / 2f, bounds.Top + bounds.Height / 2f);
+            g.ScaleTransform((float)s, (float)s);
+            g.TranslateTransform((float)-b.Center.x, (float)-b.Center.y);
+            bool p = printingcanvas;
+            printingcanvas = true;
+            Paint(g);
+            printingcanvas = p;
+            g.Restore(st);
+        }
+        #endregion
+    }
+}
