@@ -13,85 +13,8 @@ namespace CALSARIX.Draw.Chemistry
 	/// <summary>
 	/// 	根据现有skc工具架构特点，sgroup不能简单实现为原子，而是作为独立对象，其大小，位置均可自由调整。 		
 	/// </summary>
-	[EditorBrowsable(EditorBrowsableState.Never)]
-	public class Sgroup:ChemObject
+	public partial class Sgroup:ChemObject
 	{	
-		public Sgroup(){}
-		new public const string TYPE_LINKNODE = "LINKNODE";
-		public const string TYPE_ABBREV = "SUP";
-		public const string TYPE_SRU = "SRU";
-		public const string TYPE_MON = "MON";
-		public const string TYPE_MER = "MER";
-		public const string TYPE_COP = "COP";
-		public const string TYPE_ALT = "ALT";
-		public const string TYPE_RAN = "RAN";
-		public const string TYPE_CRO = "CRO";
-		public const string TYPE_GRA = "GRA";
-		public const string TYPE_COM = "COM";
-		public const string TYPE_MIX = "MIX";
-		public const string TYPE_FOR = "FOR";
-		public const string TYPE_MULTI = "MUL";
-		public const string TYPE_DATA = "DAT";
-		public const string TYPE_ANY = "ANY";
-		public const string TYPE_GEN = "GEN";
-		public string Type{get;set;}
-		public string Subtype{get;set;}
-		public bool ExpandedFlag{get;set;}
-		/// <summary>
-		/// 设置超原子复杂度类型。现阶段只有inline code 支持该属性的扩展。
-		/// Ctab格式无法支持该扩展。
-		/// STRING
-		/// </summary>
-		public string SuperatomClass{ get; set; }
-		public string Text{ get; set; }
-		public ArrayList BracketPointList1{ get; set; }
-		public ArrayList BracketPointList2{ get; set; }
-		public int BracketWidth{ get; set; }
-		public int BracketStyle{ get; set; }
-		public string Connectivity{ get; set; }
-		//STRING
-		public int ComponentOrder{ get; set; }
-		
-		/*数据type种SGroup(Standard data sgroup)属性些*/
-		public string DataText{ get; set; }
-		public string DataOperator{ get; set; }
-		//STRING
-		public string FieldDescription{ get; set; }
-		//check [namen|filed=STRING|Text|list]
-		public string FieldType{ get; set; }
-		//NUMERIC, default nol，单位，不是自由string。会为单位值。通常为空。
-		public string FieldUnit{ get; set; }
-		public bool DataRelativePlacementFlag{ get; set; }
-		/// <summary>
-		/// datasgrp <tagchar|char-ASCII> where tagchar is the description of
-  		/// the data field (STRING) or display character for data associated
-  		/// with hidden atom data (tagchar1=char1 tagchar2=char2 may be
-  		/// specified) */
-  		/// 
-  		/// datasgrp用来区分具体dataset. must be unique within this molecule 。
-		/// </summary>
-		//STRING datasgrp field name, not unique ID 
-		public string DataTagChar{ get; set; }
-		//alignment=LEFT|RIGHT|UP|DOWN, 注意：目前不支持checkShow
-		public int DataAlignment{ get; set; }
-		
-		
-		public int MultGroupMultiplier{ get; set; }
-		/// <summary>
-		/// genaric skc不使用。只在MDL-molV2000中产生
-		/// </summary>
-		public int LinkNodeMaxValue{ get; set; }
-		
-		public int NestLevel{ get; set; }
-		
-		private ArrayList crossingFrags;
-		private ArrayList crossingSgrps;
-		private ArrayList crossingBonds;
-		private ArrayList crossingAtoms;
-		private ArrayList crossingAtchs;
-		
-		public Point3d Coordinate{ get; set; }
-
 		#region ------------------------ chemObject override -------------------------
 		public override void Write(CALSARIX.Draw.Chemistry.IO.SkcWriter w, ArrayList al2)
 		{
@@ -511,16 +434,6 @@ namespace CALSARIX.Draw.Chemistry
 		}
 		#endregion
 		
-		
-		public static NodeProperty OTYPE = new NodeProperty("OTYPE",Const.SUPERATOM_TYPE,false,null);
-		public static NodeProperty COMPONENTORDER = new NodeProperty("COMPONENT_ORDER");
-		public static NodeProperty CROSSINGBONDLIST = new NodeProperty("CROSSING_BONDLIST");
-		public static NodeProperty HEADCROSSINGBONDLIST = new NodeProperty("HEAD_CROSSING_BONDLIST");
-		public static string DefaultFontName = "Times New Roman";
-		/// <summary>
-		/// This size is in tenths of a point, so 100 means 10 pt.
-		/// </summary>
-		public static int DefaultFontDecipointSize = 100;
 		
 		/// <summary>
 		/// Maps Type, and Subtype for COP, to the byte stored in the file. Any unknown type maps to

@@ -57,11 +57,4 @@ namespace CALSARIX.Draw.Undo
         }
     }
 
-    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-    public delegate void RedoInvokeEventHandler(Object sender, UndoRedoInvokeEventArgs e);
-    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-    public delegate void StateChangedEventHandler(Object sender, StateChangedEventArgs e);
-    [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-    public delegate void UndoInvokeEventHandler(Object sender, UndoRedoInvokeEventArgs e);
-
 }

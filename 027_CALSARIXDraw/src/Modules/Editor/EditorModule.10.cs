@@ -704,7 +704,6 @@ namespace CALSARIX.Draw.Modules.Editor
 
 		public delegate void EditorDataChangedEventHandler(EditorModule module, object data);
         
-        public delegate void SequenceTemplateEventHandler(object Item, SequenceTemplateEventArgs args);
 
         private static CALSARIX.Draw.Nodes.NodeProperty TAG_PROP = CALSARIX.Draw.Nodes.NodeProperty.Create("tag", 1);
 
