@@ -1,5 +1,5 @@
 using System;
-using CALSARIX.Draw.Editor.EditorControl.StructureResolver.ChemTextService;
+using static CALSARIX.Draw.Editor.EditorControl.StructureResolver.ChemTextService;
 using CALSARIX.Draw.StructureConversion;
 using Seltezo.Draw.StructureResolver.NameService.PubChemWeb.gov.nih.nlm.ncbi.pubchem;
 

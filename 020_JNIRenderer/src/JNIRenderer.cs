@@ -1,10 +1,7 @@
 using System;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
-using CALSARIX.Draw.Applications;
-using CALSARIX.Draw.Document;
 using CALSARIX.Draw.Editor;
-using CALSARIX.Draw.Renderer.StandardRenderer;
 using CALSARIX.Draw.Foundation;
 using System.Windows.Forms;
 

@@ -152,14 +152,6 @@ public partial class DisplayPreferences : IPreferences
         }
     }
 
-    /// <summary>
-    /// A fixed Guid keeps the COM identity of this enum stable. Member order defines the numeric
-    /// values seen by COM callers.
-    /// </summary>
-    [Guid("BA114269-DAF6-4f7c-9A9C-1C1C4F7B4BC1")]
-    [ComVisible(true)]
-    public enum CoordinationBondDefaultDisplayType { COORD, DATIVE };
-
     public enum ScaleType { Empty, ScaleToStdBondLength, ScaleToFit, DoNotScale, ExtendCanvas }
 
     /// <summary>

@@ -18,7 +18,5 @@ namespace CALSARIX.Draw.Interfaces
     /// }
     /// </code>
     /// </example>
-    internal sealed class NamespaceDoc
-    {}
     #endregion NamespaceDoc
 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
+using static CALSARIX.Draw.Chemistry.ReactionSupport;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Utils;

@@ -4977,7 +4977,8 @@ namespace CALSARIX.Draw.Chemistry
             HETERO = 1,
             HETEROTERMINAL = 2,
             ALL = 3,
-            NONE = 4
+            NONE = 4,
+            Default = OFF
         }
         #endregion
 

@@ -133,6 +133,7 @@ namespace CALSARIX.Draw.Chemistry
 			Pure = 7,
 			Partial = 8,
 			Racemic = 9,
+			None = Empty,
 		}
 
 		// to identify them.

@@ -18,7 +18,8 @@ namespace CALSARIX.Draw.Chemistry
 		{
 			None,
 			SequenceView,
-			StructureView
+			StructureView,
+			Expand = None
 		};
 
 		public enum StereoChemistryModeEnum

@@ -128,12 +128,12 @@ namespace CALSARIX.Draw.Chemistry
                                         Relation relation = new Relation();
                                         relation.parentId = objectnode.Id.ToString();
                                         StringBuilder sb = new StringBuilder();
-                                        foreach (NodeProperty childtype in objectnode.ChildrenTypes)
+                                        foreach (NodeProperty childtype2 in objectnode.ChildrenTypes)
                                         {
                                             // Ring children are left out of the stored links.
-                                            if (childtype != Ring.OTYPE)
+                                            if (childtype2 != Ring.OTYPE)
                                             {
-                                                foreach (ChemGraphicsObject childrennode in objectnode.GetChildrenOfType(childtype))
+                                                foreach (ChemGraphicsObject childrennode in objectnode.GetChildrenOfType(childtype2))
                                                 {
                                                     if (sb.Length > 0)
                                                     {

@@ -65,8 +65,8 @@ namespace CALSARIX.Draw.Rendering
         float PixelsPerObjectUnit => _matrixHelper != null ? _matrixHelper.PixelsPerObjectUnit : activeDPI / OBJECTUNITSPERINCH;
         PointF Origin => _matrixHelper != null ? _matrixHelper.ControlOrigin : PointF.Empty;
 
-        public double objectx(int x) => x / PixelsPerObjectUnit + Origin.X;
-        public double objecty(int y) => y / PixelsPerObjectUnit + Origin.Y;
+        public double objectx(double x) => x / PixelsPerObjectUnit + Origin.X;
+        public double objecty(double y) => y / PixelsPerObjectUnit + Origin.Y;
         public float screenx(double x) => (float)((x - Origin.X) * PixelsPerObjectUnit);
         public float screeny(double y) => (float)((y - Origin.Y) * PixelsPerObjectUnit);
         public double objectdistance(double pixels) => pixels / PixelsPerObjectUnit;
@@ -271,10 +271,10 @@ namespace CALSARIX.Draw.Rendering
             if (dash != null && dash.Length > 0) { pen = (Pen)pen.Clone(); pen.DashPattern = dash; }
             g.DrawLines(pen, ToPointF(pts, n));
         }
-        public void DrawLine(Graphics g, Point3d[] pts, int n, float w, Color c, float[] dash)
+        public void DrawLine(Graphics g, Point3d[] pts, int n, float w, Color c, double[] dash)
         {
             if (pts == null || n < 2) return;
-            using (Pen p = MakePen(w, c, DashStyle.Solid, dash)) g.DrawLines(p, ToPointF(pts, n));
+            using (Pen p = MakePen(w, c, DashStyle.Solid, dash == null ? null : Array.ConvertAll(dash, d => (float)d))) g.DrawLines(p, ToPointF(pts, n));
         }
         public void DrawLine(Graphics g, PointF[] pts, int n, Pen pen)
         {

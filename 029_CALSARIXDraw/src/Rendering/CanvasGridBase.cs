@@ -146,7 +146,7 @@ namespace CALSARIX.Draw.Rendering {
         public override void paint(Graphics g) {
             // The pen width is multiplied by ControlScale / ControlZoom, which keeps the on-screen
             // thickness the same at every zoom level.
-            double scale = _owner.matrixHelper.ControlScale/_owner.matrixHelper.ControlZoom;
+            double scale = _owner.MatrixHelper.ControlScale/_owner.MatrixHelper.ControlZoom;
             Pen pen = new Pen(GridLineColor, (float)(GridLineWidth * scale ));
             Pen pen2 = new Pen(GridLineColor2, (float)(GridLineWidth * scale * 3));
 
@@ -290,7 +290,7 @@ namespace CALSARIX.Draw.Rendering {
         }
 
         public override void paint(Graphics g) {
-            double scale = _owner.matrixHelper.ControlScale / _owner.matrixHelper.ControlZoom;
+            double scale = _owner.MatrixHelper.ControlScale / _owner.MatrixHelper.ControlZoom;
             Pen pen = new Pen(GridLineColor, (float)(GridLineWidth * scale));
 
             _owner.SetSmoothMode(g);

@@ -134,7 +134,7 @@ namespace CALSARIX.Draw.Rendering
                 int height = y1 - y0;
 
                 //->Clipboard.DrawMetafile() is actually drawing the metafile here.
-                Array A = Clipboard.DrawMetafile(skmetafile.Id, g.GetHdc(), x0, y0, width, height);
+                Array A = ClipboardAccess.Clipboard.DrawMetafile(skmetafile.Id, g.GetHdc(), x0, y0, width, height);
                 if (A != null)
                 {
                     //->Compute the 'Coords' of the bounding box in object space.

@@ -114,6 +114,8 @@ namespace CALSARIX.Draw.Rendering
         public const int SELECTMARK_CENTER = 3;
         public const int SELECTMARK_RECTANGLE = 4;
         public const int SELECTMARK_EIGHTMARKS = 5;
+        public const int SELECT_MARK_LINE = SELECTMARK_POINTS, SELECT_MARK_BOX = SELECTMARK_RECTANGLE;
+        public static class SELECT_MARK_STYLE { public const int BOUNDING_RECTANGLE = SELECTMARK_RECTANGLE; }
 
         public static NodeProperty OTYPE = NodeProperty.Create("canvasobj");
         static NodeProperty PROP_CANVASOBJ_TAGS = NodeProperty.Create("tags");
@@ -373,6 +375,7 @@ namespace CALSARIX.Draw.Rendering
             return result;
         }
 
+        public static float[] GetDefaultDashPatternf(DashStyle Style) { return GetDefaultDashPatternf(Style, 1f); }
         public static float[] GetDefaultDashPatternf(DashStyle Style, float Width)
         {
             double[] dpd = GetDefaultDashPattern(Style);

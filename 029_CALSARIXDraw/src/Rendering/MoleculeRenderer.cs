@@ -14,6 +14,7 @@ using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Rendering.Chemistry;
 using CALSARIX.Draw.Rendering.GraphicsRendering;
+using CALSARIX.Draw.Rendering.WindowLessRichEdit;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Rendering
@@ -56,7 +57,7 @@ namespace CALSARIX.Draw.Rendering
         public byte[] skcomment;
         public bool PaintingToBitmap, IsGeneratingTiffFile, ScalingEnabled = true, isDragging;
         public Color OutlineColor = Color.Empty;
-        public BorderStyle RendererBorderStyle = BorderStyle.None;
+        public ButtonBorderStyle RendererBorderStyle = ButtonBorderStyle.None;
         public ApplicationMode Mode = ApplicationMode.Ixlarix;
         public object Owner;
         public GridRenderer GridRenderer;
@@ -82,7 +83,15 @@ namespace CALSARIX.Draw.Rendering
             get { return _prefs; }
             set { if (value != null) { _prefs = value; Reset(); } }
         }
-        public Molecule Molecule => _molecule;
+        public Molecule Molecule
+        {
+            get { return _molecule; }
+            set { AddMolecule(value); }
+        }
+        public bool ShouldSetFocusToNextCreatedRichEdit;
+        CHostInstaller _hostInstaller;
+        /// <summary>The factory of the rich-text boxes of this canvas, made on first use.</summary>
+        public CHostInstaller HostInstaller => _hostInstaller ?? (_hostInstaller = new CInstallerWithFormula());
         public MoleculeRenderer TheCanvas => this;
 
         /// <summary>The width of the drawing area in object units.</summary>
@@ -278,6 +287,8 @@ namespace CALSARIX.Draw.Rendering
             return false;
         }
 
+        public bool HasVisibleObjects(Node n) => HasVisibleObjects(GetCanvasObjectsForNode(n));
+
         public bool HasVisibleObjectsNoAttachment(List<CanvasObject> objects)
         {
             if (objects != null)
@@ -319,6 +330,8 @@ namespace CALSARIX.Draw.Rendering
             if (bbox != null && o.BBox != null) bbox.IncorporateBoundingBox(o.BBox);
         }
 
+        public CanvasText GetText(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c)
+            => GetText(n, r, x, y, size, text, justify, c, null);
         public CanvasText GetText(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c, BoundingBox bbox)
             => GetTextwithStyleAndFamily(n, r, x, y, size, text, justify, c, bbox, FontStyle.Regular, _prefs.ChemLabelFont.FontFamily);
 
@@ -330,6 +343,11 @@ namespace CALSARIX.Draw.Rendering
             Own(t, n, r, bbox);
             return t;
         }
+
+        /// <summary>The same with a tool tip text, which the canvas does not show.</summary>
+        public CanvasText GetTextwithStyleAndFamily(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c,
+            object toolTip, FontStyle style, FontFamily family)
+            => GetTextwithStyleAndFamily(n, r, x, y, size, text, justify, c, (BoundingBox)null, style, family);
 
         public CanvasText GetCenteredText(Node n, ObjectRenderer r, double x, double y, float size, string text, Color c)
             => GetText(n, r, x, y, size, text, CanvasText.Centre, c, null);
@@ -349,6 +367,10 @@ namespace CALSARIX.Draw.Rendering
             Own(t, n, r, bbox);
             return t;
         }
+
+        public CanvasComplexText GetComplexText(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c,
+            object toolTip, FontStyle style, FontFamily family)
+            => GetComplexText(n, r, x, y, size, text, justify, c, (BoundingBox)null, style, family);
 
         public CanvasLine GetLineObject(Node n, Color c)
         {
@@ -448,7 +470,7 @@ namespace CALSARIX.Draw.Rendering
             return new Point3d(s.Left + cellW * fraction, s.Top + cellH * fraction);
         }
 
-        public BoundingBox CalcFragmentCanvasBoundingBox(Fragment f)
+        public BoundingBox CalcFragmentCanvasBoundingBox(Node f)
         {
             BoundingBox b = new BoundingBox();
             if (f == null) return b;
@@ -467,21 +489,24 @@ namespace CALSARIX.Draw.Rendering
             return GetStructureBoundingBox();
         }
 
-        /// <summary>Moves a fragment so that its drawn box starts at startPt; returns the box width.</summary>
-        public double TranslateFragmentCanvasBoundingBox(Point3d startPt, Fragment f)
-        {
-            BoundingBox b = CalcFragmentCanvasBoundingBox(f);
-            if (b.HasInfiniteBound) return 0;
-            f.Translate(startPt.x - b.Left, startPt.y - b.Center.y);
-            return b.Width;
-        }
+        /// <summary>
+        /// Moves a fragment so that its drawn box starts at startPt.x with its top (or, with
+        /// centerY, its middle) at startPt.y; returns the box width.
+        /// </summary>
+        public double TranslateFragmentCanvasBoundingBox(Point3d startPt, Fragment f, bool centerY = false)
+            => TranslateFragments(startPt, new ArrayList { f }, centerY);
 
-        public double TranslateFragmenGroupCanvasBoundingBox(Point3d startPt, ArrayList fragments)
+        /// <summary>The same for all fragments of a fragment group, moved as one.</summary>
+        public double TranslateFragmenGroupCanvasBoundingBox(Point3d startPt, Node group, bool centerY = false)
+            => TranslateFragments(startPt, group.GetChildrenOfType(Fragment.OTYPE) ?? new ArrayList(), centerY);
+
+        double TranslateFragments(Point3d startPt, ArrayList fragments, bool centerY)
         {
             BoundingBox b = new BoundingBox();
             foreach (Fragment f in fragments) b.IncorporateBoundingBox(CalcFragmentCanvasBoundingBox(f));
             if (b.HasInfiniteBound) return 0;
-            foreach (Fragment f in fragments) f.Translate(startPt.x - b.Left, startPt.y - b.Center.y);
+            double dy = startPt.y - (centerY ? b.Center.y : b.Bottom);
+            foreach (Fragment f in fragments) f.Translate(startPt.x - b.Left, dy);
             return b.Width;
         }
 
@@ -585,17 +610,29 @@ namespace CALSARIX.Draw.Rendering
             using (Graphics g = Graphics.FromImage(image))
             {
                 g.TextRenderingHint = hint == TextRenderingHint.SystemDefault ? TextRenderingHint.AntiAlias : hint;
-                g.Clear(Background.IsEmpty ? Color.White : Background);
-                if (MatrixHelper != null) g.Transform = MatrixHelper.ObjectToControl;
-                else g.ScaleTransform(activeDPI / OBJECTUNITSPERINCH, activeDPI / OBJECTUNITSPERINCH);
-                Paint(g);
+                PaintToImage(image, g);
             }
+        }
+
+        /// <summary>Paints the structure with the MatrixHelper's mapping on g, a Graphics of the image.</summary>
+        public void PaintToImage(Image image, Graphics g)
+        {
+            g.Clear(Background.IsEmpty ? Color.White : Background);
+            if (MatrixHelper != null) g.Transform = MatrixHelper.ObjectToControl;
+            else g.ScaleTransform(activeDPI / OBJECTUNITSPERINCH, activeDPI / OBJECTUNITSPERINCH);
+            Paint(g);
         }
 
         public override void Paint(Graphics g)
         {
             if (_molecule != null && CanvasObjects.Count == 0) UpdateContents();
             base.Paint(g);
+        }
+
+        /// <summary>Prints a renderer's structure on a page, fitted into its margin bounds.</summary>
+        public static void ScaleAndPrint(CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer hlr, System.Drawing.Printing.PrintPageEventArgs e, MoleculeRenderer rend, bool isPreview)
+        {
+            rend?.ScaleAndPrint(e.Graphics, e.MarginBounds);
         }
 
         /// <summary>Prints the structure fitted into the page's margin bounds.</summary>

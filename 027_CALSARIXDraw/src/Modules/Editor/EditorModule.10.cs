@@ -43,13 +43,13 @@ namespace CALSARIX.Draw.Modules.Editor
         /// that buttons show the bare structure; painting an empty 24x24 molecule once prepares the
         /// renderer before first real use.
         /// </summary>
-        internal HeadlessRenderer MoleculeButtonHeadlessRenderer
+        internal HeadlessRenderer.HeadlessRenderer MoleculeButtonHeadlessRenderer
         {
             get
             {
                 if (_moleculebuttonHeadlessRenderer == null)
                 {
-                    _moleculebuttonHeadlessRenderer = new HeadlessRenderer(this);
+                    _moleculebuttonHeadlessRenderer = new HeadlessRenderer.HeadlessRenderer(this);
                     _moleculebuttonHeadlessRenderer.ParentComponent = this.Parent;
                     _moleculebuttonHeadlessRenderer.Preferences.HighlightBorder = 0; // no highlight border
                     _moleculebuttonHeadlessRenderer.Preferences.AtomBoxBorder = 0; // no atom border search highlight border
@@ -69,13 +69,13 @@ namespace CALSARIX.Draw.Modules.Editor
         /// <summary>
         /// Created lazily in the same way, with only the highlight border turned off.
         /// </summary>
-        internal HeadlessRenderer SequenceHeadlessRenderer
+        internal HeadlessRenderer.HeadlessRenderer SequenceHeadlessRenderer
         {
             get
             {
                 if (_sequenceHeadlessRenderer == null)
                 {
-                    _sequenceHeadlessRenderer = new HeadlessRenderer(this);
+                    _sequenceHeadlessRenderer = new HeadlessRenderer.HeadlessRenderer(this);
                     _sequenceHeadlessRenderer.ParentComponent = this.Parent;
                     _sequenceHeadlessRenderer.Preferences.HighlightBorder = 0; // no highlight border
                     _sequenceHeadlessRenderer.PaintMolecule(new Molecule(), 24, 24, TextRenderingHint.ClearTypeGridFit, false);

@@ -312,7 +312,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXExternalConnection_Diamond = 1,
             kCDXExternalConnection_Star = 2,
             kCDXExternalConnection_PolymerBead = 3,
-            kCDXExternalConnection_Wavy = 4
+            kCDXExternalConnection_Wavy = 4,
+            kCDXExternalConnection_PolymerBond = kCDXExternalConnection_PolymerBead
         }
 
         internal enum CDXBondReactionParticipation
@@ -415,7 +416,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXSymbolType_Minus = 9,
             kCDXSymbolType_Racemic = 10,
             kCDXSymbolType_Absolute = 11,
-            kCDXSymbolType_Relative = 12
+            kCDXSymbolType_Relative = 12,
+            kCDXSymbolType_And = kCDXSymbolType_Racemic, kCDXSymbolType_Or = kCDXSymbolType_Relative
         }
 
 
@@ -476,7 +478,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXRectangleType_Shaded = 0x0004,
             kCDXRectangleType_Filled = 0x0008,
             kCDXRectangleType_Dashed = 0x0010,
-            kCDXRectangleType_Bold = 0x0020
+            kCDXRectangleType_Bold = 0x0020,
+            kCDXRectangleType_Shadowed = kCDXRectangleType_Shadow
         }
 
         /// <summary>
@@ -559,7 +562,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXBracketType_CurlyPair = 0x0002,
             kCDXBracketType_Square = 0x0003,
             kCDXBracketType_Curly = 0x0004,
-            kCDXBracketType_Round = 0x0005
+            kCDXBracketType_Round = 0x0005,
+            kCDXBracketType_Parenthesis = kCDXBracketType_Round
         }
 
         private enum CDXPolymerFlipType
@@ -623,7 +627,9 @@ namespace CALSARIX.Draw.Chemistry.IO
             [Description("RibosomeA")]
             kCDXRibosomeA = 20,
             [Description("RibosomeB")]
-            kCDXRibosomeB = 21
+            kCDXRibosomeB = 21,
+            /// <summary>Types after the last one named here; read, and named in the warning.</summary>
+            HIV_RT_INHIBITOR = 22, HIV_RT_INHIBITOR_2 = 23
         }
 
         internal enum CDXGeometricFeature
@@ -1119,8 +1125,79 @@ namespace CALSARIX.Draw.Chemistry.IO
 
             //For CDX Streaming use only
             [Description("Unknown Object")]
-            kCDXObj_UnknownObject = 0x8FFF
+            kCDXObj_UnknownObject = 0x8FFF,
+
+            // Names the reader uses: the same properties as members above, or values of the public
+            // CDX specification.
+            kCDXProp_Z = kCDXProp_ZOrder, kCDXProp_Color = kCDXProp_ForegroundColor, kCDXProp_SupersededBy = 0x0012,
+            kCDXObj_FontTable = kCDXProp_FontTable, kCDXObj_ColorTable = kCDXProp_ColorTable,
+            kCDXProp_Angle = kCDXProp_RotationAngle, kCDXProp_3DCenter = kCDXProp_Center3D,
+            kCDXProp_3DMajorAxisEnd = kCDXProp_MajorAxisEnd3D, kCDXProp_3DMinorAxisEnd = kCDXProp_MinorAxisEnd3D,
+            kCDXProp_Node_ElementList = kCDXProp_Atom_ElementList, kCDXProp_Atom_ImplicitHydrogens = kCDXProp_Atom_NumHydrogens,
+            kCDXProp_Atom_HasUnsaturation = kCDXProp_Atom_RestrictUnsaturatedBonds,
+            kCDXProp_Atom_RestrictDOFAmount = kCDXProp_Atom_RestrictFreeSites,
+            kCDXProp_Atom_RestrictDOFAmountSubstitution = kCDXProp_Atom_RestrictSubstituentsUpTo,
+            kCDXProp_Atom_RestrictDOFReactionSubstitution = kCDXProp_Atom_RestrictSubstituentsExactly,
+            kCDXProp_Node_LinkCountLow = kCDXProp_Atom_LinkCountLow, kCDXProp_Node_LinkCountHigh = kCDXProp_Atom_LinkCountHigh,
+            kCDXProp_ConnectionOrder = kCDXProp_Frag_ConnectionOrder,
+            kCDXProp_Bond_Topology = kCDXProp_Bond_RestrictTopology, kCDXProp_Bond_RxnParticipation = kCDXProp_Bond_RestrictRxnParticipation,
+            kCDXProp_Bond_Ordering = kCDXProp_Atom_BondOrdering,
+            kCDXProp_Text_Justification = kCDXProp_Justification, kCDXProp_Text_LineStarts = kCDXProp_LineStarts,
+            kCDXProp_Text_InterpretChemically = kCDXProp_InterpretChemically, kCDXProp_Text_TailTranslation3D = kCDXProp_3DExtent,
+            kCDXProp_LabelFont = kCDXProp_LabelStyleFont, kCDXProp_LabelSize = kCDXProp_LabelStyleSize,
+            kCDXProp_Graphic_LineWidth = kCDXProp_LineWidth, kCDXProp_Border_Side = kCDXProp_Side,
+            kCDXProp_WindowPosition = kCDXProp_Window_Position, kCDXProp_WindowSize = kCDXProp_Window_Size,
+            kCDXProp_Graphic_LineType = kCDXProp_Line_Type, kCDXProp_Graphic_ArrowType = kCDXProp_Arrow_Type,
+            kCDXProp_Graphic_RectangleType = kCDXProp_Rectangle_Type, kCDXProp_Graphic_OvalType = kCDXProp_Oval_Type,
+            kCDXProp_Graphic_OrbitalType = kCDXProp_Orbital_Type, kCDXProp_Graphic_BracketType = kCDXProp_Bracket_Type,
+            kCDXProp_Graphic_SymbolType = kCDXProp_Symbol_Type, kCDXProp_Graphic_ImageHiding = kCDXProp_FadePercent,
+            kCDXProp_Arrow_AngularSize = kCDXProp_Arc_AngularSize, kCDXProp_Arrow_LipSize = kCDXProp_Bracket_LipSize,
+            kCDXProp_CrossingBondInnerAtomID = kCDXProp_Bracket_InnerAtomID,
+            kCDXProp_Arrow_HeadType = 0x0A2F, kCDXProp_Arrow_TailType = 0x0A30, kCDXProp_Arrow_HeadWidth = 0x0A32,
+            kCDXProp_Arrow_ShaftSpacing = 0x0A34, kCDXProp_Arrow_EquilibriumRatio = 0x0A35, kCDXProp_Arrow_ShaftType = 0x0A36,
+            kCDXProp_Fill_Type = 0x0A39, kCDXProp_Curve_Closed = 0x0A3B, kCDXProp_Graphic_CornerRadius = 0x0A3E,
+            kCDXProp_EmbeddedObject_MetaFilePict = kCDXProp_MacPICT, kCDXProp_EmbeddedObject_WinMetaFilePict = kCDXProp_WindowsMetafile,
+            kCDXProp_EmbeddedObject_OLEObject = kCDXProp_OLEObject, kCDXProp_EmbeddedObject_EnhMetaFilePict = kCDXProp_EnhancedMetafile,
+            kCDXProp_OLESizeInBytes = kCDXProp_UnCompressedOLEObjectSize, kCDXProp_EmbeddedObject_RepresentsProperty = kCDXProp_RepresentsProperty,
+            kCDXProp_BioShapeType = kCDXProp_BioshapeType, kCDXProp_AltGroup_TextBoundingBox = kCDXProp_NamedAlternativeGroup_TextFrame,
+            kCDXProp_AltGroup_RGroupBoundingBox = kCDXProp_NamedAlternativeGroup_GroupFrame, kCDXProp_AltGroup_Valence = kCDXProp_NamedAlternativeGroup_Valence,
+            kCDXProp_Geometry_3DConstraintType = kCDXProp_ConstraintType, kCDXProp_Geometry_3DConstraintMin = kCDXProp_ConstraintMin,
+            kCDXProp_Geometry_3DConstraintMax = kCDXProp_ConstraintMax, kCDXProp_Geometry_2DAdjustment = kCDXProp_RelationValue,
+            kCDXProp_ReactionStep_AtomMap = kCDXProp_ReactionStep_Atom_Map, kCDXProp_ReactionStep_AtomMap_Manual = kCDXProp_ReactionStep_Atom_Map_Manual,
+            kCDXProp_RLogicRange = kCDXProp_RLogicGroup,
+            /// <summary>Not in the public specification: a value no file carries.</summary>
+            kCDXProp_BorderColor = 0x3FFF
         }
+
+        /// <summary>Object tags (the kCDXObj_* values). Names without an object in the public
+        /// specification get values outside its object range, so they match no tag.</summary>
+        internal enum CDXObject
+        {
+            Page = 0x8001, Group = 0x8002, fragment = 0x8003, Node = 0x8004, Bond = 0x8005, Text = 0x8006,
+            Graphic = 0x8007, Curve = 0x8008, EmbeddedObject = 0x8009, NamedAlternativeGroup = 0x800A,
+            GenericNestedObject = NamedAlternativeGroup, Scheme = 0x800D, ReactionStep = 0x800E, SpectrumObject = 0x8010,
+            SequenceObject = 0x8013, CrossReferenceObject = 0x8014, TableObject = 0x8016, BracketedGroup = 0x8017,
+            CrossingBondConnector = 0x8018, CrossingBond = 0x8019, Integral = 0x801B, Chain = 0x801C,
+            ChemicalProperty = 0x8020, Arrow = 0x8021, BioShape = 0x8025, PlasmidMapObject = 0x8026, Rlogic = 0x8029,
+            SceneSetObject = 0x8FF0, SplineObject = 0x8FF1, TableCellObject = 0x8FF2, AminoAcid = 0x8FF3, Product = 0x8FF4
+        }
+
+        /// <summary>Arrowhead position at either end (specification: CDXArrowHeadPosition; Plain is None).</summary>
+        internal enum CDXArrowHeadType { kCDXArrowHeadType_Plain = 1, kCDXArrowHeadType_Full = 2, kCDXArrowHeadType_HalfLeft = 3, kCDXArrowHeadType_HalfRight = 4 }
+
+        /// <summary>Arrowhead shape (specification: CDXArrowHeadType Solid, Hollow, Angle).</summary>
+        internal enum CDXArrowShaftType { kCDXArrowShaftType_Solid = 1, kCDXArrowShaftType_Dashed = 2, kCDXArrowShaftType_Default = 3 }
+
+        internal enum CDXArrowFlags { kCDXArrowFlags_NoHead = 0, kCDXArrowFlags_HalfHead = 1, kCDXArrowFlags_FullHead = 2 }
+        internal enum CDXGraphicLineType { kCDXGraphicLineType_Solid = 0, kCDXGraphicLineType_Dashed = 1, kCDXGraphicLineType_Bold = 2 }
+        internal enum CDXGraphicFillType { kCDXGraphicFillType_Unspecified = 0, kCDXGraphicFillType_None = 1, kCDXGraphicFillType_Solid = 2 }
+        internal enum CDXGraphicRectangleType { kCDXGraphicRectangleType_Filled = CDXRectangleType.kCDXRectangleType_Filled }
+        internal enum CDXGraphicOvalType { kCDXGraphicOvalType_Filled = CDXOvalType.kCDXOvalType_Filled }
+        internal enum CDXLineHeight { kCDXLine_Variable = kCDXLineHeight_Variable, kCDXLine_Auto = kCDXLineHeight_Automatic }
+        /// <summary>Unsaturation present (kCDXProp_Atom_RestrictUnsaturatedBonds value MustBePresent).</summary>
+        internal enum CDXBooleanImplicit { kCDXBooleanImplicit_Yes = CDXUnsaturation.kCDXUnsaturation_MustBePresent }
+        /// <summary>Enhanced stereo type of an atom (values of CDXAtomEnhancedStereoType).</summary>
+        internal enum CDXStereochemistry { kCDXStereochemistry_Unknown = 1, kCDXStereochemistry_Absolute = 2, kCDXStereochemistry_Or = 3, kCDXStereochemistry_And = 4 }
 
         //Common values
         //The following enums must have their elements appear in alphabetical order.
@@ -1149,7 +1226,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXNodeType_MultiAttachment = 10,
             kCDXNodeType_VariableAttachment = 11,
             kCDXNodeType_ExternalConnectionPoint = 12,
-            kCDXNodeType_LinkNode = 13
+            kCDXNodeType_LinkNode = 13,
+            ExternalConnectionPoint = kCDXNodeType_ExternalConnectionPoint
         }
 
         //common enumerations
@@ -1293,7 +1371,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXGraphicType_Oval = 4,
             kCDXGraphicType_Orbital = 5,
             kCDXGraphicType_Bracket = 6,
-            kCDXGraphicType_Symbol = 7
+            kCDXGraphicType_Symbol = 7,
+            Line = 1, Arc = 2, Rectangle = 3, Oval = 4, Orbital = 5, Symbol = 7
         }
 
         private enum CDXTranslation

@@ -10,6 +10,7 @@ namespace CALSARIX.Draw.Chemistry.IO
     /// </summary>
     internal class CDXNode : CDXObject
     {
+        internal enum CDXNodeType { ExternalConnectionPoint = CDXConstants.CDXNodeType.kCDXNodeType_ExternalConnectionPoint }
         private const double version = 4.0;
         /// <summary>
         /// Marker for a substitution count that was never read; CreateAtom copies the count only

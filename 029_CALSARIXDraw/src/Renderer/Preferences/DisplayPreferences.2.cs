@@ -12,11 +12,6 @@ using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Renderer.Preferences
 {
-    [Guid("02C2AA97-7360-426d-AB10-3B89E8D004B3")]
-    [ComVisible(true)]
-    [ToolboxItem(false)]
-    [TypeConverter(typeof(PreferenceConverter))]
-    [TypeDescriptionProvider(typeof(PreferencesTypeDescriptionProvider))]
     public partial class DisplayPreferences : IPreferences
     {
         [Description("Rgroups: specifies inset of arrowhead base at attachment point. Default: 0.05")]

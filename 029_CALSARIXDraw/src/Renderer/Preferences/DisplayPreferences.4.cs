@@ -569,7 +569,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         {
             // A tolerance of 0.0001 cm avoids writing out a value that differs from the default
             // only by conversion rounding.
-            return (Math.Abs(this._standardBondLengthWithUnit.NumberInCm - this.defaultStandardBondLengthWithUnit.NumberInCm) > 0.0001);
+            return (Math.Abs(this._standardBondLengthWithUnit.NumberInCm - defaultStandardBondLengthWithUnit.NumberInCm) > 0.0001);
         }
         /// <summary>
         /// Copies the default into the held object without raising events or updating the label
@@ -578,7 +578,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         [EditorBrowsable(EditorBrowsableState.Never)]
         public void ResetStandardBondLength()
         {
-            this.defaultStandardBondLengthWithUnit.CopyTo(this._standardBondLengthWithUnit);
+            defaultStandardBondLengthWithUnit.CopyTo(this._standardBondLengthWithUnit);
         }
 
         [DescriptionAttribute("Average length of bonds. In cm, inch, or point. Default: 1.0 cm"),

@@ -213,7 +213,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
 
         /// <summary>Specifies the image resolution 300, 400, or 600 dpi respectively.  Default: 96</summary>
         [Browsable(false)]
-        public double ImageDPIValue
+        public float ImageDPIValue
         {
             get
             {

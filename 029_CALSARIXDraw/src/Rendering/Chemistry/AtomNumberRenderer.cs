@@ -45,7 +45,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             
             BoundingBox first = new BoundingBox();
             CanvasText tString = molRenderer.GetText(a, this, a.Xyz.x, a.Xyz.y, (float)exponentHeightAdj,
-                atomNum, Rendering.Chemistry.MoleculeRenderer.CENTER_JUSTIFY_LABEL, drawColor, first);
+                atomNum, Rendering.MoleculeRenderer.CENTER_JUSTIFY_LABEL, drawColor, first);
             // The text is measured hidden first, because its size is needed to choose a free spot
             // near the atom before it is moved there.
             tString.Visible = false;

@@ -6,6 +6,7 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer;
+using Preferences = CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Rendering.Chemistry

@@ -2078,7 +2078,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 Bond.ZeroOrderBondDisplayEnum zob_display = bnd.ZeroOrderBondDisplay;
                 if (zob_display == Bond.ZeroOrderBondDisplayEnum.None)
                 {
-                    if (prefs.CoordinationBondDefaultDisplay == CoordinationBondDefaultMode.Solid || (prefs.HapticBondDisplay && bnd.MultiEndPoints == Bond.MultiEndPointsEnum.Hapto)) zob_display = Bond.ZeroOrderBondDisplayEnum.Solid;
+                    if (prefs.CoordinationBondDefaultDisplay == DisplayPreferences.CoordinationBondDefaultDisplayType.IONIC || (prefs.HapticBondDisplay && bnd.MultiEndPoints == Bond.MultiEndPointsEnum.Hapto)) zob_display = Bond.ZeroOrderBondDisplayEnum.Solid;
                     else zob_display = Bond.ZeroOrderBondDisplayEnum.Arrow;
                 }
 
@@ -2479,11 +2479,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             p2.Subtract(pn);
 
             var atom1 = bond.GetAtom(1);
-            var sg = bond.GetContractedSuperParent();
+            var superSg = bond.GetContractedSuperParent();
 
             // The wide end is trimmed against atom 1's other bonds only when atom 1 is unlabelled
             // and not inside the bond's contracted group.
-            if(sg == null || !sg.HasChild(atom1))
+            if(superSg == null || !superSg.HasChild(atom1))
             {
                 if (!molRenderer.HasVisibleObjects((Node)atom1))
                 {

@@ -303,7 +303,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                             {
                                 // The purity line sits below the main label, 0.4 of the font size
                                 // converted from angstroms to points.
-                                canvasChemTextPurity = new CanvasText(atomPoint.x, atomPoint.y + (defaultSize * 0.4 * Chemistry.IO.SkcWriter.POINTS_PER_ANGSTROM), (float)defaultSize, molRenderer, chemTextPurity, CanvasText.Center, fontFamily, fontStyle, color);
+                                canvasChemTextPurity = new CanvasText(atomPoint.x, atomPoint.y + (defaultSize * 0.4 * Draw.Chemistry.IO.SkcWriter.POINTS_PER_ANGSTROM), (float)defaultSize, molRenderer, chemTextPurity, CanvasText.Center, fontFamily, fontStyle, color);
                                 canvasChemTextPurity.Selectable = false;
                                 retValue.Add(canvasChemTextPurity);
                                 BoundingBox chemTextPurityBoundingBox = canvasChemTextPurity.BBox;

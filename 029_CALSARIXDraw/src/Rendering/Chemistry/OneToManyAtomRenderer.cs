@@ -7,6 +7,7 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer;
+using Preferences = CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Rendering.Chemistry
@@ -204,7 +205,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                         {
                                             foreach (Bond bond in chainAtom.GetParentsOfType(Bond.OTYPE))
                                             {
-                                                if (bond.GetOtherAtom((ChemObject)chainAtom) == member)
+                                                if (bond.GetOtherAtom(chainAtom) == member)
                                                 {
                                                     if (atomIndex == 0)
                                                         chain.Insert(0, member);

@@ -46,7 +46,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
         private bool _IsSubScript = false;
         private bool _IsSuperScript = false;
         private bool _IsNormal = false;
-        private HeadlessRenderer _HeadlessRenderer = new HeadlessRenderer();
+        private HeadlessRenderer.HeadlessRenderer _HeadlessRenderer = new HeadlessRenderer.HeadlessRenderer();
         /// <summary>
         /// Holds fragments taken from the sketch, each mapped to the molecule it came from.
         /// AddReagentEditorMolContentToCurrentMol copies extra sketch objects only for fragments

@@ -15,7 +15,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	/// <p>Allows instantiation of the <c>AllPurposeDrawingTool</c>.</p>
 	/// </summary>
 	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-	public class AllPurposeDrawingTool : GeneralEditorTool
+	public class AllPurposeDrawingTool : EditorTool
 	{
 		#region Type Members
 

@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 {
 	///<summary>Editor Tool for Adding an Arrow to the Renderer.Molecule.</summary>
 	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never) ] 
-	public class ArrowTool : GeneralEditorTool
+	public class ArrowTool : EditorTool
 	{
 		/// <summary>
 		/// Defaults used when the widget gives no "arrowstyle", "arrowdir" or "dashstyle"

@@ -14,7 +14,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
     /// that the user interacts with.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public class BondOrderTool:GeneralEditorTool
+    public class BondOrderTool:EditorTool
     {
         /// <summary>
         /// Only bonds are handled by this tool.

@@ -11,7 +11,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     /// <summary>Attachment point tool.</summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
     [Serializable]
-    public class BuildingBlockTool : GeneralEditorTool
+    public class BuildingBlockTool : EditorTool
     {
         public override NodeProperty[] HandledObjectTypes
         {

@@ -20,7 +20,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 	/// ButtonToggle for EditorToolId.CHAIN.
 	/// </para>
 	[System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-	public class ChainTool:GeneralEditorTool {
+	public class ChainTool:EditorTool {
 		//
 		// constructors
 		

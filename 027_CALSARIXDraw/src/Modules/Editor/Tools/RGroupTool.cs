@@ -14,7 +14,7 @@ using CALSARIX.Draw.Utils;
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {
     [Serializable, EditorBrowsable(EditorBrowsableState.Never)]
-    public class RGroupTool : GeneralEditorTool
+    public class RGroupTool : EditorTool
     {
         #region enum
 

@@ -13,7 +13,7 @@ using Point3d = CALSARIX.Draw.Utils.Point3d;
 namespace CALSARIX.Draw.Modules.Editor.Tools 
 {
    	[EditorBrowsable(EditorBrowsableState.Never)]
-   	public class RingTool : GeneralEditorTool
+   	public class RingTool : EditorTool
 	{
      public RingTool(GenericEditorModule editor, Widget w) : base(editor, w)
 		{      
@@ -109,7 +109,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
         // Points become atoms before lastRingSize is updated, so a repeat of the same size is
         // skipped only once atoms exist.
-        GeneralEditorTool.AddGeneratedPointsAsAtoms(pickedMolecule, newPoints);
+        AddGeneratedPointsAsAtoms(pickedMolecule, newPoints);
         lastRingSize = ringSize;
         // The label is placed at the ring centre that GenerateFusionRingPoints fills into center.
         addRingSizeLabel(renderer, center, ringSize);
@@ -118,7 +118,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       {
         // Below three atoms no ring is drawn, so any atoms added earlier in this drag are removed
         // along with the label.
-        GeneralEditorTool.RemoveLastGeneratedAtoms();
+        RemoveLastGeneratedAtoms();
         RemoveRingSizeLabel();
         lastRingSize = -1;
       }

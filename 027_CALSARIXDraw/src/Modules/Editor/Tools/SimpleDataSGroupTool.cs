@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     /// This tool allows the users to attach data to a named DAT Sgroup.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public class SimpleDataSGroupTool : GeneralEditorTool
+    public class SimpleDataSGroupTool : EditorTool
     {
         internal static NodeProperty[] toolObjectTypes = new NodeProperty[] { Sgroup.OTYPE };
 

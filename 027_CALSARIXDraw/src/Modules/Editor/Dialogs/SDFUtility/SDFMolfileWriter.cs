@@ -20,7 +20,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 	/// </summary>
 	public class SDFMolfileWriter
 	{
-		protected internal Renderer ren = new Renderer();
+		protected internal Renderer.Renderer ren = new Renderer.Renderer();
 		StructureConverter sc = new StructureConverter();
 		string filename = string.Empty;
 		string path = string.Empty;
