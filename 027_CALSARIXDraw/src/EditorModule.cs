@@ -688,7 +688,7 @@ namespace Modules.Editor
                                         if (shape != null)
                                         {
                                             shape.FillColor = Color.Transparent;
-                                            shape.FillStyle = ChemGraphicsObject.FillStyles.Plain;
+                                            shape.FillStyle = ChemGraphicsObject.FillStyles.SOLID;
                                         }
                                     }
                                 }
@@ -720,8 +720,8 @@ namespace Modules.Editor
                                     {
                                         // Picking a fill colour for an unfilled (Plain) shape
                                         // switches it to Solid, or the colour would not show.
-                                        if (shape.FillStyle == ChemGraphicsObject.FillStyles.Plain)
-                                            shape.FillStyle = ChemGraphicsObject.FillStyles.Solid;
+                                        if (shape.FillStyle == ChemGraphicsObject.FillStyles.SOLID)
+                                            shape.FillStyle = ChemGraphicsObject.FillStyles.SOLID;
                                         shape.FillColor = cp.selectedColor;
                                     }
                                 }

@@ -15,6 +15,7 @@ namespace CALSARIX.Draw
 		AtBoth,
 		Equilibrium,
 		HalfEquilibrium,
-		MarkReaction
+		MarkReaction,
+		POINTHEAD = AtFirst, POINTTAIL = AtSecond, RETROSYNTH = AtBoth, REVERSIBLE = Equilibrium, EQUILIBRIUM = HalfEquilibrium, EITHER = AtFirst, START = AtSecond, END = AtBoth, RIGHT = Equilibrium, NOTEITHER = HalfEquilibrium, // 029 renderer names, by the arrow heads each draws
 	}
 }

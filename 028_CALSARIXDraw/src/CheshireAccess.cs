@@ -454,7 +454,7 @@ namespace CALSARIX.Draw
         /// </summary>
         public bool SetVariableInstance(string vname, string data)
         {
-            return cheshire.LoadVariable(vname, data, ChemicalObject.ChemicalType.UNKNOWN);
+            return cheshire.LoadVariable(vname, data, ChemicalObject.ChemicalType.UNDEFINED);
         }
 
         public static bool SetStringVariable(string vname, string data)

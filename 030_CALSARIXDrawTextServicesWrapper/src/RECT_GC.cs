@@ -83,6 +83,11 @@ public class RECT_GC
             return (this.bottom - this.top);
         }
 
+        public Rectangle ToRectangle()
+        {
+            return Rectangle.FromLTRB(this.left, this.top, this.right, this.bottom);
+        }
+
         public Point Location
         {
             set 

@@ -391,7 +391,7 @@ namespace CALSARIX.Draw.Editor
 				r.Type = Canvas.RendererType.WIN32; // this has no meaning for printing, but z<0 order causes problems if SMART is used.
 				System.Drawing.Size size = new System.Drawing.Size(e.PageBounds.Width,e.PageBounds.Height);
 				System.Drawing.Point p = new System.Drawing.Point(0, 0);
-				r.PaintMolecule(e.Graphics, m, CALSARIX.Draw.HeadlessRenderer.StructureType.MOLECULE, size, p);
+				r.PaintMolecule(e.Graphics, m, CALSARIX.Draw.HeadlessRenderer.StructureType.StructureHandle, size, p);
 			}
 		}
 
@@ -1125,7 +1125,7 @@ namespace CALSARIX.Draw.Editor
         }
         internal delegate void CloseDelegate(bool forceQuit);
         private CancelEventHandler _closingListener = null;
-        public StatusStrip StatusBar;
+        public StatusStrip StatusBar { get; set; }
         private UnhandledExceptionEventHandler lastResortEventHandler = null;
 
         private void DoClosing(object sender, CancelEventArgs e)
@@ -1589,11 +1589,11 @@ namespace CALSARIX.Draw.Editor
 
             // In sequence mode with a central library, templates are downloaded first when auto
             // sync is on, and then the sequence toolbars are filled from that library.
-            if ((Preferences.DefaultDrawingTool == DefaultDrawingTool.SEQUENCE) && (Preferences.SupportCentralizedLibrary) && (Preferences.AutoSyncMonomerLibarary))
+            if ((Preferences.DefaultDrawingTool == DefaultDrawingTool.SequenceTool) && (Preferences.SupportCentralizedLibrary) && (Preferences.AutoSyncMonomerLibarary))
 	        {
                 ((EditorModule)this.GetModule(typeof(EditorModule))).SequenceEditorToolInstance.DownloadTemplatesFromHub(true);
 	        }
-            if (Preferences.DefaultDrawingTool == DefaultDrawingTool.SEQUENCE && Preferences.SupportCentralizedLibrary)
+            if (Preferences.DefaultDrawingTool == DefaultDrawingTool.SequenceTool && Preferences.SupportCentralizedLibrary)
 	        {
 	            EditorModule editm = GetModule(typeof(EditorModule)) as EditorModule;
 	            if (editm.SeqModeUI != null)

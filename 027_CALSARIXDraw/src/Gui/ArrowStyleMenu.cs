@@ -40,7 +40,7 @@ namespace CALSARIX.Draw.Gui
 			public FailedArrowType fArrow;
 			public ArrowProperty() {
 				dir = ArrowDirType.None;
-				style = ArrowStyleType.Normal;
+				style = ArrowStyleType.FilledTriangle;
 			}
 			public ArrowProperty(ArrowDirType d,ArrowStyleType s) {
 				dir = d;
@@ -56,7 +56,7 @@ namespace CALSARIX.Draw.Gui
 
 		private ArrowStyleMenuChoice choice;
 		private ArrowDirType choice_of_Direction;
-		private ArrowStyleType choice_of_ArrowStyle = ArrowStyleType.Normal;
+		private ArrowStyleType choice_of_ArrowStyle = ArrowStyleType.FilledTriangle;
 		private FailedArrowType choice_of_FailedArrow;
 
 		// Construction
@@ -256,9 +256,9 @@ namespace CALSARIX.Draw.Gui
 					// for each arrow style, add a menu item and draw owner style bitmaps
 					for (int j = m_arrArrowStyle.Count; j > 0 ; j--) {
 						// Block styles are left out of both equilibrium submenus.
-						if((i == 4 || i == 5 ) && ((ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.FailedReactionBlock ||
-							(ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.MarkReactionBlock ||
-							(ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.FailedReactionBlockLine))
+						if((i == 4 || i == 5 ) && ((ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.Block ||
+							(ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.FilledBlock ||
+							(ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.OpenBlock))
 							continue;
 						ArrowStyleType style = (ArrowStyleType)m_arrArrowStyle[j-1];
 						string sStyle = ((int)style).ToString();
@@ -373,7 +373,7 @@ namespace CALSARIX.Draw.Gui
 				// arrow is half as wide and centred. With an 80-wide rect it starts at Left+20 and
 				// is 40 wide.
 				if(currentKnown.dir == ArrowDirType.Equilibrium || currentKnown.dir == ArrowDirType.HalfEquilibrium) {
-					mip = GetMenuItemArrowPath(new Rectangle(rc.Left,rc.Top,rc.Width,rc.Height/2),currentKnown.style,ArrowDirType.AtFinish);
+					mip = GetMenuItemArrowPath(new Rectangle(rc.Left,rc.Top,rc.Width,rc.Height/2),currentKnown.style,ArrowDirType.AtSecond);
 					if(mip!=null) {
 						if(mip.Head1 != null) {
 							g.DrawPolygon(myPen,mip.Head1);
@@ -390,9 +390,9 @@ namespace CALSARIX.Draw.Gui
 						}
 					}
 					if (currentKnown.dir==ArrowDirType.Equilibrium)
-						mip=GetMenuItemArrowPath(new Rectangle(rc.Left,rc.Top+rc.Height/2,rc.Width,rc.Height/2),currentKnown.style,ArrowDirType.AtStart);
+						mip=GetMenuItemArrowPath(new Rectangle(rc.Left,rc.Top+rc.Height/2,rc.Width,rc.Height/2),currentKnown.style,ArrowDirType.AtFirst);
 					else
-						mip=GetMenuItemArrowPath(new Rectangle(rc.Left+rc.Width/4,rc.Top+rc.Height/2,rc.Width/2,rc.Height/2),currentKnown.style,ArrowDirType.AtStart);
+						mip=GetMenuItemArrowPath(new Rectangle(rc.Left+rc.Width/4,rc.Top+rc.Height/2,rc.Width/2,rc.Height/2),currentKnown.style,ArrowDirType.AtFirst);
 				}
 				else
 					mip=GetMenuItemArrowPath(new Rectangle(rc.Left,rc.Top,rc.Width,rc.Height),currentKnown.style,currentKnown.dir);
@@ -424,11 +424,11 @@ namespace CALSARIX.Draw.Gui
                 // alpha is zero, so their heads show as outlines only.
                 switch (style)
                 {
-                    case ArrowStyleType.ArrowFullBoldBoth:
-                    case ArrowStyleType.ArrowOpenBold:
-                    case ArrowStyleType.ArrowOpenOff:
-                    case ArrowStyleType.Normal:
-                    case ArrowStyleType.MarkReactionBlock:
+                    case ArrowStyleType.FilledBow:
+                    case ArrowStyleType.FilledHalfBow:
+                    case ArrowStyleType.FilledHalfTriangle:
+                    case ArrowStyleType.FilledTriangle:
+                    case ArrowStyleType.FilledBlock:
                         return new SolidBrush(fill);
                     default:
                         return new SolidBrush(Color.Empty);
@@ -439,8 +439,8 @@ namespace CALSARIX.Draw.Gui
             // Utility function to know if its an Fsblock
             static private bool isBlock(ArrowStyleType style)
             {
-                return (style == ArrowStyleType.FailedReactionBlock || style == ArrowStyleType.MarkReactionBlock
-                    || style == ArrowStyleType.FailedReactionBlockLine);
+                return (style == ArrowStyleType.Block || style == ArrowStyleType.FilledBlock
+                    || style == ArrowStyleType.OpenBlock);
             }
 
 		// Utility function to set the path for drawing the arrow
@@ -497,54 +497,54 @@ namespace CALSARIX.Draw.Gui
 				// both heads and the line null.
 				switch (style)
 				{
-					case ArrowStyleType.ArrowFullBoldBoth:
-					case ArrowStyleType.ArrowFullBoldOpposite:
-						if((dir&ArrowDirType.AtFinish)!=0) mip.Head1 = new Point[]{ah[6],ah[1],ah[7],ah[9]};
-						if((dir&ArrowDirType.AtStart)!=0) mip.Head2 = new Point[]{ah[3],ah[0],ah[2],ah[8]};
+					case ArrowStyleType.FilledBow:
+					case ArrowStyleType.OpenBow:
+						if((dir&ArrowDirType.AtSecond)!=0) mip.Head1 = new Point[]{ah[6],ah[1],ah[7],ah[9]};
+						if((dir&ArrowDirType.AtFirst)!=0) mip.Head2 = new Point[]{ah[3],ah[0],ah[2],ah[8]};
 						break;
-					case ArrowStyleType.ArrowOpenBold:
-					case ArrowStyleType.ArrowOpenBoldOff:
-						if((dir&ArrowDirType.AtFinish)!=0) mip.Head1 = new Point[]{ah[6],ah[1],ah[7]};
-						if((dir&ArrowDirType.AtStart)!=0) mip.Head2 = new Point[]{ah[3],ah[0],ah[2]};
+					case ArrowStyleType.FilledHalfBow:
+					case ArrowStyleType.OpenHalfBow:
+						if((dir&ArrowDirType.AtSecond)!=0) mip.Head1 = new Point[]{ah[6],ah[1],ah[7]};
+						if((dir&ArrowDirType.AtFirst)!=0) mip.Head2 = new Point[]{ah[3],ah[0],ah[2]};
 						break;
-					case ArrowStyleType.ArrowOpenBoldOn:
-					case ArrowStyleType.ArrowOpenOff:
-						if((dir&ArrowDirType.AtFinish)!=0) mip.Head1 = new Point[]{ah[5],ah[1],ah[7]};
-						if((dir&ArrowDirType.AtStart)!=0) mip.Head2 = new Point[]{ah[4],ah[0],ah[2]};
+					case ArrowStyleType.OpenHalfTriangle:
+					case ArrowStyleType.FilledHalfTriangle:
+						if((dir&ArrowDirType.AtSecond)!=0) mip.Head1 = new Point[]{ah[5],ah[1],ah[7]};
+						if((dir&ArrowDirType.AtFirst)!=0) mip.Head2 = new Point[]{ah[4],ah[0],ah[2]};
 						break;
-					case ArrowStyleType.Normal:
-					case ArrowStyleType.ArrowFullOpposite:
-						if((dir&ArrowDirType.AtFinish)!=0) mip.Head1 = new Point[]{ah[5],ah[1],ah[7],ah[9]};
-						if((dir&ArrowDirType.AtStart)!=0) mip.Head2 = new Point[]{ah[4],ah[0],ah[2],ah[8]};
+					case ArrowStyleType.FilledTriangle:
+					case ArrowStyleType.OpenTriangle:
+						if((dir&ArrowDirType.AtSecond)!=0) mip.Head1 = new Point[]{ah[5],ah[1],ah[7],ah[9]};
+						if((dir&ArrowDirType.AtFirst)!=0) mip.Head2 = new Point[]{ah[4],ah[0],ah[2],ah[8]};
 						break;
-					case ArrowStyleType.ArrowDoubleFullBoth:
-						if((dir&ArrowDirType.AtFinish)!=0) mip.Head1 = new Point[]{ah[7],ah[1],ah[7],ah[9]};
-						if((dir&ArrowDirType.AtStart)!=0) mip.Head2 = new Point[]{ah[2],ah[0],ah[2],ah[8]};
+					case ArrowStyleType.OpenAngle:
+						if((dir&ArrowDirType.AtSecond)!=0) mip.Head1 = new Point[]{ah[7],ah[1],ah[7],ah[9]};
+						if((dir&ArrowDirType.AtFirst)!=0) mip.Head2 = new Point[]{ah[2],ah[0],ah[2],ah[8]};
 						break;
-					case ArrowStyleType.ArrowOpenDoubleBoth:
-						if((dir&ArrowDirType.AtFinish)!=0) mip.Head1 = new Point[]{ah[7],ah[1],ah[7]};
-						if((dir&ArrowDirType.AtStart)!=0) mip.Head2 = new Point[]{ah[2],ah[0],ah[2]};
+					case ArrowStyleType.OpenHalfAngle:
+						if((dir&ArrowDirType.AtSecond)!=0) mip.Head1 = new Point[]{ah[7],ah[1],ah[7]};
+						if((dir&ArrowDirType.AtFirst)!=0) mip.Head2 = new Point[]{ah[2],ah[0],ah[2]};
 						break;
-					case ArrowStyleType.FailedReactionBlock:
-					case ArrowStyleType.MarkReactionBlock:
-						if(dir==ArrowDirType.AtFinish) {
+					case ArrowStyleType.Block:
+					case ArrowStyleType.FilledBlock:
+						if(dir==ArrowDirType.AtSecond) {
 							mip.Head1 = new Point[]{ah[1],ah[7],ah[9],a[6],a[4],a[0],a[2]};
 						}
-						else if(dir==ArrowDirType.AtStart) {
+						else if(dir==ArrowDirType.AtFirst) {
 							mip.Head1 = new Point[]{ah[0],ah[2],ah[8],a[5],a[7],a[3],a[1]};
 						}
-						else if(dir==ArrowDirType.Both) {
+						else if(dir==ArrowDirType.AtBoth) {
 							mip.Head1 = new Point[]{ah[1],ah[7],ah[9],a[6],a[5],ah[8],ah[2],ah[0],a[1],a[2]};
 						}
 						break;
-					case ArrowStyleType.FailedReactionBlockLine:
-						if(dir==ArrowDirType.AtFinish) {
+					case ArrowStyleType.OpenBlock:
+						if(dir==ArrowDirType.AtSecond) {
 							mip.Line = new Point[]{a[0],a[3],ah[1],ah[7],ah[9],a[7],a[4]};
 						}
-						else if(dir==ArrowDirType.AtStart) {
+						else if(dir==ArrowDirType.AtFirst) {
 							mip.Line = new Point[]{a[3],a[0],ah[0],ah[2],ah[8],a[4],a[7]};
 						}
-						else if(dir==ArrowDirType.Both) {
+						else if(dir==ArrowDirType.AtBoth) {
 							mip.Line = new Point[]{a[0],a[3],ah[1],ah[7],ah[9],a[7],a[4],ah[8],ah[2],ah[0]};
 						}
 						break;

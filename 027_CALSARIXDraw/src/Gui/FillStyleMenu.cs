@@ -21,7 +21,7 @@ namespace CALSARIX.Draw.Gui
         protected Font itemFont;
         protected ToolStripMenuItem itemMoreFillStyle;
         protected ToolStripMenuItem itemAutomatic;
-        public ChemGraphicsObject.FillStyles TheAutoFillStyle = ChemGraphicsObject.FillStyles.stNone;
+        public ChemGraphicsObject.FillStyles TheAutoFillStyle = ChemGraphicsObject.FillStyles.NONE;
         protected Boolean bKeepMenuHeight;
 
         #endregion
@@ -146,14 +146,14 @@ namespace CALSARIX.Draw.Gui
 
         internal static ChemGraphicsObject.FillStyles[] StandardFillStyles = new ChemGraphicsObject.FillStyles[]
         {
-            ChemGraphicsObject.FillStyles.stNone,
-            ChemGraphicsObject.FillStyles.stSolid,
-            ChemGraphicsObject.FillStyles.stDiagBackward,
-            ChemGraphicsObject.FillStyles.stCrossHatched,
-            ChemGraphicsObject.FillStyles.stDiagCrossHatched,
-            ChemGraphicsObject.FillStyles.stDiagForward,
-            ChemGraphicsObject.FillStyles.stHatched,
-            ChemGraphicsObject.FillStyles.stWhite
+            ChemGraphicsObject.FillStyles.NONE,
+            ChemGraphicsObject.FillStyles.SOLID,
+            ChemGraphicsObject.FillStyles.BDIAG,
+            ChemGraphicsObject.FillStyles.CROSS,
+            ChemGraphicsObject.FillStyles.DIAGCROSS,
+            ChemGraphicsObject.FillStyles.FDIAG,
+            ChemGraphicsObject.FillStyles.HORZ,
+            ChemGraphicsObject.FillStyles.VERT
         };
 
         protected void AddKnownFillStyles(ChemGraphicsObject.FillStyles[] customFillStyles)
@@ -263,21 +263,21 @@ namespace CALSARIX.Draw.Gui
                 // text.
                 switch (fillStyle)
                 {
-                    case ChemGraphicsObject.FillStyles.stHatched: bt = BrushType.Hatched; hs = HatchStyle.Horizontal; break;
-                    case ChemGraphicsObject.FillStyles.stCrossHatched: bt = BrushType.Hatched; hs = HatchStyle.Cross; break;
-                    case ChemGraphicsObject.FillStyles.stDiagCrossHatched: bt = BrushType.Hatched; hs = HatchStyle.DiagonalCross; break;
-                    case ChemGraphicsObject.FillStyles.stDiagForward: bt = BrushType.Hatched; hs = HatchStyle.ForwardDiagonal; break;
-                    case ChemGraphicsObject.FillStyles.stDiagBackward: bt = BrushType.Hatched; hs = HatchStyle.BackwardDiagonal; break;
-                    case ChemGraphicsObject.FillStyles.stWhite: bt = BrushType.Hatched; hs = HatchStyle.Vertical; break;
-                    case ChemGraphicsObject.FillStyles.stSolid: bt = BrushType.Solid; hs = HatchStyle.Cross; break;
-                    case ChemGraphicsObject.FillStyles.stNone: bt = BrushType.None; hs = HatchStyle.Horizontal; break;
+                    case ChemGraphicsObject.FillStyles.HORZ: bt = BrushType.Hatch; hs = HatchStyle.Horizontal; break;
+                    case ChemGraphicsObject.FillStyles.CROSS: bt = BrushType.Hatch; hs = HatchStyle.Cross; break;
+                    case ChemGraphicsObject.FillStyles.DIAGCROSS: bt = BrushType.Hatch; hs = HatchStyle.DiagonalCross; break;
+                    case ChemGraphicsObject.FillStyles.FDIAG: bt = BrushType.Hatch; hs = HatchStyle.ForwardDiagonal; break;
+                    case ChemGraphicsObject.FillStyles.BDIAG: bt = BrushType.Hatch; hs = HatchStyle.BackwardDiagonal; break;
+                    case ChemGraphicsObject.FillStyles.VERT: bt = BrushType.Hatch; hs = HatchStyle.Vertical; break;
+                    case ChemGraphicsObject.FillStyles.SOLID: bt = BrushType.Solid; hs = HatchStyle.Cross; break;
+                    case ChemGraphicsObject.FillStyles.NONE: bt = BrushType.None; hs = HatchStyle.Horizontal; break;
                 }
 
                 Color bincolor = Color.Black;
                 Color boutcolor = Color.Black;
 
                 Brush brush = null;
-                if (bt == BrushType.Hatched)
+                if (bt == BrushType.Hatch)
                 {
                     // Color.Empty is passed as the hatch background colour.
                     brush = new HatchBrush(hs, bincolor, Color.Empty);

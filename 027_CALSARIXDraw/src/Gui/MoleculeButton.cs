@@ -552,7 +552,7 @@ namespace CALSARIX.Draw.Gui
             }
             // Right mouse release opens the editor only when the right-drag gesture is configured
             // and the button is not in a sequence folder.
-            if (e.Button == MouseButtons.Right && !IsSequenceFileButton() && (this.tool as EditorTool).Editor.Renderer.Preferences.TemplateEditorInvokingGesture == TemplateEditorInvokingGestures.RightDrag)
+            if (e.Button == MouseButtons.Right && !IsSequenceFileButton() && (this.tool as EditorTool).Editor.Renderer.Preferences.TemplateEditorInvokingGesture == TemplateEditorInvokingGestures.RightClick)
             {
                 this.tool.Button = this;
                 EditTemplate(e, false);

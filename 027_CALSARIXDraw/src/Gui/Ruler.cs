@@ -19,7 +19,7 @@ namespace CALSARIX.Draw.Gui
 		}
 
 		private Font f;
-		private CALSARIX.Draw.Renderer.Preferences.Units _unit = CALSARIX.Draw.Renderer.Preferences.Units.Inches;
+		private CALSARIX.Draw.Renderer.Preferences.Units _unit = CALSARIX.Draw.Renderer.Preferences.Units.Inch;
 		private bool _horizontal = true;
 		private bool _ShowMousePosition = true;
 		
@@ -253,7 +253,7 @@ namespace CALSARIX.Draw.Gui
 				} else {
 					e.Graphics.DrawString(i.ToString(), f, Brushes.Black, (Width - sz.Width) / 2, xx - (sz.Height / 2), sf);
 				}
-				if (_unit == CALSARIX.Draw.Renderer.Preferences.Units.Inches) {
+				if (_unit == CALSARIX.Draw.Renderer.Preferences.Units.Inch) {
 					// Inches: half marks (j 4) need half a unit wider than the "0"; quarter marks
 					// (j 2, 6) and eighths (odd j) each need their own step wider. At 40 px per
 					// unit and a 6 px "0", halves and quarters show but eighths do not.
@@ -277,7 +277,7 @@ namespace CALSARIX.Draw.Gui
 							}
 						}
 					}
-				} else if (_unit == CALSARIX.Draw.Renderer.Preferences.Units.Centimeters) {
+				} else if (_unit == CALSARIX.Draw.Renderer.Preferences.Units.Cm) {
 					// Centimetres: the half mark shows once half a unit clears the "0"; the other
 					// tenths show only when a fifth of a unit does.
 					if (mild_stepDouble / 2 > margin) {

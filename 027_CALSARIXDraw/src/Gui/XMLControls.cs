@@ -190,7 +190,7 @@ namespace CALSARIX.Draw.Gui
 		/// <summary>
 		/// Determines what DefaultDrawingTool is to be drawn.
 		/// </summary>
-		private DefaultDrawingTool tool = (DefaultDrawingTool)Enum.Parse(typeof(DefaultDrawingTool), DrawUtil.GetUserKey("DefaultDrawingTool", DefaultDrawingTool.AllPurposeDrawingTool.ToString()));
+		private DefaultDrawingTool tool = (DefaultDrawingTool)Enum.Parse(typeof(DefaultDrawingTool), DrawUtil.GetUserKey("DefaultDrawingTool", DefaultDrawingTool.Automatic.ToString()));
 
 		private string[] PalettePersistence = null;
 		private bool _IsDefaultToolSet = false;
@@ -2280,7 +2280,7 @@ namespace CALSARIX.Draw.Gui
 			{
 				switch (this.tool)
 				{
-					case DefaultDrawingTool.AllPurposeDrawingTool:
+					case DefaultDrawingTool.Automatic:
 						if (toolText.Equals("AllPurposeDrawingTool"))
 						{
 							ed.SetDefaultTool(toolInstance);
@@ -2296,7 +2296,7 @@ namespace CALSARIX.Draw.Gui
 						}
 						break;
 					
-					case DefaultDrawingTool.SequenceEditorTool:
+					case DefaultDrawingTool.SequenceTool:
 						if (toolText.Equals("SequenceEditorTool"))
 						{
 							ed.SetDefaultTool(toolInstance);

@@ -57,5 +57,8 @@ namespace CALSARIX.Draw.Interfaces
         {
             get;
         }
+
+        /// <summary>The host window's status bar (the editor adds its zoom controls to it).</summary>
+        System.Windows.Forms.StatusStrip StatusBar { get; }
     }
 }

@@ -253,7 +253,7 @@ namespace CALSARIX.Draw.Renditor
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        private StructureScalingMode oldScalingMode = StructureScalingMode.UseDefault;
+        private StructureScalingMode oldScalingMode = StructureScalingMode.ScaleToStdBond;
         /// <summary>
         /// Contains the value of <c>Preferences.StructureScalingMode</c> for the <c>Renditor</c> before it was launched.
         /// Needed because Renditor must override StructureScalingMode for cloned structures.
@@ -331,7 +331,7 @@ namespace CALSARIX.Draw.Renditor
             // The control's own scaling mode is saved so RestorePreferences can put it back. The
             // editor is forced to BBToViewSize while it is open.
             OldScalingMode = Preferences.StructureScalingMode;
-            _draw.Preferences.StructureScalingMode = StructureScalingMode.BBToViewSize;
+            _draw.Preferences.StructureScalingMode = StructureScalingMode.ScaleToFitBox;
             _draw.Preferences.ShowMolWeightInStatusBar = false;
 
             SetData(m);
@@ -401,7 +401,7 @@ namespace CALSARIX.Draw.Renditor
 
 
                         OldScalingMode = Preferences.StructureScalingMode;
-                        _draw.Preferences.StructureScalingMode = StructureScalingMode.BBToViewSize;
+                        _draw.Preferences.StructureScalingMode = StructureScalingMode.ScaleToFitBox;
                         _draw.Preferences.ShowMolWeightInStatusBar = false;
 
                         SetData(m);
@@ -767,7 +767,7 @@ namespace CALSARIX.Draw.Renditor
                 // solvent editor is the default tool.
                 if (MolfileString.Contains("TEMPLATE") || MolfileString.Contains("SCL") || MolfileString.Contains("CLASS"))
                 {
-                    if (em.prefs.DefaultDrawingTool != DefaultDrawingTool.SolventEditor)
+                    if (em.prefs.DefaultDrawingTool != DefaultDrawingTool.Automatic)
                     {
                         em.ActivateToolBarButton("Sequence Tool");
                     }

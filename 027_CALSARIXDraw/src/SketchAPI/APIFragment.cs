@@ -128,7 +128,7 @@ namespace CALSARIX.Draw.SketchAPI
         {
             get
             {
-                ObjectReactionType ret = ObjectReactionType.UNKNOWN;
+                ObjectReactionType ret = ObjectReactionType.NONE;
                 if (A0 != null && A0.Molecule != null && A0.Molecule.IsReaction())
                 {
                     // The reaction is cleaned up before reading the role, so ReactionType reflects
@@ -157,13 +157,13 @@ namespace CALSARIX.Draw.SketchAPI
         /// Returns true if this is a reactant in a Reaction, else false.
         /// </summary>
         /// <returns></returns>
-        public bool IsReactant() { return ReactionType == ObjectReactionType.REACTANT; }
+        public bool IsReactant() { return ReactionType == ObjectReactionType.REACT; }
 
         /// <summary>
         /// Returns true if this is a product in a Reaction, else false.
         /// </summary>
         /// <returns></returns>
-        public bool IsProduct() { return ReactionType == ObjectReactionType.PRODUCT; }
+        public bool IsProduct() { return ReactionType == ObjectReactionType.PROD; }
 
         /// <summary>
         /// Gets a Chime string version of this molecule, outer string delimiters are not included.

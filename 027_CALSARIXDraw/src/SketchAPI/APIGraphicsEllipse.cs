@@ -80,7 +80,7 @@ namespace CALSARIX.Draw.SketchAPI
                 if (Content != null)
                 {
                     ((GraphicsEllipse)Content).FillColor = value;
-                    ((GraphicsEllipse)Content).FillStyle = value == System.Drawing.Color.Empty ? ChemGraphicsObject.FillStyles.no_fill : ChemGraphicsObject.FillStyles.solid_fill;
+                    ((GraphicsEllipse)Content).FillStyle = value == System.Drawing.Color.Empty ? ChemGraphicsObject.FillStyles.NONE : ChemGraphicsObject.FillStyles.SOLID;
                 }
             }
         }

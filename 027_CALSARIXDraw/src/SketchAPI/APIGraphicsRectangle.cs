@@ -83,7 +83,7 @@ namespace CALSARIX.Draw.SketchAPI
                 if (Content != null)
                 {
                     ((GraphicsRectangle)Content).FillColor = value;
-                    ((GraphicsRectangle)Content).FillStyle = value == System.Drawing.Color.Empty ? ChemGraphicsObject.FillStyles.no_fill : ChemGraphicsObject.FillStyles.solid_fill;
+                    ((GraphicsRectangle)Content).FillStyle = value == System.Drawing.Color.Empty ? ChemGraphicsObject.FillStyles.NONE : ChemGraphicsObject.FillStyles.SOLID;
                 }
             }
         }

@@ -89,7 +89,7 @@ namespace CALSARIX.Draw.SketchAPI
                 if (Content != null)
                 {
                     ((GraphicsRoundedRectangle)Content).FillColor = value;
-                    ((GraphicsRoundedRectangle)Content).FillStyle = value == System.Drawing.Color.Empty ? ChemGraphicsObject.FillStyles.no_fill : ChemGraphicsObject.FillStyles.solid_fill;
+                    ((GraphicsRoundedRectangle)Content).FillStyle = value == System.Drawing.Color.Empty ? ChemGraphicsObject.FillStyles.NONE : ChemGraphicsObject.FillStyles.SOLID;
                 }
             }
         }

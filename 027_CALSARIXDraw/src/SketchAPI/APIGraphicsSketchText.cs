@@ -156,7 +156,7 @@ namespace CALSARIX.Draw.SketchAPI
         {
             get
             {
-                TextAlignType ret = TextAlignType.LEFT_ALIGN;
+                TextAlignType ret = TextAlignType.Left;
                 if (Content != null)
                 {
                     ret = ((GraphicsSkText)Content).text_align_type;

@@ -18,6 +18,9 @@ namespace CALSARIX.Draw.Chemistry
         public static NodeProperty OTYPE = NodeProperty.Create("atom");
         public const int DIRADICAL = 1;
         public const int CARBON_TYPE = PTable.C;
+        public const int ATOM_C = CARBON_TYPE; // the editor's (027) name
+        /// <summary>LonePairStyle values as the renderer draws them: 1 line, 2 two dots; 3 (orbital) is not drawn.</summary>
+        public const int LP_Style_Off = 0, LP_Style_Line = 1, LP_Style_TwoPoint = 2, LP_Style_Orbital = 3;
         internal int idNumber;
         public const int LINE = 1;
         public const int ISOTOPE_NIM = 100;
@@ -4978,7 +4981,8 @@ namespace CALSARIX.Draw.Chemistry
             HETEROTERMINAL = 2,
             ALL = 3,
             NONE = 4,
-            Default = OFF
+            Default = OFF,
+            All = ALL, Hetero = HETERO, Terminal = HETEROTERMINAL, TERMINAL = HETEROTERMINAL, REQUIRED = HETERO, Off = NONE, DEFAULT = Default, // 029 renderer names
         }
         #endregion
 
@@ -4996,7 +5000,8 @@ namespace CALSARIX.Draw.Chemistry
             TOP = 3,
             BOTTOM = 4,
             DOT = 5,
-            CIRCLE = 6
+            CIRCLE = 6,
+            ABOVE = TOP, BELOW = BOTTOM, // 029 renderer names
         }
         #endregion
         #region Nested type: HydrogenDisplayMode

@@ -60,6 +60,7 @@ namespace CALSARIX.Draw.Chemistry
 			/// for reactants, supertopology in a reaction product
 			/// between topology and reaction topology</summary>
 			CHAIN = 2,
+			Any = Empty, Ring = RING, AsChain = CHAIN, // 029 renderer names
 		}
         #endregion
 		#endregion
@@ -82,6 +83,7 @@ namespace CALSARIX.Draw.Chemistry
 			/// for reactants, supertopology in a reaction product
 			/// between topology and reaction topology</summary>
 			CHAIN = 2,
+			Unknown = Empty, AsRing = RING, AsChain = CHAIN, // 029 renderer names
 		}
         #endregion
 		#endregion
@@ -124,15 +126,18 @@ namespace CALSARIX.Draw.Chemistry
 			/// </summary>
 			SINGLE_OR_ANY = 6,
 			DOUBLE_OR_ANY = 7,
-            DOUBLE_OR_TRIPLE = 23
+            DOUBLE_OR_TRIPLE = 23,
+            Single = SINGLE, Double = DOUBLE, Triple = TRIPLE, Quadruple = AROMATIC, DativeR = SINGLE_OR_DOUBLE, DativeL = SINGLE_OR_AROMATIC, Dative = DOUBLE_OR_AROMATIC, Ionic = ANY, OrderZeroI = COORDINATION_BOND, OrderZeroII = HYDROGEN_BOND, TripleD = DOUBLE_OR_TRIPLE, // 029 renderer names, by the lines each is drawn with
 		}
         #endregion
 		#endregion
         #region RXN_ORDER
 		public static NodeProperty RXN_ORDER = NodeProperty.Create("reaction order");
+		public static class RxnOrderEnum { public const int unknown = 0; } // the editor's (027) name for an unset Rxn_Order
 		#endregion
         #region RXN_AROMATIC
 		public static NodeProperty RXN_AROMATIC = NodeProperty.Create("reaction aromatic");
+		public static class RxnAromaticEnum { public const int unknown = 0; } // the editor's (027) name for an unset Rxn_Aromatic
 		#endregion
         #region QUERY
 		public static NodeProperty CURRENTQUERY = NodeProperty.Create("current query");
@@ -162,6 +167,7 @@ namespace CALSARIX.Draw.Chemistry
 			EITHER = 4,
 			DOUBLE_EITHER = 3,
 			SPECIAL = 2,
+			None = Empty, Up = UP, Down = DOWN, Unknown = EITHER, Either = DOUBLE_EITHER, // 029 renderer names
 		}
 #endregion
 		#endregion
@@ -174,6 +180,7 @@ namespace CALSARIX.Draw.Chemistry
 			Empty = 0,
 			ANY = 1,
 			ALL = 2,
+			Hapto = ALL, // 029 renderer names
 		}
 #endregion
 #endregion
@@ -208,6 +215,8 @@ namespace CALSARIX.Draw.Chemistry
 			MARKUSH = 1,
 			/// <summary>Ring Bond inorganic</summary>
 			INORGANIC = 2,
+			AROMATIC = 3, SPIROBOND = 4, // ring bond types the editor (027) tests for; nothing in 028 sets them
+			Half_Bond = INORGANIC, DOT = INORGANIC, // 029 renderer names
 		}
 #endregion
 		#endregion
@@ -233,6 +242,7 @@ namespace CALSARIX.Draw.Chemistry
 			/// line drawn between the two atoms. It is used for double bonds
 			/// to non-stereo atoms.</summary>
 			Center = 3,
+			Unknown = Empty, Right = Second_Right, // 029 renderer names
 		}
 #endregion
 #endregion
@@ -317,7 +327,8 @@ namespace CALSARIX.Draw.Chemistry
             /// <summary>Drawn as simple line bond</summary>
             COORD,
             /// <summary>Bond drawn with a triangle towards the recieving atom</summary>
-            DATIVE
+            DATIVE,
+            None = Empty, Solid = COORD, Arrow = DATIVE, LargeDotted = HBOND2, // 029 renderer names
         }
         #endregion
 

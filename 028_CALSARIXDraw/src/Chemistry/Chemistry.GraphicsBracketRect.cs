@@ -113,7 +113,8 @@ namespace CALSARIX.Draw.Chemistry
 		{
 			None = -1,
 			Rect = 0,
-			Curve = 1
+			Curve = 1,
+			INVISIBLE = None, // 029 renderer names
 		}
 
 		public GraphicsBracketRect()

@@ -124,6 +124,7 @@ namespace CALSARIX.Draw.Chemistry
 			And = 3,
 			Implicit = 4,
 			Racemic = And,
+			Abs = Absolute, STEREO_ABS = Absolute, STEREO_AND = And, STEREO_OR = Or, // 029 renderer names
 		}
 
 		public enum StereoGroupPurity
@@ -134,6 +135,7 @@ namespace CALSARIX.Draw.Chemistry
 			Partial = 8,
 			Racemic = 9,
 			None = Empty,
+			Enantiomer100Perc = Pure, ExcessPerc = Partial, // 029 renderer names
 		}
 
 		// to identify them.

@@ -2063,7 +2063,7 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     ArrayList bObjs = obj.BasisObjects;
 
-                    if (obj.Type == (int)Feature3D.Enum3d.AlleneCenter)
+                    if (obj.Type == Feature3D.CALSARIX3D_EXCLUSION_SPHERE)
                     {
                         // An allene center is tied to its allowed atoms plus its first basis
                         // object. Its fragments are found from that combined list.

@@ -11,7 +11,7 @@ namespace CALSARIX.Draw.Chemistry
         {
             // Sets the sketch-file object type after the base constructor runs, so the shape is
             // saved as a smooth spline instead of the base spline type.
-            _type = IO.SkcWriter.SkObjectsType.smooth_spline;
+            Poly_Smoothed = true;
         }
 
         public override object Clone()

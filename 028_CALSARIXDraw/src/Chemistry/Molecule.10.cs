@@ -802,7 +802,7 @@ namespace CALSARIX.Draw.Chemistry
             bond.MultiEndPoints = Bond.MultiEndPointsEnum.ANY;
             bond.Ring_Bond_Type = Bond.RingBondTypeEnum.Empty;
             ringAtom.Name = "*";
-            ringAtom.Type = (int)Atom.AtomTypeEnum.QUERY;
+            ringAtom.Type = (int)ELEMENTS.STAR;
             ringAtom.MultiEndAtom = true;
             ringAtom.MultiEndAtomDefined = true;
 
@@ -886,7 +886,7 @@ namespace CALSARIX.Draw.Chemistry
             }
 
             ringAtom.Name = "*";
-            ringAtom.Type = (int)Atom.AtomTypeEnum.QUERY;
+            ringAtom.Type = (int)ELEMENTS.STAR;
             ringAtom.MultiEndAtom = true;
             ringAtom.MultiEndAtomDefined = true;
         }

@@ -291,7 +291,7 @@ namespace CALSARIX.Draw.Chemistry
                 // radical instead of being bonded to the outside atom. Superatom groups on the
                 // first ring atom are expanded just for this change and contracted again
                 // afterwards.
-                if (molPrefs.PiBondWriting == MoleculePrefs.PiBondTypeEnum.none && childAtomList.Count > 2)
+                if (molPrefs.PiBondWriting == MoleculePrefs.PI_RADICALS_WRITE && childAtomList.Count > 2)
                 {
                     var atomList = ExpandAbbrevTemp(childAtomList[0] as Atom);
                     for (int i = 0, lenAtom = childAtomList.Count; i < lenAtom; i++)

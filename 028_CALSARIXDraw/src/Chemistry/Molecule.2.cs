@@ -130,7 +130,7 @@ namespace CALSARIX.Draw.Chemistry
                     hashVector = new Hashtable();
                     for (int i = 0; i < bonds.Count; i++)
                     {
-                        if ((bonds[i] as Bond).MultiEndPoints == Bond.MultiCenterEnum.None)
+                        if ((bonds[i] as Bond).MultiEndPoints == Bond.MultiEndPointsEnum.Empty)
                         {
                             distanceSquared = BondDistanceSquared(bonds[i] as Bond);
                             // Bonds whose squared length is NaN are left out of the counts.
@@ -190,7 +190,7 @@ namespace CALSARIX.Draw.Chemistry
                         hashVector = new Hashtable();
                         for (int i = 0; i < bonds.Count; i++)
                         {
-                            if ((bonds[i] as Bond).MultiEndPoints == Bond.MultiCenterEnum.None)
+                            if ((bonds[i] as Bond).MultiEndPoints == Bond.MultiEndPointsEnum.Empty)
                             {
                                 distanceSquared = BondDistanceSquared(bonds[i] as Bond);
                                 int ichunk = doubletoint(distanceSquared * BOND_CHUNKING_FACTOR);

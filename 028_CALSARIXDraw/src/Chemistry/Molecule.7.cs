@@ -343,9 +343,9 @@ namespace CALSARIX.Draw.Chemistry
                                                 // Unlike DoIsolation, this walk includes children of
                                                 // every type, Ring included, when recording which
                                                 // nodes belong to which parent.
-                                                foreach (NodeProperty childtype in node.ChildrenTypes)
+                                                foreach (NodeProperty childtype2 in node.ChildrenTypes)
                                                 {
-                                                    foreach (ChemGraphicsObject childrennode in node.GetChildrenOfType(childtype))
+                                                    foreach (ChemGraphicsObject childrennode in node.GetChildrenOfType(childtype2))
                                                     {
                                                         if (sb.Length > 0)
                                                         {

@@ -560,7 +560,7 @@ namespace CALSARIX.Draw.Chemistry
       }
     }
 
-    SequenceViewEnum _sequenceView = Molecule.SequenceViewEnum.Expand;
+    SequenceViewEnum _sequenceView = Molecule.SequenceViewEnum.None;
 
     [XmlIgnore]
     public CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum SequenceView

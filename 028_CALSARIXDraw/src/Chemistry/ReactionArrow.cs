@@ -74,6 +74,14 @@ namespace CALSARIX.Draw.Chemistry
 			EndCoordinate = v;
 		}
 
+		/// <summary>
+		/// Sketch-file step for all arrows of a molecule, called once after Molecule.PrepareSkObjects
+		/// has put each arrow into its list. The arrows need nothing more before they are written.
+		/// </summary>
+		public static new void PrepareSkObjects(SkcWriter w, ArrayList al)
+		{
+		}
+
 		public override void Translate(double dx, double dy, double dz)
 		{
 			Point3d[] c = Coords;

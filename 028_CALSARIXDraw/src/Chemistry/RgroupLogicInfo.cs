@@ -9,6 +9,7 @@ namespace CALSARIX.Draw.Chemistry
 		public static NodeProperty OTYPE = NodeProperty.Create("rgroup logic info");
 
 		public RgroupLogicInfo() : base(OTYPE) { }
+		public RgroupLogicInfo(NodeProperty type) : base(type) { }
 
 		public override Object Clone()
 		{

@@ -1047,8 +1047,8 @@ namespace CALSARIX.Draw.Chemistry
 
         private bool IsRNADNATemplate(string templateName)
         {
-            if (Sgroup.GetAbbreviationWithDisplayName(templateName, "RNA", false) != null ||
-                Sgroup.GetAbbreviationWithDisplayName(templateName, "DNA", false) != null)
+            if (Sgroup.GetAbbreviationWithDisplayName(templateName, "RNA", false, null) != null ||
+                Sgroup.GetAbbreviationWithDisplayName(templateName, "DNA", false, null) != null)
                 return true;
             else
                 return false;
@@ -1080,6 +1080,7 @@ namespace CALSARIX.Draw.Chemistry
             EndGood = 2,
             EndBad = 3,
             StartBad = 4,
+            Normal = None, SourceCandidate = Start, Matched = EndGood, DestinationCandidate = EndBad, PotentialDestinationCandidate = StartBad, // 029 renderer names
         }
         #endregion
     }

@@ -1294,8 +1294,8 @@ namespace CALSARIX.Draw.Chemistry
             // found, DataText stays unset.
             if (this.ThreeLetterDisplay)
             {
-                Abbreviation oldAbb = this.GetAbbreviationWithDisplayName(originalLabel, this.SuperatomClass, true, mol);
-                Abbreviation newAbb = this.GetAbbreviationWithDisplayName(this.Text, this.SuperatomClass, true, mol);
+                Abbreviation oldAbb = GetAbbreviationWithDisplayName(originalLabel, this.SuperatomClass, true, mol);
+                Abbreviation newAbb = GetAbbreviationWithDisplayName(this.Text, this.SuperatomClass, true, mol);
 
                 if (oldAbb != null && newAbb != null)
                     mutationSgroup.DataText = oldAbb.GetOneLetterDisplayName() + ">" + newAbb.GetOneLetterDisplayName() + ";" + description;

@@ -11,6 +11,7 @@ namespace CALSARIX.Draw.Chemistry
 		Empty = 0,
 		Center,
 		Left,
-		Right
+		Right,
+		alignGeneral = Empty, alignCenter = Center, alignLeft = Left, alignRight = Right, CENTER = Center, LEFT = Left, RIGHT = Right, // 029 renderer names
 	}
 }

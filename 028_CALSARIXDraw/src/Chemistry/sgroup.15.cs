@@ -495,7 +495,8 @@ namespace CALSARIX.Draw.Chemistry
 			None  = 0,
 			Left  = 1,
 			Right = 2,
-			Cross = 3
+			Cross = 3,
+			POSITIVE = Cross, // 029 renderer names
 		}
 
 		/// <summary>

@@ -60,6 +60,10 @@ namespace CALSARIX.Draw.Nodes {
 		/// created can map to both normal and temporary properties of the same name.
 		/// </summary>
 		public const sbyte PROPERTY_ANY = 4;
+		/// <summary>Flags of a property read from and written back to sketch files: saved like a normal one.</summary>
+		public const sbyte SKC = PROPERTY_NORMAL;
+		/// <summary>Data kinds a property is created with; they set no flag.</summary>
+		public enum PropertyDataType : sbyte { Boolean = PROPERTY_NORMAL }
 
 		#endregion
 

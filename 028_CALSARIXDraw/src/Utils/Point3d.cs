@@ -55,6 +55,7 @@ namespace CALSARIX.Draw.Utils
         public double Dot(Point3d p) { return x * p.x + y * p.y + z * p.z; }
         public Point3d Cross(Point3d p) { return new Point3d(y * p.z - z * p.y, z * p.x - x * p.z, x * p.y - y * p.x); }
         public double Distancesq(Point3d p) { double dx = x - p.x, dy = y - p.y, dz = z - p.z; return dx * dx + dy * dy + dz * dz; }
+        public double Distancesq(double px, double py) { double dx = x - px, dy = y - py; return dx * dx + dy * dy; }
         public double Distance(Point3d p) { return Math.Sqrt(Distancesq(p)); }
         public double Distance(double px, double py) { return DistanceXY(new Point3d(px, py)); }
         public double DistanceXY(Point3d p) { double dx = x - p.x, dy = y - p.y; return Math.Sqrt(dx * dx + dy * dy); }

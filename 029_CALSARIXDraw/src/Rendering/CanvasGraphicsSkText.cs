@@ -461,11 +461,11 @@ namespace CALSARIX.Draw.Rendering
 
 					Point p = target_rect.Location;
 
-					if (text.text_align_type == TextAlignType.alignRight)
+					if (text.text_align_type == TextAlignType.Right)
 						p.X -= (int)(w * (inflate_coef - 1));
-					else if (text.text_align_type == TextAlignType.alignCenter)
+					else if (text.text_align_type == TextAlignType.Center)
 						p.X -= (int)(w * (inflate_coef - 1) * 0.5);
-					else if (text.text_align_type == TextAlignType.alignLeft)
+					else if (text.text_align_type == TextAlignType.Left)
 						p.X += (int)(w * (inflate_coef - 1) * 0.25);
 
 					target_rect.Location = p;
@@ -681,18 +681,18 @@ namespace CALSARIX.Draw.Rendering
 			switch(align_int)
 			{
 				case (int)PARAFORMAT_ALIGN.PFA_LEFT:
-					gsk_text.text_align_type = TextAlignType.alignLeft;
+					gsk_text.text_align_type = TextAlignType.Left;
 					break;
 				case (int)PARAFORMAT_ALIGN.PFA_RIGHT:
-					gsk_text.text_align_type = TextAlignType.alignRight;
+					gsk_text.text_align_type = TextAlignType.Right;
 					break;
 				case (int)PARAFORMAT_ALIGN.PFA_CENTER:
-					gsk_text.text_align_type = TextAlignType.alignCenter;
+					gsk_text.text_align_type = TextAlignType.Center;
 					break;
 				// Any alignment other than left, right or centre, such as justify, is mapped to
 				// alignGeneral.
 				default:
-					gsk_text.text_align_type = TextAlignType.alignGeneral;
+					gsk_text.text_align_type = TextAlignType.Empty;
 					break;
 			}
 

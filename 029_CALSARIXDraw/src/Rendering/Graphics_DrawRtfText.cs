@@ -148,22 +148,24 @@ namespace CALSARIX.Draw.Rendering
 
 		public static Bitmap DrawRtfText(string rtf, Rectangle layoutArea, int targetdpi, int dpi, Color bgcolor, TextAlignType text_align_type)
 		{
-			if (rtfDrawer == null)
-			{
-				rtfDrawer = new RichTextBoxDrawer();
-			}
-
 			int w = layoutArea.Width;
 			int h = layoutArea.Height;
 
-			rtfDrawer.Rtf = rtf;
 			int pageWidth = w * targetdpi / dpi;
 			int pageHeight = h * targetdpi / dpi;
 
-			// The layout always starts at the origin; the caller decides where the bitmap is
-			// placed.
-			Rectangle rc2 = new Rectangle(0, 0, w, h);
-			return rtfDrawer.Draw(rc2, targetdpi, dpi, bgcolor);
+			// The RichEdit/EMF path (RichTextBoxDrawer, gdi32/kernel32) does not exist off Windows:
+			// the text is laid out in the page width at the target resolution and drawn with GDI+.
+			var doc = CALSARIX.Draw.TextServicesWrapper.RichTextDocument.FromRtf(rtf, CALSARIX.Draw.TextServicesWrapper.RichCharFormat.Default("Arial", 200));
+			var layout = new CALSARIX.Draw.TextServicesWrapper.RichTextLayout(doc, Math.Max(1, pageWidth), targetdpi / 72f);
+			Bitmap bmp = new Bitmap(Math.Max(1, pageWidth), Math.Max(1, pageHeight));
+			using (Graphics g = Graphics.FromImage(bmp))
+			{
+				g.Clear(Color.White);
+				g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
+				layout.Draw(g, doc, 0, 0, Color.Black, 0, 0, false);
+			}
+			return bmp;
 		}
 
 		static class SafeNativeMethods

@@ -210,7 +210,7 @@ namespace CALSARIX.Draw.Rendering
                 // HACK: in documents sequences the isostope notation can be part
                 // of the sequence unit in a contracted abbreviation and it still has to be selectable
                 bool mustBeSelected = false;
-                if (obj is Atom && ((obj as Atom).Type == (int)Atom.AtomTypes.Normal))
+                if (obj is Atom && ((obj as Atom).Type < PTable.UNQ))
                 {
                     Sgroup seqGroup = (obj as Atom).GetSequenceParent();
                     if (seqGroup != null && seqGroup.IsCysSequence)

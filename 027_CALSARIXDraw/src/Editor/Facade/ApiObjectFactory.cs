@@ -126,7 +126,7 @@ namespace CALSARIX.Draw.Editor.Facade
         {
             ApiBond b = GetObject(typeof(ApiBond)) as ApiBond;
             // BondType is set to Normal, but the order is left at the bond's own default.
-            b.BondType = CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.Normal;
+            b.BondType = CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.SINGLE;
             return b;
         }
 

@@ -66,11 +66,11 @@ namespace CALSARIX.Draw.Editor.Gui
         /// The style choice starts at Unbalanced, while the direction and failed-arrow choices
         /// start at their enum defaults.
         /// </summary>
-        private ArrowStyleType choice_of_ArrowStyle = ArrowStyleType.Unbalanced;
+        private ArrowStyleType choice_of_ArrowStyle = ArrowStyleType.FilledTriangle;
         private FailedArrowType choice_of_failedArrow;
 
-        internal int ArrowStyle = (int)ArrowStyleType.Unbalanced;
-        internal int ArrowDirection = (int)ArrowDirType.Forward;
+        internal int ArrowStyle = (int)ArrowStyleType.FilledTriangle;
+        internal int ArrowDirection = (int)ArrowDirType.AtSecond;
 
         #endregion
 
@@ -157,11 +157,11 @@ namespace CALSARIX.Draw.Editor.Gui
                         if (
                         !(i1 == 4 || i1 == 5)
                         || (
-                        (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.OrEquilibrium
+                        (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.Empty
                         &&
-                        (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.AndEquilibrium
+                        (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.Empty
                         &&
-                         (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.ResonanceType
+                         (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.Empty
                         )
                          )
                         {

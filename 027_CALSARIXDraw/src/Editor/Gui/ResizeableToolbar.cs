@@ -226,7 +226,7 @@ namespace CALSARIX.Draw.Editor.Gui
 			// A double click opens the template editor only when preferences select the
 			// double-left-click gesture. Sequence-file buttons are skipped, and any exception from
 			// editing is swallowed.
-			if (em.Renderer.Preferences.TemplateEditorInvokingGesture == CALSARIX.Draw.Renderer.Preferences.TemplateEditorInvokingGestures.DoubleLeftClick)
+			if (em.Renderer.Preferences.TemplateEditorInvokingGesture == CALSARIX.Draw.Renderer.Preferences.TemplateEditorInvokingGestures.DoubleClick)
 			{
 				try
 				{

@@ -851,7 +851,7 @@ namespace CALSARIX.Draw.Modules.Editor
 				// nothing changes.
 				if (editor.Renderer.prefs.AbsStereoLabelText == string.Empty)
 				{
-					preferencesSwitchAutoChange = StereoFlag.StereoModeEnum.Absolute;
+					preferencesSwitchAutoChange = StereoFlag.StereoModeEnum.Abs;
 				}
 				else if (editor.Renderer.prefs.AndStereoLabelText == string.Empty)
 				{

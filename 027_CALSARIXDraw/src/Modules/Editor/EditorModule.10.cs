@@ -54,7 +54,7 @@ namespace CALSARIX.Draw.Modules.Editor
                     _moleculebuttonHeadlessRenderer.Preferences.HighlightBorder = 0; // no highlight border
                     _moleculebuttonHeadlessRenderer.Preferences.AtomBoxBorder = 0; // no atom border search highlight border
                     _moleculebuttonHeadlessRenderer.Preferences.FragmentBorder = .06; // template border
-                    _moleculebuttonHeadlessRenderer.Preferences.DisplayChiralStereoLabels = StereoLabelsDisplayMode.NodeController; // no labels
+                    _moleculebuttonHeadlessRenderer.Preferences.DisplayChiralStereoLabels = StereoLabelsDisplayMode.Off; // no labels
                     _moleculebuttonHeadlessRenderer.Preferences.AbsStereoLabelText = String.Empty;
                     _moleculebuttonHeadlessRenderer.Preferences.AndStereoLabelText = String.Empty;
                     _moleculebuttonHeadlessRenderer.Preferences.OrStereoLabelText = String.Empty;
@@ -457,7 +457,7 @@ namespace CALSARIX.Draw.Modules.Editor
         /// </summary>
         internal void ConvertColorToHighlight(Molecule mol)
         {
-            if (prefs.ConvertHighlightColorToHighlightOnLoad != ConvertHighlightColorToHighlightOnLoadMode.Never && mol.HasObjectsOfHighlightColor(prefs.HighlightColor))
+            if (prefs.ConvertHighlightColorToHighlightOnLoad != ConvertHighlightColorToHighlightOnLoadMode.No && mol.HasObjectsOfHighlightColor(prefs.HighlightColor))
             {
                 var result = DialogResult.Yes;
                 if (prefs.ConvertHighlightColorToHighlightOnLoad == ConvertHighlightColorToHighlightOnLoadMode.Ask)

@@ -182,7 +182,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 // With DisplayAll the toolbar docks at the top; otherwise it goes into the
                 // templates holder window. If that target is null, the toolbar is only tracked in
                 // the list.
-                if (prefs.DefaultTemplateStyle == CALSARIX.Draw.Renderer.Preferences.TemplatesDisplayStyle.DisplayAll)
+                if (prefs.DefaultTemplateStyle == CALSARIX.Draw.Renderer.Preferences.TemplatesDisplayStyle.Modern)
                 {
                     if (topSandBarDock != null)
                     {
@@ -623,7 +623,7 @@ namespace CALSARIX.Draw.Modules.Editor
             // image follows the current settings. The scaling mode is then forced to Custom so the
             // renderer keeps the given size.
             Renderer.Preferences.CopyTo(headlessRenderer.Preferences);
-            headlessRenderer.Preferences.StructureScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.Custom;
+            headlessRenderer.Preferences.StructureScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.ScaleToStdBondAbs;
             CALSARIX.Draw.Rendering.BoundingBox box = Renderer.GetStructureBoundingBox();
             // A copy of the molecule is painted, so painting does not touch the molecule being
             // edited.
@@ -636,12 +636,12 @@ namespace CALSARIX.Draw.Modules.Editor
         /// </summary>
         internal System.Drawing.Imaging.Metafile SendMoleculeToMetafile(CALSARIX.Draw.Chemistry.Molecule mol, int w, int h, IntPtr ipHdc)
         {
-            return SendMoleculeToMetafile(mol, HeadlessRenderer.StructureType.Molecule, w, h, ipHdc, null);
+            return SendMoleculeToMetafile(mol, HeadlessRenderer.StructureType.StructureHandle, w, h, ipHdc, null);
         }
 
         internal System.Drawing.Imaging.Metafile SendMoleculeToMetafile(CALSARIX.Draw.Chemistry.Molecule mol, int w, int h, IntPtr ipHdc, byte[] skdata)
         {
-            return SendMoleculeToMetafile(mol, HeadlessRenderer.StructureType.Molecule, w, h, ipHdc, skdata);
+            return SendMoleculeToMetafile(mol, HeadlessRenderer.StructureType.StructureHandle, w, h, ipHdc, skdata);
         }
 
         private System.Drawing.Imaging.Metafile SendMoleculeToMetafile(object data, HeadlessRenderer.StructureType dataType, int w, int h, IntPtr ipHdc)
@@ -655,7 +655,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 headlessRenderer = new HeadlessRenderer.HeadlessRenderer();
             headlessRenderer.ParentComponent = this;
             Renderer.Preferences.CopyTo(headlessRenderer.Preferences);
-            headlessRenderer.Preferences.StructureScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.Custom;
+            headlessRenderer.Preferences.StructureScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.ScaleToStdBondAbs;
             // Metafiles always get a white background, whatever the editor preference is.
             headlessRenderer.Preferences.BackColor = System.Drawing.Color.White;
             headlessRenderer.AutoSizeStructure = false;
@@ -884,7 +884,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 {
                     return ScrollableMoleculeRendererContainer.RulerUnit;
                 }
-                return CALSARIX.Draw.Renderer.Preferences.Units._UNDEFINED;
+                return CALSARIX.Draw.Renderer.Preferences.Units.Empty;
             }
             set
             {

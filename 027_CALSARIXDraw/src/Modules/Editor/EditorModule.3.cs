@@ -530,7 +530,7 @@ namespace CALSARIX.Draw.Modules.Editor
             this.topSandBarDock.Controls.Add(this.BondToolStrip);
             // With the Bar style, template toolbars dock on top. Otherwise they go into the
             // templates dock window, which has to be created before groups are added.
-            if (prefs.DefaultTemplateStyle == CALSARIX.Draw.Renderer.Preferences.TemplatesDisplayStyle.Bar)
+            if (prefs.DefaultTemplateStyle == CALSARIX.Draw.Renderer.Preferences.TemplatesDisplayStyle.Classic)
             {
                 if (TemplatesToolStrips.Count > 0)
                 {

@@ -481,7 +481,7 @@ namespace CALSARIX.Draw.Modules.Editor {
       float zoomf = Convert.ToInt32(item.Text.Substring(0, item.Text.Length - 1)) / 100.0f;
       // Only 100% is recorded as actual size. Any other preset clears the zoom mode, so resizing
       // the editor does not recompute the zoom and override the user's choice.
-      ZoomMode = (zoomf == 1.0f) ? ZoomAction.Mode.ActualSize : ZoomAction.Mode.Empty;
+      ZoomMode = (zoomf == 1.0f) ? ZoomAction.Mode.ZoomActualSize : ZoomAction.Mode.Empty;
 
       DrawingPanel.RendererCanvas.MatrixHelper.ControlZoom = zoomf;
       UpdateNeedsSavingState(null, null);
@@ -540,9 +540,9 @@ namespace CALSARIX.Draw.Modules.Editor {
       // A ratio of 1 leaves raw object coordinates for any unit other than pixels or centimetres.
       double ratio = 1;
 
-      if (RulerUnit == CALSARIX.Draw.Renderer.Preferences.Units.Pixels)
+      if (RulerUnit == CALSARIX.Draw.Renderer.Preferences.Units.Empty)
         ratio = 96 * 7.5;
-      else if (RulerUnit == CALSARIX.Draw.Renderer.Preferences.Units.Centimeters)
+      else if (RulerUnit == CALSARIX.Draw.Renderer.Preferences.Units.Cm)
         ratio = 720 / 2.54f;
 
       string x_position = Math.Round(position_x / ratio, 2).ToString();

@@ -29,7 +29,7 @@ namespace CALSARIX.Draw.Modules.Editor
             // fill defaults to clear so they can see bg and fg behind fill
             // won't change this with preferences changed, because its not
             // in preferences dialog.
-            graphicsFillStyle = ChemGraphicsObject.FillStyles.Clear;
+            graphicsFillStyle = ChemGraphicsObject.FillStyles.NONE;
 
             // The paper is only resized when the canvas is not in extended mode. While the extend
             // switch is checked, the canvas size belongs to that mode and preferences must not
@@ -94,13 +94,13 @@ namespace CALSARIX.Draw.Modules.Editor
             this.Renderer.Molecule.ConvertRingBondIntoOneToMany = p.ConvertRingBondIntoOneToMany;
             // Any mode other than Enhanced maps to Classic. New preference values therefore fall
             // back to Classic behaviour.
-            if (p.StereoChemistryMode == CALSARIX.Draw.Renderer.Preferences.StereoChemistryModeEnum.Enhanced)
+            if (p.StereoChemistryMode == CALSARIX.Draw.Renderer.Preferences.StereoChemistryModeEnum.And)
             {
-                this.Renderer.Molecule.StereoChemistryMode = Chemistry.Molecule.StereoChemistryModeEnum.Enhanced;
+                this.Renderer.Molecule.StereoChemistryMode = Chemistry.Molecule.StereoChemistryModeEnum.And;
             }
             else
             {
-                this.Renderer.Molecule.StereoChemistryMode = Chemistry.Molecule.StereoChemistryModeEnum.Classic;
+                this.Renderer.Molecule.StereoChemistryMode = Chemistry.Molecule.StereoChemistryModeEnum.Absolute;
             }
 
             // Prescaling has to run before the paper is set, so that the structure is at standard

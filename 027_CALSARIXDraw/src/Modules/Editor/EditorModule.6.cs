@@ -53,7 +53,7 @@ namespace CALSARIX.Draw.Modules.Editor
                         // A visible fill style over a transparent colour would show nothing, so a
                         // transparent fill colour takes the preference foreground colour. A fill
                         // style of None leaves the colour untouched.
-                        if (fillstyle != ChemGraphicsObject.FillStyles.None)
+                        if (fillstyle != ChemGraphicsObject.FillStyles.NONE)
                             if (Color.Transparent.Equals((n as ChemGraphicsObject).FillColor))
                                 (n as ChemGraphicsObject).FillColor = prefs.ForeColor;
                     }
@@ -789,7 +789,7 @@ namespace CALSARIX.Draw.Modules.Editor
                         {
                             // An atom is added at most once, at its first double or triple bond.
                             // Atoms with only single or other bond orders are left out.
-                            if (bond.Order == Bond.BondTypeEnum.Double || bond.Order == Bond.BondTypeEnum.Triple)
+                            if (bond.Order == Bond.BondTypeEnum.DOUBLE || bond.Order == Bond.BondTypeEnum.TRIPLE)
                             {
                                 potentialList.Add(at);
                                 //no need to check other bonds once find any triple/double bond.

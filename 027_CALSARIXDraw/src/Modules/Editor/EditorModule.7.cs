@@ -266,7 +266,7 @@ namespace CALSARIX.Draw.Modules.Editor
 				toolBarLocation = classicToolbarsLocations;
 				
 				//need to force Group selection template at top of list for the "classic" view folders are only per drawing so we need to go through them...
-				if (prefs.DefaultTemplateStyle == TemplatesDisplayStyle.RootCategoriesVisible) {
+				if (prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Modern) {
 					// Go though each and restore it...
 					foreach (Group folder in TemplGroupSelector.UserFolders) {
 						// In the classic view only the folder named Default stays shown; every
@@ -588,7 +588,7 @@ namespace CALSARIX.Draw.Modules.Editor
 									updatedContainer.UndoManager.Running = true;
 								}
 
-								Sgroup.SequenceVerificationEnum verifyResult = Sgroup.SequenceVerificationEnum.Invalid;
+								Sgroup.SequenceVerificationEnum verifyResult = Sgroup.SequenceVerificationEnum.Other;
 								// A throwing verification counts as Invalid and goes to the
 								// invalid-change message.
 								try {
@@ -596,9 +596,9 @@ namespace CALSARIX.Draw.Modules.Editor
 								} catch {
 								}
 
-								if (verifyResult == Sgroup.SequenceVerificationEnum.NewStructure ||
-									verifyResult == Sgroup.SequenceVerificationEnum.NewModification ||
-									verifyResult == Sgroup.SequenceVerificationEnum.UnusualStructure) {
+								if (verifyResult == Sgroup.SequenceVerificationEnum.NoAbbreviation ||
+									verifyResult == Sgroup.SequenceVerificationEnum.NoAbbreviation ||
+									verifyResult == Sgroup.SequenceVerificationEnum.NoTerminal) {
 									MsgBoxExThreeButton msgBox = new MsgBoxExThreeButton(Integrator as Form, "Do you want to update the sequence with modified structure?", "Edit Residue");
 									DialogResult dr = msgBox.ShowDialog(this);
 
@@ -644,7 +644,7 @@ namespace CALSARIX.Draw.Modules.Editor
 									if (SequenceStructureUnit == null || (updatedMol.GetMainAbbrev() != null && !bAllowForSaveAs)) {
 										OpenCustomModDialogAndSave(updatedMol, verifyResult, dr);
 									}
-								} else if (verifyResult == Sgroup.SequenceVerificationEnum.WithCrosslink) {
+								} else if (verifyResult == Sgroup.SequenceVerificationEnum.InvalideCrossLink) {
 									MsgBoxExSimple mb2 = new MsgBoxExSimple(Integrator as Form, "To remove crosslink, please cancel this and then use \"Remove CrossLink\" or continue editing the structure.", "Edit Residue", 0);
 									DialogResult dd = mb2.ShowDialog(this);
 									if (dd == DialogResult.OK)

@@ -517,7 +517,7 @@ namespace CALSARIX.Draw.Modules.Editor
 
                         // The shared dock container is hidden only for the buttons template style;
                         // other styles keep showing templates in it.
-                        if (prefs.DefaultTemplateStyle == TemplatesDisplayStyle.BUTTONS)
+                        if (prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic)
                         {
                             TemplatesAndSequenceDockContainer.Hide();
                         }
@@ -657,7 +657,7 @@ namespace CALSARIX.Draw.Modules.Editor
             // the next image.
             this.Renderer.prefs.CopyTo(this.SequenceHeadlessRenderer.Preferences);
             this.SequenceHeadlessRenderer.Preferences.ShowSequenceView = false;
-            this.SequenceHeadlessRenderer.Preferences.DisplayChiralStereoLabels = StereoLabelsDisplayMode.ALL_LABEL;
+            this.SequenceHeadlessRenderer.Preferences.DisplayChiralStereoLabels = StereoLabelsDisplayMode.On;
 
             Image image;
 

@@ -122,8 +122,8 @@ namespace CALSARIX.Draw.Modules.Editor
             //
             // DEFAULT BOND TYPING CASE
             //
-            ChangeTracingBond(nearAtom, pickedAtom, Bond.BondTypeEnum.Single,
-                Bond.StereoBondTypeEnum.Plain, Bond.BondTopologyEnum.non_ring, false, Bond.MultiEndPointsEnum.none);
+            ChangeTracingBond(nearAtom, pickedAtom, Bond.BondTypeEnum.SINGLE,
+                Bond.StereoBondTypeEnum.Empty, Bond.BondTopologyEnum.CHAIN, false, Bond.MultiEndPointsEnum.Empty);
         }
 
         internal void ChangeTracingBond
@@ -150,21 +150,21 @@ namespace CALSARIX.Draw.Modules.Editor
 
             // Only the plain single-bond tool cycles the order. Any other tool falls through to
             // the branches below and sets its own type directly.
-            if (bondOrder == Bond.BondTypeEnum.Single && bondStereo == Bond.StereoBondTypeEnum.Plain
-            && bondTopology == Bond.BondTopologyEnum.non_ring && !BondAlternate && multiEndPoints == Bond.MultiEndPointsEnum.none)
+            if (bondOrder == Bond.BondTypeEnum.SINGLE && bondStereo == Bond.StereoBondTypeEnum.Empty
+            && bondTopology == Bond.BondTopologyEnum.CHAIN && !BondAlternate && multiEndPoints == Bond.MultiEndPointsEnum.Empty)
             {
                 // Each of these checks clears one special attribute and records that a change
                 // happened. The flag decides whether this click counts as a reset or as a cycle
                 // step.
-                if (tracingBond.Stereo != Bond.StereoBondTypeEnum.Plain)
+                if (tracingBond.Stereo != Bond.StereoBondTypeEnum.Empty)
                 {
                     boolChange = true;
-                    tracingBond.Stereo = Bond.StereoBondTypeEnum.Plain;
+                    tracingBond.Stereo = Bond.StereoBondTypeEnum.Empty;
                 }
-                if (tracingBond.Topology != Bond.BondTopologyEnum.non_ring)
+                if (tracingBond.Topology != Bond.BondTopologyEnum.CHAIN)
                 {
                     boolChange = true;
-                    tracingBond.Topology = Bond.BondTopologyEnum.non_ring;
+                    tracingBond.Topology = Bond.BondTopologyEnum.CHAIN;
                 }
                 if (tracingBond.AltStereoDisplay == true)
                 {
@@ -191,38 +191,38 @@ namespace CALSARIX.Draw.Modules.Editor
                     boolChange = true;
                     tracingBond.Rxn_Order = CALSARIX.Draw.Chemistry.Bond.RxnOrderEnum.unknown;
                 }
-                if (tracingBond.Ring_Bond_Type != CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.unknown)
+                if (tracingBond.Ring_Bond_Type != CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.Empty)
                 {
                     boolChange = true;
-                    tracingBond.Ring_Bond_Type = CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.unknown;
+                    tracingBond.Ring_Bond_Type = CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.Empty;
                 }
                 // If any non-plain property was cleared, this click only turns the bond back into
                 // a plain single. The order cycle starts on the next click.
                 if (boolChange == true)
                 {
-                    tracingBond.Order = Bond.BondTypeEnum.Single; //this will reset preceding changes
+                    tracingBond.Order = Bond.BondTypeEnum.SINGLE; //this will reset preceding changes
                 }
-                else if (tracingBond.Order == Bond.BondTypeEnum.Double)
+                else if (tracingBond.Order == Bond.BondTypeEnum.DOUBLE)
                 {
-                    tracingBond.Order = Bond.BondTypeEnum.Triple;
+                    tracingBond.Order = Bond.BondTypeEnum.TRIPLE;
                 }
-                else if (tracingBond.Order == Bond.BondTypeEnum.Single)
+                else if (tracingBond.Order == Bond.BondTypeEnum.SINGLE)
                 {
-                    tracingBond.Order = Bond.BondTypeEnum.Double;
+                    tracingBond.Order = Bond.BondTypeEnum.DOUBLE;
                 }
                 else
                 {
-                    tracingBond.Order = Bond.BondTypeEnum.Single;
+                    tracingBond.Order = Bond.BondTypeEnum.SINGLE;
                 }
             }
             //
             // DOUBLE BOND TYPING CASE
             //
-            else if (bondOrder == Bond.BondTypeEnum.Double && bondStereo == Bond.StereoBondTypeEnum.Plain
-            && bondTopology == Bond.BondTopologyEnum.non_ring && !BondAlternate && multiEndPoints == Bond.MultiEndPointsEnum.none)
+            else if (bondOrder == Bond.BondTypeEnum.DOUBLE && bondStereo == Bond.StereoBondTypeEnum.Empty
+            && bondTopology == Bond.BondTopologyEnum.CHAIN && !BondAlternate && multiEndPoints == Bond.MultiEndPointsEnum.Empty)
             {
                 // Hitting the same tool a second time changes double bond placement
-                if (tracingBond.Order == Bond.BondTypeEnum.Double)
+                if (tracingBond.Order == Bond.BondTypeEnum.DOUBLE)
                 {
                     // Repeated clicks cycle the placement: Center to RightOrBottom to Both and
                     // back to Center. LeftOrTop and any other value go to Center, so LeftOrTop is
@@ -232,13 +232,13 @@ namespace CALSARIX.Draw.Modules.Editor
                     switch (current_placement)
                     {
                         case Bond.DoubleBondPlacementEnum.Center:
-                            new_placement = Bond.DoubleBondPlacementEnum.RightOrBottom;
+                            new_placement = Bond.DoubleBondPlacementEnum.Second_Right;
                             break;
-                        case Bond.DoubleBondPlacementEnum.LeftOrTop:
+                        case Bond.DoubleBondPlacementEnum.Second_Left:
                             new_placement = Bond.DoubleBondPlacementEnum.Center;
                             break;
-                        case Bond.DoubleBondPlacementEnum.RightOrBottom:
-                            new_placement = Bond.DoubleBondPlacementEnum.Both;
+                        case Bond.DoubleBondPlacementEnum.Second_Right:
+                            new_placement = Bond.DoubleBondPlacementEnum.Center;
                             break;
                         default:
                             new_placement = Bond.DoubleBondPlacementEnum.Center;
@@ -250,13 +250,13 @@ namespace CALSARIX.Draw.Modules.Editor
                 {
                     // A bond that is not yet double is first stripped of stereo, ring, aromatic
                     // and reaction attributes, so the result is a plain double bond.
-                    if (tracingBond.Stereo != Bond.StereoBondTypeEnum.Plain)
+                    if (tracingBond.Stereo != Bond.StereoBondTypeEnum.Empty)
                     {
-                        tracingBond.Stereo = Bond.StereoBondTypeEnum.Plain;
+                        tracingBond.Stereo = Bond.StereoBondTypeEnum.Empty;
                     }
-                    if (tracingBond.Topology != Bond.BondTopologyEnum.non_ring)
+                    if (tracingBond.Topology != Bond.BondTopologyEnum.CHAIN)
                     {
-                        tracingBond.Topology = Bond.BondTopologyEnum.non_ring;
+                        tracingBond.Topology = Bond.BondTopologyEnum.CHAIN;
                     }
                     if (tracingBond.AltStereoDisplay == true)
                     {
@@ -278,28 +278,28 @@ namespace CALSARIX.Draw.Modules.Editor
                     {
                         tracingBond.Rxn_Order = Bond.RxnOrderEnum.unknown;
                     }
-                    if (tracingBond.Ring_Bond_Type != CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.unknown)
+                    if (tracingBond.Ring_Bond_Type != CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.Empty)
                     {
-                        tracingBond.Ring_Bond_Type = Bond.RingBondTypeEnum.unknown;
+                        tracingBond.Ring_Bond_Type = Bond.RingBondTypeEnum.Empty;
                     }
-                    tracingBond.Order = Bond.BondTypeEnum.Double;
+                    tracingBond.Order = Bond.BondTypeEnum.DOUBLE;
                 }
             }
             //
             // TRIPLE BOND TYPING CASE
             //
-            else if (bondOrder == Bond.BondTypeEnum.Triple && bondStereo == Bond.StereoBondTypeEnum.Plain
-            && bondTopology == Bond.BondTopologyEnum.non_ring && !BondAlternate && multiEndPoints == Bond.MultiEndPointsEnum.none)
+            else if (bondOrder == Bond.BondTypeEnum.TRIPLE && bondStereo == Bond.StereoBondTypeEnum.Empty
+            && bondTopology == Bond.BondTopologyEnum.CHAIN && !BondAlternate && multiEndPoints == Bond.MultiEndPointsEnum.Empty)
             {
                 // The triple tool does not cycle. It always leaves a plain triple bond with every
                 // special attribute cleared.
-                if (tracingBond.Stereo != Bond.StereoBondTypeEnum.Plain)
+                if (tracingBond.Stereo != Bond.StereoBondTypeEnum.Empty)
                 {
-                    tracingBond.Stereo = Bond.StereoBondTypeEnum.Plain;
+                    tracingBond.Stereo = Bond.StereoBondTypeEnum.Empty;
                 }
-                if (tracingBond.Topology != Bond.BondTopologyEnum.non_ring)
+                if (tracingBond.Topology != Bond.BondTopologyEnum.CHAIN)
                 {
-                    tracingBond.Topology = Bond.BondTopologyEnum.non_ring;
+                    tracingBond.Topology = Bond.BondTopologyEnum.CHAIN;
                 }
                 if (tracingBond.AltStereoDisplay == true)
                 {
@@ -321,16 +321,16 @@ namespace CALSARIX.Draw.Modules.Editor
                 {
                     tracingBond.Rxn_Order = CALSARIX.Draw.Chemistry.Bond.RxnOrderEnum.unknown;
                 }
-                if (tracingBond.Ring_Bond_Type != CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.unknown)
+                if (tracingBond.Ring_Bond_Type != CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.Empty)
                 {
-                    tracingBond.Ring_Bond_Type = CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.unknown;
+                    tracingBond.Ring_Bond_Type = CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.Empty;
                 }
-                tracingBond.Order = Bond.BondTypeEnum.Triple;
+                tracingBond.Order = Bond.BondTypeEnum.TRIPLE;
             }
             //
             // ALL OTHER BONDS PROPERTIES CASES
             //
-            else if (multiEndPoints == CALSARIX.Draw.Chemistry.Bond.MultiEndPointsEnum.none)
+            else if (multiEndPoints == CALSARIX.Draw.Chemistry.Bond.MultiEndPointsEnum.Empty)
             {
                 // These tools set every attribute outright and clear the aromatic,
                 // alternate-double and reaction flags, whatever the bond held before.
@@ -342,13 +342,13 @@ namespace CALSARIX.Draw.Modules.Editor
                 tracingBond.Prop_Aromatic = false;
                 tracingBond.Rxn_Aromatic = CALSARIX.Draw.Chemistry.Bond.RxnAromaticEnum.unknown;
                 tracingBond.Rxn_Order = CALSARIX.Draw.Chemistry.Bond.RxnOrderEnum.unknown;
-                tracingBond.Ring_Bond_Type = CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.unknown;
+                tracingBond.Ring_Bond_Type = CALSARIX.Draw.Chemistry.Bond.RingBondTypeEnum.Empty;
 
                 // Coordination bonds and plain (non-alternate) stereo bonds are directional, so
                 // the picked atom must become atom 0.
-                if (bondOrder == CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.Coordination
-                || (tracingBond.Stereo != CALSARIX.Draw.Chemistry.Bond.StereoBondTypeEnum.Plain
-                     && tracingBond.Stereo != CALSARIX.Draw.Chemistry.Bond.StereoBondTypeEnum.Unknown
+                if (bondOrder == CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.COORDINATION_BOND
+                || (tracingBond.Stereo != CALSARIX.Draw.Chemistry.Bond.StereoBondTypeEnum.Empty
+                     && tracingBond.Stereo != CALSARIX.Draw.Chemistry.Bond.StereoBondTypeEnum.EITHER
                      && BondAlternate == false))
                 {
                     if ((tracingBond.GetAtom(0) != pickedAtom))
@@ -543,7 +543,7 @@ namespace CALSARIX.Draw.Modules.Editor
          */
         public Color graphicsFGColor = Color.Black;
         public Color graphicsBGColor = Color.White;
-        public ChemGraphicsObject.FillStyles graphicsFillStyle = ChemGraphicsObject.FillStyles.White;
+        public ChemGraphicsObject.FillStyles graphicsFillStyle = ChemGraphicsObject.FillStyles.NONE;
         public bool IsTemplateDownloadFromHubChecked;
 
         public bool AllPurposeDrawingToolSelctionFlag;

@@ -61,7 +61,7 @@ namespace CALSARIX.Draw.Modules.Editor {
                                             // bonds here. A triple bond becomes double. Only one
                                             // bond is lowered per atom per pass.
                                             switch (b.Order) {
-                                                case Bond.BondTypeEnum.DOUBLE: b.Order = Bond.BondTypeEnum.SINGLE; b.Stereo = Bond.StereoBondTypeEnum.None; break;
+                                                case Bond.BondTypeEnum.DOUBLE: b.Order = Bond.BondTypeEnum.SINGLE; b.Stereo = Bond.StereoBondTypeEnum.Empty; break;
                                                 case Bond.BondTypeEnum.TRIPLE: b.Order = Bond.BondTypeEnum.DOUBLE; break;
                                             }
                                             changedBond = true;
@@ -80,7 +80,7 @@ namespace CALSARIX.Draw.Modules.Editor {
                                             if (otheratom.GetAbbrevSgroupParent() != atom.GetAbbrevSgroupParent() || atom.GetAbbrevSgroupParent() == null) {
                                                 if (!atoms.Contains(otheratom)) {
                                                     switch (b.Order) {
-                                                        case Bond.BondTypeEnum.DOUBLE: b.Order = Bond.BondTypeEnum.SINGLE; b.Stereo = Bond.StereoBondTypeEnum.None; break;
+                                                        case Bond.BondTypeEnum.DOUBLE: b.Order = Bond.BondTypeEnum.SINGLE; b.Stereo = Bond.StereoBondTypeEnum.Empty; break;
                                                         case Bond.BondTypeEnum.TRIPLE: b.Order = Bond.BondTypeEnum.DOUBLE; break;
                                                     }
                                                     changedBond = true;
@@ -98,7 +98,7 @@ namespace CALSARIX.Draw.Modules.Editor {
                                             Atom otheratom = b.GetOtherAtom(atom);
                                             if (!atoms.Contains(otheratom)) {
                                                 switch (b.Order) {
-                                                    case Bond.BondTypeEnum.DOUBLE: b.Order = Bond.BondTypeEnum.SINGLE; b.Stereo = Bond.StereoBondTypeEnum.None; break;
+                                                    case Bond.BondTypeEnum.DOUBLE: b.Order = Bond.BondTypeEnum.SINGLE; b.Stereo = Bond.StereoBondTypeEnum.Empty; break;
                                                     case Bond.BondTypeEnum.TRIPLE: b.Order = Bond.BondTypeEnum.DOUBLE; break;
                                                 }
                                                 changedBond = true;
@@ -476,8 +476,8 @@ namespace CALSARIX.Draw.Modules.Editor {
                             return true;
                         case ResizingDialog.ResultType.DoNotScale:
                             if (rsd.rememberMyChoice) {
-                                prefs.ScaleFit = DisplayPreferences.ScaleType.None;
-                                ResizePreferences.ScaleFit = DisplayPreferences.ScaleType.None;
+                                prefs.ScaleFit = DisplayPreferences.ScaleType.DoNotScale;
+                                ResizePreferences.ScaleFit = DisplayPreferences.ScaleType.DoNotScale;
                             }
                             break;
                         case ResizingDialog.ResultType.ScaleToFit:
@@ -489,15 +489,15 @@ namespace CALSARIX.Draw.Modules.Editor {
                                 prefs = prefs;
                             }
                             if (rsd.rememberMyChoice) {
-                                prefs.ScaleFit = DisplayPreferences.ScaleType.Fit;
-                                ResizePreferences.ScaleFit = DisplayPreferences.ScaleType.Fit;
+                                prefs.ScaleFit = DisplayPreferences.ScaleType.ScaleToFit;
+                                ResizePreferences.ScaleFit = DisplayPreferences.ScaleType.ScaleToFit;
                             }
                             break;
                         case ResizingDialog.ResultType.ScaleToStdBondLength:
                             mol.ScaleModeBondLengthTo(prefs.StandardBondLength); //resize to a document
                             if (rsd.rememberMyChoice) {
-                                prefs.ScaleFit = DisplayPreferences.ScaleType.BondLength;
-                                ResizePreferences.ScaleFit = DisplayPreferences.ScaleType.BondLength;
+                                prefs.ScaleFit = DisplayPreferences.ScaleType.ScaleToStdBondLength;
+                                ResizePreferences.ScaleFit = DisplayPreferences.ScaleType.ScaleToStdBondLength;
                             }
                             break;
                     }
@@ -562,7 +562,7 @@ namespace CALSARIX.Draw.Modules.Editor {
                             }
                             ZoomDocTo100Percent = true; //could be nice to give this choice to the user
                             return true;
-                        case DisplayPreferences.ScaleType.Fit:
+                        case DisplayPreferences.ScaleType.ScaleToFit:
                             ScaleSketchAction.ScaleSketch(mol, Renderer.Preferences, bbox.Left, bbox.Top, ratio, true, false);
                             // rsd is still the dialog built above, but never shown here, so these
                             // checkbox states are the enabled state set above and the default
@@ -573,7 +573,7 @@ namespace CALSARIX.Draw.Modules.Editor {
                                 prefs = prefs;
                             }
                             break;
-                        case DisplayPreferences.ScaleType.BondLength:
+                        case DisplayPreferences.ScaleType.ScaleToStdBondLength:
                             mol.ScaleModeBondLengthTo(prefs.StandardBondLength); //resize to a document
                             break;
                     }
@@ -778,10 +778,10 @@ namespace CALSARIX.Draw.Modules.Editor {
             // if either width or height is a multiple of 1/4 inch use
             // the inch
             if ((papersize.Width % 25 == 0) || (papersize.Height % 25 == 0)) {
-                RulerUnit = Units.Inches;
+                RulerUnit = Units.Inch;
             }
             else {
-                RulerUnit = Units.Millimetres;
+                RulerUnit = Units.Cm;
             }
         }
 

@@ -100,7 +100,7 @@ namespace CALSARIX.Draw.Modules.Editor
 		{
 			// After a panel resize under an active zoom mode, the zoom is re-applied through the
 			// registered ZoomAction.
-			if (DrawingPanel.ZoomMode != ZoomMode.None)
+			if (DrawingPanel.ZoomMode != ZoomAction.Mode.Empty)
 				((ZoomAction)_editor.GetAction(typeof(ZoomAction))).Zoom(DrawingPanel.ZoomMode);
 		}
 
@@ -222,7 +222,7 @@ namespace CALSARIX.Draw.Modules.Editor
 					hruler.Min  = rect.Left / 720f;
 					hruler.Max  = rect.Right / 720f;
 				}
-				else if(hruler.Unit == Units.Metric)
+				else if(hruler.Unit == Units.Cm)
 				{
 					// 283.46457 is 720 / 2.54, which is object units per centimetre.
 					hruler.MinPaper = page.Left / 283.46457f;
@@ -286,7 +286,7 @@ namespace CALSARIX.Draw.Modules.Editor
 					this.hruler.LeftMargin   =    value.Left   / 100d;
 					this.hruler.RightMargin  =    value.Right  / 100d;
 				}
-				else if(hruler.Unit == Units.Metric)
+				else if(hruler.Unit == Units.Cm)
 				{
 					this.hruler.LeftMargin   =   (value.Left  / 100d * 2.54);
 					this.hruler.RightMargin  =   (value.Right / 100d * 2.54);
@@ -296,7 +296,7 @@ namespace CALSARIX.Draw.Modules.Editor
 					this.vruler.LeftMargin   =    value.Top    / 100d;
 					this.vruler.RightMargin  =    value.Bottom / 100d;
 				}
-				else if(vruler.Unit == Units.Metric)
+				else if(vruler.Unit == Units.Cm)
 				{
 					this.vruler.LeftMargin   =   (value.Top    / 100d * 2.54);
 					this.vruler.RightMargin  =   (value.Bottom / 100d * 2.54);
@@ -332,7 +332,7 @@ namespace CALSARIX.Draw.Modules.Editor
 
 			// With a zoom mode set, the view is re-zoomed on every resize so the fit follows the
 			// new size. The editor's saving state is then updated.
-			if (DrawingPanel.ZoomMode != ZoomMode.None)
+			if (DrawingPanel.ZoomMode != ZoomAction.Mode.Empty)
 			{
 				ZoomAction.Zoom((MoleculeRenderer)DrawingPanel.RendererCanvas, DrawingPanel.ZoomMode);
 				_editor.UpdateNeedsSavingState(null, null);

@@ -82,7 +82,7 @@ namespace CALSARIX.Draw.Modules.Editor
         Elements[CurrentEntry] as CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry;
       NametextBox.Text = entry.Name;
       structurepanel.BackgroundImage =
-        (Image)hlr.PaintMolecule(entry.SMILESString, CALSARIX.Draw.HeadlessRenderer.StructureType.SMILES,
+        (Image)hlr.PaintMolecule(entry.SMILESString, CALSARIX.Draw.HeadlessRenderer.StructureType.Smiles,
                                  structurepanel.Width, structurepanel.Height);
       Sourcelabel.Text = entry.Source;
     }

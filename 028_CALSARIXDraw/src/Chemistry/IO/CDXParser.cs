@@ -2304,7 +2304,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                                 bracketRectObj.Coords = points;
                                 bracketRectObj.ArmsLength = 0.1;
                                 // BracketType 5 is drawn square; every other type is drawn curly.
-                                bracketRectObj.Style = p1.BracketType == 5 ? GraphicsBracketRect.BracketStyle.Square : GraphicsBracketRect.BracketStyle.Curly;
+                                bracketRectObj.Style = p1.BracketType == 5 ? GraphicsBracketRect.BracketStyle.Rect : GraphicsBracketRect.BracketStyle.Curve;
 
                                 if (p1.ForeColor >= 0 && colors != null && colors.Count > p1.ForeColor)
                                 {
@@ -3640,7 +3640,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
             }
 
-            StereoFlag stereoFlag = molecule.StereoFlag;
+            MoleculeStereo stereoFlag = molecule.StereoFlag;
 
             if (stereoFlag != null)
             {

@@ -252,18 +252,15 @@ namespace CALSARIX.Draw.Foundation.CaldaDexAPI
             return Out(() => RxnText(rxnfile, m => Calc(m, c => Num(c.GetMolecularMass(m), roundToDecimal))), out molMass);
         }
 
-        public static bool GetMolecularFormula(string molfile, out string formula)
+        /// <summary>Formula with a space between elements ("C6 H12 O6"), as the calculator dialog splits it.</summary>
+        public static bool GetMolecularFormula(string molfile, out string formula) { return GetMolecularFormula(molfile, out formula, true); }
+        public static bool GetMolecularFormula(string molfile, out string formula, bool includeSpacesBetweenElements)
         {
-            return Out(() => OnMol(molfile, (io, m) => Calc(m, c => c.GetMolecularFormula(m, false))), out formula);
-        }
-        /// <summary>As above, with isotopes kept (false) or dropped (true) from the formula.</summary>
-        public static bool GetMolecularFormula(string molfile, out string formula, bool ignoreIsotopes)
-        {
-            return Out(() => OnMol(molfile, (io, m) => Calc(m, c => { c.SetMFIgnoreIsotopes(ignoreIsotopes); return c.GetMolecularFormula(m, false); })), out formula);
+            return Out(() => OnMol(molfile, (io, m) => Calc(m, c => c.GetMolecularFormula(m, includeSpacesBetweenElements))), out formula);
         }
         public static bool GetMolecularFormulaForReactions(string rxnfile, out string formula)
         {
-            return Out(() => RxnText(rxnfile, m => Calc(m, c => c.GetMolecularFormula(m, false))), out formula);
+            return Out(() => RxnText(rxnfile, m => Calc(m, c => c.GetMolecularFormula(m, true))), out formula);
         }
         public static bool GetMolecularComposition(string molfile, out string composition)
         {

@@ -22,7 +22,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
 	public enum ApplicationMode
 	{
 		Ixlarix,
-		Isis
+		Isis,
+		Cs, ELM, Testdrive = Ixlarix, // modes the renderers test
 	}
 
 	/// <summary>
@@ -41,7 +42,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
 		Hetero = 0x1,
 		Terminal = 0x2,
 		HeteroOrTerminal = 0x3,
-		All = 0x4
+		All = 0x4,
+		None = Off, // 029 renderer names
 	}
 
 	/// <summary>
@@ -57,7 +59,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
 		/// </summary>
 		Off = 0x0,
 		ShortForm = 0x1,
-		LongForm = 0x2
+		LongForm = 0x2,
+		NoFormatting = Off, // 029 renderer names
 	}
 
 	/// <summary>
@@ -90,7 +93,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
 		/// </summary>
 		Off = 0x0,
 		On = 0x1,
-		SolelyAtReactionCenter = 0x2
+		SolelyAtReactionCenter = 0x2,
+		NONE = Off, // 029 renderer names
 	}
 
 	/// <summary>

@@ -183,7 +183,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					Bond b0 = atom.GetBond(0);
 					Atom at1 = b0.GetOtherAtom(atom);
 
-					if (at1 != null && b0.Order == Bond.BondTypeEnum.DOUBLE && !BondRenderer.IsHorizontal(pos, at1.Xyz) && at1.BondCount == 2 && b0.Double_Placement != Bond.DoublePlacementEnum.SIDE_UNCENTERED)
+					if (at1 != null && b0.Order == Bond.BondTypeEnum.DOUBLE && !BondRenderer.IsHorizontal(pos, at1.Xyz) && at1.BondCount == 2 && b0.Double_Placement != Bond.DoubleBondPlacementEnum.Center)
 					{
 						// Spacing is a percentage of bond length. For example, 18 gives a width of
 						// 0.18, and the shift is half of 0.18 × bond length.

@@ -120,23 +120,23 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 			// exclusive of the direction value.
 			switch (l.ArrowDir) 
             {
-				case GraphicsGenericLine.ArrowDirType.EITHER:
+				case ArrowDirType.EITHER:
 					arrow_head_info = 1;
 					break;
 
-				case GraphicsGenericLine.ArrowDirType.START:
+				case ArrowDirType.START:
 					arrow_head_info = 2;
 					break;
 
-				case GraphicsGenericLine.ArrowDirType.END:
+				case ArrowDirType.END:
 					arrow_head_info = 3;
 					break;
 
-				case GraphicsGenericLine.ArrowDirType.RIGHT:
+				case ArrowDirType.RIGHT:
 					arrow_head_info = 4;
 					break;
 
-				case GraphicsGenericLine.ArrowDirType.NOTEITHER:
+				case ArrowDirType.NOTEITHER:
 					arrow_head_info = 68;
 					break;
 			}
@@ -145,57 +145,57 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
 			switch (l.ArrowStyle) 
             {
-				case GraphicsGenericLine.ArrowStyleType.TWOFILLED:
+				case ArrowStyleType.TWOFILLED:
 					intercept = length * 0.3;
 					no_shaft = true;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.BOLDTWOFILLED:
+				case ArrowStyleType.BOLDTWOFILLED:
 					intercept = length * 0.3;
 					no_shaft = true;
 					// Bit 8 is added by every BOLD style, combined with the direction value.
 					arrow_head_info |= 8;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.BOLDTWOUNFILLED:
+				case ArrowStyleType.BOLDTWOUNFILLED:
 					intercept = 0d;
 					no_shaft = true;
 					arrow_head_info |= 8;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.ONEFILLED:
+				case ArrowStyleType.ONEFILLED:
 					intercept = 0d;
 					no_shaft = true;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.FILLED:
+				case ArrowStyleType.FILLED:
 					intercept = length * 0.3;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.SHORTFILLED:
+				case ArrowStyleType.SHORTFILLED:
 					intercept = length;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.BOLDFILLED:
+				case ArrowStyleType.BOLDFILLED:
 					intercept = length * 0.3;
 					arrow_head_info |= 8;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.BOLDSHORTFILLED:
+				case ArrowStyleType.BOLDSHORTFILLED:
 					intercept = length;
 					arrow_head_info |= 8;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.BOLDUNFILLED:
+				case ArrowStyleType.BOLDUNFILLED:
 					intercept = 0d;
 					arrow_head_info |= 8;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.UNFILLED:
+				case ArrowStyleType.UNFILLED:
 					intercept = 0d;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.DOUBLE:
+				case ArrowStyleType.DOUBLE:
 					no_shaft = true;
 					intercept = 0d;
 					// Bit 16 is set by all three DOUBLE styles; DOUBLE_SLASHED adds bit 32 as
@@ -203,12 +203,12 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 					arrow_head_info |= 16;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.DOUBLE_WITH_SHAFT:
+				case ArrowStyleType.DOUBLE_WITH_SHAFT:
 					intercept = 0d;
 					arrow_head_info |= 16;
 					break;
 
-				case GraphicsGenericLine.ArrowStyleType.DOUBLE_SLASHED:
+				case ArrowStyleType.DOUBLE_SLASHED:
 					intercept = length / 2.0;
 					arrow_head_info |= 16;
 					arrow_head_info |= 32;
@@ -219,7 +219,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
 			// Shaftless heads take the outline colour as fill, except DOUBLE, which keeps the fill
 			// from SetFillStyle.
-			if (no_shaft && l.ArrowStyle != GraphicsGenericLine.ArrowStyleType.DOUBLE)
+			if (no_shaft && l.ArrowStyle != ArrowStyleType.DOUBLE)
 			{
 				to.FillColor = to.OutlineColor;
 			}
@@ -240,11 +240,11 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 			{
 				switch (l.FailedArrow)
 				{
-					case GraphicsGenericLine.FailedArrowType.FailedBeginning:
+					case FailedArrowType.FailedBeginning:
 						pos = 0.0d;
 						break;
 
-					case GraphicsGenericLine.FailedArrowType.FailedMiddle:
+					case FailedArrowType.FailedMiddle:
 						pos = 1.0d;
 						break;
 

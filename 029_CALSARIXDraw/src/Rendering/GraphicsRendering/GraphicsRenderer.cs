@@ -340,20 +340,20 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
             if (sktext.text_align_type != co.cached_text_align_type)
             {
-                // Alignment codes: 3 right, 2 left, 1 center; unknown values fall back to center.
+                // RichEdit PFA codes: 2 right, 3 center, 1 left; unknown values fall back to center.
                 switch (sktext.text_align_type)
                 {
-					case TextAlignType.RIGHT:
-						co.rich_edit.CompleteSetParaAlign(3);
+					case TextAlignType.Right:
+						co.rich_edit.CompleteSetParaAlign(2);
 						break;
 
 					default:
-					case TextAlignType.CENTER:
-						co.rich_edit.CompleteSetParaAlign(1);
+					case TextAlignType.Center:
+						co.rich_edit.CompleteSetParaAlign(3);
 						break;
 
-					case TextAlignType.LEFT:
-						co.rich_edit.CompleteSetParaAlign(2);
+					case TextAlignType.Left:
+						co.rich_edit.CompleteSetParaAlign(1);
 						break;
                 }
 

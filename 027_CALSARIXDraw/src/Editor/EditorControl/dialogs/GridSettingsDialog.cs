@@ -68,9 +68,9 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
             _editor = editor;
             // The incoming size is in PrefPoint units. It is converted to centimetres so the
             // dialog always opens with "cm" selected.
-            NumberUnit numUnit = new NumberUnit(size, Units.PrefPoint);
+            NumberUnit numUnit = new NumberUnit(size, Units.Point);
             numUnit.Number = numUnit.NumberInCm;
-            numUnit.Unit = Units.Centimeter;
+            numUnit.Unit = Units.Cm;
             // On the first call _renderer is still null, so the change handlers these setters
             // trigger return early. The renderer is then built from the values set here.
             GridType = type;
@@ -159,8 +159,8 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
                 ? _renderer.Preferences.StandardBondLength
                 : _size.NumberInDecipoint;
             _renderer.GridRenderer.GridPaintStyle = _cb_drawLines.Checked
-                ? CanvasGridBase.PaintStyle.ewToolDefault
-                : CanvasGridBase.PaintStyle.ewToolEmpty;
+                ? CanvasGridBase.PaintStyle.Lines
+                : CanvasGridBase.PaintStyle.Points;
             _renderer.GridRenderer.GridLineColor = GridColor;
             panel2.Invalidate();
         }
@@ -176,8 +176,8 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
         {
             // The limits are 0.1 cm to 100 cm in every unit, for example 0.04 to 39.37 inch. The
             // size must fall within them, or the Value assignment throws.
-            NumberUnit minSizeNum = new NumberUnit(0.1, Units.Centimeter);
-            NumberUnit maxSizeNum = new NumberUnit(100d, Units.Centimeter);
+            NumberUnit minSizeNum = new NumberUnit(0.1, Units.Cm);
+            NumberUnit maxSizeNum = new NumberUnit(100d, Units.Cm);
 
             // ReSharper disable once SwitchStatementMissingSomeCases
             switch (_comboBox_szUnits.SelectedIndex)
@@ -196,7 +196,7 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
                     numericUpDown1.Minimum = (decimal) minSizeNum.NumberInCm;
                     numericUpDown1.Maximum = (decimal) maxSizeNum.NumberInCm;
                     numericUpDown1.Value = (decimal) _size.NumberInCm;
-                    _size.Unit = Units.Centimeter;
+                    _size.Unit = Units.Cm;
                     numericUpDown1.Increment = 0.1M;
                     numericUpDown1.DecimalPlaces = 2;
                     break;
@@ -222,7 +222,7 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
         {
             switch (_size.Unit)
             {
-                case Units.Centimeter:
+                case Units.Cm:
                     _comboBox_szUnits.SelectedIndex = 1;
                     numericUpDown1.Value = (decimal) _size.NumberInCm;
                     break;
@@ -290,8 +290,8 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
         {
             if (_renderer == null) return;
             _renderer.GridRenderer.GridPaintStyle = _cb_drawLines.Checked
-                ? CanvasGridBase.PaintStyle.ewToolDefault
-                : CanvasGridBase.PaintStyle.ewToolEmpty;
+                ? CanvasGridBase.PaintStyle.Lines
+                : CanvasGridBase.PaintStyle.Points;
             panel2.Invalidate();
         }
 

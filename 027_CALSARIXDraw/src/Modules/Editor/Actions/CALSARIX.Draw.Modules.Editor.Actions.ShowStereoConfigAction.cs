@@ -231,7 +231,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 {
                     if (b != null)
                     {
-                        if (b.Stereo == Bond.StereoBondTypeEnum.UP || b.Stereo == Bond.StereoBondTypeEnum.UPREVERSE)
+                        if (b.Stereo == Bond.StereoBondTypeEnum.UP || b.Stereo == Bond.StereoBondTypeEnum.UP)
                         {
                             stereoIndication = true;
                             break;

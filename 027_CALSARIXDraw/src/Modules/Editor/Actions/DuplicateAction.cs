@@ -60,8 +60,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // Fragments are perceived on the copy before it is appended.
             Fragment.PerceiveFragments(selmol);
             // check sequence support
-            if (selmol.SequenceView == Molecule.SequenceViewEnum.WITH_BASES ||
-                (selmol.SequenceView == Molecule.SequenceViewEnum.DEFAULT &&
+            if (selmol.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
+                (selmol.SequenceView == Molecule.SequenceViewEnum.None &&
                  Editor.Renderer.prefs.ShowSequenceView))
             {
                 // this will generate a set of sequence segments for contiguous

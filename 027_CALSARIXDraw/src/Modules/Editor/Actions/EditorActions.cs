@@ -420,13 +420,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     if (!string.IsNullOrEmpty(inchiString) && Editor.Renderer.prefs.CopyToClipboardOnStructureToText)
                         System.Windows.Forms.Clipboard.SetText(inchiString);
 
-                    if (!string.IsNullOrEmpty(inchiString) && Editor.Renderer.prefs.InChiPerformInChIKeySearch != DisplayPreferences.InChIPerformKeySearchMode.NoSearch)
+                    if (!string.IsNullOrEmpty(inchiString) && Editor.Renderer.prefs.InChiPerformInChIKeySearch != DisplayPreferences.InChIPerformKeySearchMode.Off)
                     {
                         string s = inchiString;
                         // Only the first 14 characters of the key, its skeleton block, are
                         // searched in this mode. Keys of 14 characters or fewer are searched
                         // whole.
-                        if (Editor.Renderer.prefs.InChiPerformInChIKeySearch == DisplayPreferences.InChIPerformKeySearchMode.SkeletonComponentOnly && s.Length > 14)
+                        if (Editor.Renderer.prefs.InChiPerformInChIKeySearch == DisplayPreferences.InChIPerformKeySearchMode.Partial && s.Length > 14)
                             s = s.Substring(0, 14);
 
                         // The "%INCHI%" placeholder in the configured URL is replaced with the key

@@ -156,11 +156,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                         if (strValue.ToUpper().Equals("ONALL"))
                                             varLocalPrefs.HydrogenDisplayMode = HydrogenDisplayMode.All;
                                         else if (strValue.ToUpper().Equals("ONHETANDTERM"))
-                                            varLocalPrefs.HydrogenDisplayMode = HydrogenDisplayMode.HetereoAtomsandTerminals;
+                                            varLocalPrefs.HydrogenDisplayMode = HydrogenDisplayMode.HeteroOrTerminal;
                                         else if (strValue.ToUpper().Equals("ONHETERO"))
-                                            varLocalPrefs.HydrogenDisplayMode = HydrogenDisplayMode.HetereoAtoms;
+                                            varLocalPrefs.HydrogenDisplayMode = HydrogenDisplayMode.Hetero;
                                         else
-                                            varLocalPrefs.HydrogenDisplayMode = HydrogenDisplayMode.None;
+                                            varLocalPrefs.HydrogenDisplayMode = HydrogenDisplayMode.Off;
                                         break;
                                     case "HASHSPACING":
                                         strCurrentValue = string.IsNullOrEmpty(strValue) ? "0" : strValue;
@@ -245,12 +245,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     case "SHOWLEAVINGGRPS":
                                         if (GetBooleanValue(strValue))
                                         {
-                                            varLocalPrefs.DisplayTerminalGroup = InternalTerminalGroupDisplay.Blue;
+                                            varLocalPrefs.DisplayTerminalGroup = InternalTerminalGroupDisplay.ShortForm;
                                             varLocalPrefs.DisplaySulfurInCysSequence = true;
                                         }
                                         else
                                         {
-                                            varLocalPrefs.DisplayTerminalGroup = InternalTerminalGroupDisplay.Black;
+                                            varLocalPrefs.DisplayTerminalGroup = InternalTerminalGroupDisplay.Off;
                                             varLocalPrefs.DisplaySulfurInCysSequence = false;
                                         }
                                         break;
@@ -325,13 +325,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     case "ABBREVTEMPLATE":
                                         // Empty or NO gives the expanded view; any other value
                                         // collapses abbreviations.
-                                        varLocalPrefs.TypeInAbbreviationInitialDisplay = string.IsNullOrEmpty(strValue) || strValue.ToUpper().Equals("NO") ? AbbreviationDisplayMode.ExpandedView : AbbreviationDisplayMode.CollapsedView;
+                                        varLocalPrefs.TypeInAbbreviationInitialDisplay = string.IsNullOrEmpty(strValue) || strValue.ToUpper().Equals("NO") ? AbbreviationDisplayMode.Expanded : AbbreviationDisplayMode.Abbreviated;
                                         break;
                                     case "FUSEPROMPT":
                                         varLocalPrefs.PromptOnFuse = GetBooleanValue(strValue);
                                         break;
                                     case "SHOWSTARATOMS":
-                                        varLocalPrefs.DisplayStarAtom = string.IsNullOrEmpty(strValue) || strValue.ToUpper().Equals("NO") ? StarAtomDisplayMode.Invisible : StarAtomDisplayMode.Visible;
+                                        varLocalPrefs.DisplayStarAtom = string.IsNullOrEmpty(strValue) || strValue.ToUpper().Equals("NO") ? StarAtomDisplayMode.Invisible : StarAtomDisplayMode.Star;
                                         // Both star-atom settings follow the same YES/NO test, so
                                         // they are always on or off together.
                                         varLocalPrefs.AutomaticallyAddStarAtoms = GetBooleanValue(strValue);
@@ -528,14 +528,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             try
             {
                 if (strUnits.ToUpper().Equals("CM"))
-                    return Units.CM;
+                    return Units.Cm;
                 else if (strUnits.ToUpper().Equals("INCHES"))
-                    return Units.INCHES;
+                    return Units.Inch;
                 else if (strUnits.ToUpper().Equals("PT"))
-                    return Units.PT;
+                    return Units.Point;
             }
             catch { }
-            return Units.CM;
+            return Units.Cm;
         }
         /// <summary>
         /// Expects a space-separated "name size style" form with size in tenths of a point; for

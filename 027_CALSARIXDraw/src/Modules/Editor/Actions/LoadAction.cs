@@ -603,16 +603,16 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
                     // Template or class markers, or hint 10, switch to the sequence tool unless it
                     // is already the default; otherwise the default tool is activated.
-                    if (this.Editor.prefs.DefaultDrawingTool != DefaultDrawingTool.Sequence &&
+                    if (this.Editor.prefs.DefaultDrawingTool != DefaultDrawingTool.SequenceTool &&
                         (strFile.Contains("TEMPLATE") || strFile.Contains("SCL") || strFile.Contains("CLASS") || ht == 10))
                     {
                         this.Editor.ActivateToolBarButton("Sequence Tool");
                     }
-                    else if (this.Editor.prefs.DefaultDrawingTool == DefaultDrawingTool.DefaultEditing)
+                    else if (this.Editor.prefs.DefaultDrawingTool == DefaultDrawingTool.Automatic)
                     {
                         this.Editor.ActivateToolBarButton("All-Purpose Drawing Tool");
                     }
-                    else if (this.Editor.prefs.DefaultDrawingTool == DefaultDrawingTool.Lasso)
+                    else if (this.Editor.prefs.DefaultDrawingTool == DefaultDrawingTool.LassoTool)
                     {
                         this.Editor.ActivateToolBarButton("Lasso Tool");
                     }

@@ -212,7 +212,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (left == null || right == null)
                 return false;
 
-            if (left.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Anion || right.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Cation)
+            if (left.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Left || right.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
                 return false;
 
             if (left.AtomCount < 2 || right.AtomCount < 2)

@@ -934,22 +934,22 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
 
                                             if (newAP.LeavingGroupPolarity ==
                                                 AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                    .LeavingBeforeAttaching
+                                                    .Left
                                                 && previousAP.LeavingGroupPolarity ==
                                                 AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                    .LeavingAfterAttaching
+                                                    .Right
                                                 || (newAP.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingAfterAttaching
+                                                        .Right
                                                     && previousAP.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingBeforeAttaching ||
+                                                        .Left ||
                                                     newAP.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingDoesNotMatter
+                                                        .Cross
                                                     && previousAP.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingDoesNotMatter)) {
+                                                        .Cross)) {
                                                 Sgroup.MakeLeavingAtom(workIn, toModify, previousAP.AttachmentAtom,
                                                     rtnV, newAP);
                                             }
@@ -983,22 +983,22 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                                         foreach (AttachmentPointSgroup currAP in unMatched)
                                             if (currAP.LeavingGroupPolarity ==
                                                 AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                    .LeavingBeforeAttaching
+                                                    .Left
                                                 && old.LeavingGroupPolarity ==
                                                 AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                    .LeavingAfterAttaching
+                                                    .Right
                                                 || (currAP.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingAfterAttaching
+                                                        .Right
                                                     && old.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingBeforeAttaching ||
+                                                        .Left ||
                                                     currAP.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingDoesNotMatter
+                                                        .Cross
                                                     && old.LeavingGroupPolarity ==
                                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                        .LeavingDoesNotMatter)) {
+                                                        .Cross)) {
                                                 proposedMatches.Add(old.AttachmentAtom, currAP);
                                                 unMatched.Remove(currAP);
                                                 break;
@@ -1098,10 +1098,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                                                         foreach (AttachmentPointSgroup nap in unMatched)
                                                             if (nap.LeavingGroupPolarity ==
                                                                 AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                                    .LeavingBeforeAttaching
+                                                                    .Left
                                                                 || nap.LeavingGroupPolarity ==
                                                                 AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                                    .LeavingAfterAttaching) {
+                                                                    .Right) {
                                                                 leavingAfterAttaching.Add(
                                                                     nle, nap);
 
@@ -1261,10 +1261,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                                         foreach (AttachmentPointSgroup ap in useAttachs)
                                             if ((ap.LeavingGroupPolarity ==
                                                  AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                     .LeavingBeforeAttaching
+                                                     .Left
                                                  || ap.LeavingGroupPolarity ==
                                                  AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                                     .LeavingAfterAttaching)
+                                                     .Right)
                                                 && ap.LeavingAtom.Name.Equals(
                                                     uniqueAOriginal.Name)) {
                                                 uniqueAttach = ap;
@@ -1282,10 +1282,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                                                 switch (ap.LeavingGroupPolarity) {
                                                     case AttachmentPointSgroup
                                                             .LeavingGroupPolarityEnum
-                                                            .LeavingBeforeAttaching:
+                                                            .Left:
                                                     case AttachmentPointSgroup
                                                             .LeavingGroupPolarityEnum
-                                                            .LeavingAfterAttaching:
+                                                            .Right:
                                                         if (ap != uniqueAttach)
                                                             repeatAttach = ap;
                                                         break;
@@ -1370,7 +1370,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
 
                             switch (apsg.LeavingGroupPolarity) {
                                 case AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                    .LeavingBeforeAttaching:
+                                    .Left:
                                     if (apsg.AttachmentAtom == dirch) {
                                         fromLeaving = dirch;
                                         fromOrigin = dirtw;
@@ -1382,7 +1382,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
 
                                     break;
                                 case AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                    .LeavingAfterAttaching:
+                                    .Right:
                                     if (apsg.AttachmentAtom == dirch) {
                                         fromLeaving = dirtw;
                                         fromOrigin = dirch;
@@ -1417,12 +1417,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                                 switch (apsg.LeavingGroupPolarity) {
                                     case AttachmentPointSgroup
                                         .LeavingGroupPolarityEnum
-                                        .LeavingBeforeAttaching:
+                                        .Left:
                                         fromLeaving = dirch;
                                         break;
                                     case AttachmentPointSgroup
                                         .LeavingGroupPolarityEnum
-                                        .LeavingAfterAttaching:
+                                        .Right:
                                         fromOrigin = dirch;
                                         break;
                                 }
@@ -1521,11 +1521,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                             foreach (AttachmentPointSgroup nextAttach in useAttachs) {
                                 switch (nextAttach.LeavingGroupPolarity) {
                                     case AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                        .LeavingBeforeAttaching:
+                                        .Left:
                                         attachBeforeLeaving = nextAttach;
                                         break;
                                     case AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                        .LeavingAfterAttaching:
+                                        .Right:
                                         attachAfterLeaving = nextAttach;
                                         break;
                                     default:
@@ -1654,10 +1654,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                         switch (first.LeavingGroupPolarity)
                         {
                             case AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                .LeavingBeforeAttaching:
+                                .Left:
                                 if (next.LeavingGroupPolarity ==
                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                        .LeavingAfterAttaching) {
+                                        .Right) {
                                     if (rtnV.Contains(next)) {
                                         rtnV.Clear();
                                         return rtnV;
@@ -1668,10 +1668,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
 
                                 break;
                             case AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                .LeavingAfterAttaching:
+                                .Right:
                                 if (next.LeavingGroupPolarity ==
                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                        .LeavingBeforeAttaching) {
+                                        .Left) {
                                     if (rtnV.Contains(next)) {
                                         rtnV.Clear();
                                         return rtnV;
@@ -1682,10 +1682,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
 
                                 break;
                             case AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                .LeavingDoesNotMatter:
+                                .Cross:
                                 if (next.LeavingGroupPolarity ==
                                     AttachmentPointSgroup.LeavingGroupPolarityEnum
-                                        .LeavingDoesNotMatter) {
+                                        .Cross) {
                                     if (rtnV.Contains(next)) {
                                         rtnV.Clear();
                                         return rtnV;

@@ -108,22 +108,22 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     // The new leaving atom goes at a single-bond sprout position
                                     // from the attachment atom, at the standard bond length from
                                     // preferences.
-                                    Point3d newSprout = ((AttachmentPointSgroup)sg).AttachmentAtom.GetSproutPositionForSCSRTemplateSave(Bond.BondTypeEnum.Single, this.Editor.prefs.StandardBondLength);
-                                    if (((AttachmentPointSgroup)sg).LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Anion)
+                                    Point3d newSprout = ((AttachmentPointSgroup)sg).AttachmentAtom.GetSproutPositionForSCSRTemplateSave(Bond.BondTypeEnum.SINGLE, this.Editor.prefs.StandardBondLength);
+                                    if (((AttachmentPointSgroup)sg).LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left)
                                     {
                                         // An anion point gets a new atom from AddAtom(1) and the
                                         // text "H". A cation point gets one from AddAtom(8) and
                                         // the text "OH".
                                         newLeavingAtom = move.AddAtom(1);
                                     }
-                                    else if (((AttachmentPointSgroup)sg).LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cation)
+                                    else if (((AttachmentPointSgroup)sg).LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
                                     {
                                         newLeavingAtom = move.AddAtom(8);
                                     }
                                     (newLeavingAtom).Xyz.Set(newSprout);
                                     ((AttachmentPointSgroup)sg).AddChild(newLeavingAtom);
                                     
-                                    Bond aNewBond = move.AddBond(((AttachmentPointSgroup)sg).AttachmentAtom, newLeavingAtom, Bond.BondTypeEnum.Single);
+                                    Bond aNewBond = move.AddBond(((AttachmentPointSgroup)sg).AttachmentAtom, newLeavingAtom, Bond.BondTypeEnum.SINGLE);
                                     // The new atom and bond are wrapped in an expanded superatom
                                     // group of class LGRP, so the leaving group stays a separate
                                     // unit.
@@ -134,7 +134,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     newSuperatom.ExpandedFlag = true;
                                     newSuperatom.AddChild(newLeavingAtom);
                                     newSuperatom.AddChild(aNewBond);
-                                     newSuperatom.Text = (((AttachmentPointSgroup)sg).LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Anion) ? "H" : "OH";
+                                     newSuperatom.Text = (((AttachmentPointSgroup)sg).LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left) ? "H" : "OH";
                                 }
                             }
 
@@ -317,7 +317,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (left == null || right == null)
                 return false;
 
-            if (left.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Anion || right.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Cation)
+            if (left.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Left || right.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
                 return false;
 
             if (left.AtomCount < 2 || right.AtomCount < 2)
@@ -344,7 +344,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (left == null || right != null)
                 return false;
 
-            if (left.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Anion)
+            if (left.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Left)
                 return false;
 
             if (left.AtomCount < 2)

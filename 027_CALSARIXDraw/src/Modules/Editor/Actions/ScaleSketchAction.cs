@@ -146,7 +146,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             NumberUnit old_unit = prefs.StandardBondLengthWithUnit;
             double old_scale;
             string suffix;
-            if (old_unit.Unit == Units.INCH)
+            if (old_unit.Unit == Units.Inch)
             {
                 old_scale = old_unit.NumberInInch;
                 suffix = "in";
@@ -156,7 +156,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 dlg.numericUpDownEx1.Minimum = Convert.ToDecimal(1.0 / 127.0);
                 dlg.numericUpDownEx1.Maximum = Convert.ToDecimal(25.0 / 2.54);
             }
-            else if (old_unit.Unit == Units.POINT)
+            else if (old_unit.Unit == Units.Point)
             {
                 old_scale = old_unit.NumberInPoint;
                 suffix = "pt";
@@ -288,7 +288,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     // ModeBondLength is stored in tenths of a point. It is
                                     // converted to the preference unit so that the ratio with
                                     // stdLength is unitless.
-                                    NumberUnit fragAvgBondLength = new NumberUnit((double)frag.ModeBondLength / 10.0, Units.POINT);
+                                    NumberUnit fragAvgBondLength = new NumberUnit((double)frag.ModeBondLength / 10.0, Units.Point);
                                     fragAvgBondLength.ConvertUnit(old_unit.Unit);
                                     scale_x = stdLength / fragAvgBondLength.Number;
                                 }

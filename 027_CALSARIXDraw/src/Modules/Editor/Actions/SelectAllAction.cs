@@ -143,15 +143,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             action = w.GetAttributeValue("name");
             if (action.Equals("Absolute"))
             {
-                action = StereoFlag.StereoModeEnum.ABS.ToString();
+                action = StereoFlag.StereoModeEnum.Abs.ToString();
             }
             else if (action.Equals("And Enantiomer"))
             {
-                action = StereoFlag.StereoModeEnum.AND.ToString();
+                action = StereoFlag.StereoModeEnum.And.ToString();
             }
             else if (action.Equals("Or Enantiomer"))
             {
-                action = StereoFlag.StereoModeEnum.OR.ToString();
+                action = StereoFlag.StereoModeEnum.Or.ToString();
             }
         }
 
@@ -317,13 +317,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 {
                     for (int i = 0, imax = frags.Count; i < imax; i++)
                     {
-                        ((Fragment)frags[i]).SetStereo(StereoFlag.StereoModeEnum.ABS);
+                        ((Fragment)frags[i]).SetStereo(StereoFlag.StereoModeEnum.Abs);
                     }
                 }
                 else
                 {
                     // With no fragment selected, the flag is set on the whole molecule.
-                    Editor.Molecule.SetStereo(StereoFlag.StereoModeEnum.ABS, false);
+                    Editor.Molecule.SetStereo(StereoFlag.StereoModeEnum.Abs, false);
                 }
 
                 Editor.Renderer.Refresh();
@@ -366,15 +366,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 {
                     // The returned group list is discarded. The call runs before SetStereo for
                     // each fragment.
-                    StereoGroup.GetGroupList(Editor.Molecule, StereoGroup.StereoGroupType.AND_GROUP);
+                    StereoGroup.GetGroupList(Editor.Molecule, StereoGroup.StereoGroupType.And);
                     for (int i = 0, imax = frags.Count; i < imax; i++)
                     {
-                        ((Fragment)frags[i]).SetStereo(StereoFlag.StereoModeEnum.AND);
+                        ((Fragment)frags[i]).SetStereo(StereoFlag.StereoModeEnum.And);
                     }
                 }
                 else
                 {
-                    Editor.Molecule.SetStereo(StereoFlag.StereoModeEnum.AND, false);
+                    Editor.Molecule.SetStereo(StereoFlag.StereoModeEnum.And, false);
                 }
 
                 Editor.Renderer.Refresh();
@@ -416,15 +416,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 if (frags != null)
                 {
                     // Same as the And action, using OR groups.
-                    StereoGroup.GetGroupList(Editor.Molecule, StereoGroup.StereoGroupType.OR_GROUP);
+                    StereoGroup.GetGroupList(Editor.Molecule, StereoGroup.StereoGroupType.Or);
                     for (int i = 0, imax = frags.Count; i < imax; i++)
                     {
-                        ((Fragment)frags[i]).SetStereo(StereoFlag.StereoModeEnum.OR);
+                        ((Fragment)frags[i]).SetStereo(StereoFlag.StereoModeEnum.Or);
                     }
                 }
                 else
                 {
-                    Editor.Molecule.SetStereo(StereoFlag.StereoModeEnum.OR, false);
+                    Editor.Molecule.SetStereo(StereoFlag.StereoModeEnum.Or, false);
                 }
 
                 Editor.Renderer.Refresh();
@@ -595,9 +595,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                             {
                                                 if (b.AtomCount == 2)
                                                 {
-                                                    if (b.Stereo == Bond.StereoBondTypeEnum.SHADED ||
-                                                        b.Stereo == Bond.StereoBondTypeEnum.BOLD ||
-                                                        b.Stereo == Bond.StereoBondTypeEnum.BOLDREVERSE)
+                                                    if (b.Stereo == Bond.StereoBondTypeEnum.SPECIAL ||
+                                                        b.Stereo == Bond.StereoBondTypeEnum.SPECIAL ||
+                                                        b.Stereo == Bond.StereoBondTypeEnum.SPECIAL)
                                                     {
                                                         shadedBonds.Add(b);
                                                         // Stops at the first shaded or bold bond whose first

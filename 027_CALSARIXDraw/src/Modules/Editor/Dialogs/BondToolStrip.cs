@@ -52,7 +52,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 					bool balt,
 					string bname,
 					bool begingroup) :
-				this(ip, bt, sbt, btopo, balt, bname, begingroup, Bond.MultiEndPointsEnum.UNDEFINED) {}
+				this(ip, bt, sbt, btopo, balt, bname, begingroup, Bond.MultiEndPointsEnum.Empty) {}
 
 			internal BondTypeStruct( string ip,
 							Bond.BondTypeEnum bt,
@@ -92,29 +92,29 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				new BondTypeStruct(
 					"SingleBond.png",
 					Bond.BondTypeEnum.SINGLE,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Single Bond"),
 				new BondTypeStruct(
 					"DoubleBond.png",
 					Bond.BondTypeEnum.DOUBLE,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Double Bond"),
 				new BondTypeStruct(
 					"TripleBond.png",
 					Bond.BondTypeEnum.TRIPLE,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Triple Bond"),
 				new BondTypeStruct(
 					"WedgeBond.png",
 					Bond.BondTypeEnum.SINGLE,
 					Bond.StereoBondTypeEnum.UP,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Up Wedge Bond",
 					true),
@@ -122,44 +122,44 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 					"DashBond.png",
 					Bond.BondTypeEnum.SINGLE,
 					Bond.StereoBondTypeEnum.DOWN,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Down Wedge Bond"),
 				new BondTypeStruct(
 					"EitherBond.png",
 					Bond.BondTypeEnum.SINGLE,
 					Bond.StereoBondTypeEnum.EITHER,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Either Bond"),
 				new BondTypeStruct(
 					"DoubleEither.png",
 					Bond.BondTypeEnum.DOUBLE,
-					Bond.StereoBondTypeEnum.DOUBLEEITHER,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.StereoBondTypeEnum.DOUBLE_EITHER,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Double Either Bond"),
 				new BondTypeStruct(
 					"UpBond.png",
 					Bond.BondTypeEnum.SINGLE,
 					Bond.StereoBondTypeEnum.UP,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTopologyEnum.Empty,
 					true,
 					"Up Bond"),
 				new BondTypeStruct(
 					"DownBond.png",
 					Bond.BondTypeEnum.SINGLE,
 					Bond.StereoBondTypeEnum.DOWN,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTopologyEnum.Empty,
 					true,
 					"Down Bond"),
 					
 				
 				new BondTypeStruct(
 					"BondAny.png",
-					Bond.BondTypeEnum.ANYBOND,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTypeEnum.ANY,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Any Bond",
 					true),
@@ -167,70 +167,70 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				new BondTypeStruct(
 					"BondAromatic.png",
 					Bond.BondTypeEnum.AROMATIC,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Aromatic Bond"),
 
 				new BondTypeStruct(
 					"BondSingleOrDouble.png",
-					Bond.BondTypeEnum.SINGLEORDOUBLE,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTypeEnum.SINGLE_OR_DOUBLE,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Single/Double Bond"),
 
 				new BondTypeStruct(
 					"BondSingleOrAromatic.png",
-					Bond.BondTypeEnum.SINGLEORAROMATIC,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTypeEnum.SINGLE_OR_AROMATIC,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Single/Aromatic Bond"),
 
 				new BondTypeStruct(
 					"BondDoubleOrAromatic.png",
-					Bond.BondTypeEnum.DOUBLEORAROMATIC,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTypeEnum.DOUBLE_OR_AROMATIC,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Double/Aromatic Bond"),
 				
 				new BondTypeStruct(
 					"CoordinationBond.png",
-					Bond.BondTypeEnum.COORDINATION,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTypeEnum.COORDINATION_BOND,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Coordination Bond",
 					true),
 
 				new BondTypeStruct(
 					"HydrogenBond.png",
-					Bond.BondTypeEnum.HYDROGEN,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.BondTypeEnum.HYDROGEN_BOND,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Hydrogen Bond"),
 			
 				new BondTypeStruct(
 					"Markush.png",
 					Bond.BondTypeEnum.SINGLE,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Markush Bond",
 					true,
-					Bond.MultiEndPointsEnum.MARKUSH),
+					Bond.MultiEndPointsEnum.ANY),
 				
 				new BondTypeStruct(
 					"OneToAllBond.png",
 					Bond.BondTypeEnum.SINGLE,
-					Bond.StereoBondTypeEnum.SINGLE,
-					Bond.BondTopologyEnum.EITHER_CIS_OR_TRANS,
+					Bond.StereoBondTypeEnum.Empty,
+					Bond.BondTopologyEnum.Empty,
 					false,
 					"Haptic Bond",
-					Bond.MultiEndPointsEnum.HAPTIC)
+					Bond.MultiEndPointsEnum.ALL)
 			};
 
 		private SandBarSingleButton _HapticBondButton;
@@ -483,7 +483,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		{
 			// Clearing the failed style first means any non-failed row that shares
 			// arrowtoolinstance does not keep the failed look from an earlier pick.
-			arrowtoolinstance.failedStyle = FailedArrowType.FALSE;
+			arrowtoolinstance.failedStyle = FailedArrowType.None;
 			
 			selectedButton = e.Item as SandBarSingleButton;
 			foreach(SandBarSingleButton button in Items)
@@ -532,7 +532,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				{
 					tool.CurrentTool = arrowtoolinstance;
 					arrowtoolinstance.arrowDir = (ArrowDirType) types[pos+2];
-					arrowtoolinstance.arrowStyle = ArrowStyleType.FILLEDBOW;
+					arrowtoolinstance.arrowStyle = ArrowStyleType.FilledBow;
 					// For failed arrows the style slot holds a FailedArrowType rather than an
 					// ArrowStyleType, so the style is fixed here and slot 3 is read as the failed
 					// style instead.
@@ -580,8 +580,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			// Filled Bow
 			"ArrowFFB.png",					// icon path
 			"Arrow Filled Bow",				// tool tip text
-			ArrowDirType.NONE,				// arrow direction
-			ArrowStyleType.FILLEDBOW,		// arrow style
+			ArrowDirType.No,				// arrow direction
+			ArrowStyleType.FilledBow,		// arrow style
 			null,							// override default dash style, if null use default dash style
 			-1, -1,							// arrow begin and ending heads width and height
 
@@ -590,22 +590,22 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			// Filled Triangle
 			"ArrowFFT.png",
 			"Arrow Filled Triangle",
-			ArrowDirType.NONE,
-			ArrowStyleType.FILLEDTRIANGLE,
+			ArrowDirType.No,
+			ArrowStyleType.FilledTriangle,
 			null, -1, -1, "ArrowTool",
 
 			// Open Angle
 			"ArrowFOA.png",
 			"Arrow Open Angle",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENANGLE,
+			ArrowDirType.No,
+			ArrowStyleType.OpenAngle,
 			null, -1, -1,"ArrowTool",
 
 			// Dashed Open Angle
 			"ArrowDashedFOA.png",
 			"Arrow Dashed Open Angle",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENANGLE,
+			ArrowDirType.No,
+			ArrowStyleType.OpenAngle,
 			DashStyle.Dash,
 			-1, -1, "ArrowTool",
 
@@ -613,39 +613,39 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			// Failed
 			"Arrow_failed.png",
 			"Failed Arrow",
-			ArrowDirType.NONE,
-			FailedArrowType.OPENFULL,
+			ArrowDirType.No,
+			FailedArrowType.Cross,
 			null,
 			-1, -1, "FailedArrowTool",
 
 			// Both Ends Filled triangles
 			"ArrowBFT.png",
 			"Arrow Both Ends Filled Triangle",
-			ArrowDirType.DOUBLE,
-			ArrowStyleType.FILLEDTRIANGLE,
+			ArrowDirType.AtBoth,
+			ArrowStyleType.FilledTriangle,
 			null, -1, -1,  "ArrowTool",
 
 			// equilibrium filled triangle
 			"ArrowEFT.png",
 			"Arrow Equilibrium Filled Triangle",
-			ArrowDirType.EQUALIBRIUM,
-			ArrowStyleType.FILLEDTRIANGLE,
+			ArrowDirType.Equilibrium,
+			ArrowStyleType.FilledTriangle,
 			null,
 			-1, -1, "ArrowTool",
 			
 			// equilibrium filled half bow
 			"ArrowEHFT.png",
 			"Arrow Equilibrium Filled Half Bow",
-			ArrowDirType.EQUALIBRIUM,
-			ArrowStyleType.FILLEDHALFBOW_REVERSED,
+			ArrowDirType.Equilibrium,
+			ArrowStyleType.FilledHalfBow,
 			null,
 			-1, -1, "ArrowTool",
 			
 			// equilibrium open half angle
 			"ArrowEHOA.png",
 			"Arrow Equilibrium Open Angle",
-			ArrowDirType.EQUALIBRIUM,
-			ArrowStyleType.OPENHALFANGLE_REVERSED,
+			ArrowDirType.Equilibrium,
+			ArrowStyleType.OpenHalfAngle,
 			null, 
 			-1, -1, "ArrowTool",
 
@@ -654,39 +654,39 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			// retro equilibrium filled half bow
 			"ArrowHEHFB.png",
 			"Arrow Unbalanced Equilibrium Filled Half Bow",
-			ArrowDirType.InverseRetroSynthetic,
-			ArrowStyleType.FILLEDHALFBOW_REVERSED,
+			ArrowDirType.HalfEquilibrium,
+			ArrowStyleType.FilledHalfBow,
 			null,
 			-1, -1, "ArrowTool",
 			
 			// retro equilibrium open half angle
 			"ArrowHEHOA.png",
 			"Arrow Unbalanced Equilibrium Open Half Angle",
-			ArrowDirType.InverseRetroSynthetic,
-			ArrowStyleType.OPENHALFANGLE_REVERSED,
+			ArrowDirType.HalfEquilibrium,
+			ArrowStyleType.OpenHalfAngle,
 			null, -1, -1,"ArrowTool",
 
 			// retro equilibrium large filled half bow
 			"ArrowHEHFB2.png",
 			"Arrow Unbalanced Equilibrium Large Filled Half Bow",
-			ArrowDirType.InverseRetroSynthetic,
-			ArrowStyleType.FILLEDHALFBOW_REVERSED,
+			ArrowDirType.HalfEquilibrium,
+			ArrowStyleType.FilledHalfBow,
 			null,
 			20, 10, "ArrowTool",
 
 			// retro equilibrium filled half triangle
 			"ArrowHEHFT.png",
 			"Arrow Unbalanced Equilibrium Filled Half Triangle",
-			ArrowDirType.InverseRetroSynthetic,
-			ArrowStyleType.FILLEDHALFTRIANGLE_REVERSED,
+			ArrowDirType.HalfEquilibrium,
+			ArrowStyleType.FilledHalfTriangle,
 			null,
 			-1, -1, "ArrowTool",
 			
 			// circular arc arrow - filled traingle
 			"CircularArrowFFT.png",  // icon path
 			"Circular Arc Arrow Filled Triangle",				// tool tip text
-			ArrowDirType.NONE,				// arrow direction
-			ArrowStyleType.FILLEDTRIANGLE,		// arrow style
+			ArrowDirType.No,				// arrow direction
+			ArrowStyleType.FilledTriangle,		// arrow style
 			null,							// override default dash style, if null use default dash style
 			-1, -1,							// arrow begin and ending heads width and height
 			"CircularArcTool",				// current tool
@@ -694,8 +694,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			//  circular arc arrow - filled bow
 			"CircularArrowFFB.png",
 			"Circular Arc Arrow Filled Bow",
-			ArrowDirType.NONE,
-			ArrowStyleType.FILLEDBOW,
+			ArrowDirType.No,
+			ArrowStyleType.FilledBow,
 			null,
 			-1, -1,
 			"CircularArcTool",
@@ -703,24 +703,24 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			// circular - open angle
 			"CircularArrowFOA.png",
 			"Circular Arc Arrow Open Angle",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENANGLE,
+			ArrowDirType.No,
+			ArrowStyleType.OpenAngle,
 			null,
 			-1, -1, "CircularArcTool",
 			
 			// circular - open half angle
 			"CircularArrowFOHA.png",
 			"Circular Arc Arrow Open Half Angle",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENHALFANGLE_REVERSED,
+			ArrowDirType.No,
+			ArrowStyleType.OpenHalfAngle,
 			null,
 			-1, -1, "CircularArcTool",
 
 			// arc arrow - filled triangle
 			"ArcArrowFFT.png",  // icon path
 			"Elliptical Arc Arrow Filled Triangle",				// tool tip text
-			ArrowDirType.NONE,				// arrow direction
-			ArrowStyleType.FILLEDTRIANGLE,		// arrow style
+			ArrowDirType.No,				// arrow direction
+			ArrowStyleType.FilledTriangle,		// arrow style
 			null,							// override default dash style, if null use default dash style
 			-1, -1,							// arrow begin and ending heads width and height
 			"ArcArrowTool",				// current tool
@@ -728,8 +728,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			//  arc arrow - filled bow
 			"ArcArrowFFB.png",
 			"Elliptical Arc Arrow Filled Bow",
-			ArrowDirType.NONE,
-			ArrowStyleType.FILLEDBOW,
+			ArrowDirType.No,
+			ArrowStyleType.FilledBow,
 			null,
 			-1, -1,
 			"ArcArrowTool",
@@ -737,47 +737,47 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			// arc - open angle
 			"ArcArrowFOA.png",
 			"Elliptical Arc Arrow Open Angle",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENANGLE,
+			ArrowDirType.No,
+			ArrowStyleType.OpenAngle,
 			null,
 			-1, -1, "ArcArrowTool",
 
 			// arc - open half angle
 			"ArcArrowFOHA.png",
 			"Elliptical Arc Arrow Open Half Angle",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENHALFANGLE_REVERSED,
+			ArrowDirType.No,
+			ArrowStyleType.OpenHalfAngle,
 			null,
 			-1, -1, "ArcArrowTool",
 
 			// Open Block
 			"ArrowOpenBlock.png",
 			"Arrow Open Block",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENBLOCK,
+			ArrowDirType.No,
+			ArrowStyleType.OpenBlock,
 			null,
 			20, 20, "ArrowTool",
 
 			// Open Block Dashed
 			"ArrowOpenBlockDash.png",
 			"Arrow Open Block with Dash",
-			ArrowDirType.NONE,
-			ArrowStyleType.OPENBLOCK,
+			ArrowDirType.No,
+			ArrowStyleType.OpenBlock,
 			DashStyle.Dash,
 			20, 20,"ArrowTool", 
 
 			// Block
 			"ArrowBlock.png",
 			"Arrow Block",
-			ArrowDirType.NONE,
-			ArrowStyleType.BLOCK,
+			ArrowDirType.No,
+			ArrowStyleType.Block,
 			null, 20, 20,"ArrowTool",
 			 
 			// Filled Block
 			"ArrowFilledBlock.png",
 			"Arrow Filled Block",
-			ArrowDirType.NONE,
-			ArrowStyleType.FILLEDBLOCK,
+			ArrowDirType.No,
+			ArrowStyleType.FilledBlock,
 			null,
 			20, 20, "ArrowTool"
 		};

@@ -368,7 +368,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                                         // Counts wedge and hash bonds, not atoms. One listed atom
                                         // with two wedge bonds adds 2, and a wedge bond joining
                                         // two listed atoms is counted from both ends.
-                                        if (b.Stereo == Bond.StereoBondTypeEnum.WEDGE || b.Stereo == Bond.StereoBondTypeEnum.HASH)
+                                        if (b.Stereo == Bond.StereoBondTypeEnum.UP || b.Stereo == Bond.StereoBondTypeEnum.DOWN)
                                         {
                                             count += 1;
                                         }

@@ -182,7 +182,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                         // previous result as input. Changing the order changes which structure
                         // each later step is given.
                         modifiedMolfileString = molfileString = CaldaDexAPIIO.ModifyMonolithicNucleotide(molfileString, 0,
-                            CaldaDexAPIIO.NucleotideGranuleType.NucleotideBase, template.MolfileString);
+                            CaldaDexAPIIO.NucleotideGranuleType.BASE, template.MolfileString);
                         // Passed on to AddModificationFromMolecule; set only when a base template
                         // was applied.
                         isBaseModified = true;
@@ -192,7 +192,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     {
                         var template = GetTemplateForModification(_SugarTemplatesListView);
                         modifiedMolfileString = molfileString = CaldaDexAPIIO.ModifyMonolithicNucleotide(molfileString, 0,
-                            CaldaDexAPIIO.NucleotideGranuleType.NucleotideSugar, template.MolfileString);
+                            CaldaDexAPIIO.NucleotideGranuleType.SUGAR, template.MolfileString);
                     }
 
                     if (_PhosphateTemplatesListView.SelectedItems.Count == 1)
@@ -201,7 +201,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                         // Phosphate is the last step, so only modifiedMolfileString needs its
                         // result.
                         modifiedMolfileString = CaldaDexAPIIO.ModifyMonolithicNucleotide(molfileString, 0,
-                            CaldaDexAPIIO.NucleotideGranuleType.NucleotidePhosphate, template.MolfileString);
+                            CaldaDexAPIIO.NucleotideGranuleType.P5, template.MolfileString);
                     }
 
                     if (modifiedMolfileString != null)
@@ -280,21 +280,21 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             {
                 var template = GetTemplateForModification(_BaseTemplatesListView);
                 modifiedMolfileString = molfileString = CaldaDexAPIIO.ModifyMonolithicNucleotide(molfileString, 0,
-                    CaldaDexAPIIO.NucleotideGranuleType.NucleotideBase, template.MolfileString);
+                    CaldaDexAPIIO.NucleotideGranuleType.BASE, template.MolfileString);
             }
 
             if (_SugarTemplatesListView.SelectedItems.Count == 1)
             {
                 var template = GetTemplateForModification(_SugarTemplatesListView);
                 modifiedMolfileString = molfileString = CaldaDexAPIIO.ModifyMonolithicNucleotide(molfileString, 0,
-                    CaldaDexAPIIO.NucleotideGranuleType.NucleotideSugar, template.MolfileString);
+                    CaldaDexAPIIO.NucleotideGranuleType.SUGAR, template.MolfileString);
             }
 
             if (_PhosphateTemplatesListView.SelectedItems.Count == 1)
             {
                 var template = GetTemplateForModification(_PhosphateTemplatesListView);
                 modifiedMolfileString = CaldaDexAPIIO.ModifyMonolithicNucleotide(molfileString, 0,
-                    CaldaDexAPIIO.NucleotideGranuleType.NucleotidePhosphate, template.MolfileString);
+                    CaldaDexAPIIO.NucleotideGranuleType.P5, template.MolfileString);
             }
 
             if (modifiedMolfileString != null)

@@ -348,7 +348,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             molecule1.FailedArrow = default(FailedArrowType);
             molecule1.FillColor = System.Drawing.Color.Empty;
             molecule1.FillImage = null;
-            molecule1.FillStyle = ChemGraphicsObject.FillStyles.None;
+            molecule1.FillStyle = ChemGraphicsObject.FillStyles.NONE;
             molecule1.ForeColor = System.Drawing.Color.Empty;
             molecule1.ForeColorString = "";
             molecule1.ForSubsequenceQuery = false;
@@ -389,7 +389,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             molecule1.SLabelAtAndCenter = "S*";
             molecule1.SLabelAtOrCenter = "(S)";
             molecule1.StandardBondLength = 0D;
-            molecule1.StereoChemistryMode = CALSARIX.Draw.Chemistry.Molecule.StereoChemistryModeEnum.Enhanced;
+            molecule1.StereoChemistryMode = CALSARIX.Draw.Chemistry.Molecule.StereoChemistryModeEnum.And;
             molecule1.Tag = null;
             molecule1.TextBorder = 0.1D;
             molecule1.Transparent = false;

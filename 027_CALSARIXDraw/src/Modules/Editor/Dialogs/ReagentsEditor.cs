@@ -510,7 +510,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     }
                     else
                     {
-                        image = _HeadlessRenderer.PaintMolecule((object)molfileString, StructureType.CALSARIX_MOLFILE, 80, 80);
+                        image = _HeadlessRenderer.PaintMolecule((object)molfileString, StructureType.CTFile, 80, 80);
                     }
                     if (image != null)
                     {
@@ -1153,7 +1153,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                         if (!fragment.MolfileString.Equals(this._Renderer.MolfileString))
                         {
                             bUpdate = true;
-                            Image newImage = _HeadlessRenderer.PaintMolecule((object)this._Renderer.MolfileString, StructureType.CALSARIX_MOLFILE, 40, 40);
+                            Image newImage = _HeadlessRenderer.PaintMolecule((object)this._Renderer.MolfileString, StructureType.CTFile, 40, 40);
                             if (newImage != null)
                             {
                                 if (_StructureImageList != null)

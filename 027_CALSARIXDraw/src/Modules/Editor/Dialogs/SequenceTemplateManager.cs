@@ -86,7 +86,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			sequenceTool = seqTool;
 			AddDrawingPanel();
 
-			hlr.Preferences.DisplayChiralStereoLabels = StereoLabelsDisplayMode.never;
+			hlr.Preferences.DisplayChiralStereoLabels = StereoLabelsDisplayMode.Off;
 			hlr.Preferences.AbsStereoLabelText = string.Empty;
 			hlr.Preferences.AndStereoLabelText = string.Empty;
 			hlr.Preferences.OrStereoLabelText = string.Empty;
@@ -112,12 +112,12 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		private void AddDrawingPanel()
 		{
 			DisplayPreferences pref = new DisplayPreferences();
-			pref.DisplayChiralStereoLabels = StereoLabelsDisplayMode.always;
-			pref.StructureScalingMode = StructureScalingMode.labelHeight;
+			pref.DisplayChiralStereoLabels = StereoLabelsDisplayMode.On;
+			pref.StructureScalingMode = StructureScalingMode.ScaleToStdBond;
 			pref.LeavingGroupDisplay = true;
-			pref.DisplayTerminalGroup = InternalTerminalGroupDisplay.showText;
+			pref.DisplayTerminalGroup = InternalTerminalGroupDisplay.ShortForm;
 			pref.DisplayInternalLeavingGroup = true;
-			pref.DisplayInternalGroup = InternalGroupDisplayMode.always;
+			pref.DisplayInternalGroup = InternalGroupDisplayMode.On;
 			pref.ShowSequenceView = false;
 			pref.BackColor = Color.Blue;
 
@@ -885,16 +885,16 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				switch(attachNum)
 				{
 					case 1:
-						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.left);
+						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.Left);
 						break;
 					case 2:
-						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.right);
+						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.Right);
 						break;
 					case 3:
-						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.cross);
+						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross);
 						break;
 					default:
-						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.cross);
+						index = this.LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross);
 						break;
 				}
 			}
@@ -913,13 +913,13 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			string str = "none";
 			switch(val)
 			{
-				case AttachmentPointSgroup.LeavingGroupPolarityEnum.left:
+				case AttachmentPointSgroup.LeavingGroupPolarityEnum.Left:
 					str = "left";
 					break;
-				case AttachmentPointSgroup.LeavingGroupPolarityEnum.right:
+				case AttachmentPointSgroup.LeavingGroupPolarityEnum.Right:
 					str = "right";
 					break;
-				case AttachmentPointSgroup.LeavingGroupPolarityEnum.cross:
+				case AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross:
 					str="cross";
 					break;
 			}
@@ -941,7 +941,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		{
 			// Texts longer than one character are matched against the combo names, and an unknown
 			// name gives none. Single-character or empty codes go to String2LeavingGroupPolarity.
-			AttachmentPointSgroup.LeavingGroupPolarityEnum apVal = AttachmentPointSgroup.LeavingGroupPolarityEnum.none;
+			AttachmentPointSgroup.LeavingGroupPolarityEnum apVal = AttachmentPointSgroup.LeavingGroupPolarityEnum.None;
 			if( ( strVal != null )&&( strVal.Length > 1 ) )
 			{
 				foreach(AttachmentPointSgroup.LeavingGroupPolarityEnum val in Enum.GetValues(typeof(AttachmentPointSgroup.LeavingGroupPolarityEnum)))
@@ -1548,7 +1548,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     return false;
                 }
 
-                if (ap1Sgroup.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.left || ap2Sgroup.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.right)
+                if (ap1Sgroup.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Left || ap2Sgroup.LeavingGroupPolarity != AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
                 {
                     return false;
                 }
@@ -1782,11 +1782,11 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			int n = (int)numericUpDown1.Value;
 			if(n == 1 && !this.comboBxDirection.Text.StartsWith("l") )
 			{
-				this.comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.left);
+				this.comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.Left);
 			}
 			if(n == 2 && !this.comboBxDirection.Text.StartsWith("r") )
 			{
-				this.comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.right);
+				this.comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.Right);
 			}
 			
 			AttachmentPointSgroup attachPointGroup = molecule.GetNthAttachSgroup(n);

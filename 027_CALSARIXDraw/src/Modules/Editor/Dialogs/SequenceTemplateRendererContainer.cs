@@ -17,7 +17,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
   /// </remarks>
   [ToolboxItem(false)]
   [EditorBrowsable(EditorBrowsableState.Never)]
-  public class SequenceTemplateRendererContainer : CALSARIX.Draw.Renderer.MoleculeRendererContainer
+  public class SequenceTemplateRendererContainer : CALSARIX.Draw.Modules.Editor.MoleculeRendererContainer
   {
     /// <summary>
     /// Left null by the constructor and set from outside. Until it is set, double clicks do

@@ -195,11 +195,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             // not PICKED, in the crosslink feedback.
                             if (freeAtSgrps != null && freeAtSgrps.Count > 0)
                             {
-                                this.pickedSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.PICKED;
+                                this.pickedSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.Start;
                             }
                             else
                             {
-                                this.pickedSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.FORCE_AT_PICKED;
+                                this.pickedSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.StartBad;
                             }
                         }
                     }
@@ -236,12 +236,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             if (this.pickedSequenceUnit != null)
             {
-                this.pickedSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.NONE;
+                this.pickedSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.None;
             }
 
             if (endSequenceUnit != null)
             {
-                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.NONE;                
+                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.None;                
             }
 
             pickedAbbrev = null;
@@ -419,16 +419,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         {
                             if (nearAbbrevAtom != null)
                             {
-                                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.NEAR_BOND_ATTACH;
+                                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.EndGood;
                             }
                             else
                             {
-                                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.NEAR_SEQUENCE_ATTACH;
+                                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.EndBad;
                             }
                         }
                         else if (endSequenceUnit != null)
                         {
-                            endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.NEAR_SEQUENCE_ATTACH;
+                            endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.EndBad;
                         }
                     }
                     else if (pickedAbbrev.IsSequenceAbbreviation())
@@ -795,7 +795,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // overload runs.
                     if (endSequenceUnit != null && endSequenceUnit != sgUnit && endSequenceUnit != pickedSequenceUnit)
                     {
-                        endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.NONE;
+                        endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.None;
                     }
                     endSequenceUnit = sgUnit;                   
                     nearAbbrev = endSequenceUnit.RelatedAbbrev;
@@ -1255,10 +1255,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // polarity, or when both ends share the same polarity. A pair with two
                         // different polarities, neither REMOVE_ATOM nor NONE, keeps the plain bond
                         // and gets no SetSequenceCrosslink or lactam/lactone step.
-                        if (pickedAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.REMOVE_ATOM ||
-                            pickedAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.NONE ||
-                            nearAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.REMOVE_ATOM ||
-                            nearAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.NONE ||
+                        if (pickedAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross ||
+                            pickedAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.None ||
+                            nearAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross ||
+                            nearAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.None ||
                             nearAttachGroup.LeavingGroupPolarity == pickedAttachGroup.LeavingGroupPolarity)
                         {
                             if (this.pickedSequenceUnit != null && this.endSequenceUnit != null)
@@ -1517,7 +1517,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             foreach (AttachmentPointSgroup attPoint in freeAttachSgroups)
             {
-                if (attPoint.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.REMOVE_ATOM)
+                if (attPoint.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
                 {
                     return true;
                 }
@@ -1595,7 +1595,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             SequenceUnit sgUnit = o.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
             if (sgUnit != null && sgUnit == endSequenceUnit && sgUnit != pickedSequenceUnit)
             {
-                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.NONE;
+                endSequenceUnit.TemporaryCrosslinkUnit = SequenceUnit.CrossLinkStateEnum.None;
                 endSequenceUnit = null;
                 nearAbbrev = null;
             }

@@ -22,13 +22,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// Defaults used when the widget gives no "arrowstyle", "arrowdir" or "dashstyle"
 		/// attribute, or when a value does not parse.
 		/// </summary>
-		internal ArrowStyleType arrowStyle = ArrowStyleType.SOLID;
-        internal ArrowDirType arrowDir = ArrowDirType.FORWARD;
+		internal ArrowStyleType arrowStyle = ArrowStyleType.FilledTriangle;
+        internal ArrowDirType arrowDir = ArrowDirType.AtSecond;
         internal DashStyle dashStyle = DashStyle.Solid;
         /// <summary>
         /// failedStyle is never read from the widget, so every arrow drawn by this tool gets NONE.
         /// </summary>
-        internal FailedArrowType failedStyle = FailedArrowType.NONE;
+        internal FailedArrowType failedStyle = FailedArrowType.None;
         internal static readonly NodeProperty[] toolObjectTypes = new NodeProperty[] {ReactionArrow.OTYPE};
 
         public ArrowTool (GenericEditorModule editor, Widget w)
@@ -423,7 +423,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			arrow = new ReactionArrow();
 			this.Editor.SetGraphicObjectDefaults(arrow);
             setupArrow(arrow);
-			if(arrow.ArrowStyle ==  ArrowStyleType.SOLID3)
+			if(arrow.ArrowStyle ==  ArrowStyleType.FilledTriangle)
 			{
 				arrow.FillColor = this.Editor.graphicsFGColor;
 			}

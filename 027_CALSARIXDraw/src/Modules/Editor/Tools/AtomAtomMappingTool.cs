@@ -312,9 +312,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 			// if showing by-reaction, set to arrow-mapping
 			if(this.Editor.Renderer.Preferences.AtomAtomDisplayMode == 
-				Renderer.Preferences.AtomAtomMappingDisplayMode.DISPLAY_FRAGMENTS)
+				Renderer.Preferences.AtomAtomMappingDisplayMode.SolelyAtReactionCenter)
 				this.Editor.Renderer.Preferences.AtomAtomDisplayMode = 
-					Renderer.Preferences.AtomAtomMappingDisplayMode.DISPLAY_ARROW_MAPPINGS;
+					Renderer.Preferences.AtomAtomMappingDisplayMode.On;
 
 			return true;
 		}

@@ -357,7 +357,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// polarity; a matching slot with another polarity does not count.
 				AttachmentPointSgroup apSgroup = (AttachmentPointSgroup)mainAbbrev.GetNthAttachSgroup(1);
 				if (apSgroup != null && apSgroup.LeavingGroupPolarity ==
-						AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_FIRST)
+						AttachmentPointSgroup.LeavingGroupPolarityEnum.Left)
 				{
 					return true;
 				}
@@ -374,7 +374,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// second polarity.
 				AttachmentPointSgroup apSgroup = (AttachmentPointSgroup)mainAbbrev.GetNthAttachSgroup(2);
 				if (apSgroup != null && apSgroup.LeavingGroupPolarity ==
-						AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_SEC)
+						AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
 				{
 					return true;
 				}
@@ -391,7 +391,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// as a cross point.
 				AttachmentPointSgroup apSgroup = (AttachmentPointSgroup)mainAbbrev.GetNthAttachSgroup(count);
 				if (apSgroup != null && apSgroup.LeavingGroupPolarity ==
-						AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER)
+						AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
 				{
 					return true;
 				}
@@ -791,12 +791,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         else if (menuName.Equals(AtomNameTool.LEFTATTACHMENTBOND))
         {
           Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
-          AddAttachmentPoint(1, AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_FIRST, conBond);
+          AddAttachmentPoint(1, AttachmentPointSgroup.LeavingGroupPolarityEnum.Left, conBond);
         }
         else if (menuName.Equals(AtomNameTool.RIGHTATTACHMENTBOND))
         {
           Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
-          AddAttachmentPoint(2, AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_SEC, conBond);
+          AddAttachmentPoint(2, AttachmentPointSgroup.LeavingGroupPolarityEnum.Right, conBond);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND1))
         {
@@ -810,7 +810,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             selMolecule = Editor.Molecule;
 
           Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
-          AddSideChainAttachmentPoint(3, AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER, conBond, selMolecule);
+          AddSideChainAttachmentPoint(3, AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross, conBond, selMolecule);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND2))
         {
@@ -822,7 +822,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             selMolecule = Editor.Molecule;
 
           Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
-          AddSideChainAttachmentPoint(4, AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER, conBond, selMolecule);
+          AddSideChainAttachmentPoint(4, AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross, conBond, selMolecule);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND3))
         {
@@ -834,7 +834,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             selMolecule = Editor.Molecule;
 
           Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
-          AddSideChainAttachmentPoint(5, AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER, conBond, selMolecule);
+          AddSideChainAttachmentPoint(5, AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross, conBond, selMolecule);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND4))
         {
@@ -849,7 +849,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           // The fourth cross item uses attachment number 6, whereas its menu is shown only when
           // number 5 exists; the checks in the popup refer to the previous number, so each cross
           // point can be added only once the one before it is in place.
-          AddSideChainAttachmentPoint(6, AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER, conBond, selMolecule);
+          AddSideChainAttachmentPoint(6, AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross, conBond, selMolecule);
         }
         else if (menuName.Equals(AtomNameTool.REMOVEATTACHPOINT))
         {
@@ -1047,7 +1047,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// The ID comes from the sequence parent here, not from the attachment number plus
 				// 64 used by the attachment-point paths.
 				apSgroup.LeavingGroupID = parentSgroup.GetNextAttachmentGroupID();
-				apSgroup.LeavingGroupPolarity = AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER;
+				apSgroup.LeavingGroupPolarity = AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross;
         parentSgroup.AddChild(apSgroup);
         
 
@@ -1113,13 +1113,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					string strPolar = string.Empty;
 					switch (polarity)
 					{
-						case AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_FIRST:
+						case AttachmentPointSgroup.LeavingGroupPolarityEnum.Left:
 							strPolar = "Left Group";
 							break;
-						case AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_SEC:
+						case AttachmentPointSgroup.LeavingGroupPolarityEnum.Right:
 							strPolar = "Right Group";
 							break;
-						case AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER:
+						case AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross:
 							// Side chains are numbered after the left and right points, so
 							// attachment number 3 shows as SC1 and number 6 as SC4.
 							int sideChainCount = currentAttachNum - 2;
@@ -1228,13 +1228,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         string strPolar = string.Empty;
         switch (polarity)
         {
-          case AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_FIRST:
+          case AttachmentPointSgroup.LeavingGroupPolarityEnum.Left:
             strPolar = "Left Group";
             break;
-          case AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_SEC:
+          case AttachmentPointSgroup.LeavingGroupPolarityEnum.Right:
             strPolar = "Right Group";
             break;
-          case AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_EITHER:
+          case AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross:
             // Same numbering as the main-chain path: attachment number minus 2 gives the side
             // chain label, so 4 becomes SC2.
             int sideChainCount = currentAttachNum - 2;
@@ -1293,7 +1293,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         sidechainSgroup.AddChild(conBond);
         // Side chains are always given the "either" polarity, so in this path the label works out
         // to OH.
-        sidechainSgroup.Text = apSgroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_FIRST
+        sidechainSgroup.Text = apSgroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left
                       ? "H" : "OH";
         sidechainSgroup.Tag = "CustomSideChain";
       }
@@ -1385,7 +1385,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						{
 							apSgroup.AddChild(atom2);
               // The first (left) polarity gets an H leaving group; every other polarity gets OH.
-              string LGText = apSgroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.LGRP_FIRST
+              string LGText = apSgroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left
                           ? "H" : "OH";
               CreateNewLeavingGroup(conBond, atom2, LGText);
             }

@@ -701,20 +701,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				return true;
 			}
-			if (a.DisplayHydrogens != Atom.HDisplayEnum.ExplicitModeChanged)
+			if (a.DisplayHydrogens != Atom.HDisplayEnum.ALL)
 			{
-				if (a.DisplayHydrogens == Atom.HDisplayEnum.Show ||
-					( (a.DisplayHydrogens == Atom.HDisplayEnum.ShowHeteroAtoms || a.DisplayHydrogens == Atom.HDisplayEnum.ShowHydrogensAutomatically) && a.Type != Constants.ELEMENT_CODE_CARBON ) ||
-					( (a.DisplayHydrogens == Atom.HDisplayEnum.ShowHydrogensAutomatically) && a.BondCount < 2 ) )
+				if (a.DisplayHydrogens == Atom.HDisplayEnum.ALL ||
+					( (a.DisplayHydrogens == Atom.HDisplayEnum.HETERO || a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.Type != Constants.ELEMENT_CODE_CARBON ) ||
+					( (a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.BondCount < 2 ) )
 				{
 					return true;
 				}
 			}
-			else if (Editor.Renderer.prefs.HydrogenDisplayMode != Renderer.Preferences.HydrogenDisplayMode.Never)
+			else if (Editor.Renderer.prefs.HydrogenDisplayMode != Renderer.Preferences.HydrogenDisplayMode.Off)
 			{
 				// The global mode is read as bit flags: bit 1 labels every atom that is not
 				// carbon, and bit 2 labels atoms with fewer than two bonds.
-				if ( Editor.Renderer.prefs.HydrogenDisplayMode == Renderer.Preferences.HydrogenDisplayMode.Always ||
+				if ( Editor.Renderer.prefs.HydrogenDisplayMode == Renderer.Preferences.HydrogenDisplayMode.All ||
 				( ( ((int) Editor.Renderer.prefs.HydrogenDisplayMode)&1 ) == 1 && a.Type != Constants.ELEMENT_CODE_CARBON ) ||
 				( ( ((int) Editor.Renderer.prefs.HydrogenDisplayMode)&2 ) == 2 && a.BondCount < 2)
 				)
@@ -1008,8 +1008,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				atom.Radical = radical;
 				if (hydrogenNum >= 0)
 				{
-					atom.DisplayHydrogens = Atom.HDisplayEnum.Show;
-					atom.HPosition = Atom.HPositionEnum.Auto;
+					atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
+					atom.HPosition = Atom.HPositionEnum.AUTO;
 				}
 
                 Editor.EndUndoBlock();
@@ -1253,8 +1253,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if ( radical != 0 ) theAtom.Radical = radical;
 				if ( hydrogenNum >= 0 ) 
 				{
-					theAtom.DisplayHydrogens = Atom.HDisplayEnum.Show;
-					theAtom.HPosition = Atom.HPositionEnum.Auto;
+					theAtom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
+					theAtom.HPosition = Atom.HPositionEnum.AUTO;
 				}
 				renderer.ValidateFoundationObject ( theAtom );
 				Editor.EndUndoBlock ();

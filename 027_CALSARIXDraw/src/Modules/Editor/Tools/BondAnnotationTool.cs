@@ -138,7 +138,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					// with no stereo. Anything else leaves singleBond null and hides the item.
 					if (singleBond.Order != Bond.BondTypeEnum.SINGLE && singleBond.Order != Bond.BondTypeEnum.DOUBLE && singleBond.Order != Bond.BondTypeEnum.TRIPLE)
 						singleBond = null;
-					else if (singleBond.Stereo != Bond.StereoBondTypeEnum.NONE)
+					else if (singleBond.Stereo != Bond.StereoBondTypeEnum.Empty)
 						singleBond = null;
 				}
 			}
@@ -190,9 +190,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     foreach (Bond bond in bonds)
                     {
                         Bond.BondTypeEnum bt = bond.Order;
-                        if (bt == Bond.BondTypeEnum.HYDROGEN)
+                        if (bt == Bond.BondTypeEnum.HYDROGEN_BOND)
                             hydrogencount++;
-                        if (bt == Bond.BondTypeEnum.COORDINATION)
+                        if (bt == Bond.BondTypeEnum.COORDINATION_BOND)
                             coordcount++;
                     }
 					
@@ -488,20 +488,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							// A bond without the display property counts as the default style,
 							// even if ZeroOrderBondDisplay would return some other value.
 							bool hasDisplay = bond.HasProperty(Bond.ZEROORDERBONDDISPLAY);
-							if (bond.Order == Bond.BondTypeEnum.COORDINATION)
+							if (bond.Order == Bond.BondTypeEnum.COORDINATION_BOND)
 							{
-								if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.UP)
+								if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DATIVE)
 									cZeroOrderIn++;
-								else if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DOWN)
+								else if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.COORD)
 									cZeroOrderOut++;
 								else
 									cZeroOrder++;
 							}
-							else if (bond.Order == Bond.BondTypeEnum.HYDROGEN)
+							else if (bond.Order == Bond.BondTypeEnum.HYDROGEN_BOND)
 							{
-								if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.WEDGE)
+								if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.HBOND1)
 									hZeroOrder1++;
-								else if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DASH)
+								else if (hasDisplay && bond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.HBOND2)
 									hZeroOrder2++;
 								else
 									hZeroOrder0++;
@@ -1012,17 +1012,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else if (String.Equals(command, QDORA))
                     order = Bond.BondTypeEnum.DOUBLE_OR_AROMATIC;
                 else if (String.Equals(command, HBOND))
-                    order = Bond.BondTypeEnum.HYDROGEN;
+                    order = Bond.BondTypeEnum.HYDROGEN_BOND;
                 else if (String.Equals(command, COORDBOND))
-                    order = Bond.BondTypeEnum.COORDINATION;
+                    order = Bond.BondTypeEnum.COORDINATION_BOND;
                 for(int i = 0;i<bonds.Count;i++)
                 {
                     Bond bond = (Bond)bonds[i];
                     // MULTIRING bonds are skipped by almost every command here.
-                    if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+                    if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
                     {
                         bond.Order = order;
-                        bond.Stereo = Bond.StereoBondTypeEnum.NONE;
+                        bond.Stereo = Bond.StereoBondTypeEnum.Empty;
                         // An old reaction-order target is dropped when it now equals the bond's
                         // own order, because a bond cannot change into the order it already has.
                         if (oType != ReactionSupport.ObjectReactionType.NONE && bond.Rxn_Order == (int)order)
@@ -1060,7 +1060,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			else if((String.Equals(command,CHAINONLY))||(String.Equals(command,RINGONLY))||(String.Equals(command, CHAINOFF)))
 			{
-				Bond.BondTopologyEnum temp = Bond.BondTopologyEnum.EITHER;
+				Bond.BondTopologyEnum temp = Bond.BondTopologyEnum.Empty;
 				if(String.Equals(command,CHAINONLY))
 					temp = Bond.BondTopologyEnum.CHAIN;
 				else if(String.Equals(command, RINGONLY))
@@ -1068,7 +1068,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.Topology = temp;
 				}
 			}
@@ -1077,7 +1077,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					for(int i = 0;i<bonds.Count;i++)
 					{
 						Bond bond = (Bond)bonds[i];
-						if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+						if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						{
 							ArrayList children = bond.GetChildrenOfType(Atom.OTYPE);
 							if (command.Equals(EZ))
@@ -1103,7 +1103,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					{
 						bond.ReactingCenterStatus = 1;
 						bond.RemoveProperty(Bond.RXN_ORDER);
@@ -1116,7 +1116,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					{
 						bond.ReactingCenterStatus = -1;
 						bond.RemoveProperty(Bond.RXN_ORDER);
@@ -1129,7 +1129,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					{
 						bond.ReactingCenterStatus = 2;
 						bond.RemoveProperty(Bond.RXN_ORDER);
@@ -1142,7 +1142,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					{
 						bond.ReactingCenterStatus = 4;
 						bond.RemoveProperty(Bond.RXN_ORDER);
@@ -1157,7 +1157,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.ReactingCenterStatus = 4;
 				}
 			}
@@ -1166,7 +1166,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.ReactingCenterStatus = 4;
 				}
 			}
@@ -1175,7 +1175,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.ReactingCenterStatus = 8;
 				}
 			}
@@ -1184,7 +1184,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.ReactingCenterStatus = 4 + 2;
 				}
 			}
@@ -1193,7 +1193,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.ReactingCenterStatus = 8 + 2;
 				}
 			}
@@ -1202,7 +1202,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.ReactingCenterStatus = 4 + 8;
 				}
 			}
@@ -1211,7 +1211,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 						bond.ReactingCenterStatus = 4 + 8 + 2;
 				}
 			}
@@ -1247,7 +1247,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					{
 						bond.ReactingCenterStatus = 8;
 						bond.Rxn_Topology = Bond.BondReactionTopologyEnum.RING;
@@ -1259,7 +1259,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					{
 						bond.ReactingCenterStatus = 8;
 						bond.Rxn_Topology = Bond.BondReactionTopologyEnum.CHAIN;
@@ -1290,7 +1290,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for(int i = 0;i<bonds.Count;i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+					if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					{
 						if (command.Equals(ALTERNATEON))
 							bond.AltStereoDisplay = true;
@@ -1311,7 +1311,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// Crossed toggles only the first selected bond, which matches the single-bond
 				// check made when the menu was built.
 				Bond bond = (Bond)bonds[0];
-				if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+				if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 					bond.Crossed = !bond.Crossed;
 			}
 			else if (command.Equals(HBONDDISPLAY0)
@@ -1332,25 +1332,25 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for (int i = 0; i < bonds.Count; i++)
 				{
 					Bond bond = (Bond)bonds[i];
-					if (bond.Order == Bond.BondTypeEnum.HYDROGEN)
+					if (bond.Order == Bond.BondTypeEnum.HYDROGEN_BOND)
 					{
 						if (hIn)
 							bond.RemoveProperty(Bond.ZEROORDERBONDDISPLAY);
 						else if (hWedge)
-							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.WEDGE;
+							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.HBOND1;
 						else if (hDash)
-							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.DASH;
+							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.HBOND2;
 					}
-					else if (bond.Order == Bond.BondTypeEnum.COORDINATION)
+					else if (bond.Order == Bond.BondTypeEnum.COORDINATION_BOND)
 					{
 						// A coordination bond set to "Off" loses its display property. Up and down
 						// replace it.
 						if (cNone)
 							bond.RemoveProperty(Bond.ZEROORDERBONDDISPLAY);
 						if (cUp)
-							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.UP;
+							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.DATIVE;
 						else if (cDown)
-							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.DOWN;
+							bond.ZeroOrderBondDisplay = Bond.ZeroOrderBondDisplayEnum.COORD;
 					}
 				}
 			}
@@ -1404,10 +1404,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			for(int i = 0;i<bonds.Count;i++)
 			{
 				Bond bond = (Bond)bonds[i];
-				if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MULTIRING)
+				if (bond.Ring_Bond_Type != Bond.RingBondTypeEnum.MARKUSH)
 				{
 					if (command.Equals(STEREOOFF))
-						bond.Stereo = Bond.StereoBondTypeEnum.NONE;
+						bond.Stereo = Bond.StereoBondTypeEnum.Empty;
 					else
 					{
 						// UP is only a default here. Every command that reaches this branch sets
@@ -1419,9 +1419,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						else if (command.Equals(STEREODOWN))
 							st = Bond.StereoBondTypeEnum.DOWN;
 						else if (command.Equals(STEREOEITHER))
-							st = Bond.StereoBondTypeEnum.E_OR_Z;
+							st = Bond.StereoBondTypeEnum.DOUBLE_EITHER;
 						else if (command.Equals(STEREODOUBLEEITHER))
-							st = Bond.StereoBondTypeEnum.DOUBLE_WAVY;
+							st = Bond.StereoBondTypeEnum.DOUBLE_EITHER;
 
 						// Choosing the stereo type a bond already has swaps its two atoms, so a
 						// second click on the same wedge reverses its direction. The placeholder
@@ -1463,9 +1463,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						// make the bond single, and DOUBLE_WAVY makes it double, even when the
 						// bond had a query or zero order before.
 						if (st == Bond.StereoBondTypeEnum.UP || st == Bond.StereoBondTypeEnum.DOWN ||
-							st == Bond.StereoBondTypeEnum.E_OR_Z)
+							st == Bond.StereoBondTypeEnum.DOUBLE_EITHER)
 							bond.Order = Bond.BondTypeEnum.SINGLE;
-						else if (st == Bond.StereoBondTypeEnum.DOUBLE_WAVY)
+						else if (st == Bond.StereoBondTypeEnum.DOUBLE_EITHER)
 							bond.Order = Bond.BondTypeEnum.DOUBLE;
 						// Only wedge and hash changes re-run the stereo status of both end atoms.
 						// Either-type bonds leave the atoms' stereo status untouched.

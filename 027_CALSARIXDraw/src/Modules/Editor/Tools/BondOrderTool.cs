@@ -72,16 +72,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                 {
                     b = false;
                 }
-                else if ((pickedBond.Order == Bond.BondTypeEnum.COORDINATION)
-                    && (pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.REVERSEDARROW ||
+                else if ((pickedBond.Order == Bond.BondTypeEnum.COORDINATION_BOND)
+                    && (pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DATIVE ||
                     Editor.prefs.CoordinationBondDefaultDisplay == Renderer.Preferences.DisplayPreferences.CoordinationBondDefaultDisplayType.REVERSEDARROW
-                    && pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DEFAULT))
+                    && pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.Empty))
                 {
                     // manually reverse arrow
                     pickedBond.Swap(false, false);
                     b = true;
                 }
-                else if (pickedBond.Stereo == Bond.StereoBondTypeEnum.NORMAL)
+                else if (pickedBond.Stereo == Bond.StereoBondTypeEnum.Empty)
                 {
                     pickedBond.CycleBondOrder();
                     b = true;

@@ -17,7 +17,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// </summary>
 		public BondStereoAlternateUpTool(EditorModule editor, Widget w):base(editor, w)
 		{
-			BondOrder = Bond.BondTypeEnum.NORMAL;
+			BondOrder = Bond.BondTypeEnum.SINGLE;
 			BondStereo = Bond.StereoBondTypeEnum.UP;
 			BondAlternate = true;
 		}

@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		public BondStereoDoubleEitherTool(EditorModule editor, Widget w):base(editor, w)
 		{
 			BondOrder = Bond.BondTypeEnum.DOUBLE;
-			BondStereo = Bond.StereoBondTypeEnum.UNSPECIFIED;
+			BondStereo = Bond.StereoBondTypeEnum.DOUBLE_EITHER;
 		}
 	}
 }

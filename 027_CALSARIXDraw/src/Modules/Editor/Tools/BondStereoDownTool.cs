@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// </summary>
 		public BondStereoDownTool(EditorModule editor, Widget w):base(editor, w)
 		{
-			BondOrder = Bond.BondTypeEnum.NORMAL;
+			BondOrder = Bond.BondTypeEnum.SINGLE;
 			BondStereo = Bond.StereoBondTypeEnum.DOWN;
 		}
 	}

@@ -17,7 +17,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// </summary>
 		public BondStereoEitherTool(EditorModule editor, Widget w):base(editor, w)
 		{
-			BondOrder = Bond.BondTypeEnum.NORMAL;
+			BondOrder = Bond.BondTypeEnum.SINGLE;
 			BondStereo = Bond.StereoBondTypeEnum.EITHER;
 		}
 	}

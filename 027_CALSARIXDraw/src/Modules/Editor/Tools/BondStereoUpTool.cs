@@ -15,7 +15,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	{
 		public BondStereoUpTool(EditorModule editor, Widget w):base(editor, w)
 		{
-			BondOrder = Bond.BondTypeEnum.NORMAL;
+			BondOrder = Bond.BondTypeEnum.SINGLE;
 			BondStereo = Bond.StereoBondTypeEnum.UP;
 		}
 	}

@@ -198,7 +198,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// In haptic or Markush mode no bond is sprouted from an atom on press, so
 				// pickedAtom is cleared and the drag does nothing for this atom.
-				if(MultiEndPoints != Chemistry.Bond.MultiEndPointsEnum.NONE)
+				if(MultiEndPoints != Chemistry.Bond.MultiEndPointsEnum.Empty)
 				{
 					pickedAtom = null;
 
@@ -236,7 +236,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
                 // In multi-endpoint mode a click on a bond does not select it for editing;
                 // pickedBond stays null, as initialiseEditing left it.
-                if (MultiEndPoints == Chemistry.Bond.MultiEndPointsEnum.NONE)
+                if (MultiEndPoints == Chemistry.Bond.MultiEndPointsEnum.Empty)
 				{
 					pickedBond = o.GetRenderedBond();
 				}
@@ -327,7 +327,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				if(atom1.IsStereoCenter() || atom1.IsAxialStereo())
 				{
-					if(Editor.Renderer.prefs.StereoChemistryMode == Renderer.Preferences.StereoChemistryModeEnum.ABSOLUTE)
+					if(Editor.Renderer.prefs.StereoChemistryMode == Renderer.Preferences.StereoChemistryModeEnum.Absolute)
 					{
 						atom1.AddToAbsStereoGroup(false);
 					}
@@ -341,7 +341,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				if(atom2.IsStereoCenter() || atom2.IsAxialStereo())
 				{
-					if(Editor.Renderer.prefs.StereoChemistryMode == Renderer.Preferences.StereoChemistryModeEnum.ABSOLUTE)
+					if(Editor.Renderer.prefs.StereoChemistryMode == Renderer.Preferences.StereoChemistryModeEnum.Absolute)
 					{
 						atom2.AddToAbsStereoGroup(false);
 					}
@@ -613,7 +613,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						{
 							newBond.AltStereoDisplay = BondAlternate;
 						}
-                        if (newBond != null && bondTopology != Bond.BondTopologyEnum.EITHER)
+                        if (newBond != null && bondTopology != Bond.BondTopologyEnum.Empty)
                         {
                             newBond.Topology = bondTopology;
                         }
@@ -671,7 +671,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						{
 							newBond.AltStereoDisplay = BondAlternate;
 						}
-                        if (newBond != null && bondTopology != Bond.BondTopologyEnum.EITHER)
+                        if (newBond != null && bondTopology != Bond.BondTopologyEnum.Empty)
                         {
                             newBond.Topology = bondTopology;
                         }
@@ -715,7 +715,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						        {
 						            newBond.AltStereoDisplay = BondAlternate;
 						        }
-                                if (newBond != null && bondTopology != Bond.BondTopologyEnum.EITHER)
+                                if (newBond != null && bondTopology != Bond.BondTopologyEnum.Empty)
                                 {
                                     newBond.Topology = bondTopology;
                                 }
@@ -814,7 +814,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					{
 						newBond = nb;
 					}
-                    if (newBond != null && bondTopology != Bond.BondTopologyEnum.EITHER)
+                    if (newBond != null && bondTopology != Bond.BondTopologyEnum.Empty)
                     {
                         newBond.Topology = bondTopology;
                     }
@@ -1024,7 +1024,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// </summary>
 		public void InitializeMultiEndBond(Bond newBond)
 		{
-			if(MultiEndPoints != Chemistry.Bond.MultiEndPointsEnum.NONE)
+			if(MultiEndPoints != Chemistry.Bond.MultiEndPointsEnum.Empty)
 			{
 				if(newBond != null && newBond.AtomCount > 1)
 				{
@@ -1047,15 +1047,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 					pat.MultiEndAtom = multiEndAtom;
 					pat.MultiBond = newBond;
-                    if (multiEndPoints == Chemistry.Bond.MultiEndPointsEnum.HAPTIC)
+                    if (multiEndPoints == Chemistry.Bond.MultiEndPointsEnum.ALL)
                     {
-                        pat.MultiBond.Order = Bond.BondTypeEnum.DATIVE;
+                        pat.MultiBond.Order = Bond.BondTypeEnum.COORDINATION_BOND;
                     }
 					// The shared dialog keeps its labels from the last use, so its wording is
 					// switched between the two modes each time.
 					if(pat.MultiEndDialog != null)
 					{
-						if(multiEndPoints == Chemistry.Bond.MultiEndPointsEnum.MARKUSH)
+						if(multiEndPoints == Chemistry.Bond.MultiEndPointsEnum.ANY)
 						{
 							pat.MultiEndDialog.Text = pat.MultiEndDialog.Text.Replace("Haptic", "Markush");
 							pat.MultiEndDialog.label1.Text = pat.MultiEndDialog.label1.Text.Replace("Haptic", "Markush");
@@ -1167,7 +1167,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     retBond.AltStereoDisplay = BondAlternate;
                 }
-                if (retBond != null && BondTopology != Bond.BondTopologyEnum.EITHER)
+                if (retBond != null && BondTopology != Bond.BondTopologyEnum.Empty)
                 {
                     retBond.Topology = BondTopology;
                 }
@@ -1179,7 +1179,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     retBond.AltStereoDisplay = BondAlternate;
                 }
-                if (retBond != null && BondTopology != Bond.BondTopologyEnum.EITHER)
+                if (retBond != null && BondTopology != Bond.BondTopologyEnum.Empty)
                 {
                     retBond.Topology = BondTopology;
                 }
@@ -1189,7 +1189,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (nearAtom != null && !pickedAtom.HasBondToAtom(nearAtom))
                 {
                     retBond = BondTool.AddBond(molecule, pickedAtom, nearAtom, bondOrder, bondStereo, Editor);
-                    if (retBond != null && BondTopology != Bond.BondTopologyEnum.EITHER)
+                    if (retBond != null && BondTopology != Bond.BondTopologyEnum.Empty)
                     {
                         retBond.Topology = BondTopology;
                     }
@@ -1228,9 +1228,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				return;
 			}
-			if(bondStereo == Chemistry.Bond.StereoBondTypeEnum.NONE && pickedBond.Ring_Bond_Type != Chemistry.Bond.RingBondTypeEnum.AROMATIC)
+			if(bondStereo == Chemistry.Bond.StereoBondTypeEnum.Empty && pickedBond.Ring_Bond_Type != Chemistry.Bond.RingBondTypeEnum.AROMATIC)
 			{
-				if(beforeStereo == Chemistry.Bond.StereoBondTypeEnum.NONE)
+				if(beforeStereo == Chemistry.Bond.StereoBondTypeEnum.Empty)
 				{
 					// The single-bond tool cycles the bond order on each click.
 					if(bondOrder == Chemistry.Bond.BondTypeEnum.SINGLE)
@@ -1240,10 +1240,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					else
 					{
                         //Flip dative bond directions.            
-                        if (beforeOrder == Bond.BondTypeEnum.DATIVE &&
-                            (pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.Start ||
-                                (this.Editor.prefs.CoordinationBondDefaultDisplay == Renderer.Preferences.DisplayPreferences.CoordinationBondDefaultDisplayType.Forward &&
-                                    pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.Middle)))
+                        if (beforeOrder == Bond.BondTypeEnum.COORDINATION_BOND &&
+                            (pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DATIVE ||
+                                (this.Editor.prefs.CoordinationBondDefaultDisplay == Renderer.Preferences.DisplayPreferences.CoordinationBondDefaultDisplayType.DATIVE &&
+                                    pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.COORD)))
                         {
                             pickedBond.Swap(false, false);
                         }
@@ -1256,13 +1256,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						    if(bondOrder == Chemistry.Bond.BondTypeEnum.DOUBLE && bondOrder == beforeOrder)
 						    {
 							    Bond.DoubleBondPlacementEnum dbPlace = pickedBond.Double_Placement;
-							    if(dbPlace == Chemistry.Bond.DoubleBondPlacementEnum.CENTER)
+							    if(dbPlace == Chemistry.Bond.DoubleBondPlacementEnum.Center)
 							    {
-								    dbPlace = Chemistry.Bond.DoubleBondPlacementEnum.LEFT;
+								    dbPlace = Chemistry.Bond.DoubleBondPlacementEnum.Second_Left;
 							    }
-							    else if(dbPlace == Chemistry.Bond.DoubleBondPlacementEnum.UNSPECIFIED)
+							    else if(dbPlace == Chemistry.Bond.DoubleBondPlacementEnum.Empty)
 							    {
-								    dbPlace = Chemistry.Bond.DoubleBondPlacementEnum.RIGHT;
+								    dbPlace = Chemistry.Bond.DoubleBondPlacementEnum.Second_Right;
 							    }
 							    else
 							    {
@@ -1275,11 +1275,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							    pickedBond.RemoveProperty(Bond.DOUBLE_PLACEMENT);
 						    }
                             //Flip dative bond directions.                        
-                            if (pickedBond.Order == Bond.BondTypeEnum.DATIVE)
+                            if (pickedBond.Order == Bond.BondTypeEnum.COORDINATION_BOND)
                             {
-                                if (pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.Start ||
-                                    (this.Editor.prefs.CoordinationBondDefaultDisplay == Renderer.Preferences.DisplayPreferences.CoordinationBondDefaultDisplayType.Forward &&
-                                        pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.Middle))
+                                if (pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DATIVE ||
+                                    (this.Editor.prefs.CoordinationBondDefaultDisplay == Renderer.Preferences.DisplayPreferences.CoordinationBondDefaultDisplayType.DATIVE &&
+                                        pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.COORD))
                                 {
                                     Atom anAtom = pickedBond.Atoms[0] as Atom;
                                     Atom bAtom = pickedBond.Atoms[1] as Atom;
@@ -1298,7 +1298,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				else
 				{
                     pickedBond.Order = bondOrder;
-                    pickedBond.Stereo = Chemistry.Bond.StereoBondTypeEnum.NONE;
+                    pickedBond.Stereo = Chemistry.Bond.StereoBondTypeEnum.Empty;
 				}
 			}
 			else if(bondStereo == Chemistry.Bond.StereoBondTypeEnum.EITHER)
@@ -1331,7 +1331,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					pickedBond.AltStereoDisplay = BondAlternate;
 					if(bondStereo == Chemistry.Bond.StereoBondTypeEnum.UP ||
 						bondStereo == Chemistry.Bond.StereoBondTypeEnum.DOWN ||
-						bondStereo == Chemistry.Bond.StereoBondTypeEnum.DOWNUP)
+						bondStereo == Chemistry.Bond.StereoBondTypeEnum.EITHER)
 					{
 						pickedBond.Order = Chemistry.Bond.BondTypeEnum.SINGLE;
 					}
@@ -1354,7 +1354,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     if (newIsStereCenter || newHasStereoBond)
                     {
-                        if (this.Editor.Renderer.prefs.StereoChemistryMode == Renderer.Preferences.StereoChemistryModeEnum.ABSOLUTE)
+                        if (this.Editor.Renderer.prefs.StereoChemistryMode == Renderer.Preferences.StereoChemistryModeEnum.Absolute)
                         {
                             atm.AddToAbsStereoGroup(false);
                         }
@@ -1403,7 +1403,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// highlighted, so the preview does not suggest a snap that will not happen.
 				// Nothing is highlighted in multi-endpoint mode.
 				if(MultiEndPoints !=
-					Chemistry.Bond.MultiEndPointsEnum.NONE ||
+					Chemistry.Bond.MultiEndPointsEnum.Empty ||
 					(dragging && atm != null && pickedAtom != null && 
 						atm.Xyz.DistanceXY(pickedAtom.Xyz) > averageBondLength &&
 						disV.Length > averageBondLength &&
@@ -1437,7 +1437,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if(!pickedAtom.HasBondToAtom(atm))
 				{
 					newBond = new Bond(pickedAtom, atm, bondOrder, ((CoreEditable)pickedMolecule).UndoableEditListener);
-					if(newBond != null && bondTopology != Bond.BondTopologyEnum.EITHER)
+					if(newBond != null && bondTopology != Bond.BondTopologyEnum.Empty)
 					{
 						newBond.Topology = bondTopology;
 					}

@@ -573,7 +573,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 CALSARIX.Draw.Utils.Point3d p1;
                 if (CALSARIX.Draw.Chemistry.Sgroup.ObjectInContractedAbbrev(atom1, this.Editor.Renderer.Molecule.DisplaySinCys))
                 {
-                    CALSARIX.Draw.Chemistry.Fragment f = atom1.GetContractedSuperParent();
+                    CALSARIX.Draw.Chemistry.Sgroup f = atom1.GetContractedSuperParent();
                     p1 = f.DataCoord;
                 }
                 else
@@ -581,7 +581,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 CALSARIX.Draw.Utils.Point3d p2;
                 if (CALSARIX.Draw.Chemistry.Sgroup.ObjectInContractedAbbrev(atom2, this.Editor.Renderer.Molecule.DisplaySinCys))
                 {
-                    CALSARIX.Draw.Chemistry.Fragment f = atom2.GetContractedSuperParent();
+                    CALSARIX.Draw.Chemistry.Sgroup f = atom2.GetContractedSuperParent();
                     p2 = f.DataCoord;
                 }
                 else
@@ -608,7 +608,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 CALSARIX.Draw.Utils.Point3d p1;
                 if (CALSARIX.Draw.Chemistry.Sgroup.ObjectInContractedAbbrev(atom1, this.Editor.Renderer.Molecule.DisplaySinCys))
                 {
-                    CALSARIX.Draw.Chemistry.Fragment f = atom1.GetContractedSuperParent();
+                    CALSARIX.Draw.Chemistry.Sgroup f = atom1.GetContractedSuperParent();
                     p1 = f.DataCoord;
                 }
                 else
@@ -616,7 +616,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 CALSARIX.Draw.Utils.Point3d p2;
                 if (CALSARIX.Draw.Chemistry.Sgroup.ObjectInContractedAbbrev(atom2, this.Editor.Renderer.Molecule.DisplaySinCys))
                 {
-                    CALSARIX.Draw.Chemistry.Fragment f = atom2.GetContractedSuperParent();
+                    CALSARIX.Draw.Chemistry.Sgroup f = atom2.GetContractedSuperParent();
                     p2 = f.DataCoord;
                 }
                 else
@@ -1560,7 +1560,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         CALSARIX.Draw.Utils.Point3d p1;
                         if (CALSARIX.Draw.Chemistry.Sgroup.ObjectInContractedAbbrev(atom1, this.Editor.Renderer.Molecule.DisplaySinCys))
                         {
-                            CALSARIX.Draw.Chemistry.Fragment f = atom1.GetContractedSuperParent();
+                            CALSARIX.Draw.Chemistry.Sgroup f = atom1.GetContractedSuperParent();
                             p1 = f.DataCoord;
                         }
                         else
@@ -1568,7 +1568,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         CALSARIX.Draw.Utils.Point3d p2;
                         if (CALSARIX.Draw.Chemistry.Sgroup.ObjectInContractedAbbrev(atom2, this.Editor.Renderer.Molecule.DisplaySinCys))
                         {
-                            CALSARIX.Draw.Chemistry.Fragment f = atom2.GetContractedSuperParent();
+                            CALSARIX.Draw.Chemistry.Sgroup f = atom2.GetContractedSuperParent();
                             p2 = f.DataCoord;
                         }
                         else

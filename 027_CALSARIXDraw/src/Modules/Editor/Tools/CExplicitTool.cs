@@ -140,25 +140,25 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			if(a.HydrogenCount != 0)
 				return true;
-			if(a.DisplayHydrogens != Atom.HDisplayEnum.DEFAULT)
+			if(a.DisplayHydrogens != Atom.HDisplayEnum.OFF)
 			{
 				Atom.HDisplayEnum hDisplay = a.DisplayHydrogens;
-				if(hDisplay == Atom.HDisplayEnum.ALWAYS)
+				if(hDisplay == Atom.HDisplayEnum.ALL)
 					return true;
-				else if((hDisplay == Atom.HDisplayEnum.NONTERMINAL || hDisplay == Atom.HDisplayEnum.TER_HMULT)
+				else if((hDisplay == Atom.HDisplayEnum.HETERO || hDisplay == Atom.HDisplayEnum.HETEROTERMINAL)
 					&& a.Type != Atom.ATOM_C)
 					return true;
-				else if(hDisplay == Atom.HDisplayEnum.TER_HMULT && a.BondCount < 2)
+				else if(hDisplay == Atom.HDisplayEnum.HETEROTERMINAL && a.BondCount < 2)
 					return true;
 			}
-			else if(this.Editor.Renderer.prefs.HydrogenDisplayMode != Renderer.Preferences.HydrogenDisplayMode.HMD_DEFAULT)
+			else if(this.Editor.Renderer.prefs.HydrogenDisplayMode != Renderer.Preferences.HydrogenDisplayMode.HeteroOrTerminal)
 			{
 				Renderer.Preferences.HydrogenDisplayMode displayMode = this.Editor.Renderer.prefs.HydrogenDisplayMode;
-				if(displayMode == Renderer.Preferences.HydrogenDisplayMode.HMD_ALWAYS)
+				if(displayMode == Renderer.Preferences.HydrogenDisplayMode.All)
 					return true;
-				else if((Renderer.Preferences.HydrogenDisplayMode.HMD_NONTERMINAL & displayMode) == Renderer.Preferences.HydrogenDisplayMode.HMD_NONTERMINAL && a.Type != Atom.ATOM_C)
+				else if((Renderer.Preferences.HydrogenDisplayMode.Hetero & displayMode) == Renderer.Preferences.HydrogenDisplayMode.Hetero && a.Type != Atom.ATOM_C)
 					return true;
-				else if((Renderer.Preferences.HydrogenDisplayMode.HMD_TERMINAL_MULTIPLE & displayMode) == Renderer.Preferences.HydrogenDisplayMode.HMD_TERMINAL_MULTIPLE && 
+				else if((Renderer.Preferences.HydrogenDisplayMode.Terminal & displayMode) == Renderer.Preferences.HydrogenDisplayMode.Terminal && 
 					a.BondCount < 2)
 					return true;
 			}

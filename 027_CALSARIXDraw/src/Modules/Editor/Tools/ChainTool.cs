@@ -268,7 +268,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				// No bond is added when the atoms are already bonded, which happens when a snapped
 				// atom is the previous one's neighbour.
 				if(!newAtom.HasBondToAtom(prevAtom)){
-					newBond= new Bond(prevAtom,newAtom,Bond.SingleBond,pickedMolecule.UndoableEditListener);
+					newBond= new Bond(prevAtom,newAtom,Bond.BondTypeEnum.SINGLE,pickedMolecule.UndoableEditListener);
 					pickedMolecule.AddChild(newBond);
 					pickedFragment.AddChild(newBond);
 					newBonds.Add(newBond);

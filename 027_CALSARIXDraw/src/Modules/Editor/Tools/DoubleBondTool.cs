@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <param name="editor">The editor in which to use the tool.</param>
         /// <param name="w">The widget containing tool controls.</param>
         public DoubleBondTool(GenericEditorModule editor, Widget w)
-             : base(CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.Double, editor, w)
+             : base(CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.DOUBLE, editor, w)
         {
         }
 	}

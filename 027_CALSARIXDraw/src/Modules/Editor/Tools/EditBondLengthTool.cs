@@ -27,7 +27,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	        // least one bond.
 	        if(bonds.Count <= 1)
 	        {
-	            NumberUnit curBondLengthNumUnit = new NumberUnit(((Bond) bonds[0]).Length(), Units.Angstroms);
+	            NumberUnit curBondLengthNumUnit = new NumberUnit(((Bond) bonds[0]).Length(), Units.Empty);
 	            // Bond lengths are held in Angstroms, so the value is converted into the unit of
 	            // the preferred standard bond length before display.
 	            curBondLengthNumUnit.ConvertUnit(Editor.Renderer.Preferences.StandardBondLengthWithUnit.Unit);
@@ -55,7 +55,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	            {
                     // This value is rounded before conversion and again after, unlike the
                     // single-bond case, which rounds only after conversion.
-                    NumberUnit curBondLengthNumUnit = new NumberUnit(Math.Round(currentBondLengthDecipoint, 3), Units.Angstroms);
+                    NumberUnit curBondLengthNumUnit = new NumberUnit(Math.Round(currentBondLengthDecipoint, 3), Units.Empty);
 	                curBondLengthNumUnit.ConvertUnit(Editor.Renderer.Preferences.StandardBondLengthWithUnit.Unit);
 	                curBondLengthNumUnit.Number = Math.Round(curBondLengthNumUnit.Number, 3);
                     dialog.BondLength = curBondLengthNumUnit;

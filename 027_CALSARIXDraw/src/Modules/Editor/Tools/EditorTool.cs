@@ -83,7 +83,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 if (prev != null && !a.HasBondToAtom(prev))
                 {
-                    Chemistry.Bond b = new Chemistry.Bond(prev, a, Chemistry.Bond.SingleBond, mol.UndoableEditListener);
+                    Chemistry.Bond b = new Chemistry.Bond(prev, a, Chemistry.Bond.BondTypeEnum.SINGLE, mol.UndoableEditListener);
                     mol.AddChild(b);
                     newBonds.Add(b);
                 }

@@ -334,7 +334,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         // These sequence commands need the flat view, or the sequence-view
                         // preference turned off.
-                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                           !this.Editor.Renderer.prefs.ShowSequenceView)
                         {
                             bool leavingGroupExist = false;
@@ -383,7 +383,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else if (item_menuname.Equals(ExpandContractAbbreviationTool.MAPRESIDUE))
                     {
-                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                           !this.Editor.Renderer.prefs.ShowSequenceView)
                         {
                             bool mapResidueAdded = false;
@@ -460,7 +460,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         {
                                             // Sequence residues cannot be contracted from here
                                             // while the sequence view is showing.
-                                            if (this.Editor.Molecule.SequenceView != Molecule.SequenceViewEnum.Flat &&
+                                            if (this.Editor.Molecule.SequenceView != Molecule.SequenceViewEnum.StructureView &&
                                                 this.Editor.Renderer.prefs.ShowSequenceView)
                                             {
                                                 continue;
@@ -529,7 +529,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     else if (item_menuname.Equals(ExpandContractAbbreviationTool.CONVERTONEFRAG) ||
                              item_menuname.Equals(ExpandContractAbbreviationTool.CONVERTTHREEFRAG))
                     {
-                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                             !this.Editor.Renderer.prefs.ShowSequenceView)
                         {
                             AddMenuItemConvertFrag(canvas, item, item_menuname);
@@ -557,7 +557,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else if(item_menuname.Equals(ExpandContractAbbreviationTool.SPROUTLG))
                     {
-                        if ((this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if ((this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                            !this.Editor.Renderer.prefs.ShowSequenceView) && 
                             (childObject is Sgroup || (childObject == null && selectedObjectsHash[Fragment.OTYPE] == null)))
                         {
@@ -585,7 +585,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else if (item_menuname.Equals(ExpandContractAbbreviationTool.DISPLAYTERMINI))
                     {
-                        if ((this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if ((this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                             !this.Editor.Renderer.prefs.ShowSequenceView) && (childObject == null))
                         {
                             Molecule mol = this.Editor.Molecule;
@@ -599,7 +599,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else if (item_menuname.Equals(ExpandContractAbbreviationTool.HIDETERMINI))
                     {
-                        if ((this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if ((this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                             !this.Editor.Renderer.prefs.ShowSequenceView) && (childObject == null && this.Editor.Molecule.HasSequence()))
                         {
                             Molecule mol = this.Editor.Molecule;
@@ -611,7 +611,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else if (item_menuname.Equals(ExpandContractAbbreviationTool.SIDECHAINORIENTATION))
                     {
-                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                           !this.Editor.Renderer.prefs.ShowSequenceView)
                         {
                             var framentSelection = selectedObjectsHash[Fragment.OTYPE];
@@ -631,7 +631,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                                 {
                                                     if (sg.IsSequenceAbbreviation())
                                                     {
-                                                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                                                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                                                             !this.Editor.Renderer.prefs.ShowSequenceView)
                                                         {
                                                             AddToActiveMenuItems(item, Sgroup.OTYPE);
@@ -648,7 +648,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else if (item_menuname.Equals(ExpandContractAbbreviationTool.FLIPSEQUENCE))
                     {
-                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                           !this.Editor.Renderer.prefs.ShowSequenceView)
                         {
                             // pickedSgroups is iterated without a null check here, unlike in the
@@ -659,7 +659,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 {
                                     if (sg.IsSequenceAbbreviation())
                                     {
-                                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Flat ||
+                                        if (this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView ||
                                             !this.Editor.Renderer.prefs.ShowSequenceView)
                                         {
                                             AddToActiveMenuItems(item, Sgroup.OTYPE);
@@ -1658,9 +1658,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     // The global setting is only changed from hide to display. The local flag
                     // records the menu choice either way.
-                    if (this.Editor.Renderer.Preferences.DisplayTerminalGroup == Renderer.Preferences.InternalTerminalGroupDisplay.Hide)
+                    if (this.Editor.Renderer.Preferences.DisplayTerminalGroup == Renderer.Preferences.InternalTerminalGroupDisplay.Off)
                     {
-                        this.Editor.Renderer.Preferences.DisplayTerminalGroup = Renderer.Preferences.InternalTerminalGroupDisplay.Display;
+                        this.Editor.Renderer.Preferences.DisplayTerminalGroup = Renderer.Preferences.InternalTerminalGroupDisplay.ShortForm;
 
                     }
                     this.Editor.Renderer.Preferences.DisplayTerminalGroupLocal = false;
@@ -1668,9 +1668,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 else if (menuItemName.Equals(HIDETERMINI))
                 {
-                    if (this.Editor.Renderer.Preferences.DisplayTerminalGroup == Renderer.Preferences.InternalTerminalGroupDisplay.Display)
+                    if (this.Editor.Renderer.Preferences.DisplayTerminalGroup == Renderer.Preferences.InternalTerminalGroupDisplay.ShortForm)
                     {
-                        this.Editor.Renderer.Preferences.DisplayTerminalGroup = Renderer.Preferences.InternalTerminalGroupDisplay.Hide;
+                        this.Editor.Renderer.Preferences.DisplayTerminalGroup = Renderer.Preferences.InternalTerminalGroupDisplay.Off;
 
                     }
                     this.Editor.Renderer.Preferences.DisplayTerminalGroupLocal = true;
@@ -1916,7 +1916,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             Fragment.PerceiveFragments(mol);                        
            
-            if (mol.SequenceView == Molecule.SequenceViewEnum.Sequence ||
+            if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
                 (mol.SequenceView == Molecule.SequenceViewEnum.None && Editor.Renderer.prefs.ShowSequenceView))
             {                   
                 // The internal sequence structure is built only when the copy is shown as a
@@ -2296,7 +2296,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public void CheckAbbreviationsAreValid(Molecule m)
         {
             // Skip if in sequence view
-            if (this.Editor.Molecule == null || this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.Sequence
+            if (this.Editor.Molecule == null || this.Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView
                 || this.Editor.IsSavingSCSRTemplate) // when saving SCSR template, no check mark or color for attachement point should appear
             {
                 return;

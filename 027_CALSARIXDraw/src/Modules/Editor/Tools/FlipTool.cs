@@ -868,19 +868,19 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							Bond nextBond = (Bond) atomBonds[j];
 							if (nextBond != null && nextBond != bond)
 							{
-								if (nextBond.Stereo == Bond.StereoBondTypeEnum.Hash)
+								if (nextBond.Stereo == Bond.StereoBondTypeEnum.DOWN)
 								{
 									if (visited.IndexOf(nextBond) < 0)
 									{
-										nextBond.Stereo = Bond.StereoBondTypeEnum.Wedge;
+										nextBond.Stereo = Bond.StereoBondTypeEnum.UP;
 										visited.Add(nextBond);
 									}
 								}
-								else if (nextBond.Stereo == Bond.StereoBondTypeEnum.Wedge)
+								else if (nextBond.Stereo == Bond.StereoBondTypeEnum.UP)
 								{
 									if (visited.IndexOf(nextBond) < 0)
 									{
-										nextBond.Stereo = Bond.StereoBondTypeEnum.Hash;
+										nextBond.Stereo = Bond.StereoBondTypeEnum.DOWN;
 										visited.Add(nextBond);
 									}
 								}
@@ -1027,13 +1027,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         Bond childBond = (Bond)bonds[l];
                         if (childBond != null)
                         {
-                            if (childBond.Stereo == Bond.StereoBondTypeEnum.Hash)
+                            if (childBond.Stereo == Bond.StereoBondTypeEnum.DOWN)
                             {
-                                childBond.Stereo = Bond.StereoBondTypeEnum.Wedge;
+                                childBond.Stereo = Bond.StereoBondTypeEnum.UP;
                             }
-                            else if (childBond.Stereo == Bond.StereoBondTypeEnum.Wedge)
+                            else if (childBond.Stereo == Bond.StereoBondTypeEnum.UP)
                             {
-                                childBond.Stereo = Bond.StereoBondTypeEnum.Hash;
+                                childBond.Stereo = Bond.StereoBondTypeEnum.DOWN;
                             }
                         }
                     }
@@ -1172,13 +1172,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             Bond childBond = (Bond)bonds[o];
                             if (childBond != null)
                             {
-                                if (childBond.Stereo == Bond.StereoBondTypeEnum.Hash)
+                                if (childBond.Stereo == Bond.StereoBondTypeEnum.DOWN)
                                 {
-                                    childBond.Stereo = Bond.StereoBondTypeEnum.Wedge;
+                                    childBond.Stereo = Bond.StereoBondTypeEnum.UP;
                                 }
-                                else if (childBond.Stereo == Bond.StereoBondTypeEnum.Wedge)
+                                else if (childBond.Stereo == Bond.StereoBondTypeEnum.UP)
                                 {
-                                    childBond.Stereo = Bond.StereoBondTypeEnum.Hash;
+                                    childBond.Stereo = Bond.StereoBondTypeEnum.DOWN;
                                 }
                             }
                         }

@@ -59,7 +59,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (g == null) return null;
             return new CanvasBracketRect(g.Coords[0], g.Coords[1], g.Coords[2], g.Coords[3],
                                             g.ArmsLength, OutlineColor,
-                                                g.Style == GraphicsBracketRect.BracketStyle.CurlyBrackets,
+                                                g.Style == GraphicsBracketRect.BracketStyle.Curve,
                                                      1, System.Drawing.Drawing2D.DashStyle.Solid);
         }
 
@@ -75,7 +75,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Point3d[] crds = grect.Coords;
                 // Point handles carry indices offset by 8, so index 8 moves Coords[0] and index 11
                 // moves Coords[3]. Other indices would fall outside the four-point array.
-                if (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandle)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     // The handle point is written into the object's own array before Coords is
                     // reassigned, so only the dragged corner changes.
@@ -138,7 +138,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Point3d[] crds = grect.Coords;
                 // This writes into grect.Coords as well, so the preview also changes the stored
                 // object when that getter returns its own array.
-                if (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandle)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     crds[controlmarker._pntIndex - 8] = new Point3d(inf.Dragged);
                 }
@@ -149,7 +149,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                 return new CanvasBracketRect(crds[0], crds[1], crds[2], crds[3],
                                                 grect.ArmsLength, OutlineColor,
-                                                grect.Style == GraphicsBracketRect.BracketStyle.CurlyBrackets,
+                                                grect.Style == GraphicsBracketRect.BracketStyle.Curve,
                                                     1, System.Drawing.Drawing2D.DashStyle.Solid);
             }
 

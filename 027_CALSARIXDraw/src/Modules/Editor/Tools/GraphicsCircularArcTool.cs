@@ -21,8 +21,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public GraphicsCircularArcTool(GenericEditorModule editor, Widget w) : base(editor, w)
         {
-            arrowStyle = ArrowStyleType.SYMMETRIC;
-            arrowDir = ArrowDirType.ANTICLOCKWISE;
+            arrowStyle = ArrowStyleType.FilledTriangle;
+            arrowDir = ArrowDirType.AtFirst;
             if (w != null)
             {
                 // An attribute that does not name an enum member is ignored, and the default
@@ -137,7 +137,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // A click without a real drag gives a default arc whose chord runs to the right of the
             // click, with a tangent one sixth of the chord length pointing up.
             double rad;
-            if (arrowDir == ArrowDirType.ANTICLOCKWISE)
+            if (arrowDir == ArrowDirType.AtFirst)
             {
                 rad = 1f / CALSARIX.Draw.Chemistry.IO.SkcWriter.ANGSTROMS_PER_OBJECT_UNIT;
             }
@@ -195,7 +195,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (_object != null)
             {
                 GraphicsCircularArc arc = (GraphicsCircularArc)_object;
-                if (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandle)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     Point3d[] cap = changeArcPoints(inf, controlmarker, arc.CircArcPoints);
                     if (cap == null)
@@ -209,7 +209,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // square. TR and BL move along one diagonal and the other corners along the
                     // other. For example, dV (3,-5) gives (3,3) or (3,-3).
                     double min = Math.Min(Math.Abs(inf.dV.x), Math.Abs(inf.dV.y));
-                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandleTR || controlmarker._type == CanvasObject.MarkerType.MarkerRectHandleBL) ?
+                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MT_NE || controlmarker._type == CanvasObject.MarkerType.MT_SW) ?
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? min : -min) :
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? -min : min);
                     // Arc points are mapped from the old box into the new one, so the arc scales
@@ -230,7 +230,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Point3d[] crds = arc.Coords;
                 Point3d[] cpnts = arc.CircArcPoints;
 
-                if (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandle)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     cpnts = changeArcPoints(inf, controlmarker, cpnts);
                     if (cpnts == null)
@@ -240,7 +240,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else
                 {
                     double min = Math.Min(Math.Abs(inf.dV.x), Math.Abs(inf.dV.y));
-                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandleTR || controlmarker._type == CanvasObject.MarkerType.MarkerRectHandleBL) ?
+                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MT_NE || controlmarker._type == CanvasObject.MarkerType.MT_SW) ?
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? min : -min) :
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? -min : min);
                     crds = TransformRect(arc.Coords, dv, controlmarker._type);

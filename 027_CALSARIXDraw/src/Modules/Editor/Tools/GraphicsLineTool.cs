@@ -75,7 +75,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 GraphicsLine gline = (GraphicsLine)_object;
                 Point3d[] crds = gline.Coords;
-                if (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandle)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     // Here the handle index is used directly as the coordinate index, with no
                     // offset as in the bracket tool. Other handle types leave the line as it is.
@@ -95,7 +95,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 GraphicsLine gline = (GraphicsLine)_object;
                 Point3d[] crds = gline.Coords;
-                if (controlmarker._type == CanvasObject.MarkerType.MarkerRectHandle)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     // The dragged point is written into gline.Coords, so the preview also changes
                     // the stored line when that getter returns its own array.

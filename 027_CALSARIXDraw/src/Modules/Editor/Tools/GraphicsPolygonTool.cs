@@ -106,7 +106,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				Point3d[] pnts = go.PolyPoints;
 				// A vertex marker moves that one point to the drag position, so _pntIndex must lie
 				// within the polygon's points.
-				if(controlmarker._type == CanvasObject.MarkerType.vertex) // if is a vertex marker we change some vertex
+				if(controlmarker._type == CanvasObject.MarkerType.MT_POINT) // if is a vertex marker we change some vertex
 				{
 					pnts[controlmarker._pntIndex] = new Point3d(inf.Dragged);
 				}
@@ -134,7 +134,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			if(_object != null && _object is GraphicsPolygon)
 			{
 				Point3d[] pnts = (_object as GraphicsPolygon).PolyPoints;
-				if(controlmarker._type == CanvasObject.MarkerType.vertex)
+				if(controlmarker._type == CanvasObject.MarkerType.MT_POINT)
 				{
 					pnts[controlmarker._pntIndex] = new Point3d(inf.Dragged);
 				}

@@ -138,8 +138,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				GraphicsLine line = (GraphicsLine) selections[0];
 				// Only a line with a backward-pointing or two-way head is kept from conversion to
 				// a reaction arrow; forward-pointing lines and lines without heads are offered it.
-				if (line.ArrowDir == ArrowDirType.Backwards 
-				    || line.ArrowDir == ArrowDirType.Both)
+				if (line.ArrowDir == ArrowDirType.AtFirst 
+				    || line.ArrowDir == ArrowDirType.AtBoth)
 				{
 					showCnvtToChemistryArrow = false;
 				}
@@ -150,8 +150,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			// the as-cast yield null and the ArrowDir read throw.
 			foreach (Node node in selections)
 			{
-				if ((node as ChemGraphicsObject).ArrowDir == ArrowDirType.TopLeftBoth 
-				    || (node as ChemGraphicsObject).ArrowDir == ArrowDirType.TopRightBoth)
+				if ((node as ChemGraphicsObject).ArrowDir == ArrowDirType.AtBoth 
+				    || (node as ChemGraphicsObject).ArrowDir == ArrowDirType.AtBoth)
 				{
 					failedArrow = true;
 				}
@@ -341,12 +341,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						{
 							if (item.MenuName.Equals("Square"))
 							{
-								item.Checked = (brs == GraphicsBracketRect.BracketStyle.Square);
+								item.Checked = (brs == GraphicsBracketRect.BracketStyle.Rect);
 							}
 							
 							if (item.MenuName.Equals("Curve"))
 							{
-								item.Checked = (brs == GraphicsBracketRect.BracketStyle.Round);
+								item.Checked = (brs == GraphicsBracketRect.BracketStyle.Curve);
 							}
 						}
 					}
@@ -712,11 +712,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					if ((sender as DrawMenuItem).MenuName.Equals("Square"))
 					{
-						Editor.ApplyGraphicsBracketStyle(GraphicsBracketRect.BracketStyle.Square);
+						Editor.ApplyGraphicsBracketStyle(GraphicsBracketRect.BracketStyle.Rect);
 					}
 					else if ((sender as DrawMenuItem).MenuName.Equals("Curve"))
 					{
-						Editor.ApplyGraphicsBracketStyle(GraphicsBracketRect.BracketStyle.Round);
+						Editor.ApplyGraphicsBracketStyle(GraphicsBracketRect.BracketStyle.Curve);
 					}
 				}
 

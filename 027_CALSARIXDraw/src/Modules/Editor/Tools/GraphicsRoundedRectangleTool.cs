@@ -70,7 +70,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 GraphicsRoundedRectangle grr = (GraphicsRoundedRectangle)_object;
                 Point3d realDv = inf.dV;
-                if (controlmarker._type == CanvasObject.MarkerType.UnknownType)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     realDv.RotateAroundOrigin(grr.RotationAngle);
                     realDv = getDVChange4Curve(realDv, controlmarker);
@@ -126,7 +126,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Point3d realDv = inf.dV;
                 Point3d curve = grr.RoundedRectCurve;
                 Point3d[] coords = grr.Coords;
-                if (controlmarker._type == CanvasObject.MarkerType.UnknownType)
+                if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
                 {
                     realDv.RotateAroundOrigin(grr.RotationAngle);
                     realDv = getDVChange4Curve(realDv, controlmarker);

@@ -168,24 +168,24 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     switch (this._currentMarker._type)
                     {
-                        case CanvasObject.MarkerType.CENTER:
-                        case CanvasObject.MarkerType.OUTLINE:
+                        case CanvasObject.MarkerType.MT_CENTER:
+                        case CanvasObject.MarkerType.MT_POINT:
                             Editor.EditorCursor = Cursors.SizeAll;
                             break;
-                        case CanvasObject.MarkerType.WEST:
-                        case CanvasObject.MarkerType.EAST:
+                        case CanvasObject.MarkerType.MT_W:
+                        case CanvasObject.MarkerType.MT_E:
                             Editor.EditorCursor = Cursors.SizeWE;
                             break;
-                        case CanvasObject.MarkerType.NORTH:
-                        case CanvasObject.MarkerType.SOUTH:
+                        case CanvasObject.MarkerType.MT_N:
+                        case CanvasObject.MarkerType.MT_S:
                             Editor.EditorCursor = Cursors.SizeNS;
                             break;
-                        case CanvasObject.MarkerType.NORTHWEST:
-                        case CanvasObject.MarkerType.SOUTHEAST:
+                        case CanvasObject.MarkerType.MT_NW:
+                        case CanvasObject.MarkerType.MT_SE:
                             Editor.EditorCursor = Cursors.SizeNWSE;
                             break;
-                        case CanvasObject.MarkerType.NORTHEAST:
-                        case CanvasObject.MarkerType.SOUTHWEST:
+                        case CanvasObject.MarkerType.MT_NE:
+                        case CanvasObject.MarkerType.MT_SW:
                             Editor.EditorCursor = Cursors.SizeNESW;
                             break;
                     }

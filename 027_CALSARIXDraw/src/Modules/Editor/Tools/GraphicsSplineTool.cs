@@ -143,7 +143,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					GraphicsSpline spline = (GraphicsSpline)_object;
 					Point3d[] points = spline.PolyPoints;
 
-					if (controlmarker._type == CanvasObject.MarkerType.POINT)
+					if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
 					{
 						// This writes into the array returned by PolyPoints, and then assigns the
 						// same array back.
@@ -170,7 +170,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					GraphicsPolygon spline = (GraphicsPolygon)_object;
 					Point3d[] points = spline.PolyPoints;
-					if (controlmarker._type == CanvasObject.MarkerType.POINT)
+					if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
 					{
 						points[controlmarker._pntIndex] = new Point3d(inf.Dragged);
 					}
@@ -203,7 +203,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					// in, so the preview also changes that object.
 					Point3d[] points = ((GraphicsSpline)_object).PolyPoints;
 
-					if (controlmarker._type == CanvasObject.MarkerType.POINT)
+					if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
 					{
 						points[controlmarker._pntIndex] = new Point3d(inf.Dragged);
 					}
@@ -223,7 +223,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					GraphicsPolygon spline = (GraphicsPolygon)_object;
 					Point3d[] points = spline.PolyPoints;
-					if (controlmarker._type == CanvasObject.MarkerType.POINT)
+					if (controlmarker._type == CanvasObject.MarkerType.MT_POINT)
 					{
 						points[controlmarker._pntIndex] = new Point3d(inf.Dragged);
 					}

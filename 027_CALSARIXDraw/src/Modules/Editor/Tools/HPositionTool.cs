@@ -24,18 +24,18 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             if (a.DisplayHydrogens == Atom.HDisplayEnum.Default)
             {
-                if (this.Editor.Renderer.prefs.HydrogenDisplayMode == Renderer.Preferences.HydrogenDisplayMode.None)
+                if (this.Editor.Renderer.prefs.HydrogenDisplayMode == Renderer.Preferences.HydrogenDisplayMode.Off)
                     return false;
                 // HydrogenDisplayMode is tested as bit flags: hetero means not carbon (Type 6),
                 // and terminal means fewer than two bonds.
                 if (this.Editor.Renderer.prefs.HydrogenDisplayMode == Renderer.Preferences.HydrogenDisplayMode.All ||
-                    ((this.Editor.Renderer.prefs.HydrogenDisplayMode & Renderer.Preferences.HydrogenDisplayMode.HeteroAtoms) == Renderer.Preferences.HydrogenDisplayMode.HeteroAtoms && a.Type != 6) ||
-                    ((this.Editor.Renderer.prefs.HydrogenDisplayMode & Renderer.Preferences.HydrogenDisplayMode.Terminals) == Renderer.Preferences.HydrogenDisplayMode.Terminals && a.BondCount < 2))
+                    ((this.Editor.Renderer.prefs.HydrogenDisplayMode & Renderer.Preferences.HydrogenDisplayMode.Hetero) == Renderer.Preferences.HydrogenDisplayMode.Hetero && a.Type != 6) ||
+                    ((this.Editor.Renderer.prefs.HydrogenDisplayMode & Renderer.Preferences.HydrogenDisplayMode.Terminal) == Renderer.Preferences.HydrogenDisplayMode.Terminal && a.BondCount < 2))
                     return true;
             }
-            else if (a.DisplayHydrogens == Atom.HDisplayEnum.All || 
-                ((a.DisplayHydrogens == Atom.HDisplayEnum.Hetero || a.DisplayHydrogens == Atom.HDisplayEnum.Terminal) && a.Type != 6) ||
-                 (a.DisplayHydrogens == Atom.HDisplayEnum.Terminal && a.BondCount < 2))
+            else if (a.DisplayHydrogens == Atom.HDisplayEnum.ALL || 
+                ((a.DisplayHydrogens == Atom.HDisplayEnum.HETERO || a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.Type != 6) ||
+                 (a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL && a.BondCount < 2))
             {
                 return true;
             }
@@ -46,7 +46,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             if (item is DrawMenuItem && selectedObjs != null)
             {
-                int atomhPos = (int)Atom.HPositionEnum.Unspecified;               
+                int atomhPos = (int)Atom.HPositionEnum.AUTO;               
                 foreach (Node node in selectedObjs)
                 {
                     Atom a = node as Atom;
@@ -54,20 +54,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         continue;
                     // The first atom seeds the value. A later atom that differs resets it to
                     // Unspecified, so no item is checked for a mixed selection.
-                    if (atomhPos <= (int)Atom.HPositionEnum.Unspecified)
+                    if (atomhPos <= (int)Atom.HPositionEnum.AUTO)
                     {
                         atomhPos = (int)a.HPosition;
                         // An atom with no position that still shows hydrogens is reported as Auto,
                         // matching what is drawn.
-                        if (atomhPos == (int)Atom.HPositionEnum.None)
+                        if (atomhPos == (int)Atom.HPositionEnum.OFF)
                         {
                             if (NeedsHydrogenLabel(a))
-                                atomhPos = (int)Atom.HPositionEnum.Auto; // user doesn't see if it was auto
+                                atomhPos = (int)Atom.HPositionEnum.AUTO; // user doesn't see if it was auto
                         }
                     }
                     else if (atomhPos != (int)a.HPosition)
                     {
-                        atomhPos = (int)Atom.HPositionEnum.Unspecified;
+                        atomhPos = (int)Atom.HPositionEnum.AUTO;
                         break;
                     }
                 }
@@ -79,17 +79,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         string name = citem.MenuName;
                         if (name.Equals(AUTO))
-                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.Auto);
+                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.AUTO);
                         else if (name.Equals(ABOVE))
-                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.Top);
+                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.TOP);
                         else if (name.Equals(BELOW))
-                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.Bottom);
+                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.BOTTOM);
                         else if (name.Equals(LEFT))
-                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.Left);
+                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.LEFT);
                         else if (name.Equals(RIGHT))
-                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.Right);
+                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.RIGHT);
                         else if (name.Equals(OFF))
-                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.None);
+                            citem.Checked = (atomhPos == (int)Atom.HPositionEnum.OFF);
                     }
                 }
             }
@@ -104,13 +104,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 string name = ((DrawMenuItem)sender).MenuName;
                 Atom.HPositionEnum val;
                 // Any unknown menu name falls back to None.
-                if (name == HPositionTool.OFF) val = Atom.HPositionEnum.None;
-                else if (name == HPositionTool.AUTO) val = Atom.HPositionEnum.Auto;
-                else if (name == HPositionTool.ABOVE) val = Atom.HPositionEnum.Top;
-                else if (name == HPositionTool.BELOW) val = Atom.HPositionEnum.Bottom;
-                else if (name == HPositionTool.LEFT) val = Atom.HPositionEnum.Left;
-                else if (name == HPositionTool.RIGHT) val = Atom.HPositionEnum.Right;
-                else val = Atom.HPositionEnum.None;
+                if (name == HPositionTool.OFF) val = Atom.HPositionEnum.OFF;
+                else if (name == HPositionTool.AUTO) val = Atom.HPositionEnum.AUTO;
+                else if (name == HPositionTool.ABOVE) val = Atom.HPositionEnum.TOP;
+                else if (name == HPositionTool.BELOW) val = Atom.HPositionEnum.BOTTOM;
+                else if (name == HPositionTool.LEFT) val = Atom.HPositionEnum.LEFT;
+                else if (name == HPositionTool.RIGHT) val = Atom.HPositionEnum.RIGHT;
+                else val = Atom.HPositionEnum.OFF;
 
                 if (this.Editor != null)
                 {
@@ -125,10 +125,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     a.HPosition = val;
                     // Setting a position forces hydrogens to be shown on every atom, and "off"
                     // hides them, overriding the global display preference.
-                    if (val == Atom.HPositionEnum.None)
-                        a.DisplayHydrogens = Atom.HDisplayEnum.None;
+                    if (val == Atom.HPositionEnum.OFF)
+                        a.DisplayHydrogens = Atom.HDisplayEnum.NONE;
                     else
-                        a.DisplayHydrogens = Atom.HDisplayEnum.All;
+                        a.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                 }
 
                 this.Editor.EndUndoBlock();

@@ -248,21 +248,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                     // 'w' applies to every stereo type. 'h' applies only from none, wedge or hash,
                     // so other stereo kinds are left alone by 'h'.
-                    if ((isW) || (isH && (bondStereo == Bond.StereoBondTypeEnum.none || bondStereo == Bond.StereoBondTypeEnum.wedgedBond || bondStereo == Bond.StereoBondTypeEnum.hashedBond)))
+                    if ((isW) || (isH && (bondStereo == Bond.StereoBondTypeEnum.Empty || bondStereo == Bond.StereoBondTypeEnum.UP || bondStereo == Bond.StereoBondTypeEnum.DOWN)))
                     {
                         switch (bondStereo)
                         {
-                            case Bond.StereoBondTypeEnum.none:
+                            case Bond.StereoBondTypeEnum.Empty:
                                 if (isW)
                                 {
-                                    bond.Stereo = Bond.StereoBondTypeEnum.wedgedBond;
+                                    bond.Stereo = Bond.StereoBondTypeEnum.UP;
                                 }
                                 else if (isH)
                                 {
-                                    bond.Stereo = Bond.StereoBondTypeEnum.hashedBond;
+                                    bond.Stereo = Bond.StereoBondTypeEnum.DOWN;
                                 }
                                 break;
-                            case Bond.StereoBondTypeEnum.wedgedBond:
+                            case Bond.StereoBondTypeEnum.UP:
                                 // Pressing the key that matches the current stereo reverses the
                                 // bond's direction instead of changing its type. Pressing the
                                 // other key switches between wedge and hash.
@@ -272,80 +272,80 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 }
                                 else if (isH)
                                 {
-                                    bond.Stereo = Bond.StereoBondTypeEnum.hashedBond;
+                                    bond.Stereo = Bond.StereoBondTypeEnum.DOWN;
                                 }
                                 break;
-                            case Bond.StereoBondTypeEnum.hashedBond:
+                            case Bond.StereoBondTypeEnum.DOWN:
                                 if (isH)
                                 {
                                     bond.Swap(true, false);
                                 }
                                 else if (isW)
                                 {
-                                    bond.Stereo = Bond.StereoBondTypeEnum.wedgedBond;
+                                    bond.Stereo = Bond.StereoBondTypeEnum.UP;
                                 }
                                 break;
                         }
                         // Wedge and hash are drawn only on single bonds, so the order is forced to
                         // single after any stereo change.
-                        if (bondOrder != Bond.BondTypeEnum.Single)
+                        if (bondOrder != Bond.BondTypeEnum.SINGLE)
                         {
-                            bond.Order = Bond.BondTypeEnum.Single;
+                            bond.Order = Bond.BondTypeEnum.SINGLE;
                         }
                     }
-                    else if ((is1 || is2) || (is3 && (bondOrder == Bond.BondTypeEnum.Single || bondOrder == Bond.BondTypeEnum.Double || bondOrder == Bond.BondTypeEnum.Triple || bondOrder == Bond.BondTypeEnum.Aromatic)))
+                    else if ((is1 || is2) || (is3 && (bondOrder == Bond.BondTypeEnum.SINGLE || bondOrder == Bond.BondTypeEnum.DOUBLE || bondOrder == Bond.BondTypeEnum.TRIPLE || bondOrder == Bond.BondTypeEnum.AROMATIC)))
                     {
                         switch (bondOrder)
                         {
-                            case Bond.BondTypeEnum.Aromatic:
+                            case Bond.BondTypeEnum.AROMATIC:
                                 if (is1)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Single;
+                                    bond.Order = Bond.BondTypeEnum.SINGLE;
                                 }
                                 else if (is2)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Double;
+                                    bond.Order = Bond.BondTypeEnum.DOUBLE;
                                 }
                                 else if (is3)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Triple;
+                                    bond.Order = Bond.BondTypeEnum.TRIPLE;
                                 }
                                 break;
-                            case Bond.BondTypeEnum.Single:
+                            case Bond.BondTypeEnum.SINGLE:
                                 if (is2)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Double;
+                                    bond.Order = Bond.BondTypeEnum.DOUBLE;
                                 }
                                 else if (is3)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Triple;
+                                    bond.Order = Bond.BondTypeEnum.TRIPLE;
                                 }
 
                                 break;
-                            case Bond.BondTypeEnum.Double:
+                            case Bond.BondTypeEnum.DOUBLE:
                                 if (is1)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Single;
+                                    bond.Order = Bond.BondTypeEnum.SINGLE;
                                 }
                                 else if (is3)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Triple;
+                                    bond.Order = Bond.BondTypeEnum.TRIPLE;
                                 }
                                 break;
-                            case Bond.BondTypeEnum.Triple:
+                            case Bond.BondTypeEnum.TRIPLE:
                                 if (is1)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Single;
+                                    bond.Order = Bond.BondTypeEnum.SINGLE;
                                 }
                                 else if (is2)
                                 {
-                                    bond.Order = Bond.BondTypeEnum.Double;
+                                    bond.Order = Bond.BondTypeEnum.DOUBLE;
                                 }
                                 break;
                         }
                         // Any order key clears stereo, even when the order itself did not change,
                         // for example '1' on a single bond.
-                        bond.Stereo = Bond.StereoBondTypeEnum.none;
+                        bond.Stereo = Bond.StereoBondTypeEnum.Empty;
                     }
                     return true;
                 }
@@ -1751,7 +1751,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// </summary>
         protected internal void AbbrevPrefInitFrom()
         {
-            if (this.Editor.Renderer.Preferences.TypeInAbbreviationInitialDisplay == Preferences.AbbreviationDisplayMode.contract)
+            if (this.Editor.Renderer.Preferences.TypeInAbbreviationInitialDisplay == Preferences.AbbreviationDisplayMode.Abbreviated)
             {
                 isExpanded = false;
             }
@@ -1767,11 +1767,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             Preferences.DisplayPreferences dp = this.Editor.Renderer.Preferences;
             if (abbrevDialog.Checked)
             {
-                dp.TypeInAbbreviationInitialDisplay = Preferences.AbbreviationDisplayMode.contract;
+                dp.TypeInAbbreviationInitialDisplay = Preferences.AbbreviationDisplayMode.Abbreviated;
             }
             else
             {
-                dp.TypeInAbbreviationInitialDisplay = Preferences.AbbreviationDisplayMode.expand;
+                dp.TypeInAbbreviationInitialDisplay = Preferences.AbbreviationDisplayMode.Expanded;
             }
         }
 
@@ -1930,7 +1930,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     newObject.RemoveChild(f);
                                     mol.AddChild(f);
 
-                                    Bond attachedBond = (o as Sgroup).Attach(bondAtom, Bond.BondTypeEnum.Single);
+                                    Bond attachedBond = (o as Sgroup).Attach(bondAtom, Bond.BondTypeEnum.SINGLE);
 
                                     if (attachedBond != null)
                                     {
@@ -2200,7 +2200,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 parent.AddChild(sproutAtom);
                             }
                             mol.AddChild(sproutAtom);
-                            mol.AddBond(templateTargetAtom, sproutAtom, Bond.BondTypeEnum.Single);
+                            mol.AddBond(templateTargetAtom, sproutAtom, Bond.BondTypeEnum.SINGLE);
                         }
                         else
                         {
@@ -2273,7 +2273,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     newFrag.AddChild(a1);
                     mol.AddChild(a1);
                     mol.AddChild(a);
-                    mol.AddBond(a, a1, Bond.BondTypeEnum.Single);
+                    mol.AddBond(a, a1, Bond.BondTypeEnum.SINGLE);
                 }
                 else
                 {
@@ -2774,7 +2774,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                                 if (outerAtom != null)
                                                 {
                                                     if (outerAtom.GetLeavingSgroupParent() == null)
-                                                        CALSARIX.Draw.Chemistry.Edit.AddBond(parentMol, templateTargetAtom, outerAtom, Bond.BondTypeEnum.Single);
+                                                        CALSARIX.Draw.Chemistry.Edit.AddBond(parentMol, templateTargetAtom, outerAtom, Bond.BondTypeEnum.SINGLE);
                                                     b.Destroy();
                                                     added = true;
                                                     break;
@@ -2849,11 +2849,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             newObjects.Add(a);
                             if (o is Sgroup && ((Sgroup)o).IsAbbreviationWithAttachmentInfo())
                             {
-                                ((Sgroup)o).Attach(a, Bond.BondTypeEnum.Single);
+                                ((Sgroup)o).Attach(a, Bond.BondTypeEnum.SINGLE);
                             }
                             else
                             {
-                                mol.AddBond(templateTargetAtom, a, Bond.BondTypeEnum.Single);
+                                mol.AddBond(templateTargetAtom, a, Bond.BondTypeEnum.SINGLE);
                             }
 
                             // Hydrogens are shown explicitly only when the typed H count equals
@@ -2861,7 +2861,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             // free valence 3 shows H3.
                             if (hydrogenNum > 0 && a.FreeValence(atype) == hydrogenNum)
                             {
-                                a.DisplayHydrogens = Atom.HDisplayEnum.ALWAYS;
+                                a.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                                 a.HPosition = Atom.HPositionEnum.AUTO;
                             }
                             needsOldtemplate = true;
@@ -2896,7 +2896,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             }
                             if (hydrogenNum > 0 && templateTargetAtom.FreeValence(atype) == hydrogenNum)
                             {
-                                templateTargetAtom.DisplayHydrogens = Atom.HDisplayEnum.ALWAYS;
+                                templateTargetAtom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                                 templateTargetAtom.HPosition = Atom.HPositionEnum.AUTO;
                             }
                         }
@@ -2947,13 +2947,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     newFrag.AddChild(a2);
                     mol.AddChild(a2);
                     mol.AddChild(a1);
-                    mol.AddBond(a1, a2, Bond.BondTypeEnum.Single);
+                    mol.AddBond(a1, a2, Bond.BondTypeEnum.SINGLE);
                     newObjects.Add(a2);
                     needsOldtemplate = true;
 
                     if (hydrogenNum > 0 && a2.FreeValence(atype) == hydrogenNum)
                     {
-                        a2.DisplayHydrogens = Atom.HDisplayEnum.ALWAYS;
+                        a2.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                         a2.HPosition = Atom.HPositionEnum.AUTO;
                     }
                 }
@@ -2985,7 +2985,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                     if (hydrogenNum > 0 && a1.FreeValence(atype) == hydrogenNum)
                     {
-                        a1.DisplayHydrogens = Atom.HDisplayEnum.ALWAYS;
+                        a1.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                         a1.HPosition = Atom.HPositionEnum.AUTO;
                     }
                 }
@@ -3301,16 +3301,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 return true;
             }
             //unspecified h count rules.
-            if (a.DisplayHydrogens != Atom.HDisplayEnum.DEFAULT)
+            if (a.DisplayHydrogens != Atom.HDisplayEnum.OFF)
             {
                 if	//even if zero implicit h count, we forcibly display H
-                    (a.DisplayHydrogens == Atom.HDisplayEnum.ALWAYS ||
+                    (a.DisplayHydrogens == Atom.HDisplayEnum.ALL ||
                     //no implicit h,but this is a hetero atom and all heteroatom should be displayed with H
-                    ((a.DisplayHydrogens == Atom.HDisplayEnum.HETERO_ATOM ||
-                    a.DisplayHydrogens == Atom.HDisplayEnum.TERMINAL_HETERO_ATOM)
+                    ((a.DisplayHydrogens == Atom.HDisplayEnum.HETERO ||
+                    a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL)
                     && a.Type != PTable.C) ||
                     //no implicit h, hetero and terminal atom should be displayed
-                    (a.DisplayHydrogens == Atom.HDisplayEnum.TERMINAL_HETERO_ATOM &&
+                    (a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL &&
                     a.BondCount < 2))
                 {
                     return true;
@@ -3318,9 +3318,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             else //following preference if actually unspecified.
             {
-                if (this.Editor.Renderer.prefs.HydrogenDisplayMode != Preferences.HydrogenDisplayMode.ON_REQUEST)
+                if (this.Editor.Renderer.prefs.HydrogenDisplayMode != Preferences.HydrogenDisplayMode.Off)
                 {
-                    if (this.Editor.Renderer.prefs.HydrogenDisplayMode == Preferences.HydrogenDisplayMode.ALWAYS
+                    if (this.Editor.Renderer.prefs.HydrogenDisplayMode == Preferences.HydrogenDisplayMode.All
                         //no implicit h,but this is a hetero atom and all heteroatom should be displayed with H
                         || (((int)this.Editor.Renderer.prefs.HydrogenDisplayMode &
                         1) == 1
@@ -3537,7 +3537,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                 if (hydrogenNum >= 0)
                 {
-                    atom.DisplayHydrogens = Atom.HDisplayEnum.ALWAYS;
+                    atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                     atom.HPosition = Atom.HPositionEnum.AUTO;
                 }
 
@@ -3892,7 +3892,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
 
             // Expansion follows the stored preference here, not the dialog's checkbox.
-            bool expanded = this.Editor.Renderer.Preferences.TypeInAbbreviationInitialDisplay != Preferences.AbbreviationDisplayMode.contract;
+            bool expanded = this.Editor.Renderer.Preferences.TypeInAbbreviationInitialDisplay != Preferences.AbbreviationDisplayMode.Abbreviated;
 
             Sgroup sgroup = CreateSGroup(newObject, mol, atom, null, template, expanded);
             FinalizeMoleculeAddition(newObject, sgroup, atom);
@@ -3996,7 +3996,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 if (hydrogenNum >= 0)
                 {
-                    a.DisplayHydrogens = Atom.HDisplayEnum.ALWAYS;
+                    a.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                     a.HPosition = Atom.HPositionEnum.AUTO;
                 }
 

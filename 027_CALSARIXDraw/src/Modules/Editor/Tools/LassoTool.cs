@@ -1307,32 +1307,32 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             CanvasGraphicsShape cgs = co as CanvasGraphicsShape;
 
                             if (crm.PointMarkerInfo._obj != null && crm.PointMarkerInfo._type != CanvasObject.MarkerType.NONE &&
-                                crm.PointMarkerInfo._type != CanvasObject.MarkerType.CENTER_CROSS)
+                                crm.PointMarkerInfo._type != CanvasObject.MarkerType.MT_CENTER)
                             {
                                 switch (crm.PointMarkerInfo._type)
                                 {
-                                    case CanvasObject.MarkerType.MIDDLE_TOP:
+                                    case CanvasObject.MarkerType.MT_N:
                                         mode = ResizeMode.mode_North;
                                         break;
-                                    case CanvasObject.MarkerType.MIDDLE_RIGHT:
+                                    case CanvasObject.MarkerType.MT_E:
                                         mode = ResizeMode.mode_East;
                                         break;
-                                    case CanvasObject.MarkerType.MIDDLE_LEFT:
+                                    case CanvasObject.MarkerType.MT_W:
                                         mode = ResizeMode.mode_West;
                                         break;
-                                    case CanvasObject.MarkerType.MIDDLE_BOTTOM:
+                                    case CanvasObject.MarkerType.MT_S:
                                         mode = ResizeMode.mode_South;
                                         break;
-                                    case CanvasObject.MarkerType.TOP_LEFT:
+                                    case CanvasObject.MarkerType.MT_NW:
                                         mode = ResizeMode.mode_NW;
                                         break;
-                                    case CanvasObject.MarkerType.TOP_RIGHT:
+                                    case CanvasObject.MarkerType.MT_NE:
                                         mode = ResizeMode.mode_NE;
                                         break;
-                                    case CanvasObject.MarkerType.BOTTOM_RIGHT:
+                                    case CanvasObject.MarkerType.MT_SE:
                                         mode = ResizeMode.mode_SE;
                                         break;
-                                    case CanvasObject.MarkerType.BOTTOM_LEFT:
+                                    case CanvasObject.MarkerType.MT_SW:
                                         mode = ResizeMode.mode_SW;
                                         break;
                                     default:

@@ -274,7 +274,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					// when that count reaches zero.
 					if (!pickedAtom.HasBondToAtom(destAtom))
 					{
-						Bond b = new Bond(pickedAtom, destAtom, Bond.BondTypeEnum.Single, pickedMolecule.UndoableEditListener);
+						Bond b = new Bond(pickedAtom, destAtom, Bond.BondTypeEnum.SINGLE, pickedMolecule.UndoableEditListener);
 						b.SetIntegerProperty(MBT_BONDPROP_BONDUSECOUNT, 1);
 						pickedMolecule.AddChild(b);
 						if (pickedFragment != null)

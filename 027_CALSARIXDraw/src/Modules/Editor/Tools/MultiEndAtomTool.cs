@@ -125,7 +125,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                 if (!isBondEditing)
                 {
-                    if (MultiBond!=null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.markush)
+                    if (MultiBond!=null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.ANY)
                     {
                         msgbox = new MsgBoxExSimple(Editor.Integrator as Form,
                         "Markush bond drawing is cancelled.", "ERROR", DialogButtons.OK);
@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 else
                 {
-                    if (MultiBond != null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.markush)
+                    if (MultiBond != null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.ANY)
                     {
                         msgbox = new MsgBoxExSimple(Editor.Integrator as Form,
                         "Markush bond editing is cancelled.", "ERROR", DialogButtons.OK);
@@ -196,7 +196,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         {
                             //childObject is the multi end atom.
                             Bond bond = ((childObject as Atom).GetParent(Bond.OTYPE)) as Bond;
-                            if (bond != null && bond.MultiEndPoints == Bond.MultiEndPointsEnum.markush)
+                            if (bond != null && bond.MultiEndPoints == Bond.MultiEndPointsEnum.ANY)
                             {
                                 menuItem.Text = menuItem.Text.Replace("Haptic", "Markush");
                             }
@@ -210,14 +210,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else if (itemText.Equals(CONVERT_MARKUSH))
                     {
-                        if (childObject != null && childObject is Bond && (childObject as Bond).Ring_Bond_Type == Bond.RingBondTypeEnum.one_to_inorganic)
+                        if (childObject != null && childObject is Bond && (childObject as Bond).Ring_Bond_Type == Bond.RingBondTypeEnum.INORGANIC)
                         {
                             AddToActiveMenuItems(menuItem, Bond.OTYPE);
                         }
                     }
                     else if (itemText.Equals(CONVERT_HAPTIC))
                     {
-                        if (childObject != null && childObject is Bond && (childObject as Bond).Ring_Bond_Type == Bond.RingBondTypeEnum.one_to_all)
+                        if (childObject != null && childObject is Bond && (childObject as Bond).Ring_Bond_Type == Bond.RingBondTypeEnum.MARKUSH)
                         {
                             AddToActiveMenuItems(menuItem, Bond.OTYPE);
                         }
@@ -251,7 +251,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                         if (MultiEndDialog != null && MultiEndAtom != null)
                         {
-                            if (MultiBond != null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.markush)
+                            if (MultiBond != null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.ANY)
                             {
                                 MultiEndDialog.Text = MultiEndDialog.Text.Replace("Haptic", "Markush");
                                 MultiEndDialog.label1.Text = MultiEndDialog.label1.Text.Replace("Haptic", "Markush");
@@ -275,7 +275,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             Editor.UnselectAll();
                             if ((MultiEndAtom).Atoms != null)
                             {
-                                if (MultiBond != null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.markush)
+                                if (MultiBond != null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.ANY)
                                 {
                                     // This undo block stays open until the OK handler ends it, so
                                     // the whole edit undoes as one step.
@@ -399,7 +399,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 // Only haptic bonds require the end atoms to be connected; Markush bonds skip this
                 // check.
-                if (_multiBond != null && _multiBond.MultiEndPoints == Bond.MultiEndPointsEnum.haptic
+                if (_multiBond != null && _multiBond.MultiEndPoints == Bond.MultiEndPointsEnum.ALL
                     &&!IsConnected(selection))
                 {
                     MsgBoxExSimple msgboxpp = new MsgBoxExSimple(this.Editor.Integrator as Form,
@@ -907,14 +907,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             _duringSession = false;
             BondChooserTool bondchooser = Editor.GetTool(typeof(BondChooserTool)) as BondChooserTool;
             //1 : Markush bond button clicked, 2 : Haptic bond button clicked
-            Bond.MultiEndPointsEnum currentSelected = bondchooser != null ? ((BondChooserTool)bondchooser).MultiEndPoints : Bond.MultiEndPointsEnum.none;
+            Bond.MultiEndPointsEnum currentSelected = bondchooser != null ? ((BondChooserTool)bondchooser).MultiEndPoints : Bond.MultiEndPointsEnum.Empty;
             if (oldTool != null)
             {
                 GenericEditor.GenericTool = oldTool;
                 EditorModule mod = GenericEditor as EditorModule;
                 if (mod != null && mod.BondToolStrip != null && mod.BondToolStrip.Items != null)
                 {
-                    if (currentSelected == Bond.MultiEndPointsEnum.haptic)
+                    if (currentSelected == Bond.MultiEndPointsEnum.ALL)
                     {
                         if (mod.BondToolStrip.HapticBondButton != null)
                             mod.BondToolStrip.HapticBondButton.PerformActivate();

@@ -419,9 +419,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             else
             // which hydrogens to display is set at the atom level
-            if (a.DisplayHydrogens == Atom.HDisplayEnum.All ||
-                ((a.DisplayHydrogens == Atom.HDisplayEnum.NonTerminalOnly || a.DisplayHydrogens == Atom.HDisplayEnum.TerminalOnly) && a.Type != 6) ||
-                (a.DisplayHydrogens == Atom.HDisplayEnum.TerminalOnly && a.BondCount < 2))
+            if (a.DisplayHydrogens == Atom.HDisplayEnum.ALL ||
+                ((a.DisplayHydrogens == Atom.HDisplayEnum.HETERO || a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.Type != 6) ||
+                (a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL && a.BondCount < 2))
             {
                 retVal = true;
             }
@@ -709,8 +709,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // atom.
                         if (hydrogenNum >= 0)
                         {
-                            atom.DisplayHydrogens = Atom.HDisplayEnum.All;
-                            atom.HPosition = Atom.HPositionEnum.Auto;
+                            atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
+                            atom.HPosition = Atom.HPositionEnum.AUTO;
                         }
 
                         Editor.EndUndoBlock();
@@ -877,8 +877,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 atom.LonePairStyle = lonepairstyle;
                 if (hydrogenNum >= 0)
                 {
-                    atom.DisplayHydrogens = Atom.HDisplayEnum.All;
-                    atom.HPosition = Atom.HPositionEnum.Auto;
+                    atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
+                    atom.HPosition = Atom.HPositionEnum.AUTO;
 
                 }
 
@@ -1121,8 +1121,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                 if (hydrogenNum >= 0)
                 {
-                    atom.DisplayHydrogens = Atom.HDisplayEnum.All;
-                    atom.HPosition = Atom.HPositionEnum.Auto;
+                    atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
+                    atom.HPosition = Atom.HPositionEnum.AUTO;
                 }
 
                 // The object is validated before the undo block closes, so the rendered state is

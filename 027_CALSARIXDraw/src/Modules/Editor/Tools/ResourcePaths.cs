@@ -446,7 +446,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 CALSARIX.Draw.Chemistry.Atom newAtom = new CALSARIX.Draw.Chemistry.Atom(tarGetAtom);
                 newAtom.Xyz = lastSProutPosition;
                 newTemplate.AddChild(newAtom);
-                AddBond(newTemplate, fuseAtomNew, newAtom, CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.SINGLE, CALSARIX.Draw.Chemistry.Bond.StereoBondTypeEnum.NORMAL);
+                AddBond(newTemplate, fuseAtomNew, newAtom, CALSARIX.Draw.Chemistry.Bond.BondTypeEnum.SINGLE, CALSARIX.Draw.Chemistry.Bond.StereoBondTypeEnum.Empty);
                 newAtoms.Add(newAtom);
 
                 AlignTemplateToPoints(newTemplate, newAtom, tarGetAtom.Xyz, fuseAtomNew, sproutPosition);

@@ -88,7 +88,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             BondChooserTool tool = Editor.GetTool(typeof(BondChooserTool)) as BondChooserTool;
             // While endpoints of a multicenter bond are being chosen, presses must not start a
             // bond here.
-            if (tool != null && tool.multiEndPoints != Bond.MultiEndPointsEnum.NONE)
+            if (tool != null && tool.multiEndPoints != Bond.MultiEndPointsEnum.Empty)
                 return false;
 
             // State is cleared before the ring test, so a press off a ring leaves pickedRingAtom
@@ -196,7 +196,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public virtual Bond addBond(Molecule molecule, Atom atom1, Atom atom2, Bond.BondTypeEnum order, Bond.StereoBondTypeEnum stereo)
         {
             Bond newBond = molecule.AddBond(atom1, atom2, order);
-            if (stereo != Bond.StereoBondTypeEnum.NONE)
+            if (stereo != Bond.StereoBondTypeEnum.Empty)
             {
                 newBond.Stereo = stereo;
             }
@@ -613,7 +613,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (tool != null)
             {
                 // If currently defining multicenter bond, don't handle user clicks in the Editor
-                if (tool.multiEndPoints != Bond.MultiEndPointsEnum.NONE)
+                if (tool.multiEndPoints != Bond.MultiEndPointsEnum.Empty)
                 {
                     SetHandledObjectTypes(SelectNone);
                     return needsUpdate;

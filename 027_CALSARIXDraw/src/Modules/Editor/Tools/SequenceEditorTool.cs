@@ -268,7 +268,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // CurrentFolders empty.
             if (Editor.SequenceTabTagList.Count == 0)
             {
-                if (Editor.prefs.DefaultDrawingTool == DefaultDrawingTool.Sequence)
+                if (Editor.prefs.DefaultDrawingTool == DefaultDrawingTool.SequenceTool)
                 {
                     SetInitialSequenceTabTagList();
                 }
@@ -402,7 +402,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // In thumbnail style a dock window is created only if the combined container is
             // missing. In other styles the sequence dock window is created if needed and then
             // always shown.
-            if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.ToolbarThumbnails && Editor.TemplatesAndSequenceDockContainer == null)
+            if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Modern && Editor.TemplatesAndSequenceDockContainer == null)
             {
                 Editor.CreateSequenceDockWindow();
             }

@@ -903,7 +903,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                                 }
 
-                                mol.SequenceView = Molecule.SequenceViewEnum.RESIDUE;
+                                mol.SequenceView = Molecule.SequenceViewEnum.SequenceView;
 
                                 mol.PTableHolder = this.Editor.Molecule.PTableHolder;
 
@@ -1054,11 +1054,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 SequenceModificationElement.PositionEnum currentPosition = unit.GetCurrentPosition();
                 // At a terminus, PTMs for that same terminus are kept along with any that are not
                 // terminal. In the middle of a chain, terminal PTMs are dropped.
-                if ((currentPosition == SequenceModificationElement.PositionEnum.NTERMINAL) || (currentPosition == SequenceModificationElement.PositionEnum.CTERMINAL))
+                if ((currentPosition == SequenceModificationElement.PositionEnum.NTerminal) || (currentPosition == SequenceModificationElement.PositionEnum.CTerminal))
                 {
                     foreach (PTMElement ptm in ptms)
                     {
-                        if ((ptm.Position_PP == currentPosition) || !(ptm.Position_PP == SequenceModificationElement.PositionEnum.CTERMINAL || ptm.Position_PP == SequenceModificationElement.PositionEnum.NTERMINAL))
+                        if ((ptm.Position_PP == currentPosition) || !(ptm.Position_PP == SequenceModificationElement.PositionEnum.CTerminal || ptm.Position_PP == SequenceModificationElement.PositionEnum.NTerminal))
                         {
                             if (availModList == null)
                             {
@@ -1072,7 +1072,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     foreach (PTMElement ptm in ptms)
                     {
-                        if ((ptm.Position_PP == SequenceModificationElement.PositionEnum.CTERMINAL || ptm.Position_PP == SequenceModificationElement.PositionEnum.NTERMINAL))
+                        if ((ptm.Position_PP == SequenceModificationElement.PositionEnum.CTerminal || ptm.Position_PP == SequenceModificationElement.PositionEnum.NTerminal))
                         {
                             continue;
                         }

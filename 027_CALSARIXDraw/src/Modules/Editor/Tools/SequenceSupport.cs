@@ -108,21 +108,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			// far side is also moved past the label: with bond length 1.0, label height 0.4 and
 			// 3-letter text, the offset is 1.0 + 0.4 * 1.5 = 1.6.
 			if (
-				((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.NE) && !isReverseSeq)
+				((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left) && !isReverseSeq)
 				||
-				((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.SW) && isReverseSeq)
+				((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Right) && isReverseSeq)
 				)
 			{
 				offsetX = -bondLen;
 			}
-			else if (((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.SW) && !isReverseSeq)
-				 || ((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.NE) && isReverseSeq)
+			else if (((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Right) && !isReverseSeq)
+				 || ((polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left) && isReverseSeq)
 				)
 			{
 				offsetX = bondLen + labelHeight * (seqSgroup.Text.Length * 0.5);
 			}
 
-			else if (polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.SE)
+			else if (polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
 			{
 				offsetY = bondLen;
 			}
@@ -134,7 +134,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			// coordinate.
 			if (seqSgroup.ExpandedFlag || seqSgroup.AtomCount > 1)
 			{
-				if (polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.SE)
+				if (polarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
 				{
 					Point3d sproutLocation = conAtom.GetSensibleSproutPosition(Bond.BondTypeEnum.SINGLE, bondLen);
 					x = sproutLocation.x;

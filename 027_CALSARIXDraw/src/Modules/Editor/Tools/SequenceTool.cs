@@ -1441,7 +1441,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					{
 						foreach( AttachmentPointSgroup ap in attachPoints)
 						{
-							if( ap.LeavingGroupPolarity==AttachmentPointSgroup.LeavingGroupPolarityEnum.B_NOTATION_ONLY)
+							if( ap.LeavingGroupPolarity==AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
 							{
 								//- attachment point info available, check to see if attach atom is free
 								if( freeAttachGroupList==null || !freeAttachGroupList.Contains(ap))
@@ -1508,7 +1508,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				foreach( AttachmentPointSgroup ap in attachPoints)
 				{
-					if( ap.LeavingGroupPolarity==AttachmentPointSgroup.LeavingGroupPolarityEnum.B_NOTATION_ONLY)
+					if( ap.LeavingGroupPolarity==AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
 					{
 						//- attachment point info available, check to see if attach atom is free
 						if( freeAttachGroupList==null || !freeAttachGroupList.Contains(ap))
@@ -2116,8 +2116,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								
 								// When neither attachment point is B_NOTATION_ONLY, the linker is
 								// levelled with the lower of the two topmost atoms.
-								if((A_id1.LeavingGroupPolarity!=AttachmentPointSgroup.LeavingGroupPolarityEnum.B_NOTATION_ONLY)
-									&& (A_id2.LeavingGroupPolarity!=AttachmentPointSgroup.LeavingGroupPolarityEnum.B_NOTATION_ONLY))
+								if((A_id1.LeavingGroupPolarity!=AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
+									&& (A_id2.LeavingGroupPolarity!=AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross))
 								{
 									if( FirstResidueToLink.GetTopmostAtom().Xyz.y < sg.GetTopmostAtom().Xyz.y)
 										y_diff=sg.GetTopmostAtom().Xyz.y;
@@ -2737,7 +2737,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						int wrapSize=this.Editor.Renderer.prefs.SequenceGroupWrapSize;
 						double hashH=this.Editor.Renderer.ObjectLength*0.8;
 						double blockH=Sgroup.BaseSequenceHeight; // anchor y base line.
-						if( this.Editor.Molecule.SequenceView==Molecule.SequenceViewEnum.SEQUENCED || (this.Editor.Molecule.SequenceView==Molecule.SequenceViewEnum.PREFERENCE && this.Editor.Renderer.prefs.ShowSequenceView))
+						if( this.Editor.Molecule.SequenceView==Molecule.SequenceViewEnum.SequenceView || (this.Editor.Molecule.SequenceView==Molecule.SequenceViewEnum.None && this.Editor.Renderer.prefs.ShowSequenceView))
 							this.Editor.Molecule.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize,  hashH,  blockH );
 						this.Editor.Molecule.DisableFindRings=false;
 						this.Editor.Molecule.FindRings();
@@ -3811,8 +3811,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					{
 						if( parent.AttachmentAtom == atom)
 						{
-							if( !parent.LeavingGroupPolarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.R))
-								if( !parent.LeavingGroupPolarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.RN))
+							if( !parent.LeavingGroupPolarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Right))
+								if( !parent.LeavingGroupPolarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Left))
 									if( parent.AtomCount>1)
 										firstAtomParent=parent;
 						}

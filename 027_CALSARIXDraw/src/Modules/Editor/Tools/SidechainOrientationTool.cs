@@ -63,7 +63,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else
                     {
-                        fragment.SideChainOrientation = SideChainOrientationEnum.PERPENDICULAR;
+                        fragment.SideChainOrientation = SideChainOrientationEnum.NONE;
                     }
 
                     var sGroups = fragment.GetChildrenOfType(Sgroup.OTYPE);
@@ -252,7 +252,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             foreach (DrawMenuItem item in currentMenuItems)
             {
                 // No need to enable context menu if sequence view is shown 
-                if (Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.EDIT_MODE || !Editor.Renderer.prefs.ShowSequenceView )
+                if (Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView || !Editor.Renderer.prefs.ShowSequenceView )
                 {
                     // check for all sgroup objects
                     var fragments = (selectedObjectsHash[Fragment.OTYPE] as ArrayList);
@@ -273,7 +273,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         if (sGroup.ExpandedFlag &&
                                             sGroup.IsSequenceAbbreviation())
                                         {
-                                            if (Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.EDIT_MODE || !Editor.Renderer.prefs.ShowSequenceView)
+                                            if (Editor.Molecule.SequenceView == Molecule.SequenceViewEnum.StructureView || !Editor.Renderer.prefs.ShowSequenceView)
                                             {
                                                 // Check for highlighted objects and try to set menu's check status appropriately
                                                 UpdateMenuItemChecked(item, selectedObjectsHash[Fragment.OTYPE] as ArrayList);

@@ -11,7 +11,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     public class SingleBondTool : BondTool
     {
         public SingleBondTool(GenericEditorModule editor, Widget w)
-            : base(Bond.BondTypeEnum.Single, editor, w)
+            : base(Bond.BondTypeEnum.SINGLE, editor, w)
         {
         }
     }

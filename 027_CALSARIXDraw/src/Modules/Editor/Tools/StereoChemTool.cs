@@ -97,10 +97,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// </summary>
 		internal const int INIT = -100;
 		internal StereoGroup.StereoGroupType currentGroup =
-      StereoGroup.StereoGroupType.STEREO_GROUP_AND;
+      StereoGroup.StereoGroupType.And;
 		internal int currentGroupNum = NA;
 		internal StereoGroup.StereoGroupPurity currentPurity =
-      StereoGroup.StereoGroupPurity.STEREO_UNKNOWN;
+      StereoGroup.StereoGroupPurity.Unknown;
 		internal string currentPurityVal;
 		internal MoleculeRenderer renderer;
 		internal DisplayPreferences prefs;
@@ -296,21 +296,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       }
       else if (cmd.Equals(ABS)) {
         if (comp != null && ((RadioButton) comp).Checked) {
-          currentGroup = StereoGroup.StereoGroupType.STEREO_GROUP_ABS;
+          currentGroup = StereoGroup.StereoGroupType.Absolute;
           createNewStereoGroup();
           Refresh(); 
         }
       }
       else if (cmd.Equals(CREATEOR)) {
         if (comp != null && ((RadioButton) comp).Checked) {
-          currentGroup = StereoGroup.StereoGroupType.STEREO_GROUP_OR;
+          currentGroup = StereoGroup.StereoGroupType.Or;
           createNewStereoGroup();
           Refresh();
         }
       }
       else if (cmd.Equals(CREATEAND)) {
         if (comp != null && ((RadioButton) comp).Checked) {
-          currentGroup = StereoGroup.StereoGroupType.STEREO_GROUP_AND;
+          currentGroup = StereoGroup.StereoGroupType.And;
           createNewStereoGroup();
           Refresh();
         }
@@ -323,7 +323,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             cmd.Substring(ANDS.IndexOf("#"),
             ANDS.IndexOf("#")+1-ANDS.IndexOf("#"));
           currentGroupNum = int.Parse(orSel);
-          currentGroup = StereoGroup.StereoGroupType.STEREO_GROUP_AND;
+          currentGroup = StereoGroup.StereoGroupType.And;
           addAtomsToStereoGroup();
           Refresh();
         }
@@ -336,14 +336,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             cmd.Substring(ORS.IndexOf("#"),
             ORS.IndexOf("#")+1-ORS.IndexOf("#"));
           currentGroupNum = int.Parse(orSel);
-          currentGroup = StereoGroup.StereoGroupType.STEREO_GROUP_OR;
+          currentGroup = StereoGroup.StereoGroupType.Or;
           addAtomsToStereoGroup();
           Refresh();
         }
       }
       else if (cmd.Equals(DEFAULT)) {
         if (comp != null && ((RadioButton) comp).Checked) {
-          currentGroup = StereoGroup.StereoGroupType.STEREO_UNKNOWN;
+          currentGroup = StereoGroup.StereoGroupType.Empty;
           currentGroupNum = NA;
           RemoveStereoGroup();
           Refresh();
@@ -352,7 +352,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       else if(cmd.Equals(UNKNOWNPURITY))
       {
         if (comp != null && ((RadioButton) comp).Checked) {
-          currentPurity = StereoGroup.StereoGroupPurity.STEREO_UNKNOWN;
+          currentPurity = StereoGroup.StereoGroupPurity.Unknown;
           if(prefs.PurityDefinedForCenter) {
             changePurityProperty();
           }
@@ -365,7 +365,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       else if(cmd.Equals(PUREPURITY))
       {
         if (comp != null && ((RadioButton) comp).Checked) {
-          currentPurity = StereoGroup.StereoGroupPurity.STEREO_PURE;
+          currentPurity = StereoGroup.StereoGroupPurity.Pure;
           if(prefs.PurityDefinedForCenter) {
             changePurityProperty();
           }
@@ -378,7 +378,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       else if(cmd.Equals(PARTIALPURITY))
       {
         if (comp != null && ((RadioButton) comp).Checked) {
-          currentPurity = StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE;
+          currentPurity = StereoGroup.StereoGroupPurity.Partial;
           Widget w = (Widget)widget.GetChild(ComboBoxWidget.OTYPE);
           if (w != null)
           {
@@ -435,7 +435,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             currentGroupNum = INIT;
             stereoGroupChanged = false;
             if(prefs.PurityDefinedForCenter) {
-              currentPurity = StereoGroup.StereoGroupPurity.STEREO_UNKNOWN;
+              currentPurity = StereoGroup.StereoGroupPurity.Unknown;
             }
             stereoGroupSelected = false;
             bool foundOR = false;
@@ -453,7 +453,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     if ((int)currentGroup == INIT) {
                       currentGroup = group.Type;
                     } else {
-                      currentGroup = StereoGroup.StereoGroupType.STEREO_UNKNOWN;
+                      currentGroup = StereoGroup.StereoGroupType.Empty;
                     }
                   }
                   if(currentGroupNum != group.Number) {
@@ -482,10 +482,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                   // centre and nothing else has set it yet. Partial purity also brings in its
                   // excess value for the combo box.
                   if(prefs.PurityDefinedForCenter && currentPurity != stGroup.Purity &&
-                    currentPurity == StereoGroup.StereoGroupPurity.STEREO_UNKNOWN) 
+                    currentPurity == StereoGroup.StereoGroupPurity.Unknown) 
                   {
                     currentPurity = stGroup.Purity;
-                    if (currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE) {
+                    if (currentPurity == StereoGroup.StereoGroupPurity.Partial) {
                       currentPurityVal = stGroup.GetStringProperty(StereoGroup.EXCESSDATA);
                     }
                   }
@@ -523,14 +523,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                   if (comp is VariableComponents) {
                     ((VariableComponents) comp).RemoveComponentsControls();
                     object[] orStereo = StereoGroup.
-                      GetGroupNumberList(mol, StereoGroup.StereoGroupType.STEREO_GROUP_OR);
+                      GetGroupNumberList(mol, StereoGroup.StereoGroupType.Or);
                     if (orStereo != null && orStereo.Length != 0) {
                       for (int j = 0; j < orStereo.Length ; j++) {
                         ((VariableComponents) comp).
                           AddComponentControl(orStereo[j].ToString());
                       }
                     }
-                    if (!foundOR && currentGroup == StereoGroup.StereoGroupType.STEREO_GROUP_OR &&
+                    if (!foundOR && currentGroup == StereoGroup.StereoGroupType.Or &&
                       currentGroupNum != INIT && currentGroupNum != NA) {
                       // This builds the button id from ORS by putting the number where '#' is. For
                       // example, group 3 gives "or3".
@@ -550,13 +550,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                   if (comp is VariableComponents) {
                     ((VariableComponents) comp).RemoveComponentsControls();
                     object[] orStereo = StereoGroup.
-                      GetGroupNumberList(mol, StereoGroup.StereoGroupType.STEREO_GROUP_AND);
+                      GetGroupNumberList(mol, StereoGroup.StereoGroupType.And);
                     if (orStereo != null && orStereo.Length != 0) {
                       for (int j = 0; j < orStereo.Length ; j++) {
                         ((VariableComponents) comp).AddComponentControl(orStereo[j].ToString());
                       }
                     }
-                    if (!foundOR && currentGroup == StereoGroup.StereoGroupType.STEREO_GROUP_AND &&
+                    if (!foundOR && currentGroup == StereoGroup.StereoGroupType.And &&
                       currentGroupNum != INIT && currentGroupNum != NA)
                     {
                       // This builds the button id from ANDS by putting the number where '#' is.
@@ -572,7 +572,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                   }
                   } else if (cmd.Equals(ABS) && !foundOR &&
-                    currentGroup == StereoGroup.StereoGroupType.STEREO_GROUP_ABS) {
+                    currentGroup == StereoGroup.StereoGroupType.Absolute) {
                   object comp = widget.Component;
                   if (comp is RadioButton) {
                     ((RadioButton) comp).Checked = true;
@@ -585,8 +585,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 } else if(cmd.Equals(UNKNOWNPURITY))
                 {
                   object comp = widget.Component;
-                  if(currentPurity == StereoGroup.StereoGroupPurity.STEREO_UNKNOWN ||
-                    currentPurity == StereoGroup.StereoGroupPurity.STEREO_UNDEFINED) 
+                  if(currentPurity == StereoGroup.StereoGroupPurity.Unknown ||
+                    currentPurity == StereoGroup.StereoGroupPurity.Empty) 
                   {
                     ((RadioButton) comp).Checked = true;
                   }
@@ -594,7 +594,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else if (cmd.Equals(PUREPURITY))
                 {
                   object comp = widget.Component;
-                  if(currentPurity == StereoGroup.StereoGroupPurity.STEREO_PURE) 
+                  if(currentPurity == StereoGroup.StereoGroupPurity.Pure) 
                   {
                     ((RadioButton) comp).Checked = true;
                   }
@@ -605,7 +605,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else if (cmd.Equals(PARTIALPURITY))
                 {
                   object comp = widget.Component;
-                  if(currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE)
+                  if(currentPurity == StereoGroup.StereoGroupPurity.Partial)
                   {
                     ((RadioButton) comp).Checked = true;
                   }
@@ -703,8 +703,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           StereoGroup stereoGroup = null;
           // AND and OR put all selected centres into one new group. ABS, handled in the loop
           // below, gets a separate new group for each centre.
-          if (currentGroup == StereoGroup.StereoGroupType.STEREO_GROUP_AND ||
-            currentGroup == StereoGroup.StereoGroupType.STEREO_GROUP_OR) {
+          if (currentGroup == StereoGroup.StereoGroupType.And ||
+            currentGroup == StereoGroup.StereoGroupType.Or) {
             if (Editor != null) {
               Editor.BeginUndoBlock("create stereo group");
             }
@@ -714,7 +714,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             stereoGroup.Size = 0;
             stereoGroup.Purity = currentPurity;
             // An empty excess value is not stored, so a partial group may have no EXCESSDATA.
-            if (currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE &&
+            if (currentPurity == StereoGroup.StereoGroupPurity.Partial &&
               currentPurityVal != string.Empty) {
               stereoGroup.SetProperty(StereoGroup.EXCESSDATA, currentPurityVal);
             }
@@ -730,12 +730,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
               if(atom.IsPossibleStereoCenter() || atom.IsAxialStereo()) {
                 ChemText      parent    = (ChemText) atom.GetParent(ChemText.OTYPE);
 
-                if (currentGroup == StereoGroup.StereoGroupType.STEREO_GROUP_ABS) {
+                if (currentGroup == StereoGroup.StereoGroupType.Absolute) {
                   stereoGroup = new StereoGroup(currentGroup);
                   moleculeNode.AddChild(stereoGroup);
                   stereoGroup.Size = 0;
                   stereoGroup.Purity = currentPurity;
-                  if (currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE &&
+                  if (currentPurity == StereoGroup.StereoGroupPurity.Partial &&
                     currentPurityVal != string.Empty) {
                     stereoGroup.SetProperty(StereoGroup.EXCESSDATA, currentPurityVal);
                   }
@@ -828,7 +828,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
         // With STEREO_UNKNOWN no group is created. Nothing is added, the undo block is left open,
         // and a message is written to the console.
-        if (foundGroup == null && currentGroup != StereoGroup.StereoGroupType.STEREO_UNKNOWN) {
+        if (foundGroup == null && currentGroup != StereoGroup.StereoGroupType.Empty) {
           foundGroup = new StereoGroup(currentGroup);
           moleculeNode.AddChild(foundGroup);
           foundGroup.Size = 0;
@@ -838,7 +838,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           // The dialog's purity overwrites any purity the group already had. Switching away from
           // partial purity removes the stored excess value.
           foundGroup.Purity = currentPurity;
-          if(currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE) {
+          if(currentPurity == StereoGroup.StereoGroupPurity.Partial) {
             if(currentPurityVal != string.Empty) {
               foundGroup.ExcessData = currentPurityVal;
             }
@@ -939,7 +939,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (valenceTextNode != null) {
               StereoGroup stGroup = (StereoGroup) valenceTextNode.GetParent(StereoGroup.OTYPE);
               if (stGroup != null) {
-                if (currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE) {
+                if (currentPurity == StereoGroup.StereoGroupPurity.Partial) {
                   // For partial purity, a group counts as the same when the excess value is equal,
                   // or when no value was entered. Any other purity always counts as different and
                   // triggers a rewrite.
@@ -977,7 +977,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
               StereoGroup stGroup = (StereoGroup) textNode.GetParent(StereoGroup.OTYPE);
               if(stGroup != null)  {
                 stGroup.Purity = currentPurity;
-                if(currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE) {
+                if(currentPurity == StereoGroup.StereoGroupPurity.Partial) {
                   if(currentPurityVal != string.Empty) {
                     stGroup.SetProperty(StereoGroup.EXCESSDATA, currentPurityVal);
                   }
@@ -1013,14 +1013,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             .GetChild(ChemObject.OTYPE_STEREO_PURITY);
           string    renderedValue = string.Empty;
 					
-          if(currentPurity == StereoGroup.StereoGroupPurity.STEREO_PURE) {
+          if(currentPurity == StereoGroup.StereoGroupPurity.Pure) {
             renderedValue = "Purity:100%";
             if (purityText == null) {
               purityText = new ChemObject(ChemObject.OTYPE_STEREO_PURITY);
               mol.AddChild(purityText);
             }
           }
-          else if(currentPurity == StereoGroup.StereoGroupPurity.STEREO_PARTIALLY_PURE) {
+          else if(currentPurity == StereoGroup.StereoGroupPurity.Partial) {
             renderedValue = "Purity:" + currentPurityVal;
             if (purityText == null) {
               purityText = new ChemObject (ChemObject.OTYPE_STEREO_PURITY);

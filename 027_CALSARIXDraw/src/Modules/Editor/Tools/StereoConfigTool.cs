@@ -250,7 +250,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             for (int k = 0, bondsCount = adjacentBonds.Count; k < bondsCount; k++)
                             {
                                 Bond b = (Bond)adjacentBonds[k];
-                                b.Stereo = Bond.StereoBondTypeEnum.Unspecified;
+                                b.Stereo = Bond.StereoBondTypeEnum.DOUBLE_EITHER;
                                 b.SetSgroupChangedFlagExplicitely();
                             } // end for
                         }
@@ -273,20 +273,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             {
                                 Bond currentBond = (Bond)adjacentBonds[bondIndex];
                                 var stereoType = currentBond.Stereo;
-                                if (stereoType == Bond.StereoBondTypeEnum.Down || stereoType == Bond.StereoBondTypeEnum.Up)
+                                if (stereoType == Bond.StereoBondTypeEnum.DOWN || stereoType == Bond.StereoBondTypeEnum.UP)
                                 {
                                     // Only wedges whose first atom is this atom are flipped,
                                     // because a wedge expresses stereo at its narrow end; a bond
                                     // wedged from the neighbour is left alone.
                                     if (currentBond.AtomCount > 0 && Object.ReferenceEquals(atom, currentBond.GetAtom(0)))
                                     {
-                                        if (stereoType == Bond.StereoBondTypeEnum.Down)
+                                        if (stereoType == Bond.StereoBondTypeEnum.DOWN)
                                         {
-                                            currentBond.Stereo = Bond.StereoBondTypeEnum.Up;
+                                            currentBond.Stereo = Bond.StereoBondTypeEnum.UP;
                                         }//end if
-                                        else if (stereoType == Bond.StereoBondTypeEnum.Up)
+                                        else if (stereoType == Bond.StereoBondTypeEnum.UP)
                                         {
-                                            currentBond.Stereo = Bond.StereoBondTypeEnum.Down;
+                                            currentBond.Stereo = Bond.StereoBondTypeEnum.DOWN;
                                         }//end if
                                     }//end if
                                 }//end if

@@ -243,7 +243,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         for (int k = 0, fragmentsCount = fragments.Count; k < fragmentsCount; k++)
                         {
-                            ((Fragment)fragments[k]).SetStereo(StereoFlag.StereoModeEnum.ABS);
+                            ((Fragment)fragments[k]).SetStereo(StereoFlag.StereoModeEnum.Abs);
                         }
                     }
                     this.Editor.EndUndoBlock();
@@ -251,12 +251,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else if (actionCommand.Equals(AND))
                 {
                     this.Editor.BeginUndoBlock("Set stereo to And");
-                    StereoGroup.GetGroupList(this.Editor.Molecule, StereoGroup.StereoGroupType.StereoAnd);
+                    StereoGroup.GetGroupList(this.Editor.Molecule, StereoGroup.StereoGroupType.And);
                     if (fragments != null)
                     {
                         for (int k = 0, fragmentsCount = fragments.Count; k < fragmentsCount; k++)
                         {
-                            ((Fragment)fragments[k]).SetStereo(StereoFlag.StereoModeEnum.AND);
+                            ((Fragment)fragments[k]).SetStereo(StereoFlag.StereoModeEnum.And);
                         }
                     }
                     // After switching to and or or, overlapping stereo groups are reconciled so
@@ -267,12 +267,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else if (actionCommand.Equals(OR))
                 {
                     this.Editor.BeginUndoBlock("Set stereo to Or");
-                    StereoGroup.GetGroupList(this.Editor.Molecule, StereoGroup.StereoGroupType.StereoOr);
+                    StereoGroup.GetGroupList(this.Editor.Molecule, StereoGroup.StereoGroupType.Or);
                     if (fragments != null)
                     {
                         for (int k = 0, fragmentsCount = fragments.Count; k < fragmentsCount; k++)
                         {
-                            ((Fragment)fragments[k]).SetStereo(StereoFlag.StereoModeEnum.OR);
+                            ((Fragment)fragments[k]).SetStereo(StereoFlag.StereoModeEnum.Or);
                         }
                     }
                     StereoGroup.ResolveStereoGroupConflicts(this.Editor.Molecule);

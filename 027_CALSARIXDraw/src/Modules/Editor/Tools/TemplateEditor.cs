@@ -186,9 +186,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (molecule != null)
             {
                 AttachmentPointSgroup theAttach = molecule.GetNthAttachSgroup(attachNum);
-                if ((theAttach == null) || (theAttach.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.none)) // initial setting
+                if ((theAttach == null) || (theAttach.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.None)) // initial setting
                 {
-                	this.comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(this.IsSequence ? AttachmentPointSgroup.LeavingGroupPolarityEnum.left : AttachmentPointSgroup.LeavingGroupPolarityEnum.none);  
+                	this.comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(this.IsSequence ? AttachmentPointSgroup.LeavingGroupPolarityEnum.Left : AttachmentPointSgroup.LeavingGroupPolarityEnum.None);  
 				}
             }
             base.OnActivated(e);
@@ -572,13 +572,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
              DisplayPreferences prefs = new DisplayPreferences();
              prefs.DisplayChiralStereoLabels = CALSARIX.Draw.Renderer.Preferences.StereoLabelsDisplayMode.AbsOnly;
              prefs.StructureScalingMode =
-                 CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.UniformToLabels;
+                 CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.ScaleToStdBond;
              prefs.LeavingGroupDisplay = true;
              prefs.DisplayTerminalGroup =
-                 CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.AlwaysUncollapse;
+                 CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.LongForm;
              prefs.DisplayInternalLeavingGroup = true;
              prefs.DisplayInternalGroup =
-                 CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.AlwaysCollapse;
+                 CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.HideAll;
              prefs.ShowSequenceView = false;
 
              Molecule molecule = new Molecule(Editor);
@@ -919,7 +919,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                             // direction to none raises
                                             // comboBox2_SelectedIndexChanged, which writes the new
                                             // code back to the attachment point.
-                                            comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.none);
+                                            comboBxDirection.SelectedIndex = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.None);
                                             oldLGsgroup.Destroy();
                                         }
 
@@ -1911,7 +1911,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             else // initial setting
             {
-                index = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.none);
+                index = LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum.None);
             }
             comboBxDirection.SelectedIndex = index;
         }
@@ -1922,13 +1922,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             switch (val)
             {
-                case AttachmentPointSgroup.LeavingGroupPolarityEnum.left:
+                case AttachmentPointSgroup.LeavingGroupPolarityEnum.Left:
                     strVal = "left";
                     break;
-                case AttachmentPointSgroup.LeavingGroupPolarityEnum.right:
+                case AttachmentPointSgroup.LeavingGroupPolarityEnum.Right:
                     strVal = "right";
                     break;
-                case AttachmentPointSgroup.LeavingGroupPolarityEnum.cross:
+                case AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross:
                     strVal = "cross";
                     break;
             }
@@ -1948,7 +1948,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         private static AttachmentPointSgroup.LeavingGroupPolarityEnum ComboString2LeavingGroupPolarity(string strVal)
         {
-            AttachmentPointSgroup.LeavingGroupPolarityEnum retVal = AttachmentPointSgroup.LeavingGroupPolarityEnum.none;
+            AttachmentPointSgroup.LeavingGroupPolarityEnum retVal = AttachmentPointSgroup.LeavingGroupPolarityEnum.None;
 
             // Names longer than one character are matched against the combo texts ("left" gives
             // left), and an unmatched name stays none. One-character codes, empty strings and null

@@ -179,7 +179,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         if (newFolder != null) {
           // In drop-down style only the group named "Default" starts shown; others stay hidden
           // until picked from the menu.
-          if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.DropDown && !"Default".Equals(newFolder.Name))
+          if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic && !"Default".Equals(newFolder.Name))
             newFolder.Selected = false;
           Folders.Add(newFolder);
           // UserFolders gets a clone, so renames and selection changes there are seen as
@@ -189,7 +189,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
           if (newFolder.Selected) {
             DisplayFolder(userFolder as Group);
           }
-          else if (!newFolder.Selected && Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Accordian) {
+          else if (!newFolder.Selected && Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Modern) {
             DisplayFolderName(userFolder as Group);
           }
           return true;
@@ -206,7 +206,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       Editor = editor as EditorModule;
       if (editor.Integrator is Form)
         (editor.Integrator as Form).Load += new EventHandler(Draw_Load);
-      if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.DropDown) {
+      if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic) {
         String tooltip = widget.GetAttributeValue("tooltip");
         if (tooltip != null && tooltip.Length > 0)
           Button.ToolTipText = tooltip;
@@ -235,7 +235,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       Widget parent = Widget.GetParentWidget(widget);
       if (parent != null) {
         Object o = parent.Component;
-        if (o is ResizableToolbar && Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.DropDown) {
+        if (o is ResizableToolbar && Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic) {
           ResizableToolbar t = o as ResizableToolbar;
           t.Items.Add(Button);
           TopToolBar = t;
@@ -340,7 +340,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         if (folder is Group) {
           if ((folder as Group).Selected)
             HideFolder(folder as Group);
-          if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.DropDown) {
+          if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic) {
             foreach (ToolbarItemBase item in Button.Items) {
               if (item.Text != null && item.Text.Equals(folder.Name)) {
                 Button.Items.Remove(item);
@@ -719,7 +719,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
     /// </summary>
     public void Draw_Load(object sender, EventArgs e) {
       if (loading) {
-        if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.DropDown) {
+        if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic) {
           UpdateUserFolder();
           ConstructContextMenu();
         }
@@ -767,7 +767,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       }
     }
     public void AddMenuItem(Group folder) {
-      if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.DropDown) {
+      if (Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic) {
         MenuButtonItem folderButtonItem = new MenuButtonItem(folder.Name);
         // The drop-down always ends with the five fixed commands (Create, Import, Remove, Rename,
         // Export), so each group item is inserted just before them; with the five alone, Count - 5

@@ -650,9 +650,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// sprout position instead.
 				if ((bondedAtoms1 == 1 && bondedAtoms2 > 1) ||
 				     (bondedAtoms1 == 1 && bondedAtoms2 == 1 && 
-					targetAtom.GetBond(0).Order == Bond.BondTypeEnum.Triple) ||
+					targetAtom.GetBond(0).Order == Bond.BondTypeEnum.TRIPLE) ||
 				     (bondedAtoms1 == 1 && bondedAtoms2 == 1 &&
-					(templateAttachmentAtom.GetBond(0)).Order == Bond.BondTypeEnum.Triple))
+					(templateAttachmentAtom.GetBond(0)).Order == Bond.BondTypeEnum.TRIPLE))
 				{
 					// Point3d.Vector from neighbour to target, scaled to the bond length and added
 					// to the target's position, gives the continuation point. For a neighbour at

@@ -408,7 +408,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (sequence != null)
                 {
                     AttachmentPointSgroup apsg = sequence.GetFreeAttachGroupWithLowestNum();
-                    if (apsg != null && apsg.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.PointingRight)
+                    if (apsg != null && apsg.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
                     {
                         // also there might be a branch abbreviation on the right-hand side, and
                         // forcing the amino-acid to point towards it rather than away looks bad, so fix it here.
@@ -425,7 +425,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     if (mainAbbrev.IsSequenceAbbreviation())
                                     {
                                         ArrayList atGroups =
-                                            mainAbbrev.GetAttachGroupsInDirection(AttachmentPointSgroup.LeavingGroupPolarityEnum.PointingRight);
+                                            mainAbbrev.GetAttachGroupsInDirection(AttachmentPointSgroup.LeavingGroupPolarityEnum.Right);
                                         if (atGroups != null && atGroups.Count > 0)
                                             foreach (AttachmentPointSgroup atsg in atGroups)
                                             {
@@ -461,7 +461,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 retval.AddChild(targetAtomClone);
 
                 // create the new bond
-                Bond newBond = TemplateSupport.AddBond(retval, templateAtomClone, targetAtomClone, Bond.BondTypeEnum.SINGLE, Bond.StereoBondTypeEnum.NONE);
+                Bond newBond = TemplateSupport.AddBond(retval, templateAtomClone, targetAtomClone, Bond.BondTypeEnum.SINGLE, Bond.StereoBondTypeEnum.Empty);
 
                 // join any sgroups that the target atom is part of
                 ArrayList targetAtomSgroups = templateAtomClone.GetAbbrevSgroupParents();

@@ -1011,7 +1011,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           if (IsGoodModeForDragging(m_mode))
           {
             // A drag starts only when the host reports a hit on the client area of a text box.
-            if (GetHostInstaller().HitTest(e.X, e.Y) == IHost.HitType.hitClientControl)
+            if (GetHostInstaller().HitTest(e.X, e.Y) == IHost.HitType.HIT_INSIDE)
               bConsumeEvent = StartDrag(e, cObj as CanvasGraphicsSkText);
           }
           else
@@ -1995,7 +1995,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       if (!AmIActive) return;
       // A left press on the client area of the focused box leaves editing and turns the press into
       // a move of that box.
-      if (hitT == IHost.HitType.hitClientControl && sender.GetFocusFlag())
+      if (hitT == IHost.HitType.HIT_INSIDE && sender.GetFocusFlag())
       {
         IHost.IMyRichEditFactory pFactory = sender.GetFactory();
         CanvasGraphicsSkText pCanvText = GetCanvas().FindGraphicsSkTextForHost(sender);

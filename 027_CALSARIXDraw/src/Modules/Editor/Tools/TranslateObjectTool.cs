@@ -570,8 +570,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				CALSARIX.Draw.Chemistry.ReactionArrow cX=copy.GetChild(CALSARIX.Draw.Chemistry.ReactionArrow.OTYPE) as CALSARIX.Draw.Chemistry.ReactionArrow;
 				if(cX!=null 
-				   && cX.ArrowDir==ArrowDirType.Forward 
-				   && cX.ArrowStyle==ArrowStyleType.Solid && cX.FailedArrow==FailedArrowType.None)
+				   && cX.ArrowDir==ArrowDirType.AtSecond 
+				   && cX.ArrowStyle==ArrowStyleType.FilledTriangle && cX.FailedArrow==FailedArrowType.None)
 				{
 					//must be forward reaction
 					isRA=true;
@@ -767,7 +767,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										// leaving atoms of the matching type. This keeps attached
 										// groups in place relative to the abbreviation.
 										if (((CALSARIX.Draw.Renderer.Preferences)Editor.Renderer.prefs).DisplayTerminalGroup ==
-											CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.abbreviation)
+											CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.ShortForm)
 										{
 											Sgroup sg = (Sgroup)atom as Sgroup;
 											if (sg.IsSequenceAbbreviation())
@@ -780,7 +780,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 														if (aps.LeavingAtom != null)
 														{
 															AttachmentPointSgroup.LeavingGroupPolarityEnum polarity = aps.LeavingGroupPolarity;
-															if (!polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.inside))
+															if (!polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross))
 															{
 																Sgroup s1 = aps.LeavingAtom.GetLeavingSgroupParent();
 																if (s1 != null)
@@ -794,7 +794,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 											}
 										}
 										if (((CALSARIX.Draw.Renderer.Preferences)Editor.Renderer.prefs).DisplayInternalGroup ==
-											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.structure)
+											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.On)
 										{
 											Sgroup sg = (Sgroup)atom as Sgroup;
 											if (sg.IsSequenceAbbreviation())
@@ -807,7 +807,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 														if (aps.LeavingAtom != null)
 														{
 															AttachmentPointSgroup.LeavingGroupPolarityEnum polarity = aps.LeavingGroupPolarity;
-															if (polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.inside))
+															if (polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross))
 															{
 																Sgroup s1 = aps.LeavingAtom.GetLeavingSgroupParent();
 																if (s1 != null)
@@ -821,7 +821,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 											}
 										}
 										if (((CALSARIX.Draw.Renderer.Preferences)Editor.Renderer.prefs).DisplayInternalGroup ==
-											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.text)
+											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.HideAll)
 										{
 											Sgroup sg = (Sgroup)atom as Sgroup;
 											if (sg.IsSequenceAbbreviation())
@@ -834,7 +834,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 														if (aps.LeavingAtom != null && aps.LeavingAtom.Type == 1)
 														{
 															AttachmentPointSgroup.LeavingGroupPolarityEnum polarity = aps.LeavingGroupPolarity;
-															if (polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.inside) == true)
+															if (polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) == true)
 															{
 																Sgroup s1 = aps.LeavingAtom.GetLeavingSgroupParent();
 																if (s1 != null)
@@ -1009,7 +1009,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								}
 							}
 							else if(Editor.Renderer.prefs.DisplayTerminalGroup ==
-						 CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.abbreviation
+						 CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.ShortForm
 						 && atom.GetParent(Sgroup.OTYPE) !=null && (atom as Sgroup).IsSequenceAbbreviation()) 
 							{
 								ArrayList aList=atom.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
@@ -1020,7 +1020,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										if(aps.LeavingAtom!=null)
 										{
 											AttachmentPointSgroup.LeavingGroupPolarityEnum polarity=aps.LeavingGroupPolarity;
-											if(!polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.inside))
+											if(!polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross))
 											{
 												Sgroup s1 =aps.LeavingAtom.GetLeavingSgroupParent();
 												if (s1 !=null)
@@ -1279,8 +1279,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if(ra != null)
 				{
 					//plus sign not included in drag
-					if(ra.ArrowDir == ArrowDirType.Forward 
-					   && ra.ArrowStyle == ArrowStyleType.Solid)
+					if(ra.ArrowDir == ArrowDirType.AtSecond 
+					   && ra.ArrowStyle == ArrowStyleType.FilledTriangle)
 					{
 						bool doArrow = false;
 						// A fragment dropped on a solid forward arrow is passed to the arrow tool

@@ -91,8 +91,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                     newarrow.CopyProperties(arrow);
                 // Mapping numbers would not be visible in the default display mode, so it is
                 // switched to atom numbers.
-                if (this.Editor.Renderer.Preferences.AtomAtomDisplayMode == AtomAtomMappingDisplayMode.DEFAULT)
-                    this.Editor.Renderer.Preferences.AtomAtomDisplayMode = AtomAtomMappingDisplayMode.ATOMNUMBER;
+                if (this.Editor.Renderer.Preferences.AtomAtomDisplayMode == AtomAtomMappingDisplayMode.Off)
+                    this.Editor.Renderer.Preferences.AtomAtomDisplayMode = AtomAtomMappingDisplayMode.On;
                 this.Editor.Renderer.Refresh();
             }
         }

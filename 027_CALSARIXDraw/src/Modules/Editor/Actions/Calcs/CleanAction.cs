@@ -441,7 +441,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
             {
                 foreach (Bond b in rings)
                 {
-                    if (b.MultiEndPoints == Bond.MultiEndPointsEnum.None && b.Ring_Bond_Type == Bond.RingBondTypeEnum.Aromatic)
+                    if (b.MultiEndPoints == Bond.MultiEndPointsEnum.Empty && b.Ring_Bond_Type == Bond.RingBondTypeEnum.AROMATIC)
                     {
                         // no auto clean:
                         return false;

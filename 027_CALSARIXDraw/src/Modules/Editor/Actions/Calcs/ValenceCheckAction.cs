@@ -232,10 +232,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 					prefs.EnablePropertiesChangedEvent(false);
 					StructureScalingMode scalingMode = prefs.StructureScalingMode;
 					bool flag = false;
-					if (scalingMode != StructureScalingMode.ScaleNeither)
+					if (scalingMode != StructureScalingMode.ScaleToStdBondAbs)
 					{
 						flag = true;
-						prefs.StructureScalingMode = StructureScalingMode.ScaleNeither;
+						prefs.StructureScalingMode = StructureScalingMode.ScaleToStdBondAbs;
 					}
 					double atomLabelWidth = this.Editor.Renderer.Preferences.AtomHighlightDotWidth;
 					this.Editor.Renderer.Preferences.AtomHighlightDotWidth = 0.1;

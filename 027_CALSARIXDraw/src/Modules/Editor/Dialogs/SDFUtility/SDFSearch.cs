@@ -1153,7 +1153,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             this.renSDF.Location = new System.Drawing.Point(6, 11);
             this.renSDF.MolfileString = "";
             this.renSDF.Name = "renSDF";
-            this.renSDF.OldScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.Default;
+            this.renSDF.OldScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.ScaleToStdBond;
             this.renSDF.PastingEnabled = true;
             this.renSDF.PreferencesFileName = "default.xml";
             this.renSDF.RendererBorderStyle = System.Windows.Forms.ButtonBorderStyle.Inset;

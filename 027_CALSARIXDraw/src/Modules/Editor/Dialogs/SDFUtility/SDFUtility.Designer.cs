@@ -625,7 +625,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             molecule1.DoubleBondWidth = 0.18D;
             molecule1.FailedArrow = ((CALSARIX.Draw.FailedArrowType)(0));
             molecule1.FillColor = System.Drawing.Color.Empty;
-            molecule1.FillStyle = CALSARIX.Draw.ChemGraphicsObject.FillStyles.TRANSPARENT;
+            molecule1.FillStyle = CALSARIX.Draw.ChemGraphicsObject.FillStyles.NONE;
             molecule1.ForeColor = System.Drawing.Color.Empty;
             molecule1.ForeColorString = "";
             molecule1.ForSubsequenceQuery = false;
@@ -656,7 +656,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             molecule1.Selected = false;
             molecule1.SequenceDictionary = ((System.Collections.Generic.Dictionary<int, System.Collections.Generic.List<CALSARIX.Draw.Chemistry.Sgroup>>)(null));
             molecule1.SequenceNeedsRealign = false;
-            molecule1.SequenceView = CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.DoNotDisplay;
+            molecule1.SequenceView = CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.StructureView;
             molecule1.Size = 0;
             molecule1.SkcWritten = false;
             molecule1.SkNumber = ((short)(0));
@@ -664,7 +664,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             molecule1.SLabelAtAndCenter = "S*";
             molecule1.SLabelAtOrCenter = "(S)";
             molecule1.StandardBondLength = 0D;
-            molecule1.StereoChemistryMode = CALSARIX.Draw.Chemistry.Molecule.StereoChemistryModeEnum.CHEMDRAW;
+            molecule1.StereoChemistryMode = CALSARIX.Draw.Chemistry.Molecule.StereoChemistryModeEnum.Absolute;
             molecule1.Tag = null;
             molecule1.TextBorder = 0.1D;
             molecule1.Transparent = false;
