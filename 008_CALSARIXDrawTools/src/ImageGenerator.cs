@@ -151,7 +151,7 @@ namespace CALSARIX.Draw.Tools {
             }
 			// The scaling mode is set after the preferences load, so it overrides whatever mode
 			// the loaded file holds.
-			renderer.Preferences.StructureScalingMode = StructureScalingMode.AverageBondLength;
+			renderer.Preferences.StructureScalingMode = StructureScalingMode.ScaleToStdBond;
 			MoleculeIO moleculeIO = new MoleculeIO();
             if (inputFile != null) {
                 ConvertFile(inputFile, outputFormat, renderer, moleculeIO, imageFormat, tiffEncoder, tiffParams, w, h, quiet);

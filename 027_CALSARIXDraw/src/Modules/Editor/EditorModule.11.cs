@@ -203,6 +203,79 @@ namespace CALSARIX.Draw.Modules.Editor
         /// <summary>Directory of the Cheshire scripts used by the sequence perception.</summary>
         public Uri CheshireScriptDirectory { get; set; }
 
+
+        /// <summary>The post-translational modifications known to sequences (built in the background by the sequence tool).</summary>
+        public PTMList PTMList { get; set; }
+
+        /// <summary>Reagent templates by name, from the "Reagents" group of the template store.</summary>
+        public System.Collections.Generic.Dictionary<string, Molecule> ReagentTemplates
+        {
+            get
+            {
+                var d = new System.Collections.Generic.Dictionary<string, Molecule>();
+                System.Windows.Forms.TreeNode node;
+                if (TemplateStore != null && TemplateStore.ReagentTemplates.TryGetValue("Reagents", out node) && node.Tag is ArrayList)
+                    foreach (object o in (ArrayList)node.Tag)
+                    {
+                        Tools.PathListViewItem item = o as Tools.PathListViewItem;
+                        if (item != null && item.Molecule != null && !d.ContainsKey(item.Text)) d.Add(item.Text, item.Molecule);
+                    }
+                return d;
+            }
+        }
+        public System.Collections.Generic.List<string> ReagentTemplatesList => new System.Collections.Generic.List<string>(ReagentTemplates.Keys);
+
+        /// <summary>
+        /// Warns and returns true when the selection holds a one-to-many (multi-end) atom but
+        /// none of its end-point atoms, which cannot be copied on their own.
+        /// </summary>
+        public bool WarnOneToManyNoBasisSelected(ArrayList selection)
+        {
+            if (selection == null) return false;
+            foreach (object o in selection)
+            {
+                Atom a = o as Atom;
+                if (a == null || !a.MultiEndAtom) continue;
+                ArrayList ends = a.GetChildrenOfType(Atom.OTYPE);
+                if (ends == null || ends.Count == 0) continue;
+                bool any = false;
+                foreach (object e in ends) if (selection.Contains(e)) { any = true; break; }
+                if (!any)
+                {
+                    System.Windows.Forms.MessageBox.Show(Integrator as System.Windows.Forms.Form,
+                        "The selection contains a one-to-many bond but none of its basis atoms. Select the basis atoms too.",
+                        "One-to-many bond", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Asks whether to save a modified tab before it closes (Yes saves it, Cancel keeps it
+        /// open). Returns whether the tab may close.
+        /// </summary>
+        internal bool NeedToSaveTab(bool toClose, TD.SandDock.TabbedDocument doc, out bool isCancel)
+        {
+            isCancel = false;
+            ScrollableMoleculeRendererContainer smrc = doc?.Tag as ScrollableMoleculeRendererContainer;
+            if (smrc == null || smrc.DrawingPanel == null || smrc.DrawingPanel.UndoManager == null || !smrc.DrawingPanel.UndoManager.NeedsSaving
+                || !integrator.IsStandalone)
+                return toClose;
+            if (SandDockManager.ActiveTabbedDocument != doc) doc.Activate();
+            System.Windows.Forms.DialogResult r = System.Windows.Forms.MessageBox.Show(Integrator as System.Windows.Forms.Form,
+                "Save changes to " + doc.Text.TrimEnd(' ', '*') + "?", "CALSARIX Draw",
+                System.Windows.Forms.MessageBoxButtons.YesNoCancel, System.Windows.Forms.MessageBoxIcon.Question);
+            if (r == System.Windows.Forms.DialogResult.Cancel) { isCancel = true; return false; }
+            if (r == System.Windows.Forms.DialogResult.Yes)
+            {
+                Actions.SaveStructureAction save = GetAction(typeof(Actions.SaveStructureAction), true) as Actions.SaveStructureAction;
+                if (save != null) save.PerformAction(this, EventArgs.Empty);
+                if (smrc.DrawingPanel != null && smrc.DrawingPanel.UndoManager != null && smrc.DrawingPanel.UndoManager.NeedsSaving) { isCancel = true; return false; }
+            }
+            return toClose;
+        }
+
         // GenericEditorModule abstracts
         /// <summary>The structure as molfile text.</summary>
         public override object Data
@@ -211,7 +284,18 @@ namespace CALSARIX.Draw.Modules.Editor
             set { if (value is string) MolfileString = (string)value; else if (value is Molecule) Molecule = (Molecule)value; }
         }
 
-        public override bool OKToDoClosing() => true;
+        /// <summary>Asks about every modified tab; false when the user cancels.</summary>
+        public override bool OKToDoClosing()
+        {
+            if (SandDockManager == null) return true;
+            foreach (TD.SandDock.DockControl dc in SandDockManager.GetDockControls(TD.SandDock.DockSituation.Document))
+            {
+                TD.SandDock.TabbedDocument doc = dc as TD.SandDock.TabbedDocument;
+                bool cancel;
+                if (doc != null && !NeedToSaveTab(true, doc, out cancel) && cancel) return false;
+            }
+            return true;
+        }
         public override bool SaveConfiguration() => true;
     }
 }

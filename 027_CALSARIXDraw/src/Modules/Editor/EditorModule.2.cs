@@ -301,7 +301,7 @@ namespace CALSARIX.Draw.Modules.Editor
 
         public List<string> SequenceTabTagList = new List<string>();
         private TD.SandDock.SandDockManager WindowDockManager = new TD.SandDock.SandDockManager();
-        private readonly CALSARIX.Draw.Chemistry.IPTableHolder _pTableHolder = new CALSARIX.Draw.Chemistry.IPTableHolder();
+        private readonly CALSARIX.Draw.Chemistry.IPTableHolder _pTableHolder = new CALSARIX.Draw.Chemistry.DefaultPTableHolderClass();
         internal CheshireAccess EditorCheshireAccess = CheshireAccess.GetCheshireAccess();
         private int[] selection_ages = new int[] { -1, -1 };
         private bool WarnColorSaving = true;

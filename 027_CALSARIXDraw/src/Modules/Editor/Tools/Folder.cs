@@ -38,7 +38,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <summary>The menu entry that shows or hides the group.</summary>
         [XmlIgnore] public TD.SandBar.MenuButtonItem MenuItem { get; set; }
         /// <summary>The toolbar that shows the group.</summary>
-        [XmlIgnore] public object Toolbar { get; set; }
+        [XmlIgnore] public TD.SandBar.ToolBar Toolbar { get; set; }
         /// <summary>The abbreviations of the group (for abbreviation groups).</summary>
         [XmlIgnore] public CALSARIX.Draw.Utils.Abbreviations.AbbrevList abbrevList;
 

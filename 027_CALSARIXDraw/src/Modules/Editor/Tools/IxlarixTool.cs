@@ -116,7 +116,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// </summary>
         public virtual PropertiesDialog CreatePaletteDialog(string command, string title)
         {
-            this.dialog = new PropertiesDialog(this.Editor.Integrator, title);
+            this.dialog = new PropertiesDialog(this.Editor.Integrator as System.Windows.Forms.Form, title);
 
             this.dialog.SuspendLayout();
 

@@ -28,7 +28,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         private PropertiesDialog CreatePaletteDialog(string title)
 		{
-			this.dialog = new PropertiesDialog(this.Editor.Integrator,title);
+			this.dialog = new PropertiesDialog(this.Editor.Integrator as System.Windows.Forms.Form,title);
 
 			ToggleButton button =null;
 			this.dialog.SuspendLayout();

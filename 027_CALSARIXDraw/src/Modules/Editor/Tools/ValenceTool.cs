@@ -86,7 +86,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// </summary>
         private PropertiesDialog CreatePaletteDialog(string title)
         {
-            dialog = new PropertiesDialog(this.Editor.Integrator, title);
+            dialog = new PropertiesDialog(this.Editor.Integrator as System.Windows.Forms.Form, title);
             ToggleButton button = null;
             String symbol = null;
             // Set up our initial information by finding out whether or not ALL the selected

@@ -122,7 +122,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
     }
 
     // Members
-    ChemCheckDialog dialog;
+    CALSARIX.Draw.Modules.Editor.Dialogs.RunChemCheck.RunChemCheckDialog dialog;
 
     string _molfileString;
 

@@ -144,6 +144,19 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.RunChemCheck
             _persistentcheckBox.Visible = false;
             resultLabel.Text = string.Empty;
         }
+        /// <summary>
+        /// The configurable inspector's name for the "remove persistent collection" box.
+        /// </summary>
+        internal CheckBox checkBox1
+        {
+            get { return _persistentcheckBox; }
+        }
+
+        /// <summary>
+        /// Check type the configurable inspector passes to its Cheshire check; null when none is set.
+        /// </summary>
+        internal CheckType CurrentCheckType { get; set; }
+
         internal void AddEvents()
         {
             this.VisibleChanged += new EventHandler(RunChemCheckDialog_VisibleChanged);
