@@ -981,7 +981,8 @@ namespace CALSARIX.Draw.DrawStandalone
             Guid classGuid = new Guid(attribute.Value); 
 
             RegistrationServices regSvc = new RegistrationServices();
-            regSvc.RegisterTypeForComClients(typeof(DrawStandalone), ref classGuid); 
+            try { regSvc.RegisterTypeForComClients(typeof(DrawStandalone), ref classGuid); }
+            catch (NotImplementedException) { } // Mono has no COM: there are no COM clients to serve
         }
 
 		/// <summary>

@@ -64,7 +64,7 @@ namespace CALSARIX.Draw.DrawStandalone
         {
             // The key joins product name, version, session id and user SID, so each user, session
             // and version gets its own mutex and pipe name.
-            string IDONLY = String.Join("_", new string[] { Application.ProductName, Application.ProductVersion, System.Diagnostics.Process.GetCurrentProcess().SessionId.ToString(), WindowsIdentity.GetCurrent().User.ToString() });
+            string IDONLY = String.Join("_", new string[] { Application.ProductName, Application.ProductVersion, System.Diagnostics.Process.GetCurrentProcess().SessionId.ToString(), Environment.UserName }); // Mono has no WindowsIdentity.User
             
             string IPCNAME = "SingleDrawInstanceProxy";
             // Must match the portName and the URI that IPCNAME is published under.
@@ -98,24 +98,38 @@ namespace CALSARIX.Draw.DrawStandalone
                 Hashtable ChannelProperties = new Hashtable();
                 ChannelProperties["portName"] = IDONLY;
                 // Only the current user's account may connect to the pipe.
-                ChannelProperties["authorizedGroup"] = WindowsIdentity.GetCurrent().User.Translate(typeof(NTAccount)).ToString();
+                ChannelProperties["authorizedGroup"] = WindowsIdentity.GetCurrent().Name; // the NTAccount of User
                 ChannelProperties["exclusiveAddressUse"] = true;
 
                 BinaryServerFormatterSinkProvider ServerProvider = new BinaryServerFormatterSinkProvider();
                 // Low filtering still accepts the string array argument.
                 ServerProvider.TypeFilterLevel = TypeFilterLevel.Low;
 
-                IChannel NewChannel = this._IChannel = new IpcServerChannel(ChannelProperties, ServerProvider);
+                IChannel NewChannel = null;
+                try
+                {
+                    NewChannel = this._IChannel = new IpcServerChannel(ChannelProperties, ServerProvider);
+                }
+                catch (System.Reflection.TargetInvocationException)
+                {
+                    // Mono shares no named mutex between processes: there a later copy learns it is
+                    // not the first from the port the first copy already listens on.
+                    this._First = false;
+                    TheInitMutex.ReleaseMutex();
+                }
 
-                ChannelServices.RegisterChannel(NewChannel, false);
+                if (this._First)
+                {
+                    ChannelServices.RegisterChannel(NewChannel, false);
 
-                RemotingConfiguration.RegisterWellKnownServiceType(typeof(IPCDrawObject), IPCNAME, WellKnownObjectMode.Singleton);
-
-                this._IObject = RemotingServices.Marshal(new IPCDrawObject(new NewDrawInstanceHandler(DrawStandalone.SecondDrawInstanceStarted)), IPCNAME);
+                    // No RegisterWellKnownServiceType(typeof(IPCDrawObject), IPCNAME, Singleton) here: Marshal
+                    // publishes the object under IPCNAME, and Mono refuses a second entry under that URI.
+                    this._IObject = RemotingServices.Marshal(new IPCDrawObject(new NewDrawInstanceHandler(DrawStandalone.SecondDrawInstanceStarted)), IPCNAME);
+                }
 
                 TheInitMutex.Close();
             }
-            else
+            if (!this._First)
             {
                 while (true)
                 {

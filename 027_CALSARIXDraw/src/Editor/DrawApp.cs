@@ -238,7 +238,7 @@ namespace CALSARIX.Draw.Editor
 					}
 					
 				} 
-				else if (license == License.INVALID) 
+				else if (license == License.INVALID || license == License.ExpiredTrial) // both are no licence
 				{
 					draw_exit = true;
 					MessageBox.Show(ResourceFormatter.GetString("Bad_or_No_License_Msg"),

@@ -8,6 +8,14 @@ namespace CALSARIX.Draw.Utils
     /// </summary>
     internal static class ResourceFormatter
     {
+        /// <summary>The string with {0}, {1} … filled from args.</summary>
+        public static string GetString(string key, params object[] args)
+        {
+            string s = GetString(key);
+            try { return args == null || args.Length == 0 ? s : string.Format(s, args); }
+            catch (System.FormatException) { return s; }
+        }
+
         public static string GetString(string key)
         {
             try

@@ -26,7 +26,10 @@ namespace CALSARIX.Draw.Rendering
     /// </summary>
     public class MoleculeRenderer : Canvas
     {
-        public const int LEFT_JUSTIFY_LABEL = 0, RIGHT_JUSTIFY_LABEL = 1, CENTER_JUSTIFY_LABEL = 2;
+        // label justifications, passed on as CanvasText justifications: each centres the atom symbol
+        // (the atom renderer places hydrogens and charges on the side the justification names)
+        public const int LEFT_JUSTIFY_LABEL = 0, RIGHT_JUSTIFY_LABEL = CanvasText.VerticalCentre | CanvasText.HorizontalCentre,
+            CENTER_JUSTIFY_LABEL = CanvasText.VerticalCentre;
         public const int LeftCenter = CanvasText.Left | CanvasText.VerticalCentre;
         // layers: lower ones are painted first
         public const int OBJECTS3D_LAYER = 5, SGROUP_LAYER = 10, BOND_LAYER = 20, CHIRAL_LAYER = 30, ATOM_LAYER = 40,
@@ -77,7 +80,7 @@ namespace CALSARIX.Draw.Rendering
             InitializeRenderers();
         }
 
-        public DisplayPreferences prefs => _prefs;
+        public DisplayPreferences prefs { get { return _prefs; } set { _prefs = value; } }
         public DisplayPreferences Preferences
         {
             get { return _prefs; }

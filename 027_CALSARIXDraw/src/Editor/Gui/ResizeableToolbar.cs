@@ -275,7 +275,7 @@ namespace CALSARIX.Draw.Editor.Gui
         {
             editor.Integrator.UseDefaultCursors = true;
 
-            KeyState k = new KeyState(e.KeyState);
+            CALSARIX.Draw.Modules.Editor.Tools.KeyState k = new CALSARIX.Draw.Modules.Editor.Tools.KeyState(e.KeyState);
 
             ToolbarItemBase targetControl = null;
             targetControl = FindDropTargetScreen(e.X, e.Y);

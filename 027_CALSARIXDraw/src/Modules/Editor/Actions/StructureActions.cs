@@ -123,12 +123,18 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             Editor.Refresh();
         }
 
+        /// <summary>Loads the named preferences file into the new document (as the settings menu does).</summary>
         void LoadPreferences(string preferencesFileName)
         {
-            if (string.IsNullOrEmpty(preferencesFileName)) return;
-            string path = Path.Combine(DrawUtil.DefaultPreferencesPathString, preferencesFileName);
-            if (!File.Exists(path) || Editor.Renderer == null) return;
-            Editor.Renderer.Preferences = Renderer.Preferences.DisplayPreferences.Load(path);
+            if (string.IsNullOrEmpty(preferencesFileName) || Editor.Renderer == null) return;
+            Renderer.Preferences.DisplayPreferences prefs = CALSARIX.Draw.Editor.DrawApp.LoadPreferences(preferencesFileName);
+            if (prefs == null) return;
+            Editor.PreferencesFileName = preferencesFileName;
+            prefs.CopyTo(Editor.Preferences);
+            Editor.PreferencesModified = false;
+            Editor.ForceArrowProperties();
+            Editor.Renderer.InitAtomColors(Editor.EditorModulePtable);
+            Editor.RefreshAtomColors();
             Editor.Refresh();
         }
     }
@@ -161,7 +167,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 if (dlg.ShowDialog(Editor.Integrator as Form) != DialogResult.OK) return false;
                 SaveStructureAction save = Editor.GetAction(typeof(SaveStructureAction), true) as SaveStructureAction;
                 if (save == null || !save.SaveFile(mol, dlg.FileName)) return false;
-                Editor.FileName = new FileLocation(dlg.FileName, Editor.LocalDiscFileSystemProvider);
+                Editor.FileName = new CALSARIX.Draw.Editor.EditorControl.actions.FileLocation(dlg.FileName, Editor.LocalDiscFileSystemProvider);
                 return true;
             }
         }
@@ -203,11 +209,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 Point3d center;
                 StructureHoverTool.AppendStructureToEditor(molecule, Editor, out objects, out center);
-                BoundingBox b = molecule.RecalculateBBox();
-                if (b != null && Editor.Renderer != null)
+                if (Editor.Renderer != null)
                 {
                     Point3d to = Editor.Renderer.GetPointInOpenQuadrant(2, 2, 0.5);
-                    foreach (object o in objects) (o as Nodes.Node)?.Translate(to.x - b.CenterX, to.y - b.CenterY);
+                    foreach (object o in objects) (o as ChemObject)?.Translate(to.x - center.x, to.y - center.y);
                 }
             }
             finally { Editor.EndUndoBlock(); }

@@ -18,6 +18,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		protected Panel colorPanel;
 		protected CheckBox breakCheckBox;
 		private ColorDialog colorDialog = new ColorDialog();
+		private Color chosenColor = Color.Empty;
 
 		public ChainTextDialog(Form owner, string sequenceClass) : this(owner, sequenceClass, "Chain", 150) { }
 
@@ -29,13 +30,13 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			Controls.Add(new Label { Text = "Name:", Location = new Point(12, 45), AutoSize = true });
 			nameTextBox = new TextBox { Location = new Point(80, 42), Size = new Size(220, 22) };
 			Controls.Add(new Label { Text = "Color:", Location = new Point(12, 75), AutoSize = true });
-			colorPanel = new Panel { Location = new Point(80, 72), Size = new Size(60, 22), BorderStyle = BorderStyle.FixedSingle, BackColor = Color.Empty };
+			colorPanel = new Panel { Location = new Point(80, 72), Size = new Size(60, 22), BorderStyle = BorderStyle.FixedSingle };
 			breakCheckBox = new CheckBox { Text = "Break the sequence at the chain ends", Location = new Point(12, 102), AutoSize = true };
 			Controls.AddRange(new Control[] { typeComboBox, nameTextBox, colorPanel, breakCheckBox });
 			colorPanel.Click += delegate
 			{
 				colorDialog.Color = colorPanel.BackColor;
-				if (colorDialog.ShowDialog(this) == DialogResult.OK) colorPanel.BackColor = colorDialog.Color;
+				if (colorDialog.ShowDialog(this) == DialogResult.OK) ChosenColor = colorDialog.Color;
 			};
 			FillTypes();
 			DialogStyle.Apply(this, owner, title, 312, height);
@@ -47,6 +48,13 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			typeComboBox.Items.Clear();
 			foreach (object t in Chain.typeListUI) typeComboBox.Items.Add(t);
 			if (typeComboBox.Items.Count > 0 && typeComboBox.SelectedIndex < 0) typeComboBox.SelectedIndex = 0;
+		}
+
+		/// <summary>Colour shown in the panel; Color.Empty means none (the panel then shows the form colour).</summary>
+		protected Color ChosenColor
+		{
+			get { return chosenColor; }
+			set { chosenColor = value; colorPanel.BackColor = value; }
 		}
 
 		public string TypeValue
@@ -68,7 +76,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		/// <summary>The colour as the chain stores it; empty when no colour was chosen.</summary>
 		public string ColorValue
 		{
-			get { return colorPanel.BackColor.IsEmpty ? string.Empty : DisplayPreferences._ColorToString(colorPanel.BackColor); }
+			get { return chosenColor.IsEmpty ? string.Empty : DisplayPreferences._ColorToString(chosenColor); }
 		}
 
 		public bool ToBreakTheSequence
@@ -116,7 +124,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			if (index >= 0 && index < typeComboBox.Items.Count) typeComboBox.SelectedIndex = index;
 			else typeComboBox.Text = chain.Type != null && chain.Type.StartsWith(Chain.TYPE_PREFIX) ? chain.Type.Substring(Chain.TYPE_PREFIX.Length) : chain.Type;
 			nameTextBox.Text = chain.Name;
-			colorPanel.BackColor = string.IsNullOrEmpty(chain.Color) ? Color.Empty : DisplayPreferences._StringToColor(chain.Color);
+			ChosenColor = string.IsNullOrEmpty(chain.Color) ? Color.Empty : DisplayPreferences._StringToColor(chain.Color);
 			int count = chain.Sequence != null ? chain.Sequence.SequenceList.Count : 1;
 			startNumeric.Maximum = stopNumeric.Maximum = Math.Max(1, count);
 			if (chain.Sequence != null)

@@ -39,6 +39,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			StartPosition = FormStartPosition.Manual;
 			ClientSize = new Size(158, 58);
 			KeyPreview = true;
+			// Typing goes on after the character that opened the box.
+			VisibleChanged += delegate { if (Visible) { textBox1.Focus(); textBox1.SelectionStart = textBox1.Text.Length; } };
 		}
 
 		/// <summary>True when abbreviations are to be added contracted.</summary>

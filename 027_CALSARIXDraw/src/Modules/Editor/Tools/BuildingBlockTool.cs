@@ -3,6 +3,7 @@ using CALSARIX.Draw;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Rendering;
+using CALSARIX.Draw.Modules.Editor.Dialogs;
 using System.Windows.Forms;
 using System.ComponentModel;
 
