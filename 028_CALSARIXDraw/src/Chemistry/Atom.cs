@@ -4982,7 +4982,7 @@ namespace CALSARIX.Draw.Chemistry
             ALL = 3,
             NONE = 4,
             Default = OFF,
-            All = ALL, Hetero = HETERO, Terminal = HETEROTERMINAL, TERMINAL = HETEROTERMINAL, REQUIRED = HETERO, Off = NONE, DEFAULT = Default, // 029 renderer names
+            All = ALL, Hetero = HETERO, Terminal = HETEROTERMINAL, TERMINAL = HETEROTERMINAL, REQUIRED = HETERO, Off = OFF, DEFAULT = NONE, // 029 renderer names (NONE: not set on the atom)
         }
         #endregion
 

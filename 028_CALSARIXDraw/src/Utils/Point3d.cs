@@ -10,7 +10,7 @@ namespace CALSARIX.Draw.Utils
     /// radians unless a member says degrees. XML-serialisable through the public fields; ToString
     /// writes "x,y,z" and FromString reads it back.
     /// </summary>
-    public class Point3d
+    public class Point3d : ICloneable
     {
         /// <summary>Coordinates closer than this count as equal.</summary>
         public const double ZERO_INTERVAL = 0.0001;
@@ -31,6 +31,7 @@ namespace CALSARIX.Draw.Utils
         [XmlIgnore] public double Length { get { return Math.Sqrt(x * x + y * y + z * z); } }
 
         public Point3d Clone() { return new Point3d(this); }
+        object ICloneable.Clone() { return Clone(); }
         public void Set(Point3d p) { x = p.x; y = p.y; z = p.z; }
         public void Set(double v) { x = y = z = v; }
         public void Set(double x, double y, double z) { this.x = x; this.y = y; this.z = z; }

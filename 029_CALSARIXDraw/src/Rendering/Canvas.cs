@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using CALSARIX.Draw.Nodes;
 using CALSARIX.Draw.Renderer;
+using CALSARIX.Draw.Rendering.WindowLessRichEdit;
 using CALSARIX.Draw.Utils;
 
 namespace CALSARIX.Draw.Rendering
@@ -182,6 +183,45 @@ namespace CALSARIX.Draw.Rendering
             return l;
         }
 
+        /// <summary>The canvas objects built for each node (filled by MoleculeRenderer).</summary>
+        protected readonly Dictionary<Node, List<CanvasObject>> _nodeObjects = new Dictionary<Node, List<CanvasObject>>();
+
+        public List<CanvasObject> GetCanvasObjectsForNode(Node n)
+            => n != null && _nodeObjects.TryGetValue(n, out List<CanvasObject> l) ? l : null;
+
+        public CanvasObject GetFirstCanvasObjectForNode(Node n)
+        {
+            List<CanvasObject> l = GetCanvasObjectsForNode(n);
+            return l != null && l.Count > 0 ? l[0] : null;
+        }
+
+        public CanvasObject GetFirstCanvasObjectOfTypeForNode(Node n, Type t)
+        {
+            List<CanvasObject> l = GetCanvasObjectsForNode(n);
+            if (l != null) foreach (CanvasObject o in l) if (t.IsInstanceOfType(o)) return o;
+            return null;
+        }
+
+        /// <summary>
+        /// A point of the drawing area outside the structure: the centre of the emptiest of four
+        /// quadrants of the area (divided in xdiv by ydiv cells), at the given fraction of its extent.
+        /// </summary>
+        public Point3d GetPointInOpenQuadrant(int xdiv, int ydiv, double fraction)
+        {
+            BoundingBox s = GetStructureBoundingBox();
+            double w = WidthObj, h = HeightObj, x0 = XOriginObj - w / 2, y0 = YOriginObj - h / 2;
+            if (s.HasInfiniteBound) return new Point3d(x0 + w * fraction, y0 + h / Math.Max(ydiv, 1));
+            // right of the structure if there is room, else below it
+            double cellW = w / Math.Max(xdiv, 1), cellH = h / Math.Max(ydiv, 1);
+            if (x0 + w - s.Right > cellW) return new Point3d(s.Right + cellW * fraction, s.Bottom + cellH * fraction);
+            return new Point3d(s.Left + cellW * fraction, s.Top + cellH * fraction);
+        }
+
+        public void UpdateCachedData_All()
+        {
+            foreach (CanvasObject o in new ArrayList(CanvasObjects)) o.UpdateCachedData();
+        }
+
         public void Select(CanvasObject o) { o?.Select(); }
         public void UnselectAll()
         {
@@ -200,6 +240,10 @@ namespace CALSARIX.Draw.Rendering
             get { return parentComponent != null ? parentComponent.Cursor : Cursors.Default; }
             set { if (parentComponent != null) parentComponent.Cursor = value; }
         }
+        public bool ShouldSetFocusToNextCreatedRichEdit;
+        CHostInstaller _hostInstaller;
+        /// <summary>The factory of the rich-text boxes of this canvas, made on first use.</summary>
+        public CHostInstaller HostInstaller => _hostInstaller ?? (_hostInstaller = new CInstallerWithFormula());
         public virtual void UpdateContents() { }
         public void Refresh() { if (parentComponent != null && !parentComponent.IsDisposed) parentComponent.Invalidate(); }
         public void force_refresh() { if (parentComponent != null && !parentComponent.IsDisposed) parentComponent.Refresh(); }

@@ -53,7 +53,6 @@ namespace CALSARIX.Draw.Rendering
         Molecule _molecule;
         readonly IPTableHolder _ptableHolder;
         readonly List<ObjectRenderer> _renderers = new List<ObjectRenderer>();
-        readonly Dictionary<Node, List<CanvasObject>> _nodeObjects = new Dictionary<Node, List<CanvasObject>>();
         readonly HashSet<long> _validating = new HashSet<long>();
         readonly Dictionary<Node, int> _ids = new Dictionary<Node, int>();
         public ArrayList _annotationPatterns;
@@ -91,10 +90,6 @@ namespace CALSARIX.Draw.Rendering
             get { return _molecule; }
             set { AddMolecule(value); }
         }
-        public bool ShouldSetFocusToNextCreatedRichEdit;
-        CHostInstaller _hostInstaller;
-        /// <summary>The factory of the rich-text boxes of this canvas, made on first use.</summary>
-        public CHostInstaller HostInstaller => _hostInstaller ?? (_hostInstaller = new CInstallerWithFormula());
         public MoleculeRenderer TheCanvas => this;
 
         /// <summary>The width of the drawing area in object units.</summary>
@@ -159,10 +154,6 @@ namespace CALSARIX.Draw.Rendering
             AfterContentsUpdate?.Invoke(this, EventArgs.Empty);
         }
 
-        public void UpdateCachedData_All()
-        {
-            foreach (CanvasObject o in new ArrayList(CanvasObjects)) o.UpdateCachedData();
-        }
 
         static List<Node> CollectNodes(Node root)
         {
@@ -253,21 +244,6 @@ namespace CALSARIX.Draw.Rendering
             else if (o != null) foreach (List<CanvasObject> v in _nodeObjects.Values) if (v.Remove(o)) break;
         }
 
-        public List<CanvasObject> GetCanvasObjectsForNode(Node n)
-            => n != null && _nodeObjects.TryGetValue(n, out List<CanvasObject> l) ? l : null;
-
-        public CanvasObject GetFirstCanvasObjectForNode(Node n)
-        {
-            List<CanvasObject> l = GetCanvasObjectsForNode(n);
-            return l != null && l.Count > 0 ? l[0] : null;
-        }
-
-        public CanvasObject GetFirstCanvasObjectOfTypeForNode(Node n, Type t)
-        {
-            List<CanvasObject> l = GetCanvasObjectsForNode(n);
-            if (l != null) foreach (CanvasObject o in l) if (t.IsInstanceOfType(o)) return o;
-            return null;
-        }
 
         public CanvasGraphicsSkText GetCanvasGraphicsSkTextOf(GraphicsSkText t)
             => GetFirstCanvasObjectOfTypeForNode(t, typeof(CanvasGraphicsSkText)) as CanvasGraphicsSkText;
@@ -458,20 +434,6 @@ namespace CALSARIX.Draw.Rendering
             return new Point3d(a.Xyz.x + vx / vl * d, a.Xyz.y + vy / vl * d);
         }
 
-        /// <summary>
-        /// A point of the drawing area outside the structure: the centre of the emptiest of four
-        /// quadrants of the area (divided in xdiv by ydiv cells), at the given fraction of its extent.
-        /// </summary>
-        public Point3d GetPointInOpenQuadrant(int xdiv, int ydiv, double fraction)
-        {
-            BoundingBox s = GetStructureBoundingBox();
-            double w = WidthObj, h = HeightObj, x0 = XOriginObj - w / 2, y0 = YOriginObj - h / 2;
-            if (s.HasInfiniteBound) return new Point3d(x0 + w * fraction, y0 + h / Math.Max(ydiv, 1));
-            // right of the structure if there is room, else below it
-            double cellW = w / Math.Max(xdiv, 1), cellH = h / Math.Max(ydiv, 1);
-            if (x0 + w - s.Right > cellW) return new Point3d(s.Right + cellW * fraction, s.Bottom + cellH * fraction);
-            return new Point3d(s.Left + cellW * fraction, s.Top + cellH * fraction);
-        }
 
         public BoundingBox CalcFragmentCanvasBoundingBox(Node f)
         {

@@ -1,4 +1,4 @@
-namespace OBTAVIK.Draw.DGServiceWrapper.com.discoverygate.www {
+namespace Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www {
     using System;
     using System.Web.Services;
     using System.Diagnostics;

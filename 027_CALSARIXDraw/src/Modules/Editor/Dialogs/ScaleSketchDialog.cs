@@ -23,6 +23,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 
 		protected override void UpdateEditText()
 		{
+			UserEdit = false;
+			ChangingText = true;
 			Text = Value.ToString("F" + DecimalPlaces, CultureInfo.CurrentCulture) + suffix;
 		}
 
@@ -31,6 +33,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			string s = Text;
 			if (!string.IsNullOrEmpty(suffix) && s.EndsWith(suffix)) s = s.Substring(0, s.Length - suffix.Length);
 			decimal d;
+			UserEdit = false;
 			if (decimal.TryParse(s.Trim(), NumberStyles.Number, CultureInfo.CurrentCulture, out d)) SetValue(d);
 			UpdateEditText();
 		}
