@@ -15,6 +15,7 @@ namespace Seltezo.Draw.StructureResolver.NameService.NCICADDWeb
 
         private void init()
         {
+            url = Properties.Settings.Default.NCICADDWebUrl;
         }
 
         public string[] NameLookup(String ChemText, String ChemTextType, string Token)

@@ -29,5 +29,10 @@ namespace CALSARIX.Draw.StructureConversion
                 return string.Empty;
             return SmilesIO.MolfileStringToSmiles(molfile);
         }
+
+        /// <summary>The SMILES to convert; MolfileString gives it as a molfile (PubChem resolver).</summary>
+        public string Smiles { get; set; }
+
+        public string MolfileString => string.IsNullOrEmpty(Smiles) ? string.Empty : SmilesIO.SmilesToMolfileString(Smiles);
     }
 }

@@ -62,7 +62,16 @@ namespace CALSARIX.Draw.Rendering
         public ButtonBorderStyle RendererBorderStyle = ButtonBorderStyle.None;
         public ApplicationMode Mode = ApplicationMode.Ixlarix;
         public object Owner;
-        public GridRenderer GridRenderer;
+        public enum GridType { Square, Hexagonal }
+        GridType _gridType;
+        CanvasGridBase _grid;
+        /// <summary>The grid of the editor canvas, painted under the structure while GridVisible.</summary>
+        public CanvasGridBase GridRenderer => _grid ?? (_grid = new CanvasSquareGrid(this));
+        public GridType Grid_type
+        {
+            get { return _gridType; }
+            set { if (_grid == null || _gridType != value) { _gridType = value; _grid = value == GridType.Hexagonal ? (CanvasGridBase)new CanvasHexGrid(this) : new CanvasSquareGrid(this); } }
+        }
         public bool GridVisible;
         public event EventHandler AfterContentsUpdate;
 
@@ -591,6 +600,7 @@ namespace CALSARIX.Draw.Rendering
         public override void Paint(Graphics g)
         {
             if (_molecule != null && CanvasObjects.Count == 0) UpdateContents();
+            if (GridVisible && !printingcanvas && !PaintingToBitmap) GridRenderer.paint(g);
             base.Paint(g);
         }
 

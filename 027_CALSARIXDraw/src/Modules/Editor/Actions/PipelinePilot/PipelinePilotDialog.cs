@@ -158,7 +158,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         void BgwRunProtocolDoWork(object sender, DoWorkEventArgs e)
         {
             Dictionary<string, string> parameters = (Dictionary<string, string>)e.Argument;
-            e.Result = parameters["protocolText"] + ": " + _ppHelper.RunProtocol(parameters)[0];
+            e.Result = parameters["protocolText"] + ": " + ((System.Collections.IList)_ppHelper.RunProtocol(parameters))[0];
         }
 
         /// <summary>
