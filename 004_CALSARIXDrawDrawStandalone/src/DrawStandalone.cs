@@ -252,12 +252,14 @@ namespace CALSARIX.Draw.DrawStandalone
 
 					// Any listed licence, or a non-standalone app, starts the instance. Other
 					// licences end with exit code 777.
+					// (The list named Viewer, EnterpriseViewerOnly, Draw2d, None, Checked, Full, which LicenseKey lacks:
+					// it now names the six editions DrawApp lets through.)
 					if (!((DrawApp)app.Target).IsStandalone || 
-						(((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.Viewer || 
-						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.EnterpriseViewerOnly || 
-						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.Draw2d || ((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.None || 
-						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.Checked) ||
-						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.Full)
+						(((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.DEMO || 
+						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.DRAW_AC || 
+						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.DRAW_SE || ((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.DRAW_BST || 
+						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.ValidTrial) ||
+						((DrawApp)app.Target).License == CALSARIX.Draw.Utils.LicenseKey.License.DRAW_EE)
 					{
 					    if (loadFromOLE == 0)
 						    instanceList.Start(app);

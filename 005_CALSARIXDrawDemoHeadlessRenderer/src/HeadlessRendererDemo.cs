@@ -23,7 +23,7 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 		private System.Windows.Forms.MenuItem menuItemAll;
 		private System.Windows.Forms.OpenFileDialog openFileDialog;
 		private CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer headlessRenderer;
-		private CALSARIX.Draw.HeadlessRenderer.StructureType fileType = StructureType.MOLECULE;
+		private CALSARIX.Draw.HeadlessRenderer.StructureType fileType = StructureType.CTFile;
 		private System.Windows.Forms.MenuItem menuload;
 		private System.Windows.Forms.MenuItem RenderModeMenu;
 		private System.Windows.Forms.MenuItem menupaintgraphics;
@@ -362,12 +362,12 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 		private void DoFileOk( object sender, System.ComponentModel.CancelEventArgs e){
 			String filename = openFileDialog.FileName;
 			// Lowered so the extension tests ignore case; the lowered name is also what gets
-			// opened and shown in the title.
+			// shown in the title; the dialog's own name is what gets opened (Linux paths are case-sensitive).
 			filename = filename.ToLower();
 			// Sketch files are kept as raw bytes; every other type is read as text.
 			if(filename.EndsWith(".skc")){
-				fileType = StructureType.SKETCH;
-				using(FileStream infile = new FileStream(filename,FileMode.Open,FileAccess.Read)){
+				fileType = StructureType.SketchFile;
+				using(FileStream infile = new FileStream(openFileDialog.FileName,FileMode.Open,FileAccess.Read)){
 					byte[] bArray = new byte[infile.Length];
 					infile.Read(bArray,0,(int)infile.Length);
 					StructureData = bArray;
@@ -375,11 +375,11 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 			}else{
 				// If no test matches, fileType keeps its value from the previous load.
 				if(filename.EndsWith("smi")){
-					fileType = StructureType.SMILES;
+					fileType = StructureType.Smiles;
 				}else if(filename.EndsWith("mol") || filename.EndsWith("rxn")){
-					fileType = StructureType.MOLECULE;
+					fileType = StructureType.CTFile;
 				}
-				using(StreamReader filestream = new StreamReader(filename,DrawUtil.Encoding)){
+				using(StreamReader filestream = new StreamReader(openFileDialog.FileName,DrawUtil.Encoding)){
 					String sdString =  filestream.ReadToEnd();
 					StructureData = sdString;
 				}
@@ -426,15 +426,15 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 			foreach( MenuItem item in HydrogenDisplayMenu.MenuItems){
 				if(item == selectedItem){
 					// ALL is the default, which covers menuItemAll.
-					CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.ALL;
+					CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.All;
 					if (selectedItem == menuItemOff) {
-						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.OFF;
+						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.Off;
 					} else if (selectedItem == menuItemTerminal) {
-						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.TERMINAL;
+						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.Terminal;
 					} else if (selectedItem == menuItemHetero) {
-						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.HETERO;
+						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.Hetero;
 					} else if (selectedItem == menuItemHeteroTerminal) {
-						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.HETERO_TERMINAL;
+						hmode = CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.HeteroOrTerminal;
 					}
 					headlessRenderer.Preferences.HydrogenDisplayMode = hmode;
 				}else{
@@ -497,23 +497,23 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 						
 			CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode hmode = headlessRenderer.Preferences.HydrogenDisplayMode;
 
-			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.OFF) {
+			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.Off) {
 				menuItemOff.Checked = true;
 				return;
 			}
-			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.TERMINAL) {
+			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.Terminal) {
 				menuItemTerminal.Checked = true;
 				return;
 			}
-			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.HETERO) {
+			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.Hetero) {
 				menuItemHetero.Checked = true;
 				return;
 			}
-			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.HETERO_TERMINAL) {
+			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.HeteroOrTerminal) {
 				menuItemHeteroTerminal.Checked = true;
 				return;
 			}
-			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.ALL) {
+			if (hmode == CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode.All) {
 				menuItemAll.Checked = true;
 				return;
 			}

@@ -34,22 +34,22 @@ namespace StructureFilePreview {
 			try {
 				// Mol is the default, so any name matching none of the suffixes is read as text.
 				// Rxn files also take the text path.
-				StructureType structureType = StructureType.Mol;
+				StructureType structureType = StructureType.CTFile;
 
 				if (TargetFile.EndsWith("mol", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Mol;
+					structureType = StructureType.CTFile;
 				else if (TargetFile.EndsWith("rxn", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Mol;
+					structureType = StructureType.CTFile;
 				else if (TargetFile.EndsWith("skc", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Skc;
+					structureType = StructureType.SketchFile;
 				else if (TargetFile.EndsWith("cdx", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Cdx;
+					structureType = StructureType.CDX;
 
 				CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer headlessRenderer = new CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer();
 
 				// Cdx and Skc are handed to the renderer as raw bytes. All other types are passed
 				// as a string.
-				if (structureType == StructureType.Cdx || structureType == StructureType.Skc) {
+				if (structureType == StructureType.CDX || structureType == StructureType.SketchFile) {
 					fileStream = File.OpenRead(TargetFile);
 					byte[] buff = new byte[fileStream.Length];
 					fileStream.Read(buff, 0, (int)fileStream.Length);

@@ -32,21 +32,21 @@ namespace StructureFilePreview {
 			StreamReader streamReader = null;
 
 			try {
-				StructureType structureType = StructureType.Mol;
+				StructureType structureType = StructureType.CTFile;
 
 				if (TargetFile.EndsWith("mol", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Mol;
+					structureType = StructureType.CTFile;
 				else if (TargetFile.EndsWith("rxn", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Mol;
+					structureType = StructureType.CTFile;
 				else if (TargetFile.EndsWith("skc", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Skc;
+					structureType = StructureType.SketchFile;
 				else if (TargetFile.EndsWith("cdx", StringComparison.InvariantCultureIgnoreCase))
-					structureType = StructureType.Cdx;
+					structureType = StructureType.CDX;
 
 				CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer headlessRenderer = new CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer();
 
 				// Cdx and Skc go to the renderer as bytes; the other types go as text.
-				if (structureType == StructureType.Cdx || structureType == StructureType.Skc) {
+				if (structureType == StructureType.CDX || structureType == StructureType.SketchFile) {
 					fileStream = File.OpenRead(TargetFile);
 					byte[] buff = new byte[fileStream.Length];
 					fileStream.Read(buff, 0, (int)fileStream.Length);

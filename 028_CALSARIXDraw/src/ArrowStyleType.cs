@@ -24,6 +24,5 @@ namespace CALSARIX.Draw
 		FilledBlock,
 		OpenBlock,
 		Cross,
-		FILLEDSTEREO = FilledBow, TWOFILLED = FilledBow, FILLED = OpenBow, HASHED = FilledTriangle, ONEFILLED = FilledTriangle, OPENSTEREO = OpenTriangle, UNFILLED = OpenTriangle, FULLHEAD = OpenAngle, SHORTFILLED = OpenAngle, SNAGGED = FilledHalfBow, BOLDTWOFILLED = FilledHalfBow, SCISSORS = FilledHalfTriangle, BOLDTWOUNFILLED = FilledHalfTriangle, DASHES = OpenHalfBow, BOLDFILLED = OpenHalfBow, STRUT = OpenHalfTriangle, BOLDUNFILLED = OpenHalfTriangle, FILLEDFULLHEAD = OpenHalfAngle, BOLDSHORTFILLED = OpenHalfAngle, HIGHSTRUT = Block, DOUBLE_WITH_SHAFT = Block, NONE = FilledBlock, DOUBLE = FilledBlock, LOWSTRUT = OpenBlock, DOUBLE_SLASHED = OpenBlock, // 029 renderer names, by the head each draws
 	}
 }

@@ -27,10 +27,10 @@ namespace CALSARIX.Draw
         public enum PenWidthUnits { Default, Inches, Centimeters, Points };
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public enum ArrowSizeType { Default, Inches, Centimeters, Points, Centimeter = Centimeters, Inch = Inches, Point = Points, Decipoint = Default };
+        public enum ArrowSizeType { Default, Inches, Centimeters, Points};
 
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public enum FillStyles {NONE, SOLID, BDIAG, CROSS, DIAGCROSS, FDIAG, HORZ, VERT, NoFill = NONE, Solid = SOLID, HatchBackwardDiagonal = BDIAG, HatchCross = CROSS, HatchDiagonlCross = DIAGCROSS, HatchForwardDiagonal = FDIAG, HatchHorizontal = HORZ, HatchVertical = VERT };
+        public enum FillStyles {NONE, SOLID, BDIAG, CROSS, DIAGCROSS, FDIAG, HORZ, VERT};
         #region Node Properties
         private static   NodeProperty FACADE_TAG
 			= NodeProperty.Create("facade tag", 1);
@@ -1336,7 +1336,7 @@ namespace CALSARIX.Draw
                 ChemGraphicsObject chemObj = cgo as ChemGraphicsObject;
 
                 if (chemObj.HasProperty(ChemGraphicsObject.ARROW_DIR) == true
-                    && chemObj.ArrowDir != ArrowDirType.None)
+                    && chemObj.ArrowDir != ArrowDirType.No)
                 {
                     select_answer = true;
                 }

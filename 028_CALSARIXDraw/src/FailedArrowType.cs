@@ -9,7 +9,6 @@ namespace CALSARIX.Draw
 		/// <summary>
 		/// Cross is the only mark defined for a failed arrow.
 		/// </summary>
-		Cross,
-		TOPRIGHT = None, FailedBeginning = None, BOTTOMLEFT = Cross, FailedMiddle = Cross, // 029 renderer names: only the second draws a mark
+		Cross
 	}
 }

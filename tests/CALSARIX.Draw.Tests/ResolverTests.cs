@@ -31,7 +31,7 @@ namespace CALSARIX.Draw.Tests
         {
             var server = StartServer(out string root);
             Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default["DGWeb_com_discoverygate_www_DiscoveryGate"] = root + "/webservice/1.1/DGWS";
-            Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default.ConnectionTestFQDN = "localhost";
+            Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default["ConnectionTestFQDN"] = "localhost";
             var dg = new DG();
             Assert.Equal("Good Service", dg.PollService("")[0]);
             string[] r = dg.NameLookup("aspirin", "chemicalname", "");

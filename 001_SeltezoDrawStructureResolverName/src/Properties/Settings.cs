@@ -1,8 +1,9 @@
 namespace Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties {
     using System.Configuration;
 
-    // The DiscoveryGate service address (application setting, read from the host program's .config),
-    // and the host name whose DNS lookup tells DG.cs that the network is there (user settings).
+    // The DiscoveryGate service address and the host name whose DNS lookup tells DG.cs that the network
+    // is there (application settings, read from the host program's .config); the address that lookup
+    // gave last (user setting, saved by DG.cs).
     public sealed class Settings : ApplicationSettingsBase {
         public static Settings Default { get; } = (Settings)Synchronized(new Settings());
 
@@ -10,8 +11,8 @@ namespace Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties {
         [DefaultSettingValue("https://www.structure-service.example/webservice/1.1/DGWS")]
         public string DGWeb_com_discoverygate_www_DiscoveryGate => (string)this["DGWeb_com_discoverygate_www_DiscoveryGate"];
 
-        [UserScopedSetting, DefaultSettingValue("www.structure-service.example")]
-        public string ConnectionTestFQDN { get => (string)this["ConnectionTestFQDN"]; set => this["ConnectionTestFQDN"] = value; }
+        [ApplicationScopedSetting, DefaultSettingValue("www.structure-service.example")]
+        public string ConnectionTestFQDN => (string)this["ConnectionTestFQDN"];
 
         [UserScopedSetting, DefaultSettingValue("")]
         public string ConnectionTestIP { get => (string)this["ConnectionTestIP"]; set => this["ConnectionTestIP"] = value; }

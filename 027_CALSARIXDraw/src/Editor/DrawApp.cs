@@ -40,7 +40,7 @@ namespace CALSARIX.Draw.Editor
 	{
 		private string applicationName = string.Empty;
 		private bool useDefaultCursors = true;
-		private License license = License.INVALID;
+		private License license = License.Empty;
 
 		private static string[] exts = new string[] { ".mol", ".rxn", ".smi", ".iupac", ".cdx", ".skc", ".sd", ".sdf" };
 
@@ -220,7 +220,7 @@ namespace CALSARIX.Draw.Editor
 			// and OK reloads the licence. Invalid and embedded licences exit after a message.
 			if (IsStandalone) 
 			{
-				if (license == License.TRIAL) 
+				if (license == License.ValidTrial) 
 				{
 					TrialDialog trialInfoWindow = new TrialDialog();
 					
@@ -238,7 +238,7 @@ namespace CALSARIX.Draw.Editor
 					}
 					
 				} 
-				else if (license == License.INVALID || license == License.ExpiredTrial) // both are no licence
+				else if (license == License.Empty || license == License.ExpiredTrial) // both are no licence
 				{
 					draw_exit = true;
 					MessageBox.Show(ResourceFormatter.GetString("Bad_or_No_License_Msg"),
@@ -246,7 +246,7 @@ namespace CALSARIX.Draw.Editor
 						MessageBoxButtons.OK,
 						MessageBoxIcon.Error);
 				}
-				else if ( license == License.EMBEDDED )
+				else if ( license == License.DRAW_EMBED )
 				{
 					draw_exit = true;
 					MessageBox.Show(ResourceFormatter.GetString("Bad_or_No_License_Msg"),
@@ -273,7 +273,7 @@ namespace CALSARIX.Draw.Editor
 				
 					if (configDOM == null && File.Exists( configFile )) 
 					{
-						if ( license == License.EVALUATION || license == License.FULL )
+						if ( license == License.DEMO || license == License.DRAW_EE )
 						{
 							try 
 							{
@@ -349,7 +349,7 @@ namespace CALSARIX.Draw.Editor
 					    configDOM = GetDefaultXMLConfig( defaultxml ); 
 				    else if (configDOM == null && k.EndsWith(".xml"))
 				    {
-    	                if ( license == License.EVALUATION || license == License.FULL )
+    	                if ( license == License.DEMO || license == License.DRAW_EE )
 		    			    configDOM = GetXMLConfigFromFile( arg ); 
 				    }
                 }
@@ -388,7 +388,7 @@ namespace CALSARIX.Draw.Editor
 				CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer r = new CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer();
 				r.ParentComponent = this;
 				r.AutoSizeStructure = false;
-				r.Type = Canvas.RendererType.WIN32; // this has no meaning for printing, but z<0 order causes problems if SMART is used.
+				r.Type = CALSARIX.Draw.Renderer.RendererType.WIN32; // this has no meaning for printing, but z<0 order causes problems if SMART is used.
 				System.Drawing.Size size = new System.Drawing.Size(e.PageBounds.Width,e.PageBounds.Height);
 				System.Drawing.Point p = new System.Drawing.Point(0, 0);
 				r.PaintMolecule(e.Graphics, m, CALSARIX.Draw.HeadlessRenderer.StructureType.StructureHandle, size, p);

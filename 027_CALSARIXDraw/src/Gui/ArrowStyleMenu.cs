@@ -39,7 +39,7 @@ namespace CALSARIX.Draw.Gui
 			public ArrowStyleType style;
 			public FailedArrowType fArrow;
 			public ArrowProperty() {
-				dir = ArrowDirType.None;
+				dir = ArrowDirType.No;
 				style = ArrowStyleType.FilledTriangle;
 			}
 			public ArrowProperty(ArrowDirType d,ArrowStyleType s) {
@@ -95,7 +95,7 @@ namespace CALSARIX.Draw.Gui
 		/// </summary>
 		public void setPreselectedChoice(int dir,int style) {
 			if(itemNoneDirection != null)
-				itemNoneDirection.Checked = (dir==(int)(ArrowDirType.None));
+				itemNoneDirection.Checked = (dir==(int)(ArrowDirType.No));
 
 			foreach (ToolStripMenuItem item in Items) {
 				foreach(ToolStripMenuItem subItem in item.DropDown.Items) {
@@ -109,7 +109,7 @@ namespace CALSARIX.Draw.Gui
 		}
 		public void setPreselectedChoiceFArrow(int dir) {
 			if(itemNoneDirection != null)
-				itemNoneDirection.Checked = (dir==(int)(ArrowDirType.None));
+				itemNoneDirection.Checked = (dir==(int)(ArrowDirType.No));
 
 			foreach (ToolStripMenuItem item in Items) {
 				// Found by its title text, so this must match sKnownDirectionTitle[6].
@@ -291,7 +291,7 @@ namespace CALSARIX.Draw.Gui
 			// Items with direction None, such as Automatic and None, go straight onto the top
 			// level. Any other direction is placed in the submenu whose title matches its
 			// direction index. It falls back to the top level if no such title exists.
-			if (arrow.dir!=ArrowDirType.None) {
+			if (arrow.dir!=ArrowDirType.No) {
 				for (int i = 0; i < Items.Count; i++) {
 					if (Items[i].Text.Equals(sKnownDirectionTitle[(int)arrow.dir])) {
 						((ToolStripMenuItem)Items[i]).DropDown.Items.Add(item);

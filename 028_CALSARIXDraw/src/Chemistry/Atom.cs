@@ -4981,8 +4981,6 @@ namespace CALSARIX.Draw.Chemistry
             HETEROTERMINAL = 2,
             ALL = 3,
             NONE = 4,
-            Default = OFF,
-            All = ALL, Hetero = HETERO, Terminal = HETEROTERMINAL, TERMINAL = HETEROTERMINAL, REQUIRED = HETERO, Off = OFF, DEFAULT = NONE, // 029 renderer names (NONE: not set on the atom)
         }
         #endregion
 
@@ -5001,7 +4999,6 @@ namespace CALSARIX.Draw.Chemistry
             BOTTOM = 4,
             DOT = 5,
             CIRCLE = 6,
-            ABOVE = TOP, BELOW = BOTTOM, // 029 renderer names
         }
         #endregion
         #region Nested type: HydrogenDisplayMode

@@ -127,7 +127,6 @@ namespace CALSARIX.Draw.Chemistry
 			SINGLE_OR_ANY = 6,
 			DOUBLE_OR_ANY = 7,
             DOUBLE_OR_TRIPLE = 23,
-            Single = SINGLE, Double = DOUBLE, Triple = TRIPLE, Quadruple = AROMATIC, DativeR = SINGLE_OR_DOUBLE, DativeL = SINGLE_OR_AROMATIC, Dative = DOUBLE_OR_AROMATIC, Ionic = ANY, OrderZeroI = COORDINATION_BOND, OrderZeroII = HYDROGEN_BOND, TripleD = DOUBLE_OR_TRIPLE, // 029 renderer names, by the lines each is drawn with
 		}
         #endregion
 		#endregion
@@ -167,7 +166,6 @@ namespace CALSARIX.Draw.Chemistry
 			EITHER = 4,
 			DOUBLE_EITHER = 3,
 			SPECIAL = 2,
-			None = Empty, Up = UP, Down = DOWN, Unknown = EITHER, Either = DOUBLE_EITHER, // 029 renderer names
 		}
 #endregion
 		#endregion
@@ -216,7 +214,6 @@ namespace CALSARIX.Draw.Chemistry
 			/// <summary>Ring Bond inorganic</summary>
 			INORGANIC = 2,
 			AROMATIC = 3, SPIROBOND = 4, // ring bond types the editor (027) tests for; nothing in 028 sets them
-			Half_Bond = INORGANIC, DOT = INORGANIC, // 029 renderer names
 		}
 #endregion
 		#endregion
@@ -242,7 +239,6 @@ namespace CALSARIX.Draw.Chemistry
 			/// line drawn between the two atoms. It is used for double bonds
 			/// to non-stereo atoms.</summary>
 			Center = 3,
-			Unknown = Empty, Right = Second_Right, // 029 renderer names
 		}
 #endregion
 #endregion
@@ -328,7 +324,6 @@ namespace CALSARIX.Draw.Chemistry
             COORD,
             /// <summary>Bond drawn with a triangle towards the recieving atom</summary>
             DATIVE,
-            None = Empty, Solid = COORD, Arrow = DATIVE, LargeDotted = HBOND2, // 029 renderer names
         }
         #endregion
 

@@ -509,7 +509,7 @@ namespace CALSARIX.Draw.Chemistry
       short y2 = (short)(SkcWriter.objy2sky(crd.y - this.sizeY/2) - this.BoxHeight/2 + 0.5);
 
       //purity
-      if (sg.Purity != StereoGroup.StereoGroupPurity.None && 
+      if (sg.Purity != StereoGroup.StereoGroupPurity.Empty && 
         sg.Purity != StereoGroup.StereoGroupPurity.Unknown)
       {
         w.WriteObjectProperty(SkcWriter.SkObjectsType.datasgroup);

@@ -123,8 +123,6 @@ namespace CALSARIX.Draw.Chemistry
 			Or = 2,
 			And = 3,
 			Implicit = 4,
-			Racemic = And,
-			Abs = Absolute, STEREO_ABS = Absolute, STEREO_AND = And, STEREO_OR = Or, // 029 renderer names
 		}
 
 		public enum StereoGroupPurity
@@ -134,8 +132,6 @@ namespace CALSARIX.Draw.Chemistry
 			Pure = 7,
 			Partial = 8,
 			Racemic = 9,
-			None = Empty,
-			Enantiomer100Perc = Pure, ExcessPerc = Partial, // 029 renderer names
 		}
 
 		// to identify them.

@@ -1108,7 +1108,7 @@ namespace CALSARIX.Draw.Chemistry
                     }
                     // Both Default and NONE count as no hydrogen display preference and are not
                     // recorded.
-                    if (atom.DisplayHydrogens != Atom.HDisplayEnum.Default && atom.DisplayHydrogens != Atom.HDisplayEnum.NONE)
+                    if (atom.DisplayHydrogens != Atom.HDisplayEnum.OFF && atom.DisplayHydrogens != Atom.HDisplayEnum.NONE)
                     {
                         AddToData(atom, data, "CALSARIX_DRAW_HDIS", ((int)atom.DisplayHydrogens).ToString());
                     }

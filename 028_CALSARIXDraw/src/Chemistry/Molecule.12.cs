@@ -19,7 +19,6 @@ namespace CALSARIX.Draw.Chemistry
 			None,
 			SequenceView,
 			StructureView,
-			Enabled = SequenceView, ForcedOn = SequenceView, ForceOn = SequenceView, On = SequenceView, SEQUENCE_VIEW_ON = SequenceView, Sequence = SequenceView, Undefined = None, Default = None, UseProgramSetting = None, Auto = None, SEQUENCE_VIEW_AUTO = None, // 029 renderer names: forced on / program setting
 		};
 
 		public enum StereoChemistryModeEnum

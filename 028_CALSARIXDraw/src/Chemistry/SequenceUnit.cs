@@ -1080,7 +1080,6 @@ namespace CALSARIX.Draw.Chemistry
             EndGood = 2,
             EndBad = 3,
             StartBad = 4,
-            Normal = None, SourceCandidate = Start, Matched = EndGood, DestinationCandidate = EndBad, PotentialDestinationCandidate = StartBad, // 029 renderer names
         }
         #endregion
     }

@@ -912,7 +912,7 @@ namespace CALSARIX.Draw.Chemistry
 							if (group == null)
 								continue;
 							StereoGroup.StereoGroupType tp = group.Type;
-                            if (tp == StereoGroup.StereoGroupType.Absolute || tp == StereoGroup.StereoGroupType.Racemic)
+                            if (tp == StereoGroup.StereoGroupType.Absolute || tp == StereoGroup.StereoGroupType.And)
 								continue;
 							NonDefaultStereoType = tp;
 							return true;

@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.Chemistry
 		/// <summary>
 		/// Represents possible stereo modes.
 		/// </summary>
-		public enum StereoModeEnum { Empty = 0, Abs = 1, And = 2, Or = 3, Mixed = 4, None = Empty, Absolute = Abs }
+		public enum StereoModeEnum { Empty = 0, Abs = 1, And = 2, Or = 3, Mixed = 4}
 		/// <summary>
 		/// Starts as Empty so a flag with no stereo groups reports no mode until UpdateStereoMode
 		/// assigns one.

@@ -496,7 +496,6 @@ namespace CALSARIX.Draw.Chemistry
 			Left  = 1,
 			Right = 2,
 			Cross = 3,
-			POSITIVE = Cross, // 029 renderer names
 		}
 
 		/// <summary>

@@ -328,10 +328,8 @@ namespace CALSARIX.Draw.Utils
             DRAW_BST,
             DEMO,
             ExpiredTrial,
-            // The names the callers read these values under (DrawApp, DrawStandalone.Main, EditorModule, RegisterAction). Main's six
-            // names are the editions DrawApp lets through (EnterpriseViewerOnly and None have no edition of their own: AC, BST).
-            INVALID = Empty, TRIAL = ValidTrial, Trial = ValidTrial, TrialLicense = ValidTrial, Checked = ValidTrial, EMBEDDED = DRAW_EMBED,
-            EVALUATION = DEMO, Viewer = DEMO, FULL = DRAW_EE, Full = DRAW_EE, Draw2d = DRAW_SE, EnterpriseViewerOnly = DRAW_AC, None = DRAW_BST,
+            // The names DrawApp, EditorModule and RegisterAction read these values under
+            INVALID = Empty, TRIAL = ValidTrial, Trial = ValidTrial, TrialLicense = ValidTrial, EMBEDDED = DRAW_EMBED, EVALUATION = DEMO, FULL = DRAW_EE,
             IXLARIX = ExpiredTrial + 1, BializeBeta = ExpiredTrial + 2 // no key gives these
         }
     }

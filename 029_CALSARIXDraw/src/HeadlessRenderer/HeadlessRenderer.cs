@@ -213,7 +213,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
             {
                 mol.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
             }
-            if (mol.SequenceView == Molecule.SequenceViewEnum.Enabled || (mol.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+            if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView || (mol.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
             {
                 mol.BuildInternalSequenceStructure();
                 mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
@@ -264,7 +264,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 renderer.MatrixHelper.ControlOrigin = new PointF((float)controlOriginX, (float)controlOriginY);
             }
             #endregion
-            if (usecontrolscale)
+            if (usecontrolscale && !renderer.GetStructureBoundingBox().HasInfiniteBound) // nothing drawn: no finite origin
                 g.Transform = renderer.MatrixHelper.ObjectToControl;
             renderer.Paint(g);
             renderer.prefs.StructureScalingMode = savedMode;
@@ -356,7 +356,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
             {
                 mol.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
             }
-            if (mol.SequenceView == Molecule.SequenceViewEnum.Enabled || (mol.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+            if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView || (mol.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
             {
                 mol.BuildInternalSequenceStructure();
                 mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
@@ -547,7 +547,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 {
                     molecule.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
                 }
-                if (molecule.SequenceView == Molecule.SequenceViewEnum.Enabled || (molecule.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+                if (molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView || (molecule.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
                 {
                     molecule.BuildInternalSequenceStructure();
                     molecule.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
@@ -631,7 +631,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 {
                     molecule.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
                 }
-                if (molecule.SequenceView == Molecule.SequenceViewEnum.Enabled || (molecule.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+                if (molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView || (molecule.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
                 {
                     molecule.BuildInternalSequenceStructure();
                     molecule.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
@@ -742,7 +742,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 {
                     mol.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
                 }
-                if (mol.SequenceView == Molecule.SequenceViewEnum.Enabled || (mol.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+                if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView || (mol.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
                 {
                     mol.BuildInternalSequenceStructure();
                     mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
@@ -928,7 +928,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 {
                     mol.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
                 }
-                if (mol.SequenceView == Molecule.SequenceViewEnum.Enabled || (mol.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+                if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView || (mol.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
                 {
                     mol.BuildInternalSequenceStructure();
                     mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
@@ -1065,7 +1065,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
             {
                 mol.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
             }
-            if (mol.SequenceView == Molecule.SequenceViewEnum.Enabled || (mol.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+            if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView || (mol.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
             {
                 mol.BuildInternalSequenceStructure();
                 mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
@@ -1166,7 +1166,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
             {
                 mol.AddUniprotMolecule(maxWrappedUnitWidth, charHeight, wrapSize, blockSize);
             }
-            if (mol.SequenceView == Molecule.SequenceViewEnum.Enabled || (mol.SequenceView == Molecule.SequenceViewEnum.Undefined && Preferences.ShowSequenceView))
+            if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView || (mol.SequenceView == Molecule.SequenceViewEnum.None && Preferences.ShowSequenceView))
             {
                 mol.BuildInternalSequenceStructure();
                 mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);

@@ -222,8 +222,8 @@ namespace CALSARIX.Draw.Renderer
 
 						}
 
-						if (this.molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.ForcedOn ||
-							(this.molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.Default && this.renderer.prefs.ShowSequenceView))
+						if (this.molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.SequenceView ||
+							(this.molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.None && this.renderer.prefs.ShowSequenceView))
 						{
 							this.molecule.BuildInternalSequenceStructure();
 							this.molecule.ConvertSequenceMoleculeForSequenceView(maxSeqWrapSize, numSeqBlocks, tempSeqLength, tempSeqHeight);
@@ -1971,8 +1971,8 @@ namespace CALSARIX.Draw.Renderer
 						this.Molecule.AddUniprotMolecule(tempSeqLength, tempSeqHeight, maxSeqWrapSize, numSeqBlocks);
 
 					}
-					if (this.Molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.ForcedOn ||
-					   (this.Molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.Default && this.renderer.prefs.ShowSequenceView))
+					if (this.Molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.SequenceView ||
+					   (this.Molecule.SequenceView == CALSARIX.Draw.Chemistry.Molecule.SequenceViewEnum.None && this.renderer.prefs.ShowSequenceView))
 					{
 						this.Molecule.BuildInternalSequenceStructure();
 						this.Molecule.ConvertSequenceMoleculeForSequenceView(maxSeqWrapSize, numSeqBlocks, tempSeqLength, tempSeqHeight);
@@ -1991,16 +1991,16 @@ namespace CALSARIX.Draw.Renderer
 			switch (inputMode)
 			{
 				case HydrogenDisplayMode.All:
-					return Atom.HDisplayEnum.All;
+					return Atom.HDisplayEnum.ALL;
 				case HydrogenDisplayMode.Hetero:
-					return Atom.HDisplayEnum.Hetero;
+					return Atom.HDisplayEnum.HETERO;
 				case HydrogenDisplayMode.Terminal:
-					return Atom.HDisplayEnum.Terminal;
+					return Atom.HDisplayEnum.HETEROTERMINAL;
 				case HydrogenDisplayMode.HeteroOrTerminal:
-					return Atom.HDisplayEnum.Terminal;
+					return Atom.HDisplayEnum.HETEROTERMINAL;
 				case HydrogenDisplayMode.Off:
 				default:
-					return Atom.HDisplayEnum.Off;
+					return Atom.HDisplayEnum.OFF;
 			}
 		}
 		#endregion preference handling

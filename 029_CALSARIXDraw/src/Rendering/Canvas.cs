@@ -72,7 +72,7 @@ namespace CALSARIX.Draw.Rendering
         public float screeny(double y) => (float)((y - Origin.Y) * PixelsPerObjectUnit);
         public double objectdistance(double pixels) => pixels / PixelsPerObjectUnit;
         public double objectDistX(double pixels) => pixels / PixelsPerObjectUnit;
-        public double screendistance(double d) => d * PixelsPerObjectUnit;
+        public float screendistance(double d) => (float)(d * PixelsPerObjectUnit);
         public static int pixelCoordinate(double v) => (int)Math.Round(v);
         public Point3d GetObjectCoordinate(int x, int y) => new Point3d(objectx(x), objecty(y));
         public Point3d GetObjectCoordinate(MouseEventArgs e) => GetObjectCoordinate(e.X, e.Y);
@@ -127,6 +127,7 @@ namespace CALSARIX.Draw.Rendering
                 if (o is CanvasObject co) Remove(co);
         }
 
+        public ArrayList ObjectsWithTag(string tag) => ObjectsWithTag(tag, false);
         public ArrayList ObjectsWithTag(string tag, bool prefix)
         {
             ArrayList r = new ArrayList();
@@ -155,6 +156,13 @@ namespace CALSARIX.Draw.Rendering
             return null;
         }
         public CanvasObject GetObjectUnderMouse(int x, int y) => FindObjectUnderMouse(objectx(x), objecty(y));
+        /// <summary>The object under the mouse pointer where it is now, or null.</summary>
+        public CanvasObject GetObjectUnderMouse()
+        {
+            if (parentComponent == null || parentComponent.IsDisposed) return null;
+            Point p = parentComponent.PointToClient(Control.MousePosition);
+            return GetObjectUnderMouse(p.X, p.Y);
+        }
 
         public BoundingBox GetStructureBoundingBox()
         {
@@ -223,6 +231,34 @@ namespace CALSARIX.Draw.Rendering
         }
 
         public void Select(CanvasObject o) { o?.Select(); }
+        public void Select(IList objects)
+        {
+            if (objects != null) foreach (object o in new ArrayList(objects)) (o as CanvasObject)?.Select();
+        }
+
+        /// <summary>Selected objects copy their live state (e.g. the text of an open text box) into their nodes.</summary>
+        public void UpdateCachedData_Selection()
+        {
+            foreach (CanvasObject o in new ArrayList(_objects)) if (o.Selected) o.UpdateCachedData();
+        }
+
+        /// <summary>Tells the selection that it grew / shrank, so that its readers rebuild it.</summary>
+        public void MoreSelection() { selObjectsHash.AgeUp(SelectedObjectsHash.AGESLOT_SELECT); }
+        public void LessSelection() { selObjectsHash.AgeUp(SelectedObjectsHash.AGESLOT_UNSELECT); }
+
+        /// <summary>True when a parent of the node is selected.</summary>
+        public bool HaveSelectedParent(Node n)
+        {
+            ArrayList types = n?.ParentsTypes;
+            if (types == null) return false;
+            ArrayList sel = selObjectsHash.GetArrayList();
+            foreach (NodeProperty t in types)
+            {
+                ArrayList parents = n.GetParentsOfType(t);
+                if (parents != null) foreach (object p in parents) if (sel.Contains(p)) return true;
+            }
+            return false;
+        }
         public void UnselectAll()
         {
             foreach (CanvasObject o in new ArrayList(_objects)) if (o.Selected) o.Unselect();
@@ -244,6 +280,18 @@ namespace CALSARIX.Draw.Rendering
         CHostInstaller _hostInstaller;
         /// <summary>The factory of the rich-text boxes of this canvas, made on first use.</summary>
         public CHostInstaller HostInstaller => _hostInstaller ?? (_hostInstaller = new CInstallerWithFormula());
+        /// <summary>Ends text editing in the canvas's text boxes.</summary>
+        public void StopEditingMode() { _hostInstaller?.StopEditingMode(); }
+        /// <summary>Drops every handler of the text boxes' resize requests.</summary>
+        public void ClearResizeRequestHandler() { HostInstaller.ClearResizeRequest(); }
+        /// <summary>The text-box object whose rich-edit host is the given one, or null.</summary>
+        public CanvasGraphicsSkText FindGraphicsSkTextForHost(IMyRichEditCtrl host)
+        {
+            if (host == null) return null;
+            foreach (CanvasObject o in _objects)
+                if (o is CanvasGraphicsSkText t && t.rich_edit != null && ReferenceEquals(t.rich_edit, host)) return t;
+            return null;
+        }
         public virtual void UpdateContents() { }
         public void Refresh() { if (parentComponent != null && !parentComponent.IsDisposed) parentComponent.Invalidate(); }
         public void force_refresh() { if (parentComponent != null && !parentComponent.IsDisposed) parentComponent.Refresh(); }
@@ -265,6 +313,40 @@ namespace CALSARIX.Draw.Rendering
         }
         public static Color ContrastingColorOf(Color c)
             => (c.R * 299 + c.G * 587 + c.B * 114) / 1000 > 128 ? Color.Black : Color.White;
+        #endregion
+
+        #region editor state and events
+        /// <summary>Atom numbers are shown (set by the atom-number actions and tools).</summary>
+        public bool DisplayAtomNumber;
+        /// <summary>The highest atom number handed out since the numbering was last reset.</summary>
+        public int MaxAtomNumberInUse;
+        /// <summary>The page is the oversized "wide canvas" paper.</summary>
+        public bool WideCanvasEnabled;
+        /// <summary>The molecular weight last computed for the status bar, as shown there.</summary>
+        public string MolecularWeight;
+        /// <summary>Size (points at 100% zoom) and colour of the passing labels tools show while dragging.</summary>
+        public float TemporaryUserFeedbackFontSize = 10f;
+        public Color TemporaryUserFeedbackFontColor = Color.Blue;
+
+        public event AfterMouseReleaseEventHandler AfterMouseRelease;
+        public event EventHandler<DragEventArgs> DragEnterFileEvent, DragDropFileEvent;
+        public event EventHandler<MouseEventArgs> MouseWheelScrollZoomEvent;
+        /// <summary>Set by the control that shows the canvas: its mouse-up handling and the end of its hover.</summary>
+        public Action<MouseEventArgs> HostMouseReleased, HostObjectExited;
+
+        public void FireAfterMouseRelease() { AfterMouseRelease?.Invoke(); }
+        /// <summary>Passes a drag-enter (or drop) carrying files to the listeners; false when it carries none.</summary>
+        public bool FireDragFileEvent(DragEventArgs e, bool drop)
+        {
+            if (e?.Data == null || !e.Data.GetDataPresent(DataFormats.FileDrop)) return false;
+            (drop ? DragDropFileEvent : DragEnterFileEvent)?.Invoke(this, e);
+            return true;
+        }
+        public void FireMouseWheelScrollZoom(MouseEventArgs e) { MouseWheelScrollZoomEvent?.Invoke(this, e); }
+        /// <summary>Finishes a press whose release the control did not see (a drag-and-drop loop took it).</summary>
+        public void MouseReleased(object sender, MouseEventArgs e) { HostMouseReleased?.Invoke(e); }
+        /// <summary>Ends the hover over the object under the pointer (its tool gets ObjectExited).</summary>
+        public void fireCanvasObjectExitedEvent(MouseEventArgs e) { HostObjectExited?.Invoke(e); }
         #endregion
 
         #region drawing primitives

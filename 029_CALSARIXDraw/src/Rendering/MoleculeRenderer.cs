@@ -128,6 +128,8 @@ namespace CALSARIX.Draw.Rendering
         public void AddMolecule(Molecule m) { AddMolecule(m, true); }
         public void AddMolecule(Molecule m, bool update)
         {
+            // a new molecule brings the view back to the page start unless the caller keeps it
+            if (!NeverResetOnAddMolecule && m != _molecule && MatrixHelper != null) MatrixHelper.ControlOrigin = PointF.Empty;
             Clear();
             _molecule = m;
             if (update) UpdateContents();
@@ -306,6 +308,118 @@ namespace CALSARIX.Draw.Rendering
                 if (ob != null && ob.Intersects(b)) r.Add(o);
             }
             return r.Count > 0 ? r : null;
+        }
+        #endregion
+
+        #region editor services
+        /// <summary>AddMolecule keeps the view (scroll position) when set.</summary>
+        public bool NeverResetOnAddMolecule;
+        public bool beta;
+        public CheshireAccess RendererCheshireAccess;
+        public event EventHandler OnAfterPaint;
+
+        /// <summary>Rebuilds the canvas objects of every node that changed since it was drawn.</summary>
+        public void ValidateAllObjects() { UpdateContents(); }
+
+        /// <summary>Builds the canvas objects of every node under root (a molecule, maybe not yet the shown one).</summary>
+        public void PutChildrenOnCanvas(Node root)
+        {
+            if (root == null) return;
+            foreach (Node n in CollectNodes(root)) ValidateFoundationObject(n);
+        }
+
+        public static Point3d GetAtomCoordinateCenter(ChemObject o) => Fragment.GetAtomCoordinateCenter(o);
+
+        /// <summary>The text-box host of a rich text object, once its canvas object is built.</summary>
+        public CTxtWinHostF GetRichEditForText(GraphicsSkText t) => t == null ? null : GetCanvasGraphicsSkTextOf(t)?.rich_edit;
+
+        /// <summary>Each element's symbol colour is the preferences' atom colour for its symbol (none when not listed).</summary>
+        public void InitAtomColors(PTable table)
+        {
+            if (table == null) return;
+            for (int i = 0; i < table.InstanceSize(); i++)
+            {
+                AtomicElement e = table.InstanceElementAt(i);
+                if (e != null) e.SymbolColor = Color.Empty;
+            }
+            if (_prefs.AtomColors == null) return;
+            foreach (DisplayPreferences.AtomColor c in _prefs.AtomColors)
+            {
+                AtomicElement e = table.InstanceElementAt(table.InstanceGetAtomTypeFromSymbol(c.Symbol));
+                if (e != null) e.SymbolColor = c.Color;
+            }
+        }
+
+        /// <summary>The box of the shown molecule's coordinates.</summary>
+        public BoundingBox MainMoleculeBoundingBox => GetStructureBoundingBoxWithoutRendering(_molecule);
+
+        /// <summary>The box of a molecule's atom and object coordinates, without building canvas objects.</summary>
+        public BoundingBox GetStructureBoundingBoxWithoutRendering(Molecule m)
+        {
+            if (m == null || m.IsEmpty()) return new BoundingBox();
+            RectangleF r = m.BBox;
+            return new BoundingBox(r.Left, r.Right, r.Bottom, r.Top);
+        }
+
+        /// <summary>Scales the shown molecule to the standard bond length of the preferences.</summary>
+        public void PrescaleToStandardBondLength()
+        {
+            if (_molecule == null || _prefs.StandardBondLength <= 0) return;
+            _molecule.ScaleModeBondLengthTo(_prefs.StandardBondLength);
+            Clear();
+            UpdateContents();
+        }
+
+        /// <summary>
+        /// Zooms so that the structure fits the visible area (never above 100% unless zoomIn);
+        /// returns the structure's box, or null when there is nothing to show.
+        /// </summary>
+        public BoundingBox FitCanvasToScreen(bool zoomIn)
+        {
+            UpdateContents();
+            BoundingBox b = GetStructureBoundingBox();
+            if (b.HasInfiniteBound) return null;
+            if (MatrixHelper == null || width <= 0 || height <= 0) return b;
+            double ppu = Math.Min(width * 0.9 / Math.Max(b.Width, 1), height * 0.9 / Math.Max(b.Height, 1));
+            float zoom = (float)(ppu * MatrixHelper.ControlScale);
+            MatrixHelper.ControlZoom = zoomIn ? zoom : Math.Min(zoom, 1f);
+            return b;
+        }
+
+        public void CenterMoleculeToScreen(BoundingBox b)
+        {
+            if (b != null && !b.HasInfiniteBound) CenterOfDisplay = b.Center;
+        }
+
+        static readonly NodeProperty[] ArrowDimensions = { ChemGraphicsObject.ARROW_SZ_WIDTH, ChemGraphicsObject.ARROW_SZ_LENGTH, ChemGraphicsObject.ARROW_SHAFT_SPACE };
+        static readonly NodeProperty[] ArrowDimensionUnits = { ChemGraphicsObject.ARROW_SZ_WU, ChemGraphicsObject.ARROW_SZ_LU, ChemGraphicsObject.ARROW_SHAFT_SPACE_U };
+
+        static bool AnyNode(Node root, Predicate<Node> test)
+        {
+            if (root != null) foreach (Node n in CollectNodes(root)) if (test(n)) return true;
+            return false;
+        }
+        static bool HasArrowDimensions(Node n) => Array.Exists(ArrowDimensions, n.HasProperty);
+
+        // the objects whose own colour, label font, arrow size or text font overrides the preferences
+        public bool HasChildrenWithColorSet(Molecule m) => AnyNode(m, n => n is ChemGraphicsObject && n.HasProperty(ChemGraphicsObject.PEN_COLOR));
+        public bool HasChildrenWithChemLabelFontSet(Molecule m) => AnyNode(m, n => n is ChemObject c && !(c is ChemText) && c.HaveAnyFontProperty());
+        public bool HasChildrenWithTextControlFontSet(Molecule m) => AnyNode(m, n => n is ChemText c && c.HaveAnyFontProperty());
+        public bool HasChildrenWithArrowDimensionsSet(Molecule m) => AnyNode(m, HasArrowDimensions);
+
+        /// <summary>Removes those own colours, fonts and arrow sizes, so that the preferences apply, and redraws.</summary>
+        public void RemoveAllKnownProperties()
+        {
+            if (_molecule == null) return;
+            foreach (Node n in CollectNodes(_molecule))
+            {
+                if (n is ChemGraphicsObject && n.HasProperty(ChemGraphicsObject.PEN_COLOR)) n.RemoveProperty(ChemGraphicsObject.PEN_COLOR);
+                if (n is ChemObject c && c.HaveAnyFontProperty()) c.RemoveFont();
+                foreach (NodeProperty p in ArrowDimensions) if (n.HasProperty(p)) n.RemoveProperty(p);
+                foreach (NodeProperty p in ArrowDimensionUnits) if (n.HasProperty(p)) n.RemoveProperty(p);
+            }
+            Clear();
+            UpdateContents();
         }
         #endregion
 
@@ -520,6 +634,12 @@ namespace CALSARIX.Draw.Rendering
             return b.HasInfiniteBound ? new Point3d(0, 0) : new Point3d(b.Left, b.Bottom);
         }
 
+        /// <summary>The same with the metrics the sequence renderer takes from the preferences.</summary>
+        public Point3d GetSequenceUnitPosition(SequenceUnit unit, Sequence seq)
+            => GetSequenceUnitPosition(unit, seq, _prefs.SequenceLabelFont.Size * 0.02d * SkcWriter.SKETCH_UNITS_PER_ANGSTROM,
+                _prefs.SequenceSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM, _prefs.SequenceBlockSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM,
+                _prefs.SequenceLineSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM);
+
         public double GetSequenceWidth(Sequence seq, double textWidth, double spacing, double blockSpacing, double lineSpacing)
         {
             int n = Math.Min(seq.SequenceList.Count, WrapSize);
@@ -602,6 +722,7 @@ namespace CALSARIX.Draw.Rendering
             if (_molecule != null && CanvasObjects.Count == 0) UpdateContents();
             if (GridVisible && !printingcanvas && !PaintingToBitmap) GridRenderer.paint(g);
             base.Paint(g);
+            OnAfterPaint?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>Prints a renderer's structure on a page, fitted into its margin bounds.</summary>

@@ -34,33 +34,33 @@ namespace CALSARIX.Draw.Rendering
         {
             switch (shape.FillStyle)
             {
-                case ChemGraphicsObject.FillStyles.NoFill:
+                case ChemGraphicsObject.FillStyles.NONE:
                     target.FillBrushType = BrushType.None;
                     break;
-                case ChemGraphicsObject.FillStyles.Solid:
+                case ChemGraphicsObject.FillStyles.SOLID:
                     target.FillBrushType = BrushType.Solid;
                     break;
-                case ChemGraphicsObject.FillStyles.HatchVertical:
+                case ChemGraphicsObject.FillStyles.VERT:
                     target.FillBrushType = BrushType.Hatch;
                     target.FillStyle = HatchStyle.Vertical;
                     break;
-                case ChemGraphicsObject.FillStyles.HatchHorizontal:
+                case ChemGraphicsObject.FillStyles.HORZ:
                     target.FillBrushType = BrushType.Hatch;
                     target.FillStyle = HatchStyle.Horizontal;
                     break;
-                case ChemGraphicsObject.FillStyles.HatchForwardDiagonal:
+                case ChemGraphicsObject.FillStyles.FDIAG:
                     target.FillBrushType = BrushType.Hatch;
                     target.FillStyle = HatchStyle.ForwardDiagonal;
                     break;
-                case ChemGraphicsObject.FillStyles.HatchDiagonlCross:
+                case ChemGraphicsObject.FillStyles.DIAGCROSS:
                     target.FillBrushType = BrushType.Hatch;
                     target.FillStyle = HatchStyle.DiagonalCross;
                     break;
-                case ChemGraphicsObject.FillStyles.HatchCross:
+                case ChemGraphicsObject.FillStyles.CROSS:
                     target.FillBrushType = BrushType.Hatch;
                     target.FillStyle = HatchStyle.Cross;
                     break;
-                case ChemGraphicsObject.FillStyles.HatchBackwardDiagonal:
+                case ChemGraphicsObject.FillStyles.BDIAG:
                     target.FillBrushType = BrushType.Hatch;
                     target.FillStyle = HatchStyle.BackwardDiagonal;
                     break;

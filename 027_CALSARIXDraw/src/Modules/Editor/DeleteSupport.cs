@@ -845,7 +845,7 @@ namespace CALSARIX.Draw.Modules.Editor
 			if (n is StereoFlag)
 			{
 				StereoFlag flag = (StereoFlag) n;
-				StereoFlag.StereoModeEnum preferencesSwitchAutoChange = StereoFlag.StereoModeEnum.None;
+				StereoFlag.StereoModeEnum preferencesSwitchAutoChange = StereoFlag.StereoModeEnum.Empty;
 				// An empty Absolute label text means deleting the flag switches the stereo mode to
 				// Absolute. An empty And label text, checked second, switches it to And. Otherwise
 				// nothing changes.
@@ -857,7 +857,7 @@ namespace CALSARIX.Draw.Modules.Editor
 				{
 					preferencesSwitchAutoChange = StereoFlag.StereoModeEnum.And;
 				}
-				if (preferencesSwitchAutoChange != StereoFlag.StereoModeEnum.None)
+				if (preferencesSwitchAutoChange != StereoFlag.StereoModeEnum.Empty)
 				{
 					bool hasContractedAbbreviation = false;
 					if (flag is MoleculeStereo)

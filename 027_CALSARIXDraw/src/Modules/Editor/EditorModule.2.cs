@@ -849,7 +849,7 @@ namespace CALSARIX.Draw.Modules.Editor
         /// <summary>
         /// Refresh the position indicators in the rulers
         /// </summary>
-        public void RefreshRulers()
+        public override void RefreshRulers()
         {
             ScrollableMoleculeRendererContainer scrollableContainer = ScrollableMoleculeRendererContainer;
             if (scrollableContainer != null)

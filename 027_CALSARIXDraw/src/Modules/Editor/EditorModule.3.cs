@@ -660,7 +660,7 @@ namespace CALSARIX.Draw.Modules.Editor
             // next activation restores the layout again.
             if(firstactivation && !IsDisposed)
             {
-                if (integrator.IsStandalone && CanShowTrialDialog && Draw.Utils.LicenseKey.GetLicense() == Utils.LicenseKey.License.Trial)
+                if (integrator.IsStandalone && CanShowTrialDialog && Draw.Utils.LicenseKey.GetLicense() == Utils.LicenseKey.License.ValidTrial)
                 {
                     TrialDialog td = new TrialDialog();
                     td.ShowDialog();

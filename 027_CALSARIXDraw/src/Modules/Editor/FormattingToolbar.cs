@@ -11,7 +11,7 @@ namespace CALSARIX.Draw.Modules.Editor
     /// and mirror that toolbar's state; with fading on it hides itself after a few seconds away
     /// from the pointer.
     /// </summary>
-    public class FormattingToolbar : ToolBar
+    public class FormattingToolbar : TD.SandBar.ToolBar
     {
         private static readonly string[] commands =
         {

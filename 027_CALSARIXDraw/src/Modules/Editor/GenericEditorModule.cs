@@ -38,6 +38,19 @@ namespace CALSARIX.Draw.Modules.Editor
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public abstract class GenericEditorModule : SD.UserControl, IModule, ISerializable, IControlHolder
 	{
+        /// <summary>The structure validation (chemistry check) settings, as the Renditor names them.</summary>
+        public static class StructureCheck
+        {
+            public const CALSARIX.Draw.Renditor.Renditor.StructureValidationMode NONE = CALSARIX.Draw.Renditor.Renditor.StructureValidationMode.Off;
+            public const CALSARIX.Draw.Renditor.Renditor.StructureValidationMode ALL = CALSARIX.Draw.Renditor.Renditor.StructureValidationMode.On;
+        }
+
+        /// <summary>Lays out the docked windows and toolbars (the editor module applies its preferences).</summary>
+        protected virtual void SetWindowLayout() { }
+
+        /// <summary>Redraws the rulers of the current document (the editor module has them).</summary>
+        public virtual void RefreshRulers() { }
+
 
         public const string NEW = "new";
         public const string OPEN = "open";

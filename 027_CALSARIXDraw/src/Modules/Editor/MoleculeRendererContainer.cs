@@ -38,6 +38,7 @@ namespace CALSARIX.Draw.Modules.Editor
             {
                 _canvas = value;
                 if (_canvas != null) { _canvas.ParentComponent = this; _canvas.width = ClientSize.Width; _canvas.height = ClientSize.Height; }
+                if (_canvas != null) { _canvas.HostMouseReleased = OnMouseUp; _canvas.HostObjectExited = e => { if (_hover != null) _handler?.ObjectExited(e, _hover); _hover = null; }; }
             }
         }
 
@@ -132,6 +133,7 @@ namespace CALSARIX.Draw.Modules.Editor
             _down = false; _pressed = null;
             _canvas.Dragging = false;
             if (o != null) _handler.MouseReleased(e, o); else _handler.MouseReleased(e, _canvas);
+            _canvas.FireAfterMouseRelease();
             Invalidate();
         }
 
@@ -147,7 +149,8 @@ namespace CALSARIX.Draw.Modules.Editor
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
-            if (_handler != null && _canvas != null) _handler.MouseWheel(e, _canvas);
+            if (_canvas != null && (ModifierKeys & Keys.Control) != 0) _canvas.FireMouseWheelScrollZoom(e);
+            else if (_handler != null && _canvas != null) _handler.MouseWheel(e, _canvas);
         }
 
         protected override bool IsInputKey(Keys keyData)
@@ -182,10 +185,10 @@ namespace CALSARIX.Draw.Modules.Editor
             Invalidate();
         }
 
-        protected override void OnDragEnter(DragEventArgs e) { base.OnDragEnter(e); _handler?.MouseDragEnter(e, _canvas); }
+        protected override void OnDragEnter(DragEventArgs e) { base.OnDragEnter(e); _handler?.MouseDragEnter(e, _canvas); _canvas?.FireDragFileEvent(e, false); }
         protected override void OnDragOver(DragEventArgs e) { base.OnDragOver(e); _handler?.MouseDragOver(e, _canvas); }
         protected override void OnDragLeave(EventArgs e) { base.OnDragLeave(e); _handler?.MouseDragLeave(e, _canvas); }
-        protected override void OnDragDrop(DragEventArgs e) { base.OnDragDrop(e); _handler?.MouseDragDrop(e, _canvas); Invalidate(); }
+        protected override void OnDragDrop(DragEventArgs e) { base.OnDragDrop(e); _handler?.MouseDragDrop(e, _canvas); _canvas?.FireDragFileEvent(e, true); Invalidate(); }
 
         /// <summary>Drops the tool, the canvas and the undo manager.</summary>
         public virtual void Cleanup()

@@ -312,8 +312,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXExternalConnection_Diamond = 1,
             kCDXExternalConnection_Star = 2,
             kCDXExternalConnection_PolymerBead = 3,
-            kCDXExternalConnection_Wavy = 4,
-            kCDXExternalConnection_PolymerBond = kCDXExternalConnection_PolymerBead
+            kCDXExternalConnection_Wavy = 4
         }
 
         internal enum CDXBondReactionParticipation
@@ -416,8 +415,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXSymbolType_Minus = 9,
             kCDXSymbolType_Racemic = 10,
             kCDXSymbolType_Absolute = 11,
-            kCDXSymbolType_Relative = 12,
-            kCDXSymbolType_And = kCDXSymbolType_Racemic, kCDXSymbolType_Or = kCDXSymbolType_Relative
+            kCDXSymbolType_Relative = 12
         }
 
 
@@ -478,8 +476,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXRectangleType_Shaded = 0x0004,
             kCDXRectangleType_Filled = 0x0008,
             kCDXRectangleType_Dashed = 0x0010,
-            kCDXRectangleType_Bold = 0x0020,
-            kCDXRectangleType_Shadowed = kCDXRectangleType_Shadow
+            kCDXRectangleType_Bold = 0x0020
         }
 
         /// <summary>
@@ -1129,42 +1126,9 @@ namespace CALSARIX.Draw.Chemistry.IO
 
             // Names the reader uses: the same properties as members above, or values of the public
             // CDX specification.
-            kCDXProp_Z = kCDXProp_ZOrder, kCDXProp_Color = kCDXProp_ForegroundColor, kCDXProp_SupersededBy = 0x0012,
-            kCDXObj_FontTable = kCDXProp_FontTable, kCDXObj_ColorTable = kCDXProp_ColorTable,
-            kCDXProp_Angle = kCDXProp_RotationAngle, kCDXProp_3DCenter = kCDXProp_Center3D,
-            kCDXProp_3DMajorAxisEnd = kCDXProp_MajorAxisEnd3D, kCDXProp_3DMinorAxisEnd = kCDXProp_MinorAxisEnd3D,
-            kCDXProp_Node_ElementList = kCDXProp_Atom_ElementList, kCDXProp_Atom_ImplicitHydrogens = kCDXProp_Atom_NumHydrogens,
-            kCDXProp_Atom_HasUnsaturation = kCDXProp_Atom_RestrictUnsaturatedBonds,
-            kCDXProp_Atom_RestrictDOFAmount = kCDXProp_Atom_RestrictFreeSites,
-            kCDXProp_Atom_RestrictDOFAmountSubstitution = kCDXProp_Atom_RestrictSubstituentsUpTo,
-            kCDXProp_Atom_RestrictDOFReactionSubstitution = kCDXProp_Atom_RestrictSubstituentsExactly,
-            kCDXProp_Node_LinkCountLow = kCDXProp_Atom_LinkCountLow, kCDXProp_Node_LinkCountHigh = kCDXProp_Atom_LinkCountHigh,
-            kCDXProp_ConnectionOrder = kCDXProp_Frag_ConnectionOrder,
-            kCDXProp_Bond_Topology = kCDXProp_Bond_RestrictTopology, kCDXProp_Bond_RxnParticipation = kCDXProp_Bond_RestrictRxnParticipation,
-            kCDXProp_Bond_Ordering = kCDXProp_Atom_BondOrdering,
-            kCDXProp_Text_Justification = kCDXProp_Justification, kCDXProp_Text_LineStarts = kCDXProp_LineStarts,
-            kCDXProp_Text_InterpretChemically = kCDXProp_InterpretChemically, kCDXProp_Text_TailTranslation3D = kCDXProp_3DExtent,
-            kCDXProp_LabelFont = kCDXProp_LabelStyleFont, kCDXProp_LabelSize = kCDXProp_LabelStyleSize,
-            kCDXProp_Graphic_LineWidth = kCDXProp_LineWidth, kCDXProp_Border_Side = kCDXProp_Side,
-            kCDXProp_WindowPosition = kCDXProp_Window_Position, kCDXProp_WindowSize = kCDXProp_Window_Size,
-            kCDXProp_Graphic_LineType = kCDXProp_Line_Type, kCDXProp_Graphic_ArrowType = kCDXProp_Arrow_Type,
-            kCDXProp_Graphic_RectangleType = kCDXProp_Rectangle_Type, kCDXProp_Graphic_OvalType = kCDXProp_Oval_Type,
-            kCDXProp_Graphic_OrbitalType = kCDXProp_Orbital_Type, kCDXProp_Graphic_BracketType = kCDXProp_Bracket_Type,
-            kCDXProp_Graphic_SymbolType = kCDXProp_Symbol_Type, kCDXProp_Graphic_ImageHiding = kCDXProp_FadePercent,
-            kCDXProp_Arrow_AngularSize = kCDXProp_Arc_AngularSize, kCDXProp_Arrow_LipSize = kCDXProp_Bracket_LipSize,
-            kCDXProp_CrossingBondInnerAtomID = kCDXProp_Bracket_InnerAtomID,
-            kCDXProp_Arrow_HeadType = 0x0A2F, kCDXProp_Arrow_TailType = 0x0A30, kCDXProp_Arrow_HeadWidth = 0x0A32,
-            kCDXProp_Arrow_ShaftSpacing = 0x0A34, kCDXProp_Arrow_EquilibriumRatio = 0x0A35, kCDXProp_Arrow_ShaftType = 0x0A36,
-            kCDXProp_Fill_Type = 0x0A39, kCDXProp_Curve_Closed = 0x0A3B, kCDXProp_Graphic_CornerRadius = 0x0A3E,
-            kCDXProp_EmbeddedObject_MetaFilePict = kCDXProp_MacPICT, kCDXProp_EmbeddedObject_WinMetaFilePict = kCDXProp_WindowsMetafile,
-            kCDXProp_EmbeddedObject_OLEObject = kCDXProp_OLEObject, kCDXProp_EmbeddedObject_EnhMetaFilePict = kCDXProp_EnhancedMetafile,
-            kCDXProp_OLESizeInBytes = kCDXProp_UnCompressedOLEObjectSize, kCDXProp_EmbeddedObject_RepresentsProperty = kCDXProp_RepresentsProperty,
-            kCDXProp_BioShapeType = kCDXProp_BioshapeType, kCDXProp_AltGroup_TextBoundingBox = kCDXProp_NamedAlternativeGroup_TextFrame,
-            kCDXProp_AltGroup_RGroupBoundingBox = kCDXProp_NamedAlternativeGroup_GroupFrame, kCDXProp_AltGroup_Valence = kCDXProp_NamedAlternativeGroup_Valence,
-            kCDXProp_Geometry_3DConstraintType = kCDXProp_ConstraintType, kCDXProp_Geometry_3DConstraintMin = kCDXProp_ConstraintMin,
-            kCDXProp_Geometry_3DConstraintMax = kCDXProp_ConstraintMax, kCDXProp_Geometry_2DAdjustment = kCDXProp_RelationValue,
-            kCDXProp_ReactionStep_AtomMap = kCDXProp_ReactionStep_Atom_Map, kCDXProp_ReactionStep_AtomMap_Manual = kCDXProp_ReactionStep_Atom_Map_Manual,
-            kCDXProp_RLogicRange = kCDXProp_RLogicGroup,
+            kCDXProp_SupersededBy = 0x0012,
+            kCDXProp_Arrow_HeadWidth = 0x0A32,
+            kCDXProp_Curve_Closed = 0x0A3B, kCDXProp_Graphic_CornerRadius = 0x0A3E,
             /// <summary>Not in the public specification: a value no file carries.</summary>
             kCDXProp_BorderColor = 0x3FFF
         }
@@ -1226,8 +1190,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXNodeType_MultiAttachment = 10,
             kCDXNodeType_VariableAttachment = 11,
             kCDXNodeType_ExternalConnectionPoint = 12,
-            kCDXNodeType_LinkNode = 13,
-            ExternalConnectionPoint = kCDXNodeType_ExternalConnectionPoint
+            kCDXNodeType_LinkNode = 13
         }
 
         //common enumerations
@@ -1371,8 +1334,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             kCDXGraphicType_Oval = 4,
             kCDXGraphicType_Orbital = 5,
             kCDXGraphicType_Bracket = 6,
-            kCDXGraphicType_Symbol = 7,
-            Line = 1, Arc = 2, Rectangle = 3, Oval = 4, Orbital = 5, Symbol = 7
+            kCDXGraphicType_Symbol = 7
         }
 
         private enum CDXTranslation

@@ -178,7 +178,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 
             }else
-                if (NodeType == (int)CDXConstants.CDXNodeType.kCDXNodeType_ExternalConnectionPoint && ExtConnectionPointType == (int)CDXConstants.CDXExternalConnectionType.kCDXExternalConnection_PolymerBond)
+                if (NodeType == (int)CDXConstants.CDXNodeType.kCDXNodeType_ExternalConnectionPoint && ExtConnectionPointType == (int)CDXConstants.CDXExternalConnectionType.kCDXExternalConnection_PolymerBead)
                 {
                     a.Type = PTable.POL;
                     a.SetProperty(Atom.NAME, molecule.MoleculePTable.InstanceGetAtomSymbolFromType(a.Type));

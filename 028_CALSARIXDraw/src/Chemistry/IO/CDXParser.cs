@@ -158,19 +158,19 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     else
                     {
-                        if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_WindowPosition)
+                        if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Window_Position)
                         {
                             windowPosition = GetPointValue(binaryReader);
                         }
-                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_WindowSize)
+                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Window_Size)
                         {
                             windowSize = GetPointValue(binaryReader);
                         }
-                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXObj_ColorTable)
+                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ColorTable)
                         {
                             ReadColorTable(binaryReader);
                         }
-                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXObj_FontTable)
+                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_FontTable)
                         {
                             ReadFontTable(binaryReader);
                         }
@@ -196,7 +196,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                         {
                             GetPropertyValue(binaryReader);
                         }
-                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_LineWidth)
+                        else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_LineWidth)
                         {
                             GetPropertyValue(binaryReader);
                         }
@@ -351,7 +351,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     bioshape.BoundingRect = GetBoundingBoxValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     // This and the point reads below assume the payload layouts they hard-code;
                     // any length word is consumed as the version field.
@@ -362,16 +362,16 @@ namespace CALSARIX.Draw.Chemistry.IO
                     bioshape.CenterPoint = GetPoint3dValue(binaryReader);
 
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DMajorAxisEnd)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_MajorAxisEnd3D)
                 {
                     bioshape.MajorAxisEndPoint = GetPoint3dValue(binaryReader);
 
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DMinorAxisEnd)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_MinorAxisEnd3D)
                 {
                     bioshape.MinorAxisEndPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_BioShapeType)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_BioshapeType)
                 {
                     bioshape.BioshapeType = (int)GetPropertyIntValue(binaryReader);
                     if (bioshape.BioshapeType == (int)CDXConstants.CDXBioshapeType.HIV_RT_INHIBITOR ||
@@ -527,17 +527,17 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     geometry.GeometricFeature = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Geometry_3DConstraintType)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ConstraintType)
                 {
                     geometry.ConstraintType = (int)GetPropertyIntValue(binaryReader);
                 }
 
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Geometry_3DConstraintMin)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ConstraintMin)
                 {
                     binaryReader.ReadUInt16();
                     geometry.ConstraintMin = binaryReader.ReadDouble();
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Geometry_3DConstraintMax)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ConstraintMax)
                 {
                     binaryReader.ReadUInt16();
                     geometry.ConstraintMax = binaryReader.ReadDouble();
@@ -546,7 +546,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     geometry.AddObjects(GetObjectIDArray(binaryReader));
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Geometry_2DAdjustment)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_RelationValue)
                 {
                     binaryReader.ReadUInt16();
                     geometry.RelationValue = binaryReader.ReadDouble();
@@ -623,7 +623,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     ushort tagItem = binaryReader.ReadUInt16();
                     while (tagItem != 0x0000)
                     {
-                        if (tagItem == (ushort)CDXConstants.CDXDatumID.kCDXProp_RLogicRange)
+                        if (tagItem == (ushort)CDXConstants.CDXDatumID.kCDXProp_RLogicGroup)
                         {
                             ushort len = binaryReader.ReadUInt16();
                             rLogicItem.Group = new string(binaryReader.ReadChars(len));
@@ -768,7 +768,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     binaryReader.ReadUInt16();
                     cdxObj.AddBondID(binaryReader.ReadUInt32());
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_CrossingBondInnerAtomID)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_InnerAtomID)
                 {
                     binaryReader.ReadUInt16();
                     cdxObj.AddInnerAtomID(binaryReader.ReadUInt32());
@@ -791,7 +791,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             ushort tagInt = binaryReader.ReadUInt16();
             while (tagInt != 0x0000)
             {
-                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     embeddedObj.ZOrder = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -799,17 +799,17 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     embeddedObj.BoundingRect = GetBoundingBoxValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Angle)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_RotationAngle)
                 {
                     embeddedObj.RotationAngle = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_EmbeddedObject_MetaFilePict || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_EmbeddedObject_WinMetaFilePict)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_MacPICT || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_WindowsMetafile)
                 {
                     ushort len = binaryReader.ReadUInt16();
                     byte[] buf = binaryReader.ReadBytes(len);
                     embeddedObj.Metafile = buf;
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_EmbeddedObject_OLEObject || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_EmbeddedObject_EnhMetaFilePict)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_OLEObject || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_EnhancedMetafile)
                 {
                     // When a size-in-bytes property came first, exactly that many bytes are read
                     // with no length prefix, capped at what remains. Otherwise a 16-bit word is
@@ -828,7 +828,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                         embeddedObj.OleObject = buf;
                     }
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_OLESizeInBytes)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_UnCompressedOLEObjectSize)
                 {
                     embeddedObj.ObjectSize = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -887,7 +887,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             //fill text;
             while (tagInt != 0x0000)
             {
-                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     text.ZOrder = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -895,11 +895,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     text.BoundingRect = GetBoundingBoxValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Text_Justification)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Justification)
                 {
                     text.Justification = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Text_LineStarts)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_LineStarts)
                 {
                     binaryReader.ReadUInt16();
                     ushort linesNumber = binaryReader.ReadUInt16();
@@ -916,11 +916,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     text.LineHeight = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Text_InterpretChemically)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_InterpretChemically)
                 {
                     text.InterpretChemically = GetPropertyIntValue(binaryReader) > 0 ? true : false;
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Color)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
                     // Color indices in the file are offset by 2 relative to the color-table list,
                     // so file index 2 maps to colors[0]. Results below 0 mean no table color,
@@ -1045,7 +1045,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     reaction.AddPluses(GetObjectIDArray(binaryReader));
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ReactionStep_AtomMap || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ReactionStep_AtomMap_Manual)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ReactionStep_Atom_Map || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ReactionStep_Atom_Map_Manual)
                 {
                     reaction.AddAtomMaps(GetObjectIDArray(binaryReader));
                 }
@@ -1123,7 +1123,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             ushort tagInt = binaryReader.ReadUInt16();
             while (tagInt != 0x0000)
             {
-                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     graphic.ZOrder = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1135,11 +1135,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     graphic.GraphicType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_LineType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Line_Type)
                 {
                     graphic.LineType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Fill_Type)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Closed)
                 {
                     graphic.FillType = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1151,19 +1151,19 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     graphic.ArrowHeadWidht = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_HeadType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowHeadType)
                 {
                     graphic.ArrowHeadType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_ShaftType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowTail)
                 {
                     graphic.ArrowShaftType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_TailType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowHeadCenterSize)
                 {
                     graphic.ArrowTailType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_ShaftSpacing)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowEquilibriumRatio)
                 {
                     graphic.ArrowShaftSpacing = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1175,27 +1175,27 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     graphic.ArrowTailPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_EquilibriumRatio)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowHead)
                 {
                     graphic.ArrowEquilibriumRatio = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DCenter)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Center3D)
                 {
                     graphic.CenterPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DMajorAxisEnd)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_MajorAxisEnd3D)
                 {
                     graphic.MajorAxisEndPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DMinorAxisEnd)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_MinorAxisEnd3D)
                 {
                     graphic.MinorAxisEndPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_AngularSize)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arc_AngularSize)
                 {
                     graphic.AngularSize = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Color)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
                     graphic.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
                 }
@@ -1220,7 +1220,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             ushort tagInt = binaryReader.ReadUInt16();
             while (tagInt != 0x0000)
             {
-                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     graphic.ZOrder = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1232,7 +1232,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     graphic.GraphicType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_LineType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Line_Type)
                 {
                     graphic.LineType = (int)GetPropertyIntValue(binaryReader);
 
@@ -1242,15 +1242,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                         AddUnsupportedProperty(typeof(CDXConstants.CDXLineType), CDXConstants.CDXLineType.kCDXLineType_Wavy);
                     }
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_SymbolType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Symbol_Type)
                 {
                     graphic.SymbolType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_ArrowType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_Type)
                 {
                     graphic.ArrowType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_RectangleType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Rectangle_Type)
                 {
                     graphic.RectangleType = (int)GetPropertyIntValue(binaryReader);
 
@@ -1266,7 +1266,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     // truncation.
                     graphic.CornerRadius = (int)GetPropertyIntValue(binaryReader)/5;
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_OvalType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Oval_Type)
                 {
                     graphic.OvalType = (int)GetPropertyIntValue(binaryReader);
 
@@ -1276,7 +1276,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                         AddUnsupportedProperty(typeof(CDXConstants.CDXOvalType), CDXConstants.CDXOvalType.kCDXOvalType_Shaded);
                     }
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_BracketType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_Type)
                 {
                     graphic.BracketType = (int)GetPropertyIntValue(binaryReader);
 
@@ -1286,7 +1286,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                         AddUnsupportedProperty(typeof(CDXConstants.CDXBracketType), (CDXConstants.CDXBracketType)graphic.BracketType);
                     }
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_LipSize)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_LipSize)
                 {
                     graphic.LipSize = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1294,31 +1294,31 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     graphic.ArrowHeadSize = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_AngularSize)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arc_AngularSize)
                 {
                     graphic.AngularSize = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DCenter)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Center3D)
                 {
                     graphic.CenterPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DMajorAxisEnd)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_MajorAxisEnd3D)
                 {
                     graphic.MajorAxisEndPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DMinorAxisEnd)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_MinorAxisEnd3D)
                 {
                     graphic.MinorAxisEndPoint = GetPoint3dValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Color)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
                     graphic.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_ImageHiding)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_FadePercent)
                 {
                     graphic.FadePercent = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_OrbitalType)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Orbital_Type)
                 {
                     // Oval-style orbitals become plain ovals, and their orbital type is reset to 0
                     // so they are not also drawn as orbital templates. Filled and shaded ovals
@@ -1327,18 +1327,18 @@ namespace CALSARIX.Draw.Chemistry.IO
                     if (graphic.OrbitalType == (int)CDXConstants.CDXOrbitalType.kCDXOrbitalType_oval)
                     {
                         graphic.OrbitalType = 0;
-                        graphic.GraphicType = (int)CDXConstants.CDXGraphicType.Oval;
+                        graphic.GraphicType = (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Oval;
                     }
                     else if (graphic.OrbitalType == (int)CDXConstants.CDXOrbitalType.kCDXOrbitalType_ovalFilled)
                     {
                         graphic.OrbitalType = 0;
-                        graphic.GraphicType = (int)CDXConstants.CDXGraphicType.Oval;
+                        graphic.GraphicType = (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Oval;
                         graphic.OvalType = (int)CDXConstants.CDXOvalType.kCDXOvalType_Filled;
                     }
                     else if (graphic.OrbitalType == (int)CDXConstants.CDXOrbitalType.kCDXOrbitalType_ovalShaded)
                     {
                         graphic.OrbitalType = 0;
-                        graphic.GraphicType = (int)CDXConstants.CDXGraphicType.Oval;
+                        graphic.GraphicType = (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Oval;
                         graphic.OvalType = (int)CDXConstants.CDXOvalType.kCDXOvalType_Filled;
                     }
                     IsUnsupportedOrbital(graphic.OrbitalType);
@@ -1349,7 +1349,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     // merge into it.
                     graphic.ChildID = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_EmbeddedObject_RepresentsProperty)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_RepresentsProperty)
                 {
                     // The flag is set and then the payload is skipped, so only the tag's presence
                     // matters.
@@ -1499,7 +1499,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     ReadBracketGroup(binaryReader, frag.ID);
                 }
 
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ConnectionOrder)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Frag_ConnectionOrder)
                 {
                     frag.AddConnectionOrder(GetObjectIDArray(binaryReader));
                 }
@@ -1539,11 +1539,11 @@ namespace CALSARIX.Draw.Chemistry.IO
             ushort tagInt = binaryReader.ReadUInt16();
             //add graphics;
             CDXGraphic graphic = new CDXGraphic(objId, parentId);
-            graphic.GraphicType = (int)CDXConstants.CDXGraphicType.Line;
+            graphic.GraphicType = (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Line;
             graphics.Add(graphic);
             while (tagInt != 0x0000)
             {
-                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Border_Side)
+                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Side)
                 {
                     var borderSide = (CDXConstants.CDXSideType)GetPropertyIntValue(binaryReader);
                     System.Drawing.Rectangle bb = parentFragemnt.BoundingRect;
@@ -1564,7 +1564,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                         graphic.BoundingRect = new Rectangle(bb.Right, bb.Top, 0, bb.Height);
                     }
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Color)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
                     graphic.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
                 }
@@ -1624,7 +1624,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             ushort tagInt = binaryReader.ReadUInt16();
             while (tagInt != 0x0000)
             {
-                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     curve.ZOrder = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1653,15 +1653,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     curve.Points = p;
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Color)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
                     curve.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_LineWidth)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_LineWidth)
                 {
                     curve.LineWidth = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Fill_Type)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Closed)
                 {
                     curve.FillType = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1690,7 +1690,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             ushort tag = binaryReader.ReadUInt16();
             while (tag != 0x0000)
             {
-                if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     node.ZOrder = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1702,7 +1702,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     node.AltGroupID = (uint)(int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_ImplicitHydrogens)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_NumHydrogens)
                 {
                     node.HydrogenCount = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1741,15 +1741,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     node.ExtConnectionPointType = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_LinkCountLow)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_LinkCountLow)
                 {
                     node.LinkCountLow = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_LinkCountHigh)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_LinkCountHigh)
                 {
                     node.LinkCountHigh = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_Ordering)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_BondOrdering)
                 {
                     node.AddBondOrdering(GetObjectIDArray(binaryReader));
                 }
@@ -1765,7 +1765,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     node.Radical = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_ElementList)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_ElementList)
                 {
                     bool bNot;
                     node.ElementList = GetElementList(binaryReader, out bNot);
@@ -1788,7 +1788,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     binaryReader.ReadUInt16();//keyWordsCount
                     node.ImplicitHydrogens = 1;
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_HasUnsaturation)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictUnsaturatedBonds)
                 {
                     node.UnsaturatedBonds = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1801,7 +1801,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     node.RxnStereo = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictDOFAmountSubstitution)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictSubstituentsUpTo)
                 {
                     // A substitution count is stored only when it is 0; the feature is flagged
                     // either way.
@@ -1813,7 +1813,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     unsupportedObjectsExist = true;
                     AddUnsupportedProperty(typeof(CDXConstants.CDXDatumID), (CDXConstants.CDXDatumID)tag);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictDOFAmount)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictFreeSites)
                 {
                     // Same rule as above, but unsupportedObjectsExist is not set here. The
                     // property name is recorded, yet the warning is only shown if some other
@@ -1825,7 +1825,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     AddUnsupportedProperty(typeof(CDXConstants.CDXDatumID), (CDXConstants.CDXDatumID)tag);
                 }
-                else if(tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictDOFReactionSubstitution)
+                else if(tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictSubstituentsExactly)
                 {
                     var value = GetPropertyIntValue(binaryReader);
                     node.SubstitutionCount = (int)value;
@@ -1893,15 +1893,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     altGroup.BoundingRect = GetBoundingBoxValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_AltGroup_TextBoundingBox)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_NamedAlternativeGroup_TextFrame)
                 {
                     altGroup.TextRect = GetBoundingBoxValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_AltGroup_RGroupBoundingBox)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_NamedAlternativeGroup_GroupFrame)
                 {
                     altGroup.GroupRect = GetBoundingBoxValue(binaryReader);
                 }
-                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_AltGroup_Valence)
+                else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_NamedAlternativeGroup_Valence)
                 {
                     altGroup.Valence = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -1976,16 +1976,16 @@ namespace CALSARIX.Draw.Chemistry.IO
         /// </summary>
         private bool IsUnsupportedProperty(ushort tag)
         {
-            return tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_LabelSize ||
-                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_LabelFont ||
+            return tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_LabelStyleSize ||
+                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_LabelStyleFont ||
                 tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_BondSpacingAbs ||
                 tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_Attachments ||
                 tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_Translation ||
-                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_LinkCountLow ||
-                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_LinkCountHigh ||
+                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_LinkCountLow ||
+                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_LinkCountHigh ||
                 tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_IsotopicAbundance ||
                 tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Curve_Points3D ||
-                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Text_TailTranslation3D ||
+                tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DExtent ||
                 tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_PrintMargins ||
                 tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_BorderColor;
         }
@@ -2078,7 +2078,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                         AddUnsupportedProperty(typeof(CDXConstants.CDXBondOrder), (CDXConstants.CDXBondOrder)bond.Order);
                     }
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Z)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
                     bond.ZOrder = (int)GetPropertyIntValue(binaryReader);
                 }
@@ -2116,15 +2116,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     bond.StereoChemistry = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_RxnParticipation)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_RestrictRxnParticipation)
                 {
                     bond.RxnParticipation = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_Topology)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_RestrictTopology)
                 {
                     bond.Topology = (int)GetPropertyIntValue(binaryReader);
                 }
-                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Color)
+                else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
                     bond.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
                 }
@@ -2644,7 +2644,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             ChemGraphicsObject graphics = null;
             ChemGraphicsObject shadedGraphics = null;
             bool isShaded = false;
-            if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.Arc)
+            if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Arc)
             { //arc
                 graphics = new GraphicsArc();
                 Point3d[] p = new Point3d[2];
@@ -2717,7 +2717,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 graphics.Coords = points;
             }
-            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.Line)
+            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Line)
             {//Line
                 bool isReactionArrow = false;
                 foreach (CDXReaction r in reactions)
@@ -2822,7 +2822,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
 
             }
-            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.Rectangle)
+            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Rectangle)
             {//Rectangle          
                 Point3d[] p = new Point3d[2];
                 p[0] = new Point3d();
@@ -2832,7 +2832,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 p[1].x = cdxgr.BoundingRect.Right;
                 p[1].y = cdxgr.BoundingRect.Bottom;
                 bool roundedRect = (cdxgr.RectangleType & (int)CDXConstants.CDXRectangleType.kCDXRectangleType_RoundEdge) > 0;
-                if ((cdxgr.RectangleType & (int)CDXConstants.CDXRectangleType.kCDXRectangleType_Shadowed) > 0)
+                if ((cdxgr.RectangleType & (int)CDXConstants.CDXRectangleType.kCDXRectangleType_Shadow) > 0)
                 {
                     isShaded = true;
                 }
@@ -2872,7 +2872,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     graphics.PenWidth = 40;
                 }
             }
-            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.Oval)
+            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Oval)
             {//Circle                
                 Point3d[] points = new Point3d[2];
                 points[0] = new Point3d();
@@ -2922,7 +2922,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 graphics.Coords = points;
             }
-            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.Symbol)
+            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Symbol)
             {
                 if (cdxgr.SymbolType == (int)CDXConstants.CDXSymbolType.kCDXSymbolType_Plus && (!cdxgr.RepresentsProperty))
                 {
@@ -2976,12 +2976,12 @@ namespace CALSARIX.Draw.Chemistry.IO
 
                     molecule.AddChild(tempGroup);
                 }
-                else if (cdxgr.SymbolType == (int)CDXConstants.CDXSymbolType.kCDXSymbolType_And)
+                else if (cdxgr.SymbolType == (int)CDXConstants.CDXSymbolType.kCDXSymbolType_Racemic)
                 {
                     SetParentFragmentStereo(molecule, cdxgr.ParentID, StereoFlag.StereoModeEnum.And);
                     return;
                 }
-                else if (cdxgr.SymbolType == (int)CDXConstants.CDXSymbolType.kCDXSymbolType_Or)
+                else if (cdxgr.SymbolType == (int)CDXConstants.CDXSymbolType.kCDXSymbolType_Relative)
                 {//Or
                     SetParentFragmentStereo(molecule, cdxgr.ParentID, StereoFlag.StereoModeEnum.Or);
                     return;
@@ -2997,7 +2997,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     return;
                 }
             }
-            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.Orbital)
+            else if (cdxgr.GraphicType == (int)CDXConstants.CDXGraphicType.kCDXGraphicType_Orbital)
             {
                 string key = CDXConstants.GetEnumValueDescription((CDXConstants.CDXOrbitalType)cdxgr.OrbitalType);
 
@@ -3298,7 +3298,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 // Connection points of type 3 are kept as ordinary atoms. Other connection points
                 // are dropped, unless the fragment belongs to an R-group, where they mark
                 // attachment positions.
-                if (node.NodeType == (int)CDXConstants.CDXNodeType.ExternalConnectionPoint && node.ExtConnectionPointType != 3)
+                if (node.NodeType == (int)CDXConstants.CDXNodeType.kCDXNodeType_ExternalConnectionPoint && node.ExtConnectionPointType != 3)
                 {
                     if (!extConnectionPointIDs.Contains((int)node.ID))
                     {
@@ -3606,7 +3606,7 @@ namespace CALSARIX.Draw.Chemistry.IO
         /// </summary>
         private void UpdateStereo(Molecule molecule, CDXFragment cdxFragment, Fragment fragment)
         {
-            if (cdxFragment.Stereo != StereoFlag.StereoModeEnum.None)
+            if (cdxFragment.Stereo != StereoFlag.StereoModeEnum.Empty)
             {
                 fragment.SetStereo(cdxFragment.Stereo);
                 if (cdxFragment.Stereo == StereoFlag.StereoModeEnum.Abs)

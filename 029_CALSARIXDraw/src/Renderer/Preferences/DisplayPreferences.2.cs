@@ -635,7 +635,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         public bool ClassicStereoLabelsDisplayMode
         {
             // Tests for the Classic flag, so combined flags that include Classic also report true.
-            get { return (_displayChiralStereoLabels & StereoLabelsDisplayMode.Classic) != StereoLabelsDisplayMode.None; }
+            get { return (_displayChiralStereoLabels & StereoLabelsDisplayMode.Classic) != StereoLabelsDisplayMode.IUPAC; }
         }
 
         [Description(@"Hydrogen isotopes: displays D and T instead of 2H and 3H if true. Default: false")]

@@ -1124,6 +1124,16 @@ namespace CALSARIX.Draw.Renderer.Preferences
             }
         }
 
+        /// <summary>The editor's window and toolbar layout ("Default" or "Classic") and saved positions.</summary>
+        [Browsable(false)]
+        public string WindowLayoutType { get; set; }
+        [Browsable(false)]
+        public string ToolbarLayoutType { get; set; }
+        [Browsable(false)]
+        public string WindowLocations { get; set; }
+        [Browsable(false)]
+        public string ToolbarLocations { get; set; }
+
         [DefaultValue(TemplatesDisplayStyle.Modern)]
         [Description("Default display style for templates toolbar.")]
         [DisplayName("Template Display Style")]

@@ -43,7 +43,6 @@ namespace CALSARIX.Draw.Renderer.Preferences
 		Terminal = 0x2,
 		HeteroOrTerminal = 0x3,
 		All = 0x4,
-		None = Off, // 029 renderer names
 	}
 
 	/// <summary>
@@ -60,7 +59,6 @@ namespace CALSARIX.Draw.Renderer.Preferences
 		Off = 0x0,
 		ShortForm = 0x1,
 		LongForm = 0x2,
-		NoFormatting = Off, // 029 renderer names
 	}
 
 	/// <summary>
@@ -94,7 +92,6 @@ namespace CALSARIX.Draw.Renderer.Preferences
 		Off = 0x0,
 		On = 0x1,
 		SolelyAtReactionCenter = 0x2,
-		NONE = Off, // 029 renderer names
 	}
 
 	/// <summary>

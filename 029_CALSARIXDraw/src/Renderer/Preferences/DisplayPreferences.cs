@@ -316,12 +316,12 @@ namespace CALSARIX.Draw.Renderer.Preferences
         {
             switch (t)
             {
-                case ChemGraphicsObject.ArrowSizeType.Centimeter: return Units.Cm;
+                case ChemGraphicsObject.ArrowSizeType.Centimeters: return Units.Cm;
                 // Inch maps to Decipoint here, and UnitsToArrowSizeType throws on Decipoint, so
                 // these two conversions do not round-trip for Inch.
-                case ChemGraphicsObject.ArrowSizeType.Inch: return Units.Decipoint;
+                case ChemGraphicsObject.ArrowSizeType.Inches: return Units.Decipoint;
                 // Decipoint, Point and any unknown size type all serialize as Point.
-                case ChemGraphicsObject.ArrowSizeType.Decipoint: case ChemGraphicsObject.ArrowSizeType.Point: default: return Units.Point;
+                case ChemGraphicsObject.ArrowSizeType.Default: case ChemGraphicsObject.ArrowSizeType.Points: default: return Units.Point;
             }
         }
 
@@ -329,13 +329,13 @@ namespace CALSARIX.Draw.Renderer.Preferences
         {
             switch (u)
             {
-                case Units.Cm: return ChemGraphicsObject.ArrowSizeType.Centimeter;
+                case Units.Cm: return ChemGraphicsObject.ArrowSizeType.Centimeters;
                 // Decipoint has no arrow size type, so a Decipoint unit is rejected with an
                 // ArgumentException rather than converted.
                 case Units.Decipoint: throw new ArgumentException("invalid argument: no Decipoint");
-                case Units.Inch: return ChemGraphicsObject.ArrowSizeType.Inch;
+                case Units.Inch: return ChemGraphicsObject.ArrowSizeType.Inches;
                 // Empty and any unknown unit fall back to Point.
-                case Units.Point: case Units.Empty: default: return ChemGraphicsObject.ArrowSizeType.Point;
+                case Units.Point: case Units.Empty: default: return ChemGraphicsObject.ArrowSizeType.Points;
             }
         }
 

@@ -39,7 +39,6 @@ namespace CALSARIX.Draw.Renderer.Preferences
         [Obsolete("Both is obsolete")]
         [Browsable(false)]
         Both        = 1 << 3 | 1,
-        None = IUPAC, Rotatable = Enhanced, // renderer names
     }
 
     [ComVisible(true), Guid("36A09175-89E7-4719-B906-2FDBB9222D56")]

@@ -34,7 +34,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
       AtomAtomMappingDisplayMode displayFlag = prefs.AtomAtomDisplayMode;
 
 
-      if (displayFlag != AtomAtomMappingDisplayMode.NONE)
+      if (displayFlag != AtomAtomMappingDisplayMode.Off)
       {
 
         Atom atom = obj as Atom;

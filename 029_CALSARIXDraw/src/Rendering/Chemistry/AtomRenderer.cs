@@ -70,8 +70,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			Molecule mol = molRenderer.Molecule;
 			// Sequence view applies when it is forced on, or left on Auto and enabled in
 			// preferences without the temporary override.
-			if ((mol.SequenceView == Molecule.SequenceViewEnum.On)
-			|| (mol.SequenceView == Molecule.SequenceViewEnum.Auto && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView)) {
+			if ((mol.SequenceView == Molecule.SequenceViewEnum.SequenceView)
+			|| (mol.SequenceView == Molecule.SequenceViewEnum.None && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView)) {
 				// Atoms that belong to a sequence, a leaving group or a fragment with a sequence
 				// are drawn by the sequence view, not here.
 				if (atom.GetSequenceParent() != null) { return false; }
@@ -134,7 +134,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				{
 					if (patom.Ring_Atom && patom.BondCount > 0) 
 					{ 
-						if (patom.GetBond(0).Ring_Bond_Type == Bond.RingBondTypeEnum.DOT)
+						if (patom.GetBond(0).Ring_Bond_Type == Bond.RingBondTypeEnum.INORGANIC)
 							DisplayRadical = true;
 					}
 				}
@@ -511,14 +511,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			}
 			// An H display setting on the atom takes priority over the global hydrogen mode. Only
 			// the global mode is tested as bit flags.
-			if (a.DisplayHydrogens != Atom.HDisplayEnum.DEFAULT) {
+			if (a.DisplayHydrogens != Atom.HDisplayEnum.NONE) {
 				// atom specific H display set
 				if (a.DisplayHydrogens == Atom.HDisplayEnum.ALL
-				|| ((a.DisplayHydrogens == Atom.HDisplayEnum.REQUIRED || a.DisplayHydrogens == Atom.HDisplayEnum.TERMINAL) && a.Type != Atom.CARBON_TYPE)
-				|| (a.DisplayHydrogens == Atom.HDisplayEnum.TERMINAL && a.BondCount < 2)) {
+				|| ((a.DisplayHydrogens == Atom.HDisplayEnum.HETERO || a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.Type != Atom.CARBON_TYPE)
+				|| (a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL && a.BondCount < 2)) {
 					return true;
 				}
-			} else if (prefs.HydrogenDisplayMode != HydrogenDisplayMode.None) {
+			} else if (prefs.HydrogenDisplayMode != HydrogenDisplayMode.Off) {
 				if (prefs.HydrogenDisplayMode == HydrogenDisplayMode.All
 				|| ((prefs.HydrogenDisplayMode & HydrogenDisplayMode.Hetero) == HydrogenDisplayMode.Hetero && a.Type != Atom.CARBON_TYPE)
 				|| ((prefs.HydrogenDisplayMode & HydrogenDisplayMode.Terminal) == HydrogenDisplayMode.Terminal && a.BondCount < 2)) {
@@ -2503,9 +2503,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				return HYDROGEN_LEFT;
 			else if(pos == Atom.HPositionEnum.RIGHT)
 				return HYDROGEN_RIGHT;
-			else if(pos == Atom.HPositionEnum.BELOW)
+			else if(pos == Atom.HPositionEnum.BOTTOM)
 				return HYDROGEN_ABOVE;
-			else if(pos == Atom.HPositionEnum.ABOVE)
+			else if(pos == Atom.HPositionEnum.TOP)
 				return HYDROGEN_BELOW;
 			else if (a.BondCount == 1)
 			{

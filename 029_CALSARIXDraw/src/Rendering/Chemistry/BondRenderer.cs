@@ -109,14 +109,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             var mol = molRenderer.Molecule;
             // Sequence view is on when the molecule forces it, or when it is Auto and the
             // preference is on and not temporarily switched off.
-            if (mol.SequenceView == Molecule.SequenceViewEnum.Sequence ||
-               (mol.SequenceView == Molecule.SequenceViewEnum.Auto && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))
+            if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
+               (mol.SequenceView == Molecule.SequenceViewEnum.None && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))
             {
                 if (parentSequence != null)
                 {
                     // Side effect: even though the bond is hidden, the terminal group at atom 1 is
                     // switched to short form unless formatting is off.
-                    if (prefs.DisplayTerminalGroup != InternalTerminalGroupDisplay.NoFormatting)
+                    if (prefs.DisplayTerminalGroup != InternalTerminalGroupDisplay.Off)
                         CheckForChangeDirectionTerminalDisplay(b);
 
                     // Sequence bonds are never drawn as bonds in sequence view.
@@ -168,7 +168,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             if (prefs.PiBondRendering == PiBondRenderingMode.Radicals)
             {
                 // In radical mode half (pi) bonds stay in the molecule but are simply not drawn.
-                if (b.Ring_Bond_Type == Bond.RingBondTypeEnum.Half_Bond)
+                if (b.Ring_Bond_Type == Bond.RingBondTypeEnum.INORGANIC)
                 {
                     return false;
                 }
@@ -196,7 +196,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 // Only one terminal group is reformatted per bond, and atom 1's group takes
                 // priority over atom 0's. ShortForm is also the default when formatting is off and
                 // no local terminal-group display is set.
-                if (option == InternalTerminalGroupDisplay.ShortForm || (option == InternalTerminalGroupDisplay.NoFormatting && !prefs.DisplayTerminalGroupLocal))
+                if (option == InternalTerminalGroupDisplay.ShortForm || (option == InternalTerminalGroupDisplay.Off && !prefs.DisplayTerminalGroupLocal))
                 {
                     if (sg1 != null && sg1.IsTerminalGroup()) sg1.TerminalShortForm();
                     else if (sg0 != null && sg0.IsTerminalGroup()) sg0.TerminalShortForm();
@@ -549,18 +549,18 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             Bond.BondTypeEnum order = bond.Order;
             // With aromatic ring circles, aromatic bonds and bonds in aromatic rings are drawn
             // with the single-bond path.
-            if (prefs.AromaticRingCircles && order != Bond.BondTypeEnum.Single)
+            if (prefs.AromaticRingCircles && order != Bond.BondTypeEnum.SINGLE)
             {
                 if (bond.Prop_Aromatic)
                 {
-                    order = Bond.BondTypeEnum.Single;
+                    order = Bond.BondTypeEnum.SINGLE;
                 }
                 else
                 {
                     var bondRingParent = (Ring)bond.GetParent(Ring.OTYPE);
                     if (bondRingParent != null && bondRingParent.PropAromatic)
                     {
-                        order = Bond.BondTypeEnum.Single;
+                        order = Bond.BondTypeEnum.SINGLE;
                     }
                 }
             }
@@ -623,7 +623,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     mol_bond_length = AverageBondLength;
                 }
 
-                if (isCrossBond && bond.Order == Bond.BondTypeEnum.Single && bond.Stereo == Bond.StereoBondTypeEnum.None)
+                if (isCrossBond && bond.Order == Bond.BondTypeEnum.SINGLE && bond.Stereo == Bond.StereoBondTypeEnum.Empty)
                 {
                     double txtHeight = 0;
                     Sgroup innerHigh = bond.GetAbbrevSgroupParent();
@@ -648,7 +648,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     cp.AddPoint(p1.x, (och - nm.y));
                     cp.AddPoint(p1.x, (bch + nm.y));
                 }
-                else if (isWrappingSequenceBond && bond.Order == Bond.BondTypeEnum.Single && bond.Stereo == Bond.StereoBondTypeEnum.None)
+                else if (isWrappingSequenceBond && bond.Order == Bond.BondTypeEnum.SINGLE && bond.Stereo == Bond.StereoBondTypeEnum.Empty)
                 {
                     bool left_to_right = p0.x > p1.x;
 
@@ -700,13 +700,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             List<CanvasObject> bondObjects = null;
             Bond.StereoBondTypeEnum stereo = bond.Stereo;
             // In dotted pi mode, half bonds are drawn dotted whatever their stereo or order.
-            if (ringBondType == Bond.RingBondTypeEnum.Half_Bond && prefs.PiBondRendering == PiBondRenderingMode.DottedBonds)
+            if (ringBondType == Bond.RingBondTypeEnum.INORGANIC && prefs.PiBondRendering == PiBondRenderingMode.DottedBonds)
             {
                 bondObjects = this.DrawDottedBond(bond, p0, p1, baseColor);
             }
-            else if (stereo != Bond.StereoBondTypeEnum.None)
+            else if (stereo != Bond.StereoBondTypeEnum.Empty)
             {
-                if (stereo == Bond.StereoBondTypeEnum.Up)
+                if (stereo == Bond.StereoBondTypeEnum.UP)
                 {
                     if (bond.AltStereoDisplay)
                     {
@@ -717,7 +717,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         bondObjects = this.DrawSolidWedge(bond, p0, p1, baseColor, thick);
                     }
                 }
-                else if (stereo == Bond.StereoBondTypeEnum.Down)
+                else if (stereo == Bond.StereoBondTypeEnum.DOWN)
                 {
                     if (bond.AltStereoDisplay)
                     {
@@ -728,11 +728,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         bondObjects = this.DrawDashedWedge(bond, p0, p1, baseColor);
                     }
                 }
-                else if (stereo == Bond.StereoBondTypeEnum.Unknown)
+                else if (stereo == Bond.StereoBondTypeEnum.EITHER)
                 {
                     bondObjects = this.DrawZigZagWedge(bond, p0, p1, baseColor);
                 }
-                else if (stereo == Bond.StereoBondTypeEnum.Either)
+                else if (stereo == Bond.StereoBondTypeEnum.DOUBLE_EITHER)
                 {
                     bondObjects = this.DrawDoubleEitherWedge(bond, p0, p1, baseColor);
                 }
@@ -772,26 +772,26 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     // (HapticBondStyle).
                     bondObjects = DrawDoubleBond(bond, p0, p1, baseColor, order, true);
                 }
-                else if (order == Bond.BondTypeEnum.Single || order == Bond.BondTypeEnum.Ionic)
+                else if (order == Bond.BondTypeEnum.SINGLE || order == Bond.BondTypeEnum.ANY)
                 {
                     bondObjects = this.DrawSingleBond(bond, p0, p1, baseColor, order);
                 }
-                else if (order == Bond.BondTypeEnum.Double || 
-                    order == Bond.BondTypeEnum.Quadruple || 
-                    order == Bond.BondTypeEnum.Dative ||
-                    order == Bond.BondTypeEnum.DativeL ||
-                    order == Bond.BondTypeEnum.DativeR )
+                else if (order == Bond.BondTypeEnum.DOUBLE || 
+                    order == Bond.BondTypeEnum.AROMATIC || 
+                    order == Bond.BondTypeEnum.DOUBLE_OR_AROMATIC ||
+                    order == Bond.BondTypeEnum.SINGLE_OR_AROMATIC ||
+                    order == Bond.BondTypeEnum.SINGLE_OR_DOUBLE )
                 {
                     bondObjects = this.DrawDoubleBond(bond, p0, p1, baseColor, order);
                     // Every branch of DrawDoubleBond returns at least one object, so index 0
                     // exists here.
                     bondObjects[0].smooth = true;
                 }
-                else if (order == Bond.BondTypeEnum.Triple || order == Bond.BondTypeEnum.TripleD)
+                else if (order == Bond.BondTypeEnum.TRIPLE || order == Bond.BondTypeEnum.DOUBLE_OR_TRIPLE)
                 {
                     bondObjects = this.DrawTripleBond(bond, p0, p1, baseColor, order);
                 }
-                else if (order == Bond.BondTypeEnum.OrderZeroI || order == Bond.BondTypeEnum.OrderZeroII)
+                else if (order == Bond.BondTypeEnum.COORDINATION_BOND || order == Bond.BondTypeEnum.HYDROGEN_BOND)
                 {
                     bondObjects = this.DrawZeroOrderBond(bond, p0, p1, baseColor, order);
                 }
@@ -1219,7 +1219,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             if (prefs.PiBondRendering == PiBondRenderingMode.DottedBonds)
             {
                 if ((atom0.Ring_Atom || atom1.Ring_Atom) &&
-                    b.Ring_Bond_Type == Bond.RingBondTypeEnum.Half_Bond)
+                    b.Ring_Bond_Type == Bond.RingBondTypeEnum.INORGANIC)
                 {
                     Atom rAtom;
                     Atom othAtom;
@@ -1291,11 +1291,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     var parent = (Bond)atom.GetParent(Bond.OTYPE);
                     if (parent!=null)
                     {
-                        if (parent.Ring_Bond_Type == Bond.RingBondTypeEnum.Half_Bond)
+                        if (parent.Ring_Bond_Type == Bond.RingBondTypeEnum.INORGANIC)
                         {
                             if (prefs.PiBondRendering == PiBondRenderingMode.Radicals)
                             {
-                                order = Bond.BondTypeEnum.Single;
+                                order = Bond.BondTypeEnum.SINGLE;
                             }
                             else
                             {
@@ -1325,11 +1325,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                             int count = atoms.Count;
                                             if ((count==5) || (count==7) || (count == 6 && prefs.AromaticRingCircles))
                                             {
-                                                order = Bond.BondTypeEnum.Single;
+                                                order = Bond.BondTypeEnum.SINGLE;
                                             }
                                             else if ((count == 6) && b.Alternate_Double)
                                             {
-                                                order = Bond.BondTypeEnum.Double;
+                                                order = Bond.BondTypeEnum.DOUBLE;
                                                 // The alternate-double property is removed once it
                                                 // has been used, so on later renders this bond falls
                                                 // through to its stored order.
@@ -1387,7 +1387,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
                 // Terminal groups are hidden here only when formatting is off and local terminal
                 // display is on, which is narrower than in ShouldRender.
-                if (prefs.DisplayTerminalGroup == InternalTerminalGroupDisplay.NoFormatting && prefs.DisplayTerminalGroupLocal)
+                if (prefs.DisplayTerminalGroup == InternalTerminalGroupDisplay.Off && prefs.DisplayTerminalGroupLocal)
                 {
                     if (sg0 != null && sg0.IsTerminalGroup()) return canvasObjects;
                     if (sg1 != null && sg1.IsTerminalGroup()) return canvasObjects;
@@ -1515,7 +1515,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     mol_bond_length = AverageBondLength;
                 }
 
-                if (isCrossBond && b.Order == Bond.BondTypeEnum.Single && b.Stereo == Bond.StereoBondTypeEnum.None)
+                if (isCrossBond && b.Order == Bond.BondTypeEnum.SINGLE && b.Stereo == Bond.StereoBondTypeEnum.Empty)
                 {
                     double txtHeight = 0;
                     Sgroup innerHigh = b.GetAbbrevSgroupParent();
@@ -1538,7 +1538,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     cp.AddPoint((x0p1 - nm.x), (och + nm.y));
                     cp.AddPoint((x0p0 - nm.x), (bch + nm.y));
                 }
-                else if (isWrappingSequenceBond && b.Order == Bond.BondTypeEnum.Single && b.Stereo == Bond.StereoBondTypeEnum.None)
+                else if (isWrappingSequenceBond && b.Order == Bond.BondTypeEnum.SINGLE && b.Stereo == Bond.StereoBondTypeEnum.Empty)
                 {
                     bool left_to_right = p0.x > p1.x;
 
@@ -1588,26 +1588,26 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 && !Sequence.IsDifferentSequence(sg0,sg1))
                 return canvasObjects;
 
-            if (prefs.AromaticRingCircles && order != Bond.BondTypeEnum.Single)
+            if (prefs.AromaticRingCircles && order != Bond.BondTypeEnum.SINGLE)
             {
                 if (b.Prop_Aromatic)
                 {
-                    order = Bond.BondTypeEnum.Single;
+                    order = Bond.BondTypeEnum.SINGLE;
                 }
             }
 
             Bond.RingBondTypeEnum ringBondType = b.Ring_Bond_Type;
             Bond.StereoBondTypeEnum stereo = b.Stereo;
-            if (ringBondType == Bond.RingBondTypeEnum.Half_Bond)
+            if (ringBondType == Bond.RingBondTypeEnum.INORGANIC)
             {
                 if (prefs.PiBondRendering == PiBondRenderingMode.DottedBonds)
                 {
                     canvasObjects.AddRange(DrawDottedBond(b, p0, p1, drawColor));
                 }
             }
-            else if (stereo != Bond.StereoBondTypeEnum.None)
+            else if (stereo != Bond.StereoBondTypeEnum.Empty)
             {
-                if (stereo == Bond.StereoBondTypeEnum.Up)
+                if (stereo == Bond.StereoBondTypeEnum.UP)
                 {
                     if (b.AltStereoDisplay)
                     {
@@ -1618,7 +1618,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         canvasObjects.AddRange(DrawSolidWedge(b, p0, p1, drawColor, drawchangeThicker));
                     }
                 }
-                else if (stereo == Bond.StereoBondTypeEnum.Down)
+                else if (stereo == Bond.StereoBondTypeEnum.DOWN)
                 {
                     if (b.AltStereoDisplay)
                     {
@@ -1629,28 +1629,28 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         canvasObjects.AddRange(DrawDashedWedge(b, p0, p1, drawColor));
                     }
                 }
-                else if (stereo == Bond.StereoBondTypeEnum.Unknown)
+                else if (stereo == Bond.StereoBondTypeEnum.EITHER)
                 {
                     canvasObjects.AddRange(DrawZigZagWedge(b, p0, p1, drawColor));
                 }
-                else if (stereo == Bond.StereoBondTypeEnum.Either)
+                else if (stereo == Bond.StereoBondTypeEnum.DOUBLE_EITHER)
                 {
                     canvasObjects.AddRange(DrawDoubleEitherWedge(b, p0, p1, drawColor));
                 }
             }
-            else if (order == Bond.BondTypeEnum.Single || order == Bond.BondTypeEnum.Ionic)
+            else if (order == Bond.BondTypeEnum.SINGLE || order == Bond.BondTypeEnum.ANY)
             {
                 canvasObjects.AddRange(DrawSingleBond(b, p0, p1, drawColor, order));
             }
-            else if (order == Bond.BondTypeEnum.Double || 
-                order == Bond.BondTypeEnum.Quadruple || 
-                order == Bond.BondTypeEnum.Dative ||
-                order == Bond.BondTypeEnum.DativeL ||
-                order == Bond.BondTypeEnum.DativeR )
+            else if (order == Bond.BondTypeEnum.DOUBLE || 
+                order == Bond.BondTypeEnum.AROMATIC || 
+                order == Bond.BondTypeEnum.DOUBLE_OR_AROMATIC ||
+                order == Bond.BondTypeEnum.SINGLE_OR_AROMATIC ||
+                order == Bond.BondTypeEnum.SINGLE_OR_DOUBLE )
             {
                 canvasObjects.AddRange(DrawDoubleBond(b, p0, p1, drawColor, order));
             }
-            else if (order == Bond.BondTypeEnum.Triple || order == Bond.BondTypeEnum.TripleD)
+            else if (order == Bond.BondTypeEnum.TRIPLE || order == Bond.BondTypeEnum.DOUBLE_OR_TRIPLE)
             {
                 canvasObjects.AddRange(DrawTripleBond(b, p0, p1, drawColor, order));
             }
@@ -1916,7 +1916,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             // A bond whose atom 0 has multi-end parents takes this branch even when ionic, so it
             // is drawn solid.
-            if (order == Bond.BondTypeEnum.Single || bnd.GetAtom(0).MultiEndAtomAllParents!=null)
+            if (order == Bond.BondTypeEnum.SINGLE || bnd.GetAtom(0).MultiEndAtomAllParents!=null)
             {
                 double mol_bond_length;
                 if (((ChemObject)bnd.Fragment) != null)
@@ -2021,7 +2021,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     cLine.Points[1].Set(pb.x, pb.y, pb.z);
                 }
             }
-            else if (order == Bond.BondTypeEnum.Ionic)
+            else if (order == Bond.BondTypeEnum.ANY)
             {
                 if (cLine == null)
                 {
@@ -2073,32 +2073,32 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             // from angstroms. It sets the arrowhead size, with the head length at 4 times the
             // spacing.
             double spacing = bnd.Spacing > 0 ? (double)(bnd.Spacing) / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.WedgeWidth * SkcWriter.SKETCH_UNITS_PER_ANGSTROM;
-            if (order == Bond.BondTypeEnum.OrderZeroI)
+            if (order == Bond.BondTypeEnum.COORDINATION_BOND)
             {
                 Bond.ZeroOrderBondDisplayEnum zob_display = bnd.ZeroOrderBondDisplay;
-                if (zob_display == Bond.ZeroOrderBondDisplayEnum.None)
+                if (zob_display == Bond.ZeroOrderBondDisplayEnum.Empty)
                 {
-                    if (prefs.CoordinationBondDefaultDisplay == DisplayPreferences.CoordinationBondDefaultDisplayType.IONIC || (prefs.HapticBondDisplay && bnd.MultiEndPoints == Bond.MultiEndPointsEnum.Hapto)) zob_display = Bond.ZeroOrderBondDisplayEnum.Solid;
-                    else zob_display = Bond.ZeroOrderBondDisplayEnum.Arrow;
+                    if (prefs.CoordinationBondDefaultDisplay == DisplayPreferences.CoordinationBondDefaultDisplayType.IONIC || (prefs.HapticBondDisplay && bnd.MultiEndPoints == Bond.MultiEndPointsEnum.Hapto)) zob_display = Bond.ZeroOrderBondDisplayEnum.COORD;
+                    else zob_display = Bond.ZeroOrderBondDisplayEnum.DATIVE;
                 }
 
-                if (zob_display == Bond.ZeroOrderBondDisplayEnum.Solid)
+                if (zob_display == Bond.ZeroOrderBondDisplayEnum.COORD)
                 { // Solid line
                     cLine = molRenderer.GetStyledLine(bnd, this, drawColor, pa.x, pa.y, pb.x, pb.y, null, crossings);
                     canvasObjects.Add(cLine);
                 }
-                else if (zob_display == Bond.ZeroOrderBondDisplayEnum.Arrow)
+                else if (zob_display == Bond.ZeroOrderBondDisplayEnum.DATIVE)
                 { // Arrow
                     cLine = molRenderer.GetStyledLine(bnd, this, drawColor, pa.x, pa.y, pb.x, pb.y, null, crossings);
                     canvasObjects.AddRange(cLine.GetArrowHeads(1, true, spacing, spacing * 4, 2.0, 2.0));
                     canvasObjects.Add(cLine);
                 }
             }
-            else if (order == Bond.BondTypeEnum.OrderZeroII)
+            else if (order == Bond.BondTypeEnum.HYDROGEN_BOND)
             {
                 switch (bnd.ZeroOrderBondDisplay)
                 {
-                    case Bond.ZeroOrderBondDisplayEnum.LargeDotted: // Dotted line with large space
+                    case Bond.ZeroOrderBondDisplayEnum.HBOND2: // Dotted line with large space
                     {
                         cLine = molRenderer.GetStyledLine(bnd, this, drawColor, pa.x, pa.y, pb.x, pb.y, prefs.HBond2DisplayDash, crossings);
                         canvasObjects.Add(cLine);
@@ -2257,7 +2257,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                         drawColor = ControlPaint.Light(drawColor);
                                     }
                                 }
-                                else if (type == StereoGroup.StereoGroupType.Abs)
+                                else if (type == StereoGroup.StereoGroupType.Absolute)
                                 {
                                     drawColor = prefs.StereoAbsColor;
                                 }
@@ -2315,7 +2315,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                         drawColor = ControlPaint.Light(drawColor);
                                     }
                                 }
-                                else if (type == StereoGroup.StereoGroupType.Abs)
+                                else if (type == StereoGroup.StereoGroupType.Absolute)
                                 {
                                     drawColor = prefs.StereoAbsColor;
                                 }
@@ -2456,7 +2456,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                         }
                                     }
                                 }
-                                else if (type == StereoGroup.StereoGroupType.Abs)
+                                else if (type == StereoGroup.StereoGroupType.Absolute)
                                 {
                                     drawColor = prefs.StereoAbsColor;
                                 }
@@ -2622,7 +2622,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             if (cLine1 == null)
             {
-                if (order == Bond.BondTypeEnum.TripleD)
+                if (order == Bond.BondTypeEnum.DOUBLE_OR_TRIPLE)
                 {
                     double[] dots = CALSARIX.Draw.Renderer.Preferences.DisplayPreferences.PEN_DASH_DOT_2;
                     cLine1 = molRenderer.GetStyledLine(b, this, drawColor, pa.x, pa.y, pb.x, pb.y, dots);
@@ -2735,21 +2735,21 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 dashList1 = CALSARIX.Draw.Renderer.Preferences.DisplayPreferences.PEN_DASH_DOT_1;
             }
-            else if (order == Bond.BondTypeEnum.Quadruple || order == Bond.BondTypeEnum.DativeR)
+            else if (order == Bond.BondTypeEnum.AROMATIC || order == Bond.BondTypeEnum.SINGLE_OR_DOUBLE)
             {
                 dashList1 = CALSARIX.Draw.Renderer.Preferences.DisplayPreferences.PEN_DASH;
             }
-            else if(order == Bond.BondTypeEnum.Dative || order == Bond.BondTypeEnum.DativeL)
+            else if(order == Bond.BondTypeEnum.DOUBLE_OR_AROMATIC || order == Bond.BondTypeEnum.SINGLE_OR_AROMATIC)
             {
                 dashList1 = CALSARIX.Draw.Renderer.Preferences.DisplayPreferences.PEN_DASH_DOT;
             }
 
                 
-            if (order == Bond.BondTypeEnum.DativeR)
+            if (order == Bond.BondTypeEnum.SINGLE_OR_DOUBLE)
             {
                 dashList = CALSARIX.Draw.Renderer.Preferences.DisplayPreferences.PEN_DASH;
             }
-            else if(order == Bond.BondTypeEnum.DativeL)
+            else if(order == Bond.BondTypeEnum.SINGLE_OR_AROMATIC)
             {
                 dashList = CALSARIX.Draw.Renderer.Preferences.DisplayPreferences.PEN_DASH_DOT;
             }
@@ -2816,7 +2816,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             var hasText1 = molRenderer.HaveVisibleCanvasText(b.GetAtom(1), "atom_symbol_or_alias");
             bool crossedDouble = false;
             var bondStereo = b.Stereo;
-            if (bondStereo == Bond.StereoBondTypeEnum.Either)
+            if (bondStereo == Bond.StereoBondTypeEnum.DOUBLE_EITHER)
             {
                 crossedDouble = true;
             }
@@ -2862,7 +2862,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 {
                     Bond bond = ((Atom)atom0).GetBond(k);
                     {
-                        if ((b != bond) && (bond.Stereo == Bond.StereoBondTypeEnum.None))
+                        if ((b != bond) && (bond.Stereo == Bond.StereoBondTypeEnum.Empty))
                         {
                             Atom atom = bond.GetOtherAtom((Atom)atom0);
                             if (atom != null)
@@ -2885,7 +2885,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 {
                     Bond bond = ((Atom)atom1).GetBond(k);
                     {
-                        if ((b != bond) && (bond.Stereo == Bond.StereoBondTypeEnum.None))
+                        if ((b != bond) && (bond.Stereo == Bond.StereoBondTypeEnum.Empty))
                         {
                             Atom atom = bond.GetOtherAtom((Atom)atom0);
                             if (atom != null)
@@ -2909,7 +2909,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             bool ihp = false;
             for (int k = 0; k < b1; k++)
             {
-                if ((((Atom)b.GetAtom(0))).GetBond(k).Stereo != Bond.StereoBondTypeEnum.None)
+                if ((((Atom)b.GetAtom(0))).GetBond(k).Stereo != Bond.StereoBondTypeEnum.Empty)
                 {
                     ihs = true;
                     break;
@@ -2917,7 +2917,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             for (int k = 0; k < b2; k++)
             {
-                if ((((Atom)b.GetAtom(1))).GetBond(k).Stereo != Bond.StereoBondTypeEnum.None)
+                if ((((Atom)b.GetAtom(1))).GetBond(k).Stereo != Bond.StereoBondTypeEnum.Empty)
                 {
                     ihp = true;
                     break;
@@ -2936,7 +2936,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 single_1 = true;
             }
-            if ((b.Double_Placement == Bond.DoubleBondPlacementEnum.Unknown)
+            if ((b.Double_Placement == Bond.DoubleBondPlacementEnum.Empty)
                 && single_0 && single_1)
             {
                 crossedDouble = true;
@@ -2970,7 +2970,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 // Centred bonds use half the offset on each side of the bond axis.
                 shift.Scale(0.5);
-                if (bondStereo == Bond.StereoBondTypeEnum.Either)
+                if (bondStereo == Bond.StereoBondTypeEnum.DOUBLE_EITHER)
                 { // Crossed double bond
                     canvasObjects.Add(molRenderer.GetStyledLine(b, this, drawColor, pa.x + shift.x, pa.y + shift.y, pb.x - shift.x, pb.y - shift.y));
                     canvasObjects.Add(molRenderer.GetStyledLine(b, this, drawColor, pa.x - shift.x, pa.y - shift.y, pb.x + shift.x, pb.y + shift.y));
@@ -3042,7 +3042,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 unitVector.Scale(0.125);
 
                 // Right placement puts the second line on the opposite side.
-                if (b.Double_Placement == Bond.DoubleBondPlacementEnum.Right)
+                if (b.Double_Placement == Bond.DoubleBondPlacementEnum.Second_Right)
                 {
                     shift.Negate();
                 }

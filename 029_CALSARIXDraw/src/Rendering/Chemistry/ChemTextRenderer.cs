@@ -43,7 +43,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 // Any non-absolute group without a positive number gets one here, so the label
                 // text built later never reads a zero or negative number.
-                if (stereoGroup.Type != StereoGroup.StereoGroupType.Abs)
+                if (stereoGroup.Type != StereoGroup.StereoGroupType.Absolute)
                 {
                     if (stereoGroup.Number <= 0)
                         stereoGroup.SetNumber();
@@ -104,7 +104,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
 
             //Show Rotatable (only OR & AND labels)
-            if (prefs.DisplayChiralStereoLabels == CALSARIX.Draw.Renderer.Preferences.StereoLabelsDisplayMode.Rotatable)
+            if (prefs.DisplayChiralStereoLabels == CALSARIX.Draw.Renderer.Preferences.StereoLabelsDisplayMode.Enhanced)
             {
                 // In Rotatable mode, ABS labels and labels of whole-OR or whole-AND enantiomers
                 // are hidden, leaving only the ones that mark a mixture.
@@ -147,9 +147,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             // Purity text is empty for any other purity value, and the purity line below is then
             // skipped.
-            if (stereoGroupPurity == StereoGroup.StereoGroupPurity.Enantiomer100Perc)
+            if (stereoGroupPurity == StereoGroup.StereoGroupPurity.Pure)
                 chemTextPurity = "100%";
-            else if (stereoGroupPurity == StereoGroup.StereoGroupPurity.ExcessPerc)
+            else if (stereoGroupPurity == StereoGroup.StereoGroupPurity.Partial)
                 chemTextPurity = stereoGroup.GetStringProperty(StereoGroup.EXCESSDATA);
 
             if (stereoGroupType == StereoGroup.StereoGroupType.And)
@@ -168,7 +168,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 chemTextNum = prefs.StereoOrLabel;
                 chemTextNum += stereoGroup.Number;
             }
-            else if (stereoGroupType == StereoGroup.StereoGroupType.Abs)
+            else if (stereoGroupType == StereoGroup.StereoGroupType.Absolute)
             {
                 chemTextNum = prefs.StereoAbsLabel;
             }
@@ -269,7 +269,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                         }
                                     }
                                 }
-                                else if (chemTextType == StereoGroup.StereoGroupType.Abs)
+                                else if (chemTextType == StereoGroup.StereoGroupType.Absolute)
                                 {
                                     color = prefs.StereoAbsColor;
                                 }

@@ -129,21 +129,21 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 // replaces the plain letter. Texts other than exactly "R" or "S" pass through
                 // unchanged.
                 StereoGroup.StereoGroupType textST = cText.StereoType;
-                if (textST == StereoGroup.StereoGroupType.STEREO_AND)
+                if (textST == StereoGroup.StereoGroupType.And)
                 {
                     if (text.Equals("R"))
                         text = this.prefs.RLabelAtAndCenter;
                     else if (text.Equals("S"))
                         text = this.prefs.SLabelAtAndCenter;
                 }
-                else if (textST == StereoGroup.StereoGroupType.STEREO_OR)
+                else if (textST == StereoGroup.StereoGroupType.Or)
                 {
                     if (text.Equals("R"))
                         text = this.prefs.RLabelAtOrCenter;
                     else if (text.Equals("S"))
                         text = this.prefs.SLabelAtOrCenter;
                 }
-                else if (textST == StereoGroup.StereoGroupType.STEREO_ABS)
+                else if (textST == StereoGroup.StereoGroupType.Absolute)
                 {
                     if (text.Equals("R"))
                         text = this.prefs.RLabelAtAbsCenter;

@@ -164,7 +164,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
                     // Bond-type colours apply only when at least one attachment point is positive.
                     // Otherwise the pen or default colour is kept.
-                    if (attach1.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.POSITIVE || attach2.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.POSITIVE)
+                    if (attach1.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross || attach2.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
                     {
                         // An amide or ester-like crosslink means N or O next to a carbonyl on one
                         // side and carbon on the other. N (type 7) gives the lactam colour and O

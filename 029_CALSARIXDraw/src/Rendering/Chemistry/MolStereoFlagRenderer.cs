@@ -478,7 +478,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             switch (mode)
             {
-                case StereoFlag.StereoModeEnum.Absolute:
+                case StereoFlag.StereoModeEnum.Abs:
                     return prefs.AbsStereoLabelText;
                 case StereoFlag.StereoModeEnum.Or:
                     return prefs.OrStereoLabelText;

@@ -45,22 +45,22 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             bool isProcessArrow = false;
             switch ((ArrowDirType)arrow.ArrowDir)
             {
-                case ArrowDirType.POINTHEAD:
+                case ArrowDirType.AtFirst:
                     lineIndicator = 1;
                     break;
-                case ArrowDirType.POINTTAIL:
+                case ArrowDirType.AtSecond:
                     lineIndicator = 2;
                     break;
-                case ArrowDirType.RETROSYNTH:
+                case ArrowDirType.AtBoth:
                     lineIndicator = 3;
                     break;
-                case ArrowDirType.REVERSIBLE:
+                case ArrowDirType.Equilibrium:
                     lineIndicator = 4;
                     // Reversible and equilibrium arrows are process arrows and never get failed
                     // marks.
                     isProcessArrow = true;
                     break;
-                case ArrowDirType.EQUILIBRIUM:
+                case ArrowDirType.HalfEquilibrium:
                     lineIndicator = 68;
                     isProcessArrow = true;
                     break;
@@ -80,49 +80,49 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             bool isFilled = false;
             switch ((ArrowStyleType)arrow.ArrowStyle)
             {
-                case ArrowStyleType.FILLEDSTEREO:
+                case ArrowStyleType.FilledBow:
                     isFilled = true;
                     break;
-                case ArrowStyleType.SNAGGED:
+                case ArrowStyleType.FilledHalfBow:
                     isFilled = true;
                     lineIndicator |= 8;
                     break;
-                case ArrowStyleType.SCISSORS:
+                case ArrowStyleType.FilledHalfTriangle:
                     cflip_offset = 0;
                     isFilled = true;
                     lineIndicator |= 8;
                     break;
-                case ArrowStyleType.HASHED:
+                case ArrowStyleType.FilledTriangle:
                     cflip_offset = 0;
                     isFilled = true;
                     break;
-                case ArrowStyleType.FULLHEAD:
+                case ArrowStyleType.OpenAngle:
                     cflip_offset = cheight;
                     break;
-                case ArrowStyleType.FILLEDFULLHEAD:
+                case ArrowStyleType.OpenHalfAngle:
                     cflip_offset = cheight;
                     lineIndicator |= 8;
                     break;
-                case ArrowStyleType.OPENSTEREO:
+                case ArrowStyleType.OpenTriangle:
                     cflip_offset = 0;
                     break;
-                case ArrowStyleType.DASHES:
+                case ArrowStyleType.OpenHalfBow:
                     lineIndicator |= 8;
                     break;
-                case ArrowStyleType.STRUT:
+                case ArrowStyleType.OpenHalfTriangle:
                     cflip_offset = 0;
                     lineIndicator |= 8;
                     break;
-                case ArrowStyleType.NONE:
+                case ArrowStyleType.FilledBlock:
                     cflip_offset = 0;
                     isFilled = true;
                     lineIndicator |= 16;
                     break;
-                case ArrowStyleType.HIGHSTRUT:
+                case ArrowStyleType.Block:
                     cflip_offset = 0;
                     lineIndicator |= 16;
                     break;
-                case ArrowStyleType.LOWSTRUT:
+                case ArrowStyleType.OpenBlock:
                     cflip_offset = cheight / 2;
                     lineIndicator |= 16;
                     lineIndicator |= 32;
@@ -135,10 +135,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 switch ((FailedArrowType)arrow.FailedArrow)
                 {
-                    case FailedArrowType.TOPRIGHT:
+                    case FailedArrowType.None:
                         failOrient = 0.0f;
                         break;
-                    case FailedArrowType.BOTTOMLEFT:
+                    case FailedArrowType.Cross:
                         failOrient = 1.0f;
                         break;
                 }
@@ -148,7 +148,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             SetFillStyle(line, arrow);
 
             // NONE sets isFilled for the head call, yet its shaft is not given the fill color.
-            if (isFilled && (ArrowStyleType)arrow.ArrowStyle != ArrowStyleType.NONE)
+            if (isFilled && (ArrowStyleType)arrow.ArrowStyle != ArrowStyleType.FilledBlock)
             {
                 line.FillColor = line.OutlineColor;
             }

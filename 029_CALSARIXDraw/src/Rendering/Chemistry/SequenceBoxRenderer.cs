@@ -37,8 +37,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
             // Draws only while the molecule is being dragged and the sequence view is enabled.
             if (!( obj is Sequence && molRenderer.isDragging)) return false;
-            else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.ForceOn ||
-                     (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.UseProgramSetting && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
+            else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
+                     (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.None && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
             else return false;
         }
 

@@ -41,8 +41,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         public override bool ShouldRender (Node obj)
         {
             if (!( obj is Sequence )) return false;
-            else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.ForceOn ||
-                     (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.UseProgramSetting && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
+            else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
+                     (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.None && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
             else return false;
         }
 

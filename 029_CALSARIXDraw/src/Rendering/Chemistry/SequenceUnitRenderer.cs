@@ -45,8 +45,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         public override bool ShouldRender (Node obj)
         {
             if (!( obj is SequenceUnit )) return false;
-            else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.ForceOn ||
-                     (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.UseProgramSetting && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
+            else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
+                     (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.None && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
 
             else return false;
         }
@@ -96,7 +96,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             #region Draw highlighted stuff first
             // Draw crosslinking highlighting
-            if (sequnit.TemporaryCrosslinkUnit != SequenceUnit.CrossLinkStateEnum.Normal)
+            if (sequnit.TemporaryCrosslinkUnit != SequenceUnit.CrossLinkStateEnum.None)
             {
                 // Half the usual highlight border, so the crosslink box hugs the residue more
                 // tightly than a selection outline.
@@ -108,18 +108,18 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 // other state leaves the fill empty.
                 switch( sequnit.TemporaryCrosslinkUnit)
                 {
-                    case SequenceUnit.CrossLinkStateEnum.SourceCandidate:
+                    case SequenceUnit.CrossLinkStateEnum.Start:
                         {
                             crossLinkColor = Color.Green;
                             break;
                         }
-                    case SequenceUnit.CrossLinkStateEnum.DestinationCandidate:
-                    case SequenceUnit.CrossLinkStateEnum.PotentialDestinationCandidate:
+                    case SequenceUnit.CrossLinkStateEnum.EndBad:
+                    case SequenceUnit.CrossLinkStateEnum.StartBad:
                         {
                             crossLinkColor = Color.Red;
                             break;
                         }
-                    case SequenceUnit.CrossLinkStateEnum.Matched:
+                    case SequenceUnit.CrossLinkStateEnum.EndGood:
                         {
                             crossLinkColor = Color.Green;
                             break;

@@ -72,8 +72,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				Molecule mol = this.molRenderer.Molecule;
 				// In sequence view, groups tied to a sequence are drawn by the sequence display.
 				// This also applies to groups whose first atom's fragment holds a sequence.
-				if (mol.SequenceView == Molecule.SequenceViewEnum.SEQUENCE_VIEW_ON ||
-					(mol.SequenceView == Molecule.SequenceViewEnum.SEQUENCE_VIEW_AUTO &&
+				if (mol.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
+					(mol.SequenceView == Molecule.SequenceViewEnum.None &&
 					prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))
 				{
 					if (sgroup.IsSequenceAbbreviation() || sgroup.IsConnectedToSequence() || sgroup.IsInSequence())

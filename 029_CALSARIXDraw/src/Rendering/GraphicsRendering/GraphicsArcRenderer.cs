@@ -120,23 +120,23 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 			// exclusive of the direction value.
 			switch (l.ArrowDir) 
             {
-				case ArrowDirType.EITHER:
+				case ArrowDirType.AtFirst:
 					arrow_head_info = 1;
 					break;
 
-				case ArrowDirType.START:
+				case ArrowDirType.AtSecond:
 					arrow_head_info = 2;
 					break;
 
-				case ArrowDirType.END:
+				case ArrowDirType.AtBoth:
 					arrow_head_info = 3;
 					break;
 
-				case ArrowDirType.RIGHT:
+				case ArrowDirType.Equilibrium:
 					arrow_head_info = 4;
 					break;
 
-				case ArrowDirType.NOTEITHER:
+				case ArrowDirType.HalfEquilibrium:
 					arrow_head_info = 68;
 					break;
 			}
@@ -145,57 +145,57 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
 			switch (l.ArrowStyle) 
             {
-				case ArrowStyleType.TWOFILLED:
+				case ArrowStyleType.FilledBow:
 					intercept = length * 0.3;
 					no_shaft = true;
 					break;
 
-				case ArrowStyleType.BOLDTWOFILLED:
+				case ArrowStyleType.FilledHalfBow:
 					intercept = length * 0.3;
 					no_shaft = true;
 					// Bit 8 is added by every BOLD style, combined with the direction value.
 					arrow_head_info |= 8;
 					break;
 
-				case ArrowStyleType.BOLDTWOUNFILLED:
+				case ArrowStyleType.FilledHalfTriangle:
 					intercept = 0d;
 					no_shaft = true;
 					arrow_head_info |= 8;
 					break;
 
-				case ArrowStyleType.ONEFILLED:
+				case ArrowStyleType.FilledTriangle:
 					intercept = 0d;
 					no_shaft = true;
 					break;
 
-				case ArrowStyleType.FILLED:
+				case ArrowStyleType.OpenBow:
 					intercept = length * 0.3;
 					break;
 
-				case ArrowStyleType.SHORTFILLED:
+				case ArrowStyleType.OpenAngle:
 					intercept = length;
 					break;
 
-				case ArrowStyleType.BOLDFILLED:
+				case ArrowStyleType.OpenHalfBow:
 					intercept = length * 0.3;
 					arrow_head_info |= 8;
 					break;
 
-				case ArrowStyleType.BOLDSHORTFILLED:
+				case ArrowStyleType.OpenHalfAngle:
 					intercept = length;
 					arrow_head_info |= 8;
 					break;
 
-				case ArrowStyleType.BOLDUNFILLED:
+				case ArrowStyleType.OpenHalfTriangle:
 					intercept = 0d;
 					arrow_head_info |= 8;
 					break;
 
-				case ArrowStyleType.UNFILLED:
+				case ArrowStyleType.OpenTriangle:
 					intercept = 0d;
 					break;
 
-				case ArrowStyleType.DOUBLE:
+				case ArrowStyleType.FilledBlock:
 					no_shaft = true;
 					intercept = 0d;
 					// Bit 16 is set by all three DOUBLE styles; DOUBLE_SLASHED adds bit 32 as
@@ -203,12 +203,12 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 					arrow_head_info |= 16;
 					break;
 
-				case ArrowStyleType.DOUBLE_WITH_SHAFT:
+				case ArrowStyleType.Block:
 					intercept = 0d;
 					arrow_head_info |= 16;
 					break;
 
-				case ArrowStyleType.DOUBLE_SLASHED:
+				case ArrowStyleType.OpenBlock:
 					intercept = length / 2.0;
 					arrow_head_info |= 16;
 					arrow_head_info |= 32;
@@ -219,7 +219,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
 			// Shaftless heads take the outline colour as fill, except DOUBLE, which keeps the fill
 			// from SetFillStyle.
-			if (no_shaft && l.ArrowStyle != ArrowStyleType.DOUBLE)
+			if (no_shaft && l.ArrowStyle != ArrowStyleType.FilledBlock)
 			{
 				to.FillColor = to.OutlineColor;
 			}
@@ -240,11 +240,11 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 			{
 				switch (l.FailedArrow)
 				{
-					case FailedArrowType.FailedBeginning:
+					case FailedArrowType.None:
 						pos = 0.0d;
 						break;
 
-					case FailedArrowType.FailedMiddle:
+					case FailedArrowType.Cross:
 						pos = 1.0d;
 						break;
 

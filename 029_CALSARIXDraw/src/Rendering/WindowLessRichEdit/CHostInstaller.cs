@@ -60,6 +60,7 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 		public event SelectionChangedHandler SelectionChange;
 		public event ScrollNotifyHandler ScrollNotify;
 		public event ResizeRequestHandler ResizeRequest;
+		public void ClearResizeRequest() { ResizeRequest = null; }
 		public event ActiveHostChangeHandler ActiveHostChangeNotify;
 		public event SetFocusHandler SetFocusEvent;
 		public event KillFocusHandler KillFocusEvent;

@@ -605,7 +605,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         {
             bool enQuery = false;
 
-            if (CaldaDexAPIIOChecker.Available
+            if (CaldaDexAPIIO.Available
              && this.Editor != null
              && this.Editor.Molecule != null
              && !Editor.Molecule.IsEmpty()

@@ -392,7 +392,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         public override void ActionPerformed(object sender, EventArgs action)
         {
-			if(!CaldaDexAPIIOChecker.Available)
+			if(!CaldaDexAPIIO.Available)
             {
                 MessageBox.Show("InChi conversion features not available");
                 return;
@@ -487,7 +487,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         public virtual void MenuPopup(object sender, EventArgs e)
         {
             bool flag = false;
-			if(CaldaDexAPIIOChecker.Available && this.Editor != null && this.Editor.Molecule != null && !this.Editor.Molecule.IsEmpty() && !this.Editor.Molecule.isNoStructure())
+			if(CaldaDexAPIIO.Available && this.Editor != null && this.Editor.Molecule != null && !this.Editor.Molecule.IsEmpty() && !this.Editor.Molecule.isNoStructure())
             {
                 // With a selection, the item is enabled only if chemistry is selected. With no
                 // selection, the drawing needs at least one atom.

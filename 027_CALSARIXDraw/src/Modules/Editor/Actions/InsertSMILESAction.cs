@@ -63,7 +63,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         {
             // Availability is checked through CaldaDexAPIIOChecker here, not through the converter
             // used for IUPAC names.
-            MenuItem.Enabled = Editor.HasTabs && CaldaDexAPIIOChecker.Available;
+            MenuItem.Enabled = Editor.HasTabs && CaldaDexAPIIO.Available;
         }
 
     }

@@ -364,11 +364,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     result = Convert.ToBase64String(oSkcBytes);
 								break;
 							case "inchistring":
-								if( CaldaDexAPIIOChecker.Available )
+								if( CaldaDexAPIIO.Available )
 									result = DisplayInChIKeyOrStringAction.MolToInChIString( _editor, mol, false );
 								break;
 							case "inchikey":
-								if( CaldaDexAPIIOChecker.Available )
+								if( CaldaDexAPIIO.Available )
 									result = DisplayInChIKeyOrStringAction.MolToInChIKey( _editor, mol, false );
 								break;
 						    case "iupacname":

@@ -39,7 +39,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 		/// </summary>
 		public void MenuPopup(Object sender, EventArgs e)
 		{
-			if (LicenseKey.GetLicense() != LicenseKey.License.TrialLicense)
+			if (LicenseKey.GetLicense() != LicenseKey.License.ValidTrial)
 			{
 				ToolStripMenuItem me = this.Component as ToolStripMenuItem;
 				if (me.Owner != null)

@@ -158,7 +158,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 				// Stops at the first node with any arrow direction, so failedArrow is only set
 				// when that node is also the first arrowed one.
-				if ((node as ChemGraphicsObject).ArrowDir != ArrowDirType.None)
+				if ((node as ChemGraphicsObject).ArrowDir != ArrowDirType.No)
 				{
 					showArrowSizes = false;
 					break;

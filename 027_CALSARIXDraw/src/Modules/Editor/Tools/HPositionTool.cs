@@ -22,7 +22,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         private bool NeedsHydrogenLabel(Atom a)
         {
-            if (a.DisplayHydrogens == Atom.HDisplayEnum.Default)
+            if (a.DisplayHydrogens == Atom.HDisplayEnum.OFF)
             {
                 if (this.Editor.Renderer.prefs.HydrogenDisplayMode == Renderer.Preferences.HydrogenDisplayMode.Off)
                     return false;

@@ -13,6 +13,7 @@ using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Utils;
+using Preferences = CALSARIX.Draw.Renderer.Preferences;
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {
@@ -403,7 +404,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 // hydrogen count, then definitely display it
                 retVal = true;
             else
-            if (a.DisplayHydrogens == Atom.HDisplayEnum.Default)
+            if (a.DisplayHydrogens == Atom.HDisplayEnum.OFF)
             {
                 // default, then it must be set on the level of the editor.
                 if (Editor.Renderer.prefs.HydrogenDisplayMode == Preferences.HydrogenDisplayMode.Default)

@@ -1160,7 +1160,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 textAarray = new ArrayList(textAarray);
                 foreach (GraphicsSkText gsText in textAarray)
                 {
-                  ArrayList eachCObj = this.Editor.Renderer.GetCanvasObjectsForNode(gsText);
+                  var eachCObj = this.Editor.Renderer.GetCanvasObjectsForNode(gsText);
                   foreach (CanvasObject cObj in eachCObj)
                   {
                     // Every other text box whose rich edit holds no characters is destroyed in the

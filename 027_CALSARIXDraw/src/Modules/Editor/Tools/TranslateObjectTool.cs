@@ -766,7 +766,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										// internal groups show as structure, or as text for
 										// leaving atoms of the matching type. This keeps attached
 										// groups in place relative to the abbreviation.
-										if (((CALSARIX.Draw.Renderer.Preferences)Editor.Renderer.prefs).DisplayTerminalGroup ==
+										if (((CALSARIX.Draw.Renderer.Preferences.DisplayPreferences)Editor.Renderer.prefs).DisplayTerminalGroup ==
 											CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.ShortForm)
 										{
 											Sgroup sg = (Sgroup)atom as Sgroup;
@@ -793,7 +793,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 												}
 											}
 										}
-										if (((CALSARIX.Draw.Renderer.Preferences)Editor.Renderer.prefs).DisplayInternalGroup ==
+										if (((CALSARIX.Draw.Renderer.Preferences.DisplayPreferences)Editor.Renderer.prefs).DisplayInternalGroup ==
 											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.On)
 										{
 											Sgroup sg = (Sgroup)atom as Sgroup;
@@ -820,7 +820,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 												}
 											}
 										}
-										if (((CALSARIX.Draw.Renderer.Preferences)Editor.Renderer.prefs).DisplayInternalGroup ==
+										if (((CALSARIX.Draw.Renderer.Preferences.DisplayPreferences)Editor.Renderer.prefs).DisplayInternalGroup ==
 											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.HideAll)
 										{
 											Sgroup sg = (Sgroup)atom as Sgroup;

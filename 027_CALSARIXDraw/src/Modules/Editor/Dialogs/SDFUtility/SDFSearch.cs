@@ -10,6 +10,7 @@ using CALSARIX.Draw.Editor.Properties;
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Renderer.Preferences;
 using CALSARIX.Draw.Utils;
+using Preferences = CALSARIX.Draw.Renderer.Preferences;
 
 namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 {

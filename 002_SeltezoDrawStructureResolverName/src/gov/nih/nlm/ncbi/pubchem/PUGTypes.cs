@@ -1,7 +1,8 @@
 // The rest of the PubChem PUG web reference (wsdl.exe output; PUG.cs holds only the client class):
 // the enums, classes, delegates and EventArgs its operations name. Enum members only where
-// PubChem.cs uses them (plus the input-error status the service answers with); the classes have
-// no members, as no caller reads or fills them.
+// PubChem.cs uses them (plus the input-error status the service answers with); an enum no caller
+// uses keeps one member, as the client's XmlSerializer refuses an empty enum. The classes have no
+// members: no caller reads or fills them.
 namespace Seltezo.Draw.StructureResolver.NameService.PubChemWeb.gov.nih.nlm.ncbi.pubchem {
     using System;
     using System.ComponentModel;
@@ -9,16 +10,16 @@ namespace Seltezo.Draw.StructureResolver.NameService.PubChemWeb.gov.nih.nlm.ncbi
 
     [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum FormatType { eFormat_SMILES, eFormat_InChI }
     [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum StatusType { eStatus_Success, eStatus_HitLimit, eStatus_TimeLimit, eStatus_InputError, eStatus_Queued, eStatus_Running }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum CompressType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum PCIDType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum AssayFormatType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum AssayColumnsType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum AssayOutcomeFilterType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum HeadingType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum IDOperationType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum IDOutputFormatType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum MatrixFormatType { }
-    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum ScoreTypeType { }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum CompressType { eCompress_None }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum PCIDType { eID_CID }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum AssayFormatType { eAssayFormat_XML }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum AssayColumnsType { eAssayColumns_Complete }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum AssayOutcomeFilterType { eAssayOutcome_All }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum HeadingType { eHeading_TID }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum IDOperationType { eIDOperation_Same }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum IDOutputFormatType { eIDOutputFormat_Entrez }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum MatrixFormatType { eMatrixFormat_CSV }
+    [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public enum ScoreTypeType { eScoreType_ShapeSimilarity }
 
     [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public class LimitsType { }
     [XmlType(Namespace = "http://pubchem.ncbi.nlm.nih.gov/")] public class EntrezKey { }
