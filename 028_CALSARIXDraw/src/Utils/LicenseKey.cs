@@ -328,8 +328,6 @@ namespace CALSARIX.Draw.Utils
             DRAW_BST,
             DEMO,
             ExpiredTrial,
-            // The names DrawApp, EditorModule and RegisterAction read these values under
-            INVALID = Empty, TRIAL = ValidTrial, Trial = ValidTrial, TrialLicense = ValidTrial, EMBEDDED = DRAW_EMBED, EVALUATION = DEMO, FULL = DRAW_EE,
             IXLARIX = ExpiredTrial + 1, BializeBeta = ExpiredTrial + 2 // no key gives these
         }
     }

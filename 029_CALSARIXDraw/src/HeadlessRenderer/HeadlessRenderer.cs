@@ -160,6 +160,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 if (!region.IsEmpty(g))                 //don't set the region if empty
                     g.SetClip(rect);                    //only draw in the specified region
             }
+            using (Brush bg = new SolidBrush(Preferences.BackColor)) g.FillRectangle(bg, new Rectangle(location, size)); // the background, as the other paint modes have it
             var savedMatrix = g.Transform;
             System.Windows.Forms.Control savedControl = null;
             System.Windows.Forms.Panel control = new Panel();
