@@ -740,7 +740,8 @@ public partial class DisplayPreferences : IPreferences
     {
         public override PropertyDescriptorCollection GetProperties(ITypeDescriptorContext context, object value, Attribute[] attributes)
         {
-            PropertyDescriptorCollection baseProps = base.GetProperties(context, value, attributes);
+            // a writable copy: Mono's FontConverter hands back the read-only collection itself
+            PropertyDescriptorCollection baseProps = new PropertyDescriptorCollection(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<PropertyDescriptor>(base.GetProperties(context, value, attributes))));
             PropertyDescriptor propToRemove = null;
             PropertyDescriptor propToRemove2 = null;
 

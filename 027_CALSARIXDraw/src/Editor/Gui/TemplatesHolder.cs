@@ -4,6 +4,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using CALSARIX.Draw.Modules.Editor;
 using CALSARIX.Draw.Modules.Editor.Tools;
+using Group = CALSARIX.Draw.Modules.Editor.Tools.Group;
 using CALSARIX.Draw.Modules.Editor.Dialogs;
 using CALSARIX.Draw.Utils;
 using CALSARIX.Draw.Editor.Properties;

@@ -210,7 +210,7 @@ namespace CALSARIX.Draw.Modules.Editor {
       // get our operations
       newStructureAction = GetAction(typeof(NewStructureAction), true);
       saveStructureAction = GetAction(typeof(SaveStructureAction), true);
-      printAction = GetAction(typeof(PrintAction), true);
+      printAction = GetAction(typeof(Actions.PrintAction), true);
       loadAction = GetAction(typeof(LoadAction), true);
       clearAllAction = GetAction(typeof(ClearAllAction), true);
       undoAction = GetAction(typeof(UndoAction), true);
@@ -626,7 +626,7 @@ namespace CALSARIX.Draw.Modules.Editor {
       }
 
       // A fill style of NONE forces a transparent fill whatever background colour is selected.
-      if (graphicsFillStyle == ChemGraphicsObject.CALSARIXFillStyles.NONE) {
+      if (graphicsFillStyle == ChemGraphicsObject.FillStyles.NONE) {
         obj.FillColor = System.Drawing.Color.Transparent;
       } else {
         obj.FillColor = graphicsBGColor;
