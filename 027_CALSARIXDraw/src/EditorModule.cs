@@ -781,7 +781,7 @@ namespace Modules.Editor
 
         protected void fillStyleMenu_ItemClicked(object sender, System.EventArgs e)
         {
-            this.ApplyFillStyle(fillStyleMenu);
+            this.ApplyFillStyle(fillStyleMenu.fillStyle);
         }
 
         protected void lineStyleMenu_ItemClicked(object sender, System.EventArgs e)

@@ -110,12 +110,11 @@ namespace CALSARIX.Draw.Rendering
             foreach (ObjectRenderer r in _renderers) r.molRenderer = null;
             _renderers.Clear();
             ObjectRenderer[] all = {
-                new ReactionLayoutRenderer(), new FragmentGroupRenderer(), // the layout moves the members before they are drawn
-                new FragmentRenderer(), new AtomRenderer(), new OneToManyAtomRenderer(), new BondRenderer(),
+                new FragmentGroupRenderer(), new FragmentRenderer(), new AtomRenderer(), new OneToManyAtomRenderer(), new BondRenderer(),
                 new AtomNumberRenderer(), new AAMRenderer(), new ConfigLabelRenderer(), new AttachmentRenderer(), new DisulfideRenderer(),
                 new SgroupRenderer(), new STextRenderer(), new SequenceRenderer(), new SequenceUnitRenderer(), new SequenceBoxRenderer(),
                 new TagDataRenderer(), new Feature3DRenderer(), new ChiralRenderer(), new MolStereoFlagRenderer(), new FragStereoFlagRenderer(),
-                new RgroupNumberRenderer(), new RgroupLayoutRenderer(), new RLogicRenderer(), new ReactionArrowRenderer(),
+                new RgroupNumberRenderer(), new RgroupLayoutRenderer(), new RLogicRenderer(), new ReactionLayoutRenderer(), new ReactionArrowRenderer(), // the layout places the arrow before it is drawn
                 new ReactionPlusRenderer(), new ReagentTextRenderer(), new ChemTextRenderer(), new NostructRenderer(),
                 new GraphicsLineRenderer(), new GraphicsArcRenderer(), new GraphicsCircularArcRenderer(), new GraphicsSplineRenderer(),
                 new GraphicsSmoothSplineRenderer(), new GraphicsRectangleRenderer(), new GraphicsRectanglePictureBoxRenderer(),

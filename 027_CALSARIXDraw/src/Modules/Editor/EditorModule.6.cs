@@ -67,6 +67,90 @@ namespace CALSARIX.Draw.Modules.Editor
         }
 
         /// <summary>
+        /// Applies one change to every listed object the test accepts, as one undoable step, then
+        /// redraws the canvas. The Apply* methods below share it.
+        /// </summary>
+        private void ApplyToObjects(string name, ICollection list, Predicate<Node> accepts, Action<ChemGraphicsObject> apply)
+        {
+            if (list == null) return;
+            BeginUndoBlock(name);
+            try
+            {
+                foreach (Node n in new ArrayList(list))
+                    if (n is ChemGraphicsObject && accepts(n)) apply((ChemGraphicsObject)n);
+            }
+            finally
+            {
+                EndUndoBlock();
+            }
+            Renderer.Refresh();
+        }
+
+        /// <summary>
+        /// Line thickness from the toolbar: the chosen width (tenths of a point) goes to the
+        /// selected lines, graphics and arrows, and to selected bonds when withBonds is set.
+        /// </summary>
+        internal void ApplyLineThickness(CALSARIX.Draw.Editor.Gui.LineThicknessDropDownMenuItem menu, bool withBonds)
+        {
+            byte units = CALSARIX.Draw.Gui.LineThicknessMenu.GetUnitsFromKnownLineThickness(menu.knownLineThickness);
+            ApplyToObjects("line thickness", Selection, n => IsLineStyleChangeable(n) || (withBonds && n is Bond), o => o.PenWidth = units);
+        }
+
+        /// <summary>
+        /// Line thickness from a context menu, applied to the objects the menu was opened for.
+        /// </summary>
+        internal void ApplyLineThickness(CALSARIX.Draw.Gui.LineThicknessMenu menu, ArrayList objects)
+        {
+            byte units = CALSARIX.Draw.Gui.LineThicknessMenu.GetUnitsFromKnownLineThickness(menu.MyLineThicknessChoice);
+            ApplyToObjects("line thickness", objects, n => IsLineStyleChangeable(n) || n is Bond, o => o.PenWidth = units);
+        }
+
+        internal void ApplyLineStyle(CALSARIX.Draw.Editor.Gui.LineStyleDropDownMenuItem menu)
+        {
+            ApplyLineStyle(menu.dashStyle);
+        }
+
+        internal void ApplyLineStyle(CALSARIX.Draw.Gui.LineStyleMenu menu)
+        {
+            ApplyLineStyle(menu.MyLineStyleChoice);
+        }
+
+        private void ApplyLineStyle(System.Drawing.Drawing2D.DashStyle style)
+        {
+            ApplyToObjects("line style", Selection, IsLineStyleChangeable, o => o.PenStyle = style);
+        }
+
+        internal void ApplyArrowStyle(CALSARIX.Draw.Editor.Gui.ArrowStyleDropDownMenuItem menu)
+        {
+            ApplyArrowStyle(menu.MyDirectionChoice, menu.MyArrowStyleChoice, menu.MyFailedArrowChoice);
+        }
+
+        internal void ApplyArrowStyle(CALSARIX.Draw.Gui.ArrowStyleMenu menu)
+        {
+            ApplyArrowStyle(menu.MyDirectionChoice, menu.MyArrowStyleChoice, menu.MyFailedArrowChoice);
+        }
+
+        /// <summary>
+        /// Applies an arrow head to the selected lines, arcs, splines and reaction arrows. A
+        /// "Mark Reaction" entry (no direction, empty style) sets only the failed-arrow mark.
+        /// </summary>
+        private void ApplyArrowStyle(ArrowDirType dir, ArrowStyleType style, FailedArrowType failed)
+        {
+            bool mark = dir == ArrowDirType.No && style == ArrowStyleType.Empty;
+            ApplyToObjects("arrow style", Selection,
+                n => n is GraphicsLine || n is GraphicsArc || n is GraphicsCircularArc || n is GraphicsSpline || n is ReactionArrow,
+                o => { if (mark) o.FailedArrow = failed; else { o.ArrowDir = dir; o.ArrowStyle = style; } });
+        }
+
+        /// <summary>
+        /// Sets square or curved brackets on the selected graphics brackets.
+        /// </summary>
+        internal void ApplyGraphicsBracketStyle(GraphicsBracketRect.BracketStyle style)
+        {
+            ApplyToObjects("bracket style", Selection, n => n is GraphicsBracketRect, o => ((GraphicsBracketRect)o).Style = style);
+        }
+
+        /// <summary>
         /// Returns true if this object's line width can be changed by the user.
         /// Does not consider e.g. bond width, atom frame width.
         /// </summary>

@@ -608,6 +608,35 @@ namespace CALSARIX.Draw.Modules.Editor
             SetWindowLocations(prefs.WindowLocations);
             SetToolbarLocations(prefs.ToolbarLocations);
         }
+        /// <summary>
+        /// A layout type ("Classic" or "Default", any case) places the main window or the toolbars
+        /// at that layout's positions; no type leaves them where they are.
+        /// </summary>
+        private void SetWindowLayout(string type)
+        {
+            if (!string.IsNullOrEmpty(type))
+                SetWindowLocations(string.Compare(type, "classic", true) == 0 ? classicWindowLocations : defaultWindowLocations);
+        }
+
+        private void SetToolbarLayout(string type)
+        {
+            if (!string.IsNullOrEmpty(type))
+                SetToolbarLocations(string.Compare(type, "classic", true) == 0 ? classicToolbarsLocations : defaultToolbarsLocations);
+        }
+
+        /// <summary>Saved positions ("Main Form:x=..,y=..,w=..,h=.." / toolbar layout XML) override the layout's.</summary>
+        private void SetWindowLocations(string locations)
+        {
+            int x = 0, y = 0;
+            if (!string.IsNullOrEmpty(locations))
+                RestoreWindowsPositions(locations, true, ref x, ref y);
+        }
+
+        private void SetToolbarLocations(string locations)
+        {
+            if (!string.IsNullOrEmpty(locations))
+                RestoreToolbarsPositions(locations);
+        }
         private const string classicWindowLocations = "Main Form:x=100,y=100,w=1400,h=793";
         private const string defaultWindowLocations = "Main Form:x=100,y=100,w=1400,h=793";
 

@@ -591,7 +591,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 		protected void fillStyleMenu_ItemClicked(Object sender, ToolStripItemClickedEventArgs e)
 		{
-			Editor.ApplyFillStyle(fillStyleMenu);
+			Editor.ApplyFillStyle(fillStyleMenu.MyFillStyleChoice);
 		}
 		
 		protected void arrowStyleMenu_ItemClicked(Object sender, ToolStripItemClickedEventArgs e)
