@@ -1164,6 +1164,7 @@ namespace CALSARIX.Draw.Renderer
 			//
 			InitializeComponent();
 			renderer.ParentComponent = this;
+			renderer.MatrixHelper = new CanvasMatrixHelper(this); // ScaleMolecule centres and scales the structure through it
 			_prefsEventHandler = new EventHandler(Preferences_PropertiesChangedEvent);
 			_knownPreferencesEventHandler = new PropertyEventHandler(this.Preferences_KnownPropertiesChangedEvent);
 			renderer.Preferences.KnownPropertiesChangedEvent += _knownPreferencesEventHandler;

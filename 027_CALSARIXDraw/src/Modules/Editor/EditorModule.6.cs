@@ -151,6 +151,21 @@ namespace CALSARIX.Draw.Modules.Editor
         }
 
         /// <summary>
+        /// Finishes sequence typing in progress (its temporary text box leaves the molecule, as on
+        /// a right click) so that the molecule read next holds only the drawn sequence.
+        /// </summary>
+        internal Molecule GetSequenceMoleculeUpdated()
+        {
+            SequenceTool tool = GetSequenceToolIfActive();
+            if (tool != null && tool.Editing)
+            {
+                tool.EndEditing();
+                tool.Editing = false;
+            }
+            return Molecule;
+        }
+
+        /// <summary>
         /// Returns true if this object's line width can be changed by the user.
         /// Does not consider e.g. bond width, atom frame width.
         /// </summary>

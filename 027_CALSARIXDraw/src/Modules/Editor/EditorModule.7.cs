@@ -47,7 +47,7 @@ namespace CALSARIX.Draw.Modules.Editor
 				bool bb = StructureHoverTool.AppendStructureToEditor(mol, this, out pastedObjects, out pastedCenter);
 				if (bb) {
 					Renderer.Refresh();
-					Point mouseControlPoint = this.DrawingPanel.PointToClient(Control.MousePosition);
+					Point mouseControlPoint = this.DrawingPanel.PointToClient(System.Windows.Forms.Control.MousePosition);
 					// Converts the cursor from panel pixels to object coordinates, so the pasted
 					// objects can be offset in the same units as pastedCenter.
 					Point3d mousePoint = new Point3d(Renderer.objectx(mouseControlPoint.X), Renderer.objecty(mouseControlPoint.Y));
@@ -57,7 +57,7 @@ namespace CALSARIX.Draw.Modules.Editor
 					// Moves the pasted objects so their center lands under the cursor. Example:
 					// center (2,3) and cursor (5,1) shift everything by (3,-2). A null undo
 					// manager keeps this placement out of the undo history.
-					TranslateObjectTool.TranslateChemGraphicsObjects(pastedObjects, (UndoManager)null, this, mousePoint.x - xoffset, mousePoint.y - yoffset);
+					TranslateObjectTool.TranslateChemGraphicsObjects(pastedObjects, null, this, mousePoint.x - xoffset, mousePoint.y - yoffset);
 
 					// Act as if start dragging...
 					Renderer.Refresh();
@@ -711,7 +711,7 @@ namespace CALSARIX.Draw.Modules.Editor
 				attachDialog.Molecule = dispMol;
 				attachDialog.Text = "Choose Attachment Atom" + " - " + seq.Text + "(" + seq.DisplayName + ")";
 				// The dialog opens 24 px right of and 200 px above the cursor.
-				attachDialog.Location = new Point(Control.MousePosition.X + 24, Control.MousePosition.Y - 200);
+				attachDialog.Location = new Point(System.Windows.Forms.Control.MousePosition.X + 24, System.Windows.Forms.Control.MousePosition.Y - 200);
 				res = attachDialog.ShowDialog();
 				// The dialog's choice overrides the default ID taken from the lowest free
 				// attachment group.

@@ -763,7 +763,7 @@ namespace CALSARIX.Draw.Modules.Editor
 				chainInfoDialog.Text = chain.Type.StartsWith("CHAIN:") ? chain.Type.Substring("CHAIN:".Length) : chain.Type;
 				chainInfoDialog.InformationText = chain.Name;
 				chainInfoDialog.Tag = chain;
-				chainInfoDialog.Location = new Point(Control.MousePosition.X + 24, Control.MousePosition.Y - 80);
+				chainInfoDialog.Location = new Point(System.Windows.Forms.Control.MousePosition.X + 24, System.Windows.Forms.Control.MousePosition.Y - 80);
 			}
 			if (!chainInfoDialog.Visible)
 			{
@@ -820,7 +820,7 @@ namespace CALSARIX.Draw.Modules.Editor
 			{
 				chainEditDialog.UpdateChain(chain);
 				chainEditDialog.Tag = chain;
-				chainEditDialog.Location = new Point(Control.MousePosition.X + 24, Control.MousePosition.Y - 80);
+				chainEditDialog.Location = new Point(System.Windows.Forms.Control.MousePosition.X + 24, System.Windows.Forms.Control.MousePosition.Y - 80);
 			}
 			if (!chainEditDialog.Visible)
 			{

@@ -279,7 +279,7 @@ namespace CALSARIX.Draw.Modules.Editor
             int addedX = 0;
             // Screen position of the mouse when the call starts; after each dialog it becomes that
             // dialog's location, so the next one is placed relative to it.
-            Point point1 = Control.MousePosition;
+            Point point1 = System.Windows.Forms.Control.MousePosition;
 
             foreach (SequenceUnit unit in seqUnits)
             {

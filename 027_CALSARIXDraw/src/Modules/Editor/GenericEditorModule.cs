@@ -339,7 +339,7 @@ namespace CALSARIX.Draw.Modules.Editor
             SplashScreen.SplashScreen.SetReferencePoint();
 
             // Last Scetion needed for Shortcuts
-            NodeList moduleList = moduleRoot.ChildrenTypes;
+            ArrayList moduleList = moduleRoot.ChildrenTypes;
             Node shortcuts = moduleRoot.GetChild (XMLControls.SHORTCUTS);
             if (shortcuts != null)
             {

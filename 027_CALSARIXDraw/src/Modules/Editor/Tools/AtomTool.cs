@@ -552,7 +552,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							// A plain carbon with no isotope, charge or radical leaves the box
 							// showing its previous text, so the last symbol can be applied again
 							// quickly. Any other target preloads its own label.
-							if(pickedAbbrev != null || (atom.Type != Constants.ELEMENT_CODE_CARBON || atom.Isotope != 0 || atom.Charge != 0 || atom.Radical != 0))
+							if(pickedAbbrev != null || (atom.Type != Atom.CARBON_TYPE || atom.Isotope != 0 || atom.Charge != 0 || atom.Radical != 0))
 							{
 								if(pickedAbbrev != null)
 								{
@@ -704,7 +704,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			if (a.DisplayHydrogens != Atom.HDisplayEnum.ALL)
 			{
 				if (a.DisplayHydrogens == Atom.HDisplayEnum.ALL ||
-					( (a.DisplayHydrogens == Atom.HDisplayEnum.HETERO || a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.Type != Constants.ELEMENT_CODE_CARBON ) ||
+					( (a.DisplayHydrogens == Atom.HDisplayEnum.HETERO || a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.Type != Atom.CARBON_TYPE ) ||
 					( (a.DisplayHydrogens == Atom.HDisplayEnum.HETEROTERMINAL) && a.BondCount < 2 ) )
 				{
 					return true;
@@ -715,7 +715,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// The global mode is read as bit flags: bit 1 labels every atom that is not
 				// carbon, and bit 2 labels atoms with fewer than two bonds.
 				if ( Editor.Renderer.prefs.HydrogenDisplayMode == Renderer.Preferences.HydrogenDisplayMode.All ||
-				( ( ((int) Editor.Renderer.prefs.HydrogenDisplayMode)&1 ) == 1 && a.Type != Constants.ELEMENT_CODE_CARBON ) ||
+				( ( ((int) Editor.Renderer.prefs.HydrogenDisplayMode)&1 ) == 1 && a.Type != Atom.CARBON_TYPE ) ||
 				( ( ((int) Editor.Renderer.prefs.HydrogenDisplayMode)&2 ) == 2 && a.BondCount < 2)
 				)
 				{
@@ -737,7 +737,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			// The carbon that takes the abbreviation's place joins the same molecule and fragment,
 			// then takes over each bond that crosses the abbreviation's edge, keeping the outside
 			// neighbour and the bond order.
-			atom1.Type = Constants.ELEMENT_CODE_CARBON;
+			atom1.Type = Atom.CARBON_TYPE;
 			Molecule parentMolecule = (Molecule)abbrev.GetParent(Molecule.OTYPE);
 			if (parentMolecule != null)
 				parentMolecule.AddChild(atom1);
@@ -1600,7 +1600,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			Editor.BeginUndoBlock(strUndoNewAbbrev);
 			Atom atom = Atom.AddAtom (Editor.Molecule, null, pos);
-			atom.Type = Constants.ELEMENT_CODE_CARBON;
+			atom.Type = Atom.CARBON_TYPE;
 			ArrayList childrenOfType = Editor.Molecule.GetChildrenOfType(Sgroup.OTYPE);
 			int sgroupNumber;
 			if (childrenOfType == null)

@@ -1436,7 +1436,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				}
 				if(!pickedAtom.HasBondToAtom(atm))
 				{
-					newBond = new Bond(pickedAtom, atm, bondOrder, ((CoreEditable)pickedMolecule).UndoableEditListener);
+					newBond = new Bond(pickedAtom, atm, bondOrder, pickedMolecule.UndoableEditListener);
 					if(newBond != null && bondTopology != Bond.BondTopologyEnum.Empty)
 					{
 						newBond.Topology = bondTopology;

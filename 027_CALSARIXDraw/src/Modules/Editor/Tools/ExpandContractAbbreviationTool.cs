@@ -3321,7 +3321,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             {
                                 Sgroup.ConvertFullToInternalSequence(sg, sg.Molecule);
                             }
-                            Sgroup mutationMark = sg.GetMutationMark();
+                            Sgroup mutationMark = sg.GetMutationData();
                             if (mutationMark != null)
                             {
                                 mutationMark.DataRenderFlag = true;
@@ -3429,7 +3429,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             if (sgroup.IsSequenceAbbreviation())
             {
-                Sgroup maingroup = sgroup.GetMutationMark();
+                Sgroup maingroup = sgroup.GetMutationData();
                 if (maingroup != null)
                 {
                     maingroup.DataRenderFlag = false;

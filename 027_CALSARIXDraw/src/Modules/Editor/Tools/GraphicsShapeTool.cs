@@ -412,7 +412,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             if (canvas.CanvasObjects != null)
             {
-                Selection selection = this.Editor.Selection;
+                ArrayList selection = this.Editor.Selection;
                 
                 if (GenericEditorTool.IsDirectionMode(mode))
                 {

@@ -348,17 +348,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             if (atom.Radical != 0)
             {
-                if (Editor.Renderer.Mode == Preferences.ApplicationMode.Drawing)
+                if (Editor.Renderer.Mode == Preferences.ApplicationMode.Ixlarix)
                 {
                     int rad = atom.Radical;
                     switch (rad)
                     {
-                        case (int)Preferences.OCL.Biradical:
-                        case (int)Preferences.OCL.Triradical:
+                        case Atom.DIRADICAL:
+                        case Atom.TRIPLETDIRADICAL:
                             symbol += "2.";
                             break;
 
-                        case (int)Preferences.OCL.Tripet:
+                        case Atom.MONORADICAL:
                             symbol += "1.";
                             break;
 
@@ -374,15 +374,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     int rad = atom.Radical;
                     switch (rad)
                     {
-                        case (int)Preferences.OCL.Biradical:
+                        case Atom.DIRADICAL:
                             symbol += ':';
                             break;
 
-                        case (int)Preferences.OCL.Tripet:
+                        case Atom.MONORADICAL:
                             symbol += '.';
                             break;
 
-                        case (int)Preferences.OCL.Triradical:
+                        case Atom.TRIPLETDIRADICAL:
                             symbol += "^^";
                             break;
 
@@ -407,7 +407,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (a.DisplayHydrogens == Atom.HDisplayEnum.OFF)
             {
                 // default, then it must be set on the level of the editor.
-                if (Editor.Renderer.prefs.HydrogenDisplayMode == Preferences.HydrogenDisplayMode.Default)
+                if (Editor.Renderer.prefs.HydrogenDisplayMode == Preferences.HydrogenDisplayMode.All)
                     retVal = true;
                 else
                 // first bit: non carbon atom

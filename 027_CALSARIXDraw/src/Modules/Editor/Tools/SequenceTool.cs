@@ -1754,7 +1754,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			this.StartEditing(string.Empty);
 		}
-		protected void EndEditing()
+		protected internal void EndEditing()
 		{
 
 			if( this.Editor.HasTabs)

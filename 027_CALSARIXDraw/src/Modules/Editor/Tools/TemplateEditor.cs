@@ -1046,7 +1046,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                         Atom transAtom = new Atom(Editor);
 
-                        UndoManager undo;
+                        DrawUndoManager2 undo;
                         if (molecule.Undoable)
                         {
                             undo = Editor.UndoManager;
@@ -1094,7 +1094,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                         Bond transBond = new Bond();
 
-                        UndoManager undo;
+                        DrawUndoManager2 undo;
                         if (molecule.Undoable)
                         {
                             undo = Editor.UndoManager;
