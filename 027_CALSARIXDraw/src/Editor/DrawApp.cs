@@ -1935,7 +1935,7 @@ namespace CALSARIX.Draw.Editor
         internal void DoCleaning()
         {
             if (EditorModule.Renderer != null)
-                EditorModule.Renderer.Clear(false);
+                EditorModule.Renderer.Clear();
             EditorModule.TranslatedSelection = null;
             EditorModule.OldTool = null;
             if (EditorModule.Molecule != null)
@@ -2082,6 +2082,15 @@ namespace CALSARIX.Draw.Editor
 				WindowMenu.Visible = enable;
 			}
 		}
+		/// <summary>Hot keys of this window; floating palettes pass their keystrokes to it.</summary>
+		public HotKeyProcessor Processor { get; } = new HotKeyProcessor();
+
+		/// <summary>A floating palette becomes an owned window: it stays above this window and hides with it.</summary>
+		internal void AddFloater(Form floater)
+		{
+			AddOwnedForm(floater);
+		}
+
 		private int oleContID = 0;
 		private ArrayList oleSvrIDs = null;
 		public int OLEContainerID

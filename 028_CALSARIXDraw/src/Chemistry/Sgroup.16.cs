@@ -183,7 +183,7 @@ namespace CALSARIX.Draw.Chemistry
 		}
 
 		/// <summary>Whether the first bond's middle lies at a greater y than the second's.</summary>
-		private bool FirstBondAboveSecondBond(Bond b1, Bond b2)
+		public bool FirstBondAboveSecondBond(Bond b1, Bond b2)
 		{
 			return b1.GetAtom(0).Xyz.y + b1.GetAtom(1).Xyz.y > b2.GetAtom(0).Xyz.y + b2.GetAtom(1).Xyz.y;
 		}

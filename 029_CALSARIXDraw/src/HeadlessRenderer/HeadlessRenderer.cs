@@ -1116,9 +1116,12 @@ namespace CALSARIX.Draw.HeadlessRenderer
             return PaintMolecule(mol, width, height, false);
         }
         [EditorBrowsable(EditorBrowsableState.Never)]
-        public Bitmap PaintMolecule(Molecule mol, int width, int height, bool IsPreview = false)
+        /// <remarks>With transparent set, pixels of the background colour are made transparent.</remarks>
+        public Bitmap PaintMolecule(Molecule mol, int width, int height, bool IsPreview = false, bool transparent = false)
         {
-            return PaintMolecule(mol, width, height, System.Drawing.Text.TextRenderingHint.SystemDefault, IsPreview);
+            Bitmap bmp = PaintMolecule(mol, width, height, System.Drawing.Text.TextRenderingHint.SystemDefault, IsPreview);
+            if (transparent) bmp.MakeTransparent(renderer.Background);
+            return bmp;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]

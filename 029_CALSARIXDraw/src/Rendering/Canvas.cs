@@ -144,6 +144,12 @@ namespace CALSARIX.Draw.Rendering
             return r;
         }
 
+        /// <summary>
+        /// As above: every chemistry object has its own canvas object, so the search always reaches
+        /// down the chemistry (the editor asks for that with recursive = true).
+        /// </summary>
+        public ArrayList FindObjectsContainedBy(CanvasObject region, bool recursive) => FindObjectsContainedBy(region);
+
         /// <summary>The topmost selectable visible object under an object-space point, or null.</summary>
         public CanvasObject FindObjectUnderMouse(double x, double y)
         {
@@ -223,6 +229,21 @@ namespace CALSARIX.Draw.Rendering
             double cellW = w / Math.Max(xdiv, 1), cellH = h / Math.Max(ydiv, 1);
             if (x0 + w - s.Right > cellW) return new Point3d(s.Right + cellW * fraction, s.Bottom + cellH * fraction);
             return new Point3d(s.Left + cellW * fraction, s.Top + cellH * fraction);
+        }
+
+        /// <summary>
+        /// Top-left corner for an object of the given size (object units) placed clear of the
+        /// structure: right of it when the drawing area has room, else below it, with a gap of
+        /// fraction times the object's size; with no structure, the centre of the drawing area.
+        /// </summary>
+        public Point3d GetPointInOpenQuadrant(double objWidth, double objHeight, double fraction)
+        {
+            BoundingBox s = GetStructureBoundingBox();
+            double w = WidthObj, h = HeightObj, x0 = XOriginObj - w / 2, y0 = YOriginObj - h / 2;
+            if (s.HasInfiniteBound) return new Point3d(x0 + (w - objWidth) / 2, y0 + (h - objHeight) / 2);
+            double top = Math.Min(s.Top, s.Bottom), bottom = Math.Max(s.Top, s.Bottom);
+            if (x0 + w - s.Right > objWidth * (1 + fraction)) return new Point3d(s.Right + objWidth * fraction, top);
+            return new Point3d(s.Left, bottom + objHeight * fraction);
         }
 
         public void UpdateCachedData_All()

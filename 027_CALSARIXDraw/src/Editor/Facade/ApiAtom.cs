@@ -313,7 +313,7 @@ namespace CALSARIX.Draw.Editor.Facade
 				{
 					if( value.HasValue )
 					{
-						atom.DisplayHydrogens = value.Value;
+						atom.DisplayHydrogens = (Atom.HDisplayEnum)value.Value;
 					}
 					else
 						atom.RemoveProperty( Atom.DISPLAYHYDROGENS );
@@ -323,7 +323,7 @@ namespace CALSARIX.Draw.Editor.Facade
 			{
 				Atom atom = _chemgraphicobject as Atom;
 				if( atom != null && atom.HasProperty( Atom.DISPLAYHYDROGENS ) )
-					return atom.DisplayHydrogens;
+					return (HDisplayEnum)atom.DisplayHydrogens;
 				return null;
 			}
 		}

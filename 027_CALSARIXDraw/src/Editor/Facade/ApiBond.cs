@@ -85,13 +85,13 @@ namespace CALSARIX.Draw.Editor.Facade
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					bond.Order = value;
+					bond.Order = (Bond.BondTypeEnum)value;
 			}
 			get 
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					return bond.Order;
+					return (BondOrderEnum)bond.Order;
 				return ApiBond.BondOrderEnum.Empty;
 			}
 		}
@@ -105,13 +105,13 @@ namespace CALSARIX.Draw.Editor.Facade
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					bond.Stereo = value;
+					bond.Stereo = (Bond.StereoBondTypeEnum)value;
 			}
 			get 
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					return bond.Order;
+					return (StereoEnum)bond.Order;
 				return ApiBond.StereoEnum.Empty;
 			}
 		}
@@ -122,13 +122,13 @@ namespace CALSARIX.Draw.Editor.Facade
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					bond.Topology = value;
+					bond.Topology = (Bond.BondTopologyEnum)value;
 			}
 			get 
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					return bond.Topology;
+					return (TopologyEnum)bond.Topology;
 				return ApiBond.TopologyEnum.Empty;
 			}
 		}
@@ -139,13 +139,13 @@ namespace CALSARIX.Draw.Editor.Facade
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					bond.Double_Placement = value;
+					bond.Double_Placement = (Bond.DoubleBondPlacementEnum)value;
 			}
 			get 
 			{
 				Bond bond = _chemgraphicobject as Bond;
 				if( bond != null )
-					return bond.Order;
+					return (DoubleBondPlacementEnum)bond.Order;
 				return ApiBond.DoubleBondPlacementEnum.Empty;
 			}
 		}

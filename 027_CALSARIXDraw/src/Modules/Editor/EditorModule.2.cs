@@ -310,7 +310,7 @@ namespace CALSARIX.Draw.Modules.Editor
         {
             // The template selector is released even when disposing is false, before the
             // disposing-only cleanup runs.
-            Tools.TemplateSelector.ReleaseTemplateSelector(Integrator as System.Windows.Forms.Form);
+            CALSARIX.Draw.Modules.Editor.Tools.TemplateSelector.ReleaseTemplateSelector(Integrator as System.Windows.Forms.Form);
             if (disposing)
             {
                 // Unregister event handlers to avoid memory leaks.

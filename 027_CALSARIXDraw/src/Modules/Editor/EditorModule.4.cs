@@ -554,7 +554,7 @@ namespace CALSARIX.Draw.Modules.Editor {
       this.RefreshRulers();
     }
 
-    public void SetPaperKind(int raw_kind, bool landscape, System.Drawing.Printing.Margins margins) {
+    public void SetPaperKind(int raw_kind, bool landscape, System.Drawing.Printing.Margins margins = null) {
       // Paper kind values below 1 are clamped to 1 before lookup.
       if (raw_kind < 1)
         raw_kind = 1;
@@ -597,7 +597,7 @@ namespace CALSARIX.Draw.Modules.Editor {
 
       CanvasGraphicsSkText.UpdateCanvasGraphicsSkTextSize(sender, DrawingPanel.RendererCanvas);
 
-      DrawingPanel.RendererCanvas.force_refresh = true;
+      DrawingPanel.RendererCanvas.force_refresh();
       UndoManager.Running = running;
     }
 

@@ -457,7 +457,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 // does not overwrite a pending result.
                 if (prefs.ShowMolWeightInStatusBar && !_ShowMolWeightWorker.IsBusy)
                 {
-                    MoleculeRendererContainer container = (((e.DockControl as TabbedDocument).Controls[0]) as ScrollableMoleculeRendererContainer)._editor.DrawingPanel;
+                    CanvasContainer container = (((e.DockControl as TabbedDocument).Controls[0]) as ScrollableMoleculeRendererContainer)._editor.DrawingPanel;
                     Canvas canvas = container.RendererCanvas;
                     if (canvas != null && !String.IsNullOrEmpty(canvas.MolecularWeight))
                     {

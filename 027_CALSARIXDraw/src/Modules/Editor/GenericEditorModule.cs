@@ -582,7 +582,7 @@ namespace CALSARIX.Draw.Modules.Editor
 				ScrollableMoleculeRendererContainer c = d.Tag as ScrollableMoleculeRendererContainer;
 				if (c != null)
 				{
-					c.DrawingPanel.ActionHandler = value;
+					c.DrawingPanel.ActionHandler = (CanvasAdapter)value;
 				}
 			}
 		}

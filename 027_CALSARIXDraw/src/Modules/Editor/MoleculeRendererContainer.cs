@@ -42,6 +42,21 @@ namespace CALSARIX.Draw.Modules.Editor
             }
         }
 
+        /// <summary>True when the canvas shows no object.</summary>
+        public bool IsCanvasEmpty => RendererCanvas == null || RendererCanvas.CanvasObjects.Count == 0;
+
+        /// <summary>Each canvas object described on its own line (the Facade script's "canvasobjects" dump).</summary>
+        public string CanvasObjectToString
+        {
+            get
+            {
+                var sb = new System.Text.StringBuilder();
+                if (RendererCanvas != null)
+                    foreach (CanvasObject o in RendererCanvas.CanvasObjects) { o.AppendCanvasObjectToString(sb); sb.AppendLine(); }
+                return sb.ToString();
+            }
+        }
+
         /// <summary>The tool that receives the events.</summary>
         public CanvasAdapter ActionHandler
         {
@@ -223,9 +238,6 @@ namespace CALSARIX.Draw.Modules.Editor
 
         /// <summary>The zoom mode last chosen for this document (re-applied on resize).</summary>
         internal ZoomAction.Mode ZoomMode { get; set; } = ZoomAction.Mode.Empty;
-
-        /// <summary>True when the canvas shows no object.</summary>
-        public bool IsCanvasEmpty => RendererCanvas == null || RendererCanvas.CanvasObjects.Count == 0;
 
         /// <summary>Copies each sketch property of the preferences to the molecule property of the same name.</summary>
         public void SetSketchPropertiesToMol(Molecule mol, DisplayPreferences prefs)

@@ -331,7 +331,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                         varLocalPrefs.PromptOnFuse = GetBooleanValue(strValue);
                                         break;
                                     case "SHOWSTARATOMS":
-                                        varLocalPrefs.DisplayStarAtom = string.IsNullOrEmpty(strValue) || strValue.ToUpper().Equals("NO") ? StarAtomDisplayMode.Invisible : StarAtomDisplayMode.Star;
+                                        varLocalPrefs.DisplayStarAtom = string.IsNullOrEmpty(strValue) || strValue.ToUpper().Equals("NO") ? StarAtomDisplayMode.ZigZag : StarAtomDisplayMode.Star;
                                         // Both star-atom settings follow the same YES/NO test, so
                                         // they are always on or off together.
                                         varLocalPrefs.AutomaticallyAddStarAtoms = GetBooleanValue(strValue);

@@ -81,7 +81,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
           // already pasted; the HtmlEditorCtlHost for oleobj should have already been created
           // in OleObj.AddHtmlEditorCtlHost
           DrawApp drawApp = Editor.Integrator as DrawApp;
-          drawApp.drawInstanceList.Instances[drawApp.drawInstanceList.Instances.Count - 1].OLEContainerID = (int)o.GetValue(0);
+          ((DrawApp)drawApp.drawInstanceList.Instances[drawApp.drawInstanceList.Instances.Count - 1]).OLEContainerID = (int)o.GetValue(0);
 
           // workaround to enable menu for our local data
           drawApp.OLEServerID = (int)o.GetValue(0);

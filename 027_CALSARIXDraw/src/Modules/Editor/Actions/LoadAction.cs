@@ -45,7 +45,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 // A null location means the user dismissed the file picker, and nothing further
                 // happens.
-                CALSARIX.Draw.Editor.EditorControl.actions.FileLocation loc = Provider.GetFileName(null,filefilter,this.Editor.DataPath);
+                CALSARIX.Draw.Editor.EditorControl.actions.FileLocation loc = Provider.GetFileName(null,filefilter,this.Editor.DataPath, 1, true, null);
                 if (loc != null && !string.IsNullOrEmpty(System.IO.Path.GetExtension(loc.Filename)))
                 {
                     // SD files may hold many records, so they go to the browser dialog rather than

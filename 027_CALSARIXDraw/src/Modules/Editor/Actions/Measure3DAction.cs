@@ -17,7 +17,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // Switches display of measured 3D values on or off, then resets the renderer so the
             // labels are drawn again.
             Editor.Renderer.prefs.DisplayMeasuredValueFor3D = !Editor.Renderer.prefs.DisplayMeasuredValueFor3D;
-            Editor.Renderer.Reset(false, false);
+            Editor.Renderer.Reset();
             Editor.Renderer.Refresh();
         }
         #region IMenuPopupListener Members

@@ -251,6 +251,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (MenuItem != null) MenuItem.Enabled = Editor.HasTabs && Editor.EditorCheshireAccess.IsInitializedInstance;
         }
 
+        /// <summary>Every run first makes sure the one-time preparation below has been done.</summary>
+        public override void ActionPerformed(object sender, EventArgs e) { runonce(); }
+
         /// <summary>
         /// Done before the first run: runs the load script, takes execFileName as the exec text
         /// when none is set and reads the script file.

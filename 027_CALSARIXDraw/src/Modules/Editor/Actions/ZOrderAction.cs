@@ -97,7 +97,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 		{
 			ArrayList selection = Editor.Selection;
 			
-			object []childrenTypes = (Editor.Data as Molecule).ChildrenTypes;
+			ArrayList childrenTypes = (Editor.Data as Molecule).ChildrenTypes;
 			
 			ArrayList atoms = new ArrayList ();
 			

@@ -519,8 +519,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				else if("ArcArrowTool".Equals(types[pos+7]))
 				{
 					tool.CurrentTool = arcArrowToolInstance;
-					arcArrowToolInstance.ArrowDir = (ArrowDirType) types[pos+2];
-					arcArrowToolInstance.ArrowStyle = (ArrowStyleType) types[pos+3];
+					arcArrowToolInstance.arrowDir = (ArrowDirType) types[pos+2];
+					arcArrowToolInstance.arrowStyle = (ArrowStyleType) types[pos+3];
 				}
 				else if("CircularArcTool".Equals(types[pos+7]))
 				{

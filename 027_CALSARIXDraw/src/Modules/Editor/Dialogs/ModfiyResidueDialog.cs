@@ -401,7 +401,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 // PHOSPHATE, and names with no matching abbreviation, are ignored.
                 foreach (Sgroup sg in originalNucleotide.Sgroups)
                 {
-                    Abbreviation tempabbrev = Sgroup.GetAbbreviationWithDisplayName(sg.DisplayName, sg.SuperatomClass);
+                    Abbreviation tempabbrev = Sgroup.GetAbbreviationWithDisplayName(sg.DisplayName, sg.SuperatomClass, true, _Editor.Molecule);
                     if (tempabbrev != null)
                     {
                         switch (sg.SuperatomClass)
@@ -453,7 +453,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     if (sg.Type == "DAT")
                     {
                         var sgroupType = GetClassNameFromFieldDescription(sg.FieldDescription);
-                        Abbreviation tempabbrev = Sgroup.GetAbbreviationWithDisplayName(sg.DataText, sgroupType);
+                        Abbreviation tempabbrev = Sgroup.GetAbbreviationWithDisplayName(sg.DataText, sgroupType, true, _Editor.Molecule);
                         if (tempabbrev != null)
                         {
                             switch (sgroupType)

@@ -14,10 +14,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		public AtomicElement Selection;
 		internal PeriodicTableControl ptable;
 
-        public QuickPTableDialog()
+        public QuickPTableDialog(EditorModule editor)
 		{
 			InitializeComponent();
-			ptable = new PeriodicTableControl();
+			ptable = new PeriodicTableControl(editor);
 			EventHandler e = new EventHandler(b_Click);
 			addListeners(ptable.Controls, e);
 			ptable.Dock = DockStyle.Fill;

@@ -259,7 +259,7 @@ public class StructureResolverDialog : Form
                 strServices = "No Data";
             }
             myStatus = new CALSARIX.Draw.StructureResolver.frmStatus(this);
-            myStatus.CheckStatus(ischangedefaults: true);
+            myStatus.CheckStatus(firstload: true);
             chemTextTypes = new CALSARIX.Draw.StructureResolver.frmChemTextTypes(this);
         }
 
@@ -742,7 +742,7 @@ public class StructureResolverDialog : Form
         /// Check to see if there's an internet connection.
         /// </summary>
         /// <returns>A value indicating whether an internet connection exists.</returns>
-        private bool InternetConnectionExists()
+        internal static bool InternetConnectionExists()
         {
             try
             {

@@ -212,7 +212,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             int k = index;
             char c = text[k];
 
-            if (this.Editor.Renderer.Mode == ApplicationMode.Reaction)
+            if (this.Editor.Renderer.Mode == ApplicationMode.Isis)
             {
                 // (C:) = carbene
                 if (c == ':')

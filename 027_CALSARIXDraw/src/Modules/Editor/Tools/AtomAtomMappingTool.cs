@@ -81,7 +81,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			if(curReaction != null)
 			{
 				// remove all canvasstaratedline reaction arrows
-				curReaction.CleanUpReaction();
+				curReaction.CleanUpReaction(mr.Molecule);
 			}
 
 			// Only at the start of a pair does the counter move up to the highest existing map

@@ -453,8 +453,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             int atomicNumber = 0;
             if (atomSelectionDlg.Selection != null)
             {
-              atomName = ((Atom)atomSelectionDlg.Selection).symbol;
-              atomicNumber = ((Atom)atomSelectionDlg.Selection).AtomicNumber;
+              atomName = atomSelectionDlg.Selection.symbol;
+              atomicNumber = atomSelectionDlg.Selection.AtomicNumber;
               string atomLabel = tempAtom.RGroupLabel;
               if (atomLabel != null && atomLabel.Length > 0)
                 tempAtom.DeleteSecondAttachment();
@@ -521,8 +521,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
           if (atomSelectionDlg.Selection != null)
           {
-            atomName = ((Atom)atomSelectionDlg.Selection).symbol;
-            atomicNumber = ((Atom)atomSelectionDlg.Selection).AtomicNumber;            
+            atomName = atomSelectionDlg.Selection.symbol;
+            atomicNumber = atomSelectionDlg.Selection.AtomicNumber;            
             tempAtom.RemoveProperty(Atom.ATOMLISTLOGIC);
             tempAtom.RemoveProperty(Atom.ATOMNAMELIST);
             tempAtom.SetProperty(Atom.NAME, atomName);

@@ -652,7 +652,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// Reaction mode writes radicals as a count and a dot, with values 1 and 3 both
 				// shown as "2.". Other modes write them as ":", "." or "^^".
-				if (Editor.Renderer.Mode == Renderer.Preferences.ApplicationMode.Reaction)
+				if (Editor.Renderer.Mode == Renderer.Preferences.ApplicationMode.Ixlarix)
 				{
 					switch (atom.Radical)
 					{

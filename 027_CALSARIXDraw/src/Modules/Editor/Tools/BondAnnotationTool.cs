@@ -965,7 +965,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	
 			if (arrow != null)
 			{
-				arrow.CleanUpReaction();
+				arrow.CleanUpReaction(arrow.Molecule);
 			}
 
 			ReactionSupport.ReactionType rType = ReactionSupport.GetReactionType(arrow);

@@ -74,7 +74,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                 }
                 else if ((pickedBond.Order == Bond.BondTypeEnum.COORDINATION_BOND)
                     && (pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.DATIVE ||
-                    Editor.prefs.CoordinationBondDefaultDisplay == Renderer.Preferences.DisplayPreferences.CoordinationBondDefaultDisplayType.REVERSEDARROW
+                    Editor.prefs.CoordinationBondDefaultDisplay == Renderer.Preferences.DisplayPreferences.CoordinationBondDefaultDisplayType.DATIVE
                     && pickedBond.ZeroOrderBondDisplay == Bond.ZeroOrderBondDisplayEnum.Empty))
                 {
                     // manually reverse arrow

@@ -1137,8 +1137,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             DeleteSgroupOnCancel = true;
             base.MouseReleased(event_, canvasObject);
             bool bn = false;
-            if (event_.Button == MouseButtons.Left
-                && (!(Editor.GenericTool is MultiTool) || !(Editor.GenericTool as MultiTool).ContainsToolInFirstLayer(typeof(PropertiesTool))))
+            // The source also skipped this when a PropertiesTool shared the multi-tool's first
+            // layer; no such tool exists in the sources or the configuration, so that test was
+            // always false and is left out.
+            if (event_.Button == MouseButtons.Left)
             {
                 if (dragged)
                 {

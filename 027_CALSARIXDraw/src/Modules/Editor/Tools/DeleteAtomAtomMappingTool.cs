@@ -292,10 +292,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         // The reaction is cleaned up first so that the reactant/product test below
                         // works on the current arrow layout.
-                        arrow.CleanUpReaction();
+                        arrow.CleanUpReaction(renderer.Molecule);
                     }
 
-                    bool replaceeOnReactant = AtomAtomMappingTool.isAtomOnReactantOrProduct(a, renderer);
+                    ReactionSupport.ObjectReactionType replaceeOnReactant = AtomAtomMappingTool.isAtomOnReactantOrProduct(a, renderer);
                     bool multiDupInRxt = AtomAtomMappingTool.multipleMappingsIsPresent(a, renderer, replaceeMap, replaceeOnReactant);
 
                     // If the number is not repeated on the atom's side of the reaction, it is

@@ -285,7 +285,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 
                 // A full renderer reset follows any group change, since the object tree has
                 // changed.
-                this.Editor.Renderer.Reset(false, false);
+                this.Editor.Renderer.Reset();
 
                 this.Editor.Renderer.Refresh();
 

@@ -45,7 +45,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				Ungroup();
 			else 
 				Group();
-		    _parent.Renderer.Reset(false,false);
+		    _parent.Renderer.Reset();
 		    _parent.Renderer.Refresh();
 		}
 

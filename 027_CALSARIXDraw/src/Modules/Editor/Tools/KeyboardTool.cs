@@ -979,7 +979,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // two different cases at this point.  One fragment rgroup should have a condition for frequency is 1
             if (rgroupLogic != null)
             {
-                if (renderer.Mode == Preferences.ApplicationMode.StandardMode)
+                if (renderer.Mode == Preferences.ApplicationMode.Ixlarix)
                 {
                     // In standard mode, a label used on one atom or fewer needs no logic, so an
                     // existing logic item is destroyed.
@@ -1018,7 +1018,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // writes frequency "*" with the count; other modes write occurrence ">0".
             if (occurenceFreq > 1)
             {
-                if (renderer.Mode != Preferences.ApplicationMode.StandardMode || attachmentNumber == 1)
+                if (renderer.Mode != Preferences.ApplicationMode.Ixlarix || attachmentNumber == 1)
                 {
                     // if molecule havs undefined stuff in it, and there is only one element attachment.     
 
@@ -1032,7 +1032,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // Ready to go to make new Rule.
                     rgroupLogic = new RgroupLogicItem();
                     rgroupLogic.RgroupNumber = rgroupNumber;
-                    if (renderer.Mode == Preferences.ApplicationMode.StandardMode)
+                    if (renderer.Mode == Preferences.ApplicationMode.Ixlarix)
                     {
                         rgroupLogic.Frequency = "*";
                         rgroupLogic.Occurence = occurenceFreq.ToString();
@@ -3244,7 +3244,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (atom.Radical != 0)
             {
                 int rad;
-                if (this.Editor.Renderer.Mode == Preferences.ApplicationMode.StandardMode)
+                if (this.Editor.Renderer.Mode == Preferences.ApplicationMode.Ixlarix)
                 {
                     rad = atom.Radical;
 

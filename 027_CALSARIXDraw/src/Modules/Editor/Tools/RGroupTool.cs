@@ -96,7 +96,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         private string selectedText = string.Empty;
 
-        private ApplicationMode mode = ApplicationMode.Query;
+        private ApplicationMode mode = ApplicationMode.Isis;
         private Mode toolMode = Mode.QUERY;
         private int pickedAttachmentPoint = -1;
         private int pickedRgroupNumber = -1;
@@ -579,7 +579,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             var rgChidren = childObject.GetChildrenOfType(Fragment.OTYPE);
                             if (string.Compare(menuName, "ExcludeRgroup") == 0)
                             {
-                                if (mode == ApplicationMode.Query)
+                                if (mode == ApplicationMode.Isis)
                                 {
                                     if (menuItem is DrawMenuItem drawMenuItem)
                                     {
@@ -1769,7 +1769,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (rLogicItem != null && rLogicItem.Occurence != null && rLogicItem.Occurence.Length > 0)
             {
                 // RLogic exists already
-                if (mode == ApplicationMode.Atom)
+                if (mode == ApplicationMode.Ixlarix)
                 {
                     // Occurence could be changed due to R label change - update it
                     var newOccurence = getOccurenceOfRgroupLabels(mtm, rgroupNumber);
@@ -1797,7 +1797,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 // count as occurrence; other modes store occurrence ">0".
                 var attachmentAtomCount = rg.AttachmentCount;
                 var occurenceCount = getOccurenceOfRgroupLabels(mtm, rgroupNumber);
-                if ((mode != ApplicationMode.Atom) || attachmentAtomCount == 1)
+                if ((mode != ApplicationMode.Ixlarix) || attachmentAtomCount == 1)
                 {
                     if (rLogicItem == null)
                     {
@@ -1812,7 +1812,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // add a new RgroupLogicItem node
                         rLogicItem = new RgroupLogicItem(RgroupLogicItem.OTYPE);
                         rLogicItem.RgroupNumber = rgroupNumber;
-                        if (mode == ApplicationMode.Atom)
+                        if (mode == ApplicationMode.Ixlarix)
                         {
                             rLogicItem.SetProperty(RgroupLogicItem.FREQUENCY, "*");
                             rLogicItem.SetProperty(RgroupLogicItem.OCCURENCE, string.Empty + occurenceCount);
@@ -1979,9 +1979,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         private PropertiesDialog createFrequencyPanel(RgroupLogicItem rlogicItem)
         {
             string title = string.Empty;
-            if (mode == ApplicationMode.Query)
+            if (mode == ApplicationMode.Isis)
                 title = ResourceFormatter.GetString("Rgroup_occur", rlogicItem.RgroupNumber);
-            else if (mode == ApplicationMode.Atom)
+            else if (mode == ApplicationMode.Ixlarix)
                 title = ResourceFormatter.GetString("Rgroup_freq", rlogicItem.RgroupNumber);
             title = title + rlogicItem.RgroupNumber;
             var dialog = new FrequencyDialog((Form) Editor.Integrator, title);
@@ -2017,14 +2017,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 if (i == (occurrence + 1))
                 {
-                    if (mode == ApplicationMode.Atom)
+                    if (mode == ApplicationMode.Ixlarix)
                         s = "*";
                     else
                         s = ">0";
                 }
                 else
                 {
-                    if (i == 0 && mode == ApplicationMode.Atom)
+                    if (i == 0 && mode == ApplicationMode.Ixlarix)
                         continue;
 
                     s = string.Empty + i;
@@ -2035,9 +2035,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 container.Controls.Add(button);
                 // Only Atom mode pre-checks a button; occur is read unguarded, so it must be set
                 // whenever freq does not match.
-                if (mode == ApplicationMode.Atom && freq.Equals(s))
+                if (mode == ApplicationMode.Ixlarix && freq.Equals(s))
                     button.Checked = true;
-                else if (mode == ApplicationMode.Atom && occur.Equals(s))
+                else if (mode == ApplicationMode.Ixlarix && occur.Equals(s))
                     button.Checked = true;
             }
 

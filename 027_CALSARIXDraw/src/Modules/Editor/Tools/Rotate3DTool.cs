@@ -220,7 +220,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     (sel as Fragment).IsARotatedModel = true;
                 }
             }
-            int atomCount = Editor.Renderer.ObjectLength;
+            double atomCount = Editor.Renderer.ObjectLength;
 
         }
         // The reference point moves every step, so each delta measures only the movement since the

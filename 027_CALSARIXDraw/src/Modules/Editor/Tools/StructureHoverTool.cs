@@ -44,7 +44,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// the pointer delta, not by the absolute position.
 		/// </summary>
 		public StructureHoverTool(GenericEditorTool et, Molecule sel, ArrayList objectsToTranslate, int x, int y)
-			: base(et.GenericEditor)
+			: base(et.GenericEditor, null)
 		{
 			this.Editor = (EditorModule)et.GenericEditor;
 			this.lastX = et.GenericEditor.DrawingPanel.RendererCanvas.objectx(x);

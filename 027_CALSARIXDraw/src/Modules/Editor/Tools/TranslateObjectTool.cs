@@ -473,7 +473,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					// The selection is copied as a molecule and handed to Windows drag-and-drop,
 					// so it can be dropped on other windows. Fragments are perceived on the copy
 					// because it is a new molecule.
-					Molecule reusableMtm = Editor.GetSelectionAsMolecule(chemGraphicsObjects, false);
+					Molecule reusableMtm = Editor.GetSelectionAsMolecule(chemGraphicsObjects);
 					if(reusableMtm!=null)
 					{
 						Molecule copy = reusableMtm.Copy;

@@ -52,8 +52,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 		    _AvailabilityDGButton.Checked = DGServiceEnabled;
 		    renSDF.DisplayOnEmpty = "Double-Click to Create Query...";
 		    renSDF.Preferences.TextControlInitialFont = new Font("Tahoma", 8F);
-		    renSDF.Preferences.HydrogenDisplayMode = Preferences.HydrogenDisplayMode.HeteroAtomOnly;
-            renderer1.Preferences.HydrogenDisplayMode = Preferences.HydrogenDisplayMode.HeteroAtomOnly;
+		    renSDF.Preferences.HydrogenDisplayMode = Preferences.HydrogenDisplayMode.Hetero;
+            renderer1.Preferences.HydrogenDisplayMode = Preferences.HydrogenDisplayMode.Hetero;
             renSDF.Preferences.ColorAtomsByType = true;
             renderer1.Preferences.ColorAtomsByType = true;
 		    _CurrentRecordMolString = currentStructureString;

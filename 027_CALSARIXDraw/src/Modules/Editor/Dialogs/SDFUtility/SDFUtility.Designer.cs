@@ -608,7 +608,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             molecule1.ArrowDir = ((CALSARIX.Draw.ArrowDirType)(0));
             molecule1.ArrowStyle = ((CALSARIX.Draw.ArrowStyleType)(0));
             molecule1.AtomValenceDisplay = true;
-            molecule1.BaseFormBoxSetting = System.Windows.Forms.ButtonBorderStyle.None;
+            molecule1.BaseFormBoxSetting = (int)System.Windows.Forms.ButtonBorderStyle.None;
             molecule1.BondLineThickness = 0D;
             molecule1.CarbonLabelDisplay = false;
             molecule1.ChemLabelFont = null;

@@ -83,7 +83,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
               {
                     return;
               }
-              RecordExportOption = _AllRecordsRadioButton.Checked ? RecordExport.All : RecordExport.SelectedRange;
+              RecordExportOption = _AllRecordsRadioButton.Checked ? RecordExport.All : RecordExport.Range;
               if (_DataFromSDFileCheckBox.Checked)
               {
                     // Flags accumulate from the enum's zero value. Each checked box adds its own
