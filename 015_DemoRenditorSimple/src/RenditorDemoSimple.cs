@@ -71,7 +71,7 @@ namespace DemoRenditorSimple
             this.renditor.Molecule = null;
             this.renditor.MolfileString = null;
             this.renditor.Name = "renditor";
-            this.renditor.OldScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.FIXED_AT_75PCT;
+            this.renditor.OldScalingMode = CALSARIX.Draw.Renderer.Preferences.StructureScalingMode.ScaleToStdBond; // FIXED_AT_75PCT (a fixed scale) is ScaleToStdBond in this version
             this.renditor.PastingEnabled = true;
             this.renditor.Preferences = dispPref;
             this.renditor.PreferencesFileName = "default.xml";

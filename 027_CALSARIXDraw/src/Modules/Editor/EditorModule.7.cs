@@ -55,8 +55,8 @@ namespace CALSARIX.Draw.Modules.Editor
 					double xoffset = translateRef.x;
 					double yoffset = translateRef.y;
 					// Moves the pasted objects so their center lands under the cursor. Example:
-					// center (2,3) and cursor (5,1) shift everything by (3,-2). A null undo
-					// manager keeps this placement out of the undo history.
+					// center (2,3) and cursor (5,1) shift everything by (3,-2). No single object
+					// is given (null): the whole list moves.
 					TranslateObjectTool.TranslateChemGraphicsObjects(pastedObjects, null, this, mousePoint.x - xoffset, mousePoint.y - yoffset);
 
 					// Act as if start dragging...
