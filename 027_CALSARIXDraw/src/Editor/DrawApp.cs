@@ -396,7 +396,7 @@ namespace CALSARIX.Draw.Editor
 		}
 
 		/// <summary>
-		/// With a renditor the install-folder or Ixlarix config is tried first and any failure is
+		/// With a renditor (a Renditor control only when UseLocalXMLConfig is set) the install-folder or Ixlarix config, if present, is tried first and any failure is
 		/// swallowed. After that the stream is used, and only when no stream is given the built-in
 		/// resource.
 		/// </summary>
@@ -406,14 +406,14 @@ namespace CALSARIX.Draw.Editor
 
 			try
 			{
-			    if (renditor != null)
+			    if (renditor != null && (renditor as global::CALSARIX.Draw.Renditor.Renditor)?.UseLocalXMLConfig != false)
 			    {
 			        if ( license == License.IXLARIX ) 
 			            configDOM = GetDefaultXMLConfig( defaultixlarixxml );
 			        else
 			        {
 			            string xmlPath = DrawUtil.GetInstallDirectoryFileOrFolder( defaultxml );
-			            configDOM = GetXMLConfigFromFile( xmlPath );
+			            if ( File.Exists( xmlPath ) ) configDOM = GetXMLConfigFromFile( xmlPath );
 			        }
 			    }
 			}

@@ -32,6 +32,8 @@ namespace CALSARIX.Draw.Chemistry
 		{
 			ArrowDir = ARROW_RIGHT;
 			ArrowStyle = ARROW_POINTY;
+			ArrowSize = new ArrowSizeStruct(5, 10);
+			ArrowShaftSpace = new SizeStruct(5.0);
 		}
 
 		public override Object Clone()

@@ -21,7 +21,7 @@ namespace CALSARIX.Draw.Chemistry
 		public Point3d Coordinate
 		{
 			get { return Xyz; }
-			set { Xyz = value; }
+			set { Xyz = value == null ? null : new Point3d(value); }
 		}
 
 		public override void Translate(double dx, double dy, double dz)

@@ -23,7 +23,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
 	{
 		Ixlarix,
 		Isis,
-		Cs, ELM, Testdrive = Ixlarix, // modes the renderers test
+		Cs, ELM, // modes the renderers test
 	}
 
 	/// <summary>

@@ -66,7 +66,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             // True in Testdrive mode when BondChangeMarkerDisplay is set, or in Isis mode with
             // AllMarks. It widens which reaction statuses get the "#" marker and the centre
             // circle.
-            drawallmarks = (mode == ApplicationMode.Testdrive && bondmarkersixlarix) || (mode == ApplicationMode.Isis && bondmarkerisis == BondChangeMarkerMode.AllMarks);
+            drawallmarks = (mode == ApplicationMode.Ixlarix && bondmarkersixlarix) || (mode == ApplicationMode.Isis && bondmarkerisis == BondChangeMarkerMode.AllMarks);
         }
 
         /// <summary>
