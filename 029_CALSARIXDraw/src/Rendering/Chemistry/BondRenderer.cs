@@ -63,7 +63,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             drawchangingmarks = (mode == ApplicationMode.Isis) && (bondmarkerisis == BondChangeMarkerMode.HashMarks);
             drawchangingmarkscolor = (mode == ApplicationMode.Isis) && (bondmarkerisis == BondChangeMarkerMode.Color);
             drawchangingmarksThicker = (mode == ApplicationMode.Isis) && (bondmarkerisis == BondChangeMarkerMode.Thicker);
-            // True in Testdrive mode when BondChangeMarkerDisplay is set, or in Isis mode with
+            // True in Ixlarix mode when BondChangeMarkerDisplay is set, or in Isis mode with
             // AllMarks. It widens which reaction statuses get the "#" marker and the centre
             // circle.
             drawallmarks = (mode == ApplicationMode.Ixlarix && bondmarkersixlarix) || (mode == ApplicationMode.Isis && bondmarkerisis == BondChangeMarkerMode.AllMarks);
