@@ -7,6 +7,7 @@ using System.Reflection;
 
 using CALSARIX.Draw.Renderer;
 using CALSARIX.Draw.Foundation;
+using CALSARIX.Draw;
 using System.Runtime.InteropServices;
 
 public class CJNIRenderer

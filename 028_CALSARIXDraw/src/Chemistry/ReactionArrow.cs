@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.Chemistry
 	{
 		public static NodeProperty OTYPE = NodeProperty.Create("rxn arrow");
 		public static NodeProperty ARROWPROP_REACTANTS = NodeProperty.Create("arrow reactants");
-		public const ArrowDirType ARROW_RIGHT = ArrowDirType.AtSecond;
+		public const ArrowDirType ARROW_RIGHT = ArrowDirType.AtFirst;   // head at EndCoordinate, as CDX reader, Rosdal FORWARD, ConvertGraphicalArrowToChemicalArrow
 		public const ArrowStyleType ARROW_POINTY = ArrowStyleType.FilledTriangle;
 		public const FailedArrowType ARROW_FAILED_NO = FailedArrowType.None;
 

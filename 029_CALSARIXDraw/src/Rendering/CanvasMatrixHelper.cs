@@ -28,10 +28,11 @@ namespace CALSARIX.Draw.Rendering
 
         public Control TheControl { get; set; }
 
-        public float ControlScale { get { return _scale; } set { _scale = value; OnChanged(); } }
-        public float ControlZoom { get { return _zoom; } set { _zoom = value; OnChanged(); } }
-        public PointF ControlOrigin { get { return _origin; } set { _origin = value; OnChanged(); } }
-        public SizeF PageSize { get { return _pageSize; } set { _pageSize = value; OnChanged(); } }
+        // ScalingChanged only on a real change: the editor's scroll container sets PageSize from its handler.
+        public float ControlScale { get { return _scale; } set { if (_scale != value) { _scale = value; OnChanged(); } } }
+        public float ControlZoom { get { return _zoom; } set { if (_zoom != value) { _zoom = value; OnChanged(); } } }
+        public PointF ControlOrigin { get { return _origin; } set { if (_origin != value) { _origin = value; OnChanged(); } } }
+        public SizeF PageSize { get { return _pageSize; } set { if (_pageSize != value) { _pageSize = value; OnChanged(); } } }
 
         /// <summary>Pixels per object unit.</summary>
         public float PixelsPerObjectUnit => _zoom / _scale;

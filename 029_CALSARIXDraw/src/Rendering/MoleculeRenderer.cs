@@ -159,9 +159,12 @@ namespace CALSARIX.Draw.Rendering
             if (_molecule == null) return;
             foreach (ObjectRenderer r in _renderers) r.PreRenderHook();
             List<Node> nodes = CollectNodes(_molecule);
-            foreach (ObjectRenderer r in _renderers)
-                foreach (Node n in nodes)
-                    if (r.ShouldRender(n)) Validate(n, r);
+            // a layout renderer (reaction, R-group) moves fragments drawn earlier in the pass: a second pass redraws them
+            bool layout = nodes.Exists(n => (n as ReactionArrow)?.Layout == true || (n as RgroupFragmentInfo)?.Layout == true);
+            for (int pass = layout ? 0 : 1; pass < 2; pass++)
+                foreach (ObjectRenderer r in _renderers)
+                    foreach (Node n in nodes)
+                        if (r.ShouldRender(n)) Validate(n, r);
             AfterContentsUpdate?.Invoke(this, EventArgs.Empty);
         }
 

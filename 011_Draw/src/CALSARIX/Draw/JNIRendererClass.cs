@@ -231,7 +231,6 @@ namespace CALSARIX.Draw
 
         protected bool m_DrawAppNeedsNewConfig = false;
 
-        protected JNIClipboard m_jniclip = null;
 
         protected int m_fireEditorTry = 0;
 
@@ -738,6 +737,8 @@ namespace CALSARIX.Draw
                 Molecule tempMolecule = this.CopyMolecule(m_Molecule);
                 tempMolecule.RebuildAndUpdateStereo(true);
                 this.m_MoleculeRenderer.Molecule = tempMolecule;
+                m_MoleculeRenderer.MatrixHelper = m_MoleculeRenderer.MatrixHelper ?? new CanvasMatrixHelper(m_MoleculeRenderer.ParentComponent);
+                m_MoleculeRenderer.ScaleMolecule();
                 
                 m_MoleculeRenderer.PaintToImage(saveImage, System.Drawing.Text.TextRenderingHint.SystemDefault);
                 MemoryStream ms = new MemoryStream();
@@ -771,7 +772,7 @@ namespace CALSARIX.Draw
                         // Every atom of the copy is set to show all of its hydrogens. This gives
                         // exported images and painting the same hydrogen display as the editor.
                         foreach (Atom atom in atoms)
-                            atom.DisplayHydrogens = Atom.HDisplayEnum.HDISPLAY_ALL;
+                            atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                     }
                 }
             }
@@ -1314,7 +1315,7 @@ namespace CALSARIX.Draw
                 if (atoms != null)
                 {
                     foreach (Atom atom in atoms)
-                        atom.DisplayHydrogens = Atom.HDisplayEnum.HDISPLAY_ALL;
+                        atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                 }
                 this.SetData(copyMol);
                 m_DrawApp.Renditor = (IRenditor)this;
@@ -1714,7 +1715,7 @@ namespace CALSARIX.Draw
 
                 System.Drawing.Imaging.Metafile theMetaFile =
                     m_HeadlessRenderer.PaintMolecule(copy,
-                                                StructureType.Mol,
+                                                StructureType.StructureHandle,
                                                 theHandle,
                                                 height,
                                                 width);
@@ -1733,7 +1734,7 @@ namespace CALSARIX.Draw
                 // arrows.
                 if (copy.ContainsMultipleReactionArrows == false)
                 {
-                    MemoryStream buff = JNIClipboard.FileToBufferedFile(molString);
+                    MemoryStream buff = ClipboardAccess.Clipboard.FileToBufferedFile(molString);
                     calsarixCtBytes = buff.ToArray();
                 }
 
@@ -1742,14 +1743,13 @@ namespace CALSARIX.Draw
                     skcBytes = SkcWriter.GenerateSkcStream(copy,this.Preferences.molPrefs).ToArray();
                 }
 
-                byte[] emetabytes = JNIClipboard.GetEnhancedMetafileBytes(theMetaFile);
-                byte[] winmetabytes = JNIClipboard.GetWindowsMetafileBytes(copyEMF);
+                byte[] emetabytes = ClipboardAccess.Clipboard.GetEnghancedMetafileBytes(theMetaFile);
+                byte[] winmetabytes = ClipboardAccess.Clipboard.GetWindowsMetafileBytes(copyEMF);
                 byte[] molBytes = encoder.GetBytes(molString);
 
-                if (m_jniclip == null) { m_jniclip = new JNIClipboard(); }
                 // The array order fixes which payload goes into which clipboard slot in
                 // JNIClipboard.
-                retVal = m_jniclip.WriteToClipboard(new object[] { skcBytes, calsarixCtBytes, emetabytes, winmetabytes, molBytes });
+                retVal = ClipboardAccess.Clipboard.WriteToClipboard(new object[] { skcBytes, calsarixCtBytes, emetabytes, winmetabytes, molBytes }, IntPtr.Zero, DrawUtil.PortableMode);
 
                 //Cleanup time
                 if (!retVal)
@@ -1758,7 +1758,7 @@ namespace CALSARIX.Draw
                     // Reading with PasteFromClipboard also replaces m_Molecule with whatever the
                     // clipboard already held.
                     PasteFromClipboard();
-                    retVal = m_jniclip.WriteToClipboard(new object[] { skcBytes, calsarixCtBytes, emetabytes, winmetabytes, molBytes });
+                    retVal = ClipboardAccess.Clipboard.WriteToClipboard(new object[] { skcBytes, calsarixCtBytes, emetabytes, winmetabytes, molBytes }, IntPtr.Zero, DrawUtil.PortableMode);
                     PasteFromClipboard();
                 }
                 theGraphics.ReleaseHdc(theHandle);
@@ -1795,14 +1795,13 @@ namespace CALSARIX.Draw
                     // read. When neither is present, format 0 is read.
                     if (names[i].CompareTo("MDLSK") == 0 || names[i].CompareTo("MDLCT") == 0)
                     {
-                        SkcFormat = JNIClipboard.MDLSK;
+                        SkcFormat = ClipboardAccess.Clipboard.MDLSK;
                         break;
                     }
                 }
                 Molecule mol = null;
                 byte[] buffer = null;
-                if (m_jniclip == null) { m_jniclip = new JNIClipboard(); }
-                buffer = m_jniclip.ReadFromClipboard(SkcFormat);
+                buffer = ClipboardAccess.Clipboard.ReadFromClipboard(SkcFormat, DrawUtil.PortableMode);
                 if (buffer != null)
                 {
                     mol = MoleculeIO.ReadSkc(buffer);
@@ -1812,17 +1811,16 @@ namespace CALSARIX.Draw
                 {
                     // If the sketch data yields nothing, the buffered molfile is tried next, and
                     // after that the private data embedded in a metafile.
-                    buffer = m_jniclip.ReadFromClipboard(JNIClipboard.MDLCT);
+                    buffer = ClipboardAccess.Clipboard.ReadFromClipboard(ClipboardAccess.Clipboard.MDLCT, DrawUtil.PortableMode);
                     if (buffer == null)
                     {
-                        if (m_jniclip == null) { m_jniclip = new JNIClipboard(); }
-                        buffer = m_jniclip.GetMetafilePrivateData();
+                        buffer = ClipboardAccess.Clipboard.GetMetafilePrivateData(DrawUtil.PortableMode);
                         if (buffer != null) mol = MoleculeIO.ReadSkc(buffer);
                     }
                     else
                     {
                         MemoryStream buff = new MemoryStream(buffer);
-                        string molString = m_jniclip.BufferedMolfileToMolfile(buff, DrawUtil.Encoding);
+                        string molString = ClipboardAccess.Clipboard.BufferedMolfileToMolfile(buff, DrawUtil.Encoding);
                         mol = m_MoleculeIO.ReadMoleculeFromString(molString);
                     }
                 }
@@ -1854,8 +1852,7 @@ namespace CALSARIX.Draw
             bool retVal = false;
             try
             {
-                if (m_jniclip == null) { m_jniclip = new JNIClipboard(); }
-                retVal = m_jniclip.CanPasteFrom();
+                retVal = ClipboardAccess.Clipboard.CanPasteFrom();
             }
             catch (Exception ex)
             {

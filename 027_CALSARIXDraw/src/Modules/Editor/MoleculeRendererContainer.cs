@@ -225,6 +225,7 @@ namespace CALSARIX.Draw.Modules.Editor
         {
             MoleculeRenderer r = new MoleculeRenderer(prefs, ptableHolder);
             r.Type = sketchMode ? Canvas.MainEditorType : CALSARIX.Draw.Renderer.RendererType.Renderer;
+            r.MatrixHelper = new CanvasMatrixHelper(this); // scrolling, zoom and the rulers work through it
             RendererCanvas = r;
             if (prefs != null) BackColor = prefs.BackColor;
             if (molecule != null) r.AddMolecule(molecule);

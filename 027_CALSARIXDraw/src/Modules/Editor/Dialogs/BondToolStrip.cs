@@ -448,8 +448,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			Editor.ButtonSizeChangedEvent += new EditorModule.ResizeEventHandler(ResizeCallBack);
 
 			arrowtoolinstance = new ArrowTool(e, widget);
-			circularArctoolinstance = new GraphicsCircularArcTool(e, widget);	
-			arcArrowToolInstance = new GraphicsArcTool(e, widget);	
+			// The arc arrows are graphics tools: with sketching off they are left out, as in palettes.
+			try { circularArctoolinstance = new GraphicsCircularArcTool(e, widget); arcArrowToolInstance = new GraphicsArcTool(e, widget); }
+			catch (DisabledToolException) { }
 			
 			// This dereferences widget without the null check used above.
 			string name = widget.GetAttributeValue("name");
@@ -466,6 +467,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			for(int i = 0; i < types.Length; i += 8)
 			{
 				string t = (string) types[i];
+				if (arcArrowToolInstance == null && ("ArcArrowTool".Equals(types[i + 7]) || "CircularArcTool".Equals(types[i + 7]))) continue;
 				SandBarSingleButton sb = new SandBarSingleButton(XMLControls.LoadImage(t));
 				sb.Tag = t;
 				sb.ToolTipText = types[i + 1] as string;
