@@ -4,8 +4,8 @@
 //       JNI path: starts the renderer host thread, creates a JNIRendererClass through CJNIRenderer,
 //       sets the molfile, prints the structure as SMILES and writes it as a PNG.
 //   BridgeHost -dde <in.mol>
-//       DDE path: opens the editor on the molfile through CRenditor, waits until it is closed and
-//       prints the molfile it returns.
+//       DDE path: opens the editor on the molfile through CRenditor, waits until it is closed
+//       (File > Done) and prints whether the editor validated it, then the molfile it returns.
 using System;
 using System.IO;
 using System.Text;
@@ -24,9 +24,13 @@ static class BridgeHost
                     r.FireEditor((sbyte*)mol);
                 while (topic.Returned == 0)
                     Thread.Sleep(100);
-                Console.WriteLine(topic.Returned == 1 ? r.MolString : "editor cancelled");
+                Console.WriteLine(topic.Returned == 1 ? "validated:" : "not validated:");
+                Console.WriteLine(r.MolString);
             }
-            return topic.Returned == 1 ? 0 : 1;
+            // the editor's host thread keeps a message loop that Mono waits for at exit
+            int rc = topic.Returned == 1 ? 0 : 1;
+            Environment.Exit(rc);
+            return rc;
         }
         if (args.Length != 2 && args.Length != 4)
         {

@@ -273,6 +273,12 @@ namespace TD.SandBar
         }
 
         internal IEnumerable<ToolBar> ToolBars => Controls.OfType<ToolBar>();
+        // Mono's ToolStripPanel turns vertical on a side dock but leaves its toolbars horizontal (and sets
+        // Orientation only after OnDockChanged), so the toolbars are turned here.
+        bool Vertical => Dock == DockStyle.Left || Dock == DockStyle.Right;
+        void Orient(ToolStrip t) { if (t.LayoutStyle <= ToolStripLayoutStyle.VerticalStackWithOverflow) t.LayoutStyle = Vertical ? ToolStripLayoutStyle.VerticalStackWithOverflow : ToolStripLayoutStyle.HorizontalStackWithOverflow; }
+        protected override void OnControlAdded(ControlEventArgs e) { base.OnControlAdded(e); if (e.Control is ToolStrip t) Orient(t); }
+        protected override void OnDockChanged(EventArgs e) { base.OnDockChanged(e); Arrange(); }
 
         /// <summary>Lays the toolbars out again in rows by DockLine, then DockOffset.</summary>
         internal void Arrange()
@@ -280,7 +286,7 @@ namespace TD.SandBar
             var bars = ToolBars.OrderBy(b => b.DockLine).ThenBy(b => b.DockOffset).ToList();
             SuspendLayout();
             foreach (var b in bars) Controls.Remove(b);
-            bool across = Orientation == Orientation.Horizontal;
+            bool across = !Vertical;
             int at = 0, depth = 0, line = int.MinValue;
             foreach (var b in bars)
             {

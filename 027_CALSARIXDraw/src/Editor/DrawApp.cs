@@ -1430,6 +1430,7 @@ namespace CALSARIX.Draw.Editor
 
 			StatusBar = new StatusStrip();			
 			StatusBar.Dock = DockStyle.Bottom;
+			StatusBar.AutoSize = false; // its own height: Mono grows an auto-sized strip holding fixed-width labels on every layout
 
 			SplashScreen.SplashScreen.SetReferencePoint();
 			Cursor = Cursors.WaitCursor;

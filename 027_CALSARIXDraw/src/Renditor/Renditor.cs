@@ -540,7 +540,7 @@ namespace CALSARIX.Draw.Renditor
 
                                     // Waits for the helper thread to publish auxInvoker. Invoke
                                     // cannot be used before that.
-                                    while (auxInvoker == null)
+                                    while (auxInvoker == null || !auxInvoker.IsHandleCreated) // its window is made just after it is set
                                     {
                                         Thread.Sleep(10);
                                     }

@@ -249,7 +249,8 @@ namespace CALSARIX.Draw.Utils
         static Encoding encoding = LocalEncoding;
         /// <summary>The encoding of strings in sketch and molfile data (set from the preferences).</summary>
         public static Encoding Encoding { get { return encoding; } set { encoding = value ?? LocalEncoding; } }
-        public static Encoding LocalEncoding { get { return Encoding.Default; } }
+        // the system code page; Mono's UTF-8 default would write a byte-order mark ahead of a molfile's name line
+        public static Encoding LocalEncoding { get { return Encoding.Default.CodePage == 65001 ? new System.Text.UTF8Encoding(false) : Encoding.Default; } }
         public static Encoding UTF8Encoding { get { return Encoding.UTF8; } }
         static Encoding sjis, w1252;
         public static Encoding SJisEncoding { get { return sjis ?? (sjis = Encoding.GetEncoding(932)); } }

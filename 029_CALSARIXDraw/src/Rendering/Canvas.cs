@@ -150,14 +150,14 @@ namespace CALSARIX.Draw.Rendering
         /// </summary>
         public ArrayList FindObjectsContainedBy(CanvasObject region, bool recursive) => FindObjectsContainedBy(region);
 
-        /// <summary>The topmost selectable visible object under an object-space point, or null.</summary>
+        /// <summary>The topmost selectable object under an object-space point, or null; invisible ones count: atoms without a label are hit through their hidden rectangle.</summary>
         public CanvasObject FindObjectUnderMouse(double x, double y)
         {
             List<CanvasObject> sorted = SortedObjects();
             for (int i = sorted.Count - 1; i >= 0; i--)
             {
                 CanvasObject o = sorted[i];
-                if (o.Visible && o.Selectable && o.BoundingBoxIntersects(x, y) && o.Intersects(x, y)) return o;
+                if (o.Selectable && o.BoundingBoxIntersects(x, y) && o.Intersects(x, y)) return o;
             }
             return null;
         }

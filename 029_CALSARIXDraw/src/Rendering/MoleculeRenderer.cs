@@ -101,8 +101,8 @@ namespace CALSARIX.Draw.Rendering
         }
         public MoleculeRenderer TheCanvas => this;
 
-        /// <summary>The width of the drawing area in object units.</summary>
-        public double ObjectLength => objectdistance(width > 0 ? width : 400);
+        /// <summary>The bond length new bonds are drawn with, in object units (callers use it as prefs.StandardBondLength).</summary>
+        public double ObjectLength => _prefs != null ? _prefs.StandardBondLength : objectdistance(width > 0 ? width : 400);
 
         /// <summary>Creates the renderers, one per kind of node, in the order they draw.</summary>
         public void InitializeRenderers()
@@ -159,6 +159,9 @@ namespace CALSARIX.Draw.Rendering
             if (_molecule == null) return;
             foreach (ObjectRenderer r in _renderers) r.PreRenderHook();
             List<Node> nodes = CollectNodes(_molecule);
+            // nodes no longer in the molecule (taken out by an undo, which destroys nothing) lose their canvas objects
+            HashSet<Node> live = new HashSet<Node>(nodes) { _molecule };
+            foreach (Node gone in new List<Node>(_nodeObjects.Keys)) if (!live.Contains(gone)) { foreach (CanvasObject co in _nodeObjects[gone].ToArray()) Remove(co); _nodeObjects.Remove(gone); }
             // a layout renderer (reaction, R-group) moves fragments drawn earlier in the pass: a second pass redraws them
             bool layout = nodes.Exists(n => (n as ReactionArrow)?.Layout == true || (n as RgroupFragmentInfo)?.Layout == true);
             for (int pass = layout ? 0 : 1; pass < 2; pass++)

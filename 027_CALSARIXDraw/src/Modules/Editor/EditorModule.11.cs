@@ -116,7 +116,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 }
             foreach (Node n in drop) if (n is Bond && copy.HasChild(n)) ((Bond)n).Destroy(false);
             foreach (Node n in drop) if (!(n is Bond) && copy.HasChild(n)) n.Destroy();
-            foreach (Fragment f in new ArrayList(copy.GetChildrenOfType(Fragment.OTYPE)))
+            foreach (Fragment f in new ArrayList(copy.GetChildrenOfType(Fragment.OTYPE) ?? new ArrayList()))
                 if (f.AtomCount == 0) f.Destroy();
             return copy;
         }

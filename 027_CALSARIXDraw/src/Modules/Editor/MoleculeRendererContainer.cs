@@ -81,6 +81,7 @@ namespace CALSARIX.Draw.Modules.Editor
         {
             if (_canvas == null) { base.OnPaint(e); return; }
             e.Graphics.Clear(_canvas.Background);
+            if (_canvas.MatrixHelper != null) e.Graphics.Transform = _canvas.MatrixHelper.ObjectToControl; // objects paint in object units
             _canvas.Paint(e.Graphics);
         }
 

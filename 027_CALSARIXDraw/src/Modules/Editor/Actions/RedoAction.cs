@@ -134,6 +134,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
 					}
 				}
+				Editor.Renderer.UpdateContents(); // as UndoAction: the re-added nodes get their canvas objects
 				Editor.Renderer.Refresh();
 			}
 		}

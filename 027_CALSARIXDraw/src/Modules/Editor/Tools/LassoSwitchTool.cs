@@ -26,15 +26,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public LassoSwitchTool(GenericEditorModule editor, Widget w)
             : base(editor, w)
         {
-            addTool(this.Editor.GetTool(typeof(GraphicsArcTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(GraphicsCircleTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(GraphicsEllipseTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(GraphicsCircularArcTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(GraphicsRectangleTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(GraphicsBracketRectTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(GraphicsRoundedRectangleTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(GraphicsLineTool), true) as EditorTool);
-            addTool(this.Editor.GetTool(typeof(ArrowTool), true) as EditorTool);
+            foreach (System.Type t in new[] { typeof(GraphicsArcTool), typeof(GraphicsCircleTool), typeof(GraphicsEllipseTool), typeof(GraphicsCircularArcTool), typeof(GraphicsRectangleTool),
+                                       typeof(GraphicsBracketRectTool), typeof(GraphicsRoundedRectangleTool), typeof(GraphicsLineTool), typeof(ArrowTool) })
+                // with sketching off the graphics tools are left out, as in the palettes
+                try { addTool(this.Editor.GetTool(t, true) as EditorTool); }
+                catch (System.Reflection.TargetInvocationException e) when (e.InnerException is DisabledToolException) { }
         }
 
         private void addTool(EditorTool tool)

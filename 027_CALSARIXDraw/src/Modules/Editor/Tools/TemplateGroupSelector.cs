@@ -952,7 +952,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
     }
 
     private void SetButtonToolTipText(MoleculeButton mb) {
-      if (editor.Renderer.Preferences.TemplateEditorInvokingGesture == TemplateEditorInvokingGestures.DoubleClick)
+      if (editor.prefs.TemplateEditorInvokingGesture == TemplateEditorInvokingGestures.DoubleClick)
         mb.ToolTipText = MoleculeButton.DOUBLECLICK;
       else
         mb.ToolTipText = MoleculeButton.RIGHTCLICK;
