@@ -16,14 +16,29 @@ namespace CALSARIX.Draw.Tests
     {
         const string AspirinInChI = "InChI=1S/C9H8O4/c1-6(10)13-8-5-3-2-4-7(8)9(11)12/h2-5H,1H3,(H,11,12)";
 
-        static ResolverServers.Server StartServer(out string root)
+        // the loopback server runs as its own process, as the README starts it
+        sealed class ServerProcess : IDisposable
+        {
+            public System.Diagnostics.Process P;
+            public void Dispose() { P.Kill(); P.WaitForExit(); P.Dispose(); }
+        }
+
+        static ServerProcess StartServer(out string root)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             root = "http://" + IPAddress.Loopback + ":" + port;
-            return new ResolverServers.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "structures.sdf"));
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            var server = new ServerProcess { P = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
+                "\"" + Path.Combine(dir, "ResolverServers.exe") + "\" " + port + " \"" + Path.Combine(dir, "structures.sdf") + "\"") { UseShellExecute = false }) };
+            for (int i = 0; i < 100; i++)
+            {
+                try { using (var c = new TcpClient()) { c.Connect(IPAddress.Loopback, port); return server; } }
+                catch (SocketException) { System.Threading.Thread.Sleep(100); }
+            }
+            return server;
         }
 
         [Fact]
