@@ -130,14 +130,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 		/// <summary>Molfile of an empty drawing, used for records without a structure.</summary>
 		public string NoStructure()
 		{
-			NoStruct nostruct = new NoStruct(NoStruct.OTYPE);
-			nostruct.Xyz = new Point3d();
-			Fragment f = new Fragment();
-			Molecule mol = new Molecule();
-			f.AddChild(nostruct);
-			mol.AddChild(f);
-			mol.AddChild(nostruct);
-			return mol.MolfileString;
+			return new SDFMolfileWriter().nostructure();
 		}
 
 		/// <summary>Adds the record's data items ("&gt; &lt;name&gt;" then value lines); the first of a name wins.</summary>
