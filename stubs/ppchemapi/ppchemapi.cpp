@@ -1,8 +1,8 @@
 // Stands in for the native CaldaDex chemistry library ppchemapi (called by CytaTor through P/Invoke), over Open Babel 3.
 // Only the entry points the program reaches through CaldaDexAPIHelper for SMILES <-> molfile/rxnfile, InChI,
-// molecular formula/weight/mass and 2D coordinates. Marshalling as in CytaTor: int handles (> 0), data as
-// pointer + byte count, output buffers owned by the object until its next call, return 0 = failed (the reason
-// is put into the exception handle), bool arguments as 4-byte ints.
+// molecular formula/weight/mass, 2D coordinates and the NEMA structure key. Marshalling as in CytaTor: int handles
+// (> 0), data as pointer + byte count, output buffers owned by the object until its next call, return 0 = failed
+// (the reason is put into the exception handle), bool arguments as 4-byte ints.
 #include <openbabel/mol.h>
 #include <openbabel/atom.h>
 #include <openbabel/elements.h>
@@ -183,6 +183,18 @@ void inchi(OBMol& mol, bool reaction, Obj& o) {
   o.buf[2] = reaction ? "" : trim(writeAs(mol, "inchikey"));  // Open Babel 3.1 makes no RInChIKey or RAuxInfo: left empty
 }
 
+// Structure identity key: 128-bit FNV-1a of the canonical SMILES (no title; explicit H folded in), as 32 hex digits.
+// The same for any atom order or drawing of one structure (stereo, charges and isotopes count); empty for no atoms.
+std::string nemaKey(OBMol& mol) {
+  if (mol.NumAtoms() == 0) return "";
+  const unsigned __int128 prime = ((unsigned __int128)1 << 88) + 0x13B;
+  unsigned __int128 h = ((unsigned __int128)0x6c62272e07bb0142ULL << 64) | 0x62b821756295c58dULL;
+  for (unsigned char ch : smiles(mol)) { h ^= ch; h *= prime; }
+  char hex[33];
+  std::snprintf(hex, sizeof hex, "%016llX%016llX", (unsigned long long)(h >> 64), (unsigned long long)h);
+  return hex;
+}
+
 void give(const std::string& s, char** out, int* size) { *out = const_cast<char*>(s.c_str()); *size = (int)s.size(); }
 }  // namespace
 
@@ -301,3 +313,8 @@ API int PPMolPropCalc_GetInChI_JNA(int h, int mol, char** i, int* il, char** a, 
 API int PPMolPropCalc_GetRInChI_JNA(int h, int rxn, char** i, int* il, char** a, int* al, char** k, int* kl, int exc) {
   return inchiCall(h, rxn, true, i, il, a, al, k, kl, exc);
 }
+
+API int PPMolPropCalc_GetNEMAKey_JNA(int h, int mol, char** key, int* length, int exc) {
+  return guarded(exc, [&] { Obj& c = get(h); c.buf[0] = nemaKey(get(mol).mol); give(c.buf[0], key, length); });
+}
+API int PPMolPropCalc_GetNEMAKeyVersion(int h) { return 1; }  // version of the key above (GetNEMAKeyWithVersion gives "1:KEY")

@@ -39,5 +39,14 @@ namespace CALSARIX.Draw.Tests
             Assert.True(CaldaDexAPIIO.GetMolecularWeight(molfile, 2, out weight));
             Assert.Equal("89.09", weight);
         }
+
+        [Fact]
+        public void IdenticalStructureByNEMAKey()
+        {
+            Molecule mol = CaldaDexAPIIO.SMILESToMolecule(Alanine);
+            Assert.True(Molecule.IsIdenticalStructure(mol, CaldaDexAPIIO.SMILESToMolecule("N[C@@H](C)C(O)=O")));   // L-alanine, other atom order
+            Assert.False(Molecule.IsIdenticalStructure(mol, CaldaDexAPIIO.SMILESToMolecule("N[C@H](C)C(O)=O")));   // D-alanine
+            Assert.False(Molecule.IsIdenticalStructure(mol, CaldaDexAPIIO.SMILESToMolecule("CC(O)C(=O)O")));
+        }
     }
 }
