@@ -274,27 +274,32 @@ namespace TD.SandBar
 
         internal IEnumerable<ToolBar> ToolBars => Controls.OfType<ToolBar>();
         // Mono's ToolStripPanel turns vertical on a side dock but leaves its toolbars horizontal (and sets
-        // Orientation only after OnDockChanged), so the toolbars are turned here.
+        // Orientation only after OnDockChanged), so the toolbars are turned as they are laid out.
         bool Vertical => Dock == DockStyle.Left || Dock == DockStyle.Right;
         void Orient(ToolStrip t) { if (t.LayoutStyle <= ToolStripLayoutStyle.VerticalStackWithOverflow) t.LayoutStyle = Vertical ? ToolStripLayoutStyle.VerticalStackWithOverflow : ToolStripLayoutStyle.HorizontalStackWithOverflow; }
-        protected override void OnControlAdded(ControlEventArgs e) { base.OnControlAdded(e); if (e.Control is ToolStrip t) Orient(t); }
         protected override void OnDockChanged(EventArgs e) { base.OnDockChanged(e); Arrange(); }
 
         /// <summary>Lays the toolbars out again in rows by DockLine, then DockOffset.</summary>
-        internal void Arrange()
+        internal void Arrange() => PerformLayout();
+
+        // Mono's ToolStripPanel does not keep Join's location: it lays its toolbars, hidden ones too, out by its own
+        // rules, so they overlap in one row or fall below its height. The container places them itself: one row per
+        // DockLine holding its visible toolbars, each at its DockOffset or after the one before; it is as deep as its rows.
+        protected override void OnLayout(LayoutEventArgs e)
         {
-            var bars = ToolBars.OrderBy(b => b.DockLine).ThenBy(b => b.DockOffset).ToList();
-            SuspendLayout();
-            foreach (var b in bars) Controls.Remove(b);
             bool across = !Vertical;
-            int at = 0, depth = 0, line = int.MinValue;
-            foreach (var b in bars)
+            int at = 0, depth = 0, end = 0, line = int.MinValue;
+            foreach (var b in ToolBars.Where(b => b.WantVisible).OrderBy(b => b.DockLine).ThenBy(b => b.DockOffset).ToList())
             {
-                if (b.DockLine != line) { at += depth; depth = 0; line = b.DockLine; }
-                depth = Math.Max(depth, across ? b.Height : b.Width);
-                Join(b, across ? new Point(b.DockOffset, at) : new Point(at, b.DockOffset));
+                if (b.DockLine != line) { at += depth; depth = end = 0; line = b.DockLine; }
+                Orient(b);
+                var s = b.PreferredSize;
+                int off = Math.Max(b.DockOffset, end);
+                b.Bounds = across ? new Rectangle(off, at, s.Width, s.Height) : new Rectangle(at, off, s.Width, s.Height);
+                end = off + (across ? s.Width : s.Height);
+                depth = Math.Max(depth, across ? s.Height : s.Width);
             }
-            ResumeLayout(true);
+            Size = across ? new Size(Width, at + depth) : new Size(at + depth, Height);
         }
     }
 
@@ -315,7 +320,8 @@ namespace TD.SandBar
 
         public ToolBar[] GetToolBars() => Containers.SelectMany(c => c.ToolBars).ToArray();
 
-        public void RemoveToolbar(ToolBar toolBar) => toolBar.Parent?.Controls.Remove(toolBar);
+        /// <summary>Takes a toolbar out of this manager's containers; one placed elsewhere (a templates window) stays.</summary>
+        public void RemoveToolbar(ToolBar toolBar) { if (toolBar.Parent is ToolBarContainer c && Containers.Contains(c)) c.Controls.Remove(toolBar); }
 
         /// <summary>The toolbar layout as XML: one Toolbar element per toolbar with its container.</summary>
         public string GetLayout()
@@ -323,10 +329,7 @@ namespace TD.SandBar
             var sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-16\"?><Layout>");
             foreach (var c in Containers)
                 foreach (var b in c.ToolBars)
-                {
-                    int line = c.Orientation == Orientation.Horizontal ? b.Top : b.Left, off = c.Orientation == Orientation.Horizontal ? b.Left : b.Top;
-                    sb.AppendFormat("<Toolbar Guid=\"{0}\" DockLine=\"{1}\" DockOffset=\"{2}\" Visible=\"{3}\" Container=\"{4}\" />", b.Guid, line, off, b.WantVisible, c.Guid);
-                }
+                    sb.AppendFormat("<Toolbar Guid=\"{0}\" DockLine=\"{1}\" DockOffset=\"{2}\" Visible=\"{3}\" Container=\"{4}\" />", b.Guid, b.DockLine, b.DockOffset, b.WantVisible, c.Guid);
             return sb.Append("</Layout>").ToString();
         }
 

@@ -1,4 +1,4 @@
-/* Stands in for the Windows user32.dll functions that the program's start (004 DrawStandalone) calls
+/* Stands in for the Windows user32.dll functions that the program's start (004 DrawStandalone) and the editor call
    by P/Invoke, so that those calls run under Mono on Linux. Mono loads this library for
    [DllImport("user32.dll")] as libuser32.so from the folder of the calling assembly (other spellings
    of the name through the dllmap in 004's App.config). Only the functions called are exported. */
@@ -17,4 +17,18 @@ int SetForegroundWindow(void *hWnd)
 {
     (void)hWnd;
     return 0;
+}
+
+/* SetClipboardViewer / ChangeClipboardChain (the editor's structure resolver dialog): this system keeps no
+   clipboard viewer chain, so the window joins none, no WM_DRAWCLIPBOARD follows, and the next viewer is NULL. */
+void *SetClipboardViewer(void *hWndNewViewer)
+{
+    (void)hWndNewViewer;
+    return 0;
+}
+
+int ChangeClipboardChain(void *hWndRemove, void *hWndNewNext)
+{
+    (void)hWndRemove; (void)hWndNewNext;
+    return 1;
 }

@@ -40,6 +40,8 @@ namespace CALSARIX.Draw.Tests
             {
                 EditorModule ed = app.EditorModule;
                 Assert.NotNull(ed);
+                app.Show();   // as the program does before the templates load (the shared loader waits for a visible editor)
+                ed.TemplateStore.WaitUntilLoaded();
                 Assert.NotNull(app.Icon);
 
                 // actions placed in a menu hang on a menu item whose Tag is the action

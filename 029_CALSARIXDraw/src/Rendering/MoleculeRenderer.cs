@@ -161,7 +161,7 @@ namespace CALSARIX.Draw.Rendering
             List<Node> nodes = CollectNodes(_molecule);
             // nodes no longer in the molecule (taken out by an undo, which destroys nothing) lose their canvas objects
             HashSet<Node> live = new HashSet<Node>(nodes) { _molecule };
-            foreach (Node gone in new List<Node>(_nodeObjects.Keys)) if (!live.Contains(gone)) { foreach (CanvasObject co in _nodeObjects[gone].ToArray()) Remove(co); _nodeObjects.Remove(gone); }
+            foreach (Node gone in new List<Node>(_nodeObjects.Keys)) if (!live.Contains(gone)) { foreach (CanvasObject co in _nodeObjects[gone].ToArray()) { co.Unselect(); Remove(co); } _nodeObjects.Remove(gone); }
             // a layout renderer (reaction, R-group) moves fragments drawn earlier in the pass: a second pass redraws them
             bool layout = nodes.Exists(n => (n as ReactionArrow)?.Layout == true || (n as RgroupFragmentInfo)?.Layout == true);
             for (int pass = layout ? 0 : 1; pass < 2; pass++)

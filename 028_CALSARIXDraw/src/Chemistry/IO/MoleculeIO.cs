@@ -106,13 +106,10 @@ namespace CALSARIX.Draw.Chemistry.IO
             return ReadMoleculeFromString(SmilesIO.SmilesToMolfileString(smiles.Trim()));
         }
 
-        /// <summary>
-        /// Name to structure needs a naming engine; the one this program used (the LandaTia native
-        /// naming library) is outside code and not present, so every name is refused with an exception.
-        /// </summary>
+        /// <summary>Name to structure through the LandaTia naming add-in; throws when the name can't be converted.</summary>
         public Molecule ReadMoleculeFromIUPACName(string name)
         {
-            throw new NotSupportedException("No name-to-structure engine is available to convert \"" + name + "\".");
+            return LandaTiaIO.IUPACToMolecule(name);
         }
 
         public Molecule ReadCDXMolecule(MemoryStream stream)

@@ -68,7 +68,7 @@ namespace CALSARIX.Draw.Utils.Win32Util
         /// <summary>Subclasses the window with hook, this hook being its first.</summary>
         internal void SubclassWindow(IntPtr hwnd, CMyNativeHook hook)
         {
-            hook.AssignHandle(hwnd);
+            hook.Subclass(hwnd);
             hook.FirstMsgHook = this;
             nextHook = null;
             hookedHWND = hwnd;
@@ -77,7 +77,7 @@ namespace CALSARIX.Draw.Utils.Win32Util
         /// <summary>Gives the window its own procedure back (unless it is being destroyed, when CMyNativeHook does that).</summary>
         internal void UnSubclassWindow()
         {
-            if (nativeHook != null && !nativeHook.PreserveHandle) nativeHook.ReleaseHandle();
+            if (nativeHook != null && !nativeHook.PreserveHandle) nativeHook.Release();
             UnChainHook();
         }
 

@@ -1,3 +1,4 @@
+using System ;
 using System.Windows.Forms ;
 
 namespace CALSARIX.Draw.Utils.Win32Util
@@ -33,12 +34,48 @@ namespace CALSARIX.Draw.Utils.Win32Util
             get { return doPreserveHandle ; }
         }
 
+        // Mono runs a control's own window procedure before any NativeWindow assigned to the same
+        // handle, so such a hook could neither see a message first nor consume it. A managed
+        // control is therefore subclassed through its WindowTarget, which sees every message first.
+        sealed class Target : IWindowTarget
+        {
+            internal IWindowTarget next ;
+            internal CMyNativeHook hook ;
+            public void OnHandleChange(IntPtr newHandle) { next.OnHandleChange(newHandle) ; }
+            public void OnMessage(ref Message m) { hook.WndProc(ref m) ; }
+        }
+        Target target ;
+        Control targetCtrl ;
+
+        internal void Subclass(IntPtr hwnd)
+        {
+            targetCtrl = Control.FromHandle(hwnd) ;
+            if(targetCtrl == null) { AssignHandle(hwnd) ; return ; }
+            target = new Target { next = targetCtrl.WindowTarget, hook = this } ;
+            targetCtrl.WindowTarget = target ;
+        }
+
+        internal void Release()
+        {
+            if(target == null) { ReleaseHandle() ; return ; }
+            if(targetCtrl.WindowTarget == target) targetCtrl.WindowTarget = target.next ;
+            target = null ;
+            targetCtrl = null ;
+        }
+
+        /// <summary>The window's own procedure (the control's previous target when subclassed through it).</summary>
+        internal new void DefWndProc(ref Message m)
+        {
+            if(target != null) target.next.OnMessage(ref m) ;
+            else base.DefWndProc(ref m) ;
+        }
+
         protected override void WndProc(ref Message m)
         {
             // With no hook attached, this behaves as a plain NativeWindow.
             if(pFirstMsgHook == null)
             {
-                base.WndProc(ref m) ;
+                DefWndProc(ref m) ;
                 return;
             }
 
@@ -62,7 +99,7 @@ namespace CALSARIX.Draw.Utils.Win32Util
             // WM_NCDESTROY still reaches the default procedure before ReleaseHandle detaches this
             // wrapper from the window.
             DefWndProc(ref m) ;
-            ReleaseHandle() ;
+            Release() ;
         }
     }
 }

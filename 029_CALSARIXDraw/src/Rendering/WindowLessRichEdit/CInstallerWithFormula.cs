@@ -11,6 +11,10 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 	{
 		public event FormulaModeChangedHandler ModeChange;
 
+		// The canvas paints its boxes itself (CanvasGraphicsSkText); the installer's own WM_PAINT
+		// handling would fill the whole window grey and draw only the boxes.
+		public CInstallerWithFormula() { this.FlagProcessWM_Paint = false; }
+
 		protected override CTxtWinHost GenerateNewHost(int nHostBorder)
 		{
 			return new CTxtWinHostF(nHostBorder);

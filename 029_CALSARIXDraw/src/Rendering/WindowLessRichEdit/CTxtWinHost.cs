@@ -249,7 +249,8 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 			SetFocusFlag(true);
 		}
 
-		internal void FocusHandler() { DoSetFocus(); }
+		/// <summary>The hooked window got the keyboard focus: a box still in place active (being edited) takes it back; an ended edit stays ended.</summary>
+		internal void FocusHandler() { if (inPlaceActive) DoSetFocus(); }
 
 		public void OnTxInPlaceDeactivate() { inPlaceActive = false; mouseSelecting = false; typingOpen = false; Invalidate(); }
 
