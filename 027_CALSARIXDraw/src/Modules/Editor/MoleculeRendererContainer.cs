@@ -178,6 +178,10 @@ namespace CALSARIX.Draw.Modules.Editor
             return base.IsInputKey(keyData);
         }
 
+        // A text box being edited takes typed characters (on Windows it answers WM_GETDLGCODE; Mono never asks), so
+        // they don't go to menu mnemonics.
+        protected override bool IsInputChar(char charCode) { return (_canvas != null && _canvas.HostInstaller.IsEditingMode()) || base.IsInputChar(charCode); }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);
@@ -226,6 +230,7 @@ namespace CALSARIX.Draw.Modules.Editor
         {
             MoleculeRenderer r = new MoleculeRenderer(prefs, ptableHolder);
             r.Type = sketchMode ? Canvas.MainEditorType : CALSARIX.Draw.Renderer.RendererType.Renderer;
+            r.AssociatedUI = true; // an editing canvas: renderers add their invisible hit shapes
             r.MatrixHelper = new CanvasMatrixHelper(this); // scrolling, zoom and the rulers work through it
             RendererCanvas = r;
             if (prefs != null) BackColor = prefs.BackColor;

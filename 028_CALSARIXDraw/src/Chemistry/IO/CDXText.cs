@@ -173,7 +173,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
                     } else if (fontStyle.FontType >= CDXSubscript) {
                         rtf.Append("\\sub ");
                     }
-                    rtf.Append(" ");
+                    if (rtf[rtf.Length - 1] != ' ') rtf.Append(" ");   // ends the last control word; a second space would be text
                 }
                 // A carriage return makes a paragraph only when no line starts are given, so
                 // breaks are not doubled.

@@ -604,6 +604,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 
 						if (tool is GenericEditorTool) {
 							popupTool = true;
+							((GenericEditorTool) tool).event_Renamed = event_Renamed;	// as on release: the popup tools read the event from this field
 							if (Event2ToolTransmitter.MousePressed((GenericEditorTool) tool, event_Renamed, object_Renamed))
 								res = true;
 						}

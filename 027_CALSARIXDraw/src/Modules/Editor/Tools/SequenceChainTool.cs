@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         // static data specific to this class
 
         private static readonly NodeProperty[] toolObjectTypes =
-            new NodeProperty[] {Chain.OTYPE};
+            new NodeProperty[] {Chain.OTYPE, SequenceUnit.OTYPE};	// a chain is dragged from a unit (SequenceEditorTool routes unit presses here)
 
         /// <summary>
         /// construct an instance of this tool for editor e and widget w.

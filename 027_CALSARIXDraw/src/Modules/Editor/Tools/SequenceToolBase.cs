@@ -132,6 +132,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			IDataObject idat = Clipboard.GetDataObject();
 			bool retVal = false;
+			if (idat == null) return false;	// an empty clipboard gives no data object (Mono)
 
 			// Any one of RTF, ANSI text or Unicode text is enough to enable pasting.
 			if (idat.GetDataPresent(DataFormats.Rtf, false))
