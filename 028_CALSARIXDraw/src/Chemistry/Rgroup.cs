@@ -14,9 +14,9 @@ namespace CALSARIX.Draw.Chemistry
 		private static NodeProperty NUMBER = NodeProperty.Create("rgroup num");
 		private static NodeProperty ATTACHMENTCOUNT = NodeProperty.Create("rgroup attachment count");
 
-		public Rgroup() : base(OTYPE) { }
+		public Rgroup() : base(OTYPE) { Xyz = new CALSARIX.Draw.Utils.Point3d(); }
 
-		public Rgroup(int number) : base(OTYPE)
+		public Rgroup(int number) : this()
 		{
 			Number = number;
 		}

@@ -534,6 +534,7 @@ namespace CALSARIX.Draw.Modules.Editor
             // current molecule stays in place but has already been marked as replaced.
             Molecule mol = MolIO.ReadMoleculeFromString(molfileString);
             mol.isReplacedWithClone = true;
+            Fragment.PerceiveFragments(mol);
 
             Molecule = mol;
             

@@ -103,7 +103,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 					}
 				}
 			}
-			else if (string.Intern(in_Renamed.GetCurLineSubString(0, 4)) == "$CALSARIX")
+			else if (string.Intern(in_Renamed.GetCurLineSubString(0, 4)) == "$MDL")
 			{
 				int rg_Error = ReadRGfile(m, in_Renamed);
 				if (rg_Error == -2)

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -15,8 +17,8 @@ namespace CALSARIX.Draw.Chemistry.IO
     /// Reads a binary sketch (.skc) as SkcWriter writes it, over the SkPacklib unpack primitives:
     /// a list of properties (tag, length, body); an Obj property starts an object, Begsketch and
     /// Endsketch open and close the object list of a mol object. Molecules (atoms, bonds, chiral
-    /// flags), the sketch name and the stored preferences are read. Objects of other kinds
-    /// (graphics, text, brackets, 3D features …) are passed over and reported in Warning; the
+    /// flags), text boxes, the sketch name and the stored preferences are read. Objects of other kinds
+    /// (graphics, brackets, 3D features …) are passed over and reported in Warning; the
     /// result is then -10 instead of 0. -1 means the data is not a sketch, -3 that it is empty.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never), Serializable]
@@ -67,7 +69,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             object current = null;           // the object whose properties follow
             int currentType = -1;
             bool first = true, chiral = false, ended = false;
-            ArrayList atoms = new ArrayList(), bonds = new ArrayList();
+            ArrayList atoms = new ArrayList(), bonds = new ArrayList(), texts = new ArrayList();
 
             while (!UnpackAtEnd() && !ended)
             {
@@ -96,6 +98,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                             current = new Fragment();
                         else if (currentType == (int)O.chiral)
                             chiral = true;
+                        else if (currentType == (int)O.text && (levels.Count == 0 || level.Fragment != null))
+                            texts.Add(current = new GraphicsSkText { Transparent = false });
                         else if (levels.Count == 0 || level.Fragment != null)
                         {
                             string name = Enum.GetName(typeof(O), (O)currentType) ?? currentType.ToString();
@@ -126,6 +130,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                             ReadAtomProperty((Atom)current, (P)tag, len, ptable);
                         else if (current is BondData)
                             ReadBondProperty((BondData)current, (P)tag);
+                        else if (current is GraphicsSkText)
+                            ReadTextProperty((GraphicsSkText)current, (P)tag);
                         break;
                 }
                 // Every property body is skipped to its stored length, read or not.
@@ -135,6 +141,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             foreach (Atom a in atoms) mol.AddChild(a);
             foreach (Bond b in bonds) mol.AddChild(b);
             if (chiral) mol.AddChild(new Chiral());
+            foreach (GraphicsSkText t in texts) mol.AddChild(t);
             Fragment.RebuildFragments(mol);
             if (skipped.Count > 0)
             {
@@ -218,6 +225,65 @@ namespace CALSARIX.Draw.Chemistry.IO
                 case P.Bond_rxncenter: bond.RxnCenter = UnpackByte(); break;
                 case P.Bond_stereo_care: bond.StereoCare = true; break;
             }
+        }
+
+        /// <summary>A property of a text object, as GraphicsSkText.Write writes it.</summary>
+        private void ReadTextProperty(GraphicsSkText text, P tag)
+        {
+            switch (tag)
+            {
+                case P.Obj_coords: text.Coords = new[] { UnpackPoint(), UnpackPoint() }; break;
+                case P.CALSARIXEditRTFOrPartColortext: text.rtf_text = DrawUtil.Encoding.GetString(UnpackByteBuffer(UnpackWord() & 0xFFFF)); break;
+                case P.CALSARIXEdittext: text.rtf_text = ReadEditText(text); break;
+                case P.Pen_RGB2Color: text.PenColor = UnpackColor(); break;
+                case P.Fill_RGB2Color: text.FillColor = UnpackColor(); break;
+                case P.Transparent: text.Transparent = true; break;
+            }
+        }
+
+        /// <summary>
+        /// The CALSARIXEdittext record of SkcWriter.writeCALSARIXTextProperty (styles and symbols as
+        /// SkcTextLib makes them from RTF), turned back into RTF by CDXText with the style bits mapped
+        /// to CDX's: bold 1, italic 2, underline 4, superscript 8, subscript 16; formula 32 on every
+        /// style is the box's formula mode. Sizes are tenths of a point; a size the RTF left out is 12 pt.
+        /// </summary>
+        private string ReadEditText(GraphicsSkText text)
+        {
+            UnpackWord();                      // record size
+            UnpackPtrSkip(12);
+            int symbolCount = UnpackLong(), styleCount = UnpackLong(), wrap = UnpackLong(), align = UnpackWord();
+            text.AutoResizeFlag = wrap == 0xC000;
+            if ((align & 2) != 0) text.text_align_type = TextAlignType.Center;
+            else if ((align & 4) != 0) text.text_align_type = TextAlignType.Right;
+            Dictionary<uint, Font> fonts = new Dictionary<uint, Font>();   // one id per font: CDXText lists each Font.Name once
+            List<string> names = new List<string>();
+            CDXText.FontStyle[] styles = new CDXText.FontStyle[styleCount];
+            bool formula = styleCount > 0;
+            for (int i = 0; i < styleCount; i++)
+            {
+                byte[] name = UnpackByteBuffer(32);
+                int end = Array.IndexOf(name, (byte)0);
+                int emphasis = UnpackByte(), size = UnpackWord();
+                formula &= (emphasis & SkcWriter.CALSARIX_FONT_FORMULA) != 0;
+                uint type = (uint)(emphasis & 7) | ((emphasis & SkcWriter.CALSARIX_FONT_SUPERSCRIPT) != 0 ? CDXText.CDXSuperscript
+                    : (emphasis & SkcWriter.CALSARIX_FONT_SUBSCRIPT) != 0 ? CDXText.CDXSubscript : 0);
+                Font font = new Font(Encoding.Default.GetString(name, 0, end < 0 ? 32 : end), 10);   // a font not installed gives its substitute's name
+                int id = names.IndexOf(font.Name);
+                if (id >= 0) font.Dispose();
+                else { fonts[(uint)(id = names.Count)] = font; names.Add(font.Name); }
+                styles[i] = new CDXText.FontStyle((uint)id, type, size > 0 ? (uint)Math.Max(1, Math.Round(size / 10.0)) : 12, 0);
+            }
+            CDXText cdx = new CDXText(0, 0) { Text = new byte[symbolCount] };
+            for (int i = 0, last = -1; i < symbolCount; i++)
+            {
+                int symbol = UnpackWord(), style = (symbol >> 8) & SkcTextLib.TE_STYLE_BITS;
+                cdx.Text[i] = (byte)symbol == SkcTextLib.EOLN ? (byte)13 : (byte)symbol;   // a line break (\par) is CDX's 13
+                if (style != last && style < styleCount) cdx.AddStyleRun((uint)i, styles[last = style]);
+            }
+            text.formula_mode = formula;
+            string rtf = cdx.GetRTF(fonts);
+            foreach (Font font in fonts.Values) font.Dispose();
+            return rtf;
         }
 
         private static string Gunzip(byte[] data)

@@ -334,6 +334,8 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 						} else if (ch == '{')
 						{
+							// text before the group keeps its place
+							if (ab.Count > 0) return new RtfText(context, context.GetCurrentEncoding().GetString((byte[])ab.ToArray(typeof(byte))));
 							// nested group
 							int start = ++i;
 							int depth = 1;
@@ -461,6 +463,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 						context.GetCurrentState().dn6 = false;
 						context.GetCurrentState().b = false;
 						context.GetCurrentState().i = false;
+						context.GetCurrentState().ul = false;
 					} else if (CWord.Equals("ul")) 
 					{
 						context.GetCurrentState().ul = (Param != null && !Param.Equals("0"));
@@ -571,8 +574,12 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 					// The first child is parsed here since nextChild has already consumed it; an
 					// empty group returns null and this call throws.
-					if (!p.parse()) return false;
-					return base.parse();
+					// a group's formatting ({\sub 2}) ends with the group
+					int saved = context.stateStack.Count;
+					if (saved > 0) context.stateStack.Add(new State(context.GetCurrentState()));
+					bool ok = p.parse() && base.parse();
+					if (saved > 0) context.stateStack.RemoveRange(saved, context.stateStack.Count - saved);
+					return ok;
 				}
 
 			} // class RtfGroup

@@ -142,7 +142,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     selectedAtoms = mol.Atoms;
             }
 
-            if (selectedAtoms != null && selectedAtoms.Count > 0 && !CheckForReagentFragment())
+            if (currentMenuItems != null && selectedAtoms != null && selectedAtoms.Count > 0 && !CheckForReagentFragment())
             {
                 ClearActiveMenuItems();
 
