@@ -186,7 +186,8 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 				bool showSel = focus || noHideSel;
 				int s, e;
 				GetSel(out s, out e);
-				Layout.Draw(g, doc, rc.left + Inset, rc.top + Inset, fgColor, showSel ? s : 0, showSel ? e : 0, focus && !readOnly);
+				Layout.Draw(g, doc, rc.left + Inset, rc.top + Inset, fgColor, showSel ? s : 0, showSel ? e : 0, false);
+				if (focus && inPlaceActive && !readOnly && s == e) ShowCaret();
 			}
 			finally
 			{
@@ -194,6 +195,24 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 				g.Clip = oldClip;
 			}
 			OnPaintBorderReq(g, borderColor, penWidth, gap);
+		}
+
+		/// <summary>The caret is the window's own, as the Windows system caret, and no part of a render (bitmap,
+		/// metafile, print): it is drawn on the hooked window itself once the paint in progress is done.</summary>
+		void ShowCaret()
+		{
+			Control c = GetHookedControl();
+			if (c == null || c.IsDisposed || !c.IsHandleCreated) return;
+			RichTextLayout l = Layout;
+			int k = Math.Min(active, doc.Length);
+			RichTextLayout.Line line = l.Lines[l.LineOf[k]];
+			float x = rc.left + Inset + line.Left + l.X[k], y = rc.top + Inset + line.Y, h = line.Height;
+			Color col = fgColor;
+			c.BeginInvoke((Action)(() =>
+			{
+				if (!focus || c.IsDisposed) return;
+				using (Graphics wg = c.CreateGraphics()) using (var p = new Pen(col)) wg.DrawLine(p, x, y, x, y + h);
+			}));
 		}
 
 		public void Invalidate() { Invalidate(true); }
@@ -240,14 +259,19 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 
 		public void SetFocus() { DoSetFocus(); }
 
-		/// <summary>Makes this box the one being edited: in-place active, keyboard focus on the hooked window.</summary>
+		/// <summary>Makes this box the one being edited: in-place active, keyboard focus on the hooked window.
+		/// A window off screen (the hidden one of a headless render) or one that does not take the focus
+		/// starts no editing, as the installer ends editing whenever its window loses the focus.</summary>
 		public void DoSetFocus()
 		{
-			inPlaceActive = true;
 			Control c = GetHookedControl();
-			if (c != null && !c.Focused && c.CanFocus) c.Focus();
+			if (c != null && !c.ContainsFocus && c.CanFocus && OnScreen(c)) c.Focus();
+			if (c != null && !(c.ContainsFocus && OnScreen(c))) return;   // ContainsFocus: the hook consumes WM_SETFOCUS, which Mono's Focused waits for
+			inPlaceActive = true;
 			SetFocusFlag(true);
 		}
+
+		static bool OnScreen(Control c) { Control top = c.TopLevelControl; return c.Visible && top != null && top.Visible; }
 
 		/// <summary>The hooked window got the keyboard focus: a box still in place active (being edited) takes it back; an ended edit stays ended.</summary>
 		internal void FocusHandler() { if (inPlaceActive) DoSetFocus(); }

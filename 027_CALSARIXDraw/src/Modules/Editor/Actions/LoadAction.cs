@@ -286,6 +286,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         public void LoadFile(FileLocation loc, CancelEventArgs e)
         {
             Molecule mol = GetMoleculeFromFile(loc, e);
+            if (mol != null) Fragment.PerceiveFragments(mol);   // as LoadMolfile/LoadSKCFile/LoadCDXFile; UpdateFragmentGroup and model checks need them
 
             try
             {

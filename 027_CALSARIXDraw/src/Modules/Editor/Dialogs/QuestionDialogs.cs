@@ -74,14 +74,17 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		public void EnableReduceBondOrder(bool enable) { reduceButton.Enabled = enable; }
 	}
 
-	/// <summary>Asked when a 3D model is pasted into a sketch: OK drops the original coordinates.</summary>
+	/// <summary>
+	/// Asked when a drawing change (new bond, chain, paste, move) touches a 3D model fragment: OK
+	/// drops its original coordinates, Cancel undoes the change (EditorModule.RemoveOriginalCoords).
+	/// </summary>
 	public class RemoveOriginalCoordsDialog : QuestionDialog
 	{
 		public RemoveOriginalCoordsDialog()
-			: base(null, "Paste Model", "The pasted structure is a model with original 3D coordinates.\n\n" +
-				"Remove the original coordinates and keep it as a 2D sketch?", 400, 130)
+			: base(null, "3D Model", "This change edits a model that keeps its original 3D coordinates.\n\n" +
+				"Remove the original coordinates and keep the change, or undo the change?", 400, 130)
 		{
-			CancelButton = AddAnswers("Remove", DialogResult.OK, "Keep", DialogResult.Cancel)[1];
+			CancelButton = AddAnswers("Remove", DialogResult.OK, "Undo", DialogResult.Cancel)[1];
 		}
 	}
 

@@ -250,7 +250,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             for (int k = 0, bondsCount = adjacentBonds.Count; k < bondsCount; k++)
                             {
                                 Bond b = (Bond)adjacentBonds[k];
-                                b.Stereo = Bond.StereoBondTypeEnum.DOUBLE_EITHER;
+                                b.Stereo = Bond.StereoBondTypeEnum.Empty;
                                 b.SetSgroupChangedFlagExplicitely();
                             } // end for
                         }
