@@ -214,6 +214,7 @@ API int CaldaDexAPIException_GetReason(int h, char** reason, int* length) {
 
 API int PPMolecule_create() { return create(); }
 API int PPMolecule_destroy(int h) { return destroy(h); }
+API int PPMolecule_getNumAtropisomerCenters(int h) { return 0; }  // Open Babel perceives no atropisomeric axes (stereo label popups ask for them)
 API int PPReaction_create() { return create(); }
 API int PPReaction_destroy(int h) { return destroy(h); }
 

@@ -145,6 +145,7 @@ namespace CALSARIX.Draw.Chemistry
 				{
 					bonds2 = RemoveOutsideFragmentObj(bonds2, molecule as Fragment);
 				}
+				bonds2 = new ArrayList(bonds2); foreach (object b in bonds2.ToArray()) if (!bondNumbers.Contains(b)) bonds2.Remove(b);   // only the bonds the ctab writes (a group written without its neighbours)
 
 				// Bonds are written 15 per line, the same way as the atom lines.
 				int batchCount = bonds2.Count / 15;
@@ -337,7 +338,7 @@ namespace CALSARIX.Draw.Chemistry
 							{
 								// The second atom of an attachment point is the leaving atom. When
 								// there is none, 0 is written in its place.
-								int lvgGrpNum = (int)atomNumbers[aps.Atoms[1]];
+								int lvgGrpNum = atomNumbers.Contains(aps.Atoms[1]) ? (int)atomNumbers[aps.Atoms[1]] : 0;   // a leaving atom not in the ctab is written as none
 								buff.Append(f4d.Form(lvgGrpNum));
 							}
 							else

@@ -629,12 +629,13 @@ namespace CALSARIX.Draw.Rendering
         {
             int line = seq.GetLineNumber(unit, WrapSize), col = seq.GetColNumber(unit, WrapSize);
             Point3d origin = SequenceOrigin(seq);
-            return new Point3d(origin.x + (col - 1) * (textWidth + spacing) + ((col - 1) / BlockSize) * blockSpacing,
+            return new Point3d(origin.x + col * (textWidth + spacing) + (col / BlockSize) * blockSpacing,   // columns are 0-based, lines 1-based
                                origin.y + (line - 1) * lineSpacing);
         }
 
         Point3d SequenceOrigin(Sequence seq)
         {
+            if (seq.Xyz != null) return seq.Xyz;   // the sequence's own origin, as the box, hit tests and tools use it
             BoundingBox b = new BoundingBox();
             foreach (SequenceUnit u in seq.SequenceList) if (u.Xyz != null) b.IncorporatePoint(u.Xyz);
             return b.HasInfiniteBound ? new Point3d(0, 0) : new Point3d(b.Left, b.Bottom);

@@ -596,9 +596,9 @@ namespace CALSARIX.Draw.Modules.Editor
 								} catch {
 								}
 
-								if (verifyResult == Sgroup.SequenceVerificationEnum.NoAbbreviation ||
-									verifyResult == Sgroup.SequenceVerificationEnum.NoAbbreviation ||
-									verifyResult == Sgroup.SequenceVerificationEnum.NoTerminal) {
+								if (verifyResult == Sgroup.SequenceVerificationEnum.Valid ||
+									verifyResult == Sgroup.SequenceVerificationEnum.NTerminalOnly ||
+									verifyResult == Sgroup.SequenceVerificationEnum.CTerminalOnly) {	// the residue verified (first commit: NewStructure, NewModification, UnusualStructure)
 									MsgBoxExThreeButton msgBox = new MsgBoxExThreeButton(Integrator as Form, "Do you want to update the sequence with modified structure?", "Edit Residue");
 									DialogResult dr = msgBox.ShowDialog(this);
 

@@ -357,9 +357,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                             double angle = atomPoint.Angle(bondLine, directionAxis, referenceAxis);
 
                             double oppositeLine = hypo * Math.Sin(DrawUtil.DegreesToRadians(angle));
-                            // Since adjacent is hypo*sin/tan, it equals hypo*cos(angle); the
-                            // division by tan is undefined when the angle is zero.
-                            double adjacentLine = oppositeLine / Math.Tan(DrawUtil.DegreesToRadians(angle));
+                            // Adjacent is hypo*sin/tan = hypo*cos(angle); taken as the cosine, since the
+                            // division by tan is 0/0 (NaN, no bounding box) for a bond along the reference axis.
+                            double adjacentLine = hypo * Math.Cos(DrawUtil.DegreesToRadians(angle));
 
                             // A third of the box height is added along the vertical, with the sign
                             // of the offset; with a purity line, a negative offset uses the label

@@ -903,7 +903,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                                 }
 
-                                mol.SequenceView = Molecule.SequenceViewEnum.SequenceView;
+                                mol.SequenceView = Molecule.SequenceViewEnum.StructureView;   // RESIDUE in the first commit (no such member): the residue is edited as a structure
 
                                 mol.PTableHolder = this.Editor.Molecule.PTableHolder;
 
