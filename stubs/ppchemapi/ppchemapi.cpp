@@ -1,6 +1,9 @@
 // Stands in for the native CaldaDex chemistry library ppchemapi (called by CytaTor through P/Invoke), over Open Babel 3.
 // Only the entry points the program reaches through CaldaDexAPIHelper for SMILES <-> molfile/rxnfile, InChI,
-// molecular formula/weight/mass, 2D coordinates and the NEMA structure key. Marshalling as in CytaTor: int handles
+// molecular formula/weight/mass/composition, 2D coordinates, the NEMA structure key, allene centres, substructure
+// and exact search, clearing reaction maps and SVG pictures; reached jobs Open Babel can't do (CIP labels, reaction
+// mapping, Cheshire-mode clean, SCSR sequences, other picture types, query/registration checks, bump and crossing
+// checks) fail with a reason; meso, bad-valence and V3000-size checks are done over Open Babel. Marshalling as in CytaTor: int handles
 // (> 0), data as pointer + byte count, output buffers owned by the object until its next call, return 0 = failed
 // (the reason is put into the exception handle), bool arguments as 4-byte ints.
 #include <openbabel/mol.h>
@@ -11,6 +14,12 @@
 #include <openbabel/obiter.h>
 #include <openbabel/reactionfacade.h>
 #include <openbabel/mcdlutil.h>
+#include <openbabel/graphsym.h>
+#include <openbabel/query.h>
+#include <openbabel/isomorphism.h>
+#include <openbabel/generic.h>
+#include <openbabel/stereo/stereo.h>
+#include <openbabel/stereo/tetrahedral.h>
 #include <cstdio>
 #include <map>
 #include <memory>
@@ -29,7 +38,13 @@ enum { SDFile = 1, SMILES = 2, RXNFile = 6, InChI = 11 };
 struct Obj {
   OBMol mol;                    // molecule, or reaction (OBMol with the reaction flag and component roles)
   std::string buf[3];           // output buffers handed back to the caller
-  bool spaces = false;
+  std::vector<int> ints;        // int array handed back to the caller
+  int blocked = 0;              // MolPropCalc: connections leaving a selection (no implicit H there)
+  int imageType = -1;           // CalcPicture
+  bool cheshire = false;        // Calc2DCoords: Cheshire-mode clean asked for
+  bool exact = false;           // mapping engine: exact (else substructure) match
+  std::vector<OBMol> queries;   // mapping engine queries
+  int target = 0;               // mapping engine target molecule handle
 };
 
 std::mutex lock;
@@ -149,18 +164,31 @@ void coords2DReaction(OBMol& rxn) {
   rxn.SetDimension(2);
 }
 
-// Hill-order formula; isotope-labelled atoms are counted apart as "[13C]".
-std::string formula(OBMol& mol, bool spaces) {
+template <class T> std::vector<std::string> hillOrder(const std::map<std::string, T>& n) {
+  std::vector<std::string> order;
+  bool carbon = n.count("C") > 0;
+  if (carbon) { order.push_back("C"); if (n.count("H")) order.push_back("H"); }
+  for (auto& p : n) if (!carbon || (p.first != "C" && p.first != "H")) order.push_back(p.first);
+  return order;
+}
+
+// Hydrogens taken off for blocked connections: at most the molecule's hydrogens.
+int blockedH(OBMol& mol, int blocked) {
+  int h = 0;
+  FOR_ATOMS_OF_MOL(a, mol) h += (a->GetAtomicNum() == 1 && !a->GetIsotope()) + a->GetImplicitHCount();
+  return std::max(0, std::min(blocked, h));
+}
+
+// Hill-order formula; isotope-labelled atoms are counted apart as "[13C]". blocked hydrogens are left out.
+std::string formula(OBMol& mol, bool spaces, int blocked = 0) {
   std::map<std::string, int> n;
   FOR_ATOMS_OF_MOL(a, mol) {
     std::string sym = OBElements::GetSymbol(a->GetAtomicNum());
     if (a->GetIsotope()) n["[" + std::to_string(a->GetIsotope()) + sym + "]"]++; else n[sym]++;
     if (a->GetImplicitHCount()) n["H"] += a->GetImplicitHCount();
   }
-  std::vector<std::string> order;
-  bool carbon = n.count("C") > 0;
-  if (carbon) { order.push_back("C"); if (n.count("H")) order.push_back("H"); }
-  for (auto& p : n) if (!carbon || (p.first != "C" && p.first != "H")) order.push_back(p.first);
+  if ((n["H"] -= blockedH(mol, blocked)) <= 0) n.erase("H");
+  std::vector<std::string> order = hillOrder(n);
   std::string out;
   for (auto& k : order) {
     if (!out.empty() && spaces) out += ' ';
@@ -195,7 +223,89 @@ std::string nemaKey(OBMol& mol) {
   return hex;
 }
 
+// Mass fractions by element in Hill order, "C:0.6543;H:0.0549;O:0.2907" (isotope-labelled atoms at their isotope mass).
+std::string composition(OBMol& mol, int blocked) {
+  std::map<std::string, double> m;
+  FOR_ATOMS_OF_MOL(a, mol) {
+    unsigned z = a->GetAtomicNum();
+    m[OBElements::GetSymbol(z)] += a->GetIsotope() ? OBElements::GetExactMass(z, a->GetIsotope()) : OBElements::GetMass(z);
+    if (a->GetImplicitHCount()) m["H"] += a->GetImplicitHCount() * OBElements::GetMass(1);
+  }
+  if ((m["H"] -= blockedH(mol, blocked) * OBElements::GetMass(1)) <= 1e-9) m.erase("H");
+  double total = 0;
+  for (auto& p : m) total += p.second;
+  if (total <= 0) throw std::runtime_error("the structure has no atoms of known mass");
+  std::string out;
+  char v[32];
+  for (auto& k : hillOrder(m)) { std::snprintf(v, sizeof v, "%.4f", m[k] / total); out += (out.empty() ? "" : ";") + k + ":" + v; }
+  return out;
+}
+
+// Allenes: a centre with two double bonds whose two ends each carry two different substituents
+// (by Open Babel's graph symmetry classes; hydrogens count as one class). Atom indexes from 0: end1, centre, end2.
+std::vector<std::vector<int>> allenes(OBMol& mol) {
+  std::vector<std::vector<int>> out;
+  if (mol.NumAtoms() == 0) return out;
+  std::vector<unsigned> sym;
+  OBGraphSym(&mol).GetSymmetry(sym);
+  FOR_ATOMS_OF_MOL(c, mol) {
+    std::vector<OBAtom*> ends;
+    FOR_BONDS_OF_ATOM(b, &*c) if (b->GetBondOrder() == 2) ends.push_back(b->GetNbrAtom(&*c));
+    if (ends.size() != 2 || c->GetExplicitDegree() != 2) continue;
+    bool stereo = true;
+    for (OBAtom* e : ends) {
+      std::vector<unsigned> subs(e->GetImplicitHCount(), 0);
+      FOR_NBORS_OF_ATOM(n, e) if (&*n != &*c) subs.push_back(n->GetAtomicNum() == 1 ? 0 : sym[n->GetIdx() - 1] + 1);
+      stereo = stereo && subs.size() == 2 && subs[0] != subs[1];
+    }
+    if (stereo) out.push_back({(int)ends[0]->GetIdx() - 1, (int)c->GetIdx() - 1, (int)ends[1]->GetIdx() - 1});
+  }
+  return out;
+}
+
+std::vector<int> allene(int mol, int index) {
+  auto all = allenes(get(mol).mol);
+  if (index < 0 || index >= (int)all.size()) throw std::runtime_error("no allene centre " + std::to_string(index));
+  return all[index];
+}
+
+// Whether the target holds the query: exact = same canonical SMILES, else a substructure match (Open Babel VF2).
+bool matches(OBMol& query, OBMol& target, bool exact) {
+  if (exact) return query.NumAtoms() && smiles(query) == smiles(target);
+  if (query.NumAtoms() == 0 || query.NumAtoms() > target.NumAtoms()) return false;
+  std::unique_ptr<OBQuery> q(CompileMoleculeQuery(&query));
+  std::unique_ptr<OBIsomorphismMapper> mapper(OBIsomorphismMapper::GetInstance(q.get()));
+  OBIsomorphismMapper::Mapping map;
+  mapper->MapFirst(&target, map);
+  return !map.empty();
+}
+
+// Meso: two or more specified tetrahedral centres and a mirror image with the same canonical SMILES.
+bool meso(OBMol& mol) {
+  OBMol mirror(mol);
+  int centres = 0;
+  for (OBGenericData* d : mirror.GetAllData(OBGenericDataType::StereoData)) {
+    auto* ts = dynamic_cast<OBTetrahedralStereo*>(d);
+    if (!ts || !ts->IsSpecified()) continue;
+    OBTetrahedralStereo::Config c = ts->GetConfig();
+    c.winding = c.winding == OBStereo::Clockwise ? OBStereo::AntiClockwise : OBStereo::Clockwise;
+    ts->SetConfig(c);
+    centres++;
+  }
+  return centres >= 2 && smiles(mirror) == smiles(mol);
+}
+
+// Bad valence: bond orders (explicit bonds) above Open Babel's maximum bond count for the element plus |charge|.
+std::vector<int> badValence(OBMol& mol) {
+  std::vector<int> bad;
+  FOR_ATOMS_OF_MOL(a, mol)
+    if (a->GetAtomicNum() && (int)a->GetExplicitValence() > (int)OBElements::GetMaxBonds(a->GetAtomicNum()) + std::abs(a->GetFormalCharge()))
+      bad.push_back(a->GetIdx() - 1);
+  return bad;
+}
+
 void give(const std::string& s, char** out, int* size) { *out = const_cast<char*>(s.c_str()); *size = (int)s.size(); }
+[[noreturn]] void unavailable(const std::string& what) { throw std::runtime_error(what + " is not available (Open Babel stand-in for ppchemapi)"); }
 }  // namespace
 
 #define API extern "C" __attribute__((visibility("default")))
@@ -214,7 +324,15 @@ API int CaldaDexAPIException_GetReason(int h, char** reason, int* length) {
 
 API int PPMolecule_create() { return create(); }
 API int PPMolecule_destroy(int h) { return destroy(h); }
+API int PPMolecule_getNumAtoms(int h) { try { return (int)get(h).mol.NumAtoms(); } catch (...) { return 0; } }
+API int PPMolecule_getNumBonds(int h) { try { return (int)get(h).mol.NumBonds(); } catch (...) { return 0; } }
 API int PPMolecule_getNumAtropisomerCenters(int h) { return 0; }  // Open Babel perceives no atropisomeric axes (stereo label popups ask for them)
+API int PPMolecule_getNumAlleneCenters(int h) { try { return (int)allenes(get(h).mol).size(); } catch (...) { return 0; } }
+API int PPMolecule_getAlleneEndpoint1(int h, int index) { try { return allene(h, index)[0]; } catch (...) { return -1; } }
+API int PPMolecule_getAlleneEndpoint2(int h, int index) { try { return allene(h, index)[2]; } catch (...) { return -1; } }
+API void PPMolecule_getAlleneAtoms_JNA(int h, int index, int** atoms, int* count) {
+  try { Obj& o = get(h); o.ints = allene(h, index); *atoms = o.ints.data(); *count = (int)o.ints.size(); } catch (...) { *atoms = nullptr; *count = 0; }
+}
 API int PPReaction_create() { return create(); }
 API int PPReaction_destroy(int h) { return destroy(h); }
 
@@ -227,6 +345,9 @@ API int PPReaction_getNumReactants(int h) { return components(h, REACTANT); }
 API int PPReaction_getNumProducts(int h) { return components(h, PRODUCT); }
 API int PPReaction_getReactant(int h, int index, int mol) { return component(h, REACTANT, index, mol); }
 API int PPReaction_getProduct(int h, int index, int mol) { return component(h, PRODUCT, index, mol); }
+API void PPReaction_clearReactionMapping(int h) {  // atom maps that Open Babel keeps (atom classes); its rxnfile reader keeps none
+  try { FOR_ATOMS_OF_MOL(a, get(h).mol) a->DeleteData("Atom Class"); } catch (...) {}
+}
 
 API int PPMolIO_create() { return create(); }
 API int PPMolIO_destroy(int h) { return destroy(h); }
@@ -285,21 +406,34 @@ API int PPMolIO_WriteReaction_JNA(int h, int rxn, char** out, int* size, int typ
 
 API int PPCalc2DCoords_create() { return create(); }
 API int PPCalc2DCoords_destroy(int h) { return destroy(h); }
-API int PPCalc2DCoords_Calc2DCoords_JNA(int h, int mol, int exc) { return guarded(exc, [&] { coords2D(get(mol).mol); }); }
+API int PPCalc2DCoords_Calc2DCoords_JNA(int h, int mol, int exc) {
+  return guarded(exc, [&] { if (get(h).cheshire) unavailable("The Cheshire-mode clean"); coords2D(get(mol).mol); });
+}
+// Cheshire-mode clean settings: kept only to refuse the clean above (Open Babel lays structures out anew)
+API void PPCalc2DCoords_SetUseCheshireCoords(int h, int use) { try { get(h).cheshire = use != 0; } catch (...) {} }
+API void PPCalc2DCoords_SetCheshireBondLength(int h, double length) {}
+API void PPCalc2DCoords_SetCheshireScaleToUnselected(int h, int scale) {}
+API void PPCalc2DCoords_SetCheshireTemplatePath(int h, const char* path) {}
 API int PPCalc2DCoords_Calc2DCoordsForReaction_JNA(int h, int rxn, int exc) { return guarded(exc, [&] { coords2DReaction(get(rxn).mol); }); }
 
 API int PPMolPropCalc_create() { return create(); }
 API int PPMolPropCalc_destroy(int h) { return destroy(h); }
 
+// Blocked connections (bond orders leaving a selection) take that many hydrogens off formula, weight, mass and composition.
+API void PPMolPropCalc_SetNumBlockedConnections(int h, int n) { try { get(h).blocked = n; } catch (...) {} }
 API int PPMolPropCalc_GetMolecularFormula_JNA(int h, int mol, int spaces, char** out, int* size, int exc) {
-  return guarded(exc, [&] { Obj& c = get(h); c.buf[0] = formula(get(mol).mol, spaces != 0); give(c.buf[0], out, size); });
+  return guarded(exc, [&] { Obj& c = get(h); c.buf[0] = formula(get(mol).mol, spaces != 0, c.blocked); give(c.buf[0], out, size); });
+}
+API int PPMolPropCalc_GetMolecularComposition_JNA(int h, int mol, char** out, int* size, int exc) {
+  return guarded(exc, [&] { Obj& c = get(h); c.buf[0] = composition(get(mol).mol, c.blocked); give(c.buf[0], out, size); });
 }
 API int PPMolPropCalc_GetMolecularWeight_JNA(int h, int mol, double* mw, int exc) {
-  return guarded(exc, [&] { *mw = get(mol).mol.GetMolWt(); });
+  return guarded(exc, [&] { OBMol& m = get(mol).mol; *mw = m.GetMolWt() - blockedH(m, get(h).blocked) * OBElements::GetMass(1); });
 }
 API int PPMolPropCalc_GetMolecularMass_JNA(int h, int mol, double* mass, int exc) {
-  return guarded(exc, [&] { *mass = get(mol).mol.GetExactMass(); });
+  return guarded(exc, [&] { OBMol& m = get(mol).mol; *mass = m.GetExactMass() - blockedH(m, get(h).blocked) * OBElements::GetExactMass(1); });
 }
+API int PPMolPropCalc_CalculateCIPValues_JNA(int h, int mol, int exc) { return guarded(exc, [&] { unavailable("CIP (R/S, E/Z, M/P) labelling"); }); }
 
 static int inchiCall(int h, int obj, bool reaction, char** i, int* il, char** a, int* al, char** k, int* kl, int exc) {
   return guarded(exc, [&] {
@@ -319,3 +453,96 @@ API int PPMolPropCalc_GetNEMAKey_JNA(int h, int mol, char** key, int* length, in
   return guarded(exc, [&] { Obj& c = get(h); c.buf[0] = nemaKey(get(mol).mol); give(c.buf[0], key, length); });
 }
 API int PPMolPropCalc_GetNEMAKeyVersion(int h) { return 1; }  // version of the key above (GetNEMAKeyWithVersion gives "1:KEY")
+
+// Substructure (SGMap) and exact (ExactMap) search: CanMap gives the number of queries found in the target.
+static int mapper(bool exact) { int h = create(); get(h).exact = exact; return h; }
+static int addQuery(int h, int mol, int exc) { return guarded(exc, [&] { get(h).queries.push_back(get(mol).mol); }); }
+static int canMap(int h, int* found, int exc) {
+  return guarded(exc, [&] {
+    Obj& e = get(h);
+    OBMol& t = get(e.target).mol;
+    *found = 0;
+    for (OBMol& q : e.queries) *found += matches(q, t, e.exact);
+  });
+}
+static int numQueries(int h) { try { return (int)get(h).queries.size(); } catch (...) { return 0; } }
+static void setTarget(int h, int mol) { try { get(h).target = mol; } catch (...) {} }
+API int PPSGMappingEngine_create() { return mapper(false); }
+API int PPSGMappingEngine_destroy(int h) { return destroy(h); }
+API int PPSGMappingEngine_addQueryMolecule(int h, int mol, int exc) { return addQuery(h, mol, exc); }
+API int PPSGMappingEngine_getNumQueries(int h) { return numQueries(h); }
+API void PPSGMappingEngine_setTarget(int h, int mol) { setTarget(h, mol); }
+API int PPSGMappingEngine_canMap_JNA(int h, int* found, int exc) { return canMap(h, found, exc); }
+API int PPExactMappingEngine_create() { return mapper(true); }
+API int PPExactMappingEngine_destroy(int h) { return destroy(h); }
+API int PPExactMappingEngine_addQueryMolecule(int h, int mol, int exc) { return addQuery(h, mol, exc); }
+API int PPExactMappingEngine_getNumQueries(int h) { return numQueries(h); }
+API void PPExactMappingEngine_setTarget(int h, int mol) { setTarget(h, mol); }
+API int PPExactMappingEngine_canMap_JNA(int h, int* found, int exc) { return canMap(h, found, exc); }
+
+// Pictures: SVG (image type 3, as CaldaDexAPIIO numbers them) from Open Babel's SVG writer; other types fail.
+API int PPCalcPicture_create() { return create(); }
+API int PPCalcPicture_destroy(int h) { return destroy(h); }
+API void PPCalcPicture_SetImageType(int h, int type) { try { get(h).imageType = type; } catch (...) {} }
+static int picture(int h, int obj, char** out, int* size, int exc) {
+  return guarded(exc, [&] {
+    Obj& p = get(h);
+    if (p.imageType != 3) unavailable("A picture of image type " + std::to_string(p.imageType) + " (only SVG, type 3)");
+    p.buf[0] = writeAs(get(obj).mol, "svg");
+    give(p.buf[0], out, size);
+  });
+}
+API int PPCalcPicture_GetMolecularPicture_JNA(int h, int mol, char** out, int* size, int exc) { return picture(h, mol, out, size, exc); }
+API int PPCalcPicture_GetReactionPicture_JNA(int h, int rxn, char** out, int* size, int exc) { return picture(h, rxn, out, size, exc); }
+
+// Reaction atom-atom mapping and SCSR (sequence template) work: not in Open Babel, so they fail with a reason.
+API int PPCalcReactionMapping_create() { return create(); }
+API int PPCalcReactionMapping_destroy(int h) { return destroy(h); }
+API int PPCalcReactionMapping_CalcReactionMappings_JNA(int h, int rxn, int time, int* timeReached, int mcssTime, int* mcssReached, int exc) {
+  *timeReached = *mcssReached = 0;
+  return guarded(exc, [&] { unavailable("Reaction atom-atom mapping"); });
+}
+API int PPSCSRUtils_create() { return create(); }
+API int PPSCSRUtils_destroy(int h) { return destroy(h); }
+API void PPSCSRUtils_SetGlobalSCSRTemplateSource(int h, const char* path) {}
+API int PPSCSRUtils_CleanSCSRSequence_JNA(int h, int mol, int perLine, double chainDist, double resDist, int altChain, int altRes, int coords, int exc) {
+  return guarded(exc, [&] { unavailable("The SCSR sequence clean"); });
+}
+API int PPSCSRUtils_ConvertGranularNucleotideToMonolithic_JNA(int h, int mol, int exc) {
+  return guarded(exc, [&] { unavailable("Granular to monolithic nucleotide conversion"); });
+}
+API int PPSCSRUtils_ModifyMonolithicNucleotide_JNA(int h, int mol, int atom, int type, int templ, int exc) {
+  return guarded(exc, [&] { unavailable("Nucleotide modification"); });
+}
+
+// Structure checks
+API int PPStructureChecker_create() { return create(); }
+API int PPStructureChecker_destroy(int h) { return destroy(h); }
+API int PPStructureChecker_MoleculeIsMeso_JNA(int h, int mol, int* isMeso, int exc) { *isMeso = 0; return guarded(exc, [&] { *isMeso = meso(get(mol).mol); }); }
+API int PPStructureChecker_CheckForBadValence_JNA(int h, int mol, int** atoms, int* count, int exc) {
+  *atoms = nullptr; *count = 0;
+  return guarded(exc, [&] { Obj& c = get(h); c.ints = badValence(get(mol).mol); *atoms = c.ints.data(); *count = (int)c.ints.size(); });
+}
+API int PPStructureChecker_GetBumpAtoms_JNA(int h, int mol, int** atoms, int* count, int exc) {
+  *atoms = nullptr; *count = 0; return guarded(exc, [&] { unavailable("The atom overlap check"); });
+}
+API int PPStructureChecker_GetCrossingBonds_JNA(int h, int mol, int** bonds, int* count, int exc) {
+  *bonds = nullptr; *count = 0; return guarded(exc, [&] { unavailable("The bond crossing check"); });
+}
+static int engineCheck(int* status, int exc, const char* what) { *status = 0; return guarded(exc, [&] { unavailable(what); }); }
+API int PPStructureChecker_QueryCheckMolecule_JNA(int h, int mol, int* status, int exc) { return engineCheck(status, exc, "The query check"); }
+API int PPStructureChecker_QueryCheckReaction_JNA(int h, int rxn, int* status, int exc) { return engineCheck(status, exc, "The query check"); }
+API int PPStructureChecker_RegisterCheckMolecule_JNA(int h, int mol, int* status, int exc) { return engineCheck(status, exc, "The registration check"); }
+API int PPStructureChecker_RegisterCheckReaction_JNA(int h, int rxn, int* status, int exc) { return engineCheck(status, exc, "The registration check"); }
+
+// V3000 needed: more than 999 atoms or bonds (the V2000 counts line limit); reactions by component.
+static bool needsV3000(OBMol& m) { return m.NumAtoms() > 999 || m.NumBonds() > 999; }
+API int PPMolIO_MoleculeRequiresV3000Format_JNA(int h, int mol, int* needs, int exc) { *needs = 0; return guarded(exc, [&] { *needs = needsV3000(get(mol).mol); }); }
+API int PPMolIO_ReactionRequiresV3000Format_JNA(int h, int rxn, int* needs, int exc) {
+  *needs = 0;
+  return guarded(exc, [&] {
+    OBReactionFacade f(&get(rxn).mol);
+    for (OBReactionRole role : {REACTANT, AGENT, PRODUCT})
+      for (unsigned i = 0; i < f.NumComponents(role); i++) { OBMol c; f.GetComponent(&c, role, i); *needs |= needsV3000(c); }
+  });
+}

@@ -48,5 +48,13 @@ namespace CALSARIX.Draw.Tests
             Assert.False(Molecule.IsIdenticalStructure(mol, CaldaDexAPIIO.SMILESToMolecule("N[C@H](C)C(O)=O")));   // D-alanine
             Assert.False(Molecule.IsIdenticalStructure(mol, CaldaDexAPIIO.SMILESToMolecule("CC(O)C(=O)O")));
         }
+
+        [Fact]
+        public void MolecularComposition()
+        {
+            string composition;
+            Assert.True(CaldaDexAPIIO.GetMolecularComposition(CaldaDexAPIIO.SMILESToMolfileString(Alanine), out composition));
+            Assert.Equal("C:0.4044;H:0.0792;N:0.1572;O:0.3592", composition);   // mass fractions of C3H7NO2
+        }
     }
 }
