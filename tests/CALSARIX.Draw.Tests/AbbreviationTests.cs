@@ -13,11 +13,12 @@ namespace CALSARIX.Draw.Tests
         {
             Abbreviation ala = Sgroup.GetAbbreviationWithOneLetterDisplayName("A", Sgroup.CLASS_AMINOACID, false, null);
             Assert.Equal("Ala", ala.DisplayName);
-            Molecule mol = ala.MolFileContent;
+            Molecule mol = (Molecule)ala.MolFileContent.Clone(); // the expand below must not change the shared template
             Sgroup residue = null;
             foreach (Sgroup sg in mol.GetChildrenOfType(Sgroup.OTYPE))
                 if (sg.SuperatomClass == Sgroup.CLASS_AMINOACID) residue = sg;
-            Assert.Equal("Ala", residue.Text);
+            // Text follows the sequence editor's display mode (it writes "A" into the shared template); DisplayName is the residue's name.
+            Assert.Equal("Ala", residue.DisplayName);
             Assert.Equal(2, residue.GetChildrenOfType(AttachmentPointSgroup.OTYPE).Count);
 
             Atom inside = (Atom)residue.Atoms[1];
