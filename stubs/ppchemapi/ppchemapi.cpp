@@ -47,8 +47,9 @@ struct Obj {
   int target = 0;               // mapping engine target molecule handle
 };
 
-std::mutex lock;
-std::map<int, std::unique_ptr<Obj>> objects;
+// Never destroyed: the runtime's finalizer thread may still call *_destroy while the process exits.
+std::mutex& lock = *new std::mutex;
+std::map<int, std::unique_ptr<Obj>>& objects = *new std::map<int, std::unique_ptr<Obj>>;
 int nextHandle = 1;
 
 int create() {
