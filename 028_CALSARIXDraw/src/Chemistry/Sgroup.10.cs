@@ -300,7 +300,7 @@ namespace CALSARIX.Draw.Chemistry
 						StringBuilder sbt = new StringBuilder();
 						for (int j = 0; j < bonds3.Count; j++)
 						{
-							if (bonds3[j] == null) continue;
+							if (bonds3[j] == null || !bondNumbers.Contains(bonds3[j])) continue;   // only the bonds the ctab writes
 							sbt.Length = 0;
 							sbt.Append("M  SBV");
 							sbt.Append(f4d.Form(i + 1));

@@ -122,7 +122,8 @@ namespace CALSARIX.Draw.Chemistry
 			foreach (Bond b in bonds)
 			{
 				Atom inside = atoms.Contains(b.GetAtom(0)) ? b.GetAtom(0) : b.GetAtom(1);
-				coords.Add(b.GetOtherAtom(inside).Xyz.Diff(inside.Xyz));
+				Atom other = b.GetOtherAtom(inside);   // none for a bond whose outer atom is not in this molecule
+				coords.Add(other == null ? new Point3d() : other.Xyz.Diff(inside.Xyz));
 			}
 			BondVectorBond = new ArrayList(bonds);
 			BondVectorCoordList = coords;

@@ -151,17 +151,19 @@ namespace CALSARIX.Draw.Rendering
         public ArrayList FindObjectsContainedBy(CanvasObject region, bool recursive) => FindObjectsContainedBy(region);
 
         /// <summary>The topmost selectable object under an object-space point, or null; invisible ones count: atoms without a label are hit through their hidden rectangle.</summary>
-        public CanvasObject FindObjectUnderMouse(double x, double y)
+        public CanvasObject FindObjectUnderMouse(double x, double y, Predicate<CanvasObject> accept = null)
         {
             List<CanvasObject> sorted = SortedObjects();
             for (int i = sorted.Count - 1; i >= 0; i--)
             {
                 CanvasObject o = sorted[i];
-                if (o.Selectable && o.BoundingBoxIntersects(x, y) && o.Intersects(x, y)) return o;
+                if (o.Selectable && (accept == null || accept(o)) && o.BoundingBoxIntersects(x, y) && o.Intersects(x, y)) return o;
             }
             return null;
         }
         public CanvasObject GetObjectUnderMouse(int x, int y) => FindObjectUnderMouse(objectx(x), objecty(y));
+        /// <summary>The same for a point in pixels (the editor's tools call it with mouse coordinates).</summary>
+        public CanvasObject FindObjectUnderMouse(int x, int y) => GetObjectUnderMouse(x, y);
         /// <summary>The object under the mouse pointer where it is now, or null.</summary>
         public CanvasObject GetObjectUnderMouse()
         {

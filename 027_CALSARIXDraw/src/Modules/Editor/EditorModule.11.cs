@@ -104,6 +104,21 @@ namespace CALSARIX.Draw.Modules.Editor
             if (selection == null) return copy;
             Hashtable selected = new Hashtable();
             foreach (object o in selection) if (o != null) selected[o] = o;
+            foreach (object o in selection)   // a residue stands for its structure: its group, atoms and leaving groups, and the bonds among them
+            {
+                Sgroup sg = o is SequenceUnit ? ((SequenceUnit)o).RelatedAbbrev : null;
+                if (sg == null) continue;
+                ArrayList atoms = new ArrayList(sg.Atoms ?? new ArrayList());
+                if (sg.GetLeavingAtoms() != null) atoms.AddRange(sg.GetLeavingAtoms());
+                selected[sg] = sg;
+                foreach (Atom a in atoms)
+                {
+                    selected[a] = a;
+                    Sgroup leaving = a.GetLeavingSgroupParent();
+                    if (leaving != null) selected[leaving] = leaving;
+                    foreach (Bond b in a.Bonds ?? new ArrayList()) if (atoms.Contains(b.GetOtherAtom(a))) selected[b] = b;
+                }
+            }
             ArrayList drop = new ArrayList();
             if (mol.ChildrenTypes != null)
                 foreach (NodeProperty t in mol.ChildrenTypes)

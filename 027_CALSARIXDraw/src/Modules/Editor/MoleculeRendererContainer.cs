@@ -88,8 +88,7 @@ namespace CALSARIX.Draw.Modules.Editor
         CanvasObject ObjectAt(int x, int y)
         {
             if (_canvas == null || _handler == null) return null;
-            CanvasObject o = _canvas.GetObjectUnderMouse(x, y);
-            return o != null && _handler.ObjectIsHandled(o) ? o : null;
+            return _canvas.FindObjectUnderMouse(_canvas.objectx(x), _canvas.objecty(y), _handler.ObjectIsHandled);   // the topmost object the tool handles
         }
 
         protected override void OnMouseEnter(EventArgs e)

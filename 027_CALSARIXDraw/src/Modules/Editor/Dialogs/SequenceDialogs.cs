@@ -152,8 +152,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			internal AttachItem(AttachmentPointSgroup p) { Point = p; }
 			public override string ToString()
 			{
-				string atom = Point.AttachmentAtom != null ? " (" + Point.AttachmentAtom.Symbol + ")" : string.Empty;
-				return "R" + Point.LeavingGroupID + atom;
+				string atom = Point.AttachmentAtom != null ? " (" + Point.AttachmentAtom.Name + ")" : string.Empty;   // Symbol is empty for plain atoms
+				return ((char)Point.LeavingGroupID).ToString() + Point.GetLeavingGroupPolarityString() + atom;   // as the molfile names it (Al, Br, Cx)
 			}
 		}
 	}
@@ -264,7 +264,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		{
 			Sgroup residue = unit != null ? unit.RelatedAbbrev : null;
 			if (list.SelectedIndex < 0 || residue == null) return;
-			Molecule template = new MoleculeIO().ReadMoleculeFromString(matches[list.SelectedIndex].MolFile);
+			Molecule template = matches[list.SelectedIndex].MolFileContent != null ? matches[list.SelectedIndex].MolFileContent.Copy : null;   // MolFile is the file's path
 			if (template == null) return;
 			editor.BeginUndoBlock("map residue");
 			Point3d center = residue.GetCenterPosition();
@@ -280,6 +280,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				{
 					unit.RelatedAbbrev = newAbbrev;
 					unit.Name = newAbbrev.Text;
+					unit.RemoveModification(editor.Renderer.prefs.LabelHeight);   // it is now the standard residue
 				}
 			}
 			editor.EndUndoBlock();

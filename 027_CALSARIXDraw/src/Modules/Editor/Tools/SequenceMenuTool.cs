@@ -173,7 +173,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 {
                                     // Saving as a template and mapping need exactly one selected
                                     // unit that belongs to a sequence.
-                                    if (selectedUnits.Count == 1)
+                                    if (selectedUnits != null && selectedUnits.Count == 1)
                                     {
                                         if ((selectedUnits[0] as SequenceUnit).Sequence != null)
                                         {
@@ -191,7 +191,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 }
                                 if (string.Compare(mName, MAPRESIDUE, true) == 0)
                                 {
-                                    if (selectedUnits.Count == 1)
+                                    if (selectedUnits != null && selectedUnits.Count == 1)
                                     {
                                         if ((selectedUnits[0] as SequenceUnit).Sequence != null)
                                         {
@@ -225,7 +225,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 }
                                 if (string.Compare(mName, SAVEAS_SCSRTEMPLATE, true) == 0)
                                 {
-                                    if (selectedUnits.Count == 1)
+                                    if (selectedUnits != null && selectedUnits.Count == 1)
                                     {
                                         if ((selectedUnits[0] as SequenceUnit).Sequence != null)
                                         {
@@ -239,7 +239,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 }
                                 if (string.Compare(mName, MAPRESIDUE, true) == 0)
                                 {
-                                    if (selectedUnits.Count == 1)
+                                    if (selectedUnits != null && selectedUnits.Count == 1)
                                     {
                                         if ((selectedUnits[0] as SequenceUnit).Sequence != null)
                                         {
