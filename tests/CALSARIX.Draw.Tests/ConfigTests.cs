@@ -21,27 +21,19 @@ namespace CALSARIX.Draw.Tests
         public void EveryActionAndToolTheConfigNamesIsCreatedAndReachable()
         {
             List<string> missing = null;
-            Exception error = null;
-            var t = new Thread(() => { try { missing = BuildAndCheck(); } catch (Exception e) { error = e; } });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            t.Join();
-            Assert.Null(error);
+            EditorTests.InShownDrawApp(app => missing = Check(app));
             Assert.Empty(missing);
         }
 
-        static List<string> BuildAndCheck()
+        static List<string> Check(DrawApp app)
         {
             var missing = new List<string>();
             var doc = new XmlDocument();
             using (var s = Core.GetManifestResourceStream("CALSARIX.Draw.Editor.SeltezoDraw-net.xml"))
                 doc.Load(s);
-            using (var app = new DrawApp((CALSARIX.Draw.Interfaces.IRenditor)null, (System.IO.Stream)null))
             {
                 EditorModule ed = app.EditorModule;
                 Assert.NotNull(ed);
-                app.Show();   // as the program does before the templates load (the shared loader waits for a visible editor)
-                ed.TemplateStore.WaitUntilLoaded();
                 Assert.NotNull(app.Icon);
 
                 // actions placed in a menu hang on a menu item whose Tag is the action

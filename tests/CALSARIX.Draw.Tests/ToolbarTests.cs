@@ -22,35 +22,21 @@ namespace CALSARIX.Draw.Tests
         public void UndoOfAPlacedRingTemplateLeavesNoSelectionMarks()
         {
             int atoms = 0, selectedBefore = 0, marksBefore = 0, selectedAfter = -1, marksAfter = -1;
-            Exception error = null;
-            var t = new Thread(() =>
+            EditorTests.InShownDrawApp(app =>
             {
-                try
-                {
-                    using (var app = new DrawApp((CALSARIX.Draw.Interfaces.IRenditor)null, (System.IO.Stream)null))
-                    {
-                        EditorModule ed = app.EditorModule;
-                        app.Show();   // as the program does before the templates load (the shared loader waits for a visible editor)
-                        ed.TemplateStore.WaitUntilLoaded();
-                        var rings = (TD.SandBar.ToolBar)Find(app, c => c is TD.SandBar.ToolBar && c.Text == "Rings");
-                        rings.Items[0].PerformActivate();
-                        var args = new MouseEventArgs(MouseButtons.Left, 1, 150, 150, 0);
-                        typeof(Control).GetMethod("OnMouseDown", Any).Invoke(ed.DrawingPanel, new object[] { args });
-                        typeof(Control).GetMethod("OnMouseUp", Any).Invoke(ed.DrawingPanel, new object[] { args });
-                        atoms = ed.Molecule.AtomCount;
-                        selectedBefore = ed.Selection.Count;
-                        marksBefore = ed.Renderer.CanvasObjects.OfType<CanvasRectangleMarker>().Count();
-                        ed.GetAction(typeof(UndoAction)).ActionPerformed(null, EventArgs.Empty);
-                        selectedAfter = ed.Selection.Count;
-                        marksAfter = ed.Renderer.CanvasObjects.OfType<CanvasRectangleMarker>().Count();
-                    }
-                }
-                catch (Exception e) { error = e; }
+                EditorModule ed = app.EditorModule;
+                var rings = (TD.SandBar.ToolBar)Find(app, c => c is TD.SandBar.ToolBar && c.Text == "Rings");
+                rings.Items[0].PerformActivate();
+                var args = new MouseEventArgs(MouseButtons.Left, 1, 150, 150, 0);
+                typeof(Control).GetMethod("OnMouseDown", Any).Invoke(ed.DrawingPanel, new object[] { args });
+                typeof(Control).GetMethod("OnMouseUp", Any).Invoke(ed.DrawingPanel, new object[] { args });
+                atoms = ed.Molecule.AtomCount;
+                selectedBefore = ed.Selection.Count;
+                marksBefore = ed.Renderer.CanvasObjects.OfType<CanvasRectangleMarker>().Count();
+                ed.GetAction(typeof(UndoAction)).ActionPerformed(null, EventArgs.Empty);
+                selectedAfter = ed.Selection.Count;
+                marksAfter = ed.Renderer.CanvasObjects.OfType<CanvasRectangleMarker>().Count();
             });
-            t.SetApartmentState(ApartmentState.STA);
-            t.Start();
-            t.Join();
-            Assert.Null(error);
             Assert.True(atoms > 0 && selectedBefore > 0 && marksBefore > 0);
             Assert.Equal(0, selectedAfter);
             Assert.Equal(0, marksAfter);
