@@ -128,6 +128,11 @@ namespace TD.SandBar
         class SplitStrip : ToolStripSplitButton
         {
             internal bool Checked;
+            // Mono hands the mouse over in toolbar coordinates but tests them against an arrow whose top is 0,
+            // so only the top row's arrow opened its menu; the arrow is tested as Mono means it.
+            MouseEventArgs Down(MouseEventArgs e) => new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y - Bounds.Y, e.Delta);
+            protected override void OnMouseDown(MouseEventArgs e) => base.OnMouseDown(Down(e));
+            protected override void OnMouseUp(MouseEventArgs e) => base.OnMouseUp(Down(e));
             protected override void OnPaint(PaintEventArgs e)
             {
                 base.OnPaint(e);
