@@ -312,7 +312,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         }
         // Also matches on the folder's last path segment, so a group is found after a rename by
         // its directory name.
-        if (group.Path.Substring(group.Path.LastIndexOf(@"\") + 1).Equals(name))
+        if (group.Path.Substring(group.Path.LastIndexOf(Path.DirectorySeparatorChar) + 1).Equals(name))
           return group;
       }
 
@@ -1010,7 +1010,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         throw new Exception(ResourceFormatter.GetString("Illegal_Characters") + ": " + groupName);
       String s = DrawUtil.ToolbarsPathString;
       if (s.Length > 0) {
-        String newPath = s + @"\" + groupName;
+        String newPath = Path.Combine(s, groupName);
         if (Directory.Exists(newPath) & !update) {
           return new Group(groupName, newPath, selected, false);
         }
@@ -1070,7 +1070,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       }
       String s = DrawUtil.ToolbarsPathString;
       if (s.Length > 0) {
-        String newPath = s + @"\" + groupName;
+        String newPath = Path.Combine(s, groupName);
 
         // A missing source folder yields null, and callers then pass null to AddUserFolder.
         if (!Directory.Exists(path))
@@ -1201,7 +1201,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                 foreach (FileInfo file in folder2Info.GetFiles()) {
                   String path = file.FullName;
                   if (DrawUtil.IsStructureFile(path)) {
-                    String newFilePath = sourcePath + @"\" + path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+                    String newFilePath = Path.Combine(sourcePath, path.Substring(path.LastIndexOf(Path.DirectorySeparatorChar) + 1));
                     File.Copy(path, newFilePath);
                     Int32 attr = (Int32) File.GetAttributes(newFilePath);
                     attr = attr & ~0x1;

@@ -2282,7 +2282,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			foreach (string dir in dnames)
 			{
 				DirectoryInfo din = new DirectoryInfo(dir);
-				string strDestFile = strDestDir + "\\";
+				string strDestFile = strDestDir + Path.DirectorySeparatorChar;
 				strDestFile += din.Name;
 				copyDir(dir, strDestFile, update);
 			}
