@@ -90,7 +90,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 				}
 				else
 				{
-					LogPath = OutputPath + "\\" + logfilename;
+					LogPath = OutputPath + Path.DirectorySeparatorChar + logfilename;
 				}
 				if (File.Exists(LogPath))
 				{
@@ -214,7 +214,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 					}
 					else
 					{
-						path = OutputPath + "\\" + filename + ".mol";
+						path = OutputPath + Path.DirectorySeparatorChar + filename + ".mol";
 					}
 
 					//Check to see if a file already exists of a similar name
@@ -232,7 +232,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 						while (System.IO.File.Exists(path))
 						{
 							totalfilename = filename + "(" + DuplicateName_Count + ")";
-							path = OutputPath + "\\" + totalfilename + ".mol";
+							path = OutputPath + Path.DirectorySeparatorChar + totalfilename + ".mol";
 							DuplicateName_Count = DuplicateName_Count + 1;
 						}
 					}
@@ -265,7 +265,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 							}
 							else
 							{
-								path = OutputPath + "\\" + filename;
+								path = OutputPath + Path.DirectorySeparatorChar + filename;
 							}
 
 
