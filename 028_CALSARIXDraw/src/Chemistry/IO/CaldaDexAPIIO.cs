@@ -25,7 +25,7 @@ namespace CALSARIX.Draw.Chemistry.IO
         {
             get
             {
-                return DrawUtil.GetInstallDirectory() + @"CaldaDexAPI\IsotopeData.txt";
+                return DrawUtil.GetInstallDirectoryFileOrFolder(@"CaldaDexAPI\IsotopeData.txt");
             }
             set
             {
@@ -37,7 +37,7 @@ namespace CALSARIX.Draw.Chemistry.IO
         {
             get
             {
-                return DrawUtil.GetInstallDirectory() + @"PTable\PeriodicTable.txt";
+                return DrawUtil.GetInstallDirectoryFileOrFolder(@"PTable\PeriodicTable.txt");
             }
             set
             {
@@ -74,15 +74,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                             // The install-directory monomer, template and map files are always
                             // assigned whenever the library is available, regardless of whether
                             // the central library files were found.
-                            CaldaDexAPIHelper.MonomersFilePath = DrawUtil.GetInstallDirectory() + @"CaldaDexAPI\HELMMonomers.sd";
-                            CaldaDexAPIHelper.ScsrFilePath = DrawUtil.GetInstallDirectory() + @"CaldaDexAPI\Draw41Templates.mol";
-                            CaldaDexAPIHelper.HelmScsrMapFilePath = DrawUtil.GetInstallDirectory() + @"CaldaDexAPI\HELM_SCSR_MonomerMap.txt";
+                            CaldaDexAPIHelper.MonomersFilePath = DrawUtil.GetInstallDirectoryFileOrFolder(@"CaldaDexAPI\HELMMonomers.sd");
+                            CaldaDexAPIHelper.ScsrFilePath = DrawUtil.GetInstallDirectoryFileOrFolder(@"CaldaDexAPI\Draw41Templates.mol");
+                            CaldaDexAPIHelper.HelmScsrMapFilePath = DrawUtil.GetInstallDirectoryFileOrFolder(@"CaldaDexAPI\HELM_SCSR_MonomerMap.txt");
 
 
-                            // The template directory is given with a trailing backslash because it
+                            // The template directory is given with a trailing separator because it
                             // is built by string concatenation rather than Path.Combine.
-                            CaldaDexAPIHelper.SetScitegicTemplateDirectory(DrawUtil.GetInstallDirectory() + @"CaldaDexAPI\");
-                            CaldaDexAPIHelper.CheshireTemplatePath = DrawUtil.GetInstallDirectory() + @"CaldaDexAPI\enhancedCleanSortedStructures.sdf";
+                            CaldaDexAPIHelper.SetScitegicTemplateDirectory(DrawUtil.GetInstallDirectoryFileOrFolder(@"CaldaDexAPI\"));
+                            CaldaDexAPIHelper.CheshireTemplatePath = DrawUtil.GetInstallDirectoryFileOrFolder(@"CaldaDexAPI\enhancedCleanSortedStructures.sdf");
                         }
                     }
                     catch { }

@@ -22,8 +22,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 string sHELMData = string.Empty;
                 // The plain launcher file must exist even when arguments are passed, because the
                 // check below is made on this path.
-                string sFolderpath = DrawUtil.GetInstallDirectory() +
-                    "HELMLauncher\\HELMEditor.jnlp";
+                string sFolderpath = DrawUtil.GetInstallDirectoryFileOrFolder(
+                    "HELMLauncher\\HELMEditor.jnlp");
                 if (Editor.Molecule != null)
                 {
                     Molecule oMolecule = null;
@@ -55,8 +55,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 {
                     if (!String.IsNullOrEmpty(sHELMData))
                     {
-                        sFolderpath = DrawUtil.GetInstallDirectory() +
-                                       "HELMLauncher\\HELMEditor_Arg.jnlp";
+                        sFolderpath = DrawUtil.GetInstallDirectoryFileOrFolder(
+                                       "HELMLauncher\\HELMEditor_Arg.jnlp");
                         string launcherData = System.IO.File.ReadAllText(sFolderpath);
                     // Puts the HELM text in place of a fixed placeholder in the template; the
                     // filled file goes to the temp folder under a fixed name, replacing the
