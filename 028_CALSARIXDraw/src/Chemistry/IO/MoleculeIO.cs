@@ -441,12 +441,14 @@ namespace CALSARIX.Draw.Chemistry.IO
         /// <summary>
         /// Components of the first reaction arrow in file order (reactants, products, agents). The
         /// arrow holds a container Fragment for reactants, one for products and, for agents, a
-        /// third marked IsReagent; each container holds the component Fragments.
+        /// third marked IsReagent; each container holds the component Fragments. Fragments not yet
+        /// in the reaction (drawn in the editor) are put in first by where they lie.
         /// </summary>
         internal static bool GetReactionComponents(Molecule mol, out ArrayList components, out int reactants, out int products)
         {
             components = new ArrayList();
             reactants = products = 0;
+            mol.CleanUpReaction();
             Node arrow = mol.GetChild(ReactionArrow.OTYPE);
             if (arrow == null)
                 return false;

@@ -23,7 +23,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// attribute, or when a value does not parse.
 		/// </summary>
 		internal ArrowStyleType arrowStyle = ArrowStyleType.FilledTriangle;
-        internal ArrowDirType arrowDir = ArrowDirType.AtSecond;
+        internal ArrowDirType arrowDir = ReactionArrow.ARROW_RIGHT;
         internal DashStyle dashStyle = DashStyle.Solid;
         /// <summary>
         /// failedStyle is never read from the widget, so every arrow drawn by this tool gets NONE.
@@ -333,6 +333,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             this.Editor.AbortUndoBlock();
                             arrow.Destroy();
                             arrow = null;
+                            this.Editor.Renderer.UpdateContents();
                             this.Editor.Renderer.Refresh();
                             return false;
                         }
@@ -459,6 +460,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				this.Editor.SelectObject(arrow);
 			}
+			this.Editor.Renderer.UpdateContents();
 			this.Editor.Renderer.Refresh();
 		}
 
