@@ -116,9 +116,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				Controls.Add(iconBox);
 				left = 56;
 			}
-			messageLabel = new Label { Text = text ?? string.Empty, Location = new Point(left, 14), MaximumSize = new Size(420, 0), AutoSize = true };
+			messageLabel = new Label { Text = text ?? string.Empty, Location = new Point(left, 14) };
 			Controls.Add(messageLabel);
 			Size textSize = TextRenderer.MeasureText(messageLabel.Text, messageLabel.Font, new Size(420, 0), TextFormatFlags.WordBreak);
+			messageLabel.Size = textSize;   // Mono's auto-sized label does not wrap at MaximumSize
 			int bottom = Math.Max(46, 14 + textSize.Height) + 12;
 			bottom = AddExtraControls(left, bottom);
 			buttonPanel = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, Location = new Point(12, bottom), Size = new Size(Math.Max(300, left + textSize.Width) , 34) };
