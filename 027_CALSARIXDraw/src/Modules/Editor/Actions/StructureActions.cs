@@ -74,13 +74,18 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         {
             if (mol == null || Editor.Molecule == null) return;
             Editor.UnselectAll();
+            System.Drawing.Point p = Editor.DrawingPanel.PointToClient(Control.MousePosition);
             Editor.BeginUndoBlock("paste");
             ArrayList objects;
             Point3d center;
-            try { StructureHoverTool.AppendStructureToEditor(mol, Editor, out objects, out center); }
+            try
+            {
+                StructureHoverTool.AppendStructureToEditor(mol, Editor, out objects, out center);
+                // put it under the pointer, as Duplicate does
+                TranslateObjectTool.TranslateChemGraphicsObjects(objects, null, Editor, Editor.Renderer.objectx(p.X) - center.x, Editor.Renderer.objecty(p.Y) - center.y);
+            }
             finally { Editor.EndUndoBlock(); }
             Editor.Renderer.Refresh();
-            System.Drawing.Point p = Editor.DrawingPanel.PointToClient(Control.MousePosition);
             Editor.GenericTool = new StructureHoverTool(Editor.GenericTool, mol, objects, p.X, p.Y);
         }
 
