@@ -98,8 +98,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			}
 
 			if(! proceed && MessageBox.Show(GenericEditor.Integrator as System.Windows.Forms.Form, 
-												DrawUtil.LocalizeString("PrintAction_WarningText",  typeof(PrintAction)),
-												DrawUtil.LocalizeString("PrintAction_WarningCaption", typeof(PrintAction)),
+												ResourceFormatter.GetString("PrintAction_WarningText"),
+												ResourceFormatter.GetString("PrintAction_WarningCaption"),
 												MessageBoxButtons.OKCancel,MessageBoxIcon.Warning) != DialogResult.OK)
 				return; 
 

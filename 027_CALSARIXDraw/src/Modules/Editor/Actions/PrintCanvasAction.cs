@@ -94,8 +94,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (!isContained)
             {
                 DialogResult result = MessageBox.Show(GenericEditor.Integrator as Form,
-                    DrawUtil.LocalizeString("PrintAction_WarningText", typeof(PrintAction)),
-                    DrawUtil.LocalizeString("PrintAction_WarningCaption", typeof(PrintAction)),
+                    ResourceFormatter.GetString("PrintAction_WarningText"),
+                    ResourceFormatter.GetString("PrintAction_WarningCaption"),
                     MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation);
                 if ((result != DialogResult.OK))
                     return;
