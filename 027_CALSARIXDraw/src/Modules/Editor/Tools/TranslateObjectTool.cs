@@ -570,7 +570,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				CALSARIX.Draw.Chemistry.ReactionArrow cX=copy.GetChild(CALSARIX.Draw.Chemistry.ReactionArrow.OTYPE) as CALSARIX.Draw.Chemistry.ReactionArrow;
 				if(cX!=null 
-				   && cX.ArrowDir==ArrowDirType.AtSecond 
+				   && cX.ArrowDir==CALSARIX.Draw.Chemistry.ReactionArrow.ARROW_RIGHT 
 				   && cX.ArrowStyle==ArrowStyleType.FilledTriangle && cX.FailedArrow==FailedArrowType.None)
 				{
 					//must be forward reaction
@@ -1279,7 +1279,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if(ra != null)
 				{
 					//plus sign not included in drag
-					if(ra.ArrowDir == ArrowDirType.AtSecond 
+					if(ra.ArrowDir == ReactionArrow.ARROW_RIGHT 
 					   && ra.ArrowStyle == ArrowStyleType.FilledTriangle)
 					{
 						bool doArrow = false;
