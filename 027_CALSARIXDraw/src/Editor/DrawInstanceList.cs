@@ -166,7 +166,13 @@ namespace CALSARIX.Draw.Editor
 				}
 
 				if (standalone == null)
-					Start(new DrawApp(args));
+				{
+					// A DrawApp the licence refused has no modules: it is not shown, so the process
+					// ends as Main's licence gate ends it.
+					standalone = new DrawApp(args);
+					if (standalone.EditorModule != null)
+						Start(standalone);
+				}
 				else
 				{
 					// Cloning can take a while, so the wait cursor is shown for its duration.
