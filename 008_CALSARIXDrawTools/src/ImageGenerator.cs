@@ -196,6 +196,8 @@ namespace CALSARIX.Draw.Tools {
                         // pull in external entities or files.
                         settings.DtdProcessing = DtdProcessing.Prohibit;
                         settings.XmlResolver = null;
+                        // The editor saves indented XML; AtomColorList.ReadXml expects no whitespace nodes.
+                        settings.IgnoreWhitespace = true;
                         // Locks on the serializer instance returned by PreferenceConverter, so
                         // concurrent deserializations through it don't overlap.
                         lock (serializer) {
