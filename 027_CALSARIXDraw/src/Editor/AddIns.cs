@@ -340,13 +340,13 @@ namespace CALSARIX.Draw.Editor
 				{
 					child = doc.ImportNode(addIn, false);
 					currentParent.AppendChild(child);
-					// Recursing with the same addIn and the palette node now as parent sends it
-					// back through the "palette" branch; FindChild then looks among that palette's
-					// own children.
-					ProcessToolAddIn(addIn, child, doc);
 				}
-				else
-					ProcessToolAddIn(addIn, child, doc);
+				// Process the tools and palettes of the add-in palette inside the new or existing one
+				foreach (XmlNode currNode in addIn.ChildNodes)
+				{
+					if (!(currNode is XmlComment))
+						ProcessToolAddIn(currNode, child, doc);
+				}
 			}
 			else if (CanonicalizeTag(addIn.Name) == TOOL_TAG)
 			{
