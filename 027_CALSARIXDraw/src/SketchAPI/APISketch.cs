@@ -931,11 +931,12 @@ namespace CALSARIX.Draw.SketchAPI
                 if (theFormatString != String.Empty && theFormatString != null && theFormatString.Length > 0)
                 {
                     retVal = new System.IO.MemoryStream();
-                    // Closing the writer also closes the MemoryStream. The stream returned is
-                    // therefore closed, and reading from it is not possible.
+                    // The writer is flushed, not closed (closing it would close the MemoryStream),
+                    // and the stream is returned at its start for the caller to read.
                     StreamWriter theWriter = new StreamWriter(retVal, DrawUtil.Encoding);
                     theWriter.Write(theFormatString);
-                    theWriter.Close();
+                    theWriter.Flush();
+                    retVal.Position = 0;
                 }
 
             }
