@@ -162,9 +162,8 @@ namespace CALSARIX.Draw.Editor.Facade
             }
         }
         /// <summary>
-        /// Scales the tagged object. The factor passes through angstrom2decipoint, so the object
-        /// receives scale × SKETCH_UNITS_PER_ANGSTROM rather than the raw number. When "scale=" is
-        /// absent, 360 is used as the factor.
+        /// Scales the tagged object by "scale" as given (ApiObject.Scale's ratio; a fragment takes
+        /// it as its bond length in sketch units). When "scale=" is absent, 360 is used.
         /// </summary>
         private void Scale(string[] parameters)
         {
@@ -187,7 +186,7 @@ namespace CALSARIX.Draw.Editor.Facade
                 ApiObject theObj = _structure.FindObjectByTag(realtag);
                 if (theObj != null)
                 {
-                    theObj.Scale( angstrom2decipoint(scale));
+                    theObj.Scale(scale);
                 }
             }
         }
