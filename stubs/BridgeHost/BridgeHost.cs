@@ -5,7 +5,8 @@
 //       sets the molfile, prints the structure as SMILES and writes it as a PNG.
 //   BridgeHost -dde <in.mol>
 //       DDE path: opens the editor on the molfile through CRenditor, waits until it is closed
-//       (File > Done) and prints whether the editor validated it, then the molfile it returns.
+//       (File > Done), prints whether the editor validated it, then the molfile it returns, and
+//       destroys the editor.
 using System;
 using System.IO;
 using System.Text;
@@ -26,6 +27,17 @@ static class BridgeHost
                     Thread.Sleep(100);
                 Console.WriteLine(topic.Returned == 1 ? "validated:" : "not validated:");
                 Console.WriteLine(r.MolString);
+                // as the DDE server ends its editor; it is destroyed on the host thread, and MolString
+                // throws once it is gone, so no editor is left for a finalizer at exit
+                r.DestroyEditor();
+                try
+                {
+                    while (r.MolString != null)
+                        Thread.Sleep(100);
+                }
+                catch (NullReferenceException)
+                {
+                }
             }
             // the editor's host thread keeps a message loop that Mono waits for at exit
             int rc = topic.Returned == 1 ? 0 : 1;
