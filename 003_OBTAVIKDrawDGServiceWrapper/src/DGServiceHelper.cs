@@ -1,7 +1,7 @@
-using OBTAVIK.Draw.DGServiceWrapper.com.discoverygate.www;
-using DataPage = OBTAVIK.Draw.DGServiceWrapper.com.discoverygate.www.DataPage;
-using MoleculeResults = OBTAVIK.Draw.DGServiceWrapper.com.discoverygate.www.MoleculeResults;
-using ServiceRequest = OBTAVIK.Draw.DGServiceWrapper.com.discoverygate.www.ServiceRequest;
+using Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www;
+using DataPage = Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www.DataPage;
+using MoleculeResults = Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www.MoleculeResults;
+using ServiceRequest = Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www.ServiceRequest;
 
 namespace OBTAVIK.Draw.DGServiceWrapper
 {
@@ -12,7 +12,7 @@ namespace OBTAVIK.Draw.DGServiceWrapper
     public class DGServiceHelper
     {
         private string _Key = "YOUR_LICENSE_KEY";
-        private OBTAVIK.Draw.DGServiceWrapper.com.discoverygate.www.DiscoveryGate _DGService = new OBTAVIK.Draw.DGServiceWrapper.com.discoverygate.www.DiscoveryGate();
+        private Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www.DiscoveryGate _DGService = new Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www.DiscoveryGate();
 
         ServiceRequest GetSingleRowServiceRequest(string key)
         {
