@@ -428,6 +428,11 @@ namespace CALSARIX.Draw.Renderer
 						StringBuilder sb = new StringBuilder();
 						foreach (Molecule m in (this.Molecule.GetChildrenOfType(NodeProperty.OBJECTTYPE_FRAGMENT)))
 						{
+							// A reaction side holds its components as fragments, which are written one by
+							// one: writing the side would take them out of the structure.
+							ArrayList components = m.GetChildrenOfType(NodeProperty.OBJECTTYPE_FRAGMENT);
+							if (components != null && components.Count > 0)
+								continue;
 							string input = m.GetMolfileString(this.Preferences.molPrefs);
 							sb.Append(GetSDFRecord(input));
 						}
