@@ -328,7 +328,8 @@ namespace CALSARIX.Draw.ClipboardAccess
             catch (Exception) { return null; }
         }
 
-        /// <summary>Stores the sketch bytes in the metafile being recorded, as a comment record.</summary>
+        /// <summary>Stores the sketch bytes in the metafile being recorded, as a comment record; Mono's GDI+
+        /// has no comment records, so there the metafile holds the picture only.</summary>
         public static void EmbedSKCToMetafile(Graphics metafileGraphics, byte[] skc)
         {
             if (metafileGraphics == null || skc == null) return;
@@ -336,7 +337,8 @@ namespace CALSARIX.Draw.ClipboardAccess
             byte[] data = new byte[marker.Length + skc.Length];
             marker.CopyTo(data, 0);
             skc.CopyTo(data, marker.Length);
-            metafileGraphics.AddMetafileComment(data);
+            try { metafileGraphics.AddMetafileComment(data); }
+            catch (NotImplementedException) { }
         }
 
         /// <summary>The sketch bytes stored by EmbedSKCToMetafile, or an empty stream.</summary>
