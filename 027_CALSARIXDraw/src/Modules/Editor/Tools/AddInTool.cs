@@ -96,7 +96,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 
 					// If file not exist try to generate the path a different way
-					if(_addInFile == null && string.IsNullOrEmpty(_assemblyPath) == true)
+					if((_addInFile == null || _addInFile.Exists == false) && string.IsNullOrEmpty(_assemblyPath) == true)
 					{
 						try
 						{
