@@ -237,7 +237,8 @@ namespace CALSARIX.Draw.Renditor
                     break;
                 }
             }
-            bDoAuxThreading = true;
+            // Mono's X11 driver serves one UI thread only, so there the editor runs on this thread.
+            bDoAuxThreading = Type.GetType("Mono.Runtime") == null;
             // Every structure change is routed to the COM event, marshalled to the creating thread
             // when needed.
             this.StructureChanged += new EventHandler(RenditorEvent_StructureChanged);
