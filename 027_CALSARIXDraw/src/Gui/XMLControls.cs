@@ -1929,6 +1929,11 @@ namespace CALSARIX.Draw.Gui
 						// action class could not be created.
 						mi.Enabled = (isEnabled && (obj != null));
 						mi.Visible = isVisible;
+						// Set before the item is added: Mono registers a menu shortcut only then.
+						if (shortcutKeys != Keys.None)
+						{
+							mi.ShortcutKeys = shortcutKeys;
+						}
 
 						(comp as ToolStripMenuItem).DropDownItems.Add(mi);
 
@@ -1939,11 +1944,6 @@ namespace CALSARIX.Draw.Gui
 							(comp as ToolStripMenuItem).DropDownClosed += new EventHandler(XMLControls_DropDownClosed);
 						}
 					
-						if (shortcutKeys != Keys.None)
-						{
-							mi.ShortcutKeys = shortcutKeys;
-						}
-
 						if (action != null)
 						{
 							action.Init(mi);
