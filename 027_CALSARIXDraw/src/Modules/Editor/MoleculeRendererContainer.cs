@@ -177,9 +177,9 @@ namespace CALSARIX.Draw.Modules.Editor
             return base.IsInputKey(keyData);
         }
 
-        // A text box being edited takes typed characters (on Windows it answers WM_GETDLGCODE; Mono never asks), so
-        // they don't go to menu mnemonics.
-        protected override bool IsInputChar(char charCode) { return (_canvas != null && _canvas.HostInstaller.IsEditingMode()) || base.IsInputChar(charCode); }
+        // Typed characters go to the tool (text boxes, atom labels, sequences), not to menu mnemonics, which on Windows
+        // need Alt and Mono fires without it (Alt+letter comes as WM_SYSCHAR, which Mono does not ask about).
+        protected override bool IsInputChar(char charCode) { return true; }
 
         protected override void OnKeyDown(KeyEventArgs e)
         {
