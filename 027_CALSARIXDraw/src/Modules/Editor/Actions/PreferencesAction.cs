@@ -314,6 +314,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			this.Editor.ForceArrowProperties();
 			this.Editor.Renderer.InitAtomColors(Editor.EditorModulePtable);
 			this.Editor.RefreshAtomColors();
+			this.Editor.Renderer.Reset(); // the canvas objects are drawn again with the new settings
 			this.Editor.CheckAbbreviationsAreValid();
 			_dialog.ApplyAndSaveButton.Enabled = false;
 			_editorPrefFileName		=	_dialogPrefFileName;
@@ -400,7 +401,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 		}
 
 		/// <summary>
-		/// On OK, if the valence prompt was just switched on and atoms exceed their valence,
+		/// On OK the dialog values are applied; then, if the valence prompt was just switched on and atoms exceed their valence,
 		/// cancelling the valence change turns the prompt back off. On Cancel the dialog file name
 		/// is dropped so the next opening starts from the editor's file.
 		/// </summary>
@@ -410,6 +411,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			_dialog.Hide();
 			if (_dialog.DialogResult == DialogResult.OK)
 			{
+				ApplyButton_Click(sender, e);
 				if (Editor.Renderer.Preferences.PromptInvalidValence && ! valenceCheckState && Editor.Molecule.AtomCount > 0)
 				{
 					foreach(Atom a in Editor.Molecule.Atoms)
