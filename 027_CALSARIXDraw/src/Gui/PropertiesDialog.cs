@@ -80,6 +80,7 @@ namespace CALSARIX.Draw.Gui
 				{
 					Owner.Focus();
 				}
+				this.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the owner disabled
 				this.Hide();
 			}
 		}
@@ -96,6 +97,7 @@ namespace CALSARIX.Draw.Gui
 				{
 					Owner.Focus();
 				}
+				this.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the owner disabled
 				this.Hide();
 			}
 		}

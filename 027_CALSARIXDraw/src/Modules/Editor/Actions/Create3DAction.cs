@@ -264,6 +264,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (dialog.Visible)
             {
                 (Editor.Integrator as Form).Focus();
+                dialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the editor disabled
                 dialog.Hide();
             }
             Editor.BeginUndoBlock("create 3D feature");

@@ -180,6 +180,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				Editor.EndUndoBlock();
 
 				((Form)Editor.Integrator).Focus();
+				dialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the editor disabled
 				dialog.Hide();
 			
 				// perform valence check

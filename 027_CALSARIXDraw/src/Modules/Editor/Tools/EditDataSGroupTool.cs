@@ -83,6 +83,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (dialog.Visible)
                 {
                     (Editor.Integrator as Form).Focus();
+                    dialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the editor disabled
                     dialog.Hide();
                 }
             }

@@ -662,6 +662,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         if(d != null && d.Visible) {
           ((Form) Editor.Integrator).Focus();
           ((Form) Editor.Integrator).BringToFront();
+          d.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the editor disabled
           d.Hide();
         }
       }
@@ -669,6 +670,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     private void closeDialog() {
       if (currentDialog != null && currentDialog.Visible) {
         ((Form) Editor.Integrator).Focus();
+        currentDialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the editor disabled
         currentDialog.Hide();
       }
     }

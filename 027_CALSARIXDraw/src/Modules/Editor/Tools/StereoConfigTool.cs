@@ -679,6 +679,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (this.currentDialog != null && this.currentDialog.Visible)
             {
                 (Editor.Integrator as Form).Focus();
+                this.currentDialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the editor disabled
                 this.currentDialog.Hide();
                 ((MoleculeRenderer)this.TheCanvas).Molecule.RemoveHighlightChildren(this.noneStereoCenters);
             }

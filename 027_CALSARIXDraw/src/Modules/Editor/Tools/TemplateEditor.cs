@@ -721,8 +721,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                 this.Hide();
                 this.RequestRename = false;
+                // A modal close goes on (ShowDialog disposes nothing); under Mono only a close that
+                // is not cancelled enables the owner again.
+                if (Modal) return;
             }
-            // Cancel is always set, so the form is only hidden and never closed, and the same
+            // Otherwise Cancel is set, so the form is only hidden and never closed, and the same
             // instance is reused. A failed check leaves it on screen.
             e.Cancel = true;
         }
@@ -1384,6 +1387,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // after dialog closes as it is possible with the method Focus to SelectionTool
             ((System.Windows.Forms.Form)Editor.Integrator).Focus();
 
+            this.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the owner disabled
             this.Hide();
         }
 
@@ -1404,6 +1408,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 ((System.Windows.Forms.Form)Editor.Integrator).Focus();
 
 
+                this.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the owner disabled
                 this.Hide();
             }
             else
@@ -1425,6 +1430,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // focus will jump into original window, so there will be no mode change
             // after dialog closes as it is possible with the method Focus to SelectionTool
             ((System.Windows.Forms.Form)Editor.Integrator).Focus();
+            this.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Hide() alone leaves the owner disabled
             this.Hide();
         }
 
