@@ -316,7 +316,8 @@ namespace CALSARIX.Draw.Rendering
             return null;
         }
         public virtual void UpdateContents() { }
-        public void Refresh() { if (parentComponent != null && !parentComponent.IsDisposed) parentComponent.Invalidate(); }
+        /// <summary>Brings the canvas objects up to date with the model (callers change the model, then refresh) and repaints.</summary>
+        public void Refresh() { UpdateContents(); if (parentComponent != null && !parentComponent.IsDisposed) parentComponent.Invalidate(); }
         public void force_refresh() { if (parentComponent != null && !parentComponent.IsDisposed) parentComponent.Refresh(); }
         public void SetBackground(Color c) { Background = c; BackgroundChangedEvent?.Invoke(this, EventArgs.Empty); }
 
