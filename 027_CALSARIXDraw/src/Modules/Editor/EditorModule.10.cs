@@ -32,10 +32,10 @@ namespace CALSARIX.Draw.Modules.Editor
 			public int _type = 0; // square 
 			public bool _visible = false;		
 			public bool _snap2Grid = false;
-			public bool _stdBondLength = false;
+			public bool _stdBondLength = true;
 			public double _size;
-			public bool _drawLines = false;
-			public System.Drawing.Color _color;
+			public bool _drawLines = true;
+			public System.Drawing.Color _color = System.Drawing.Color.LightGray;
 		}
 
         /// <summary>
