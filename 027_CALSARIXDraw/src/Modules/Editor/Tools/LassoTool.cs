@@ -744,6 +744,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                 }
                 Editor.EndUndoBlock();
+                canvas.Refresh();
             }
             // Markers are torn down, the mode is reset and the bounds are cleared even when there
             // was no outline to apply, so the next drag starts fresh.

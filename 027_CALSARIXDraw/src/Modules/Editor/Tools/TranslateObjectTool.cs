@@ -581,6 +581,19 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			
 		}
 
+		/// <summary>
+		/// A selection dragged over its own canvas (the drag-and-drop started in MouseDragged) moves with the pointer.
+		/// </summary>
+		public override bool MouseDragOver(DragEventArgs dragEvent, CALSARIX.Draw.Rendering.Canvas canvas)
+		{
+			if (!draggingStructure) return false;
+			dragEvent.Effect = DragDropEffects.Move;
+			Point p = canvas.ParentComponent.PointToClient(new Point(dragEvent.X, dragEvent.Y));
+			bool isDragged = DoDrag(canvas, new MouseEventArgs(MouseButtons.Left, 0, p.X, p.Y, 0));
+			canvas.Refresh();
+			return isDragged;
+		}
+
 		private bool draggingStructure=false;
 
 		///<summary>
