@@ -553,6 +553,15 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     molecule.BuildInternalSequenceStructure();
                     molecule.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
                 }
+                // A helper is created only when none exists, and it is not removed afterwards, so
+                // later calls reuse it.
+                if (this.renderer.MatrixHelper == null)
+                {
+                    System.Windows.Forms.Panel control = new Panel();
+                    control.Width = width;
+                    control.Height = height;
+                    this.renderer.MatrixHelper = new CanvasMatrixHelper(control);
+                }
                 this.renderer.AddMolecule(molecule);
                 renderer.ScaleMolecule();
 
@@ -569,15 +578,6 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 mf = new System.Drawing.Imaging.Metafile(ipHdc, rect, MetafileFrameUnit.GdiCompatible);
 
 
-                // A helper is created only when none exists, and it is not removed afterwards, so
-                // later calls reuse it.
-                if (this.renderer.MatrixHelper == null)
-                {
-                    System.Windows.Forms.Panel control = new Panel();
-                    control.Width = width;
-                    control.Height = height;
-                    this.renderer.MatrixHelper = new CanvasMatrixHelper(control);
-                }
                 var hint = System.Drawing.Text.TextRenderingHint.SystemDefault;
                 // PaintingToBitmap is true only while PaintToImage runs; an exception in between
                 // leaves it set, since the catch does not reset it.
@@ -639,9 +639,6 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 }
                 // Only the bitmap copy path runs the meso check before AddMolecule.
                 molecule.CheckForMesoMolecule();
-                this.renderer.AddMolecule(molecule);
-                renderer.ScaleMolecule();
-                bmp = new Bitmap(width, height);
                 if (this.renderer.MatrixHelper == null)
                 {
                     System.Windows.Forms.Panel control = new Panel();
@@ -649,6 +646,9 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     control.Height = height;
                     this.renderer.MatrixHelper = new CanvasMatrixHelper(control);
                 }
+                this.renderer.AddMolecule(molecule);
+                renderer.ScaleMolecule();
+                bmp = new Bitmap(width, height);
                 var hint = System.Drawing.Text.TextRenderingHint.SystemDefault;
                 this.renderer.PaintingToBitmap = true;
                 renderer.PaintToImage(bmp, hint);
@@ -749,6 +749,13 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
                 }
                 #endregion
+                if (this.renderer.MatrixHelper == null)
+                {
+                    System.Windows.Forms.Panel control = new Panel();
+                    control.Width = width;
+                    control.Height = height;
+                    this.renderer.MatrixHelper = new CanvasMatrixHelper(control);
+                }
                 renderer.AddMolecule(mol);
                 renderer.ScaleMolecule();
 
@@ -771,13 +778,6 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 else
                 {
                     bmp = new Bitmap(width, height);
-                }
-                if (this.renderer.MatrixHelper == null)
-                {
-                    System.Windows.Forms.Panel control = new Panel();
-                    control.Width = width;
-                    control.Height = height;
-                    this.renderer.MatrixHelper = new CanvasMatrixHelper(control);
                 }
                 // Single-bit text hinting avoids grey anti-aliased glyph edges that the 0.7
                 // brightness threshold would otherwise break up.
@@ -935,10 +935,6 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     mol.ConvertSequenceMoleculeForSequenceView(wrapSize, blockSize, maxWrappedUnitWidth, charHeight);
                 }
                 #endregion
-                renderer.AddMolecule(mol);
-                renderer.ScaleMolecule();
-
-                bmp = new Bitmap(width, height);
                 if (this.renderer.MatrixHelper == null)
                 {
                     System.Windows.Forms.Panel control = new Panel();
@@ -946,6 +942,10 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     control.Height = height;
                     this.renderer.MatrixHelper = new CanvasMatrixHelper(control);
                 }
+                renderer.AddMolecule(mol);
+                renderer.ScaleMolecule();
+
+                bmp = new Bitmap(width, height);
                 // Single-bit text is chosen whenever EmitGroup4TIFFiles is set, whatever the
                 // output is later used for.
                 var hint = prefs.EmitGroup4TIFFiles
