@@ -1047,6 +1047,8 @@ namespace CALSARIX.Draw.DrawStandalone
                         }
 					}
 	
+                    // The view is zoomed as after File > Open, so the structure is in view.
+                    edMod.AdjustZoomToDefault();
                     // The undo history is cleared so the loaded structure counts as the starting
                     // state, and the user cannot undo back to an empty canvas.
                     edMod.UndoManager.DiscardAllEdits();

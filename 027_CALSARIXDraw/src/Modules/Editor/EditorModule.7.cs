@@ -107,6 +107,7 @@ namespace CALSARIX.Draw.Modules.Editor
 			BoundingBox bounds = Renderer.GetStructureBoundingBox();
 			//hack broken autozoom when image is too big:hideous hack and ugly code
 			Renderer.MatrixHelper.ControlZoom = 1f;
+			Renderer.MatrixHelper.ControlOrigin = PointF.Empty; // the checks below measure from the page origin
 			RectangleF control = Renderer.MatrixHelper.ObjectRectangle;
 			// An infinite Top is taken to mean an empty bounding box; the zoom then stays at 1.
 			if (!double.IsInfinity(bounds.Top)) {

@@ -382,6 +382,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         newzoommode = m;
                         this.ZoomWholePage();
                         break;
+                    case Mode.ZoomActualSize:
+                        this.ZoomActualSize();
+                        break;
+                    case Mode.CenterOnStructure:
+                        this.Editor.Renderer.CenterMoleculeToScreen(this.Editor.Renderer.GetStructureBoundingBox());
+                        break;
                     case Mode.DefaultZoom:
                         // Only stores the preferred default zoom as a user key; the current view
                         // is not changed.
