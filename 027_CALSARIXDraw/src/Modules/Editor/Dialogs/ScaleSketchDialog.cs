@@ -23,7 +23,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 
 		protected override void UpdateEditText()
 		{
-			UserEdit = false;
+			if (UserEdit) { ValidateEditText(); return; }   // typed text is taken first, as the base control does
 			ChangingText = true;
 			Text = Value.ToString("F" + DecimalPlaces, CultureInfo.CurrentCulture) + suffix;
 		}
