@@ -127,20 +127,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         private BoundingBox Box(Node n)
         {
-            BoundingBox box = null;
-            Canvas c = Editor.Renderer;
-            foreach (CanvasObject co in c.GetCanvasObjectsForNode(n))
-            {
-                if (box == null) box = new BoundingBox(co.BBox.Left, co.BBox.Right, co.BBox.Top, co.BBox.Bottom);
-                else box.IncorporateBoundingBox(co.BBox);
-            }
-            foreach (Node child in n)
-            {
-                BoundingBox b = child is Atom || child is Bond || child is ChemGraphicsObject ? Box(child) : null;
-                if (b == null) continue;
-                if (box == null) box = b; else box.IncorporateBoundingBox(b);
-            }
-            return box;
+            // its own canvas objects (a node drawn by nothing has no list) and those of its atoms, bonds and other children
+            BoundingBox box = Editor.Renderer.CalcFragmentCanvasBoundingBox(n);
+            foreach (CanvasObject co in Editor.Renderer.GetCanvasObjectsForNode(n) ?? new System.Collections.Generic.List<CanvasObject>())
+                box.IncorporateBoundingBox(co.BBox);
+            return box.HasInfiniteBound ? null : box;
         }
 
         public override void ActionPerformed(object sender, EventArgs e)
@@ -155,7 +146,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             BoundingBox first = null;
             foreach (BoundingBox b in boxes) if (b != null) { first = b; break; }
             if (first == null) return;
-            bool yUp = first.Top >= first.Bottom;
             // The target edge: the outermost edge of all for left/right/top/bottom, the mean centre for the middles.
             double target = 0; int count = 0;
             foreach (BoundingBox b in boxes)
@@ -165,8 +155,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 if (count == 0) target = v;
                 else if (mode == 0) target = Math.Min(target, v);
                 else if (mode == 2) target = Math.Max(target, v);
-                else if (mode == 3) target = yUp ? Math.Max(target, v) : Math.Min(target, v);
-                else if (mode == 5) target = yUp ? Math.Min(target, v) : Math.Max(target, v);
+                else if (mode == 3) target = Math.Min(target, v);
+                else if (mode == 5) target = Math.Max(target, v);
                 else target += v;
                 count++;
             }
@@ -191,9 +181,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 case 0: return b.Left;
                 case 1: return (b.Left + b.Right) / 2;
                 case 2: return b.Right;
-                case 3: return b.Top;
+                case 3: return Math.Min(b.Top, b.Bottom);   // y runs down the canvas: the top edge is the smaller y
                 case 4: return (b.Top + b.Bottom) / 2;
-                default: return b.Bottom;
+                default: return Math.Max(b.Top, b.Bottom);
             }
         }
 
