@@ -746,8 +746,11 @@ namespace CALSARIX.Draw.Rendering
             GraphicsState st = g.Save();
             double s = Math.Min(bounds.Width / Math.Max(b.Width, 1), bounds.Height / Math.Max(b.Height, 1));
             s = Math.Min(s, g.PageUnit == GraphicsUnit.Display ? 100.0 / OBJECTUNITSPERINCH * _prefs.StandardBondLength / Math.Max(_molecule.AverageBondLength, 1) : s);
-            g.TranslateTransform(bounds.Left + bounds.Width / 2f, bounds.Top + bounds.Height / 2f);
-            g.ScaleTransform((float)s, (float)s);
+            // the page is drawn in points: Mono's printer graphics place text by a translation taken as points whatever the page unit
+            float k = g.PageUnit == GraphicsUnit.Display ? 0.72f : 1f;
+            if (k != 1f) g.PageUnit = GraphicsUnit.Point;
+            g.TranslateTransform(k * (bounds.Left + bounds.Width / 2f), k * (bounds.Top + bounds.Height / 2f));
+            g.ScaleTransform((float)(k * s), (float)(k * s));
             g.TranslateTransform((float)-b.Center.x, (float)-b.Center.y);
             bool p = printingcanvas;
             printingcanvas = true;
