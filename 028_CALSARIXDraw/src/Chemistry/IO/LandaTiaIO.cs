@@ -49,12 +49,12 @@ namespace CALSARIX.Draw.Chemistry.IO
             return string.Empty;
         }
 
-        /// <summary>The structure of an IUPAC (or custom dictionary) name; throws ApplicationException when unknown.</summary>
+        /// <summary>The structure of an IUPAC (or custom dictionary) name; null when it can't be converted.</summary>
         public static Molecule IUPACToMolecule(string name)
         {
             OEDrawResult result = new OEDrawResult();
             if (string.IsNullOrEmpty(name) || !oedrawaddin.OENameToMolFile(result, name.Trim()))
-                throw new ApplicationException("The name \"" + name + "\" could not be converted to a structure.");
+                return null;
             return new MoleculeIO().ReadMoleculeFromString(result.ToString());
         }
 

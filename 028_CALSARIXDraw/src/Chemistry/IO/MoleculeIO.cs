@@ -106,7 +106,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             return ReadMoleculeFromString(SmilesIO.SmilesToMolfileString(smiles.Trim()));
         }
 
-        /// <summary>Name to structure through the LandaTia naming add-in; throws when the name can't be converted.</summary>
+        /// <summary>Name to structure through the LandaTia naming add-in; null when the name can't be converted.</summary>
         public Molecule ReadMoleculeFromIUPACName(string name)
         {
             return LandaTiaIO.IUPACToMolecule(name);
