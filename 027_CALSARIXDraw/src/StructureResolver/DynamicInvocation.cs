@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using System;
+using System.IO;
 using CALSARIX.Draw.Utils;
 using System.Reflection;
 
@@ -15,11 +16,11 @@ namespace CALSARIX.Draw.StructureResolver
 		public string[] invokeProcess(string processName, string assemblyName,
             string strNameSpace, string strTextString, string strType, string strKey)
 		{
-                string resolved = DrawUtil.GetInstallDirectoryFileOrFolder("lib\\StructureResolverServices\\" + assemblyName);
+                string resolved = DrawUtil.GetInstallDirectoryFileOrFolder(Path.Combine("lib", "StructureResolverServices", assemblyName));
 
                 // A one-element marker array, unlike a lookup result, which is indexed up to [2].
                 // Null stays the answer for "no service result".
-                if(string.IsNullOrEmpty(resolved))
+                if(!File.Exists(resolved))
                 {
                     return new string[] { "Missing Dll" };
                 }
@@ -97,7 +98,7 @@ namespace CALSARIX.Draw.StructureResolver
 		public bool invokeProcess(string processName, String assemblyName, String strNameSpace)
 		{
 			// Create an Assembly which points to our DLL
-			Assembly assem = System.Reflection.Assembly.LoadFrom(DrawUtil.GetInstallDirectoryFileOrFolder("lib\\StructureResolverServices\\" + assemblyName));
+			Assembly assem = System.Reflection.Assembly.LoadFrom(DrawUtil.GetInstallDirectoryFileOrFolder(Path.Combine("lib", "StructureResolverServices", assemblyName)));
 			object retVal = null;                                       // For method return value, if any
 			// for each "type" in the DLL, do stuff
 			try 
