@@ -43,7 +43,7 @@ public class StructureResolverDialog : Form
                 public DateTime LastLookupDate;
         }
 
-        internal static string StructureConverterPath = DrawUtil.ApplicationDataPathString + "\\StructureResolver\\";
+        internal static string StructureConverterPath = DrawUtil.ApplicationDataPathString + "StructureResolver" + Path.DirectorySeparatorChar;
 
         private static string customdictionaryfilename = StructureConverterPath + "LandaTiaDictionary.xml";
 
