@@ -17,13 +17,13 @@ namespace CALSARIX.Draw.Tests
         const string AspirinInChI = "InChI=1S/C9H8O4/c1-6(10)13-8-5-3-2-4-7(8)9(11)12/h2-5H,1H3,(H,11,12)";
 
         // the loopback server runs as its own process, as the README starts it
-        sealed class ServerProcess : IDisposable
+        internal sealed class ServerProcess : IDisposable
         {
             public System.Diagnostics.Process P;
             public void Dispose() { P.Kill(); P.WaitForExit(); P.Dispose(); }
         }
 
-        static ServerProcess StartServer(out string root)
+        internal static ServerProcess StartServer(out string root)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
