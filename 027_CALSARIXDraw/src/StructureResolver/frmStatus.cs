@@ -105,7 +105,7 @@ namespace CALSARIX.Draw.StructureResolver
 						dgvStatus.Rows[i].Cells[1].Value = "Good Service";
 						dgvStatus.Rows[i].Cells[1].Style.BackColor = System.Drawing.Color.Green;
 					}
-					else if (xmlNodeListLoop.Item(i).Attributes.GetNamedItem("name").InnerText.ToLower() == "ppchemapi")
+					else if (xmlNodeListLoop.Item(i).Attributes.GetNamedItem("name").InnerText.ToLower() == "caldadexapi")
 					{
 						dgvStatus.Rows[i].Cells[0].Value = "CaldaDexAPI";
                         dgvStatus.Rows[i].Cells[1].Value = "Good Service";

@@ -586,7 +586,7 @@ public class StructureResolverDialog : Form
                                         {
                                             if (!(xmlNodeList3.Item(n).Attributes.GetNamedItem("usepatternless").InnerText.ToLower() != "true") && text9.Contains(xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower()))
                                             {
-                                                // Services whose names contain landatia, ppchemapi or
+                                                // Services whose names contain landatia, caldadexapi or
                                                 // csinline use local converters for the
                                                 // chemicalname, smiles and chimestring types only.
                                                 // Every other service is called through dynamic
@@ -599,7 +599,7 @@ public class StructureResolverDialog : Form
                                                         flag = LandaTiaName(strTextString);
                                                     }
                                                 }
-                                                else if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("ppchemapi"))
+                                                else if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("caldadexapi"))
                                                 {
                                                     if (text8 == "smiles")
                                                     {
