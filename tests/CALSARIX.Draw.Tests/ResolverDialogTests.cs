@@ -15,6 +15,13 @@ namespace CALSARIX.Draw.Tests
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
 
+        sealed class EditorContext : SynchronizationContext
+        {
+            readonly Control editor;
+            public EditorContext(Control editor) { this.editor = editor; }
+            public override void Post(SendOrPostCallback d, object state) => editor.BeginInvoke(d, state);
+        }
+
         [Fact]
         public void ResolverDialogInsertsTheStructureOfANameThroughTheServices()
         {
@@ -24,21 +31,31 @@ namespace CALSARIX.Draw.Tests
                 Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default["DGWeb_com_discoverygate_www_DiscoveryGate"] = root + "/webservice/1.1/DGWS";
                 Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default["ConnectionTestFQDN"] = "localhost";
                 Seltezo.Draw.StructureResolver.NameService.NCICADDWeb.Properties.Settings.Default["NCICADDWebUrl"] = root + "/chemical/structure/";
+                Seltezo.Draw.StructureResolver.NameService.PubChemWeb.Properties.Settings.Default["PubChem_gov_nih_nlm_ncbi_pubchem_PUG"] = root + "/pug_soap/pug_soap.cgi";
                 var editorSettings = (ApplicationSettingsBase)typeof(DrawApp).Assembly.GetType("CALSARIX.Draw.Editor.Properties.Settings").GetProperty("Default").GetValue(null);
                 editorSettings["InternetConnectionTestURL"] = new Uri(root).Host;
                 editorSettings["InternetConnectionTestPort"] = new Uri(root).Port;
                 EditorTests.InShownDrawApp(app =>
                 {
-                    var action = app.EditorModule.GetAction(typeof(StructureResolverAction));
-                    action.ActionPerformed(null, EventArgs.Empty);
-                    var dialog = (Form)action.GetType().GetField("resolver", Any).GetValue(action);
-                    // the services' status is polled in the background; the dialog takes input once all have answered
-                    for (int i = 0; i < 500 && !(bool)dialog.GetType().GetProperty("ReadyForInput", Any).GetValue(dialog); i++) { Application.DoEvents(); Thread.Sleep(20); }
-                    dialog.GetType().GetMethod("Resolve", Any).Invoke(dialog, new object[] { "aspirin" });
-                    // Insert on an unresolved text would show "No match found"
-                    if ((bool)dialog.GetType().GetField("resolved", Any).GetValue(dialog))
-                        dialog.GetType().GetMethod("Insertbutton_Click", Any).Invoke(dialog, new object[] { null, EventArgs.Empty });
-                    atoms = app.EditorModule.Molecule.AtomCount;
+                    // Mono posts WinForms completions to the first UI thread of the process (an earlier test's, gone);
+                    // the dialog's status polls (BackgroundWorker) report back to this one through the editor instead
+                    WindowsFormsSynchronizationContext.AutoInstall = false;
+                    SynchronizationContext.SetSynchronizationContext(new EditorContext(app));
+                    try
+                    {
+                        var action = app.EditorModule.GetAction(typeof(StructureResolverAction));
+                        action.ActionPerformed(null, EventArgs.Empty);
+                        var dialog = (Form)action.GetType().GetField("resolver", Any).GetValue(action);
+                        // the services' status is polled in the background; the dialog takes input once all have answered
+                        bool ready = false;
+                        for (int i = 0; i < 3000 && !(ready = (bool)dialog.GetType().GetProperty("ReadyForInput", Any).GetValue(dialog)); i++) { Application.DoEvents(); Thread.Sleep(20); }
+                        // (resolving before that, or inserting an unresolved text, would show a message box)
+                        if (ready) dialog.GetType().GetMethod("Resolve", Any).Invoke(dialog, new object[] { "aspirin" });
+                        if ((bool)dialog.GetType().GetField("resolved", Any).GetValue(dialog))
+                            dialog.GetType().GetMethod("Insertbutton_Click", Any).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                        atoms = app.EditorModule.Molecule.AtomCount;
+                    }
+                    finally { WindowsFormsSynchronizationContext.AutoInstall = true; }
                 });
             }
             Assert.Equal(13, atoms);

@@ -23,12 +23,18 @@ namespace CALSARIX.Draw.Tests
             public void Dispose() { P.Kill(); P.WaitForExit(); P.Dispose(); }
         }
 
+        // one port for every server of the test process: the PubChem service keeps the client (and URL) it made first
+        static int port;
+
         internal static ServerProcess StartServer(out string root)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             root = "http://" + IPAddress.Loopback + ":" + port;
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             var server = new ServerProcess { P = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
