@@ -17,18 +17,24 @@ namespace CALSARIX.Draw.Tests
         const string AspirinInChI = "InChI=1S/C9H8O4/c1-6(10)13-8-5-3-2-4-7(8)9(11)12/h2-5H,1H3,(H,11,12)";
 
         // the loopback server runs as its own process, as the README starts it
-        sealed class ServerProcess : IDisposable
+        internal sealed class ServerProcess : IDisposable
         {
             public System.Diagnostics.Process P;
             public void Dispose() { P.Kill(); P.WaitForExit(); P.Dispose(); }
         }
 
-        static ServerProcess StartServer(out string root)
+        // one port for every server of the test process: the PubChem service keeps the client (and URL) it made first
+        static int port;
+
+        internal static ServerProcess StartServer(out string root)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            if (port == 0)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+            }
             root = "http://" + IPAddress.Loopback + ":" + port;
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             var server = new ServerProcess { P = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("mono",
