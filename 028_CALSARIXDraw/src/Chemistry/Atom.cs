@@ -2693,32 +2693,32 @@ namespace CALSARIX.Draw.Chemistry
                 // per atom.
                 switch (molecule.HydrogenDisplayMode)
                 {
-                    case HydrogenDisplayMode.All:
+                    case Renderer.Preferences.HydrogenDisplayMode.All:
                         w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 3);
                         break;
 
-                    case HydrogenDisplayMode.Hetero:
+                    case Renderer.Preferences.HydrogenDisplayMode.Hetero:
                         if ((this.Type != 6) && (this.Type != 1))
                         {
                             w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 1);
                         }
                         break;
 
-                    case HydrogenDisplayMode.Terminal:
+                    case Renderer.Preferences.HydrogenDisplayMode.Terminal:
                         if (this.BondCount == 1)
                         {
                             w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 2);
                         }
                         break;
 
-                    case HydrogenDisplayMode.HeteroOrTerminal:
+                    case Renderer.Preferences.HydrogenDisplayMode.HeteroOrTerminal:
                         if (((this.Type != 6) && (this.Type != 1)) || (this.BondCount == 1))
                         {
                             w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 2);
                         }
                         break;
 
-                    case HydrogenDisplayMode.Off:
+                    case Renderer.Preferences.HydrogenDisplayMode.Off:
                         w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 0);
                         break;
                 }
@@ -4999,17 +4999,6 @@ namespace CALSARIX.Draw.Chemistry
             BOTTOM = 4,
             DOT = 5,
             CIRCLE = 6,
-        }
-        #endregion
-        #region Nested type: HydrogenDisplayMode
-
-        public enum HydrogenDisplayMode
-        {
-            Off = 0,
-            Hetero = 1,
-            Terminal = 2,
-            HeteroOrTerminal = 3,
-            All = 4
         }
         #endregion
 

@@ -743,7 +743,7 @@ namespace CALSARIX.Draw.Chemistry
         /// <summary>
         /// hydrogen display mode.
         /// </summary>
-        public Atom.HydrogenDisplayMode HydrogenDisplayMode
+        public CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode HydrogenDisplayMode
         {
             get { return _hydDispMode; }
             set { _hydDispMode = value; }

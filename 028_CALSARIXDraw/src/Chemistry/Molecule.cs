@@ -864,7 +864,7 @@ namespace CALSARIX.Draw.Chemistry
     private System.Drawing.Font _configLabelFont;
     private double _bondLineThickness;
     private double _standardBondLength;
-    private Atom.HydrogenDisplayMode _hydDispMode;
+    private CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode _hydDispMode;
     private bool _carbonLabelDisplay;
     private bool _ColorAtomsByTypeInSketch;
     private bool _convertRingBondIntoOneToMany;

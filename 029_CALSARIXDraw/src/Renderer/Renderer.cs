@@ -1945,14 +1945,7 @@ namespace CALSARIX.Draw.Renderer
 				System.Reflection.PropertyInfo pi = this.Molecule.GetType().GetProperty(e.PropInfo.Name);
 				if (pi != null)
 				{
-					if (e.PropInfo.Equals(typeof(DisplayPreferences).GetProperty("HydrogenDisplayMode")))
-					{
-						pi.SetValue(this.Molecule, ConvertToHydrogenModes((HydrogenDisplayMode)e.PropInfo.GetValue(renderer.Preferences, null)), null);
-					}
-					else
-					{
-						pi.SetValue(this.Molecule, e.PropInfo.GetValue(renderer.Preferences, null), null);
-					}
+					pi.SetValue(this.Molecule, e.PropInfo.GetValue(renderer.Preferences, null), null);
 				}
 				if (e.PropInfo.Equals(typeof(DisplayPreferences).GetProperty("SequenceGroupWrapSize")) ||
 					e.PropInfo.Equals(typeof(DisplayPreferences).GetProperty("SequenceGroupBlockSize")))
@@ -1987,23 +1980,6 @@ namespace CALSARIX.Draw.Renderer
 			}
 		}
 
-		private CALSARIX.Draw.Chemistry.Atom.HDisplayEnum ConvertToHydrogenModes(HydrogenDisplayMode inputMode)
-		{
-			switch (inputMode)
-			{
-				case HydrogenDisplayMode.All:
-					return Atom.HDisplayEnum.ALL;
-				case HydrogenDisplayMode.Hetero:
-					return Atom.HDisplayEnum.HETERO;
-				case HydrogenDisplayMode.Terminal:
-					return Atom.HDisplayEnum.HETEROTERMINAL;
-				case HydrogenDisplayMode.HeteroOrTerminal:
-					return Atom.HDisplayEnum.HETEROTERMINAL;
-				case HydrogenDisplayMode.Off:
-				default:
-					return Atom.HDisplayEnum.OFF;
-			}
-		}
 		#endregion preference handling
 
 		private void Renderer_DoubleClick(object sender, EventArgs e)

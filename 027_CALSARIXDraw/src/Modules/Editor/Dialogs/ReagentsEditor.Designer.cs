@@ -355,7 +355,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             molecule1.FragMeso = null;
             molecule1.HighlightChildren = "";
             molecule1.HighlightColor = System.Drawing.Color.Blue;
-            molecule1.HydrogenDisplayMode = default(CALSARIX.Draw.Chemistry.Atom.HydrogenDisplayMode);
+            molecule1.HydrogenDisplayMode = default(CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode);
             molecule1.Id = 129;
             molecule1.Initial = "";
             molecule1.IsAModel = false;

@@ -631,7 +631,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             molecule1.ForSubsequenceQuery = false;
             molecule1.HighlightChildren = "";
             molecule1.HighlightColor = System.Drawing.Color.Blue;
-            molecule1.HydrogenDisplayMode = ((CALSARIX.Draw.Chemistry.Atom.HydrogenDisplayMode)(0));
+            molecule1.HydrogenDisplayMode = ((CALSARIX.Draw.Renderer.Preferences.HydrogenDisplayMode)(0));
             molecule1.Id = 219;
             molecule1.Initial = "";
             molecule1.IsAModel = false;
