@@ -18,12 +18,15 @@
 #include <openbabel/query.h>
 #include <openbabel/isomorphism.h>
 #include <openbabel/generic.h>
+#include <openbabel/descriptor.h>
 #include <openbabel/stereo/stereo.h>
 #include <openbabel/stereo/tetrahedral.h>
+#include <cmath>
 #include <cstdio>
 #include <map>
 #include <memory>
 #include <mutex>
+#include <set>
 #include <sstream>
 #include <stdexcept>
 #include <string>
@@ -45,6 +48,8 @@ struct Obj {
   bool exact = false;           // mapping engine: exact (else substructure) match
   std::vector<OBMol> queries;   // mapping engine queries
   int target = 0;               // mapping engine target molecule handle
+  int owner = 0, index = -1;    // atom: its molecule's handle and index there (from 0)
+  std::set<int> hilite;         // molecule: highlighted atom indexes (from 0)
 };
 
 // Never destroyed: the runtime's finalizer thread may still call *_destroy while the process exits.
@@ -92,6 +97,16 @@ std::string writeAs(OBMol& mol, const char* fmt, const char* opt = nullptr) {
   if (!c.SetOutFormat(fmt)) throw std::runtime_error(std::string("Open Babel has no writer for ") + fmt);
   if (opt) c.AddOption(opt, OBConversion::OUTOPTIONS);
   return c.WriteString(&mol);
+}
+
+// Molfile; with highlighted atoms a V3000 one whose MDLV30/HILITE collection lists them
+std::string molfile(Obj& o) {
+  if (o.hilite.empty()) return writeAs(o.mol, "mol");
+  std::string text = writeAs(o.mol, "mol", "3"), list = std::to_string(o.hilite.size());
+  for (int i : o.hilite) list += " " + std::to_string(i + 1);
+  size_t end = text.find("M  V30 END CTAB");
+  if (end == std::string::npos) throw std::runtime_error("no V3000 connection table written");
+  return text.insert(end, "M  V30 BEGIN COLLECTION\nM  V30 MDLV30/HILITE ATOMS=(" + list + ")\nM  V30 END COLLECTION\n");
 }
 
 std::string smiles(OBMol& mol) { return trim(writeAs(mol, "can", "n")); }
@@ -305,6 +320,40 @@ std::vector<int> badValence(OBMol& mol) {
   return bad;
 }
 
+OBAtom& atomOf(int h) {
+  Obj& o = get(h);
+  OBAtom* a = get(o.owner).mol.GetAtom(o.index + 1);
+  if (!a) throw std::runtime_error("no atom " + std::to_string(o.index));
+  return *a;
+}
+
+// Lone pairs of a main-group atom: (valence electrons - charge - bonds and hydrogens - unpaired electrons) / 2; none for d/f-block atoms.
+int lonePairs(OBAtom& a) {
+  int z = a.GetAtomicNum(), ve = z, inner = z > 54 ? 24 : z > 18 ? 10 : 0;  // inner: d (and f) electrons of the period
+  for (int n : {2, 10, 18, 36, 54, 86}) if (z > n) ve = z - n;
+  if (ve > 2 && ve <= 2 + inner) return 0;
+  if (ve > 2) ve -= inner;
+  int unpaired = a.GetSpinMultiplicity() ? a.GetSpinMultiplicity() - 1 : 0;
+  return z ? std::max(0, (ve - a.GetFormalCharge() - (int)a.GetExplicitValence() - (int)a.GetImplicitHCount() - unpaired) / 2) : 0;
+}
+
+// Whether the atom is a possible tetrahedral stereocentre (Open Babel's stereogenic units, by graph symmetry).
+bool canHaveStereo(OBAtom& a) {
+  OBMol& mol = *a.GetParent();
+  std::vector<unsigned> sym;
+  OBGraphSym(&mol).GetSymmetry(sym);
+  for (const OBStereoUnit& u : FindStereogenicUnits(&mol, sym))
+    if (u.type == OBStereo::Tetrahedral && u.id == a.GetId()) return true;
+  return false;
+}
+
+// Descriptors by Open Babel's plugin name (TPSA, HBD, HBA1).
+double descriptor(OBMol& mol, const char* id) {
+  OBDescriptor* d = static_cast<OBDescriptor*>(OBPlugin::GetPlugin("descriptors", id));  // FindType's map is inline, so hidden here
+  if (!d) throw std::runtime_error(std::string("Open Babel has no descriptor ") + id);
+  return d->Predict(&mol);
+}
+
 void give(const std::string& s, char** out, int* size) { *out = const_cast<char*>(s.c_str()); *size = (int)s.size(); }
 [[noreturn]] void unavailable(const std::string& what) { throw std::runtime_error(what + " is not available (Open Babel stand-in for ppchemapi)"); }
 }  // namespace
@@ -334,6 +383,21 @@ API int PPMolecule_getAlleneEndpoint2(int h, int index) { try { return allene(h,
 API void PPMolecule_getAlleneAtoms_JNA(int h, int index, int** atoms, int* count) {
   try { Obj& o = get(h); o.ints = allene(h, index); *atoms = o.ints.data(); *count = (int)o.ints.size(); } catch (...) { *atoms = nullptr; *count = 0; }
 }
+// Atoms: a handle bound by PPMolecule_getAtom to an atom of a molecule
+API int PPAtom_create() { return create(); }
+API int PPAtom_destroy(int h) { return destroy(h); }
+API void PPMolecule_getAtom(int h, int index, int atom) { try { Obj& a = get(atom); a.owner = h; a.index = index; } catch (...) {} }
+API int PPAtom_getIndexInMolecule(int h) { try { return get(h).index; } catch (...) { return -1; } }
+// Highlighted atoms are written as the molfile's MDLV30/HILITE collection (the colour is not kept)
+API void PPAtom_setHighlightColor(int h, int r, int g, int b) { try { Obj& a = get(h); get(a.owner).hilite.insert(a.index); } catch (...) {} }
+API int PPAtom_getLabel_JNA(int h, char** out, int* size) {
+  try { Obj& o = get(h); o.buf[0] = OBElements::GetSymbol(atomOf(h).GetAtomicNum()); give(o.buf[0], out, size); return 1; } catch (...) { *out = nullptr; *size = 0; return 0; }
+}
+API int PPAtom_getCharge(int h) { try { return atomOf(h).GetFormalCharge(); } catch (...) { return 0; } }
+API int PPAtom_getNumBonds(int h) { try { return (int)atomOf(h).GetExplicitDegree(); } catch (...) { return 0; } }
+API int PPAtom_getNumLonePairsForDraw(int h) { try { return lonePairs(atomOf(h)); } catch (...) { return 0; } }
+API int PPAtom_canHaveStereo(int h) { try { return canHaveStereo(atomOf(h)); } catch (...) { return 0; } }
+
 API int PPReaction_create() { return create(); }
 API int PPReaction_destroy(int h) { return destroy(h); }
 
@@ -357,6 +421,7 @@ API int PPMolIO_ReadMolecule_JNA(int h, const char* data, int size, int type, in
   return guarded(exc, [&] {
     std::string text(data, size);
     OBMol& m = get(mol).mol;
+    get(mol).hilite.clear();
     switch (type) {
       case SDFile: readAs(m, text, "mol"); break;
       case SMILES: readAs(m, text, "smi"); break;
@@ -383,7 +448,7 @@ API int PPMolIO_WriteMolecule_JNA(int h, int mol, char** out, int* size, int typ
     Obj& io = get(h);
     OBMol& m = get(mol).mol;
     switch (type) {
-      case SDFile: io.buf[0] = writeAs(m, "mol"); break;
+      case SDFile: io.buf[0] = molfile(get(mol)); break;
       case SMILES: io.buf[0] = smiles(m); break;
       case InChI: io.buf[0] = trim(writeAs(m, "inchi")); break;
       default: throw std::runtime_error("format " + std::to_string(type) + " is not supported for molecules");
@@ -434,6 +499,16 @@ API int PPMolPropCalc_GetMolecularWeight_JNA(int h, int mol, double* mw, int exc
 API int PPMolPropCalc_GetMolecularMass_JNA(int h, int mol, double* mass, int exc) {
   return guarded(exc, [&] { OBMol& m = get(mol).mol; *mass = m.GetExactMass() - blockedH(m, get(h).blocked) * OBElements::GetExactMass(1); });
 }
+// Polar surface area: Ertl's topological PSA (the total surface area is not available: NaN)
+API int PPMolPropCalc_GetMolecularSurfaceArea_JNA(int h, int mol, double* area, double* psa, int exc) {
+  *area = std::nan("");
+  return guarded(exc, [&] { *psa = descriptor(get(mol).mol, "TPSA"); });
+}
+// Hydrogen-bond donors and acceptors by Open Babel's SMARTS counts (HBD, HBA1)
+API int PPMolPropCalc_GetNumDonorsAndAcceptors_JNA(int h, int mol, int* donors, int* acceptors, int exc) {
+  return guarded(exc, [&] { OBMol& m = get(mol).mol; *donors = (int)descriptor(m, "HBD"); *acceptors = (int)descriptor(m, "HBA1"); });
+}
+API int PPMolPropCalc_GetAlogP_JNA(int h, int mol, double* alogp, int exc) { return guarded(exc, [&] { unavailable("AlogP (Ghose-Crippen)"); }); }
 API int PPMolPropCalc_CalculateCIPValues_JNA(int h, int mol, int exc) { return guarded(exc, [&] { unavailable("CIP (R/S, E/Z, M/P) labelling"); }); }
 
 static int inchiCall(int h, int obj, bool reaction, char** i, int* il, char** a, int* al, char** k, int* kl, int exc) {

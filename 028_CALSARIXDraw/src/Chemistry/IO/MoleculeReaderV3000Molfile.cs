@@ -12,7 +12,8 @@ namespace CALSARIX.Draw.Chemistry.IO
     /// Reads the V3000 connection table (the "M  V30" lines) of a molfile or rxnfile. Called by
     /// MoleculeReaderMolfile when the counts line or the $RXN line says V3000. Atoms (type,
     /// coordinates, map number, CHG, RAD, CFG, MASS, VAL, HCOUNT, RGROUPS), bonds (type, CFG,
-    /// TOPO, RXCTR, STBOX) and the chiral flag are read; other blocks are passed over.
+    /// TOPO, RXCTR, STBOX), the chiral flag and the highlighted atoms (MDLV30/HILITE collection) are read;
+    /// other blocks are passed over.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
     internal class MoleculeReaderV3000Molfile
@@ -113,7 +114,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             Dictionary<int, Atom> atomByIndex = new Dictionary<int, Atom>();
             ArrayList bonds = new ArrayList();
             bool chiral = false;
-            string block = null;
+            string block = null, hilite = null;
             PTable ptable = m.MoleculePTable;
             while ((line = NextLogicalLine(reader)) != null)
             {
@@ -146,6 +147,10 @@ namespace CALSARIX.Draw.Chemistry.IO
                     Bond bond = CreateBond(t, atomByIndex);
                     if (bond != null) bonds.Add(bond);
                 }
+                else if (block == "COLLECTION" && t[0].Equals("MDLV30/HILITE", StringComparison.OrdinalIgnoreCase))
+                {
+                    Keywords(t, 1).TryGetValue("ATOMS", out hilite);
+                }
             }
             if (line == null)
                 return MoleculeIO.CTReadReport.Fail;
@@ -172,6 +177,14 @@ namespace CALSARIX.Draw.Chemistry.IO
                 frag.AddArrayListOfChildren(Atom.OTYPE, atomList, false);
                 frag.AddArrayListOfChildren(Bond.OTYPE, bonds, false);
                 owner = frag;
+            }
+            if (hilite != null)
+            {
+                // ATOMS=(n i1 i2 …): the highlighted atoms
+                ArrayList lit = new ArrayList();
+                string[] parts = hilite.Trim('(', ')').Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                for (int i = 1; i < parts.Length; i++) { Atom a; if (atomByIndex.TryGetValue(Int(parts[i]), out a)) lit.Add(a); }
+                owner.AddHighlightChildren(lit, false);
             }
             if (chiral)
             {
