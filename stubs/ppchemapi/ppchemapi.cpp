@@ -189,8 +189,10 @@ template <class T> std::vector<std::string> hillOrder(const std::map<std::string
 }
 
 // Hydrogens taken off for blocked connections: at most the molecule's hydrogens.
+// Formula, weight, mass and composition need every element: atoms of none (*, R, unexpanded residues) fail.
 int blockedH(OBMol& mol, int blocked) {
   int h = 0;
+  FOR_ATOMS_OF_MOL(a, mol) if (!a->GetAtomicNum()) throw std::runtime_error("the structure has atoms of no known element (*, R or an unexpanded residue)");
   FOR_ATOMS_OF_MOL(a, mol) h += (a->GetAtomicNum() == 1 && !a->GetIsotope()) + a->GetImplicitHCount();
   return std::max(0, std::min(blocked, h));
 }

@@ -174,8 +174,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                 throw new ApplicationException("Null molfile cannot be converted to SMILES string");
             }
             // A clone is serialised so that generating the molfile cannot alter the caller's
-            // molecule.
-            string molfile = MoleculeIO.GenerateMolfileString((Molecule)inMol.Clone());
+            // molecule; sequences are written with their residues' full structures.
+            string molfile = MoleculeIO.GenerateMolfileString((Molecule)inMol.Clone(), null, true);
             string smiles = string.Empty;
             // Reactions need the reaction-file converter; the plain molfile converter is used only
             // for single molecules.

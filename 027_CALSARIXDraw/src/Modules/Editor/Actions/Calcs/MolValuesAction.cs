@@ -346,7 +346,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs {
                     molString = string.Empty;
                 }
                 else {
-                    molString = MoleculeIO.GenerateMolfileString(mol);
+                    molString = MoleculeIO.GenerateMolfileString(mol, null, true);
                 }
                 fWeight = GetMolecularWeight(molString);
                 fExactMass = GetMolecularMass(molString);
