@@ -184,7 +184,7 @@ namespace CALSARIX.Draw
                     // The order matters: the PTM script and the TEMPLATES variable come after the
                     // base sequence script, and each step runs only if the one before it
                     // succeeded.
-                    isUniprotInitialized = cheshire.RunScript(CheshireScripts.UniprotSequence);
+                    isUniprotInitialized = cheshire != null && cheshire.RunScript(CheshireScripts.UniprotSequence);
                     if (isUniprotInitialized)
                     {
                         isUniprotInitialized = cheshire.RunScript(CheshireScripts.UniprotModSequence);

@@ -230,6 +230,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                             return mol;
                         }
                 }
+                if (reader == null) { ret = -5; return null; }  // a file of no known kind gets no reader
                 string text = reader.ToString();
                 if (text.Trim().Length == 0) { ret = -3; return null; }
                 Molecule result;
