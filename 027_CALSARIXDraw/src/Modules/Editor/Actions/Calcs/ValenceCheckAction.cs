@@ -113,7 +113,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 								if (this.Editor.Renderer.Preferences.PromptInvalidValence && mol2.AtomCount > 0)
 									this.Editor.GetExceededValenceAtoms(mol2.Atoms);
 
+								// The view is kept while the highlighted copy stands in, as in the other molecule swaps.
+								bool never = Editor.Renderer.NeverResetOnAddMolecule;
+								Editor.Renderer.NeverResetOnAddMolecule = true;
 								this.Editor.Molecule = mol2;
+								Editor.Renderer.NeverResetOnAddMolecule = never;
 
 								// Example: cofS (10,4) and cofE (0,0) shift mol2 by (10,4).
 								var cofE = mol2.ChemicalCenter;
@@ -269,7 +273,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 				if (Editor.Renderer.Preferences.PromptInvalidValence && molecule.AtomCount > 0)
 					Editor.GetExceededValenceAtoms(molecule.Atoms);
 
+				bool never = Editor.Renderer.NeverResetOnAddMolecule;
+				Editor.Renderer.NeverResetOnAddMolecule = true;
 				this.Editor.Molecule = molecule;
+				Editor.Renderer.NeverResetOnAddMolecule = never;
 			}
 			return;
 		}
