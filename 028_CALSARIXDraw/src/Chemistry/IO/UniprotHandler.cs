@@ -1310,8 +1310,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 					sgroupScripts.Clear();
 
 				}
-				else
+				else if (chainScripts.Count + modificationScripts.Count + crosslinkScripts.Count + sgroupScripts.Count > 0)
 				{
+					// Without the engine only a plain sequence is read (its residue letters, which LoadAction has
+					// built); features that change the structure need it.
 					encounteredError = true;
 					ErrorMsg = "Cheshire initialization failed.";
 				}

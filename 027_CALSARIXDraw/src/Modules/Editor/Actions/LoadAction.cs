@@ -351,6 +351,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         }
                         mol.CheckForMesoMolecule();
                         this.Editor.Molecule = mol;
+                        // A UniProt entry read without the Cheshire engine holds only its residue letters: the sequence
+                        // tool builds the residues from them, as from pasted sequence text.
+                        if ((ht2 == 8 || ht2 == 9) && mol.CheshireMolecule == null)
+                        {
+                            this.Editor.Molecule = new Molecule();
+                            this.Editor.ActivateToolBarButton("Sequence Editor");
+                            this.Editor.GetSequenceToolIfActive()?.PasteSequence(mol.GetSequencesAsString().Split('\n'));
+                        }
                         Fragment.UpdateFragmentGroup(Editor.Molecule, false);
 
                         // SD630820
