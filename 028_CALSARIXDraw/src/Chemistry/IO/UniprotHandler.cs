@@ -1310,10 +1310,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 					sgroupScripts.Clear();
 
 				}
-				else if (chainScripts.Count + modificationScripts.Count + crosslinkScripts.Count + sgroupScripts.Count > 0)
+				else if (chainScripts.Count + crosslinkScripts.Count > 0 || modificationScripts.Exists(m => !m.StartsWith("ProcessName(") && !m.StartsWith("ProcessAccessionNumber(")))
 				{
 					// Without the engine only a plain sequence is read (its residue letters, which LoadAction has
-					// built); features that change the structure need it.
+					// built; its name, accession and annotations are not kept); features that change the structure need it.
 					encounteredError = true;
 					ErrorMsg = "Cheshire initialization failed.";
 				}
