@@ -234,8 +234,9 @@ namespace CALSARIX.Draw.Chemistry.IO
                 throw new ApplicationException("Null molfile cannot be converted to inChI Key");
             }
 
-            // Unlike MoleculeToSMILES, the molecule itself is serialised here, not a clone.
-            string molfile = MoleculeIO.GenerateMolfileString(inMol);
+            // Unlike MoleculeToSMILES, the molecule itself is serialised here, not a clone (a sequence is written
+            // from a copy, with its residues' full structures).
+            string molfile = MoleculeIO.GenerateMolfileString(inMol, null, true);
             string inChiKey = string.Empty;
             if (inMol.IsReaction())
             {
@@ -297,7 +298,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 throw new ApplicationException("Null molfile cannot be converted to inChI Key");
             }
 
-            string molfile = MoleculeIO.GenerateMolfileString(inMol);
+            string molfile = MoleculeIO.GenerateMolfileString(inMol, null, true);
             string inChiString = string.Empty;
 
             if (inMol.IsReaction())
@@ -707,7 +708,7 @@ namespace CALSARIX.Draw.Chemistry.IO
         /// <returns>NEMA Key for the Molecule</returns>
         public static string GetNEMAKey(Molecule molecule)
         {
-            return CaldaDexAPIHelper.GetNEMAKey(MoleculeIO.GenerateMolfileString(molecule));
+            return CaldaDexAPIHelper.GetNEMAKey(MoleculeIO.GenerateMolfileString(molecule, null, true));
         }
 
         /// <summary>
