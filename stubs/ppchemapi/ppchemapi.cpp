@@ -1,7 +1,8 @@
 // Stands in for the native CaldaDex chemistry library ppchemapi (called by CytaTor through P/Invoke), over Open Babel 3.
 // Only the entry points the program reaches through CaldaDexAPIHelper for SMILES <-> molfile/rxnfile, InChI,
-// molecular formula/weight/mass/composition, 2D coordinates, the NEMA structure key, allene centres, substructure
-// and exact search, clearing reaction maps and SVG pictures; reached jobs Open Babel can't do (CIP labels, reaction
+// molecular formula/weight/mass/composition, 2D coordinates, the NEMA structure key, allene centres, atoms (label,
+// charge, bonds, lone pairs, possible stereocentre, highlight), polar surface area, donor/acceptor counts, substructure
+// and exact search, clearing reaction maps and SVG pictures; reached jobs Open Babel can't do (CIP labels, AlogP, reaction
 // mapping, Cheshire-mode clean, SCSR sequences, other picture types, query/registration checks, bump and crossing
 // checks) fail with a reason; meso, bad-valence and V3000-size checks are done over Open Babel. Marshalling as in CytaTor: int handles
 // (> 0), data as pointer + byte count, output buffers owned by the object until its next call, return 0 = failed
