@@ -1310,8 +1310,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 					sgroupScripts.Clear();
 
 				}
-				else
+				else if (chainScripts.Count + crosslinkScripts.Count > 0 || modificationScripts.Exists(m => !m.StartsWith("ProcessName(") && !m.StartsWith("ProcessAccessionNumber(")))
 				{
+					// Without the engine only a plain sequence is read (its residue letters, which LoadAction has
+					// built; its name, accession and annotations are not kept); features that change the structure need it.
 					encounteredError = true;
 					ErrorMsg = "Cheshire initialization failed.";
 				}
