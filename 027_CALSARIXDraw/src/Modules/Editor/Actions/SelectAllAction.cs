@@ -210,10 +210,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
             }
             menuItem.Enabled = enable;
-            // The check mark follows the molecule-level flag even when a selection of fragments is
-            // what gets changed.
+            // The molecule-level flag is counted again from the fragment flags first, since the
+            // actions on selected fragments change only theirs.
             if (Editor != null && Editor.Molecule != null && Editor.Molecule.StereoFlag != null)
             {
+                Editor.Molecule.RebuildAndUpdateStereo(true);
                 menuItem.Checked = false;
                 if (action.Equals(Editor.Molecule.StereoFlag.StereoMode.ToString()))
                 {
