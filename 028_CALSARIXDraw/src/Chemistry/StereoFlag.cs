@@ -64,10 +64,10 @@ namespace CALSARIX.Draw.Chemistry
 			}
 		}
 		/// <summary>
-		/// A new flag starts visible; the setter below can only turn visibility on, never off, so a
-		/// false assignment is ignored.
+		/// A new flag starts hidden; the setter below can only turn visibility on, so a fragment
+		/// flag shows and a molecule flag stays hidden.
 		/// </summary>
-		private bool _visible = true;
+		private bool _visible = false;
 		/// <summary>
 		/// Gets or sets if the stereo flag is visible or not (atom only).
 		/// </summary>
