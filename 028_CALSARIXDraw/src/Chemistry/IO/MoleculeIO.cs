@@ -522,6 +522,11 @@ namespace CALSARIX.Draw.Chemistry.IO
             sb.Append(Stamp(part)).Append(eol);
             sb.Append(part == whole ? (whole.Comments ?? "") : "").Append(eol);
             bool chiral = part.GetChild(Chiral.OTYPE) != null;
+            // The Stereo actions set the fragments' stereo flags, so an absolute one sets the flag too.
+            ArrayList frags = part.GetChildrenOfType(Fragment.OTYPE);
+            if (frags != null)
+                foreach (Fragment f in frags)
+                    chiral |= (f.GetChild(FragmentStereo.OTYPE) as FragmentStereo)?.StereoMode == StereoFlag.StereoModeEnum.Abs;
             sb.AppendFormat("{0,3}{1,3}  0  0{2,3}  0  0  0  0  0999 V2000", atoms.Count, writtenBonds.Count, chiral ? 1 : 0).Append(eol);
             foreach (Atom a in atoms)
                 sb.Append(Atom.WriteCTv2(a, eol));
