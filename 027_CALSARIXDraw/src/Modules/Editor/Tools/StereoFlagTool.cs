@@ -101,9 +101,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         }
                     }
                 }
-                // event_Renamed is not a parameter of this method and is not declared in this
-                // file.
-                DisplayMenuItems(event_Renamed.X, event_Renamed.Y, false);
+                DisplayMenuItems(((MouseEventArgs)ev).X, ((MouseEventArgs)ev).Y, false);
             }
         } // addMenuItemsToPopup
         private bool HasExplicitStereoBonds(ArrayList frags)
