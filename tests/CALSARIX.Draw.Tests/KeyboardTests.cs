@@ -13,10 +13,6 @@ namespace CALSARIX.Draw.Tests
     public class KeyboardTests
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;
-        const string Ethane = "\n  test\n\n  2  1  0  0  0  0  0  0  0  0999 V2000\n"
-            + "    0.0000    0.0000    0.0000 C   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "    1.2990    0.7500    0.0000 C   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "  1  2  1  0  0  0  0\nM  END\n";
 
         static void CmdKey(Control c, Keys keys)
             => typeof(Control).GetMethod("ProcessCmdKey", Any).Invoke(c, new object[] { Message.Create(c.Handle, 0x100, (IntPtr)(int)(keys & Keys.KeyCode), IntPtr.Zero), keys });
@@ -26,7 +22,7 @@ namespace CALSARIX.Draw.Tests
         public void MenuShortcutsSelectDeleteUndoAndRedo()
         {
             int deleted = -1, undone = -1, redone = -1;
-            EditorTests.InRenditorEditor(Ethane, draw =>
+            EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
             {
                 EditorModule em = draw.EditorModule;
                 Control canvas = em.DrawingPanel;
@@ -48,7 +44,7 @@ namespace CALSARIX.Draw.Tests
         public void LetterTypedOverAnAtomRelabelsItInsteadOfOpeningAMenu()
         {
             string label = null;
-            EditorTests.InRenditorEditor(Ethane, draw =>
+            EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
             {
                 EditorModule em = draw.EditorModule;
                 Control canvas = em.DrawingPanel;
