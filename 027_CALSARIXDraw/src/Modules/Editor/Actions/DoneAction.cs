@@ -724,6 +724,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         // Undo history is dropped so the next editing session starts with no
                         // changes.
                         Editor.UndoManager.DiscardAllEdits();
+                        appDrawApp.DialogResult = DialogResult.OK; // ends ShowDialog (an editor opened from a modal dialog); under Mono, Hide() alone leaves the owner disabled
                         GC.Collect();
                         // draw method on renditor control
                         if (ren2 != null)
