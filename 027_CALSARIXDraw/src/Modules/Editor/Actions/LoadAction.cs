@@ -356,13 +356,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         if ((ht2 == 8 || ht2 == 9) && mol.CheshireMolecule == null)
                         {
                             this.Editor.Molecule = new Molecule();
-                            this.Editor.ActivateToolBarButton("Sequence Editor");
+                            this.Editor.ActivateToolBarButton("Sequence Tool");
                             this.Editor.GetSequenceToolIfActive()?.PasteSequence(mol.GetSequencesAsString().Split('\n'));
                         }
                         Fragment.UpdateFragmentGroup(Editor.Molecule, false);
 
                         // SD630820
-                        if(this.Editor.Molecule.IsSequenceMolecule() && !Editor.Preferences.ShowSequenceView)
+                        if(this.Editor.Molecule.IsSequenceMolecule())
                         {
                             this.Editor.Molecule.BuildInternalSequenceStructure();
                             this.Editor.Molecule.ReAlignSequence(this.Editor.Renderer.prefs.SequenceGroupWrapSize,this.Editor.Renderer.prefs.SequenceGroupBlockSize,this.Editor.Renderer.ObjectLength*0.8,Sgroup.BaseSequenceHeight);
