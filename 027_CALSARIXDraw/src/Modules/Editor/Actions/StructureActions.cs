@@ -125,7 +125,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             Editor.Molecule = mol;
             if (Editor.UndoManager != null && old != null)
                 Editor.UndoManager.FireUndoableEdit(mol, new SetMoleculeUndoableEdit(Editor, old, mol));
-            Editor.Refresh();
+            Editor.Renderer.Refresh();
         }
 
         /// <summary>Loads the named preferences file into the new document (as the settings menu does).</summary>
