@@ -39,6 +39,19 @@ namespace CALSARIX.Draw.Tests
             Assert.Equal(0, redone);
         }
 
+        // Types text with the pointer over the first atom, handed on as the message loop does.
+        static void TypeOverFirstAtom(EditorModule em, string text)
+        {
+            Control canvas = em.DrawingPanel;
+            var box = em.Renderer.CanvasObjects.Cast<CanvasObject>().First(o => o.BBox != null && o.GetRenderedAtom() == em.Molecule.Atoms[0]).BBox;
+            typeof(Control).GetMethod("OnMouseMove", Any).Invoke(canvas, new object[] { new MouseEventArgs(MouseButtons.None, 0, (int)em.Renderer.screenx(box.Center.x), (int)em.Renderer.screeny(box.Center.y), 0) });
+            foreach (char c in text)
+            {
+                Message m = Message.Create(canvas.Handle, 0x102, (IntPtr)c, IntPtr.Zero); // WM_CHAR
+                if (!canvas.PreProcessMessage(ref m)) typeof(Control).GetMethod("OnKeyPress", Any).Invoke(canvas, new object[] { new KeyPressEventArgs(c) });
+            }
+        }
+
         // A letter typed with the pointer over an atom relabels the atom; no menu takes it as a mnemonic.
         [Fact]
         public void LetterTypedOverAnAtomRelabelsItInsteadOfOpeningAMenu()
@@ -46,16 +59,22 @@ namespace CALSARIX.Draw.Tests
             string label = null;
             EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
             {
-                EditorModule em = draw.EditorModule;
-                Control canvas = em.DrawingPanel;
-                Atom atom = (Atom)em.Molecule.Atoms[0];
-                var box = em.Renderer.CanvasObjects.Cast<CanvasObject>().First(o => o.BBox != null && o.GetRenderedAtom() == atom).BBox;
-                typeof(Control).GetMethod("OnMouseMove", Any).Invoke(canvas, new object[] { new MouseEventArgs(MouseButtons.None, 0, (int)em.Renderer.screenx(box.Center.x), (int)em.Renderer.screeny(box.Center.y), 0) });
-                Message m = Message.Create(canvas.Handle, 0x102, (IntPtr)'O', IntPtr.Zero); // WM_CHAR
-                if (!canvas.PreProcessMessage(ref m)) typeof(Control).GetMethod("OnKeyPress", Any).Invoke(canvas, new object[] { new KeyPressEventArgs('O') });
-                label = atom.Name;
+                TypeOverFirstAtom(draw.EditorModule, "O");
+                label = ((Atom)draw.EditorModule.Molecule.Atoms[0]).Name;
             });
             Assert.Equal("O", label);
+        }
+
+        // "Ph" typed over an atom -> KeyboardTool -> TemplateStore.FindTemplateInTree -> the shipped abbreviation
+        // template: six ring atoms under an SUP group labelled Ph.
+        [Fact]
+        public void PhTypedOverAnAtomGivesThePhenylAbbreviation()
+        {
+            string molfile = null;
+            EditorTests.InRenditorEditor(EditorTests.Ethane, draw => TypeOverFirstAtom(draw.EditorModule, "Ph"),
+                (renditor, validated) => molfile = renditor.MolfileString);
+            Assert.Contains("M  STY  1   1 SUP", molfile);
+            Assert.Contains("M  SMT   1 Ph", molfile);
         }
     }
 }
