@@ -122,9 +122,17 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             Molecule old = Editor.Molecule;
             Molecule mol = new Molecule(Editor);
             if (old != null) old.CopySketchPropertiesTo(mol);
+            // the view is kept, so an undo puts the old drawing back in sight
+            bool never = Editor.Renderer.NeverResetOnAddMolecule;
+            Editor.Renderer.NeverResetOnAddMolecule = true;
             Editor.Molecule = mol;
+            Editor.Renderer.NeverResetOnAddMolecule = never;
             if (Editor.UndoManager != null && old != null)
+            {
+                Editor.BeginUndoBlock("New");
                 Editor.UndoManager.FireUndoableEdit(mol, new SetMoleculeUndoableEdit(Editor, old, mol));
+                Editor.EndUndoBlock();
+            }
             Editor.Renderer.Refresh();
         }
 
