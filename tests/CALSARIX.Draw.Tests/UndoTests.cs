@@ -1,4 +1,7 @@
+using System;
+using System.Drawing;
 using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Modules.Editor.Actions;
 using CALSARIX.Draw.Undo;
 using Xunit;
 
@@ -32,6 +35,30 @@ namespace CALSARIX.Draw.Tests
             Assert.Single(mol.Atoms);
             undo.Redo();
             Assert.Equal(1, atom.Charge);
+        }
+
+        // File > New in the embedded editor is one undo step that keeps the view: undo brings the old drawing back in sight, redo empties it again.
+        [Fact]
+        public void UndoOfFileNewBringsTheDrawingBackInView()
+        {
+            int emptied = -1, undone = -1, redone = -1;
+            PointF view = new PointF(0, -300), kept = PointF.Empty;
+            EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
+            {
+                var em = draw.EditorModule;
+                em.Renderer.MatrixHelper.ControlOrigin = view;
+                em.GetAction(typeof(NewStructureAction)).ActionPerformed(null, EventArgs.Empty);
+                emptied = em.Molecule.AtomCount;
+                em.GetAction(typeof(UndoAction)).ActionPerformed(null, EventArgs.Empty);
+                undone = em.Molecule.AtomCount;
+                kept = em.Renderer.MatrixHelper.ControlOrigin;
+                em.GetAction(typeof(RedoAction)).ActionPerformed(null, EventArgs.Empty);
+                redone = em.Molecule.AtomCount;
+            });
+            Assert.Equal(0, emptied);
+            Assert.Equal(2, undone);
+            Assert.Equal(view, kept);
+            Assert.Equal(0, redone);
         }
     }
 }
