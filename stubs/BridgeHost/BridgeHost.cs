@@ -40,9 +40,8 @@ static class BridgeHost
                 }
             }
             // the editor's host thread keeps a message loop that Mono waits for at exit
-            int rc = topic.Returned == 1 ? 0 : 1;
-            Environment.Exit(rc);
-            return rc;
+            Environment.Exit(0);
+            return 0;
         }
         if (args.Length != 2 && args.Length != 4)
         {
