@@ -84,6 +84,11 @@ namespace CALSARIX.Draw.Chemistry
 		{
 		}
 
+		public override void Translate(double dx, double dy)
+		{
+			Translate(dx, dy, 0);
+		}
+
 		public override void Translate(double dx, double dy, double dz)
 		{
 			Point3d[] c = Coords;
