@@ -244,6 +244,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 					double atomLabelWidth = this.Editor.Renderer.Preferences.AtomHighlightDotWidth;
 					this.Editor.Renderer.Preferences.AtomHighlightDotWidth = 0.1;
 					prefs.EnablePropertiesChangedEvent(true);
+					this.Editor.Renderer.Reset(); // the canvas objects are drawn again with the dot width
 					this.FireActionPerformedEvent(this.Editor, action);
 					prefs.EnablePropertiesChangedEvent(false);
 					if (flag)
