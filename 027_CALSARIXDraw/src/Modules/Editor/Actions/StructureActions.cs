@@ -220,12 +220,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             ArrayList objects;
             try
             {
-                Point3d center;
+                Point3d center, to = Editor.Renderer?.GetPointInOpenQuadrant(2, 2, 0.5);
                 StructureHoverTool.AppendStructureToEditor(molecule, Editor, out objects, out center);
-                if (Editor.Renderer != null)
+                if (to != null)
                 {
-                    Point3d to = Editor.Renderer.GetPointInOpenQuadrant(2, 2, 0.5);
-                    foreach (object o in objects) (o as ChemObject)?.Translate(to.x - center.x, to.y - center.y);
+                    TranslateObjectTool.TranslateChemGraphicsObjects(objects, null, Editor, to.x - center.x, to.y - center.y);
                 }
             }
             finally { Editor.EndUndoBlock(); }
