@@ -162,6 +162,8 @@ namespace CALSARIX.Draw.Rendering
             // nodes no longer in the molecule (taken out by an undo, which destroys nothing) lose their canvas objects
             HashSet<Node> live = new HashSet<Node>(nodes) { _molecule };
             foreach (Node gone in new List<Node>(_nodeObjects.Keys)) if (!live.Contains(gone)) { foreach (CanvasObject co in _nodeObjects[gone].ToArray()) { co.Unselect(); Remove(co); } _nodeObjects.Remove(gone); }
+            // nodes a renderer no longer draws (atoms and bonds taken into a contracted abbreviation) lose that renderer's objects
+            foreach (Node n in nodes) if (_nodeObjects.TryGetValue(n, out List<CanvasObject> l)) foreach (CanvasObject co in l.ToArray()) if (co.renderer != null && !co.renderer.ShouldRender(n)) { co.Unselect(); Remove(co); }
             // a layout renderer (reaction, R-group) moves fragments drawn earlier in the pass: a second pass redraws them
             bool layout = nodes.Exists(n => (n as ReactionArrow)?.Layout == true || (n as RgroupFragmentInfo)?.Layout == true);
             for (int pass = layout ? 0 : 1; pass < 2; pass++)
