@@ -91,7 +91,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 if (docs != null && docs.Length > 0)
                     foreach (TD.SandDock.DockControl doc in docs)
                         ((((TD.SandDock.TabbedDocument)doc).Tag as ScrollableMoleculeRendererContainer).DrawingPanel.RendererCanvas as CALSARIX.Draw.Rendering.MoleculeRenderer).GridVisible = value;
-                this.Refresh();
+                Renderer?.Refresh();
             }
         }
         /// <summary>
