@@ -144,7 +144,7 @@ namespace CALSARIX.Draw.Modules.Editor
         {
             base.OnMouseUp(e);
             if (_handler == null || _canvas == null) return;
-            CanvasObject o = _pressed;
+            CanvasObject o = ObjectAt(e.X, e.Y);   // the object released over: tools take it as the drop target
             _down = false; _pressed = null;
             _canvas.Dragging = false;
             if (o != null) _handler.MouseReleased(e, o); else _handler.MouseReleased(e, _canvas);
