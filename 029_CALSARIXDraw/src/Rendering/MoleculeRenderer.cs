@@ -253,6 +253,7 @@ namespace CALSARIX.Draw.Rendering
                 co.child_ages[1] = n.GetAge(1);
                 if (!list.Contains(co)) list.Add(co);
                 Add(co, r);
+                if ((n as ChemGraphicsObject)?.Selected == true) co.Select();   // a rebuilt object of a selected node stays selected
             }
         }
 
