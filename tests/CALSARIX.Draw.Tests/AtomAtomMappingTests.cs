@@ -10,16 +10,8 @@ namespace CALSARIX.Draw.Tests
     // Reactions > Atom-Atom Map: a drag from a reactant atom, released over a product atom, gives both one map number.
     public class AtomAtomMappingTests
     {
-        // ethanol -> acetaldehyde
-        const string Rxn = "$RXN\n\n  test\n\n  1  1\n$MOL\n\n  test\n\n  3  2  0  0  0  0  0  0  0  0999 V2000\n"
-            + "    0.0000    0.0000    0.0000 C   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "    0.8660    0.5000    0.0000 C   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "    1.7321    0.0000    0.0000 O   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "  1  2  1  0  0  0  0\n  2  3  1  0  0  0  0\nM  END\n$MOL\n\n  test\n\n  3  2  0  0  0  0  0  0  0  0999 V2000\n"
-            + "    5.0000    0.0000    0.0000 C   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "    5.8660    0.5000    0.0000 C   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "    6.7321    0.0000    0.0000 O   0  0  0  0  0  0  0  0  0  0  0  0\n"
-            + "  1  2  1  0  0  0  0\n  2  3  2  0  0  0  0\nM  END\n";
+        // ethanol -> ethanol, laid out side by side as the rxnfile is read
+        const string Rxn = "$RXN\n\n  test\n\n  1  1\n$MOL\n" + FacadeScriptTests.Ethanol + "$MOL\n" + FacadeScriptTests.Ethanol;
 
         [Fact]
         public void DragFromAReactantAtomToAProductAtomMapsBoth()
