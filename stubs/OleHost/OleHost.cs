@@ -18,6 +18,11 @@ static class OleHost
         }
         int format;
         Molecule mol = new MoleculeIO().ReadMolecule(args[0], out format);
+        if (mol == null)
+        {
+            Console.Error.WriteLine("not a structure: " + args[0]);
+            return 1;
+        }
         // the sketch (SKC) bytes a container keeps for the embedded object
         byte[] skc = SkcWriter.GenerateSkcByteArray(mol, new MoleculePrefs());
         var server = new CALSARIX.Draw.DrawStandalone.DrawStandalone();
