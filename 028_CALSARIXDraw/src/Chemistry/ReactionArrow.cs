@@ -247,6 +247,14 @@ namespace CALSARIX.Draw.Chemistry
 					c.Add(a.Xyz);
 				c.Scale(1.0 / atoms.Count);
 				double along = c.Diff(s).Dot(dir);
+				if (along > len && ReactantContainer == null)
+				{
+					// the reactants' container comes first, as in a read rxnfile: the first one is taken for the reactants
+					Fragment reactants = new Fragment();
+					reactants.SetProperty(ARROWPROP_REACTANTS, true);
+					AddChild(reactants);
+					m.AddChild(reactants);
+				}
 				Fragment container = along < 0 ? ReactantContainer : along > len ? ProductContainer : ReagentContainer;
 				if (container == null)
 				{
