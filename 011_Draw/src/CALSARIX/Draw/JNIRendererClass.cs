@@ -321,6 +321,7 @@ namespace CALSARIX.Draw
                         // The molecule is replaced only after parsing and fragment perception
                         // succeed. A parse failure therefore keeps the previous molecule.
                         Fragment.PerceiveFragments(tempMol);
+                        if (tempMol != null) Fragment.UpdateFragmentGroup(tempMol, true);   // as the renderer does: drops the fragments perceived over a read reaction's components
                         m_Molecule = tempMol;
                         retVal = m_Molecule != null;
                     }
