@@ -738,19 +738,19 @@ namespace CALSARIX.Draw.Rendering
         /// <summary>Prints a renderer's structure on a page, fitted into its margin bounds.</summary>
         public static void ScaleAndPrint(CALSARIX.Draw.HeadlessRenderer.HeadlessRenderer hlr, System.Drawing.Printing.PrintPageEventArgs e, MoleculeRenderer rend, bool isPreview)
         {
-            rend?.ScaleAndPrint(e.Graphics, e.MarginBounds);
+            rend?.ScaleAndPrint(e.Graphics, e.MarginBounds, isPreview);
         }
 
         /// <summary>Prints the structure fitted into the page's margin bounds.</summary>
-        public void ScaleAndPrint(Graphics g, Rectangle bounds)
+        public void ScaleAndPrint(Graphics g, Rectangle bounds, bool isPreview)
         {
             BoundingBox b = GetStructureBoundingBox();
             if (b.HasInfiniteBound) return;
             GraphicsState st = g.Save();
             double s = Math.Min(bounds.Width / Math.Max(b.Width, 1), bounds.Height / Math.Max(b.Height, 1));
             s = Math.Min(s, g.PageUnit == GraphicsUnit.Display ? 100.0 / OBJECTUNITSPERINCH * _prefs.StandardBondLength / Math.Max(_molecule.AverageBondLength, 1) : s);
-            // the page is drawn in points: Mono's printer graphics place text by a translation taken as points whatever the page unit
-            float k = g.PageUnit == GraphicsUnit.Display ? 0.72f : 1f;
+            // the printed page is drawn in points: Mono's printer graphics place text by a translation taken as points whatever the page unit
+            float k = g.PageUnit == GraphicsUnit.Display && !isPreview ? 0.72f : 1f;
             if (k != 1f) g.PageUnit = GraphicsUnit.Point;
             g.TranslateTransform(k * (bounds.Left + bounds.Width / 2f), k * (bounds.Top + bounds.Height / 2f));
             g.ScaleTransform((float)(k * s), (float)(k * s));
