@@ -102,6 +102,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 			}
 				
 			base.MousePressed(e, canvas);
+			pickedAtom=null;
 			Editor.UnselectAll();
 			if(Editor!=null) Editor.BeginUndoBlock("add chain");
 			StartEditing(e, (MoleculeRenderer)canvas);
