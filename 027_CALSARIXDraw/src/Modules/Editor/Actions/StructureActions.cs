@@ -133,6 +133,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 Editor.UndoManager.FireUndoableEdit(mol, new SetMoleculeUndoableEdit(Editor, old, mol));
                 Editor.EndUndoBlock();
             }
+            Editor.ResetNeedsSaving();
             Editor.Renderer.Refresh();
         }
 
