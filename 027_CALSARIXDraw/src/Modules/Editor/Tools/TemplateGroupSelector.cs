@@ -1072,6 +1072,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       if (s.Length > 0) {
         String newPath = Path.Combine(s, groupName);
 
+        path = DrawUtil.MapDirectory(path);
         // A missing source folder yields null, and callers then pass null to AddUserFolder.
         if (!Directory.Exists(path))
           return null;
