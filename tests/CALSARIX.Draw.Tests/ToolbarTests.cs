@@ -41,5 +41,20 @@ namespace CALSARIX.Draw.Tests
             Assert.Equal(0, selectedAfter);
             Assert.Equal(0, marksAfter);
         }
+
+        // The Rings toolbar is found from the install folder when the program starts in another working folder.
+        [Fact]
+        public void RingsToolbarShowsWhenStartedFromAnotherFolder()
+        {
+            int buttons = 0;
+            string cwd = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = System.IO.Path.GetTempPath();
+            try
+            {
+                EditorTests.InShownDrawApp(app => buttons = ((TD.SandBar.ToolBar)Find(app, c => c is TD.SandBar.ToolBar && c.Text == "Rings"))?.Items.Count ?? 0);
+            }
+            finally { Environment.CurrentDirectory = cwd; }
+            Assert.True(buttons > 0);
+        }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Modules.Editor.Actions;
+using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Undo;
 using Xunit;
 
@@ -59,6 +60,42 @@ namespace CALSARIX.Draw.Tests
             Assert.Equal(2, undone);
             Assert.Equal(view, kept);
             Assert.Equal(0, redone);
+        }
+
+        // The Chain tool draws after File > New: a press on empty canvas starts a new chain, not one from the atom the tool picked in the old drawing.
+        [Fact]
+        public void ChainToolDrawsAfterFileNew()
+        {
+            int drawn = -1;
+            EditorTests.InRenditorEditor(null, draw =>
+            {
+                var em = draw.EditorModule;
+                em.GenericTool = em.GetTool(typeof(ChainTool));
+                Action chain = () =>
+                {
+                    EditorTests.Mouse(em.DrawingPanel, "OnMouseDown", 100, 100);
+                    for (int i = 1; i <= 6; i++) EditorTests.Mouse(em.DrawingPanel, "OnMouseMove", 100 + 15 * i, 100);
+                    EditorTests.Mouse(em.DrawingPanel, "OnMouseUp", 190, 100);
+                };
+                chain();
+                em.GetAction(typeof(NewStructureAction)).ActionPerformed(null, EventArgs.Empty);
+                chain();
+                drawn = em.Molecule.AtomCount;
+            });
+            Assert.True(drawn > 0);
+        }
+
+        // File > New leaves a fresh, unmodified document: the title has no "[modified]".
+        [Fact]
+        public void FileNewLeavesTheTitleUnmodified()
+        {
+            string title = null;
+            EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
+            {
+                draw.EditorModule.GetAction(typeof(NewStructureAction)).ActionPerformed(null, EventArgs.Empty);
+                title = draw.Text;
+            });
+            Assert.DoesNotContain("[modified]", title);
         }
     }
 }
