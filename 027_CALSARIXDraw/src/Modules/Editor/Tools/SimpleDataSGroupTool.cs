@@ -20,7 +20,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class SimpleDataSGroupTool : EditorTool
     {
-        internal static NodeProperty[] toolObjectTypes = new NodeProperty[] { Sgroup.OTYPE };
+        internal static NodeProperty[] toolObjectTypes = new NodeProperty[] { Atom.OTYPE, Bond.OTYPE, Fragment.OTYPE, Sgroup.OTYPE };
 
         public static NodeProperty OPERATOR = NodeProperty.Create("operator");
         public static NodeProperty FIELDNAME = NodeProperty.Create("fieldname");
