@@ -252,6 +252,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
+            // A release on empty canvas has no child object; one left from an earlier release on
+            // an object would keep Attach Data to Molecule from being offered.
+            childObject = null;
             base.MouseReleased(e, canvas);
             // A click on empty canvas hides an open, visible dialog and returns focus to the
             // hosting form.
