@@ -20,7 +20,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     [EditorBrowsable(EditorBrowsableState.Never)]
     public class SimpleDataSGroupTool : EditorTool
     {
-        internal static NodeProperty[] toolObjectTypes = new NodeProperty[] { Sgroup.OTYPE };
+        internal static NodeProperty[] toolObjectTypes = new NodeProperty[] { Atom.OTYPE, Bond.OTYPE, Fragment.OTYPE, Sgroup.OTYPE };
 
         public static NodeProperty OPERATOR = NodeProperty.Create("operator");
         public static NodeProperty FIELDNAME = NodeProperty.Create("fieldname");
@@ -252,6 +252,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
+            // A release on empty canvas has no child object; one left from an earlier release on
+            // an object would keep Attach Data to Molecule from being offered.
+            childObject = null;
             base.MouseReleased(e, canvas);
             // A click on empty canvas hides an open, visible dialog and returns focus to the
             // hosting form.
