@@ -109,6 +109,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (GrabAttachmentPoint(canvasObject, pickedAtom)) return true;
             }
 
+            // A press on an atom or bond of a fragment selected whole is a press on that fragment
+            // (its children are left unselected), so the whole structure is moved.
+            CanvasObject fragmentObject = canvasObject.TheCanvas.GetFirstCanvasObjectForNode(LassoImplTool.GetFragParent(canvasObject));
+            if (!canvasObject.Selected && fragmentObject != null && fragmentObject.Selected)
+                canvasObject = fragmentObject;
+
             // With Ctrl held, or in molecule selection, the pick resolves to the child object
             // instead of climbing to its group.
             objectUnderMouse = TranslateObjectTool.GetChemGraphicsObjectChild(canvasObject, !isMoleculeSelection && (Control.ModifierKeys & Keys.Control) == 0, true);
