@@ -25,9 +25,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         const string GROUPC = "group";
         const string UNGROUPC = "ungroup";
         /// <summary>
-        /// Empty, so this tool claims no object types and works only from the context menu.
+        /// Fragments and groups: the canvas hands the tool a release over one of them (a click on
+        /// an atom or inside the box), which offers the menu.
         /// </summary>
-        internal static readonly NodeProperty[] toolObjectTypes = new NodeProperty[] { };
+        internal static readonly NodeProperty[] toolObjectTypes = new NodeProperty[] { Chemistry.Fragment.OTYPE, Chemistry.FragmentGroup.OTYPE };
         public override NodeProperty[] HandledObjectTypes
         {
             get { return toolObjectTypes; }
@@ -52,7 +53,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         AddToActiveMenuItems(dm, Chemistry.Fragment.OTYPE);
                 }
 
-                DisplayMenuItems(event_Renamed.X, event_Renamed.Y, false);
+                DisplayMenuItems(((MouseEventArgs)ev).X, ((MouseEventArgs)ev).Y, false);
             }
         }
 
