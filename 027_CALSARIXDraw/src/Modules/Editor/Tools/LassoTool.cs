@@ -109,11 +109,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (GrabAttachmentPoint(canvasObject, pickedAtom)) return true;
             }
 
-            // A press on an atom or bond of a fragment selected whole is a press on that fragment
-            // (its children are left unselected), so the whole structure is moved.
-            CanvasObject fragmentObject = canvasObject.TheCanvas.GetFirstCanvasObjectForNode(LassoImplTool.GetFragParent(canvasObject));
-            if (!canvasObject.Selected && fragmentObject != null && fragmentObject.Selected)
-                canvasObject = fragmentObject;
+            // A press on an atom or bond of a structure selected whole (its fragment, or the group
+            // holding it, whose children are left unselected) is a press on that fragment or group,
+            // so the whole structure is moved.
+            Fragment fragment = LassoImplTool.GetFragParent(canvasObject);
+            foreach (Node whole in new Node[] { fragment, fragment == null ? null : FragmentGroup.GetRootFragmentGroup(fragment) })
+            {
+                CanvasObject wholeObject = canvasObject.TheCanvas.GetFirstCanvasObjectForNode(whole);
+                if (!canvasObject.Selected && wholeObject != null && wholeObject.Selected)
+                    canvasObject = wholeObject;
+            }
 
             // With Ctrl held, or in molecule selection, the pick resolves to the child object
             // instead of climbing to its group.
