@@ -443,6 +443,7 @@ namespace CALSARIX.Draw
                     string chimeString = new string(theChars);
                     Molecule theMol = m_MoleculeIO.ReadMoleculeFromChimeString(chimeString);
                     Fragment.PerceiveFragments(theMol);
+                    if (theMol != null) Fragment.UpdateFragmentGroup(theMol, true);
                     m_Molecule = theMol;
                     retVal = m_Molecule != null;
                 }
@@ -475,6 +476,7 @@ namespace CALSARIX.Draw
                     string smiles = new string(theChars);
                     Molecule theMol = CaldaDexAPIIO.SMILESToMolecule(smiles);
                     Fragment.PerceiveFragments(theMol);
+                    if (theMol != null) Fragment.UpdateFragmentGroup(theMol, true);
                     m_Molecule = theMol;
                     retVal = m_Molecule != null;
                 }
