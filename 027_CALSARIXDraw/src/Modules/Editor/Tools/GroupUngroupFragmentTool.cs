@@ -289,6 +289,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 this.Editor.Renderer.Reset();
 
                 this.Editor.Renderer.Refresh();
+                // Added outside an undo block, whose end would tell the tab and title of the change.
+                this.Editor.UndoManager.FireStateChangedListeners();
 
 
             }
