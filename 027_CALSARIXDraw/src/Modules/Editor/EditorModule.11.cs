@@ -40,6 +40,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 MoleculeRenderer r = Renderer;
                 if (r == null) return;
                 if (value != null) MakeObjectHierarchyUndoable(value, UndoManager);
+                if (value != null) value.PTableHolder = this;   // the editor's periodic table, whose elements carry the atom colours
                 r.Molecule = value;
             }
         }
