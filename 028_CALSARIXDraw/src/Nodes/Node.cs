@@ -41,13 +41,12 @@ namespace CALSARIX.Draw.Nodes {
 		private static NodeComparer _nodeComparer = new NodeComparer();
 
 		/// <summary>
-		/// Orders nodes by hash code so SortedChildren can be binary-searched. The subtraction can
-		/// overflow for hash codes far apart, which would give an inconsistent order.
+		/// Orders nodes by hash code so SortedChildren can be binary-searched.
 		/// </summary>
 		public class NodeComparer : IComparer
 		{
 			public int Compare(object x, object y) {
-				return x.GetHashCode() - y.GetHashCode();
+				return x.GetHashCode().CompareTo(y.GetHashCode());
 			}
 		}
 
