@@ -62,11 +62,13 @@ namespace CALSARIX.Draw.Tests
             Assert.Equal(0, redone);
         }
 
-        // The Chain tool draws after File > New: a press on empty canvas starts a new chain, not one from the atom the tool picked in the old drawing.
+        // File > New leaves a fresh, unmodified document (no "[modified]" in the title), and the Chain tool draws in it: a press on
+        // empty canvas starts a new chain, not one from the atom the tool picked in the old drawing.
         [Fact]
-        public void ChainToolDrawsAfterFileNew()
+        public void FileNewGivesAFreshDocumentTheChainToolDrawsIn()
         {
             int drawn = -1;
+            string title = null;
             EditorTests.InRenditorEditor(null, draw =>
             {
                 var em = draw.EditorModule;
@@ -79,23 +81,12 @@ namespace CALSARIX.Draw.Tests
                 };
                 chain();
                 em.GetAction(typeof(NewStructureAction)).ActionPerformed(null, EventArgs.Empty);
+                title = draw.Text;
                 chain();
                 drawn = em.Molecule.AtomCount;
             });
-            Assert.True(drawn > 0);
-        }
-
-        // File > New leaves a fresh, unmodified document: the title has no "[modified]".
-        [Fact]
-        public void FileNewLeavesTheTitleUnmodified()
-        {
-            string title = null;
-            EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
-            {
-                draw.EditorModule.GetAction(typeof(NewStructureAction)).ActionPerformed(null, EventArgs.Empty);
-                title = draw.Text;
-            });
             Assert.DoesNotContain("[modified]", title);
+            Assert.True(drawn > 0);
         }
     }
 }
