@@ -62,16 +62,20 @@ namespace CALSARIX.Draw.Tests
             Assert.Equal(0, redone);
         }
 
-        // File > New leaves a fresh, unmodified document (no "[modified]" in the title), and the Chain tool draws in it: a press on
-        // empty canvas starts a new chain, not one from the atom the tool picked in the old drawing.
+        // File > New after File > Open leaves a fresh, unmodified document (no "[modified]" and no old file name in the title, so
+        // Save asks for a name), and the Chain tool draws in it: a press on empty canvas starts a new chain, not one from the atom
+        // the tool picked in the old drawing.
         [Fact]
         public void FileNewGivesAFreshDocumentTheChainToolDrawsIn()
         {
             int drawn = -1;
-            string title = null;
+            string title = null, file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "undotests-filenew.mol");
+            System.IO.File.WriteAllText(file, EditorTests.Ethane);
             EditorTests.InRenditorEditor(null, draw =>
             {
                 var em = draw.EditorModule;
+                var load = (LoadAction)em.GetAction(typeof(LoadAction));
+                load.LoadThisFile(new CALSARIX.Draw.Editor.EditorControl.actions.FileLocation(file, load.Provider));
                 em.GenericTool = em.GetTool(typeof(ChainTool));
                 Action chain = () =>
                 {
@@ -86,6 +90,7 @@ namespace CALSARIX.Draw.Tests
                 drawn = em.Molecule.AtomCount;
             });
             Assert.DoesNotContain("[modified]", title);
+            Assert.DoesNotContain("undotests-filenew", title);
             Assert.True(drawn > 0);
         }
     }

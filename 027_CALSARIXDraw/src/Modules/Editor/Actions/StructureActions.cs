@@ -133,7 +133,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 Editor.UndoManager.FireUndoableEdit(mol, new SetMoleculeUndoableEdit(Editor, old, mol));
                 Editor.EndUndoBlock();
             }
-            Editor.ResetNeedsSaving();
+            // as a new tab gets: an "Unnamed" name (Save then asks for one); the setter also clears the modified mark
+            Editor.FileName = null;
             Editor.Renderer.Refresh();
         }
 
