@@ -232,6 +232,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 else
                 {
                     zoomSelected = Editor.AfterResize(scale_same, scale_same, scale_atoms);	// width, height, zoomAtoms
+                    // On "No" AfterResize has resized the labels already; ScaleSketch must not resize them again.
+                    scale_atoms &= zoomSelected;
                 }
 
                 if (listFragments == null)
