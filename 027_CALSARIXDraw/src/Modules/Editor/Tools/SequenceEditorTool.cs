@@ -263,15 +263,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             bool templateChanged = false;
 
-            // The tab tags are seeded from the first toolbar-button widget only when none exist
-            // yet and Sequence is the default drawing tool. Otherwise an empty tag list leaves
-            // CurrentFolders empty.
+            // The tab tags are seeded from the first toolbar-button widget when none exist yet:
+            // the sequence panel's Load sets them, and it has not run while the tool was
+            // activated with the editor hidden (Sequence default tool, or a Renditor's SCSR data).
             if (Editor.SequenceTabTagList.Count == 0)
             {
-                if (Editor.prefs.DefaultDrawingTool == DefaultDrawingTool.SequenceTool)
-                {
-                    SetInitialSequenceTabTagList();
-                }
+                SetInitialSequenceTabTagList();
             }
 
             if (Editor.AbbrevationToolbarList != null
