@@ -536,6 +536,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             sb.Append(Atom.WritePropertiesBlockV2(atoms, atomNumbers, eol));
             AppendRgroupLabels(sb, atoms, atomNumbers, eol);
             ArrayList sgroups = part.GetChildrenOfType(Sgroup.OTYPE);
+            sb.Append(Atom.WriteLinkAtomPropertiesV2(atoms, sgroups, eol)); // link nodes, which the S-group block leaves out
             if (sgroups != null && sgroups.Count > 0)
                 sb.Append(Sgroup.WriteSgroupBlockCTV2(sgroups, atomNumbers, bondNumbers, whole, eol));
             sb.Append("M  END").Append(eol);

@@ -858,7 +858,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						commitchanges = false;
 					}
 					if (dialog != null)
-					dialog.Visible = false;
+					{
+						dialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Visible = false alone leaves the editor disabled
+						dialog.Visible = false;
+					}
 				return;
 			}
 			else if (source is RadioButton)

@@ -196,8 +196,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 
 			if (dialog != null)
 			{
-				// The dialog is hidden, not disposed, which ends its modal ShowDialog and lets
+				// The dialog is hidden, not disposed; its DialogResult ends its modal ShowDialog and lets
 				// createPaletteDialog return.
+				dialog.DialogResult = DialogResult.Cancel; // under Mono, Visible = false alone leaves the editor disabled
 				dialog.Visible = false;
 			}
 

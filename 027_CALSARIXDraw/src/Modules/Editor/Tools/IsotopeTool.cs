@@ -278,9 +278,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 	            }
                 Editor.EndUndoBlock();
-	            // Disposing closes the modal palette so CreatePaletteDialog returns.
+	            // The DialogResult ends the modal palette so CreatePaletteDialog returns.
 	            if (dialog != null)
+	            {
+	                dialog.DialogResult = DialogResult.Cancel; // under Mono, Dispose() alone leaves the editor disabled
 	                dialog.Dispose();
+	            }
 	        }
             TheCanvas.UpdateContents();
             TheCanvas.ParentComponent.Refresh();

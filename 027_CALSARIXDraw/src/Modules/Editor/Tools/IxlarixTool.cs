@@ -185,6 +185,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             this.Editor.EndUndoBlock();
             if (this.dialog != null)
             {
+                this.dialog.DialogResult = System.Windows.Forms.DialogResult.Cancel; // ends ShowDialog; under Mono, Visible = false alone leaves the editor disabled
                 this.dialog.Visible = false;
             }
 

@@ -392,6 +392,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 		  if (dialog != null)
 		  {
+			dialog.DialogResult = System.Windows.Forms.DialogResult.Cancel; // ends ShowDialog; under Mono, Visible = false alone leaves the editor disabled
 			dialog.Visible = false;
 		  }
 		}

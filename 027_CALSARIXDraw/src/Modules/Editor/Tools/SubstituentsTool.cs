@@ -97,7 +97,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				this.Editor.EndUndoBlock();
 
                 if (this.dialog != null)
+                {
+                    this.dialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Visible = false alone leaves the editor disabled
                     this.dialog.Visible = false;
+                }
 			}
 
 			this.TheCanvas.Refresh();

@@ -205,7 +205,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				this.Editor.EndUndoBlock();
 				if (additional_sel != null && additional_sel.Count > 0)
 					Editor.DoValenceChange(additional_sel);
-                if (dialog != null) dialog.Visible = false;
+                if (dialog != null)
+                {
+                    dialog.DialogResult = DialogResult.Cancel; // ends ShowDialog; under Mono, Visible = false alone leaves the editor disabled
+                    dialog.Visible = false;
+                }
             }
             TheCanvas.Refresh();
         }
