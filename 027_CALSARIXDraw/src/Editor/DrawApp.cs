@@ -137,6 +137,10 @@ namespace CALSARIX.Draw.Editor
 		    try
 		    {
 		        DrawSystemTrayIcon.Hide();
+		        // Disposed before Application.Exit: under Mono, Exit holds its forms lock while it disposes
+		        // each form, and Dispose waits for finalizers, which need that lock to finalize a form never
+		        // disposed (Mono's file dialogs leave theirs to the finalizer).
+		        Dispose();
 		        Application.Exit();
 		    }
 		    catch (Exception)
