@@ -223,6 +223,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
                 bool scale_atoms = dlg.checkBox1.Checked;
                 bool zoomSelected = true;
+                // Opened before AfterResize, so the labels it resizes on "No" are undone with the scale.
+                Editor.BeginUndoBlock("scale sketch");
                 // When only some atoms are selected through fragments, the whole-view resize is
                 // skipped and default label sizes get scaled per fragment.
                 if ((null != listFragments) && (atomCnt < Editor.Molecule.AtomCount))
@@ -271,7 +273,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 // so relative positions scale consistently.
                 double bbox_y = box.Bottom;
 
-                Editor.BeginUndoBlock("scale sketch");
                 try
                 {
                     if (listFragments != null)
