@@ -130,7 +130,7 @@ namespace TD.SandDock
             Closing?.Invoke(this, e);
             if (e.Cancel) return false;
             var mgr = Manager;
-            LastLayout = LayoutSystem;
+            LastLayout = LayoutSystem ?? LastLayout;
             LayoutSystem?.Controls.Remove(this);
             Parent?.Controls.Remove(this);
             if (this is TabbedDocument) Dispose(); else mgr?.closed.Add(this);
