@@ -3181,9 +3181,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						// length 8 and a 3-character label give 1*8*1.5+8 = 20.
 						deltax=this.Editor.Renderer.Preferences.LabelHeight*defBondLength*(abbrev.Text.Length*0.5)+defBondLength; //text width + balance space
 						// When vertical misalignment is more than 10 units, the shift also covers
-						// the gap to the stored insertion x.
+						// the gap to the x the residue was put at (snapped or kept above).
 						if( deltay-0>10 || 0-deltay>10)
-							deltax+=this.dXdownStruct-currentAbbrevToConnect.GetCenterPosition().x;
+							deltax+=canvasX-currentAbbrevToConnect.GetCenterPosition().x;
 					}
 					
 					int wrapSize = this.Editor.Renderer.prefs.SequenceGroupBlockSize;
