@@ -611,7 +611,9 @@ namespace CALSARIX.Draw.Editor
 
 			// The collect, pump and wait cycle runs three times so objects freed by one round of
 			// finalizers and queued messages are collected in the next; this runs even when the
-			// window is only hidden.
+			// window is only hidden, but not on a forced close (see DrawApp_FormClosing).
+			if (forceQuit)
+				return;
 			GC.WaitForPendingFinalizers();
 			Application.DoEvents();
 			GC.Collect();
@@ -1755,7 +1757,10 @@ namespace CALSARIX.Draw.Editor
                 }
                 e.Cancel = false; //After calling this event, we can now exit. We cannot allow Windows to cancel the exit.
             }
-            Application.DoEvents();
+            // A forced close (a Renditor's Dispose) may run on the host's thread after its loop was told to quit;
+            // under Mono a pump there takes that quit message, and the host never ends.
+            if (!forceQuit)
+                Application.DoEvents();
         }
 
         internal bool forceQuit = false;
