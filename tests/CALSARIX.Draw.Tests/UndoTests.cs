@@ -93,5 +93,25 @@ namespace CALSARIX.Draw.Tests
             Assert.DoesNotContain("undotests-filenew", title);
             Assert.True(drawn > 0);
         }
+
+        // The Renditor's editor, opened again after File > Open and File > Done, edits the Renditor's structure as a fresh
+        // document: the title keeps no name of the file opened before, so File > Save asks for one rather than writing over it.
+        [Fact]
+        public void ReopenedRenditorEditorKeepsNoNameOfTheFileOpenedBefore()
+        {
+            string title = null, file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "undotests-reopen.mol");
+            System.IO.File.WriteAllText(file, EditorTests.Ethane);
+            EditorTests.InRenditorEditor(null, draw =>
+            {
+                var load = (LoadAction)draw.EditorModule.GetAction(typeof(LoadAction));
+                load.LoadThisFile(new CALSARIX.Draw.Editor.EditorControl.actions.FileLocation(file, load.Provider));
+            }, (renditor, returned) =>
+            {
+                renditor.FireEditor();
+                var draw = (CALSARIX.Draw.Editor.DrawApp)renditor.GetType().GetField("_draw", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(renditor);
+                title = (string)draw.Invoke((Func<string>)(() => draw.Text));
+            });
+            Assert.Contains("Unnamed", title);
+        }
     }
 }

@@ -821,6 +821,9 @@ namespace CALSARIX.Draw.Renditor
             }
             catch (Exception) { }
             _draw.Data = m;
+            // a fresh document, as File > New gives: no name of a file opened before (Save asks for one)
+            em.ResetDocumentCount();
+            em.FileName = null;
             em.AdjustZoomToDefault();
             ((Canvas)em.Renderer).UpdateContents();
         }
