@@ -357,7 +357,16 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         {
                             this.Editor.Molecule = new Molecule();
                             this.Editor.ActivateToolBarButton("Sequence Tool");
-                            this.Editor.GetSequenceToolIfActive()?.PasteSequence(mol.GetSequencesAsString().Split('\n'));
+                            // A letter with no residue template builds nothing: say so and keep the old drawing.
+                            if (this.Editor.GetSequenceToolIfActive()?.PasteSequence(mol.GetSequencesAsString().Split('\n')) != true)
+                            {
+                                this.Editor.Molecule = oldMolecule;
+                                this.Editor.Refresh();
+                                MessageBox.Show(this.Editor.Integrator as Form, "Error while reading UniProt file. Its sequence holds a residue with no template.",
+                                                this.Editor.Integrator.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                                if (e != null) e.Cancel = true;
+                                return;
+                            }
                         }
                         Fragment.UpdateFragmentGroup(Editor.Molecule, false);
 
