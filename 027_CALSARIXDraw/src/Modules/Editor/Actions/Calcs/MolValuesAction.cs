@@ -447,6 +447,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs {
                         else {
                             ((RichTextBox)caller).Text = formula;
                         }
+                        // Mono raises no ContentsResized (which sizes the box to its text), so a long formula was cut off.
+                        ((RichTextBox)caller).Width = System.Windows.Forms.TextRenderer.MeasureText(((RichTextBox)caller).Text, ((RichTextBox)caller).Font).Width + 5;
                     }
                     else if (MOLCOMPOSITION.Equals(cmd)) {
                         string newComposition = string.Empty;
