@@ -351,12 +351,16 @@ namespace CALSARIX.Draw.Modules.Editor
             }
         }
 
+        bool _molWeightStale;
+
         void _ShowMolWeightWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // The same string goes to both the status label and the canvas, keeping the two in
             // step.
             if (DrawingPanel != null && DrawingPanel.RendererCanvas != null && MolWeightValueStatusStripLabel != null)
                 DrawingPanel.RendererCanvas.MolecularWeight = MolWeightValueStatusStripLabel.Text = e.Result as string ;
+            // a change made while the worker ran was not weighed: the shown weight would stay that of an older molecule
+            if (_molWeightStale) { _molWeightStale = false; UndoManager_StateChanged(this, null); }
         }
 
         public CALSARIX.Draw.Rendering.Canvas.DocumentBorderDisplayStyle DocumentBorderDisplay

@@ -618,6 +618,7 @@ namespace CALSARIX.Draw.Modules.Editor
                         _ShowMolWeightWorker.RunWorkerAsync(molToExamine);
                     }
                 }
+                else _molWeightStale = true; // weighed again when the running calculation ends
             }
             else if (!prefs.ShowMolWeightInStatusBar && MolWeightToolLabel!= null && MolWeightValueStatusStripLabel != null)
             {
