@@ -362,7 +362,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                             {
                                 this.Editor.Molecule = oldMolecule;
                                 this.Editor.Refresh();
-                                MessageBox.Show(this.Editor.Integrator as Form, "Error while reading UniProt file. Its sequence holds a residue with no template.",
+                                MessageBox.Show(this.Editor.Integrator as Form, "Error while reading UniProt file.",
                                                 this.Editor.Integrator.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 if (e != null) e.Cancel = true;
                                 return;
