@@ -108,12 +108,15 @@ namespace CALSARIX.Draw.Modules.Editor
 			//hack broken autozoom when image is too big:hideous hack and ugly code
 			Renderer.MatrixHelper.ControlZoom = 1f;
 			Renderer.MatrixHelper.ControlOrigin = PointF.Empty; // the checks below measure from the page origin
-			RectangleF control = Renderer.MatrixHelper.ObjectRectangle;
+			// Measured at 100% from the page origin by the control scale: the zoom set above can resize the panel (the
+			// scroll bars come or go) and its resize handler fits again, leaving its own zoom in place.
+			Rectangle client = Renderer.MatrixHelper.ControlRectangle;
+			RectangleF control = new RectangleF(0, 0, client.Width * Renderer.MatrixHelper.ControlScale, client.Height * Renderer.MatrixHelper.ControlScale);
 			// An infinite Top is taken to mean an empty bounding box; the zoom then stays at 1.
 			if (!double.IsInfinity(bounds.Top)) {
 				// Adjust2 is the vertical scrollbar width in object units; it is kept free on the
 				// right and bottom so the scrollbar does not cover the structure.
-				float Adjust2 = (float)Renderer.objectdistance((float)this.ScrollableMoleculeRendererContainer.vscroll.Width);
+				float Adjust2 = this.ScrollableMoleculeRendererContainer.vscroll.Width * Renderer.MatrixHelper.ControlScale;
 
 				float x = 1;
 				double maxthing = Math.Max(bounds.Width, bounds.Right);
