@@ -2033,8 +2033,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							if( A_id2!=null)
 							{
 								// The linking preview block is aborted so that the whole link
-								// becomes one "create link" undo entry.
+								// becomes one "create link" undo entry; the preview is removed
+								// before the link is made and weighed.
 								this.Editor.AbortUndoBlock();
+								if( this.TemporaryMoleculeDuringLinking!=null)
+								{
+									this.TemporaryMoleculeDuringLinking.DestroyAllChildren();
+									TemporaryMoleculeDuringLinking=null;
+								}
 								this.Editor.BeginUndoBlock("create link");
 								LinkerMolecule = this.Editor.Molecule.AddMolecule(LinkerMolecule);
 								this.Editor.Molecule.BuildInternalSequenceStructure();
