@@ -2265,6 +2265,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				this.TemporaryMoleculeDuringLinking.DestroyAllChildren();
 				TemporaryMoleculeDuringLinking=null;
 			}
+			this.Editor.Renderer.Refresh();
 		}/*AddLinkerToStructure()*/
 
 		internal void CancelLinking()
