@@ -399,7 +399,9 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 		}
 		
 		private void menubgcolorclick(object sender, System.EventArgs e) {
-			colorDialog.ShowDialog();
+			if(colorDialog.ShowDialog() != DialogResult.OK){
+				return;
+			}
 			headlessRenderer.Preferences.BackColor = colorDialog.Color;
 			if(image != null){
 				image.Dispose();
@@ -411,7 +413,9 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 		}
 
 		private void menufgcolorclick(object sender, System.EventArgs e) {
-			colorDialog.ShowDialog();
+			if(colorDialog.ShowDialog() != DialogResult.OK){
+				return;
+			}
 			headlessRenderer.Preferences.ForeColor = colorDialog.Color;
 			if(image != null){
 				image.Dispose();
