@@ -28,9 +28,9 @@ namespace Seltezo.Draw.StructureResolver.NameService.NCICADDWeb
             try
             {
                 WebClient u = new WebClient();
-                // ChemText is appended unescaped into the path, so characters such as '/', '?' or
-                // '#' change which resource is requested; any download failure leaves html empty.
-                var responsedata = u.DownloadData(new Uri(url + ChemText + "/smiles/xml"));
+                // ChemText is escaped before being appended to the path; any download failure
+                // leaves html empty.
+                var responsedata = u.DownloadData(new Uri(url + Uri.EscapeDataString(ChemText) + "/smiles/xml"));
                 html = (new System.Text.ASCIIEncoding()).GetString(responsedata);
             }
             catch
