@@ -220,7 +220,14 @@ namespace CytaTor
             IntPtr pinned_array = gch.AddrOfPinnedObject();
             // Length comes from the managed array, so an empty array sends a count of zero and a
             // null array throws before this call.
-            PPCalc2DCoords_SetCheshireSubmol(m_handle, pinned_array, atoms.Length);
+            try
+            {
+                PPCalc2DCoords_SetCheshireSubmol(m_handle, pinned_array, atoms.Length);
+            }
+            finally
+            {
+                gch.Free();
+            }
         }
 
         public override int GetCheshireStatus()
