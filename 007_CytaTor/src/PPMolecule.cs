@@ -1841,7 +1841,7 @@ class PPMolecule : Molecule {
 		try {
 			int intRepType = (int)repType;
 			result = PPMolecule_defineRepeatUnit_JNA(m_handle, repeatUnit.GetHandle(), iPart, atomIndices.Length,
-				intRepType, maxRange, minRange, multiplierStr, multiplierStr.Length, GetExceptionHandle());
+				intRepType, minRange, maxRange, multiplierStr, multiplierStr.Length, GetExceptionHandle());
 		} catch (Exception e) {
 			throw new SEHException("Failed to add link bonds: " + e.Message);
 		} finally {
