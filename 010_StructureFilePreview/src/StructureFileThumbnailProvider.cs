@@ -62,8 +62,7 @@ namespace StructureFilePreview {
 				}
 			}
 			catch (Exception ex) {
-MessageBox.Show(ex.ToString());
-MessageBox.Show(ex.StackTrace);
+System.Diagnostics.Trace.WriteLine(ex.ToString());
 				// The error picture is a red cross drawn corner to corner on a square of the
 				// requested width.
 				bitmap = new Bitmap(e.Width, e.Width);
