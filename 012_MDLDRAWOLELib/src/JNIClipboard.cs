@@ -176,13 +176,15 @@ public class JNIClipboard
 		while (last < size)
 		{
 			p = last;
-			// Text after the last newline is dropped; a zero length byte is written as the
-			// terminator and the writer closed.
+			// Text after the last newline is written as a last line; a zero length byte is
+			// written as the terminator and the writer flushed.
 			last = s.IndexOf('\n',p);
 			if (last == -1)
 			{
+				bw.Write((Byte)(size - p));
+				bw.Write(System.Text.Encoding.ASCII.GetBytes(s.Substring(p)));
 				bw.Write((Byte)0);
-				bw.Close();
+				bw.Flush();
 				break;
 			}
 			// last is advanced past the newline so the next line starts after it, e.g. "ab\ncd\n"
