@@ -436,7 +436,11 @@ namespace CytaTor
             // Marks the object as released. Any later setter or render call passes -1 to the
             // native side.
             m_handle = -1;
-            m_ppException.Dispose();
+            if (m_ppException != null)
+            {
+                m_ppException.Dispose();
+                m_ppException = null;
+            }
         }
 
         /// <summary>
