@@ -1065,6 +1065,9 @@ namespace CytaTor
 			int retval = PPMolIO_MoleculeFromChemicalName_JNA(m_handle, ppMol.GetHandle(), chemicalName,
 				chemicalName.Length, out outputLogMessage, out logMessageLength, out wasSuccessful,
 				m_ppException.GetHandle());
+			if (retval == 0)
+				m_ppException.Throw();
+
 			bool successBool = wasSuccessful != 0;
 
 			// The log text is returned alongside the success flag.
