@@ -2657,7 +2657,7 @@ namespace CytaTor
                 // multiplierStr.Length is read inside the try, so a null multiplier surfaces as an
                 // SEHException carrying the NullReferenceException message.
                 result = PPMolecule_defineRepeatUnit_JNA(m_handle, repeatUnit.GetHandle(),
-                    indices, atomIndices.Length, type, maxRange, minRange, multiplierStr,
+                    indices, atomIndices.Length, type, minRange, maxRange, multiplierStr,
                     multiplierStr.Length, GetExceptionHandle());
             }
             catch (Exception e)
