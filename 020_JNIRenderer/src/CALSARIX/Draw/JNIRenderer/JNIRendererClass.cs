@@ -293,7 +293,7 @@ namespace CALSARIX.Draw.JNIRenderer
                         }
                         read = stream.Read(retVal, pos, 100);
                         pos += read;
-                    } while (read == 100);
+                    } while (read > 0);
                     stream.Close();
                     m.Close();
                     // Trims the buffer to the exact decompressed length.
@@ -1207,8 +1207,7 @@ namespace CALSARIX.Draw.JNIRenderer
         }
 
         /// <summary>
-        /// m must not be null. Copy on null throws, which is caught and logged, and the editor then
-        /// opens without new data.
+        /// A null m loads an empty editor.
         /// </summary>
         private void Init_draw_BeforeShowing(Molecule m)
         {
@@ -1219,8 +1218,8 @@ namespace CALSARIX.Draw.JNIRenderer
                 {
                     Preferences.CopyTo(m_DrawApp.Preferences);
                 }
-                Molecule copy = m.Copy;
-                ArrayList atoms = copy.GetChildrenOfType(Atom.OTYPE);
+                Molecule copy = m != null ? m.Copy : new Molecule();
+                ArrayList atoms = copy != null ? copy.GetChildrenOfType(Atom.OTYPE) : null;
                 if (atoms != null)
                 {
                     foreach (Atom atom in atoms)
@@ -1555,6 +1554,7 @@ namespace CALSARIX.Draw.JNIRenderer
                     m_HeadlessRenderer.ParentComponent = m_MoleculeRenderer.ParentComponent;
                 }
 
+                m_MoleculeRenderer.Molecule = CopyMolecule(m_Molecule);
                 CALSARIX.Draw.Rendering.BoundingBox b = m_MoleculeRenderer.GetStructureBoundingBox();
                 int iwidth = (int)(m_MoleculeRenderer.screendistance(b.Width));
                 int iheight = (int)(m_MoleculeRenderer.screendistance(b.Height));
@@ -1620,13 +1620,14 @@ namespace CALSARIX.Draw.JNIRenderer
                 retVal = m_jniclip.WriteToClipboard( sk,rm,ecp,wcp,t); 
 
                 // If the write fails, PasteFromClipboard is called before and after one more write
-                // attempt. Each of those calls replaces the current structure whenever the
-                // clipboard holds a readable one.
+                // attempt. The current structure is restored after those calls.
                 if (!retVal)
                 {
+                    Molecule savedMolecule = m_Molecule;
                     PasteFromClipboard();
                     retVal = m_jniclip.WriteToClipboard( sk,rm,ecp,wcp,t);
                     PasteFromClipboard();
+                    m_Molecule = savedMolecule;
                 }
                 g.ReleaseHdc(h);
                 g.Dispose();
