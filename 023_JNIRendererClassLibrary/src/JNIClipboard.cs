@@ -182,15 +182,21 @@ using System.IO;
                 // index1 already points one past the previous '\n', so the next line starts there.
                 index0 = index1;
                 index1 = s.IndexOf('\n', index0);
-                // Text after the last '\n' is never written; only a zero length byte marks the
-                // end. A string ending in '\n' leaves the loop without writing that terminator,
+                // Text after the last '\n' is written as a final line, then a zero length byte
+                // marks the end. A string ending in '\n' leaves the loop without writing that terminator,
                 // and an empty string writes nothing.
                 if (index1 == -1)
                 {
+                    string sLast = s.Substring(index0);
+                    if (sLast.Length > 0)
+                    {
+                        bwtr.Write((byte)(sLast.Length));
+                        bwtr.Write(Encoding.ASCII.GetBytes(sLast));
+                    }
                     bwtr.Write((byte)0);
-                    // Closing the writer also closes the stream, so the returned MemoryStream can
-                    // no longer be read in that case, though ToArray still works.
-                    bwtr.Close();
+                    // The writer is flushed but not closed, so the returned MemoryStream stays
+                    // readable.
+                    bwtr.Flush();
                     break;
                 }
 
