@@ -1115,10 +1115,9 @@ namespace JNIRendererClassLibrary
                     this.Preferences.CopyTo(m_DrawApp.Preferences);
                 }
 
-                // This throws if m is null, and the exception is logged. An editor opened with no
-                // structure therefore gets no data set here.
-                Molecule molCopy = m.Copy;
-                ArrayList children = molCopy.GetChildrenOfType(Atom.OTYPE);
+                // An editor opened with no structure gets an empty molecule, which clears the canvas.
+                Molecule molCopy = (m != null ? m.Copy : new Molecule());
+                ArrayList children = (molCopy != null ? molCopy.GetChildrenOfType(Atom.OTYPE) : null);
                 if (children != null)
                 {
                     foreach (Atom atom in children)
@@ -1449,6 +1448,7 @@ namespace JNIRendererClassLibrary
 					m_HeadlessRenderer = new HeadlessRenderer();
 					m_HeadlessRenderer.ParentComponent = m_MoleculeRenderer.ParentComponent;
 				}
+				m_MoleculeRenderer.Molecule = CopyMolecule(m_Molecule);
 				BoundingBox strucBounds = m_MoleculeRenderer.GetStructureBoundingBox();
 				int w = (int)m_MoleculeRenderer.screendistance(strucBounds.Width);
 				int h = (int)m_MoleculeRenderer.screendistance(strucBounds.Height);
@@ -1517,9 +1517,11 @@ namespace JNIRendererClassLibrary
                 if (!retVal)
                 {
                     // retry once, reading the clipboard before and after writing
+                    Molecule keptMolecule = m_Molecule;
                     PasteFromClipboard();
                     retVal = m_jniclip.WriteToClipboard(skeetchStyle, bufferedMolfile, enhancedMf, windowsMf, molfile);
                     PasteFromClipboard();
+                    m_Molecule = keptMolecule;
                 }
 				// The device context is released only on the normal path. An exception earlier in
 				// the method leaves it unreleased.
