@@ -713,6 +713,8 @@ namespace CALSARIX.Draw.Editor
 				{
 
 					string className = child.GetAttributeValue("class");
+					IModule module = null;
+					Control moduleControl = null;
 
 					// A module that fails to load is logged and skipped; the remaining modules
 					// still load.
@@ -725,9 +727,9 @@ namespace CALSARIX.Draw.Editor
 						else
 							type = Type.GetType(className);
 						
-						IModule module = Activator.CreateInstance( type ) as IModule;
+						module = Activator.CreateInstance( type ) as IModule;
 
-						Control moduleControl = module as Control;
+						moduleControl = module as Control;
 						// The module is registered and its control added before InitModule so it
 						// can find itself and the form during init.
 						AddModule( module );
@@ -740,6 +742,9 @@ namespace CALSARIX.Draw.Editor
 					catch( Exception e )
 					{
 						Log.Error( e, "Error instantiating " + className );
+						Modules.Remove( module );
+						if ( moduleControl != null )
+							Controls.Remove( moduleControl );
 					}
 
 				}
