@@ -94,7 +94,7 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
                 // files are saved. For example, a stored "12" plus 5 new files saves "17".
                 if (!string.IsNullOrEmpty(DrawUtil.GetUserKey(NumTemplatesKey)))
                 {
-                    _DownloadedFilesCount = _DownloadedFilesCount + Convert.ToInt16(DrawUtil.GetUserKey(NumTemplatesKey, "0"));
+                    _DownloadedFilesCount = _DownloadedFilesCount + Convert.ToInt32(DrawUtil.GetUserKey(NumTemplatesKey, "0"));
                 }
                 DrawUtil.SetUserKey(NumTemplatesKey, _DownloadedFilesCount.ToString());
                 _DtHelper.UpdateCentralLibraryResidueTypes();
@@ -146,7 +146,7 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
                     {
                         _DtHelper.ProcessListMonomerResult(results, UserName, Password, out serverTemplatesCount);
                     }
-                    if (Convert.ToInt16(DrawUtil.GetUserKey(NumTemplatesKey, "0")) > serverTemplatesCount)
+                    if (Convert.ToInt32(DrawUtil.GetUserKey(NumTemplatesKey, "0")) > serverTemplatesCount)
                     {
                         UpdateStatus("Deleting Local Templates");
                         _DtHelper.DeleteAndDownloadTemplates(false);
