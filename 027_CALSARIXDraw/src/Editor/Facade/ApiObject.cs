@@ -206,12 +206,15 @@ namespace CALSARIX.Draw.Editor.Facade
         {
             get
             {
-                // When no parent fragment exists, this still returns a wrapper, not null, around a
-                // null object cast.
+                // When no parent fragment exists, this returns null.
+                object parent = _chemgraphicobject.GetParent(
+                    CALSARIX.Draw.Chemistry.Fragment.OTYPE);
+                if (parent == null)
+                {
+                    return null;
+                }
                 return
-                  new ApiFragment((CALSARIX.Draw.Chemistry.Fragment)
-                    _chemgraphicobject.GetParent(
-                    CALSARIX.Draw.Chemistry.Fragment.OTYPE));
+                  new ApiFragment((CALSARIX.Draw.Chemistry.Fragment)parent);
             }
         }
 
