@@ -89,6 +89,12 @@ namespace CALSARIX.Draw.Editor.Facade
 							// not read as part of it.
 							rtfText.Append("\\par ");
 						}
+						else if (s[i] > 127)
+						{
+							rtfText.Append("\\u");
+							rtfText.Append(((short)s[i]).ToString());
+							rtfText.Append('?');
+						}
 						else
 							rtfText.Append(s[i]);
 					}
