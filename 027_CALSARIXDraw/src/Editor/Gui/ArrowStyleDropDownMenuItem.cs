@@ -259,7 +259,11 @@ namespace CALSARIX.Draw.Editor.Gui
                 if (mi is ArrowStyleItem)
                 {
                     ArrowStyleItem astmi = mi as ArrowStyleItem;
-                    if (astmi.arrowproperty == null) continue;
+                    if (astmi.arrowproperty == null)
+                    {
+                        if (mi.HasChildren) this.setPreselectedChoice(mi.Items, dir, style);
+                        continue;
+                    }
                     bool b = (
                         (int)(astmi.arrowproperty.dir) == dir &&
                         (int)(astmi.arrowproperty.style) == style);
@@ -287,7 +291,8 @@ namespace CALSARIX.Draw.Editor.Gui
         internal void EnableMarkReaction(bool enable)
         {
            
-                failedArrowTypItem.Enabled= enable;
+                foreach (MenuButtonItem mi in Items)
+                    if (mi is FailedArrowItem) mi.Enabled = enable;
             
         }
         /// <summary>
