@@ -457,13 +457,13 @@ namespace Modules.Editor
                                     CALSARIX.Draw.Chemistry.Sgroup sgroup = (s as CALSARIX.Draw.Chemistry.Bond).GetAtom(0).GetContractedSuperParent();
                                     if (sgroup == null || !selobjs.Contains(sgroup))
                                     {
-                                        // The list is created lazily and may hold the same atom
-                                        // twice when two selected bonds share an unselected atom;
-                                        // each entry is translated once per occurrence.
+                                        // The list is created lazily and holds each atom only
+                                        // once, even when two selected bonds share an unselected
+                                        // atom, so each is translated once.
                                         if (connecteobjects == null) connecteobjects = new ArrayList();
-                                        if (sgroup != null)
+                                        if (sgroup != null && !connecteobjects.Contains(sgroup))
                                             connecteobjects.Add(sgroup);//then the atom needs to be moved too
-                                        else
+                                        else if (sgroup == null && !connecteobjects.Contains((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(0)))
                                             connecteobjects.Add((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(0));
                                     }
                                 }
@@ -473,9 +473,9 @@ namespace Modules.Editor
                                     if (sgroup == null || !selobjs.Contains(sgroup))
                                     {
                                         if (connecteobjects == null) connecteobjects = new ArrayList();
-                                        if (sgroup != null)
+                                        if (sgroup != null && !connecteobjects.Contains(sgroup))
                                             connecteobjects.Add(sgroup);//then the atom needs to be moved too
-                                        else
+                                        else if (sgroup == null && !connecteobjects.Contains((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1)))
                                             connecteobjects.Add((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1));
 
                                     }
