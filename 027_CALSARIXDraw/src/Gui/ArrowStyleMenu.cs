@@ -337,7 +337,7 @@ namespace CALSARIX.Draw.Gui
 				Rectangle rc = e.TextRectangle;
 				Graphics g = e.Graphics;
 				System.Drawing.Font itemDrawingFont = _owner.Font;
-                ArrowProperty itemArrowStyle = new ArrowProperty();
+                ArrowProperty itemArrowStyle = null;
                 // Three render paths are used. A Tag holding a plain style is drawn as its name.
                 // The FailedArrowType entries "Cross" and "None" (Text and Name equal) get normal
                 // text. Everything else is painted as an arrow preview.
