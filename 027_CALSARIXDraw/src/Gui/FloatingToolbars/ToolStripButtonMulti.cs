@@ -82,6 +82,13 @@ namespace CALSARIX.Draw.Gui.FloatingToolbars
 			{
 				if (Multi)
 				{
+					for (int k = mirefs.Count - 1; k >= 0; k--)
+					{
+						if (!this.MenuItems.Contains(mirefs[k] as MenuItem))
+						{
+							mirefs.RemoveAt(k);
+						}
+					}
 					int nItems = this.MenuItems.Count;
 					// lenItems is the number of columns that hold a full row count. If the items
 					// divide evenly, every column does.
