@@ -196,15 +196,17 @@ namespace CALSARIX.Draw.Gui
                 {
                     // FindStringExact ignores case, so each hit is checked with an ordinal
                     // compare. The search resumes after the last hit and stops when it finds an
-                    // exact-case match or reaches CB_ERR.
+                    // exact-case match, reaches CB_ERR or wraps back to an earlier hit.
                     int idxlast = CB_ERR;
+                    int idxprev;
                     do
                     {
+                        idxprev = idxlast;
                         idxlast = ComboBox.FindStringExact(strSearch, idxlast);
                         if ((idxlast>=0) && (Items[idxlast].ToString()==strSearch))
                             idxfind = idxlast;
                     }
-                    while( (idxlast != CB_ERR) && (idxfind==CB_ERR) );
+                    while( (idxlast != CB_ERR) && (idxfind==CB_ERR) && (idxlast > idxprev) );
                 }
             }
             return idxfind;
