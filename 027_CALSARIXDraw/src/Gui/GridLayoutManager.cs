@@ -43,7 +43,7 @@ namespace CALSARIX.Draw.Gui
 			{
 				return;
 			}
-			if (resize)
+			if (resize || ncols == 0)
 			{
 				if (nrows > 0) 
 				{
@@ -61,8 +61,8 @@ namespace CALSARIX.Draw.Gui
 			int ith_i = myContainer.Height - (insets.Top + insets.Bottom);
 
 			// Cell size is the inner area minus the gaps, shared equally. The integer division
-			// leaves any leftover pixels unused at the far edge. Without AutoResize, Cols keeps
-			// its default of 0 unless it is set, and that makes this divide by zero.
+			// leaves any leftover pixels unused at the far edge. Without AutoResize, a Cols
+			// value of 0 is computed from Rows above.
 			itw_i = (itw_i - (ncols - 1) * _hGap) / ncols;
 			ith_i = (ith_i - (nrows - 1) * _vGap) / nrows;
 
