@@ -250,8 +250,14 @@ namespace CALSARIX.Draw.Gui
         }
         public virtual void SetIncludeInLayout(Control c, bool value)
         {
-            // The control must already be in the table, or the cast of null to bool throws.
-            bool prevValue = (bool)_includeInLayout[c];
+            // A control that is not yet in the table just has its value stored.
+            object o = _includeInLayout[c];
+            if (o == null)
+            {
+                _includeInLayout[c] = value;
+                return;
+            }
+            bool prevValue = (bool)o;
             if (prevValue != value)
             {
                 _includeInLayout[c] = value;
