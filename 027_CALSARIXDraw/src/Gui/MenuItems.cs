@@ -108,6 +108,7 @@ namespace CALSARIX.Draw.Gui
                 // all others are unchecked. An st that matches no style leaves every item
                 // unchecked.
                 c.Checked = (c.Tag != null)
+                    && (c != itemAutomatic)
                     && (c.Tag is DashStyle)
                     && (((int)(DashStyle)c.Tag) == st);
             }
@@ -407,6 +408,7 @@ namespace CALSARIX.Draw.Gui
                 // plt is cast to byte, so values above 255 wrap before the lookup. An item is
                 // checked only if its Tag equals the thickness for an exact unit match.
                 c.Checked = (c.Tag != null)
+                    && (c != itemAutomatic) && (c != itemMoreLineThickness)
                     && (c.Tag is KnownLineThickness)
                     && ((KnownLineThickness)c.Tag) == GetKnownLineThicknessFromUnitsValue((byte)plt);
             }
@@ -605,6 +607,7 @@ namespace CALSARIX.Draw.Gui
         private void InitializeComponent(string text, Image image)
         {
             this.image = image;
+            base.Image = image;
         }
 
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
