@@ -165,12 +165,12 @@ namespace CALSARIX.Draw.Gui
                 return;
             }
             String file = convertURIToFileAccess(fileName);
-            if (file == null)
+            if (file == null && Tag == null)
             {
                 return;
             }
 
-            if (IsSequenceDirectory(file) && (File.GetAttributes(file) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+            if (file != null && IsSequenceDirectory(file) && (File.GetAttributes(file) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
             {
                 MessageBox.Show((IWin32Window)(tool.GenericEditor.Integrator as Form), "This template file is readonly. Please see administrator if you want to edit it.", "Edit Template", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
@@ -786,7 +786,7 @@ namespace CALSARIX.Draw.Gui
             {
                 if (bChanged)
                 {
-                    molecule = editor.Molecule;
+                    Molecule = editor.Molecule;
                     (tool as ConfigTemplateTool).TemplateMolecule = molecule;
                 }
                 (tool as EditorTool).Editor.TemplGroupSelector.UpdatebuttonInStore(this, this.Image);
