@@ -209,7 +209,7 @@ namespace CALSARIX.Draw.Gui
 						// repaint, hence the Invalidate.
 						LeftMargin = newValueLeft;
 						EventArgs evt = new EventArgs();
-						RulerMarginChanged(this, evt);
+						if (RulerMarginChanged != null) RulerMarginChanged(this, evt);
 						Invalidate();
 					}
 				} else if (dragRight == true && xMouse > xl) {
@@ -217,7 +217,7 @@ namespace CALSARIX.Draw.Gui
 					if (newValueRight >= minPaper && newValueRight <= maxPaper) {
 						RightMargin = newValueRight;
 						EventArgs evt = new EventArgs();
-						RulerMarginChanged(this, evt);
+						if (RulerMarginChanged != null) RulerMarginChanged(this, evt);
 						Invalidate();
 					}
 				}
