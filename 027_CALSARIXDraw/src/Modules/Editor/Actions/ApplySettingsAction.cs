@@ -27,14 +27,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
 		#region standard action members
 		/// <summary>
-		/// Both branches test the same condition: the first resets to built-in defaults, then the
-		/// second loads the preferences file over them. Every error is swallowed.
+		/// With no preferences file set the first branch resets to built-in defaults; otherwise the
+		/// second loads the preferences file. Every error is swallowed.
 		/// </summary>
 		public override void ActionPerformed( object sender, EventArgs e )
 		{
 			try
 			{
-				if ( Editor.PreferencesFileName != null )
+				if ( Editor.PreferencesFileName == null )
 				{
 					new DisplayPreferences().CopyTo( Editor.Preferences );
 					Editor.PreferencesModified = false;
