@@ -128,6 +128,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 else
                 {
                     //remember old object
+                    _current3DObj = null;
                     if (this.Editor.Selection != null)
                     {
                         foreach (Node obj in this.Editor.Selection)
