@@ -75,8 +75,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                 // The first arrow is kept so its properties can be copied onto the arrow of the
                 // mapped molecule.
                 ReactionArrow arrow = this.Editor.Molecule.GetChild(ReactionArrow.OTYPE) as ReactionArrow;
-                // These temporary data S-groups are removed again at the start of
-                // BaseActionPerformed, before the molfile is written.
+                // These temporary data S-groups are removed again in
+                // BaseActionPerformed, after the molfile is written.
                 this.Editor.Molecule.CreateTemporaryDataSgroupForSketchFeature();
                 this.Editor.Molecule.CreateDataSgroupForConfigLabels();
                 BaseActionPerformed(editor, action);
@@ -105,9 +105,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
         public void BaseActionPerformed(object editor, System.EventArgs action)
         {
             string mapPPMolstr = string.Empty;
+            string molfile = this.Editor.MolfileString;
             this.Editor.Molecule.RemoveTemporaryDataSgroupForSketchFeature();
             this.Editor.Molecule.RemoveDataSgroupForConfigLabels();
-            if (CaldaDexAPIIO.DoReactionMapping(this.Editor.MolfileString, out mapPPMolstr))
+            if (CaldaDexAPIIO.DoReactionMapping(molfile, out mapPPMolstr))
             {
                 Molecule curMol = this.Editor.MolIO.ReadMoleculeFromString(mapPPMolstr);
                 Molecule oldMol = this.Editor.Molecule;
