@@ -205,9 +205,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 
                             try
                             {
-                                // The standard bond length is converted from object units to
-                                // angstroms for the layout service.
-                                double fBondNormal = this.Editor.prefs.StandardBondLength * SkcWriter.ANGSTROMS_PER_OBJECT_UNIT;
+                                // The chosen bond length is converted from object units to
+                                // angstroms for the layout service; Set to Standard Bond Length
+                                // always uses the standard length.
+                                double fBondNormal = (this is SetToStdBondLengthAction ? this.Editor.prefs.StandardBondLength : avgLength) * SkcWriter.ANGSTROMS_PER_OBJECT_UNIT;
                                 
                                 if (CaldaDexAPIIO.Available)
                                 {
@@ -237,6 +238,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                 molTemp.RemoveTemporaryDataSgroupForSketchFeature();
                                 RemoveSelectionCollection(molTemp);
                                 molTempWithTempData = null;
+                                errorFrags.Add(fChild);
                                 MessageBox.Show("An error occurred while performing the clean molecule" + Environment.NewLine + ex.Message, "Clean Molecule", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             }
 
