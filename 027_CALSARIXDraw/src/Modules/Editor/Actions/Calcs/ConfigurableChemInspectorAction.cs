@@ -516,9 +516,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 		{
 			bool ret = Editor.EditorCheshireAccess.calcStructureInstance(VALCNTSCRPT, molfileString, out resultString);
 			// The script result is expected to begin with a count followed by a space, e.g. "3
-			// atoms" gives 3. IndexOf returns -1 when there is no space, and Substring then
-			// throws, so an empty or space-free result cannot pass through here.
-			string subString = resultString.Substring(0, resultString.IndexOf(" "));
+			// atoms" gives 3. When there is no space, the whole result is parsed as the count.
+			string subString = (resultString != null && resultString.IndexOf(" ") >= 0) ? resultString.Substring(0, resultString.IndexOf(" ")) : resultString;
 			int count = 0;
 			if (int.TryParse(subString, out count) && count > 0)
 			{
@@ -736,7 +735,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 		internal bool AtomOverlapCheck(out string resultString, bool ShowResult)
 		{
 			bool ret = Editor.EditorCheshireAccess.calcStructureInstance(OLATOMCNTSCRPT, molfileString, out resultString);
-			string subString = resultString.Substring(0, resultString.IndexOf(" "));
+			string subString = (resultString != null && resultString.IndexOf(" ") >= 0) ? resultString.Substring(0, resultString.IndexOf(" ")) : resultString;
 			int count = 0;
 			if (int.TryParse(subString, out count) && count > 0)
 			{
@@ -784,7 +783,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 				return true;
 			}
 			bool ret = Editor.EditorCheshireAccess.calcStructureInstance(OLBONDCNTSCRPT, molfileString, out resultString);
-			string subString = resultString.Substring(0, resultString.IndexOf(" "));
+			string subString = (resultString != null && resultString.IndexOf(" ") >= 0) ? resultString.Substring(0, resultString.IndexOf(" ")) : resultString;
 			int count = 0;
 			if (int.TryParse(subString, out count) && count > 0)
 			{
@@ -965,8 +964,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 			{
 				Editor.CheckKindActionList = new Hashtable();
 			}
-			// Actions are cached per CheckKind. The molfile is captured only when the action is
-			// created, so a cached action reuses that first molfile on later runs.
+			// Actions are cached per CheckKind. A cached action is given the current molfile on
+			// each later run.
 			if (!Editor.CheckKindActionList.Contains(checkkind))
 			{
 				if (checkkind.loadString.Length > 0 && checkkind.execString.Length > 0)
@@ -982,6 +981,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 			else
 			{
 				conCheshireAction = (ConfigurableCheshireAction)Editor.CheckKindActionList[checkkind];
+				if (conCheshireAction != null)
+				{
+					conCheshireAction.molfileString = molfileString;
+				}
 			}
 
 			if (conCheshireAction != null)
