@@ -340,10 +340,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs {
                 else {
                     mol = Editor.Molecule;
                 }
-                // An empty or null structure is sent as an empty string, which makes the getters
-                // fall back on the last processed structure when there is one.
+                // An empty or null structure is sent as an empty string, and the last processed
+                // structure is forgotten so the getters do not fall back on it.
                 if ((mol == null) || (mol.IsEmpty())) {
                     molString = string.Empty;
+                    _LastProcessedMolString = string.Empty;
                 }
                 else {
                     molString = MoleculeIO.GenerateMolfileString(mol, null, true);
