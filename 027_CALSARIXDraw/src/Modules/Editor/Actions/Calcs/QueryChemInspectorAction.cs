@@ -260,9 +260,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                 || string.Intern(script) == string.Intern(OLBONDCNTSCRPT))
                             {
                                 // The count is taken as the text before the first space, e.g. "3
-                                // atoms" gives 3; a reply without a space makes IndexOf return -1
-                                // and Substring throw.
-                                string countvalence = returnValue.Substring(0, returnValue.IndexOf(" "));
+                                // atoms" gives 3; a reply without a space is taken whole.
+                                int spaceIndex = returnValue.IndexOf(" ");
+                                string countvalence = spaceIndex >= 0 ? returnValue.Substring(0, spaceIndex) : returnValue;
                                 int num;
                                 try
                                 {
