@@ -63,7 +63,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 
 				// Taken before the molecule is replaced. Example: old center (10,5) and new center
 				// (2,1) give a shift of (8,4).
-				Point3d orgCenter = Editor.Molecule.Center1;
+				Point3d orgCenter = Editor.Molecule.Center;
 
 				if (Editor.Renderer.Preferences.PromptInvalidValence && cleanedMol.AtomCount > 0)
 					Editor.GetExceededValenceAtoms(cleanedMol.Atoms);
