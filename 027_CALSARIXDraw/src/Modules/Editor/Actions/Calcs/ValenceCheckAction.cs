@@ -310,7 +310,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 		private void closeDialog(CommandEventArgs ce)
 		{
 			// The dialog is only hidden, not closed or disposed.
-			var widgetTree = Widget.GetAncestortWidgetOfType(ce.Widget, Type.GetType("PropertiesDialog"));
+			var widgetTree = Widget.GetAncestortWidgetOfType(ce.Widget, typeof(PropertiesDialog));
 			if (widgetTree != null)
 			{
 				PropertiesDialog pd = (PropertiesDialog)widgetTree.Component;
