@@ -646,9 +646,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         }
                         catch (Exception exc)
                         {
-                            // Transfer errors are only written to the console, and closing still
-                            // proceeds below.
+                            // Transfer errors are written to the console, and the editor stays
+                            // open so the structure is kept.
                             Console.WriteLine("exception caught on transfer to HotLink target: " + exc.Message);
+                            Log.Error(exc, "Unable to transfer structure to application");
+                            MessageBox.Show("Unable to return the structure to the application.");
+                            ce.Cancel = true;
                         }
                     }
 
