@@ -43,8 +43,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 return;
             }
-            // A null selection molecule would throw on .Copy here, before the null check below.
-            Molecule selmol = Editor.GetSelectionAsMolecule(sel).Copy;
+            // A null selection molecule is checked before it is copied.
+            Molecule selmol = Editor.GetSelectionAsMolecule(sel);
             if (selmol != null)
             {
                 selmol = selmol.Copy;
