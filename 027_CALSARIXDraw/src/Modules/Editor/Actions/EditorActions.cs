@@ -553,6 +553,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			{
 				try
 				{
+					mol = mol.Copy;
 					ArrayList arrayList = mol.GetChildrenOfType(Sgroup.OTYPE);
 					if (arrayList != null)
 					{
