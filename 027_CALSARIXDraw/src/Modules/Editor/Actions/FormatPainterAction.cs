@@ -100,9 +100,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         void CopyAtomSettings(Molecule mol, ref FormatPainterSettings formats)
         {
-            // Reads atoms from the current selection, not from mol, so with no selection these
-            // fields are never set; if several atoms are selected the last one wins.
-            foreach (object obj in Editor.Selection)
+            // Reads atoms from mol, which is the selection or the whole drawing; if several
+            // atoms are present the last one wins.
+            if (mol.GetChildrenOfType(NodeProperty.OBJECTTYPE_ATOM) != null)
+            foreach (object obj in mol.GetChildrenOfType(NodeProperty.OBJECTTYPE_ATOM))
             {
                 ChemGraphicsObject chemObj = obj as ChemGraphicsObject;
                 if (chemObj is Atom)
