@@ -102,9 +102,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                         try
                                         {
                                             strLblName = string.IsNullOrEmpty(strValue) ? varLocalPrefs.StandardBondLengthWithUnit.UnitString : strValue;
-                                            // GetNumberWithUnit swallows its own errors and
-                                            // returns null, so a bad value gives a null preference
-                                            // rather than reaching this catch.
+                                            // GetNumberWithUnit passes a bad value on to this
+                                            // catch, which falls back to the default.
                                             varLocalPrefs.StandardBondLengthWithUnit = GetNumberWithUnit(strCurrentValue, strLblName);
                                         }
                                         catch (Exception ex)
@@ -393,7 +392,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 varNumberUnit = new NumberUnitV2(GetConvertedValue(Convert.ToDouble(strCurrentValue), strUnits), GetUnits(strUnits));
             }
             catch
-            { }
+            { throw; }
             return varNumberUnit;
         }
         private NumberUnit GetNumberWithUnit(string strCurrentValue, string strUnits)
@@ -404,12 +403,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 varNumberUnit = new NumberUnit(GetConvertedValue(Convert.ToDouble(strCurrentValue), strUnits), GetUnits(strUnits));
             }
             catch
-            { }
+            { throw; }
             return varNumberUnit;
         }
         /// <summary>
-        /// Expects a line like "$$KEY: 12 cm"; fewer than three space-separated parts throws, which
-        /// returns null instead of defaultValue.
+        /// Expects a line like "$$KEY: 12 cm"; fewer than three space-separated parts throws to the
+        /// caller.
         /// </summary>
         private NumberUnit GetSequeceSpaceValue(NumberUnit defaultValue, string strLine)
         {
@@ -423,7 +422,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             }
             catch
             {
-                varNumberUnit = null;
+                throw;
             }
             return varNumberUnit;
         }
@@ -539,17 +538,19 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         }
         /// <summary>
         /// Expects a space-separated "name size style" form with size in tenths of a point; for
-        /// example, "Arial 120 1" gives bold 12pt Arial. A name containing spaces shifts the parts.
+        /// example, "Arial 120 1" gives bold 12pt Arial. A name may contain spaces; the last two
+        /// parts are then taken as size and style.
         /// </summary>
         private Font GetFont(string strValue)
         {
             Font font1 = new Font("Arial", 12);
             string[] strArray = strValue.Split(new char[] { ' ' });
-            string strAttribFont = strArray[0] != null ? strArray[0].ToString() : "Arial";
-            string strSize = strArray[1] != null ? strArray[1].ToString() : "12.0";
+            int iCount = Math.Max(strArray.Length, 3);
+            string strAttribFont = strArray[0] != null ? string.Join(" ", strArray, 0, iCount - 2) : "Arial";
+            string strSize = strArray[iCount - 2] != null ? strArray[iCount - 2].ToString() : "12.0";
             // The style value is a bit mask: 1 bold, 2 italic, 4 underline. Values outside 0 to 7
             // give a plain font.
-            int iNormal = int.Parse(strArray[2] != null ? strArray[2].ToString() : "0");
+            int iNormal = int.Parse(strArray[iCount - 1] != null ? strArray[iCount - 1].ToString() : "0");
             float fSize = float.Parse(strSize, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
             fSize = fSize / 10;
             strAttribFont = strAttribFont.Replace('\"', ' ').Trim();
