@@ -129,9 +129,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 MessageBox.Show("Error: " + ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            // Runs on every path, so _EditorModule must have been set earlier; a first call on an
-            // empty canvas leaves it null unless a menu popup ran before.
-            _EditorModule.Refresh();
+            // Runs on every path once _EditorModule is set; a first call on an empty canvas leaves
+            // it null unless a menu popup ran before, and then nothing is refreshed.
+            if (_EditorModule != null) _EditorModule.Refresh();
         }
 
         /// <summary>
@@ -514,6 +514,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     _ActionDialog.MolFileString = string.Empty;
                     _LastStructureAsNema = string.Empty;
                     _LastSelectionAsNema = string.Empty;
+                    _LastChangeNema = string.Empty;
                 }
             }
             catch (Exception ex)
