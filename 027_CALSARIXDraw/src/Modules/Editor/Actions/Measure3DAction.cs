@@ -42,9 +42,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         {
             if ((Editor != null) && (Editor.Molecule != null))
             {
-                // The item is always disabled here; only its check mark follows the current
+                // The item is enabled here; its check mark follows the current
                 // preference.
-                MenuItem.Enabled = false;
+                MenuItem.Enabled = true;
                 bool state = Editor.Renderer.prefs.DisplayMeasuredValueFor3D;
                 MenuItem.Checked = state;
             }
