@@ -509,6 +509,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			// length tested below.
 			if( text.Length == 33 && text.StartsWith( "InChI=" ) )
 				text = text.Substring( "InChI=".Length );
+			// An "InChIKey=" prefix is removed the same way when 27 characters follow it.
+			if( text.Length == "InChIKey=".Length + 27 && text.StartsWith( "InChIKey=" ) )
+				text = text.Substring( "InChIKey=".Length );
 			if( text.Length == 47 && text.StartsWith( "Web-RInChIKey=") )
 			{
 				mol = null;
