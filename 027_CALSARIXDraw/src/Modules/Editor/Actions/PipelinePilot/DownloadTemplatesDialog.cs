@@ -85,7 +85,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                 // The stored key holds a running total across sessions: a stored "12" plus 5 from
                 // this run saves "17".
                 if (!string.IsNullOrEmpty(DrawUtil.GetUserKey(NumTemplatesKey)))
-                    this._DownloadedFilesCount += Convert.ToInt16(DrawUtil.GetUserKey(NumTemplatesKey, "0"));
+                    this._DownloadedFilesCount += Convert.ToInt32(DrawUtil.GetUserKey(NumTemplatesKey, "0"));
                 DrawUtil.SetUserKey(NumTemplatesKey, _DownloadedFilesCount.ToString());
                 _DtHelper.UpdateCentralLibraryResidueTypes();
                 MessageBox.Show(String.Concat("Successfully downloaded ", this._DownloadedFilesCount, " templates from Centralized Library."), "Synchronize Central Library", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -97,9 +97,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         {
             try
             {
-                _DownloadButton.Enabled = false;
+                Invoke((MethodInvoker)(() => _DownloadButton.Enabled = false));
                 UpdateStatus("Connecting to Server...");
-                _PPHelper = new PPHelperClass(_ServerTextBox.Text, _UserNameTextBox.Text, _PasswordTextBox.Text, _UseWindowsCredentials);
+                string server = null, user = null, pass = null;
+                Invoke((MethodInvoker)(() => { server = _ServerTextBox.Text; user = _UserNameTextBox.Text; pass = _PasswordTextBox.Text; }));
+                _PPHelper = new PPHelperClass(server, user, pass, _UseWindowsCredentials);
                 if(!_PPHelper.HasValidPPInstance())
                 {
                     UpdateStatus("SPNEGO login is not available for this server.");
@@ -119,7 +121,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                 }
                 // Reached only after a connection, so a failed login leaves the saved settings
                 // unchanged.
-                SaveSettings();
+                Invoke((MethodInvoker)SaveSettings);
                 bool IsActive = false;
                 // The key exists only after an earlier successful download, so on the first run
                 // local analysis is skipped and IsActive stays false.
@@ -132,12 +134,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                     // leads to deleting the local templates.
                     if (localFilesResults.WebExportResults != null && localFilesResults.WebExportResults.Count > 0)
                     {
-                        _DtHelper.ProcessListMonomerResult(localFilesResults, _UserNameTextBox.Text, _PasswordTextBox.Text ,out isMonomerDownloaded);
+                        _DtHelper.ProcessListMonomerResult(localFilesResults, user, pass ,out isMonomerDownloaded);
                     }
                     // A stored total above the reported count (say 17 against 15) deletes the
                     // local templates and their time stamp key; otherwise templates are processed
                     // with IsActive true.
-                    if (Convert.ToInt16(DrawUtil.GetUserKey(NumTemplatesKey, "0")) > isMonomerDownloaded)
+                    if (Convert.ToInt32(DrawUtil.GetUserKey(NumTemplatesKey, "0")) > isMonomerDownloaded)
                     {
                         if (!string.IsNullOrEmpty(DrawUtil.GetUserKey("TemplatesDownloadedTimeStamp")))
                             DrawUtil.DeleteUserKey("TemplatesDownloadedTimeStamp");
@@ -163,7 +165,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                         UpdateStatus("Processing Templates...");
                         UpdateStatus("Generating Mol Files...");
                         
-                        _DtHelper.ProcessResult(results, _UserNameTextBox.Text, _PasswordTextBox.Text, cLibrary, IsActive, out monomerCount);
+                        _DtHelper.ProcessResult(results, user, pass, cLibrary, IsActive, out monomerCount);
                         _DownloadedFilesCount += monomerCount;
                     }
                     else if (results.ErrorText != string.Empty)
@@ -189,12 +191,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                 DrawProtocolResults timeStampResults = _PPHelper.RunProtocol(TimeStampProtocol, true);
                 if (timeStampResults.WebExportResults != null && timeStampResults.WebExportResults.Count > 0)
                 {
-                    _DtHelper.ProcessTimeStamp(timeStampResults, _UserNameTextBox.Text, _PasswordTextBox.Text);
+                    _DtHelper.ProcessTimeStamp(timeStampResults, user, pass);
                 }
                 DrawProtocolResults configResults = _PPHelper.RunProtocol(GetConfigurationFilesProtocol, true);
                 if (configResults.WebExportResults != null && configResults.WebExportResults.Count > 0)
                 {
-                    _DtHelper.ProcessConfigFilesResult(configResults, _UserNameTextBox.Text, _PasswordTextBox.Text);
+                    _DtHelper.ProcessConfigFilesResult(configResults, user, pass);
                 }
                 UpdateStatus("Processing Completed.");
                 e.Result = true;
@@ -302,6 +304,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         /// </summary>
         private void UpdateStatus(string msg)
         {
+            if (InvokeRequired)
+            {
+                Invoke((MethodInvoker)(() => UpdateStatus(msg)));
+                return;
+            }
             _StatusLabel.Text = msg;
             Application.DoEvents();
         }
