@@ -275,10 +275,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                            {
                               foreach (KeyValuePair<string, string> item in currentDictionary)
                               {
-                                 // Dictionary.Add throws on a display name already stored for this
-                                 // folder; the per-record catch below then swallows it and the
-                                 // record is dropped.
-                                 fileNameFilePathDict[currentFolderName].Add(item.Key, item.Value);
+                                 // A display name already stored for this folder keeps its first
+                                 // path.
+                                 if (!fileNameFilePathDict[currentFolderName].ContainsKey(item.Key))
+                                    fileNameFilePathDict[currentFolderName].Add(item.Key, item.Value);
                               }
                            }
                            else
@@ -337,14 +337,22 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                               Application.DoEvents();
                            }
 
-                           // The group still open when the last record is reached is only stored
-                           // here if its folder has no entry yet. If the last record fails or its
-                           // folder was already stored, that final group is never added.
+                           // The group still open when the last record is reached is stored here,
+                           // or merged into its folder's entry if one exists. If the last record
+                           // fails, that final group is never added.
                            if (count == leng - 1)
                            {
                               if (fileNameFilePathDict != null && !fileNameFilePathDict.ContainsKey(currentFolderName))
                               {
                                  fileNameFilePathDict.Add(currentFolderName, currentDictionary);
+                              }
+                              else if (fileNameFilePathDict != null)
+                              {
+                                 foreach (KeyValuePair<string, string> item in currentDictionary)
+                                 {
+                                    if (!fileNameFilePathDict[currentFolderName].ContainsKey(item.Key))
+                                       fileNameFilePathDict[currentFolderName].Add(item.Key, item.Value);
+                                 }
                               }
                            }
                         }
