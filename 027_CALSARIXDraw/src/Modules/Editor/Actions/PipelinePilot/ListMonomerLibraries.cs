@@ -71,7 +71,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         /// <param name="e"></param>
         private void _ListMonomersWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Undoes the disabling done at the start of DoWork; this runs on every exit path,
+            // Undoes the disabling done before the worker starts; this runs on every exit path,
             // including the early return and the catch.
             _loadDataButton.Enabled = true;
             _ProgressBar.Visible = false;
@@ -93,13 +93,17 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         {
             try
             {
-                // The button stays off until RunWorkerCompleted, so RunWorkerAsync cannot be
-                // called again while the worker is busy, which would throw.
-                _loadDataButton.Enabled = false;
                 UpdateStatus("Connecting to Server...");
                 // The helper is rebuilt on each run so that edited server or credential fields
                 // take effect.
-                _PPHelper = new PPHelperClass(_ServerTextBox.Text, _UserNameTextBox.Text, _PasswordTextBox.Text, _UseWindowsCredentials);
+                string server = null, user = null, pass = null;
+                this.Invoke((MethodInvoker)delegate ()
+                {
+                    server = _ServerTextBox.Text;
+                    user = _UserNameTextBox.Text;
+                    pass = _PasswordTextBox.Text;
+                });
+                _PPHelper = new PPHelperClass(server, user, pass, _UseWindowsCredentials);
                 // only need to attempt cookie connection if PP webport does not support SPNEGO
                 if (!_PPHelper.HasValidPPInstance())
                 {
@@ -123,7 +127,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
 
                 // Settings are stored only after the connection steps, so an exception there
                 // leaves the saved server and login unchanged.
-                SaveSettings();
+                this.Invoke((MethodInvoker)SaveSettings);
 
                 UpdateStatus("Getting List...");
                 DrawProtocolResults drawProtocolResults = _PPHelper.RunProtocol(ProtocolName, true);
@@ -220,6 +224,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         /// <param name="msg"></param>
         private void UpdateStatus(string msg)
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke((MethodInvoker)delegate () { UpdateStatus(msg); });
+                return;
+            }
             _StatusLabel.Text = msg;
             // Pumps pending messages so the label repaints during long work on the UI thread.
             // Other queued events, such as clicks, can run here too.
@@ -287,7 +296,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                                 // Every .txt entry downloads to the same path, so when several
                                 // exist only the last one downloaded is processed.
                                 TempfileName = Path.GetTempPath() + "Draw_Temp_TxtFile.txt";
-                                client.Credentials = new NetworkCredential(_UserNameTextBox.Text, _PasswordTextBox.Text);
+                                client.Credentials = _UseWindowsCredentials ? CredentialCache.DefaultCredentials : new NetworkCredential(_UserNameTextBox.Text, _PasswordTextBox.Text);
                                 client.DownloadFile(item, TempfileName);
                             }
                         }
@@ -348,15 +357,18 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
             List<string> selectedLibraries = Editor.prefs.SCSRHubLibraryName.Split(',').ToList<string>();
             if (selectedLibraries.Count > 0 && !string.IsNullOrEmpty(selectedLibraries[0]))
             {
-                foreach (DataGridViewRow row in _DataGridView.Rows)
+                _DataGridView.Invoke((MethodInvoker)delegate ()
                 {
-                    if (selectedLibraries.Contains(row.Cells["Library Name"].Value.ToString()))
+                    foreach (DataGridViewRow row in _DataGridView.Rows)
                     {
-                        // Cells[0] is the Make_Default checkbox column added in Load before
-                        // binding.
-                        row.Cells[0].Value = true;
+                        if (selectedLibraries.Contains(row.Cells["Library Name"].Value.ToString()))
+                        {
+                            // Cells[0] is the Make_Default checkbox column added in Load before
+                            // binding.
+                            row.Cells[0].Value = true;
+                        }
                     }
-                }
+                });
             }
 
         }
@@ -438,6 +450,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                 if (ValidateInputFields())
                 {
                     _ProgressBar.Visible = true;
+                    // The button stays off until RunWorkerCompleted, so RunWorkerAsync cannot be
+                    // called again while the worker is busy, which would throw.
+                    _loadDataButton.Enabled = false;
                     _ListMonomersWorker.RunWorkerAsync();
                 }
             }
