@@ -125,12 +125,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                 if (_mio.ReadMoleculeFromString(_molfileString).IsReaction())
                 {
                     comboProtocols.Items.AddRange(_ppHelper.ReactionProtocols);
-                    _protocolPath = DefaultFolderRxn;
+                    _protocolPath = _folderRxn;
                 }
                 else
                 {
                     comboProtocols.Items.AddRange(_ppHelper.MoleculeProtocols);
-                    _protocolPath = DefaultFolderMol;
+                    _protocolPath = _folderMol;
                 }
             }
         }
@@ -170,6 +170,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         {
             toolStripProgressBar1.Visible = false;
             toolStripStatusLabel1.Text = "Ready";
+            if (e.Error != null)
+            {
+                MessageBox.Show(this, e.Error.Message, @"Pipeline Pilot Calculator", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                btnAddtoCanvas.Enabled = false;
+                return;
+            }
             btnAddtoCanvas.Enabled = true;
             PipelinePilotResult = e.Result.ToString();
             lblResult.Text = "Result: ";
@@ -209,11 +215,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         }
 
         /// <summary>
-        /// The worker accepts only one run at a time. RunWorkerAsync throws if a previous run is
-        /// still busy.
+        /// The worker accepts only one run at a time. A selection made while a previous run is
+        /// still busy is ignored.
         /// </summary>
         private void comboProtocols_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (bgwRunProtocol.IsBusy)
+                return;
             lblResult.Text = string.Empty;
             toolStripStatusLabel1.Text = @"Running Protocol";
             toolStripProgressBar1.Visible = true;
@@ -237,8 +245,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         }
 
         /// <summary>
-        /// On OK the new helper replaces the old one and the list is rebuilt before the fields are
-        /// copied. Settings are saved only on OK. On cancel an existing helper is kept, and the
+        /// On OK the new helper replaces the old one and the fields are copied before the list is
+        /// rebuilt. Settings are saved only on OK. On cancel an existing helper is kept, and the
         /// combo is disabled only when there is none.
         /// </summary>
         private DialogResult InitializeWebServerConnection()
@@ -255,12 +263,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                 _ppHelper = dialog.PPHelper;
                 toolStripStatusLabel1.Text = @"Ready";
                 comboProtocols.Enabled = true;
-                PopulatePullDown();
                 _endpointUrl = dialog.EndPointURL.Text;
                 _endpointUser = dialog.EndPointUser.Text;
                 _endpointPass = dialog.EndPointPass.Text;
                 _folderMol = dialog.FolderMol.Text;
                 _folderRxn = dialog.FolderRxn.Text;
+                PopulatePullDown();
                 SaveSettings();
             }
             else
