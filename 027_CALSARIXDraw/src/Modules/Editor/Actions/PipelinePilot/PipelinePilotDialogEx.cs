@@ -1059,13 +1059,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
 
         private void _RunProtocolBgWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            Cursor = Cursors.WaitCursor;
+            BeginInvoke((Action)(() => Cursor = Cursors.WaitCursor));
             var inputs = (Dictionary<string, string[]>)e.Argument;
 
-            // The protocol name comes from the tree's selection when the worker runs, not from
-            // _CurrentRunningProtocol. Selecting another node before this line runs sends the
-            // other name.
-            e.Result = _PPHelper.RunProtocol(_ProtocolsTreeView.SelectedNode.Text, inputs, _ReleaseFlag);
+            // The protocol name is _CurrentRunningProtocol, captured on the UI thread with the
+            // inputs before the worker started.
+            e.Result = _PPHelper.RunProtocol(_CurrentRunningProtocol, inputs, _ReleaseFlag);
         }
 
         private void _RunProtocolBgWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -1074,7 +1073,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
             _StatusLabel.Text = @"Ready";
             // This stays disabled unless LoadResults finds a plain value.
             _AddToCanvasButton.Enabled = false;
-            LoadResults(e.Result as DrawProtocolResults);
+            if (e.Error != null)
+                MessageBox.Show($@"An error occured while executing the protocol - {e.Error.Message}", @"Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            else if (e.Result is DrawProtocolResults drawProtocolResults)
+                LoadResults(drawProtocolResults);
 
             Cursor = Cursors.Default;
         }
