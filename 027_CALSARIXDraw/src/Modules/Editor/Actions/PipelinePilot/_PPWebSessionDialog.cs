@@ -77,8 +77,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
 
         /// <summary>
         /// Reads the text of the first body element only. Empty when the marker is missing. Any
-        /// failure cancels and closes the dialog, then throws a new generic exception without the
-        /// original as inner.
+        /// failure cancels and closes the dialog, then returns an empty string.
         /// </summary>
         private string GetSessionDetails()
         {
@@ -107,7 +106,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
             {
                 DialogResult = DialogResult.Cancel;
                 Close();
-                throw new Exception(message: "Get Session details failed");
+                _sessionIdVal = String.Empty;
             }
 
             return _sessionIdVal;
