@@ -262,8 +262,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			else
 			{	
 				string temp = _dialogPrefFileName;
-				if (temp.EndsWith(".cfg"))
-					temp = temp.Replace(".cfg", ".xml");
+				if (temp.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase))
+					temp = Path.ChangeExtension(temp, ".xml");
 				sfd.FileName	=	temp.Substring(temp.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 			}
 
@@ -363,8 +363,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				try
 				{	
 					string	temp	=	_dialogPrefFileName;
-					if (_dialogPrefFileName.EndsWith(".cfg"))
-						temp			=	temp.Replace(".cfg", ".xml");
+					if (_dialogPrefFileName.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase))
+						temp			=	Path.ChangeExtension(temp, ".xml");
 					using (Stream s1 = new FileStream(temp, FileMode.Create, FileAccess.Write))
 					{
 						_savePreferences(s1, prefs);		
