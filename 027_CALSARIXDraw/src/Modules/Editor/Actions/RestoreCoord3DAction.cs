@@ -42,7 +42,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                 {
                                     // Works on a copy, so OriginalCoords stays untouched until it
                                     // is written back below.
-                                    Point3d origCoord = new Point3d(atom.OriginalCoords);
+                                    Point3d origCoord = atom.OriginalCoords != null ? new Point3d(atom.OriginalCoords) : null;
                                     if (origCoord != null)
                                     {
                                         // Converts the stored coordinates to object units with the
