@@ -278,6 +278,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     if (listFragments != null)
                     {
                         double sum_scale = 0;
+                        int scaled_count = 0;
 
                         foreach (Fragment frag in listFragments)
                         {
@@ -296,12 +297,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     scale_x = stdLength / fragAvgBondLength.Number;
                                 }
                                 sum_scale += scale_x;
+                                scaled_count++;
                                 ScaleSketch(frag, prefs, bbox_x, bbox_y, scale_x, scale_atoms, !zoomSelected);
                             }
                         }
-                        // Divides by every listed fragment, including the skipped nested ones, so
-                        // those count as 0 and pull the average down.
-                        sum_scale /= listFragments.Count;
+                        // Divides by the fragments actually scaled; skipped nested ones are not
+                        // counted.
+                        sum_scale /= scaled_count;
                         if (sum_scale > 0)
                         {
                             scale_x = sum_scale;
