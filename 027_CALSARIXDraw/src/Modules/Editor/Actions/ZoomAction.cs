@@ -94,6 +94,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         public static void ZoomIn(MoleculeRenderer canvas)
         {
+            if (canvas.MatrixHelper == null)
+                return;
             // 1.1892071 is the fourth root of 2, so four steps double the zoom: 1.0 goes to about
             // 1.189, 1.414, 1.682 and then 2.0, which the rounding snaps to exactly 2.
             float z = RoundZoomFactor(canvas.MatrixHelper.ControlZoom * 1.1892071f);
@@ -157,6 +159,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         public static void ZoomOut(MoleculeRenderer canvas)
         {
+            if (canvas.MatrixHelper == null)
+                return;
             float z = RoundZoomFactor(canvas.MatrixHelper.ControlZoom / 1.1892071f);
 
             //Fix for SCR 64093
