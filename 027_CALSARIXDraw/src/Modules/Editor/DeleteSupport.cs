@@ -300,8 +300,9 @@ namespace CALSARIX.Draw.Modules.Editor
                 {
                     MsgBoxEx dlg = new MsgBoxEx(editor.Integrator as System.Windows.Forms.Form, "Removing abbreviation in sequence structure may make certain sequence functions not work correctly. \nDo you want to continue?",
                         "Invalid sequence", (int)MsgBoxExButType.YesNo);
+                    DialogResult dlgResult = dlg.ShowDialog(editor);
                     editor.bWarnMultipleRemoveAbbr = ! dlg.DontWarn;
-                    if (dlg.ShowDialog(editor) == DialogResult.No)
+                    if (dlgResult == DialogResult.No)
                     {
                         return null;
                     }
