@@ -872,7 +872,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 }
                 if (sgroup.Type.Equals("SRU"))
                 {
-                    if (!sgroup.Text.Equals(this.SRULabelTextBox.Text))
+                    if (sgroup.Text == null || !sgroup.Text.Equals(this.SRULabelTextBox.Text))
                     {
                         sgroup.Text = this.SRULabelTextBox.Text;
                     }
