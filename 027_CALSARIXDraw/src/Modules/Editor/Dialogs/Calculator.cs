@@ -397,9 +397,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 {
                     result = CaldaDexAPIIO.GetMolecularWeight(molString, _DecimalPlacesFW, out formulaweight);
                 }
-                // Only the first successful weight sets the cached molfile used by the
-                // decimal-place handlers. Later calls leave it to Renderer_AfterContentsUpdate.
-                if (result && string.IsNullOrEmpty(_LastProcessedMolString))
+                // The first successful weight, and every one in live mode, sets the cached molfile
+                // used by the decimal-place handlers. Otherwise later calls leave it to
+                // Renderer_AfterContentsUpdate.
+                if (result && (_CalculateAsYouDraw || string.IsNullOrEmpty(_LastProcessedMolString)))
                 {
                     _LastProcessedMolString = molString;
                 }
