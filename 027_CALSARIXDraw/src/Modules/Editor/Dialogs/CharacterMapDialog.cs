@@ -238,6 +238,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				this.fontcombobox.Items.Add(f.Name);
 			}
 			this.fontcombobox.SelectedItem = "Symbol";
+			if (this.fontcombobox.SelectedIndex < 0 && this.fontcombobox.Items.Count > 0)
+			{
+				this.fontcombobox.SelectedIndex = 0;
+			}
 
 			//
 			// hidesymbols
@@ -426,7 +430,11 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			{
 				curSymbolCode.Text = "ALT-" + (from as SymbolLabel).getTextCode();
 				// The preview uses three times the cell size, that is 30.
-				curSymbolLabel.Font = createFont(from.Font.Name, SymbolLabel.REQUIREDFONTSIZE * 3);
+				Font previewFont = createFont(from.Font.Name, SymbolLabel.REQUIREDFONTSIZE * 3);
+				if (previewFont != null && previewFont.Equals(curSymbolLabel.Font))
+					previewFont.Dispose();
+				else
+					curSymbolLabel.Font = previewFont;
 				curSymbolLabel.Text = from.Text;
 			}
 			else
