@@ -443,13 +443,14 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				// The rich text is rebuilt from scratch. Each piece is inserted through
 				// SelectedText so that it takes on the character offset set just before it.
 				this.NameRichTextBox.Clear();
+				AttachmentOffset = -1;
 				string markup = "";
 				bool sub_end = false;
 				bool super_end = false;
 
 				int markupStart = MarkupTextBox.SelectionStart;
 				int markupLen = MarkupTextBox.SelectionLength;
-				// k counts only characters copied through the final branch, so the attachment
+				// k counts the characters written to the rich text, so the attachment
 				// offset is a position in the rich text, not in the markup. For example, "AB^C"
 				// gives offset 2.
 				int k = 0 ;
@@ -489,6 +490,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 						if (value != null)
 						{
 							markup = markup + value;
+							k = k + value.Length;
 							j = j + name.Length+1;
 						}
 					}
@@ -610,6 +612,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 						{
 							value = value + NameRichTextBox.Text[j].ToString();
 						}
+					}
+					if (AttachmentOffset == NameRichTextBox.Text.Length)
+					{
+						value = value + ATTACHMENT_STRING;
 					}
 					NameRichTextBox.SelectionStart = selStart;
 					NameRichTextBox.SelectionLength = selLength;
