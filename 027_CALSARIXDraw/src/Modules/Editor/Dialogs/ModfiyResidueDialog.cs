@@ -365,6 +365,13 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             Molecule originalNucleotide = null;
             var isCustomModified = false;
 
+            _BaseRenderer.Molecule = new Molecule();
+            _BaseRenderer.ToolTipText = string.Empty;
+            _SugarRenderer.Molecule = new Molecule();
+            _SugarRenderer.ToolTipText = string.Empty;
+            _PhosphateRenderer.Molecule = new Molecule();
+            _PhosphateRenderer.ToolTipText = string.Empty;
+
             // Residues whose SuperatomClass starts with "MOD" skip the library lookup. They fall
             // through to the HELM path below, which is built from the residue as drawn.
             if (!_SelectedSequenceUnit.RelatedAbbrev.SuperatomClass.StartsWith("MOD"))
