@@ -355,6 +355,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 					b.BackColor = SystemColors.Control;
 				}
 			}
+			this.Selections = null;
 		}
 
 		public ArrayList SelectionsStrings
