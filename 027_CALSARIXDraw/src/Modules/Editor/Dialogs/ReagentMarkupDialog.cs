@@ -180,6 +180,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                   str += _NameRichTextBox.Text[i].ToString();
                }
 
+               if(AttachmentOffset == _NameRichTextBox.Text.Length) str += ATTACHMENT_STRING;
+
                _NameRichTextBox.SelectionStart = currentOffset;
                _NameRichTextBox.SelectionLength = currentLength;
             }
@@ -208,6 +210,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             inUpdate = true;
 
             _NameRichTextBox.Clear();
+            AttachmentOffset = -1;
             
             String str = "";
             bool sup = false;
@@ -327,7 +330,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
       private void _DegreeButton_Click(object sender, System.EventArgs e)
       {
          // Appending raises TextChanged, which rebuilds the markup.
-         _NameRichTextBox.Text += "°";
+         _NameRichTextBox.AppendText("°");
       }
 
       protected override void Dispose( bool disposing )
