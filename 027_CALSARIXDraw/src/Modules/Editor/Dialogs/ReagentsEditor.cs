@@ -1202,7 +1202,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     // - 1 is the row's position before the move.
                     int currentIndex = Convert.ToInt32(subItemText);
                     Image imageToMove = this._StructureImageList.Images[currentIndex - 1];
-                    Image existingImageFromHer = this._StructureImageList.Images[newIndex.ToString()];
+                    Image existingImageFromHer = this._StructureImageList.Images[newIndex];
                     this._StructureImageList.Images[newIndex] = imageToMove;
                     this._StructureImageList.Images[currentIndex - 1] = existingImageFromHer;
                     // Shows the moved reagent in the fields. Renumbering comes after, because the
@@ -1502,6 +1502,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     {
                         this._InUpdateName = true;
                         this._NameTextBox.Text = this._NameRichTextBox.Lines[0];
+                        this._InUpdateName = false;
                     }
             if (string.IsNullOrEmpty(this._CommentTextBox.Text) && this._CommentRichTextBox != null)
                 if (this._CommentRichTextBox.Lines != null)
@@ -1509,6 +1510,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     {
                         this._InUpdateComment = true;
                         this._CommentTextBox.Text = this._CommentRichTextBox.Lines[0];
+                        this._InUpdateComment = false;
                     }
             AddNewReagentToListView();
         }
