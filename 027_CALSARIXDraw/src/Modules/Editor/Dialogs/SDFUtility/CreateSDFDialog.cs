@@ -78,6 +78,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 					this._InputFilesTextBox.Text = fileNames;
 			}
 			_IsBusy = false;
+			this._CreateSDFButton.Enabled = EnableOK();
 		}
 
 		private void _OutputBrowseButton_Click(object sender, EventArgs e)
@@ -111,9 +112,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 				try
 				{
 					string extn = Path.GetExtension(file);
-					// The match is case-sensitive: ".MOL" or any other extension leaves molFile
+					// The match ignores case: any other extension leaves molFile
 					// empty and the file is skipped.
-					switch (extn)
+					switch (extn.ToLowerInvariant())
 					{
 						case ".mol":
 							{
@@ -199,6 +200,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 
 		private void _OutputLocationTextBox_TextChanged(object sender, EventArgs e)
 		{
+			_IsBrowseButtonClickDone = false;
 			if (errorProvider1.GetError(this._OutputLocationTextBox) != string.Empty)
 				errorProvider1.SetError(this._OutputLocationTextBox, string.Empty);
 			// Enablement reads the error state, so it is recomputed after every SetError.
