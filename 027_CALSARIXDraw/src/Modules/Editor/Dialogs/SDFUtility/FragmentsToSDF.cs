@@ -64,11 +64,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 						{
 							if (!respondedConfirmation)
 							{
-								// Moves the progress dialog behind so the question stays visible.
-								_MyProgress.SendToBack();
-								if (MessageBox.Show("Do you want to include duplicate structures in the file?", "Save Fragments", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-									isDuplicateNeeded = true;
-								_MyProgress.BringToFront();
+								isDuplicateNeeded = AskIncludeDuplicates();
 								respondedConfirmation = true;
 							}
 							if (isDuplicateNeeded)
@@ -104,10 +100,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 				{
 					if (!respondedConfirmation)
 					{
-						_MyProgress.SendToBack();
-						if (MessageBox.Show("Do you want to include duplicate structures in the file?", "Save Fragments", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
-							isDuplicateNeeded = true;
-						_MyProgress.BringToFront();
+						isDuplicateNeeded = AskIncludeDuplicates();
 						respondedConfirmation = true;
 					}
 					if (isDuplicateNeeded)
@@ -147,6 +140,19 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 				molPropertyBlock.Append(string.Format("\r\n> <{0}>\r\n{1}", propKey, molProperties[propKey]));
 			}
 			return molfile + molPropertyBlock.ToString() + "\n$$$$\r\n";
+		}
+
+		private bool AskIncludeDuplicates()
+		{
+			bool answer = false;
+			_MyProgress.Invoke((MethodInvoker)delegate
+			{
+				// Moves the progress dialog behind so the question stays visible.
+				_MyProgress.SendToBack();
+				answer = MessageBox.Show(_MyProgress, "Do you want to include duplicate structures in the file?", "Save Fragments", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes;
+				_MyProgress.BringToFront();
+			});
+			return answer;
 		}
 
 		private void ExtractFragments()
@@ -196,9 +202,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 						_SDHelper.Export(saveFileDialog1.FileName, _resultSDF.ToArray());
 						strFile = saveFileDialog1.FileName;
 					}
-					catch
+					catch (System.Exception ex)
 					{
 						strFile = string.Empty;
+						MessageBox.Show("The file could not be saved.\r\n" + ex.Message, "Save Fragments", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
 					break;
 				case DialogResult.Cancel:
@@ -212,7 +219,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 		{
 			// The progress dialog is closed first so the save dialog is not left behind it.
 			_MyProgress.Close();
-			if (_fragmentCount > 0)
+			if (e.Error != null)
+				MessageBox.Show(e.Error.Message, "Sketch to SDF", MessageBoxButtons.OK, MessageBoxIcon.Error);
+			else if (_fragmentCount > 0)
 				SaveSDF();
 			else
 				MessageBox.Show("Processing completed, no sketch fragments found.", "Sketch to SDF", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
