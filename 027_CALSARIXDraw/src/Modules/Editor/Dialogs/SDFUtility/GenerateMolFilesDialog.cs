@@ -86,9 +86,12 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
                     {
                           comboSDFNameField.Items.Add(fieldNames[i]);
                     }
-                    // Assumes the scan returned at least one field name; selecting index 0 of an
-                    // empty list throws.
-                    comboSDFNameField.SelectedIndex = 0;
+                    // Selects the first field name when the scan returned any; an empty list is
+                    // left without a selection.
+                    if (comboSDFNameField.Items.Count > 0)
+                    {
+                          comboSDFNameField.SelectedIndex = 0;
+                    }
                     /* Take the parent directory of the sdfile as output path */
                     if (this._OutputLocationTextBox.Text == string.Empty)
                     {
