@@ -113,7 +113,11 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 
 				for (int pos = 0; pos < length; pos++)
 				{
-					CreateMolFile(currentSDFStringArray, pos, progress, SDFNameField, OutputPath, ref count);
+					string result = CreateMolFile(currentSDFStringArray, pos, progress, SDFNameField, OutputPath, ref count);
+					if (result != string.Empty)
+					{
+						return result;
+					}
 				}
 
 			}
@@ -195,6 +199,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 					{
 						filename = filename.Substring(0, 190) + "...";
 					}
+
+					filename = filename.Replace(":", "").Replace("*", "").Replace("?", "").Replace("<", "").Replace(">", "").Replace("|", "").Replace(@"\", "").Replace("/", "");
 
 					totalfilename = filename;
 
