@@ -137,11 +137,21 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             DataExport dataOption = (DataExport) options[1];
             string range = options[2].ToString();
 
-            e.Result = PerformExport(recordOption, dataOption, range);
+            List<string> exportSDFList = null;
+            Invoke(new MethodInvoker(() =>
+            {
+                exportSDFList = PerformExport(recordOption, dataOption, range);
+            }));
+            e.Result = exportSDFList;
         }
 
         private void bgwExport_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show("An error occured while doing the export, Please try again." + e.Error.Message, "Error...", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             List<string> exportSDFList = (List<string>) e.Result;
             SaveExport(exportSDFList);
         }
@@ -273,9 +283,6 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
                                     MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                // Every search starts browsing at the first result, and FillSDFData reads
-                // _MolPosition.
-                _MolPosition = 0;
                 string[] sdfQueryResult = null;
                 switch (_SearchCriteria)
                 {
@@ -295,6 +302,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
                 if (sdfQueryResult != null && sdfQueryResult.Length > 0)
                 {
                     this.ShowResultsPanel();
+                    // Every search starts browsing at the first result, and FillSDFData reads
+                    // _MolPosition.
+                    _MolPosition = 0;
                     FillSDFData(sdfQueryResult);
                 }
                 else
@@ -468,6 +478,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             _SDFQueryResult = sdfQueryResult;
             _MolCount = sdfQueryResult.Length;
             _NextButton.Enabled = _MolCount > 1;
+            _PrevButton.Enabled = _MolPosition > 0;
             _TotalCount.Text = " of " + _MolCount.ToString();
             _CountTextBox.Text =  (_MolPosition + 1).ToString();
 			_MolPropertiesListView.Items.Clear();
@@ -784,8 +795,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
         }
 
         /// <summary>
-        /// Runs on the export worker. Only the All and Range options produce records; any other
-        /// value returns an empty list.
+        /// Runs on the UI thread, invoked from the export worker. Only the All and Range options
+        /// produce records; any other value returns an empty list.
         /// </summary>
         private List<string> PerformExport(RecordExport recordExportOption, DataExport dataExportOption, string range)
 	    {
