@@ -512,9 +512,12 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
                     {
                         foreach (ListViewItem lvi in lvMolProperties.SelectedItems)
                         {
-                            sbProperty.Append(String.Format("\r\n> <{0}>\r\n{1}\r\n",
-                                lvi.SubItems[0].Text,
-                                molProperties[lvi.SubItems[0].Text]));
+                            if (molProperties.ContainsKey(lvi.SubItems[0].Text))
+                            {
+                                sbProperty.Append(String.Format("\r\n> <{0}>\r\n{1}\r\n",
+                                    lvi.SubItems[0].Text,
+                                    molProperties[lvi.SubItems[0].Text]));
+                            }
                         }
                     }
 
@@ -537,9 +540,12 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
                     {
                         foreach (ListViewItem lvi in lvMolProperties.Groups["Data Calculated by Draw"].Items)
                         {
-                            sbProperty.Append(String.Format("\r\n> <{0}>\r\n{1}\r\n",
-                                lvi.SubItems[0].Text,
-                                molProperties[lvi.SubItems[0].Text]));
+                            if (molProperties.ContainsKey(lvi.SubItems[0].Text))
+                            {
+                                sbProperty.Append(String.Format("\r\n> <{0}>\r\n{1}\r\n",
+                                    lvi.SubItems[0].Text,
+                                    molProperties[lvi.SubItems[0].Text]));
+                            }
                         }
                     }
 
@@ -732,22 +738,35 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             DataExport dataExportOption = (DataExport)options[1];
             // The range is used only for the Range option, but it is always read.
             string range = options[2].ToString();
-            e.Result = this.PerformExport(recordExportOption, dataExportOption, range);
+            List<String> exportSDFList = null;
+            this.Invoke(new MethodInvoker(() =>
+            {
+                exportSDFList = this.PerformExport(recordExportOption, dataExportOption, range);
+            }));
+            e.Result = exportSDFList;
         }
 
         private void bgwExport_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show("An error occured while doing the export, Please try again." + e.Error.Message, "Error...", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             List<String> exportSDFList = (List<String>)e.Result;
             this.SaveExport(exportSDFList);
         }
 
         private void _bgwLoadThumbNails_DoWork(object sender, DoWorkEventArgs e)
         {
-            this._ThumbNailsListView.BeginUpdate();
-            this._ThumbNailsListView.Items.Clear();
-            this._SDFHelper.ShowThumbNailImages(this._ThumbNailsListView);
-            this._ThumbNailsListView.EndUpdate();
-            this.IsThumbnailsLoaded = true;
+            this.Invoke(new MethodInvoker(() =>
+            {
+                this._ThumbNailsListView.BeginUpdate();
+                this._ThumbNailsListView.Items.Clear();
+                this._SDFHelper.ShowThumbNailImages(this._ThumbNailsListView);
+                this._ThumbNailsListView.EndUpdate();
+                this.IsThumbnailsLoaded = true;
+            }));
         }
 
         /// <summary>
@@ -905,7 +924,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             // Acts only on Enter. Numbers outside 1.._MolCount, or text that is not a number, are
             // ignored and the text is left as typed.
             if (e.KeyChar == '\r' && Int32.TryParse(this._CountTextBox.Text, out record)
-                && record > 0 && record <= this._MolCount)
+                && record > 0 && record <= this._MolCount
+                && this._currentSDFStringArray != null && record <= this._currentSDFStringArray.Length)
             {
                 this.NavigateTo(record);
             }
