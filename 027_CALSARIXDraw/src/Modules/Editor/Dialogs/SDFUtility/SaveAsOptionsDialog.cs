@@ -77,9 +77,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 
         private void _ContinueButton_Click(object sender, EventArgs e)
         {
-              // Leaving the range box raises Validating before this click runs, so a bad range
-              // typed just now is already flagged.
-              if (_RangeRadioButton.Checked && _RangeErrorProvider.GetError(this._RangeTextBox) != string.Empty)
+              // The range is checked again here, since Validating never runs when the range box
+              // was never focused.
+              if (_RangeRadioButton.Checked && !ValidateRange())
               {
                     return;
               }
