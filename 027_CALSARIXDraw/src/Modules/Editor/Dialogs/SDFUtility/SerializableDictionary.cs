@@ -33,6 +33,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 
 			while (reader.NodeType != System.Xml.XmlNodeType.EndElement)
 			{
+				int itemDepth = reader.Depth;
 				try
 				{
 					reader.ReadStartElement("item");
@@ -56,6 +57,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 				catch (Exception ex)
 				{
 					MessageBox.Show("ReadXML Error: " + ex.Message, "SDF Utility...", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+					SkipItem(reader, itemDepth);
 				}
 			}
 
@@ -88,6 +90,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 
 			while (reader.NodeType != System.Xml.XmlNodeType.EndElement)
 			{
+				int itemDepth = reader.Depth;
 				try
 				{
 					reader.ReadStartElement("item");
@@ -108,11 +111,12 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 				{
 					MessageBox.Show("ReadXML Error: " + ex.Message, "SDF Utility...", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					// An error whose message starts with 'None' stops reading items. Any other
-					// error leaves the loop running from the reader's current position.
+					// error moves past the failed item and the loop goes on with the next one.
 					if (ex.Message.StartsWith("'None'"))
 					{
 						break;
 					}
+					SkipItem(reader, itemDepth);
 				}
 			}
 
@@ -120,6 +124,19 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 
 
 
+		}
+
+		/// <summary>
+		/// Moves the reader past the item that started at the given depth.
+		/// </summary>
+		private static void SkipItem(System.Xml.XmlReader reader, int itemDepth)
+		{
+			while (reader.Depth > itemDepth && reader.Read()) { }
+			if (reader.Depth == itemDepth && reader.NodeType == System.Xml.XmlNodeType.EndElement)
+				reader.Read();
+			else if (reader.Depth == itemDepth)
+				reader.Skip();
+			reader.MoveToContent();
 		}
 
 		/// <summary>
