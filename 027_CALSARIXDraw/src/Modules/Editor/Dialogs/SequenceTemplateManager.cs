@@ -421,7 +421,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				fullNameText.Text = currentAbbr.FullName;
 				oneLetterNameText.Text = currentAbbr.GetOneLetterDisplayName();
 				//comment
-				if( !string.IsNullOrEmpty(currentAbbr.TemplateDate) )
+				if( string.IsNullOrEmpty(currentAbbr.Comment) )
 				{
 					commentText.Text = currentAbbr.TemplateDate;
 				}
@@ -525,7 +525,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 							expandTool = Editor.GetTool( typeof(ExpandContractAbbreviationTool) ) as ExpandContractAbbreviationTool;
 						}
 
-						superAbbr = expandTool.ExpandFromAbbreviationName(superAbbr, mol);
+						superAbbr = expandTool.ExpandFromAbbreviationName(superAbbr, molecule);
 						superAbbr.RepositionStructureOnExpandContract(true, Editor.prefs.LabelHeight );
 						superAbbr.ExpandedFlag = true;
 					}
@@ -1315,7 +1315,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				{
 					if(superAbbr.ExpandedFlag && GetCurrentContent().Name != "LINKER")	//19593
 					{
-						if(checkBox_attachments.Visible || checkBox_attachments.Checked)
+						if(!checkBox_attachments.Visible || checkBox_attachments.Checked)
 						{
 							superAbbr.ExpandedFlag = false;
 							superAbbr.RepositionStructureOnExpandContract(false, Editor.Renderer.Preferences.LabelHeight);
