@@ -103,6 +103,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
         /// Desc: To compare the original content of text box and holds until save button is clicked
         /// </summary>
         private readonly Dictionary<TextBox, string> _TextBoxContent = new Dictionary<TextBox, string>();
+        /// <summary>
+        /// Desc: The library whose templates the list view currently shows
+        /// </summary>
+        private AbbreviationToolbarContents _CurrentContent;
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Panel panel3;
@@ -282,6 +286,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             {
                 return;
             }
+            _CurrentContent = currentContent;
             //Search for the same template type in Main toolstrips
             if ( currentContent.AbbreviationList.Count >= 0 )
             {
@@ -599,9 +604,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
         {
             if (_SequenceTemplateListCopy.Count > 0 && _LibraryTreeView.Nodes.Count > 0)
             {
-                // The tree node's index is used as an index into the list copy. This holds only
-                // while PopulateLibraryTree adds exactly one child per list entry, in list order.
-                return _SequenceTemplateListCopy[_LibraryTreeView.SelectedNode.Index] as AbbreviationToolbarContents;
+                // The library last shown in the list view is returned, so selecting the root
+                // node keeps acting on that library.
+                return _CurrentContent;
             }
             return null;
         }
@@ -824,9 +829,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 _FullNameTextBox.Text = abbreviation.FullName;
                 _OneLetterNameTextBox.Text = abbreviation.GetOneLetterDisplayName();
 
-                // A template date, when present, is shown in the comment box in place of the
-                // comment.
-                if (!string.IsNullOrEmpty(abbreviation.TemplateDate))
+                // The template date is shown in the comment box only when there is no comment.
+                if (string.IsNullOrEmpty(abbreviation.Comment))
                 {
                     _CommentTextBox.Text = abbreviation.TemplateDate;
                 }
@@ -1327,6 +1331,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
         /// </summary>
         private void ClearDetailFields()
         {
+            _TextBoxContent.Clear();
             _Renderer.Molecule = null;
             _DisplayNameTextBox.Text = string.Empty;
             _FullNameTextBox.Text = string.Empty;
