@@ -169,6 +169,9 @@ public class StructureResolverDialog : Form
         [DllImport("user32.dll", CharSet = CharSet.Auto)]
         private static extern bool ChangeClipboardChain(IntPtr hWndRemove, IntPtr hWndNewNext);
 
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        private static extern IntPtr SendMessage(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
+
         /// <summary>
         /// The base handler runs first. On each clipboard change Paste is re-enabled only when the
         /// clipboard holds text and the dialog is ready for input.
@@ -177,9 +180,25 @@ public class StructureResolverDialog : Form
         {
             base.WndProc(ref m);
             int msg = m.Msg;
+            if (msg == WM_CHANGECBCHAIN)
+            {
+                if (m.WParam == _chainedWnd)
+                {
+                    _chainedWnd = m.LParam;
+                }
+                else if (_chainedWnd != IntPtr.Zero)
+                {
+                    SendMessage(_chainedWnd, m.Msg, m.WParam, m.LParam);
+                }
+                return;
+            }
             if (msg != WM_DRAWCLIPBOARD)
             {
                 return;
+            }
+            if (_chainedWnd != IntPtr.Zero)
+            {
+                SendMessage(_chainedWnd, m.Msg, m.WParam, m.LParam);
             }
             if (PasteButton != null)
             {
@@ -354,9 +373,7 @@ public class StructureResolverDialog : Form
                                 if (xmlNodeList.Item(i).Attributes.GetNamedItem("patterns").InnerText != "")
                                 {
                                     // Patterns are a lower-cased, comma-separated list. Any one
-                                    // pattern matching sets the match flag, though an "abc%"
-                                    // pattern that fails sets it back to false, so a later failing
-                                    // pattern of that form can undo an earlier match.
+                                    // pattern matching sets the match flag.
                                     string[] array2 = xmlNodeList.Item(i).Attributes.GetNamedItem("patterns").InnerText.ToLower().Split(new char[]
                                     {
                                         System.Convert.ToChar(",")
@@ -410,10 +427,9 @@ public class StructureResolverDialog : Form
                                             }
                                             else if (array2[j].Contains("%"))
                                             {
-                                                // "%x%" is a contains test, but it only applies when
-                                                // the input itself ends in "%"; Substring(1, Length
+                                                // "%x%" is a contains test; Substring(1, Length
                                                 // - 2) strips both percent signs from the pattern.
-                                                if (array2[j].StartsWith("%") & strTextString.EndsWith("%"))
+                                                if (array2[j].Length > 1 & array2[j].StartsWith("%") & array2[j].EndsWith("%"))
                                                 {
                                                     if (strTextString.ToLower().Contains(array2[j].Substring(1, array2[j].Length - 2)))
                                                     {
@@ -440,7 +456,7 @@ public class StructureResolverDialog : Form
                                                 {
                                                     // "x%" is likewise a contains test, not a
                                                     // starts-with test.
-                                                    if (strTextString.ToLower().Contains(array2[j].Substring(0, array2[j].Length - 1)))
+                                                    if (flag4 || strTextString.ToLower().Contains(array2[j].Substring(0, array2[j].Length - 1)))
                                                     {
                                                         flag4 = true;
                                                     }
@@ -504,12 +520,11 @@ public class StructureResolverDialog : Form
                                                     bool flag5 = false;
                                                     // A service is called only if the status grid has a
                                                     // row with its exact, case-sensitive name and the
-                                                    // text "Good Service". The cell values are read
-                                                    // without null checks here, unlike the patternless
-                                                    // pass below.
+                                                    // text "Good Service". Rows with empty cells are
+                                                    // skipped.
                                                     for (int l = 0; l < myStatus.dgvStatus.RowCount; l++)
                                                     {
-                                                        if (!(myStatus.dgvStatus.Rows[l].Cells[0].Value.ToString() != xmlNodeList2.Item(k).Attributes.GetNamedItem("name").InnerText) && !(myStatus.dgvStatus.Rows[l].Cells[1].Value.ToString() != "Good Service"))
+                                                        if (myStatus.dgvStatus.Rows[l].Cells[0].Value != null && myStatus.dgvStatus.Rows[l].Cells[1].Value != null && !(myStatus.dgvStatus.Rows[l].Cells[0].Value.ToString() != xmlNodeList2.Item(k).Attributes.GetNamedItem("name").InnerText) && !(myStatus.dgvStatus.Rows[l].Cells[1].Value.ToString() != "Good Service"))
                                                         {
                                                             flag5 = true;
                                                             break;
