@@ -393,7 +393,7 @@ namespace CALSARIX.Draw.Modules.Editor
                                         }
                                     }
                                 }
-                                else
+                                else if (nextrattachatom != null && firstlattachatom != null)
                                 {
                                     Atom rightmestatom = next.GetRightmostAtom();
                                     double x = Math.Max(rightmestatom.Xyz.x, nextrattachatom.Xyz.x + modeBondLength * 3) - (Sgroup.IsReverseDirectionalSequence(first) ? firstrattachatom.Xyz.x : firstlattachatom.Xyz.x);
