@@ -133,13 +133,13 @@ namespace CALSARIX.Draw.Modules.Editor
                 // The furthest reachable Value is Maximum minus LargeChange; setting Value beyond
                 // it would scroll past the end of the content.
                 int max = ScrollableMoleculeRendererContainer.vscroll.Maximum - ScrollableMoleculeRendererContainer.vscroll.LargeChange;
+                if (newOffset > max)
+                {
+                    newOffset = max;
+                }
                 if (newOffset < 0)
                 {
                     newOffset = 0;
-                }
-                else if (newOffset > max)
-                {
-                    newOffset = max;
                 }
                 ScrollableMoleculeRendererContainer.vscroll.Value = newOffset;
                 // The display centre is captured before ControlOrigin changes and written back
