@@ -541,7 +541,7 @@ namespace CALSARIX.Draw.Modules.Editor {
       double ratio = 1;
 
       if (RulerUnit == CALSARIX.Draw.Renderer.Preferences.Units.Empty)
-        ratio = 96 * 7.5;
+        ratio = 720 / 96.0;
       else if (RulerUnit == CALSARIX.Draw.Renderer.Preferences.Units.Cm)
         ratio = 720 / 2.54f;
 
