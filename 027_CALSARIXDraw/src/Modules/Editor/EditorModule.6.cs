@@ -295,7 +295,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 preselected_arrow_direction = -2;
                 bool have_edit_text = false;
 
-                Hashtable selectedObjects = selObjHash.Get();
+                Hashtable selectedObjects = selObjHash.Get() ?? new Hashtable();
 
                 // While the structure hover tool is active, no selection or text flag is set, so
                 // the style buttons below end up disabled.
