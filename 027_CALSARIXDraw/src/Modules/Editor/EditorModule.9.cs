@@ -60,9 +60,10 @@ namespace CALSARIX.Draw.Modules.Editor
 
                 // Title part for this residue, e.g. name "C" with display name "Cys" gives
                 // "C(Cys)". When the name already equals the display name, the superatom class
-                // name is put in brackets instead. RelatedAbbrev is dereferenced here before the
-                // null check further down, so a residue without one cannot reach this point.
+                // name is put in brackets instead. A residue without RelatedAbbrev shows its name
+                // only.
                 string currentDisplay = (unit.Name) + (
+                unit.RelatedAbbrev == null ? "" :
                 unit.Name != unit.RelatedAbbrev.DisplayName ?
                 "(" + unit.RelatedAbbrev.DisplayName + ")" : "(" + Sgroup.GetOriginalSuperAtomClassName(unit.RelatedAbbrev.SuperatomClass) + ")");
                 // Crosslinked residues and residues with a disulfide share one title path. The
@@ -299,6 +300,7 @@ namespace CALSARIX.Draw.Modules.Editor
                     // requested.
                     viewStructureDialog.Image = GenerateExpandedStructureImage(unit, true);
                     string currentDisplay = (unit.Name) + (
+                    unit.RelatedAbbrev == null ? "" :
                     unit.Name != unit.RelatedAbbrev.DisplayName ?
                     "(" + unit.RelatedAbbrev.DisplayName + ")" : "(" + Sgroup.GetOriginalSuperAtomClassName(unit.RelatedAbbrev.SuperatomClass) + ")");
                     if (unit.IsCrosslinked || unit.GetDisulfide() != null)
