@@ -93,6 +93,7 @@ namespace CALSARIX.Draw.Modules.Editor
         internal void ClearTracingBond()
         {
             this.tracingBond = null;
+            TypeCycledBondAtomsSwapped = false;
         }
 
         internal bool RestoreTracingBond()
@@ -147,6 +148,7 @@ namespace CALSARIX.Draw.Modules.Editor
             // This snapshot is taken before anything changes, so RestoreTracingBond can put back
             // the bond as it was before this click.
             TypeCycledBondCopy.CopyProperties(this.tracingBond);
+            TypeCycledBondAtomsSwapped = false;
 
             // Only the plain single-bond tool cycles the order. Any other tool falls through to
             // the branches below and sets its own type directly.
