@@ -519,9 +519,6 @@ namespace CALSARIX.Draw.Modules.Editor {
                     if (rsd.rememberMyChoice) {
                         // The remembered choice is saved to the preferences file.
                         PreferencesAction.SavePreferencesSettings(ResizePreferences, PreferencesPathFileName);
-                        if (rsd.UseSettingsCheckBox.Enabled && rsd.UseSettingsCheckBox.Checked) {
-                            ScaleSketchAction.ScalePreferences(prefs, ratio, true);
-                        }
                     }
                     rsd.Dispose();
                     rsd = null;
