@@ -898,9 +898,9 @@ namespace CALSARIX.Draw.Modules.Editor
 
         protected override bool ProcessDialogChar(char charCode)
         {
-            // Shortcuts stays null when the configuration had no shortcut section. Indexing it
-            // then throws before the base handling runs.
-            EditorShortcut e = Shortcuts[charCode] as EditorShortcut;
+            // Shortcuts stays null when the configuration had no shortcut section. The character
+            // then goes straight to the base handling.
+            EditorShortcut e = Shortcuts != null ? Shortcuts[charCode] as EditorShortcut : null;
             if (e!= null)
             {
                 e.RunShortcut();
