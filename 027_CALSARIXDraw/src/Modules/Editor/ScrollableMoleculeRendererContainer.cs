@@ -157,16 +157,17 @@ namespace CALSARIX.Draw.Modules.Editor
 		{
 			if(sender == this.hruler)
 			{
-				// The ruler margins are scaled by 100 * 0.394 into page margin units. For example,
-				// a ruler margin of 2.54 gives 100.076, which truncates to 100.
-				_editor.PageSettings.Margins.Left   = (int)(this.hruler.LeftMargin  * 100 * 0.394);
-				_editor.PageSettings.Margins.Right  = (int)(this.hruler.RightMargin * 100 * 0.394);
+				// Inch ruler margins are scaled by 100, other ruler margins by 100 * 0.394, into page
+				// margin units. For example, a metric ruler margin of 2.54 gives 100.076, which
+				// truncates to 100.
+				_editor.PageSettings.Margins.Left   = (int)(this.hruler.LeftMargin  * 100 * (this.hruler.Unit == Units.Inch ? 1 : 0.394));
+				_editor.PageSettings.Margins.Right  = (int)(this.hruler.RightMargin * 100 * (this.hruler.Unit == Units.Inch ? 1 : 0.394));
 			}
 			else if(sender == this.vruler)
 			{
 				// The vertical ruler's Left and Right margins map to the page's Top and Bottom.
-				_editor.PageSettings.Margins.Top    = (int)(this.vruler.LeftMargin  * 100 * 0.394);
-				_editor.PageSettings.Margins.Bottom = (int)(this.vruler.RightMargin * 100 * 0.394);
+				_editor.PageSettings.Margins.Top    = (int)(this.vruler.LeftMargin  * 100 * (this.vruler.Unit == Units.Inch ? 1 : 0.394));
+				_editor.PageSettings.Margins.Bottom = (int)(this.vruler.RightMargin * 100 * (this.vruler.Unit == Units.Inch ? 1 : 0.394));
 			}
 		}
 
