@@ -155,13 +155,15 @@ namespace CALSARIX.Draw.Modules.Editor
 
     private void Nextbutton_Click(object sender, EventArgs e)
     {
-      CurrentEntry++;
+      if (CurrentEntry < Elements.Count - 1)
+        CurrentEntry++;
       RefreshEntry();
     }
 
     private void Previousbutton_Click(object sender, EventArgs e)
     {
-      CurrentEntry--;
+      if (CurrentEntry > 0)
+        CurrentEntry--;
       RefreshEntry();
     }
 
