@@ -766,7 +766,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			else if (currentTool != null) 
 			{
 				// After a drag, the sub-tool chosen on the first drag event finishes the gesture.
-				ret = ret || currentTool.MouseReleased(event_Renamed, canvasObject);
+				ret = currentTool.MouseReleased(event_Renamed, canvasObject) || ret;
 			}
 
 			DealWithSequenceAsPickedAtom();
@@ -928,7 +928,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			} 
 			else if(!popupMenuOnScreenAtLastClick && currentTool != null) 
 			{
-				ret = ret || currentTool.MouseReleased(event_Renamed, canvas);
+				ret = currentTool.MouseReleased(event_Renamed, canvas) || ret;
 			}
 
 
