@@ -100,8 +100,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					CanvasObject canvasObj = (CanvasObject)canvasObjects[i];
 					// This overwrites the tool's arrow field for every canvas object scanned.
-					// After the loop it holds the arrow whose endpoint was hit, or else the last
-					// object checked.
+					// After the loop it holds the arrow whose endpoint was hit, or else null.
 					arrow = (ReactionArrow)canvasObj.GetRenderedOfType(typeof(ReactionArrow));
 					if (arrow != null)
 					{
@@ -122,6 +121,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 				}
 			}
+			if (mode < Mode.mode_START)
+				arrow = null;
 			// The cursor is only reassigned when the mode changes, which avoids resetting it on
 			// every move.
 			if (mode != oldMode)
