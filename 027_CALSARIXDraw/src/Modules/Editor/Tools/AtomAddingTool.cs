@@ -251,7 +251,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         if (c == '1')
                             this.radical = 2;
                         else
-                            this.radical = 1;
+                            this.radical = 3;
                     }
                     else
                     {
