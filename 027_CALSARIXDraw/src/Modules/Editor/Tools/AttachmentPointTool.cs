@@ -142,25 +142,29 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						Atom a1 = Bond.GetAtom(0);
 						Atom a2 = Bond.GetAtom(1);
 						// If neither end atom is an attachment point, the toggled bond is kept
-						// without firing the edit event or redrawing.
+						// and the edit event fires before redrawing.
 						if (!(a1.AttachmentPoint) && !(a2.AttachmentPoint)) 
 						{
+							FireEditEvent(Bond,e);
+							mr.AddMolecule(m, true);
 							return true;
 						}
 						Atom atomA = a1.AttachmentPoint ? a1 : a2;
 						Atom atomB = Bond.GetOtherAtom(atomA);
 						ArrayList atoms = Bond.GetConnectedPartOfAtoms(atomB);
 						// When the marked atom is reachable from the other side of the bond, or
-						// that side carries AttachmentInfo data, the method returns early without
-						// an event or redraw.
+						// that side carries AttachmentInfo data, the toggle is undone and the method
+						// returns early without an event or redraw.
 						if (atoms.IndexOf(atomA) >= 0) 
 						{
+							Bond.AttachmentPoint = !Bond.AttachmentPoint;
 							return true;
 						}
 						foreach (Atom a in atoms) 
 						{
 							if (a.HasDataLabel("AttachmentInfo"))
 							{
+								Bond.AttachmentPoint = !Bond.AttachmentPoint;
 								return true;
 							}
 						}
