@@ -125,7 +125,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 			// With no object under the cursor, the first selected bond stands in for it. The
 			// reaction location and the single-bond state below are then read from that bond.
-			if (bNullSelection && bonds != null)
+			if (bNullSelection && bonds != null && bonds.Count > 0)
                 childObject = (ChemObject)bonds[0];
 
 			Bond singleBond = null;
@@ -208,9 +208,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							{
 								if(rType != ReactionSupport.ReactionType.NONE)
 								{
-									// Arguments are passed as (isAllReactant, isAllProduct), while
-									// the callee declares them in the opposite order.
-									UpdateReactionItems(item,isAllReactant,isAllProduct);
+									// Arguments are passed in the callee's declared order,
+									// (isAllProduct, isAllReactant).
+									UpdateReactionItems(item,isAllProduct,isAllReactant);
 									UpdateMenuItemChecked(item as System.Windows.Forms.ToolStripMenuItem,bonds);
 									AddToActiveMenuItems(item, Bond.OTYPE);
 								}
@@ -694,8 +694,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		}
 		
 		/// <summary>
-		/// The parameters come in the order (isAllProduct, isAllReactant), which is the reverse of
-		/// the order the caller passes them in. Any edit here has to keep that swap in mind, or the
+		/// The parameters come in the order (isAllProduct, isAllReactant). Any edit here has to
+		/// keep that order in mind, or the
 		/// reactant and product wording will trade places.
 		/// </summary>
 		private void UpdateReactionItems(Component item, bool isAllProduct, bool isAllReactant)
@@ -1223,6 +1223,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// createPaletteDialog shows the dialog modally, so commitchanges and the rxn
 				// fields already hold the user's choice by the time the next line runs.
 				String str = (((DrawMenuItem) source).Text);
+				commitchanges = false;
 				createPaletteDialog(Bond.RXN_ORDER.PropertyName, str);
 				
 				if (commitchanges)
