@@ -803,10 +803,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				if(pickedAtom != null)
 				{
-                    // Atoms and bonds of reagent fragments are not edited; the return skips
-                    // EndUndoBlock.
+                    // Atoms and bonds of reagent fragments are not edited; the undo block is
+                    // closed before returning.
                     if (this.Editor.CheckForReagentFragment(pickedAtom) == true)
                     {
+                        this.Editor.EndUndoBlock();
                         return false;
                     }
 					Bond nb = BondTool.GetNewBond(this.Editor, pickedAtom, atomSnapTolerance, bondOrder, out newAtom, bondStereo, BondAlternate, BondTopology);
@@ -825,6 +826,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         if (this.Editor.CheckForReagentFragment(pickedBond) == true)
                         {
+                            this.Editor.EndUndoBlock();
                             return false;
                         }
                     }
