@@ -170,6 +170,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public void ShowTheDialog()
         {
             this.HideOnApply = false;
+            if (BracketToolDialogInstance == null) { BracketToolDialogInstance = new BracketToolDialog2(this); }
             if (BracketToolDialogInstance == null || !BracketToolDialogInstance.Visible)
             {
                 System.Windows.Forms.Form ParentForm = this.Editor.Integrator as System.Windows.Forms.Form;
@@ -373,7 +374,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     foreach (CALSARIX.Draw.Chemistry.Sgroup leftOver in list)
                                     {
                                         if (stayInList) break;
-                                        if (sgroup.InsideBonds != null)
+                                        if (sgroup.InsideBonds != null && leftOver.InsideBonds != null)
                                             foreach (CALSARIX.Draw.Chemistry.Bond leftOverBond in leftOver.InsideBonds)
                                             {
                                                 if (sgroup.InsideBonds.Contains(leftOverBond))
@@ -1201,6 +1202,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     tempobracket = null;
                 }
                 return bn;
+            }
+            if (tempobracket != null)
+            {
+                Editor.Molecule.RemoveChild(tempobracket);
+                tempobracket = null;
             }
             return false;
         }
