@@ -55,10 +55,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				ArrayList apSgroupParents = atom.GetParentsOfType(AttachmentPointSgroup.OTYPE);
 				Sgroup	sequenceParent = atom.GetSequenceParent();
 				Sgroup	leavingParent = atom.GetLeavingSgroupParent();
-				// A chain may not start from a multi-end atom, or from an atom that has attachment
-				// point, sequence and leaving group parents at once. Clearing the picked state
-				// makes later drags do nothing.
-				if (atom.MultiEndAtom || (apSgroupParents != null && apSgroupParents.Count > 0 && sequenceParent != null && leavingParent != null)) { // First atom is hydrogen or attachment point atom
+				// A chain may not start from a multi-end atom, or from an atom that has an attachment
+				// point parent. Clearing the picked state makes later drags do nothing.
+				if (atom.MultiEndAtom || (apSgroupParents != null && apSgroupParents.Count > 0)) { // First atom is hydrogen or attachment point atom
 					pickedAtom = null;
 					pickedBond = null;
 					pickedFragment = null;
