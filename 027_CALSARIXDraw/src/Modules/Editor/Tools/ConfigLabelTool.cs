@@ -146,9 +146,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                             break;
                                         }
                                         // Bonds are still scanned after all atoms proved
-                                        // configured; an unconfigured bond sets false, but only
-                                        // breaks this fragment's bond loop, so a later fragment
-                                        // can set it true again.
+                                        // configured; an unconfigured bond sets false and
+                                        // likewise stops the outer loop.
                                         if (frag.BondCount > 0)
                                         {
                                             foreach (Bond bond in frag.Bonds)
@@ -163,6 +162,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                                         if (!bond.ShowConfiguration)
                                                         {
                                                             showFragVal = false;
+                                                            unconfiguredAtomFound = true;
                                                             break;
                                                         }
                                                         else
@@ -172,6 +172,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                                     }
                                                 }
                                             }
+                                        }
+                                        if (unconfiguredAtomFound)
+                                        {
+                                            break;
                                         }
                                     }
                                 }
