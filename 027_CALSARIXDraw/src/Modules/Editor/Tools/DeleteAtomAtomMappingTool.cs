@@ -130,18 +130,19 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             if (containedObjects != null && containedObjects.Count > 0)
             {
-                // The loop runs backwards because each entry is removed as it is visited; once it
-                // finishes, containedObjects is always empty.
-                for (int i = containedObjects.Count - 1; i >= 0; i--)
+                // The loop runs backwards over a copy because each entry is removed as it is
+                // visited; containedObjects itself keeps every contained object.
+                ArrayList pending = (ArrayList)containedObjects.Clone();
+                for (int i = pending.Count - 1; i >= 0; i--)
                 {//get down to atoms
-                    CALSARIX.Draw.Chemistry.Atom ato = ((CanvasObject)containedObjects[i]).GetRenderedAtom();
+                    CALSARIX.Draw.Chemistry.Atom ato = ((CanvasObject)pending[i]).GetRenderedAtom();
                     // Atoms without a mapping number (zero) are not selected, so the lasso only
                     // highlights atoms the release would change.
                     if (ato != null && ato.AtomAtomMappingNumber != 0)
                     {
                         this.selectedAtoms.Add(ato);
                     }//only do this for atoms
-                    containedObjects.RemoveAt(i);
+                    pending.RemoveAt(i);
                 }
             }
 
@@ -151,7 +152,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 foreach (CanvasObject child in this.lastSelectedObjects)
                 {
-                    if (!containedObjects.Contains(child))
+                    if (containedObjects == null || !containedObjects.Contains(child))
                     {
                         Editor.UnselectObject(child.GetRenderedAtom());
                     }
