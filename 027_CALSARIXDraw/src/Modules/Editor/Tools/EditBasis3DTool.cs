@@ -178,10 +178,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		public override bool ObjectEntered(MouseEventArgs e, CanvasObject canvasObject)
 		{
 			// Highlight 3D objects, including setup of vectors.
-			if(Current3DObj.Type != FeatureVectorType)
+			if(Current3DObj == null || Current3DObj.Type != FeatureVectorType)
 			{
-				// This check dereferences Current3DObj without a null test, so it must be set
-				// before the pointer enters an object.
+				// When Current3DObj is not set, it is treated as not being a vector.
 				Feature3D feature = (Feature3D)canvasObject.GetRenderedOfType(typeof(Feature3D));
 				if(feature != null && feature.IsPoint)
 				{
