@@ -129,12 +129,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			int selectedIndex = dialog.FieldCombo.SelectedIndex;
 			
 			// Relies on the selected name being present in the combo. If it is not, SelectedIndex
-			// is -1 and this lookup throws.
-			DataFieldName dfName = (DataFieldName)currentFieldNames[selectedIndex]; 
+			// is -1 and the stored unit with a free-form field is used.
+			DataFieldName dfName = selectedIndex >= 0 ? (DataFieldName)currentFieldNames[selectedIndex] : null; 
 			 
-			dialog.UnitLabel.Text = dfName.Unit;
+			dialog.UnitLabel.Text = dfName != null ? dfName.Unit : unitString;
 
-			ArrayList fieldValues = dfName.Values;
+			ArrayList fieldValues = dfName != null ? dfName.Values : null;
 
 			// Fields with a fixed value list use the drop-down, and free-form fields use the text
 			// box.
