@@ -85,6 +85,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         [CleanupHint(CleanupHint.Hint.SetNull)]
         private ArrayList pickedSgroups;
 
+        // Groups found for particular menu items when the menu was built.
+        private ArrayList scsrTemplateSgroups;
+        private ArrayList removeAtomSgroups;
+        private ArrayList removeBondSgroups;
+
         private double atomhighlightdotwidth = 0;
 
         /// <summary>
@@ -192,6 +197,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 if (isValid)
                                 {
                                     AddToActiveMenuItems(item, Atom.OTYPE);
+                                    removeAtomSgroups = pickedSgroups;
                                 }
                             }
                         }
@@ -235,6 +241,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 if (isValid)
                                 {
                                     AddToActiveMenuItems(item, Bond.OTYPE);
+                                    removeBondSgroups = pickedSgroups;
                                 }
                             }
                         }
@@ -376,6 +383,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 {
                                     AddToActiveMenuItems(item, Bond.OTYPE);
                                     scsrTemplateAdded = true;
+                                }
+                                if (scsrTemplateAdded)
+                                {
+                                    scsrTemplateSgroups = pickedSgroups;
                                 }
                                 
                             }
@@ -1231,7 +1242,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // the usual save-structure message.
                     GenericEditorAction action = Editor.GetAction(typeof(SaveAsSCSRTemplateAction), true);
                     //if the selected sequence is a chain do not display the standard save structure message box.
-                    if ((pickedSgroups[0] as Sgroup).RelatedSeqUnit.Sequence.SequenceList.Count > 1)
+                    if ((scsrTemplateSgroups[0] as Sgroup).RelatedSeqUnit.Sequence.SequenceList.Count > 1)
                         action.PerformAction("FromRightClickMenu_SeqChain", EventArgs.Empty);
                     else
                         action.PerformAction("FromRightClickMenu", EventArgs.Empty);
@@ -1399,7 +1410,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         this.Editor.BeginUndoBlock("remove abbreviation");
                     }
-                    ExpandContractAbbreviationTool.RemoveAbbrev(pickedSgroups, this.Editor.Renderer.prefs.LabelHeight);
+                    ArrayList removeSgroups = new ArrayList();
+                    foreach (Sgroup sg in (menuItemName.Equals(REMOVEATOM) ? removeAtomSgroups : removeBondSgroups))
+                    {
+                        if (!sg.IsSequenceAbbreviation())
+                        {
+                            removeSgroups.Add(sg);
+                        }
+                    }
+                    ExpandContractAbbreviationTool.RemoveAbbrev(removeSgroups, this.Editor.Renderer.prefs.LabelHeight);
                 }
                 else if (menuItemName.Equals(CONTRACTFRAG))
                 {
