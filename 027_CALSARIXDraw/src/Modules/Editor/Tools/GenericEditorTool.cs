@@ -518,8 +518,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 parentCanvasObjects = new ArrayList();
                             }
                             parentCanvasObjects.Add(sg);
-                            // coobj is used without a null check here, unlike the other branches.
-                            coobj.Highlight2();
+                            // coobj is null when the parent S-group has no canvas object.
+                            if (coobj != null)
+                            {
+                                coobj.Highlight2();
+                            }
                         }
                     }
                 }
@@ -714,8 +717,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 for (int i = 0; i < tmpCollection.Count; i++)
                 {
                     var tmpMenuItem = tmpCollection[i] as ToolStripMenuItem;
-                    // This assumes every drop-down entry is a ToolStripMenuItem; a separator makes
-                    // the cast null.
+                    // Drop-down entries that are not a ToolStripMenuItem, such as separators, are
+                    // skipped.
+                    if (tmpMenuItem == null)
+                    {
+                        continue;
+                    }
                     if (tmpMenuItem.HasDropDownItems)
                     {
                         AddMenuClickEventHandler(tmpMenuItem);
@@ -1255,11 +1262,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 || mode == ResizeMode.mode_NW || mode == ResizeMode.mode_NE)
             {//need to maintain same aspect ratio
                 // Corner handles keep the selection's width/height ratio. With dx and dy both
-                // nonzero the ratio compared is dy / dx in integer division, so dx = 7, dy = 3
-                // gives 0, not 0.43; when either is zero the fallback is aspect - dy + dx, e.g.
+                // nonzero the ratio compared is dy / dx, so dx = 7, dy = 3
+                // gives 0.43; when either is zero the fallback is aspect - dy + dx, e.g.
                 // aspect 2, dx 0, dy 5 gives -3.
                 double aspect = selectionBounds.Width / selectionBounds.Height;
-                double resize_aspect = dx != 0 && dy != 0 ? dy / dx : (aspect - dy + dx);
+                double resize_aspect = dx != 0 && dy != 0 ? (double)dy / dx : (aspect - dy + dx);
 
                 // A resize ratio below the box's ratio lets the vertical drag drive the change and
                 // derives the width from it; otherwise the horizontal drag drives it and the
@@ -1283,11 +1290,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     endx += dx;
                     if (mode == ResizeMode.mode_SE || mode == ResizeMode.mode_NW)
                     {
-                        endy += dx * aspect;
+                        endy += dx / aspect;
                     }
                     else
                     {
-                        endy -= dx * aspect;
+                        endy -= dx / aspect;
                     }
                 }
 
