@@ -174,6 +174,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 case 1:
                     tg = Point3d.NormalToLine(cap[0], cap[3], Point3d.GetSignedAreaOfTriangle(cap[3], cap[1], cap[2]) > 0 ? -100.0 : 100.0);
                     cap = createCAPoints(cap[0], inf.Dragged, tg);
+                    if (cap == null)
+                        return null;
                     // createCAPoints puts the dragged point first; swapping restores the original
                     // start and end so the arrow direction does not reverse.
                     tg = cap[0];
