@@ -185,7 +185,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					atom.HydrogenCount_Max = val;
 					int hmin = atom.HydrogenCount_Min;
 					// A new maximum below the current minimum resets the minimum to 0.
-					if (val < hmin)
+					if (val != 0 && val < hmin)
 					{
 						hmin = 0;
 						atom.HydrogenCount_Min = hmin;
