@@ -352,6 +352,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
 
             currentatom = o.RenderedObject as Atom;
+            pickedAbbrev = null;
 
             // If there is no rendered atom, check the rendered object for a rendered sgroup. If that
             // sgroup is an abbrevation, it is pickedAbbrev
@@ -3065,6 +3066,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             Atom createdOrChangedAtom = null;
 
             string str = this.currentstring;
+
+            // Charge and radical are parsed afresh from the typed text for each in-place edit.
+            charge = 0;
+            radical = 0;
 
             if (str.Length == 0)
             {
