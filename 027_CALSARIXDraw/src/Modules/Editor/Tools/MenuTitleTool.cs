@@ -175,7 +175,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					continue;
 				}
-				else if (ReagentFragment(selectedObjectsHash))
+				else if (!ReagentFragment(selectedObjectsHash))
 				{
 				  continue;
 				}
@@ -250,7 +250,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			else if (name.Equals(FRAGMENT) && selectedObjectsHash[Fragment.OTYPE] != null)
 			{
-			  if (!ReagentFragment(selectedObjectsHash))
+			  if (ReagentFragment(selectedObjectsHash))
 			  {
 				AddToActiveMenuItems(component, Fragment.OTYPE);
 			  }
