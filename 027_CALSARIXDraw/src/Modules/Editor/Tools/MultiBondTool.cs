@@ -94,6 +94,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				return true;
 			}
 			Editor.UnselectAll(); // otherwise has a potential of interfering with what we are about to do.
+			pickedBond = null;
 			if (e.Button == MouseButtons.Right)
 				return true;
 			if (Editor != null)
@@ -167,6 +168,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					return false;
 				}
 				pickedFragment = (Fragment)atom.GetParent(Fragment.OTYPE);
+				pickedBond = null;
 				if (atomStack == null)
 					atomStack = new Stack();
 				else
