@@ -171,6 +171,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     _multiBond.Destroy();
                     this.Editor.EndUndoBlock();
                 }
+                else if (isBondEditing && MultiEndAtom != null && MultiEndAtom.Atoms != null)
+                {
+                    this.Editor.AbortUndoBlock();
+                }
 				this.Editor.UnselectAll();
 				Editor.Renderer.Refresh();
             }
@@ -277,8 +281,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             {
                                 if (MultiBond != null && MultiBond.MultiEndPoints == Bond.MultiEndPointsEnum.ANY)
                                 {
-                                    // This undo block stays open until the OK handler ends it, so
-                                    // the whole edit undoes as one step.
+                                    // This undo block stays open until the OK handler ends it or a
+                                    // cancel aborts it, so the whole edit undoes as one step.
                                     Editor.BeginUndoBlock("edit markush bond");
                                 }
                                 else//Bond.MultiEndPointsEnum.haptic
@@ -646,7 +650,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             else if( _multiBond != null)
             {
                 // When editing, the existing end atoms are kept; the bond and its group atoms are
-                // only marked as defined again.
+                // only marked as defined again, and the edit undo block is aborted.
                 _multiEndAtom.MultiEndAtomDefined = true;
 
                 Sgroup sgroup = _multiEndAtom.GetMarkushGroupData(); 
@@ -657,6 +661,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         atom.MultiEndAtomDefined = true;
                     }
                 }
+                if (_multiEndAtom.Atoms != null)
+                    Editor.AbortUndoBlock();
                 if (Editor.Renderer != null)
                     Editor.Renderer.Refresh();
 
