@@ -130,7 +130,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		}
 		
 		public override void RunAfterAction(object sender, EventArgs e) {
-			base.RunBeforeAction(sender, e);
+			base.RunAfterAction(sender, e);
 
 			if (this.tools != null) {
 				for (int i = 0; i<this.tools.Count; i++) {
