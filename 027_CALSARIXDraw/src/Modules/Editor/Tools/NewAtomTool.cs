@@ -167,13 +167,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // current element; the right button falls through to the base handling.
             if (o.RenderedObject is Rgroup && e.Button != MouseButtons.Right)
             {
-                Editor.BeginUndoBlock("Add rgroup member");
                 Rgroup rgroup = (Rgroup)o.RenderedObject;
                 string symbol = Editor.AtomToolStrip.selectedButton.Symbol;
-                Atom a = Atom.AddAtom(this.Editor.Molecule, null, new Point3d());
                 int atype = Editor.EditorModulePtable.InstanceGetAtomTypeFromSymbol(symbol);
-                // An unknown symbol leaves the new atom in place and the undo block open.
+                // An unknown symbol falls through to the base handling without adding an atom.
                 if (atype == -1) return base.MousePressed(e, o);
+                Editor.BeginUndoBlock("Add rgroup member");
+                Atom a = Atom.AddAtom(this.Editor.Molecule, null, new Point3d());
                 a.SetProperty(Atom.NAME, symbol);
                 a.SetProperty(Atom.TYPE, atype);
              
@@ -618,6 +618,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public bool UpdateAtoms(ArrayList objects, string symbol)
         {
             int atype = SymbolToType(symbol);
+            string origSymbol = symbol;
 
             #region loop for each type
             foreach (object o in objects)
@@ -726,7 +727,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     else
                     {
                         // recognize special list (e.g. [N,O] or NOT[N,O])
-                        symbol = symbol.Trim();
+                        symbol = origSymbol.Trim();
                         bool logic = false;
                         if (symbol.StartsWith("NOT"))
                         {
