@@ -756,6 +756,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             myPickedAtom = null;
             pickedRLogic = null;
             pickedRgroup = null;
+            pickedLogicInfo = null;
             Editor.UnselectAll();
             Editor.EditorCursor = Cursors.Default;
             setHandledObjectTypes(selectAllButBonds);
@@ -1384,6 +1385,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         {
                             pickedFragment = pickedFragment.GetTopFragParent();
                             PropertiesDialog dialog;
+                            pickedRgroupNumber = -1;
                             dialog = createExistingRGroupPanel(true, pickedFragment);
                             if (dialog != null)
                             {
@@ -1960,9 +1962,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 if (selectedText.Length > 0)
                 {
-                    // The frequency string read before the dialog opened is compared here, so that
-                    // property must be set; a null frequency throws.
-                    if (frequency.Equals(selectedText) == false)
+                    // The frequency string read before the dialog opened is compared here; a null
+                    // frequency counts as different.
+                    if (selectedText.Equals(frequency) == false)
                     {
                         rlogicItem.RemoveProperty(RgroupLogicItem.FREQUENCY);
                         rlogicItem.RemoveProperty(RgroupLogicItem.OCCURENCE);
