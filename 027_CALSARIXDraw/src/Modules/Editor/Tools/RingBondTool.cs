@@ -37,6 +37,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public Atom pickedRingAtom;
         [CleanupHint(CleanupHint.Hint.SetNull)]
         Atom nearRingAtom;
+        bool nearRingAtomCreated;
         [CleanupHint(CleanupHint.Hint.SetNull)]
         public Atom newAtom;
         [CleanupHint(CleanupHint.Hint.SetNull)]
@@ -327,7 +328,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // The picked ring atom is shared, so it is never destroyed here.
                     if (nearRingAtom != null)
                     {
-                        if (nearRingAtom != pickedRingAtom)
+                        if (nearRingAtom != pickedRingAtom && nearRingAtomCreated)
                             nearRingAtom.Destroy();
                         nearRingAtom = null;
                     }
@@ -361,13 +362,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 									}
 
                                     if (create)
+                                    {
                                         nearRingAtom = p;
+                                        nearRingAtomCreated = false;
+                                    }
                                 }
 
                                 if (!create)
                                 {
                                     // Create atom to represent the ring.
                                     nearRingAtom = new Atom((IPTableHolder)this.Editor);
+                                    nearRingAtomCreated = true;
                                     nearRingAtom.Ring_Atom = true;
                                     if (atoms != null)
 									{
@@ -424,7 +429,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // been chosen.
                         if (nearRingAtom != null)
                         {
-                            if (nearRingAtom != pickedRingAtom)
+                            if (nearRingAtom != pickedRingAtom && nearRingAtomCreated)
                                 nearRingAtom.Destroy();
                             nearRingAtom = null;
                         }
