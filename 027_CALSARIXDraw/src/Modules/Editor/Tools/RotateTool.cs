@@ -32,6 +32,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		[CleanupHint(CleanupHint.Hint.SetNull)]
 		private ArrayList lastSelectedObjects;
 		private bool rotating;
+		private int openUndoBlocks;
 		private Point3d mousePoint;
 		[CleanupHint(CleanupHint.Hint.ClearList)]
 		private ArrayList rotatingObjects;
@@ -239,6 +240,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (Editor != null)
                 {
                     Editor.BeginUndoBlock("rotation");
+                    openUndoBlocks++;
                 }
 			}
 	
@@ -274,6 +276,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (Editor != null)
                 {
                     Editor.BeginUndoBlock("rotation");
+                    openUndoBlocks++;
                 }
                 if (rotationRectangle != null)
                 {
@@ -537,8 +540,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 transTool.chemGraphicsObjects = null;
             }	
 
-			// Closes the undo block opened on press; a press that never became a rotation leaves
-			// it open.
+			// Closes the undo block opened on press, whether or not the press became a rotation.
 			if (rotating)
 			{
 				rotatingObjects.Clear();
@@ -554,12 +556,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						rotationRectangle.Destroy();
 					}
 				}
-
-                if (Editor != null)
-                {
-                    Editor.EndUndoBlock();
-                }
 			}
+            while (Editor != null && openUndoBlocks > 0)
+            {
+                Editor.EndUndoBlock();
+                openUndoBlocks--;
+            }
 			if (objectPressed != null)
 			{
 				CanvasObject co = canvas.GetFirstCanvasObjectForNode(objectPressed);
