@@ -130,6 +130,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 // is shown.
                 if (type.Equals(""))
                 {
+                    chain.Destroy();
+                    chain = null;
+                    Editor.AbortUndoBlock();
                     return refresh;
                 }
 
@@ -298,9 +301,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             Sequence currentSeq = GetSequenceHere(xStart, yStart);
             if (chain == null)
             {
-                // The undo block is opened before the bounds checks. If no chain follows,
+                // The undo block is opened only when the chain is created. If the chain is lost,
                 // MouseReleased aborts it.
-                Editor.BeginUndoBlock("add chain");
                 if (currentSeq != null)
                 {
                     double ex = Editor.Renderer.objectx(e.X);
@@ -318,6 +320,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     SequenceUnit u2 = FindNearstUnit(currentSeq, ex, ey);
                     if (u1 != null && u2 != null)
                     {
+                        Editor.BeginUndoBlock("add chain");
                         chain = new Chain();
                         Editor.Renderer.Molecule.AddChild(chain);
                         chain.Sequence = currentSeq;
