@@ -342,6 +342,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 				}
 			}
+			else if (this.currentTool == this.translateTool)
+			{
+				result = this.currentTool.MouseReleased(e, canvasObject);
+			}
 
 
 			this.Highlighting = true;
