@@ -670,7 +670,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					{
 						// Backspace on an empty box deletes the residue before the cursor, but
 						// only when the ID order shows it is really upstream.
-						if( previousAbbrev!=null && this.previousAbbrev.IsSequenceAbbreviation()&& ( this.previousAbbrev.SequenceID<=0 || this.currentAbbrevToConnect.SequenceID<=0 ||  this.previousAbbrev.SequenceID<this.currentAbbrevToConnect.SequenceID))
+						if( previousAbbrev!=null && this.previousAbbrev.IsSequenceAbbreviation()&& ( this.previousAbbrev.SequenceID<=0 || this.currentAbbrevToConnect==null || this.currentAbbrevToConnect.SequenceID<=0 ||  this.previousAbbrev.SequenceID<this.currentAbbrevToConnect.SequenceID))
 							RemoveChain(previousAbbrev,true);
 					}
 					else
@@ -1131,6 +1131,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				previousAbrev.Destroy();
 				nextAbrev.Destroy();
+				return;
 			}
 			Atom lastAtom=previousAbrev.GetSecondAttachPoint();
 			if( lastAtom==null)
@@ -1197,7 +1198,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
  									seq2Shift.Translate(deltax,deltay);
 								seq2Shift=prevSeq;
  								prevSeq=prevSeq.GetPreviousSequence();
- 								if( prevSeq.RelatedSeqUnit!=null && seq2Shift.RelatedSeqUnit!=null && prevSeq.RelatedSeqUnit.SequenceIndex>seq2Shift.RelatedSeqUnit.SequenceIndex)
+ 								if( prevSeq!=null && prevSeq.RelatedSeqUnit!=null && seq2Shift.RelatedSeqUnit!=null && prevSeq.RelatedSeqUnit.SequenceIndex>seq2Shift.RelatedSeqUnit.SequenceIndex)
  									break;
 							}
 							if( seq2Shift==comparingSeq)
@@ -3696,7 +3697,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								prevSeq=prevSeq.GetPreviousSequence();
 								// Stops when the walk reaches an item with a higher index, which
 								// is where it would enter a different part of the chain.
-								if( prevSeq.RelatedSeqUnit!=null && seq2Shift.RelatedSeqUnit!=null && prevSeq.RelatedSeqUnit.SequenceIndex>seq2Shift.RelatedSeqUnit.SequenceIndex)
+								if( prevSeq!=null && prevSeq.RelatedSeqUnit!=null && seq2Shift.RelatedSeqUnit!=null && prevSeq.RelatedSeqUnit.SequenceIndex>seq2Shift.RelatedSeqUnit.SequenceIndex)
 									break;
 							}
 							if( seq2Shift==comparingSeq)
