@@ -121,7 +121,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     sGroup.IsSideChain = true;
                                     sGroup.SideChainOrientation = fragment.SideChainOrientation.ToString();
                                 }
-                                if (residueTowardsUp)
+                                if (!IsAlternate)
+                                {
+                                    // Outside alternate mode every flipped residue is returned to up.
+                                    if (sGroup.FlipResidue)
+                                    {
+                                        sGroup.FlipSequenceAbbrev();
+                                    }
+                                }
+                                else if (residueTowardsUp)
                                 {
                                     if (!sGroup.FlipResidue)                          
                                     {
