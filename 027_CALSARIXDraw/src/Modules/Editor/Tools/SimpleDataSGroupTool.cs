@@ -739,8 +739,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             else if (currentTarget == FRAGMENT)
             {
-                // With no selection, the picked fragment's atoms and bonds are added, followed by
-                // all atoms and bonds of the molecule.
+                // With no selection, the picked fragment's atoms and bonds are added, or all atoms
+                // and bonds of the molecule when no fragment was picked.
                 if (selectedObjectsHash.Count <= 0)
                 {
                     Fragment fragment = pickedObject as Fragment;
@@ -749,8 +749,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         AddAllObjectsToSgroup(newSgroup, fragment.Atoms);
                         AddAllObjectsToSgroup(newSgroup, fragment.Bonds);
                     }
-                    AddAllObjectsToSgroup(newSgroup, molecule.Atoms);
-                    AddAllObjectsToSgroup(newSgroup, molecule.Bonds);
+                    else
+                    {
+                        AddAllObjectsToSgroup(newSgroup, molecule.Atoms);
+                        AddAllObjectsToSgroup(newSgroup, molecule.Bonds);
+                    }
                 }
                 else
                 {
