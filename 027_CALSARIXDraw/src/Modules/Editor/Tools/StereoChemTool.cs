@@ -250,7 +250,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           ((Atom) childObject).SetSgroupChangedFlagExplicitely();
         }
         if (childObject is Atom) {
-          if(!((Atom) childObject).IsPossibleStereoCenter() ||
+          if(!((Atom) childObject).IsPossibleStereoCenter() &&
             !((Atom) childObject).IsAxialStereo()) 
           {
             if (stereoGroupChanged) {
