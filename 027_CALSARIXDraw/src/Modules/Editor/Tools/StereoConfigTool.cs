@@ -350,6 +350,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 ArrayList outmols = new ArrayList();
                 ArrayList srcmols = new ArrayList();
+                ArrayList replacedFrags = new ArrayList();
                 // fragParents maps the first atom of each new molecule to the superatoms that
                 // owned the old fragment, so the ownership can be restored once the replacement is
                 // merged.
@@ -437,6 +438,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // add to list
                         outmols.Add(actMol);
                         srcmols.Add(cpyMol);
+                        replacedFrags.Add(currentFragment);
                         if (parentSuperAtoms.Count > 0)
                         {
                             if (fragParents == null)
@@ -497,6 +499,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 for (int k = frags.Count - 1; k >= 0; k--)
                 {
                     Fragment destFrag = frags[k] as Fragment;
+                    if (!replacedFrags.Contains(destFrag))
+                        continue;
                     destFrag.RemoveFromParents();   // remove relation to parent
                     destFrag.DestroyOnly();
                 }//end for
