@@ -301,8 +301,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		public void CancelAction()
         {
 			CancelDuplicate();
-			RestoreCursor();
-			this.m_bActive=false;
+			BasicCleanUp();
 			if(this.oldTool != null)
 			{
 				// The previous tool is reactivated without clearing the current selection, and the
@@ -406,11 +405,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         Rgroup editorR = null;
                         // Runs in reverse because matched R-groups are removed from mol during the
-                        // loop. editorR is not reset between iterations, so after a match, later
-                        // unmatched R-groups still merge into that earlier match.
+                        // loop. editorR is reset for each R-group, so only a matching number
+                        // causes a merge.
                         for (int i = dRgp.Count - 1; i >= 0; i--)
                         {
                             Rgroup dr = dRgp[i] as Rgroup;
+                            editorR = null;
                             if (editorRgp != null)
                             {
                                 foreach (Rgroup eR in editorRgp)
