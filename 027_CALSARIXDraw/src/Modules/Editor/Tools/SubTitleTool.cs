@@ -179,10 +179,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                     else if (menuName.Equals(GRAPHICSTITLE))
                     {
-                        // A reagent fragment ends the whole method, so later headings are never
-                        // added and the menu is never displayed for this call.
+                        // A reagent fragment skips the graphics heading only; later headings are
+                        // still checked and the menu is still displayed.
                         if (this.CheckForReagentFragment())
-                            return;
+                            continue;
                         bool flag = true;
 
                         try
