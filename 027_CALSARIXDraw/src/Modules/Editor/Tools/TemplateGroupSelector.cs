@@ -325,7 +325,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         if (f.Equals(folder))
           exists = true;
       }
-      if (!exists) {
+      if (!exists && folder != null) {
         UserFolders.Add(folder);
         // An unselected folder counts as added without showing it; a selected one is shown at
         // once.
@@ -850,7 +850,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
             mb.State = item.State;
             Molecule m = (Molecule) (item.Tag as ArrayList)[1];
             Sgroup a = m.GetMainAbbrev();
-            Abbreviation ab = (item.Tag as ArrayList)[2] as Abbreviation;
+            Abbreviation ab = (item.Tag as ArrayList).Count > 2 ? (item.Tag as ArrayList)[2] as Abbreviation : null;
             // Sequence abbreviations skip the file-based image and use a text bitmap of the letter
             // name.
             if (updateImage && !(a != null && a.IsSequenceAbbreviation())) {
@@ -871,7 +871,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
             }
             else {
               mb.Molecule = (Molecule) (item.Tag as ArrayList)[1];
-              if (ab.OneLetterDisplayName.Length > 1 | isThreeLetterDisplay)
+              if (ab != null && (ab.OneLetterDisplayName.Length > 1 | isThreeLetterDisplay))
               {
                 if (isThreeLetterDisplay)
                 {
@@ -938,7 +938,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
           image = (Image) (item.Tag as ArrayList)[0];
           // Molecules with a pseudoatom code keep the button's own image rather than the stored
           // one.
-          if(mb.Molecule.PseudoatomCode != null && mb.Molecule.PseudoatomCode.Length>0)
+          if(mb != null && mb.Molecule.PseudoatomCode != null && mb.Molecule.PseudoatomCode.Length>0)
             image = mb.Image;
         }
         if (image != null)
