@@ -1694,7 +1694,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 
                     status = AddToDirectory(((PathListViewItem)lvItem).FilePath, destPath, true);
-					if (isCut)
+					if (isCut && FileManageStatus.Success == status)
 					{
 						FileManageStatus status2 = RemoveFromDirectory(((PathListViewItem)lvItem).FilePath, true, true);
 						if (status2 == FileManageStatus.Success)
@@ -1856,7 +1856,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				}
 				
 				status = AddToDirectory(((PathListViewItem)lvItem).FilePath, destPath, true);
-				if (isCut)
+				if (isCut && FileManageStatus.Success == status)
 				{
 					FileManageStatus status2 = RemoveFromDirectory(((PathListViewItem)lvItem).FilePath, true, true);
 					if (status2 == FileManageStatus.Success)
@@ -2284,7 +2284,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				DirectoryInfo din = new DirectoryInfo(dir);
 				string strDestFile = strDestDir + Path.DirectorySeparatorChar;
 				strDestFile += din.Name;
-				copyDir(dir, strDestFile, update);
+				FileManageStatus subStatus = copyDir(dir, strDestFile, update);
+				if (FileManageStatus.Success != subStatus)
+				{
+					return subStatus;
+				}
 			}
 
 			return FileManageStatus.Success;
