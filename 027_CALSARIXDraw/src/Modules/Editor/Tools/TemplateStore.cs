@@ -41,6 +41,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         private Thread dasThread;
         private object dasThreadLock = new object();
         private ArrayList das = new ArrayList();
+        private readonly object rendererLock = new object();
 
         /// <summary>
         /// Get a treeview of the template set.
@@ -361,8 +362,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <summary>
         /// Only the first path segment after the watched root is used. For a file deeper down, the
         /// derived parent path does not match a second-level node and the file is ignored. A new
-        /// folder is added again under every root whose path prefixes it, which duplicates nodes
-        /// that already exist.
+        /// folder gets a node only when it lies straight under a root and has none there yet.
         /// </summary>
         private void OnCreated(object source, FileSystemEventArgs e)
         {
@@ -384,9 +384,23 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 if (isDirectory)
                 {
-                    if (fullpath.StartsWith(((root as PathTreeNode).FilePath)))
+                    // Only a folder straight under the root gets a node here, and only when the
+                    // code that made it has not added one already. The root's path ends in a
+                    // separator, the parent's does not; node paths may hold doubled separators.
+                    bool skip = string.Compare(dirInfo.Parent.FullName.TrimEnd(Path.DirectorySeparatorChar), (root as PathTreeNode).FilePath.TrimEnd(Path.DirectorySeparatorChar), true) != 0;
+                    foreach (TreeNode n in root.Nodes)
                     {
-                        AddDirectory(dirInfo, root, treeView1, false);
+                        if (n is PathTreeNode && (n as PathTreeNode).FilePath != null && string.Compare(Path.GetFullPath((n as PathTreeNode).FilePath), dirInfo.FullName, true) == 0)
+                            skip = true;
+                    }
+                    if (!skip)
+                    {
+                        PathTreeNode sub = new PathTreeNode(dirInfo.Name);
+                        sub.FileName = dirInfo.Name;
+                        sub.FilePath = dirInfo.FullName;
+                        sub.ImageIndex = -1;
+                        root.Nodes.Add(sub);
+                        AddDirectory(dirInfo, sub, treeView1, false);
                     }
                 }
                 else
@@ -1129,9 +1143,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             else
             {
-                mol.SetAttachmentPoints();
-                theHeadlessRenderer.Preferences.BackColor = Color.LightYellow;
-                bmp = theHeadlessRenderer.PaintMolecule(mol, 85, 65, false);
+                lock (rendererLock)
+                {
+                    mol.SetAttachmentPoints();
+                    theHeadlessRenderer.Preferences.BackColor = Color.LightYellow;
+                    bmp = theHeadlessRenderer.PaintMolecule(mol, 85, 65, false);
+                }
             }
 
             ArrayList notes = new ArrayList(3);
@@ -1197,9 +1214,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 else
                 {
-                    mol.SetAttachmentPoints();
-                    theHeadlessRenderer.Preferences.BackColor = Color.LightYellow;
-                    bmp = theHeadlessRenderer.PaintMolecule(mol, 85, 65, false);
+                    lock (rendererLock)
+                    {
+                        mol.SetAttachmentPoints();
+                        theHeadlessRenderer.Preferences.BackColor = Color.LightYellow;
+                        bmp = theHeadlessRenderer.PaintMolecule(mol, 85, 65, false);
+                    }
                 }
 
                 ArrayList notes = new ArrayList(2);
@@ -1274,9 +1294,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 else
                 {
-                    mol.SetAttachmentPoints();
-                    theHeadlessRenderer.Preferences.BackColor = Color.LightYellow;
-                    bmp = theHeadlessRenderer.PaintMolecule(mol, 85, 65, false);
+                    lock (rendererLock)
+                    {
+                        mol.SetAttachmentPoints();
+                        theHeadlessRenderer.Preferences.BackColor = Color.LightYellow;
+                        bmp = theHeadlessRenderer.PaintMolecule(mol, 85, 65, false);
+                    }
                 }
 
                 ArrayList notes = new ArrayList(3);
@@ -1473,9 +1496,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 if (item == null && treeView1 != null)
                 {
-                    // startNode may still point into the set tree here. IndexOf then returns -1,
-                    // and indexing with -1 would throw.
-                    if (startNode == null)
+                    // startNode may still point into the set tree here. The search then restarts
+                    // from the first root of this tree.
+                    if (startNode == null || treeView1.Nodes.IndexOf(startNode) < 0)
                     {
                         startNode = treeView1.Nodes[0];
                         path = null;
@@ -1766,7 +1789,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Tries an exact, case-insensitive match first. When exact is false, the similar search
         /// runs either way and its result replaces the exact hit, so the first prefix match in
         /// depth-first order wins. On a hit, currentParent records the node that holds the item and
-        /// path is cleared, so GetParentTreeNode falls back to currentParent.
+        /// path keeps the chain of nodes down to it.
         /// </summary>
         public ListViewItem GetChild(string name, TreeNode searchRoot, bool exact, bool usePseudoAtomCode)
         {
@@ -1812,7 +1835,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 path.Add(searchRoot);
                 pathchild = Search(-1, SIMILARSEARCH, usePseudoAtomCode);
                 currentParent = path[path.Count - 1] as TreeNode;
-                path = null;
             }
             return pathchild;
         }
