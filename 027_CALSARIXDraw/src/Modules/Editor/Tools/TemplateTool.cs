@@ -261,6 +261,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             
 					Atom attachAtom = null;
 					Fragment fragment = AddTemplateToFragment(molecule, xdown, ydown, out attachAtom);
+					if (fragment == null)
+						return false;
 					Rgroup.AddAttachmentPointsToFrag(fragment, pickedRgroup.AttachmentCount, attachAtom);
 
 					if (RGroupTool != null)
@@ -735,8 +737,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else
                 {
                     // A template without a fuse atom is placed through the position of its
-                    // NoStruct child. If it has neither, mtm stays null and the GetChild call
-                    // below throws.
+                    // NoStruct child. If it has neither, mtm stays null and null is returned.
                     NoStruct ns = (NoStruct)templateExtracted.GetChild(NoStruct.OTYPE);
                     if (ns != null)
                     {
@@ -747,6 +748,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
             }
 
+            if (mtm == null)
+                return null;
             Fragment fragmentToSend = (Fragment)mtm.GetChild(Fragment.OTYPE);
 
             // The added molecule is used only to take out its fragment. Its children are detached
@@ -778,18 +781,19 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				diffy = dy - p.y;
 
 				fragment = new Fragment();
-				ArrayList childTypes = templateMolecule.ChildrenTypes;
+				Molecule templateCopy = templateMolecule.Copy;
+				ArrayList childTypes = templateCopy.ChildrenTypes;
 				for (int i = 0; i < childTypes.Count; i++)
 				{
 					NodeProperty type = (NodeProperty)childTypes[i];
-					ArrayList children = templateMolecule.GetChildrenOfType(type);
+					ArrayList children = templateCopy.GetChildrenOfType(type);
 					for (int j = 0; j < children.Count; j++)
 					{
 						Node child = (Node)children[j];
                         Node newChild = null;
                         try
                         {
-                            // The same node instances are used, not clones, so each child gets
+                            // Nodes come from a copy of the template, and each child gets
                             // added to both the fragment and the molecule.
                             newChild = child;
                         }
