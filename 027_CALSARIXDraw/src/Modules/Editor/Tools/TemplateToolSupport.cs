@@ -901,6 +901,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     else
                     {
+                        if (this.Editor != null)
+                        {
+                            this.Editor.EndUndoBlock();
+                        }
                         return false;
                     }
 
