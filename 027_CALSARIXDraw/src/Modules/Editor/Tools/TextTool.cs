@@ -744,6 +744,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             break;
           pFactory.SetActiveControl(pFactory.GetPrevCtrl(sender), true);
           break;
+        case "formula":
+          DoFormulaCommand_Single(this.Editor);
+          break;
         default:
           DoFontCommand(this.Editor, sender as IHost.CTxtWinHostF, info.Name);
           break;
