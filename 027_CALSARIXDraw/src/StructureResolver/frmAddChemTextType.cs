@@ -28,7 +28,7 @@ namespace CALSARIX.Draw.StructureResolver
         /// <summary>
         /// In edit mode, the caller must preset the name and type fields to the entry's current
         /// values. inputCheck uses them to let the entry keep its own name and type.
-        /// btnServices_Click overwrites strChemTextType with the typed value.
+        /// btnServices_Click passes the typed type to the picker and leaves strChemTextType as it is.
         /// </summary>
         public string strChemTextName, strChemTextType, strPattern, strServices;
 		private StructureResolverDialog Dialog = null;
@@ -110,8 +110,8 @@ namespace CALSARIX.Draw.StructureResolver
             frmServiceSelector serviceForm = new frmServiceSelector(Dialog);
             serviceForm.Icon = Icon;
 			strServices = this.txtServices.Text;
-            strChemTextType = this.txtType.Text;
-            serviceForm.strChemTextType = strChemTextType;
+            string chemTextType = this.txtType.Text;
+            serviceForm.strChemTextType = chemTextType;
 			if (strServices!="")
 			{
 				// Services are stored space-separated, so a service name cannot contain a space.
@@ -131,9 +131,8 @@ namespace CALSARIX.Draw.StructureResolver
 				("Services").SelectNodes("Service");
 			for (int i = 0; i < chemtexts.Count; i++)
 			{
-				// This is a substring match, so type "name" also matches a service listing
-				// "chemicalname".
-				if (chemtexts.Item(i).Attributes.GetNamedItem("types").InnerText.Contains(strChemTextType))
+				// "types" holds space-separated type names; only a whole name matches.
+				if (Array.IndexOf(chemtexts.Item(i).Attributes.GetNamedItem("types").InnerText.Split(' '), chemTextType) >= 0)
 				{
 					string configName = chemtexts.Item(i).Attributes.GetNamedItem("name").InnerText;
 					if (! serviceForm.listBuilder1.lstSelected.Items.Contains(configName))
