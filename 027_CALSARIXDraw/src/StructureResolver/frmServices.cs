@@ -53,11 +53,14 @@ namespace CALSARIX.Draw.StructureResolver
             strServices = Dialog.strServices;
             InitializeComponent();
             EditMode = editMode;
-            TextReader textReader = new StringReader(strServices);
-            XmlDocument xDoc = new XmlDocument();
-            xDoc.Load(textReader);
-            XmlNodeList service_ = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
-            Count = service_.Count;
+            if (strServices != "No Data")
+            {
+                TextReader textReader = new StringReader(strServices);
+                XmlDocument xDoc = new XmlDocument();
+                xDoc.Load(textReader);
+                XmlNodeList service_ = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
+                Count = service_.Count;
+            }
 
             if (editMode && Count > 1) //HAD TO do this logic because sometimes only one service had been defined and this errored out
             {
@@ -159,9 +162,9 @@ namespace CALSARIX.Draw.StructureResolver
                             dgvTypes.Rows.Add();
 
                         // "types" holds the selected type names joined by single spaces, as the
-                        // save methods write them. A row is checked when its name occurs in that
-                        // string.
-                        if (strTypes.Contains(Types_.Item(i).Attributes.GetNamedItem("name").InnerText))
+                        // save methods write them. A row is checked when its name is one of the
+                        // space-separated names in that string.
+                        if (Array.IndexOf(strTypes.Split(' '), Types_.Item(i).Attributes.GetNamedItem("name").InnerText) >= 0)
                             dgvTypes.Rows[i].Cells[0].Value = true;
                         else
                             dgvTypes.Rows[i].Cells[0].Value = false;
