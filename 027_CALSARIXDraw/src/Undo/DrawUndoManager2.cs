@@ -215,9 +215,9 @@ namespace CALSARIX.Draw.Undo
 
 		public void BeginTextEditing(GraphicsSkText text, MoleculeRenderer mr)
 		{
-			// The previous text edit is not added to the history; it is only marked as modified.
+			// The previous text edit is added to the history before the new one starts.
 			if (m_pActiveEdit is TextUndoableEdit_Active)
-				FlushActiveTextEdit_Quiet();
+				FlushActiveTextEdit();
 			m_pActiveEdit = new TextUndoableEdit_Active(text, mr);
 		}
 
