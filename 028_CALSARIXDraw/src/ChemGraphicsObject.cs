@@ -260,13 +260,15 @@ namespace CALSARIX.Draw
                     object result = this.GetProperty(
                         ChemGraphicsObject.PEN_STYLE_TOKEN);
                     
-                    // Only string values are parsed. An int stored by the PenStyle setter is not a
-                    // string and reads as 0.
+                    // String values are parsed. An int, such as one stored by the PenStyle setter,
+                    // is read directly.
                     if (result != null && result is string)
                     {
                         result = Int32.Parse ((string) result);
                         Value = (Int32) result;
                     }
+                    else if (result is int)
+                        Value = (int) result;
                 }
                 catch (Exception)
                 {
@@ -969,8 +971,8 @@ namespace CALSARIX.Draw
             }
             
             
-            // PenStyleToken reads a number only when the stored value is a string. Tokens stored
-            // as int by the PenStyle setter read as 0 here and are not written.
+            // PenStyleToken reads a number when the stored value is a string or an int. A token
+            // of 0 is not written.
             if (PenStyleToken != 0)    // Pen Style Token for Glow
                 w.WriteProperty (SkcWriter.SkPropertiesType.Pen_Style_Token,
                     PenStyleToken);

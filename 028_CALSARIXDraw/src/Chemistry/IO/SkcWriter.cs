@@ -369,7 +369,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                     {
                         WriteByteProperty(SkPropertiesType.Pen_Style_Token, System.Convert.ToByte(propertyvalue));
                     }
-                    else if (WriterMode == Mode.Text)
+                    // The text format names only tokens 0 to 3, so DashDotDot (4) is left out there.
+                    else if (WriterMode == Mode.Text && (int)propertyvalue < PenStyleTokenStrings.Length)
                     {
                         WriteStringProperty(SkPropertiesType.Pen_Style_Token, PenStyleTokenStrings[((int)propertyvalue)], false);
                     }
