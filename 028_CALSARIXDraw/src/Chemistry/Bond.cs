@@ -1380,7 +1380,7 @@ namespace CALSARIX.Draw.Chemistry
 					}
 					frag1.AddChild(this);
 					ArrayList bonds2 = frag2.GetChildrenOfType(Bond.OTYPE);
-					for (int i = bonds2.Count - 1; i >= 0; i--)
+					for (int i = (bonds2 != null ? bonds2.Count : 0) - 1; i >= 0; i--)
 					{
 						Bond bond = (Bond)bonds2[i];
 						frag2.RemoveChild(bond);
@@ -1498,6 +1498,7 @@ namespace CALSARIX.Draw.Chemistry
 
 				}
 			}
+			selectedAtoms.Remove(selectedAtom);
 			selectedAtoms.Add(selectedAtom);
 			return selectedAtoms;
 		}
