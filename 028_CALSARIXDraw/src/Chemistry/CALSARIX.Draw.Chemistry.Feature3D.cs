@@ -758,11 +758,11 @@ namespace CALSARIX.Draw.Chemistry {
         public virtual Boolean AllBasisObjectsDefined()
         {
             // BasisObjectCount can come from AtomCount when there is no basis list. GetBasisObject
-            // then returns null, and CoordinateDefined is passed that null.
+            // then returns null, and that object counts as not defined.
             for (int i = 0, I = this.BasisObjectCount; i < I; i++)
             {
                 ChemObject basisObj = this.GetBasisObject(i);
-                if (!this.CoordinateDefined(basisObj))
+                if (basisObj == null || !this.CoordinateDefined(basisObj))
                 {
                     return false;
                 }
