@@ -518,8 +518,10 @@ namespace CALSARIX.Draw.Chemistry
 							chain.Start = start;
 							chain.Stop = stop;
 							chain.Sequence = seq;
-							// On this branch the prefix is not added to the type.
+							// On this branch the prefix is added to the type when missing.
 							chain.Type = cType;
+							if (!chain.Type.StartsWith(TYPE_PREFIX))
+								chain.Type = TYPE_PREFIX + chain.Type;
 							chain.Name = chainDataSgroup.DataText;
 							seq.AddChain(chain);
 
