@@ -537,6 +537,9 @@ namespace CALSARIX.Draw.Chemistry
         w.WriteObjectFontProperty(sg);
       }
 
+      // The label font of the molecule is needed below for an empty font name or a zero size, so
+      // without a molecule the object is left out before its header is written.
+      if (atom.Molecule == null && (this.Font_Name.Length == 0 || this.Size == 0)) return;
       w.WriteObjectProperty(SkcWriter.SkObjectsType.datasgroup);
       w.WriteProperty(SkcWriter.SkPropertiesType.Transparent);
       //datasgrps are defined by two screen coordinates:
@@ -557,6 +560,10 @@ namespace CALSARIX.Draw.Chemistry
       }
       if (size == 0)
       {
+        if (atom.Molecule.ChemLabelFont == null)
+        {
+          atom.Molecule.ChemLabelFont = new Font("Arial", 10.0f);
+        }
         // The size comes from the label font: a 10-point font gives (int)(10*10*0.67) = 67.
         size = (int)(atom.Molecule.ChemLabelFont.Size*10*0.67); 
       }
