@@ -289,6 +289,7 @@ namespace CALSARIX.Draw.Chemistry
 			short y1 = (short)(SkcWriter.objy2sky(crd.y + pp.y));
 			short x2 = (short)(SkcWriter.objx2skx(crd.x + pp.x));
 			short y2 = (short)(SkcWriter.objy2sky(crd.y + pp.y));
+			if ((this.Font_Name.Length == 0 || this.Size == 0) && chemObj.Molecule == null) return;
 			w.WriteObjectProperty(SkcWriter.SkObjectsType.datasgroup);
 			w.WriteProperty(SkcWriter.SkPropertiesType.Transparent);
 			//datasgrps are defined by two screen coordinates:
@@ -307,6 +308,10 @@ namespace CALSARIX.Draw.Chemistry
 			}
 			if (size == 0)
 			{
+        if (chemObj.Molecule.ConfigLabelFont == null)
+        {
+          chemObj.Molecule.ConfigLabelFont = new Font("Arial", 8.0f);
+        }
 				// The size is the font size times ten, so the default 8-point font gives 80.
 				size = (int)(chemObj.Molecule.ConfigLabelFont.Size*10);
 			}
@@ -314,7 +319,7 @@ namespace CALSARIX.Draw.Chemistry
 			// without a stereo group uses the absolute texts, and any other text is written as is.
 			string wedgeText = this.Text;
 			ChemText ct = chemObj.GetParent(ChemText.OTYPE) as ChemText;
-			if (ct != null)
+			if (ct != null && molParent != null)
 			{
         StereoGroup.StereoGroupType type = ct.StereoType;
 				if (type == StereoGroup.StereoGroupType.Or)
@@ -351,7 +356,7 @@ namespace CALSARIX.Draw.Chemistry
           }
 				}
 			}
-			else
+			else if (molParent != null)
 			{
         if (wedgeText.Equals("R"))
         {
