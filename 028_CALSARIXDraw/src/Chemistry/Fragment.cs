@@ -1335,6 +1335,8 @@ namespace CALSARIX.Draw.Chemistry
         }
         private static void CollectReagentDetailsIfAny(Molecule mol, ArrayList oldFrags)
         {
+            reagentFragwithAtoms = null;
+            reagentFragwithoutAtoms = null;
             if (mol == null)
             {
                 return;
@@ -1362,7 +1364,7 @@ namespace CALSARIX.Draw.Chemistry
                 if (orderedList != null && orderedList.Count > 0)
                 {
                     // Both static tables are replaced only when at least one reagent is found.
-                    // With no reagents they keep whatever an earlier rebuild stored.
+                    // With no reagents they stay null.
                     reagentFragwithAtoms = new Dictionary<Atom, Fragment>();
                     reagentFragwithoutAtoms = new List<Fragment>();
                     foreach (var item in orderedList)
@@ -2921,7 +2923,8 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         num_value = str;
                     }
-                    if (Int32.Parse(num_value) == rgroupNumber)
+                    int parsedNumber;
+                    if (Int32.TryParse(num_value, out parsedNumber) && parsedNumber == rgroupNumber)
                     {
                         return true;
                     }
