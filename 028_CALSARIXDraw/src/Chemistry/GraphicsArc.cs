@@ -75,7 +75,9 @@ namespace CALSARIX.Draw.Chemistry
 			// CopyProperties runs the base copy last, so the rotation fields are set here first
 			// and are not overwritten by it.
 			this.RotationAngle = arc.RotationAngle;
-			this.SelfRotate = arc.SelfRotate;
+			this.selfrot = arc.selfrot;
+			this.frcor = arc.frcor;
+			this.frmutcor = arc.frmutcor;
 
 			base.CopyProperties(newObj);
 		}
