@@ -196,9 +196,9 @@ namespace CALSARIX.Draw.Chemistry.IO
         }
         public virtual bool Feof()
         {
-            // True only after AdvanceToNextLine has moved past the end of the buffer; at exactly
-            // BufLen it is still false.
-            return CurLineOffset > BufLen;
+            // True once AdvanceToNextLine has moved to the end of the buffer; at exactly
+            // BufLen it is true.
+            return CurLineOffset >= BufLen;
         }
         public virtual char Fgetc()
         {
@@ -257,8 +257,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             }
             // CurLineLen excludes the line-break char that ended the scan; for "AB\r\nCD" from
             // offset 0, i stops at 3 so CurLineLen is 2. When no break is found, i equals BufLen
-            // and the last char of the buffer is dropped from the line.
-            CurLineLen = i - CurLineOffset - 1;
+            // and the line runs to the end of the buffer.
+            CurLineLen = i - CurLineOffset - ((flag || flag2) ? 1 : 0);
             // A "\r\n" or "\n\r" pair counts as one line ending, so CurLineLenWithEOLs covers both
             // chars; a lone "\r" or "\n" covers one, and "\r\r" gives two lines.
             if (i < num)
@@ -285,8 +285,8 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 CheckForLineWrapChar(LineWrapChar);
             }
-            // Returns false once the new line starts at or past the end of the buffer;
-            // CurLineOffset keeps growing after that, which is what makes Feof become true.
+            // Returns false once the new line starts at or past the end of the buffer, which is
+            // also when Feof becomes true.
             return CurLineOffset < num;
         }
         public override string GetCurLineSubString(int offset, int len)
