@@ -109,9 +109,9 @@ namespace CALSARIX.Draw.Chemistry.IO
             b.PenWidth = 10;
             b.Crossed = this.Crossed;
 
-            // ForeColor is used as an index into parser.Colors without a bounds check, unlike the
-            // font colour checks in CDXNode.
-            if(ForeColor >= 0)
+            // ForeColor is used as an index into parser.Colors only when it lies within the table;
+            // otherwise the default pen colour is kept.
+            if(ForeColor >= 0 && ForeColor < parser.Colors.Count)
                 b.PenColor = parser.Colors[ForeColor];
 
             if (Display != 0)
