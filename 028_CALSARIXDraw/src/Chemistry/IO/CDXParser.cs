@@ -98,7 +98,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     {
                         // Only IOException maps to CannotOpenFile. Other open failures, such as
                         // access denied, fall into the outer catch-all and end as Unknown.
-                        binaryReader = new BinaryReader(File.Open(fileName, FileMode.Open));
+                        binaryReader = new BinaryReader(File.Open(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
                     }
                     catch (IOException ex)
                     {
@@ -812,9 +812,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_OLEObject || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_EnhancedMetafile)
                 {
                     // When a size-in-bytes property came first, exactly that many bytes are read
-                    // with no length prefix, capped at what remains. Otherwise a 16-bit word is
-                    // skipped and a 16-bit length follows. The result therefore depends on
-                    // property order.
+                    // with no length prefix, capped at what remains. Otherwise the payload is read
+                    // by its own length prefix. The result therefore depends on property order.
                     if (embeddedObj.ObjectSize != 0)
                     {
                         byte[] buf = binaryReader.ReadBytes(LimitToRemaining(binaryReader, embeddedObj.ObjectSize));
@@ -822,9 +821,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     else
                     {
-                        binaryReader.ReadUInt16();
-                        ushort len = binaryReader.ReadUInt16();
-                        byte[] buf = binaryReader.ReadBytes(len);
+                        byte[] buf = GetPropertyValue(binaryReader);
                         embeddedObj.OleObject = buf;
                     }
                 }
@@ -3078,7 +3075,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     if ((cdxgr as CDXCurve).FillType == 2 || (cdxgr as CDXCurve).FillType == 4)
                     {
                         graphics.FillStyle = ChemGraphicsObject.FillStyles.SOLID;
-                        if (cdxgr.ForeColor != -1)
+                        if (IsValidColor(cdxgr.ForeColor))
                         {
                             graphics.FillColor = colors[cdxgr.ForeColor];
                         }
