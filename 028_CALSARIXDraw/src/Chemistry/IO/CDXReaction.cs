@@ -113,21 +113,27 @@ namespace CALSARIX.Draw.Chemistry.IO {
             // give 0, 1 and 2.
             int componentNumber = 0;
             foreach (uint fid in reactants) {
-                Fragment rFragment = new Fragment();
+                Fragment rFragment = parser.GetFragment(molecule, fid);
+                if (rFragment == null) {
+                    continue;
+                }
                 rFragment.IsGroup = true;
                 reactantsFragment.AddChild(rFragment);
                 molecule.AddChild(rFragment);
                 rFragment.Component_Num = componentNumber++;
             }
             foreach (uint fid in products) {
-                Fragment pFragment = new Fragment();
+                Fragment pFragment = parser.GetFragment(molecule, fid);
+                if (pFragment == null) {
+                    continue;
+                }
                 pFragment.IsGroup = true;
                 productsFragment.AddChild(pFragment);
                 molecule.AddChild(pFragment);
                 pFragment.Component_Num = componentNumber++;
             }
             if (parser.RearrangeReaction) {
-                if (arrows.Count <= 1) {
+                if (arrows.Count <= 1 && reactants.Count > 0) {
                     ArrangeReactionInOneLine(reactionArrow, molecule, parser);
                 }
             }
