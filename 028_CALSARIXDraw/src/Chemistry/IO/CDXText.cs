@@ -223,7 +223,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
                 } else {
                     if (!String.IsNullOrEmpty(number)) {
                         if (Char.IsLetter(last) || last.Equals(']') ||
-                            last.Equals(']')) {
+                            last.Equals(')')) {
                             if (!number.Equals("1")) {
                                 toReturn.Append(
                                     String.Format("{{\\sub {0}}}", number));
@@ -233,13 +233,13 @@ namespace CALSARIX.Draw.Chemistry.IO {
                         }
                         number = "";
                         if (wholeString[i].Equals('.')) {
-                            toReturn.Append(@"{'\b7}");
+                            toReturn.Append(@"{\'b7}");
                         } else {
                             toReturn.Append(wholeString[i]);
                         }
                     } else {
                         if (wholeString[i].Equals('.')) {
-                            toReturn.Append(@"{'\b7}");
+                            toReturn.Append(@"{\'b7}");
                         } else {
                             toReturn.Append(wholeString[i]);
                         }
@@ -250,7 +250,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
             // A number at the very end of the formula is flushed with the same rules.
             if (!String.IsNullOrEmpty(number)) {
                 if (Char.IsLetter(last) || last.Equals(']') ||
-                    last.Equals(']')) {
+                    last.Equals(')')) {
                     if (!number.Equals("1")) {
                         toReturn.Append(
                             String.Format("{{\\sub {0}}}", number));
