@@ -152,10 +152,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 			m.SetProperty(Molecule.NAME, reader.CurLineAsString.Trim());
 			reader.AdvanceToNextLine();
 			m.Initial = reader.GetCurLineSubString(0,6).Trim();
-			m.Origin = reader.GetCurLineSubString(6,10).Trim();
-			m.Date_String = reader.GetCurLineSubString(16,10).Trim();
+			m.Origin = reader.GetCurLineSubString(6,9).Trim();
+			m.Date_String = reader.GetCurLineSubString(15,12).Trim();
 			// regno only if > 0
-			int regno = (int) reader.ParseInteger(26,8);
+			int regno = (int) reader.ParseInteger(27,7);
 			if (regno != 0)
 				m.Regno = regno;
 			reader.AdvanceToNextLine();
