@@ -65,7 +65,11 @@ namespace CALSARIX.Draw.Chemistry.IO
 		{
 			System.Text.StringBuilder tbuf;
 
-			// convert link nodes to 'R'
+			// convert link nodes to 'R' on a copy, so the caller's molecule is not changed
+			if (ct.GetChildrenOfType(Sgroup.OTYPE) != null)
+			{
+				ct = MoleculeIO.ReadXML(MoleculeIO.GenerateXML(ct));
+			}
 			ct = ConvertLinkNodesToRGroups(ct);
 
 			// Ring bonds are resolved on an XML round-trip copy, so the caller's molecule is not
@@ -74,8 +78,8 @@ namespace CALSARIX.Draw.Chemistry.IO
 			System.Collections.ArrayList ringBonds = Molecule.FindRingBonds(ct);
 			if (ringBonds != null && 0 < ringBonds.Count)
 			{
-				// The copy is taken after ConvertLinkNodesToRGroups, which works on the caller's
-				// molecule directly.
+				// The copy is taken after ConvertLinkNodesToRGroups, which works on its own copy
+				// when link nodes are present.
 				ct = MoleculeIO.ReadXML(MoleculeIO.GenerateXML(ct));
 				MoleculePrefs moleculePrefs = new MoleculePrefs();
 				moleculePrefs.PiBondWriting = 1;
@@ -103,6 +107,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			int partidx;
 
 			System.Collections.ArrayList altCBVector = System.Collections.ArrayList.Synchronized(new System.Collections.ArrayList(10));
+			int writtenCB = 0;
 			System.Text.StringBuilder cprops = new System.Text.StringBuilder();
 			System.Text.StringBuilder tstr = new System.Text.StringBuilder();
 
@@ -286,14 +291,15 @@ namespace CALSARIX.Draw.Chemistry.IO
 					cprops.Append(CT_EPAREN);
 				}
 
-				// altCBVector is shared across components and never cleared, so the entries
-				// collected so far are appended again after each later component.
+				// altCBVector is shared across components and never cleared, so only the entries
+				// added for this component are appended after it.
 				if (altCBVector != null)
 				{
-					for (int ii = altCBVector.Count, jj = 0; jj < ii; jj++)
+					for (int ii = altCBVector.Count, jj = writtenCB; jj < ii; jj++)
 					{
 						cprops.Append(CT_SEMICOLON + ((System.String) altCBVector[jj]));
 					}
+					writtenCB = altCBVector.Count;
 				}
 			} // for structures
 
@@ -457,6 +463,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 				// The reaction is copied through XML before link nodes and ring bonds are
 				// converted, so those steps never touch the caller's molecule.
 				ct = MoleculeIO.ReadXML(MoleculeIO.GenerateXML(ct));
+				arrow = (ReactionArrow) ct.GetChild(ReactionArrow.OTYPE);
 				ct = ConvertLinkNodesToRGroups(ct);
 
 				// convert ring bonds if any exist
