@@ -812,8 +812,8 @@ namespace CALSARIX.Draw.Chemistry.IO
 				if (size < 1)
 					size = 120;
 				// A null name also passes the check at 753, since null is not equal to
-				// String.Empty, and it is then written unchanged.
-				if (fontName != null && fontName.Length == 0)
+				// String.Empty, and it gets the same fallback as an empty name.
+				if (string.IsNullOrEmpty(fontName))
 					fontName = FontFamily.GenericSansSerif.GetName(0);
 				WritePropertyList(SkPropertiesType.Font, fontName, (Int16)size, (byte)flags);
 			}
