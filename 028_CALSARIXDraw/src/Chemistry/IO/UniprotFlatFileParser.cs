@@ -37,6 +37,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
         private string fromEndpoint = EMPTY_STRING;
         private string toEndpoint = EMPTY_STRING;
         private string rawDescription = EMPTY_STRING;
+        private string editedDescription = EMPTY_STRING;
         private string type = EMPTY_STRING;
         private string description = EMPTY_STRING;
         private string original = EMPTY_STRING;
@@ -346,9 +347,13 @@ namespace CALSARIX.Draw.Chemistry.IO {
             try {
                 buffer = inputDescription;
                 removeDescriptionText (buffer, "Potential");
+                buffer = editedDescription;
                 removeDescriptionText (buffer, "Probable");
+                buffer = editedDescription;
                 removeDescriptionText (buffer, "By similarity");
+                buffer = editedDescription;
                 removeFTId (buffer);
+                buffer = editedDescription;
                 // Trailing whitespace and at most one final period are counted back from the end,
                 // so "x. " gives i = 1.
                 int length = buffer.Length;
@@ -361,7 +366,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
                     --i;
                 }
                 if (i < length) {
-                    buffer.Remove (i, length - i);
+                    buffer = buffer.Remove (i, length - i);
                 }
                 original = EMPTY_STRING;
                 variation = EMPTY_STRING;
@@ -376,7 +381,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
                         string bef = buffer.Substring (0, i);
                         for (int j = bef.Length - 1; j >= 0; --j) {
                             if (bef[j] == ' ') {
-                                bef.Remove (j, 1);
+                                bef = bef.Remove (j, 1);
                             }
                         }
                         original = String.Copy (bef);
@@ -394,11 +399,11 @@ namespace CALSARIX.Draw.Chemistry.IO {
                         string after = buffer.Substring (start, i - start);
                         for (int j = after.Length - 1; j >= 0; --j) {
                             if (after[j] == ' ') {
-                                after.Remove (j, 1);
+                                after = after.Remove (j, 1);
                             }
                         }
                         variation = String.Copy (after);
-                        buffer.Remove (0, i);
+                        buffer = buffer.Remove (0, i);
                     } else {
                         //deletion case, have to create no instance
                         i = buffer.IndexOf ("Missing");
@@ -408,7 +413,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
                             for (; j < length && buffer[j] != ':' && buffer[j] != '('; ++j) {
                                 // skip
                             }
-                            buffer.Remove (0, j);
+                            buffer = buffer.Remove (0, j);
                         }
                     }
                     length = buffer.Length;
@@ -417,13 +422,13 @@ namespace CALSARIX.Draw.Chemistry.IO {
                     }
                     if (length > 0) {
                         if (buffer[0] == '(' && buffer[length - 1] == ')') {
-                            buffer.Replace (buffer[length - 1], '.');
-                            buffer.Remove (0, 1);
+                            buffer = buffer.Remove (length - 1) + ".";
+                            buffer = buffer.Remove (0, 1);
                             if (char.IsLower (buffer[0])) {
-                                buffer.Replace (buffer[0], char.ToUpper (buffer[0]));
+                                buffer = char.ToUpper (buffer[0]) + buffer.Substring (1);
                             }
                         } else if (buffer[0] == ':') {
-                            buffer.Remove (0, 1);
+                            buffer = buffer.Remove (0, 1);
                             buffer += '.';
                         }
                     }
@@ -440,6 +445,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
         /// Removes unneeded description text.
         /// </summary> 
         private void removeDescriptionText (String buf, string txt) {
+            editedDescription = buf;
             int i = buf.IndexOf (txt);
             if (i >= 0) {
                 // A match counts only at the start or after '(' or whitespace, and line 394
@@ -457,7 +463,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
                             --i;
                             txtLen += 2;
                         }
-                        buf.Remove (i, txtLen);
+                        editedDescription = buf.Remove (i, txtLen);
                     }
                 }
             }
@@ -466,6 +472,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
         /// Removes the feature identifier text.
         /// </summary> 
         private void removeFTId (String buf) {
+            editedDescription = buf;
             int i = buf.IndexOf ("/FTId=");
             if (i >= 0) {
                 int bufLen = buf.Length;
@@ -479,7 +486,7 @@ namespace CALSARIX.Draw.Chemistry.IO {
                 if (start < bufLen && buf[start] == '.') {
                     ++start;
                 }
-                buf.Remove (i, start - i);
+                editedDescription = buf.Remove (i, start - i);
             }
         }
 
