@@ -309,7 +309,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     {
                         // The stream covers exactly the range given to SetNewByteArray, decoded as
                         // UTF-16.
-                        returnStream = new System.IO.BinaryReader(new System.IO.MemoryStream(cbuf, origOffset, origLength),
+                        returnStream = new System.IO.BinaryReader(new System.IO.MemoryStream(cbuf, origOffset, cbufLen - origOffset),
                                                                   new System.Text.UnicodeEncoding());
                     }
                     catch (System.Exception e)
@@ -388,7 +388,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             }
             else
             {
-                cbufLen = length;
+                cbufLen = offset + length;
             }
             // Parse positions are relative to the current line, so they restart at 0 for each
             // buffer and line.
@@ -446,8 +446,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
             }
             // i already points past the terminator, hence the -1; when the buffer ends without a
-            // terminator, the last byte is dropped from CurLineLen.
-            CurLineLen = i - curLineOffset - 1;
+            // terminator, there is none to subtract.
+            CurLineLen = found ? i - curLineOffset - 1 : i - curLineOffset;
             if (found && crFound)
             {
                 if (i < c)
