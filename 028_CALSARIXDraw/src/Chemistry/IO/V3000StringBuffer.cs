@@ -79,6 +79,15 @@ namespace CALSARIX.Draw.Chemistry.IO
 		/// <param name="strValue"></param>
 		public virtual void AppendMulti(string strValue)
 		{
+			int nlPos = strValue.IndexOf('\n');
+			if (nlPos >= 0)
+			{
+				AppendMulti(strValue.Substring(0, nlPos).TrimEnd('\r'));
+				NextLine();
+				AppendMulti(strValue.Substring(nlPos + 1));
+				return;
+			}
+
 			int nValuLen = strValue.Length;
 
 			// Unlike Append, this splits the value: the part that fits stays on this line and the
@@ -177,9 +186,6 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 			// add the wrapped text
 			AppendMulti(strValue);
-			// AppendMulti has already added the value's length, so this adds it a second time and
-			// the next wrap comes sooner.
-			curLineLen += strValue.Length;
 		}
 
 		/// <summary> Returns a String that represents the value of this StringBuffer.</summary>
