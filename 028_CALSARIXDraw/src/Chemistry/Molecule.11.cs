@@ -21,6 +21,21 @@ namespace CALSARIX.Draw.Chemistry
         /// <param name="otherAtom">atom that is selected to convert to Markush R group atom</param>
         private bool ConvertMarkushRingBondToNonRgAtom(Bond bond, CALSARIX.Draw.Chemistry.Atom ringAtom, CALSARIX.Draw.Chemistry.Atom otherAtom)
         {
+            // handle the other atom selected to be part of the structure
+            ArrayList otherAtoms = FindConnectedAtom(otherAtom, bond);
+            // A substituent that reaches back into the ring atom's own atoms stops the
+            // conversion with false before anything is changed.
+            if (otherAtoms != null)
+            {
+                for (int k = 0, lenCO = otherAtoms.Count; k < lenCO; k++)
+                {
+                    if (ringAtom.HasChild((Atom)otherAtoms[k]))
+                    {
+                        Console.WriteLine("Substituted structure should not be connected to the ring! Can't save this structure.");
+                        return false;
+                    }
+                }
+            }
             // get the child atoms of ring atom
             bool displaySubstitutionHole = false;
             // Search R-group numbers 1 to 999 and take the lowest one not yet defined. If all are
@@ -116,8 +131,6 @@ namespace CALSARIX.Draw.Chemistry
 
                 }
             }
-            // handle the other atom selected to be part of the structure
-            ArrayList otherAtoms = FindConnectedAtom(otherAtom, bond);
             // FindConnectedAtom may start from a child of otherAtom instead of otherAtom itself.
             // In that case the selected atom is destroyed and the first atom of the result takes
             // its place.
@@ -134,14 +147,6 @@ namespace CALSARIX.Draw.Chemistry
                     for (int k = 0, lenCO = otherAtoms.Count; k < lenCO; k++)
                     {
                         Atom copyAtom = (Atom)otherAtoms[k];
-                        // A substituent that reaches back into the ring atom's own atoms stops the
-                        // conversion with false. R atoms, bonds and fragment moves made before
-                        // this point are left as they are.
-                        if (ringAtom.HasChild(copyAtom))
-                        {
-                            Console.WriteLine("Substituted structure should not be connected to the ring! Can't save this structure.");
-                            return false;
-                        }
                         Fragment atomFrag = (Fragment)(copyAtom.GetParent(Fragment.OTYPE));
                         if (atomFrag != null)
                         {
