@@ -707,7 +707,9 @@ namespace DemoHeadlessRenderer_VB.Net {
 			openFileDialog.ShowDialog();
 		}
 		private void menubgcolorclick(object sender, System.EventArgs e) {
-			colorDialog.ShowDialog();
+			if (colorDialog.ShowDialog() != DialogResult.OK) {
+				return;
+			}
 			headlessRenderer.Preferences.BackColor = colorDialog.Color;
 			if (image != null) {
 				image.Dispose();
@@ -717,7 +719,9 @@ namespace DemoHeadlessRenderer_VB.Net {
 			this.propertyGrid1.Refresh();
 		}
 		private void menufgcolorclick(object sender, System.EventArgs e) {
-			colorDialog.ShowDialog();
+			if (colorDialog.ShowDialog() != DialogResult.OK) {
+				return;
+			}
 			headlessRenderer.Preferences.ForeColor = colorDialog.Color;
 			if (image != null) {
 				image.Dispose();
