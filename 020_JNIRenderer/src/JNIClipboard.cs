@@ -132,8 +132,8 @@ public unsafe class JNIClipboard
 
 	/// <summary>
 	/// Writes every newline-terminated line as a length byte plus ASCII bytes, then a zero byte.
-	/// For "ab\nc\n" the stream holds 2,'a','b',1,'c',0. Text after the last newline is not
-	/// written.
+	/// For "ab\nc\n" the stream holds 2,'a','b',1,'c',0. Text after the last newline is
+	/// written as a last line.
 	/// </summary>
 	public static MemoryStream FileToBufferedFile(String s)
 	{
@@ -152,7 +152,12 @@ public unsafe class JNIClipboard
 			if (next == -1)
 			{
 				// there are no more line endings so
-				// tell reader that we are done
+				// write the rest and tell reader that we are done
+				if (prev < stop)
+				{
+					bw.Write((byte) (stop - prev));
+					bw.Write(Encoding.ASCII.GetBytes(s.Substring(prev)));
+				}
 				bw.Write((byte) 0);
 				// Closing the writer also closes ms, so callers get a closed stream that ToArray
 				// can still read.
