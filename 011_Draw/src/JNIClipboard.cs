@@ -118,10 +118,15 @@ public class JNIClipboard
         {
             pos = pos1;
             pos1 = s.IndexOf('\n', pos);
-            // With no newline left, any trailing text after the last newline is dropped and only
-            // the zero terminator is written.
+            // With no newline left, any trailing text after the last newline is written as a
+            // last line, then the zero terminator.
             if (pos1 == -1)
             {
+                if (pos < slen)
+                {
+                    b.Write((byte)(slen - pos));
+                    b.Write(Encoding.ASCII.GetBytes(s.Substring(pos)));
+                }
                 b.Write((byte)0);
                 b.Close();
                 break;
