@@ -371,7 +371,7 @@ namespace CALSARIX.Draw
                         gZipBytes = uncompressImage.Read(retObject, totalGZip, 100);
                         totalGZip += gZipBytes;
                     }
-                    while (gZipBytes == 100);
+                    while (gZipBytes > 0);
                     uncompressImage.Close();
                     byteStream.Close();
                     // The result is trimmed to the bytes actually decompressed. An input that
@@ -1310,9 +1310,8 @@ namespace CALSARIX.Draw
                 this.m_DrawApp.VisibleChanged += m_eventHandler;
                 if ( Preferences != null )
                     Preferences.CopyTo(m_DrawApp.Preferences);
-                // A null m throws here. The exception is logged, and the editor is then shown
-                // without any data.
-                Molecule copyMol = (Molecule)m.Copy;
+                // A null m loads an empty editor.
+                Molecule copyMol = m != null ? (Molecule)m.Copy : new Molecule();
 
                 ArrayList atoms = copyMol.GetChildrenOfType(Atom.OTYPE);
                 if (atoms != null)
@@ -1666,6 +1665,7 @@ namespace CALSARIX.Draw
                 }
 
                 //Dimensions
+                this.m_MoleculeRenderer.Molecule = this.CopyMolecule(m_Molecule);
                 BoundingBox box = m_MoleculeRenderer.GetStructureBoundingBox();
                 // The names are swapped: height comes from the box width and width from the box
                 // height. They are passed to PaintMolecule in that same order.
@@ -1758,11 +1758,12 @@ namespace CALSARIX.Draw
                 if (!retVal)
                 {
                     // After a failed write, the clipboard is read once and the write is retried.
-                    // Reading with PasteFromClipboard also replaces m_Molecule with whatever the
-                    // clipboard already held.
+                    // The current structure is restored after those reads.
+                    Molecule savedMolecule = m_Molecule;
                     PasteFromClipboard();
                     retVal = ClipboardAccess.Clipboard.WriteToClipboard(new object[] { skcBytes, calsarixCtBytes, emetabytes, winmetabytes, molBytes }, IntPtr.Zero, DrawUtil.PortableMode);
                     PasteFromClipboard();
+                    m_Molecule = savedMolecule;
                 }
                 theGraphics.ReleaseHdc(theHandle);
                 theGraphics.Dispose();
