@@ -13,8 +13,8 @@ namespace CALSARIX.Draw.StructureResolver
     public class frmServiceSelector : Form
     {
         /// <summary>
-        /// Must be set before New or Edit is used. Each service's types attribute is searched for
-        /// it as a substring, and a null value makes Contains throw.
+        /// Must be set before New or Edit is used. A service is listed when this is one of the
+        /// space-separated names in its types attribute.
         /// </summary>
         public string strChemTextType;
 
@@ -81,7 +81,7 @@ namespace CALSARIX.Draw.StructureResolver
 					{
 						// Every Service element needs types and name attributes. GetNamedItem
 						// returns null for a missing one, and the next member access then throws.
-						if (xmlNodeListLoop.Item(i).Attributes.GetNamedItem("types").InnerText.Contains(strChemTextType))
+						if (Array.IndexOf(xmlNodeListLoop.Item(i).Attributes.GetNamedItem("types").InnerText.Split(' '), strChemTextType) >= 0)
 						{
 							string value = xmlNodeListLoop.Item(i).Attributes.GetNamedItem("name").InnerText;
 							if (!lstTempSelected.Items.Contains(value))
@@ -135,7 +135,7 @@ namespace CALSARIX.Draw.StructureResolver
 					xmlNodeListLoop = doc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
 					for (int i = 0; i < xmlNodeListLoop.Count; i++)
 					{
-						if (xmlNodeListLoop.Item(i).Attributes.GetNamedItem("types").InnerText.Contains(strChemTextType))
+						if (Array.IndexOf(xmlNodeListLoop.Item(i).Attributes.GetNamedItem("types").InnerText.Split(' '), strChemTextType) >= 0)
 						{
 							string value = xmlNodeListLoop.Item(i).Attributes.GetNamedItem("name").InnerText;
 							if (!lstTempSelected.Items.Contains(value))
