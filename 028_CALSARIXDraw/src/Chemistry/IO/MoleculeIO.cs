@@ -224,7 +224,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                             MolByteArrayReader br = reader as MolByteArrayReader;
                             if (br == null) { ret = -5; return null; }
                             CDXReadReport status;
-                            Molecule mol = ReadCDX(new MemoryStream(br.cbuf, br.origOffset, br.origLength, false), true, out status);
+                            Molecule mol = ReadCDX(new MemoryStream(br.cbuf, br.origOffset, br.cbufLen - br.origOffset, false), true, out status);
                             ret = status == CDXReadReport.Success ? 0 : status == CDXReadReport.SuccessWithWarning ? -10
                                 : status == CDXReadReport.CannotOpenFile ? -6 : -1;
                             return mol;
