@@ -286,11 +286,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                         {
                             if (string.Intern(script) == string.Intern(VALCNTSCRPT) || string.Intern(script) == string.Intern(OLATOMCNTSCRPT) || string.Intern(script) == string.Intern(OLBONDCNTSCRPT))
                             {
-                                // Count results must start with the number followed by a space.
+                                // Count results start with the number followed by a space.
                                 // For example, "3 ..." gives a count of 3, and a count of 0 counts
-                                // as a pass. A result with no space makes Substring throw.
-                                string num = parsedResult.Substring(0, parsedResult.IndexOf(" "));
-                                if (int.Parse(num) > 0)
+                                // as a pass. A result with no space is taken whole, and one that
+                                // is not a number counts as a pass.
+                                string num = (parsedResult != null && parsedResult.IndexOf(" ") >= 0) ? parsedResult.Substring(0, parsedResult.IndexOf(" ")) : parsedResult;
+                                int count;
+                                if (int.TryParse(num, out count) && count > 0)
                                 {
                                     string calcScript = string.Empty;
                                     if (string.Intern(script) == string.Intern(VALCNTSCRPT))
