@@ -84,13 +84,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 		{
 			string molstring = String.Empty;
 
-			/* The unmap should removing all the known features from the Molecule
-				 * and then Clear the reaction mappings
+			/* The known features are written with the molfile that clears the reaction
+				 * mappings, and are removed from the Molecule afterwards
 				 */
+			string molfile = Editor.MolfileString;
 			Editor.Molecule.RemoveTemporaryDataSgroupForSketchFeature();
 			Editor.Molecule.RemoveDataSgroupForConfigLabels();
 			// On failure the molecule, undo history and view stay unchanged.
-			bool bSuccess = CaldaDexAPIIO.ClearReactionMapping(Editor.MolfileString, out molstring);
+			bool bSuccess = CaldaDexAPIIO.ClearReactionMapping(molfile, out molstring);
 			if (bSuccess)
 			{
 				var newMol = Editor.MolIO.ReadMoleculeFromString(molstring);
