@@ -76,5 +76,24 @@ namespace CALSARIX.Draw.Tests
             Assert.Contains("M  STY  1   1 SUP", molfile);
             Assert.Contains("M  SMT   1 Ph", molfile);
         }
+
+        // Right arrow with the two bonds of C-C-O selected (no atoms): every atom moves by the same step, the middle
+        // atom both bonds share too.
+        [Fact]
+        public void ArrowKeyMovesAnAtomSharedByTwoSelectedBondsOnce()
+        {
+            double[] shift = null;
+            EditorTests.InRenditorEditor(FacadeScriptTests.Ethanol, draw =>
+            {
+                EditorModule em = draw.EditorModule;
+                var atoms = em.Molecule.Atoms.Cast<Atom>().ToArray();
+                double[] before = atoms.Select(a => a.Xyz.x).ToArray();
+                foreach (Bond b in em.Molecule.Bonds) em.SelectObject(b);
+                Assert.True(em.MoveWithArrowKey(new KeyEventArgs(Keys.Right), em.Renderer));
+                shift = atoms.Select((a, i) => Math.Round(a.Xyz.x - before[i], 6)).ToArray();
+            });
+            Assert.True(shift[0] > 0);
+            Assert.Equal(new[] { shift[0], shift[0], shift[0] }, shift);
+        }
     }
 }
