@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Windows.Forms;
 using CALSARIX.Draw.Chemistry;
@@ -34,6 +35,35 @@ namespace CALSARIX.Draw.Tests
             });
             Assert.NotEqual(0, reactant);
             Assert.Equal(reactant, product);
+        }
+
+        // Reactions > Delete Atom-Atom Map: a lasso drawn round the reactant, then taken back round its O atom, leaves
+        // that atom out, so the release clears the map numbers of the carbons only.
+        [Fact]
+        public void DeleteLassoTakenBackOffAnAtomKeepsThatAtomsMap()
+        {
+            int carbon = -1, oxygen = -1;
+            EditorTests.InRenditorEditor(Rxn, draw =>
+            {
+                EditorModule em = draw.EditorModule;
+                ArrayList atoms = em.Molecule.Atoms;
+                ((Atom)atoms[0]).AtomAtomMappingNumber = ((Atom)atoms[3]).AtomAtomMappingNumber = 1;
+                ((Atom)atoms[2]).AtomAtomMappingNumber = ((Atom)atoms[5]).AtomAtomMappingNumber = 2;
+                em.GenericTool = em.GetTool(typeof(DeleteAtomAtomMappingTool));
+                int[] x = new int[3], y = new int[3];
+                for (int i = 0; i < 3; i++) { x[i] = (int)em.Renderer.screenx(((Atom)atoms[i]).Xyz.x); y[i] = (int)em.Renderer.screeny(((Atom)atoms[i]).Xyz.y); }
+                int l = x[0] - 15, r = x[2] + 15, c = (x[1] + x[2]) / 2, t = Math.Min(y[0], y[1]) - 15, b = Math.Max(y[0], y[1]) + 15;
+                Control canvas = em.DrawingPanel;
+                // round all three atoms, then once more round the part right of c: the O is inside twice, so outside
+                EditorTests.Mouse(canvas, "OnMouseDown", l, b);
+                foreach (var p in new[] { (l, t), (r, t), (r, b), (c, b), (c, t), (r, t), (r, b), (c, b) })
+                    EditorTests.Mouse(canvas, "OnMouseMove", p.Item1, p.Item2);
+                EditorTests.Mouse(canvas, "OnMouseUp", c, b);
+                carbon = ((Atom)atoms[0]).AtomAtomMappingNumber;
+                oxygen = ((Atom)atoms[2]).AtomAtomMappingNumber;
+            });
+            Assert.Equal(0, carbon);
+            Assert.Equal(2, oxygen);
         }
     }
 }
