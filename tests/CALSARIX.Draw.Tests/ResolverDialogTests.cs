@@ -60,5 +60,30 @@ namespace CALSARIX.Draw.Tests
             }
             Assert.Equal(13, atoms);
         }
+
+        // The resolver's custom dictionary browser: Next on the last entry and Previous on the first stay there.
+        [Fact]
+        public void DictionaryBrowserStaysOnItsOnlyEntryAtNextAndPrevious()
+        {
+            string position = null;
+            var saved = CALSARIX.Draw.Chemistry.IO.LandaTiaIO.CustomDictionary;
+            try
+            {
+                var dictionary = new CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionary();
+                dictionary.Elements.Add(new CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry("ethanol", "CCO", "User added", DateTime.Now));
+                CALSARIX.Draw.Chemistry.IO.LandaTiaIO.CustomDictionary = dictionary;
+                EditorTests.InShownDrawApp(app =>
+                {
+                    using (var browser = new CALSARIX.Draw.Modules.Editor.StructureResolverCustomDictionaryBrowser(app.EditorModule, null))
+                    {
+                        foreach (string button in new[] { "Nextbutton_Click", "Previousbutton_Click" })
+                            browser.GetType().GetMethod(button, Any).Invoke(browser, new object[] { null, EventArgs.Empty });
+                        position = ((Label)browser.GetType().GetField("Positionlabel", Any).GetValue(browser)).Text;
+                    }
+                });
+            }
+            finally { CALSARIX.Draw.Chemistry.IO.LandaTiaIO.CustomDictionary = saved; }
+            Assert.Equal("1/1", position);
+        }
     }
 }
