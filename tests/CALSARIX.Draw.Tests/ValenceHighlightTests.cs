@@ -30,5 +30,25 @@ namespace CALSARIX.Draw.Tests
             });
             Assert.True(lit);
         }
+
+        // Chemistry > Check Valence: the OK button of its dialog hides the dialog and gives the editor back.
+        [Fact]
+        public void CheckValenceOkHidesTheDialog()
+        {
+            bool hidden = false, enabled = false;
+            EditorTests.InRenditorEditor(ChemistryJobTests.FiveValentCarbon(), draw =>
+            {
+                ModalDialogTests.WithDialog<PropertiesDialog>(draw.EditorModule, typeof(ValenceCheckAction), d =>
+                {
+                    d.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
+                    hidden = !d.Visible;
+                    if (!hidden)
+                        typeof(PropertiesDialog).GetMethod("key_Down", Any).Invoke(d, new object[] { d, new KeyEventArgs(Keys.Escape) });
+                });
+                enabled = draw.Enabled;
+            });
+            Assert.True(hidden);
+            Assert.True(enabled);
+        }
     }
 }
