@@ -679,7 +679,7 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     Fragment.AddFragment(fragB, fragA);
                     if (fragA == null)
-                        fragB.AddChild(b);
+                        fragB.AddChild(a);
                 }
 
                 bond = new Bond();
@@ -969,13 +969,13 @@ namespace CALSARIX.Draw.Chemistry
 
 
 		/// <summary>
-		/// Tests only ring[1] to ring[depth - 3]. ring[0] is left out because arriving at it is the
+		/// Tests only ring[1] to ring[depth - 2]. ring[0] is left out because arriving at it is the
 		/// closure test in PropagateRing. ring[depth - 1] is already excluded by the back-step
 		/// check there.
 		/// </summary>
 		private bool ringContains(Atom[] ring, Atom testatom, int depth)
 		{
-			for (int i = 1; i < depth - 2; i++)
+			for (int i = 1; i < depth - 1; i++)
 			{
 				if (ring[i] == testatom) return true;
 			}
