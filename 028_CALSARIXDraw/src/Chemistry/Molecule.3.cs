@@ -730,7 +730,7 @@ namespace CALSARIX.Draw.Chemistry
 							else 
 							{
 								//continue doing bonds as long as we are not at the end 
-								num3 = KekuleBondOtherAtom(i, num2, atomIndexFromBond, atomIndexToBond);
+								num3 = KekuleBondOtherAtom(num, num2, atomIndexFromBond, atomIndexToBond);
 								bondOrder[num2] = Bond.BondTypeEnum.SINGLE;
 								coordinationNumber[num]--;
 								coordinationNumber[num3]--;
