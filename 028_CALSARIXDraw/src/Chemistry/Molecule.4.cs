@@ -494,11 +494,12 @@ namespace CALSARIX.Draw.Chemistry
 
                 if (HasMultGroup())
                 {
-                    // With multiple groups, the atom count comes from an expanded clone so this
-                    // molecule stays unexpanded. The bond count is still this molecule's own.
+                    // With multiple groups, the atom and bond counts come from an expanded clone so
+                    // this molecule stays unexpanded.
                     Molecule tmpMol = (Molecule)this.Clone();
                     tmpMol.ExpandMultGroups();
                     atomCount = (int)tmpMol.AtomCount;
+                    bondCount = (int)tmpMol.BondCount;
                 }
 
                 // The limit is 999 per kind: 999 atoms stay V2000, 1000 need V3000.
