@@ -47,7 +47,7 @@ namespace CALSARIX.Draw.Chemistry
 
                 foreach (NodeProperty childtype in this.ChildrenTypes)
                 {
-                    if (childtype != Ring.OTYPE || childtype != OleObj.OTYPE)
+                    if (childtype != OleObj.OTYPE)
                     {
                         foreach (Node node0 in this.GetChildrenOfType(childtype))
                         {
@@ -177,20 +177,24 @@ namespace CALSARIX.Draw.Chemistry
             {
                 foreach (ChemGraphicsObject node in this.ChildrenArray)
                 {
-                    // Nodes are registered in IdTable in the same pass that restores their
-                    // properties, so an id inside a property resolves only if its target comes
-                    // earlier in ChildrenArray. A Hashtable lookup of a missing key gives null, so
-                    // a later target becomes a null entry.
-                    this.AddChild(node);
                     if (!IdTable.ContainsKey(node.RefId))
                     {
                         IdTable.Add(node.RefId, node);
                     }
+                }
+                foreach (ChemGraphicsObject node in this.ChildrenArray)
+                {
+                    // Nodes are registered in IdTable before any properties are restored, so an
+                    // id inside a property resolves wherever its target is in ChildrenArray. A
+                    // Hashtable lookup of a missing key gives null.
+                    this.AddChild(node);
                     // restore property
                     if (node.PropertyList != null)
                     {
                         foreach (BaseProperty prop in node.PropertyList)
                         {
+                            if (prop == null)
+                                continue;
                             NodeProperty pnode = NodeProperty.Create(prop.name);
                             if (prop is Property)
                             {
