@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.Chemistry {
                 if (molecule == null) {
                     molecule = this.Clone() as Molecule;
                 }
-                if (!this.ConvertRingBond(molPrefs)) {
+                if (!molecule.ConvertRingBond(molPrefs)) {
                     return "Ring bond conversion failed";
                 }
             }
