@@ -1007,6 +1007,7 @@ namespace CALSARIX.Draw.Chemistry
     private void CalcModeAndMedianBondLength()
     {
       this.CalcModeAndMedianBondLength(GetHashedDistanceSquared(), ref _lastModeBondLength, ref _lastMedianBondLength);
+      this.CalcModeAndMedianBondLength(GetHashedDistanceSquaredWithoutAbbreviations(), ref _lastModeBondLengthWithoutAbbreviations, ref _lastMedianBondLengthWithoutAbbreviations);
     }
     
     private void CalcModeAndMedianBondLengthWithoutAbbreviations()
@@ -1042,6 +1043,7 @@ namespace CALSARIX.Draw.Chemistry
       {
         // _mbl_ages is shared by all four mode and median getters. Whichever refreshes first
         // copies the current ages, so the others see equal ages and keep their own cached values.
+        // A refresh here or in ModeBondLength also recomputes the without-abbreviations values.
         if ( double.IsNaN(_lastMedianBondLength) || (!_mbl_ages.equalTo(this)) )
         {
           this.CalcModeAndMedianBondLength(); // because this also recalculates the median 
