@@ -97,8 +97,9 @@ namespace CALSARIX.Draw.Chemistry
 			// A zero or NaN angle returns before any undo event, so no empty rotation is recorded.
 			if(theta == 0 || Double.IsNaN(theta)) return;
 
-			Point3d p = new Point3d();
+			Point3d p = Xyz;
 			p.RotateAround(centerOfRotation,theta);
+			Xyz = p;
 			AgeUp();
 			if(UNDOABLE && Undoable)
 			{
