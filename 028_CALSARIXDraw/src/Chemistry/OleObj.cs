@@ -37,10 +37,10 @@ namespace CALSARIX.Draw.Chemistry
 		public override void ImportMetadata(Byte[] buffer, long length)
 		{
             // The length is narrowed to int; the buffer must hold at least that many bytes or
-            // CopyTo throws.
+            // the copy throws.
             DataLength = (int)length;
             DataBuffer = Array.CreateInstance(typeof(Byte), (int)length);			
-			buffer.CopyTo(DataBuffer, 0);
+			Array.Copy(buffer, DataBuffer, (int)length);
             Clipboard.LoadOLEObject(Id, buffer);
 		}
 		
