@@ -62,8 +62,8 @@ namespace CALSARIX.Draw.Chemistry
 
         public virtual void Initialize()
         {
-            // When posNum is still 0 the count check passes, and the index -1 then throws.
-            if (this.Sequence != null && this.Sequence.SequenceList != null && this.Sequence.SequenceList.Count >= posNum)
+            // Resolve posNum only while it is still set and within the sequence.
+            if (posNum > 0 && this.Sequence != null && this.Sequence.SequenceList != null && this.Sequence.SequenceList.Count >= posNum)
             {
                 SequencePos = this.Sequence.SequenceList[posNum - 1] as SequenceUnit;
                 posNum = 0;
