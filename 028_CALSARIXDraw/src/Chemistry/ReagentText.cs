@@ -103,14 +103,16 @@ namespace CALSARIX.Draw.Chemistry
             if (theta == 0 || double.IsNaN (theta))
                 return;
 
-            var r = new Point3d ();
+            Point3d r = Xyz;
             r.RotateAround (centerOfRotation, theta);
 
-            // Marks the object as changed even though its stored position is not altered here.
+            // Marks the object as changed; the rotated position is stored below.
             AgeUp ();
 
             if (UNDOABLE && Undoable)
                 undoManager.FireRotateEvent (this, centerOfRotation, theta);
+
+            Xyz = r;
         }
 
         #endregion
