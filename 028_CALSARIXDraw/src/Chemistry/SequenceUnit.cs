@@ -536,7 +536,7 @@ namespace CALSARIX.Draw.Chemistry
                     Sgroup residueSg = a.GetSequenceParent();
                     if (residueSg != null)
                     {
-                        if (!uniqueSequenceUnits.Contains(residueSg.RelatedSeqUnit))
+                        if (residueSg.RelatedSeqUnit != null && !uniqueSequenceUnits.Contains(residueSg.RelatedSeqUnit))
                             uniqueSequenceUnits.Add(residueSg.RelatedSeqUnit);
                     }
                 }
@@ -579,7 +579,7 @@ namespace CALSARIX.Draw.Chemistry
                         // first.
                         if (data.Length > 3 && idx > 0)
                         {
-                            int idx2 = data.IndexOf(";");
+                            int idx2 = data.IndexOf(";", idx);
                             string mutation = idx2 > 0 ? data.Substring(0, idx2) : data;
                             string prefix = mutation.Substring(0, idx);
                             string suffix = mutation.Substring(idx + 1);
