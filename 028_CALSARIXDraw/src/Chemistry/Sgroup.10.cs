@@ -1044,10 +1044,10 @@ namespace CALSARIX.Draw.Chemistry
 					if ((Sgroup)parent == this)
 					{
 						AttachmentPointSgroup detachFromAttach = GetAttachmentPointSgroup(detachFrom);
-						// A change is made only when the attachment point holds more than 2 atoms.
+						// A change is made only when the attachment point holds at least 2 atoms.
 						// If the atom belongs to another abbreviation, the detach continues there
 						// using this group's attachment atom.
-						if (detachFromAttach != null && detachFromAttach.Atoms != null && detachFromAttach.AtomCount > 2)
+						if (detachFromAttach != null && detachFromAttach.Atoms != null && detachFromAttach.AtomCount >= 2)
 						{
 							detachFromAttach.Atoms.Remove(detachFrom);
 							RemoveChild(toDetach);
