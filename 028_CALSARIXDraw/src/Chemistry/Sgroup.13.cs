@@ -133,9 +133,14 @@ namespace CALSARIX.Draw.Chemistry
 						if ((sgin.GetFirstAttachPoint() == null) || (sgin.GetSecondAttachPoint() == null))
 						{
 							SequenceUnit otherUnit = null;
-							// Residues are matched to their units by display text, so two
-							// crosslinked residues with the same text both resolve to the edited
-							// unit.
+							// Residues are matched to their units by identity first and by display
+							// text only when neither unit is linked to the residue.
+							if (sgin.RelatedSeqUnit == unit || sgin == unit.RelatedAbbrev)
+								otherUnit = unit;
+							else
+								if (sgin.RelatedSeqUnit == crossLinkedUnit || sgin == crossLinkedUnit.RelatedAbbrev)
+									otherUnit = crossLinkedUnit;
+							else
 							if (sgin.Text == unit.RelatedAbbrev.Text)
 								otherUnit = unit;
 							else
