@@ -276,9 +276,8 @@ namespace CALSARIX.Draw.Chemistry
             if (IsSequenceAbbreviation())
             {
                 SequenceUnit unit = this.RelatedSeqUnit;
-                // unit is dereferenced here with no null check, so this branch expects a related
-                // sequence unit.
-                SequenceUnit crosslinkedUnit = unit.GetCrosslinkedUnit();
+                // A residue with no related sequence unit has no cross-linked unit.
+                SequenceUnit crosslinkedUnit = unit != null ? unit.GetCrosslinkedUnit() : null;
 
                 if (crosslinkedUnit == null)
                 {
@@ -832,10 +831,10 @@ namespace CALSARIX.Draw.Chemistry
 
                 frag1 = firstConnBondInUnit.GetParent(Fragment.OTYPE) as Fragment;
             }
-            else if (sg1.GetFirstAttachPoint() == null)
+            else if (sg1.GetFirstAttachPoint() == null && firstConnBondInUnit != null)
             {
                 // The template residue has no first attach point, so the old connection bond is
-                // removed. This runs even when the bond is null.
+                // removed when there is one.
                 firstConnBondInUnit.Destroy();
             }
 
@@ -870,7 +869,7 @@ namespace CALSARIX.Draw.Chemistry
                     frag1 = secondConnBondInUnit.GetParent(Fragment.OTYPE) as Fragment;
                 }
             }
-            else if (sg1.GetSecondAttachPoint() == null)
+            else if (sg1.GetSecondAttachPoint() == null && secondConnBondInUnit != null)
             {
                 secondConnBondInUnit.Destroy();
             }
@@ -885,7 +884,7 @@ namespace CALSARIX.Draw.Chemistry
 
                 sg2.AddChild(firstConnBondInUnit2);
             }
-            else if (sg2.GetFirstAttachPoint() == null)
+            else if (sg2.GetFirstAttachPoint() == null && firstConnBondInUnit2 != null)
             {
                 firstConnBondInUnit2.Destroy();
             }
