@@ -1160,7 +1160,7 @@ namespace CALSARIX.Draw.Chemistry
                         if (baseHeight < distanceBetween)
                         {
                             // When collapsing, lines are pulled closer by the surplus spacing;
-                            // toMove is positive, and the sign applied depends on direction.
+                            // toMove is positive and is subtracted in either direction.
                             double toMove = distanceBetween - baseHeight;
                             Sgroup start = GetFirstOfCurrentLineSequence();
 
@@ -1192,7 +1192,7 @@ namespace CALSARIX.Draw.Chemistry
                                     Bond pStart = previousEnd.GetFirstConnectionBond();
                                     pStart = pStart == null ? start.GetSecondConnectionBond() : pStart;
                                     Atom previousStartEnd = start.GetSecondAttachPoint();
-                                    TranslateConnectedAtom(previousStartEnd, pStart, 0, toMove, false);
+                                    TranslateConnectedAtom(previousStartEnd, pStart, 0, -toMove, false);
                                 }
                             }
                         }
