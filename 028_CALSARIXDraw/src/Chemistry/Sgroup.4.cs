@@ -282,7 +282,7 @@ namespace CALSARIX.Draw.Chemistry
             if (parent1 != null && parent2 != null) {
                 // A unit whose two attachment sides are both swapped is treated as ambiguous, and
                 // the bond is never reported as between lines.
-                if (LeftIsRight(parent1) && RightIsLeft(parent1) || LeftIsRight(parent1) && RightIsLeft(parent1))
+                if (LeftIsRight(parent1) && RightIsLeft(parent1) || LeftIsRight(parent2) && RightIsLeft(parent2))
                     return false;
 
                 AttachmentPointSgroup apSgroup1 = parent1.GetAttachmentPointSgroupWithLeavingAtom(atom2);
