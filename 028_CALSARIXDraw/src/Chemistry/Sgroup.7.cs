@@ -32,13 +32,28 @@ namespace CALSARIX.Draw.Chemistry
           RemoveFromParents();
       }
 
-      // The two bracket point lists are trimmed with the same bond as the bracket bond list, so
-      // that entries at the same position keep matching across the three lists.
+      // The two bracket point lists are trimmed at the position the bond had in the bracket bond
+      // list, so that entries at the same position keep matching across the three lists.
       if (estrangedChild is Bond && GetArrayListProperty(BRACKETBONDS)!=null )
       {
+        int bondIndex = GetArrayListProperty(BRACKETBONDS).IndexOf(estrangedChild);
         RemoveFromProperty(BRACKETBONDS,estrangedChild);
-        RemoveFromProperty(BRACKETPOINTLIST1,estrangedChild);
-        RemoveFromProperty(BRACKETPOINTLIST2,estrangedChild);
+        if (bondIndex >= 0)
+        {
+          RemoveAtFromProperty(BRACKETPOINTLIST1,bondIndex);
+          RemoveAtFromProperty(BRACKETPOINTLIST2,bondIndex);
+        }
+      }
+    }
+
+    private void RemoveAtFromProperty(NodeProperty prop,int index)
+    {
+      ArrayList list = GetArrayListProperty(prop);
+      if (list!=null && index < list.Count)
+      {
+        list = list.Clone() as ArrayList;
+        list.RemoveAt(index);
+        SetProperty(prop, list);
       }
     }
 
