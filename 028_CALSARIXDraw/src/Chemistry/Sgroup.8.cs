@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Chemistry
                             {
                                 foreach (Node nd in ((Fragment)node).CList)
                                 {
-                                    if (nd is Fragment && ((Fragment)nd).Objects.Contains(node))
+                                    if (nd is Fragment && ((Fragment)nd).Objects.Contains(node) && !this.crossingFrags.Contains(nd))
                                     {
                                         this.crossingFrags.Add(nd);
                                     }
