@@ -370,7 +370,7 @@ namespace CALSARIX.Draw.Chemistry
 				//并且这里只兼容MDL formula精简模式，即2x4［3］,而标准模式不兼容。
 				//对于mdl的箭头虽然是基于子原子计算，但在mol v3000中标准bond描述，而非sgroup内部的crossingbonds
 				if(this.GetChildrenOfType(Bond.OTYPE) != null
-				   && this.GetChildrenOfType(Bond.OTYPE).Count == 4 && this.BracketPointList1.Count == 2){
+				   && this.GetChildrenOfType(Bond.OTYPE).Count == 4 && this.BracketPointList1 != null && this.BracketPointList1.Count == 2){
 					//该group将作为c expand [x]符号整体对象，其cross bond需要保证与skc标准相同
 					//calsarix expand标准中bonds必须顺时针，并且头尾bonds可最后，而中间bonds只能顺序
 					//sky实现里为逆时针
@@ -389,7 +389,7 @@ namespace CALSARIX.Draw.Chemistry
 					// is added as the fifth entry. Only a list of exactly five bytes is written.
 					if(p.Count == 4){
 						foreach(Bond b in this.Bonds)
-							if(tail.IndexOf(b) < 0 && head.IndexOf(b) < 0){
+							if((tail == null || tail.IndexOf(b) < 0) && (head == null || head.IndexOf(b) < 0)){
 								p.Add((byte)(this.crossingBonds.IndexOf(b)+1));
 								break;
 							}
