@@ -111,7 +111,7 @@ namespace CALSARIX.Draw.Chemistry
 
         public virtual void Initialize()
         {
-            if (this.Sequence != null && this.Sequence.SequenceList != null && this.Sequence.SequenceList.Count >= startNum && this.Sequence.SequenceList.Count >= endNum)
+            if (startNum > 0 && endNum > 0 && this.Sequence != null && this.Sequence.SequenceList != null && this.Sequence.SequenceList.Count >= startNum && this.Sequence.SequenceList.Count >= endNum)
             {
                 Start = this.Sequence.SequenceList[startNum - 1] as SequenceUnit;
                 Stop = this.Sequence.SequenceList[endNum - 1] as SequenceUnit;
