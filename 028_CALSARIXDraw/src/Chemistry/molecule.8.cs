@@ -206,9 +206,9 @@ namespace CALSARIX.Draw.Chemistry
                                     if (nextSgroup == null)
                                     {
                                         // Falls back to the first entry only when attachment point
-                                        // 65 is absent, spans fewer than two atoms, or its leaving
-                                        // atom sits in a leaving Sgroup. Otherwise the run stops
-                                        // with prevSgp cleared.
+                                        // 65 is absent, spans fewer than two atoms, its leaving
+                                        // atom sits in a leaving Sgroup, or no previous unit is
+                                        // set. Otherwise the run stops with prevSgp cleared.
                                         Sgroup theSgroup = sgpList[0];
                                         AttachmentPointSgroup aap = theSgroup.GetAttachmentPointSgroup(65);
                                         if (aap == null || aap.AtomCount < 2)
@@ -216,6 +216,10 @@ namespace CALSARIX.Draw.Chemistry
                                             nextSgroup = theSgroup;
                                         }
                                         else if (aap.LeavingAtom.GetLeavingSgroupParent() != null)
+                                        {
+                                            nextSgroup = theSgroup;
+                                        }
+                                        else if (prevSgp == null)
                                         {
                                             nextSgroup = theSgroup;
                                         }
