@@ -63,7 +63,7 @@ namespace CALSARIX.Draw
         /// variant.
         /// </summary>
         public const string CALSARIXDrawOverlappingAtomsCount =
-            "CALSARIXDrawOverlappingAtomsCountAux(TRUE, '');\n";
+            "CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"\");\n";
         public const string CALSARIXDrawOverlappingAtomsCountExport =
             "CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"export\");\n";
         public const string CALSARIXDrawOverlappingBondsCount =
