@@ -252,7 +252,7 @@ namespace CALSARIX.Draw.Nodes {
 
 
 		public IEnumerator GetEnumerator() {
-			return getChildIterator();
+			return (IEnumerator) getChildIterator() ?? new ArrayList().GetEnumerator();
 		}
 
 
@@ -376,7 +376,7 @@ namespace CALSARIX.Draw.Nodes {
 
 		/// <summary>
 		/// Returns null for a node without children, so callers must check before enumerating.
-		/// GetEnumerator inherits this behaviour.
+		/// GetEnumerator returns an empty enumerator in that case.
 		/// </summary>
 		public ChildIterator getChildIterator() {
 			if (Children != null) {
@@ -2201,10 +2201,9 @@ namespace CALSARIX.Draw.Nodes {
 							foreach (var item in valList) {
 								if (item != null) {
 									if (item.GetType().IsClass) {
-										// The method is looked up on the ArrayList type, not on
-										// the item type. The item is cast to ICloneable, which
-										// throws if the item does not implement it.
-										if (type.GetMethod("Clone") != null && type.GetMethod("Clone") is MethodInfo) {
+										// Items implementing ICloneable are cloned; others are
+										// copied by reference.
+										if (item is ICloneable) {
 											var val2 = ((ICloneable) item).Clone();
 											newList.Add(val2);
 										} else {
