@@ -214,6 +214,7 @@ namespace CALSARIX.Draw.Nodes {
 			this.PropertyName = thePropName;
 			this.IsTransient = (thePropFlags & NodeProperty.PROPERTY_TRANSIENT) == NodeProperty.PROPERTY_TRANSIENT;
 			this.IsTemporary = (thePropFlags & NodeProperty.PROPERTY_TEMPORARY) == NodeProperty.PROPERTY_TEMPORARY;
+			this.KeyValue    = theHash;
 
 			//--------------------------------------------------------------------------------
 			// cache this new property in the registry so that we can have only
