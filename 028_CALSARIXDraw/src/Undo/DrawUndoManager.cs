@@ -100,8 +100,8 @@ namespace CALSARIX.Draw.Undo
         //**********************************************************************
         public override void Undo()
         {
-            // mustBase is always true here, so base.Undo always runs after the active block is
-            // undone.
+            // mustBase is cleared when an open block is undone, so one Undo reverses only that
+            // block and leaves the base stack alone.
             bool mustBase = true;
 
             // Listeners get Start true before any change is made and Start false only after the
@@ -117,27 +117,33 @@ namespace CALSARIX.Draw.Undo
                 this.Running = false;
             }
 
-            // undo the active edit
-            if (ActiveEdit != null)
+            try
             {
-                // An open block is undone first, before the base stack. Its edits are more recent
-                // than anything already added to the stack, so they must be reversed first.
-                ActiveEdit.Undo();
-            }
+                // undo the active edit
+                if (ActiveEdit != null)
+                {
+                    // An open block is undone first, before the base stack. Its edits are more recent
+                    // than anything already added to the stack, so they must be reversed first.
+                    ActiveEdit.Undo();
+                    ActiveEdit = null;
+                    mustBase = false;
+                }
 
-            if (mustBase)
-            {
-                base.Undo();
+                if (mustBase)
+                {
+                    base.Undo();
+                }
             }
-
-            // If ActiveEdit.Undo or base.Undo throws, Running stays false and the closing
-            // UndoInvoke(false) never fires. Any state set up by listeners at the start stays in
-            // place.
-            if (needToTurnOnRunning)
+            finally
             {
-                this.Running = true;
+                // Running and the closing UndoInvoke(false) are restored even if
+                // ActiveEdit.Undo or base.Undo throws.
+                if (needToTurnOnRunning)
+                {
+                    this.Running = true;
+                }
+                FireUndoInvoke(false);
             }
-            FireUndoInvoke(false);
             FireStateChangedListeners();
         }
 
@@ -159,23 +165,28 @@ namespace CALSARIX.Draw.Undo
                 this.Running = false;
             }
 
-            // redo the active edit if there is one
-            if (ActiveEdit != null)
+            try
             {
-                // An open block is redone before the base stack, in the same order Undo uses.
-                ActiveEdit.Redo();
-            }
+                // redo the active edit if there is one
+                if (ActiveEdit != null)
+                {
+                    // An open block is redone before the base stack, in the same order Undo uses.
+                    ActiveEdit.Redo();
+                }
 
-            if (mustBase)
-            {
-                base.Redo();
+                if (mustBase)
+                {
+                    base.Redo();
+                }
             }
-
-            if (needToTurnOnRunning)
+            finally
             {
-                this.Running = true;
+                if (needToTurnOnRunning)
+                {
+                    this.Running = true;
+                }
+                FireRedoInvoke(false);
             }
-            FireRedoInvoke(false);
             FireStateChangedListeners();
         }
 
