@@ -135,11 +135,12 @@ using System.Xml.Serialization;
         }
 
         /// <summary>
-        /// Empties the four lookup tables only; AbbreviationList keeps its entries, so Count (taken
-        /// from the display-name table) can then differ from AbbreviationList.Count.
+        /// Empties the four lookup tables and AbbreviationList, so Count (taken from the
+        /// display-name table) stays equal to AbbreviationList.Count.
         /// </summary>
         public void ClearContent()
         {
+            this.AbbreviationList.Clear();
             _displayNameHash.Clear();
             _oneLetterHash.Clear();
             _pseudoAtomHash.Clear();
