@@ -855,11 +855,11 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                         }
                         else 
                         {
-                            returnAbbrev = (Abbreviation)_displayNameHash[displayName];
+                            returnAbbrev = _displayNameHash[displayName] as Abbreviation;
                         }                        
                         // Only the returned entry is checked for the D form, so a D entry listed
                         // first hides the others sharing its name.
-                        if (!includeDForm && returnAbbrev.IsDForm)
+                        if (returnAbbrev != null && !includeDForm && returnAbbrev.IsDForm)
                         {
                             returnAbbrev = null;
                         }
@@ -924,7 +924,7 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                         }
                         else
                         {
-                            returnAbbrev = GetAbbreviation((string)getFrom[key], includeDForm);
+                            returnAbbrev = GetAbbreviation(getFrom[key] as string, includeDForm);
                         }
                         if (returnAbbrev != null && !includeDForm && returnAbbrev.IsDForm)
                         {
