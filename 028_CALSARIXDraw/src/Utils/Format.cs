@@ -626,7 +626,7 @@ namespace CALSARIX.Draw.Utils
                 mult /= 10;
             }
 
-            while (tmp < 1)
+            while (tmp < 1 && tmp > 0)
             {
                 ex--;
                 tmp *= 10;
