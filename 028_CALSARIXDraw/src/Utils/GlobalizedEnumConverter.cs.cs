@@ -81,8 +81,7 @@ namespace CALSARIX.Draw.Utils
 
         private object _GetValueFromName(string displayName)
         {
-            // Matches a display name back to a member. When nothing matches, the result is boxed
-            // int 0, not a value of the enum type.
+            // Matches a display name back to a member. When nothing matches, the result is null.
             FieldInfo[] fi = _type.GetFields();
             string resourceBaseName = _type.FullName;
 
@@ -98,8 +97,8 @@ namespace CALSARIX.Draw.Utils
                     return info.GetValue(fieldName);
                 }
             }
-            // didn't find a match, return 0
-            return 0;
+            // didn't find a match, return null
+            return null;
         }
 
         // NOTE: TypeConverter.ConvertTo() and TypeConverter.ConvertFrom() will
@@ -136,8 +135,8 @@ namespace CALSARIX.Draw.Utils
             CultureInfo culture, 
             object val)
         {
-            // An Enum value yields its display name. Any string is looked up by display name and
-            // never reaches EnumConverter.
+            // An Enum value yields its display name. A string is looked up by display name and
+            // reaches EnumConverter only when no display name matches.
             if (val is Enum)
             {
                 string displayName = _GetDisplayName((Enum) val);
@@ -148,7 +147,11 @@ namespace CALSARIX.Draw.Utils
             }
             else if (val is string)
             {
-                return _GetValueFromName((string) val);
+                object enumVal = _GetValueFromName((string) val);
+                if (enumVal != null)
+                {
+                    return enumVal;
+                }
             }
             return base.ConvertFrom(context, culture, val);
         }
