@@ -239,9 +239,9 @@ namespace CALSARIX.Draw.Utils
             foreach (DictionaryEntry de in rs)
             {
                 string key = (string) de.Key;
-                // Keeps only keys of the form "<this property>.<suffix>". A key with no '.' makes
-                // Substring(0, -1) throw ArgumentOutOfRangeException.
-                if (key.Substring(0, key.LastIndexOf('.')).Equals(_basePropertyDescriptor.Name))
+                // Keeps only keys of the form "<this property>.<suffix>". A key with no '.' is
+                // skipped.
+                if (key.LastIndexOf('.') >= 0 && key.Substring(0, key.LastIndexOf('.')).Equals(_basePropertyDescriptor.Name))
                 {
                     // Prefixed to match the key that _GetResourceString builds.
                     key = _basePropertyDescriptor.ComponentType.FullName
