@@ -109,7 +109,7 @@ namespace CALSARIX.Draw.Utils
             greekword = string.Empty;
             for (int i = 0; i < 26; i++)
             {
-                string regestr = "[^a-zA-Z]" + name[i] + "[^a-zA-Z]";
+                string regestr = "(?<![a-zA-Z])" + name[i] + "(?![a-zA-Z])";
                 if (Regex.Match(text, regestr).Success)
                 {
                     greekword = name[i];
