@@ -189,10 +189,10 @@ namespace CALSARIX.Draw.HeadlessRenderer
             if (renderer.width != control.Width || renderer.height != control.Height)
                 renderer.Resize(control.Width, control.Height);
             this.setParentComponent2Renderer();
-            // This second resize to one hundredth of the target size comes after
+            // This second resize to the full target size comes after
             // setParentComponent2Renderer and follows the full-size resize above; the scaling
             // further down relies on this order.
-            renderer.Resize(control.Width / 100, control.Height / 100);
+            renderer.Resize(control.Width, control.Height);
 
             #region StructureScalingMode
             // Automatic scaling is switched off and the absolute standard-bond mode is forced for
@@ -282,6 +282,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 renderer.MatrixHelper = null;
             }
             g.Transform = savedMatrix;                   // restore transform
+            control.Dispose();
            
             g.Clip = saveClip;                      //restore the clip info
         }
@@ -448,7 +449,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
         {
             try
             {
-                Molecule mol = DataToMolecule(structure, structureType);
+                Molecule mol = DataToMolecule(structure is Molecule ? ((Molecule)structure).Copy : structure, structureType);
                 // The molecule is measured on a copy, so the fragment perception and scaling done
                 // here do not change the caller's structure.
                 mol = mol.Copy;
@@ -695,7 +696,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 // This flag is read inside the renderer during painting, so it must be set before
                 // PaintToImage. It is set on every call so that a previous TIFF save does not
                 // carry over.
-                renderer.IsGeneratingTiffFile = ext.EndsWith(".tif");
+                renderer.IsGeneratingTiffFile = ext.EndsWith(".tif") || ext.EndsWith(".tiff");
                 mol = mol.Copy;
 
                 Image bmp = null;
@@ -710,7 +711,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     width = (int)(width * prefs.ImageDPIValue / previousDpi);
                     height = (int)(height * prefs.ImageDPIValue / previousDpi);
                 }
-                else if (prefs.EmitGroup4TIFFiles && filename.EndsWith(".tif", true, System.Globalization.CultureInfo.InvariantCulture))
+                else if (prefs.EmitGroup4TIFFiles && (filename.EndsWith(".tif", true, System.Globalization.CultureInfo.InvariantCulture) || filename.EndsWith(".tiff", true, System.Globalization.CultureInfo.InvariantCulture)))
                 {
                     float previousDpi = renderer.activeDPI;
                     // For Group 4 TIFF the size is scaled to 300 dpi whatever ImageDPI says; for
@@ -781,7 +782,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 }
                 // Single-bit text hinting avoids grey anti-aliased glyph edges that the 0.7
                 // brightness threshold would otherwise break up.
-                var hint = ext.EndsWith("tif") && prefs.EmitGroup4TIFFiles
+                var hint = (ext.EndsWith("tif") || ext.EndsWith("tiff")) && prefs.EmitGroup4TIFFiles
                     ? System.Drawing.Text.TextRenderingHint.SingleBitPerPixel
                     : System.Drawing.Text.TextRenderingHint.SystemDefault;
                 this.renderer.PaintingToBitmap = true;
@@ -798,7 +799,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     format = ImageFormat.Gif;
                 else if (ext.EndsWith("jpg") || ext.EndsWith("jpeg"))
                     format = ImageFormat.Jpeg;
-                else if (ext.EndsWith("tif"))
+                else if (ext.EndsWith("tif") || ext.EndsWith("tiff"))
                 {
                     if (prefs.EmitGroup4TIFFiles)
                     {
