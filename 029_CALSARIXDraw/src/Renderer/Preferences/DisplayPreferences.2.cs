@@ -1002,8 +1002,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
             {
                 if (_rotation3DIncrement != value)
                 {
-                    // The range test is done on the value already stored, not on the new value.
-                    if (_rotation3DIncrement >= 0 && _rotation3DIncrement <= 180)
+                    // The range test is done on the new value before it is stored.
+                    if (value >= 0 && value <= 180)
                     {
                         _rotation3DIncrement = value;
                     }
