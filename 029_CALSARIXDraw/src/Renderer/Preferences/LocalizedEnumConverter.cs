@@ -154,8 +154,10 @@ namespace CALSARIX.Draw.Renderer.Preferences
 			}
 			else if (val is string)
 			{
-				// A string is always treated as a display name, never as the raw member name.
-				return _GetValueFromName((string)val);
+				// A string is treated as a display name first, then as the raw member name.
+				object value = _GetValueFromName((string)val);
+				if (value is Enum)
+					return value;
 			}
 			return base.ConvertFrom(context, culture, val);
 		}
