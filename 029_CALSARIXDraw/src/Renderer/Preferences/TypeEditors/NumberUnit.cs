@@ -311,8 +311,8 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 		/// <returns>the number followed by a space and the unit</returns>
 		public override string ToString()
 		{
-			// Uses the current culture to format the number, while the one-argument FromString
-			// parses with the invariant culture. The two can disagree on the decimal separator.
+			// Uses the current culture to format the number, as the one-argument FromString
+			// does to parse it.
 			return _number + " " + UnitString;
 		}
 
@@ -324,7 +324,7 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 		/// <returns>a NumberUnit instance</returns>
 		public static NumberUnit FromString (string val)
 		{
-			return FromString(val, CultureInfo.InvariantCulture);
+			return FromString(val, CultureInfo.CurrentCulture);
 		}
 
 		/// <summary>
