@@ -699,16 +699,12 @@ namespace CALSARIX.Draw.Renderer
 		{
 			get
 			{
-				if (chimeString == null)
+				string mf = MolfileStringFullCTab;
+				if ((mf == null) || (mf.Length == 0))
 				{
-					string mf = MolfileStringFullCTab;
-					if ((mf == null) || (mf.Length == 0))
-					{
-						return null;
-					}
-					chimeString = StructureConverter.MolfileStringToChimeString(mf);
+					return null;
 				}
-				return chimeString;
+				return StructureConverter.MolfileStringToChimeString(mf);
 			}
 		}
 
