@@ -137,23 +137,23 @@ namespace CALSARIX.Draw.Rendering
 
 			if( _p_a.Distance( _p_oa ) > length || _p_b.Distance( _p_ob ) > length )
 			{
-				// Only the a-side length sets the shrink rate, even when it is the b side that
-				// went past the limit.
+				// The longer of the two arms sets the shrink rate, whichever side went past the
+				// limit.
 				double al = _p_a.Distance( _p_oa );
-				double rate = al/length;
+				double rate = Math.Max( al, _p_b.Distance( _p_ob ) )/length;
 
 				_p_a.Subtract( _p_oa );
 				// The rescale sets each guide arm to its length divided by rate, where rate is the
-				// a-side length over length, so the a arm ends up exactly length long and the b
-				// arm keeps its ratio to it. Example: length 10, a arm 40, b arm 20 gives rate 4,
-				// so the arms become 10 and 5.
-				_p_a.ScaleTo( al /rate );
+				// longer arm length over length, so the longer arm ends up exactly length long and
+				// the other arm keeps its ratio to it. Example: length 10, a arm 40, b arm 20 gives
+				// rate 4, so the arms become 10 and 5.
+				_p_a.Scale( 1.0 /rate );
 				_p_a.Add( _p_oa );
 
 				al = _p_b.Distance( _p_ob );
 
 				_p_b.Subtract( _p_ob );
-				_p_b.ScaleTo( al /rate );
+				_p_b.Scale( 1.0 /rate );
 				_p_b.Add( _p_ob );
 			}
 
