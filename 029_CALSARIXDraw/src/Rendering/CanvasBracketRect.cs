@@ -231,7 +231,7 @@ namespace CALSARIX.Draw.Rendering
 
             // With no bracket picked, both edges are outlined; otherwise only the bracket found by
             // the last hit test is outlined.
-            if (Points.Length == 8 || !Selected)
+            if (Points.Length == 8 || !Selected || ibracket < 0)
             {
                 using (Pen p = new Pen(highlightColor))
                 {
