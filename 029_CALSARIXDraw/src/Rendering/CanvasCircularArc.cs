@@ -137,6 +137,14 @@ namespace CALSARIX.Draw.Rendering
         {
             base.Translate(dx, dy);
 
+            if (p1 != null) { p1.x += dx; p1.y += dy; }
+            if (p2 != null) { p2.x += dx; p2.y += dy; }
+            if (gp != null)
+            {
+                gp.Dispose();
+                gp = null;
+            }
+
             if (FirstArrowHead != null) FirstArrowHead.Translate(dx, dy);
             if (LastArrowHead != null) LastArrowHead.Translate(dx, dy);
         }
@@ -340,8 +348,8 @@ namespace CALSARIX.Draw.Rendering
             }
             if ((ArrowHeads & 2) != 0)
             {
-                // The first arrowhead sits at p3 and the last at p4, each pointing away from the
-                // other end through p5.
+                // Bit 2 heads p4 and bit 1 heads p3 (the drag end, where the arc tool's AtFirst puts
+                // the head), each pointing away from the other end through p5.
                 FirstArrowHead = MakeArrowHead(p3, p5, p4);
                 if (FirstArrowHead != null)
                     toReturn.Add(FirstArrowHead);
