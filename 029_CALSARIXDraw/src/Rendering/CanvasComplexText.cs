@@ -228,8 +228,8 @@ namespace CALSARIX.Draw.Rendering
             CALSARIX.Draw.Utils.Point3d p = null;
 
             RectangleF stringbounds = new RectangleF(xpos, ypos, 0, 0);
-            // x, y and tsize hold per-depth state. Nesting deeper than MAX_DEPTH - 1, or a close
-            // tag without an open, leaves the array bounds.
+            // x, y and tsize hold per-depth state. Nesting deeper than MAX_DEPTH - 1 stays at the
+            // deepest level, and a close tag at base level leaves the depth at zero.
             x[depth] = xpos;
             y[depth] = ypos;
 
@@ -327,7 +327,7 @@ namespace CALSARIX.Draw.Rendering
                     if (str.StartsWith("<SUB>"))
                     {
                         chunkStartRec += 5;
-                        depth++;
+                        if (depth < tsize.Length - 1) depth++;
                         // A subscript is 0.8 of the parent size and lowered by half its own size.
                         // A superscript is raised by the full new size. From 10pt, SUB is 8pt, 4
                         // down, and SUP is 8pt, 8 up.
@@ -338,7 +338,7 @@ namespace CALSARIX.Draw.Rendering
                     else if (str.StartsWith("<SUP>"))
                     {
                         chunkStartRec += 5;
-                        depth++;
+                        if (depth < tsize.Length - 1) depth++;
                         tsize[depth] = tsize[depth - 1] * 0.8;
                         x[depth] = x[depth - 1];
                         y[depth] = y[depth - 1] - 2 * tsize[depth] * 0.5;
@@ -399,12 +399,12 @@ namespace CALSARIX.Draw.Rendering
                     else if (str.StartsWith("</SUB>"))
                     {
                         chunkStartRec += 6;
-                        depth--;
+                        if (depth > 0) depth--;
                     }
                     else if (str.StartsWith("</SUP>"))
                     {
                         chunkStartRec += 6;
-                        depth--;
+                        if (depth > 0) depth--;
                     }
                     else
                     {
