@@ -110,12 +110,11 @@ namespace CALSARIX.Draw.Rendering
             // The hit tolerance is the outline border width converted from pixels to object units.
             float penWidth = ( float) TheCanvas.objectDistX(OUTLINE_BORDER_PX);
 
-            // A cached path is reused as is; this path is built at the origin rather than at the
-            // left-bottom corner.
+            // A cached path is reused as is; this path is built at the left-bottom corner.
             if (gp == null)
             {
                 gp = new GraphicsPath();
-                gp.AddEllipse(0, 0, width, height);
+                gp.AddEllipse((float)ptLeftBottom.x, (float)ptLeftBottom.y, width, height);
                 RotateGraphicsPath(gp);
             }
 
