@@ -225,9 +225,9 @@ namespace CALSARIX.Draw.Rendering
 
 				Point3d[] coordinates = this.GetTransformedCoords(canv_sk_txt, g);
 
-				// The Rectangle width and height are taken from the second point's absolute
-				// coordinates, not from its distance to the first point.
-				Rectangle r = new Rectangle((int)coordinates[0].x, (int)coordinates[0].y, (int)coordinates[1].x, (int)coordinates[1].y);
+				// The Rectangle width and height are taken from the second point's distance to
+				// the first point.
+				Rectangle r = DrawingRectangle(coordinates);
 				bitmap = Graphics_DrawRtfText.DrawRtfText(rtf_data, r, (int)renderer.molRenderer.prefs.ImageDPI, (int)renderer.molRenderer.activeDPI, renderer.molRenderer.prefs.BackColor, canv_sk_txt.text_align_type);
 
 				Matrix mx = g.Transform;
