@@ -271,9 +271,9 @@ namespace CALSARIX.Draw.Rendering {
                 new Point3d(r.x + GridSize * _cos30, r.y - GridSize * _sin30),
                 new Point3d(r.x - GridSize * _cos30, r.y - GridSize * _sin30),
                 new Point3d(r.x, r.y + GridSize),
-                new Point3d(r.x + GridSize * _cos30, r.y + GridSize * _sin30),
-                new Point3d(r.x - GridSize * _cos30, r.y + GridSize * _sin30),
-                new Point3d(r.x, r.y - GridSize)};
+                new Point3d(r.x + GridSize * _cos30, r.y + GridSize * (_sin30 + 1)),
+                new Point3d(r.x - GridSize * _cos30, r.y + GridSize * (_sin30 + 1)),
+                new Point3d(r.x, r.y - 2 * GridSize)};
 
             // Only a strictly smaller distance replaces the candidate, so on a tie the lattice
             // point wins, then the earliest neighbour in the list.
