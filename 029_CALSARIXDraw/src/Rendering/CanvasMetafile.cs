@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Rendering
                 {
                     //->Compute the 'Coords' of the bounding box in object space.
                     double a0 = TheCanvas.objectx((Int32)A.GetValue(0));
-                    double b0 = TheCanvas.objectx((Int32)A.GetValue(1));
+                    double b0 = TheCanvas.objecty((Int32)A.GetValue(1));
                     double a1 = a0 + TheCanvas.objectdistance((Int32)A.GetValue(2));
                     double b1 = b0 + TheCanvas.objectdistance((Int32)A.GetValue(3));
                     skmetafile.Coords = new Point3d[]{new Point3d(a0, b0), new Point3d(a1, b1)};
