@@ -51,7 +51,7 @@ namespace CALSARIX.Draw.Rendering
                 if (newPoints != null)
                 {
                     double topLeftX = TheCanvas.objectx((int) newPoints.GetValue(0));
-                    double topLeftY = TheCanvas.objectx((int)newPoints.GetValue(1));
+                    double topLeftY = TheCanvas.objecty((int)newPoints.GetValue(1));
                     double bottomRightX = topLeftX +
                                           TheCanvas.objectdistance((int) newPoints.GetValue(2));
                     double bottomRightY = topLeftY +
