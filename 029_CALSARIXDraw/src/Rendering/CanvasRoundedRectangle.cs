@@ -153,6 +153,19 @@ namespace CALSARIX.Draw.Rendering
 		{
 			ptLeftBottom.Translate (dx, dy);
 			ptRightTop.Translate (dx, dy);
+			if (pa != null && pb != null) {
+				pa.Translate (dx, dy);
+				pb.Translate (dx, dy);
+			}
+			if (IsSingleSelected) {
+				for (int i = 8; i < Points.Length; i++) {
+					if (Points[i] != null) Points[i].Translate (dx, dy);
+				}
+			}
+			if (gp != null) {
+				gp.Dispose ();
+				gp = null;
+			}
 		}
 
 		public override bool Intersects (double x, double y)
