@@ -162,7 +162,8 @@ namespace CALSARIX.Draw.Rendering
             if (gp == null) {
                 gp = new GraphicsPath ();
                 if(_cached_points == null)_cachePoints();
-                gp.AddCurve (_cached_points);
+                if (Closed) gp.AddClosedCurve (_cached_points);
+                else gp.AddCurve (_cached_points);
             }
 
             bool containsPoint = false;
@@ -205,6 +206,7 @@ namespace CALSARIX.Draw.Rendering
         public override List<CanvasObject> MakeArrowHeads ()
         {
             List<CanvasObject> l = new List<CanvasObject>();
+            if (_curvePoints == null || _curvePoints.Length < 3) return l;
 			// Setting both head bits draws an arrowhead at each end.
 			if ((ArrowHeads & (int)ArrowHeadPosition.HEAD_N_TORSO) != 0) {
 				ArrowHeads = 3;
