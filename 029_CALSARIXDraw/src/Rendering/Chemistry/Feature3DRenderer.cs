@@ -372,7 +372,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			{
 				ChemObject cobj0 = feature.GetBasisObject(0);
 				canvasObjects.Add(addAtomText(feature, ((ChemGraphicsObject) cobj0).Xyz, new Point3d(1, 1)));
-				canvasObjects[0].Selectable = true;
+				if (canvasObjects[0] != null) canvasObjects[0].Selectable = true;
 			}
 			else if (feature.BasisObjectCount == 2)
 			{
