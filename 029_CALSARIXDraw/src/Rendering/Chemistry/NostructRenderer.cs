@@ -115,15 +115,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             List<CanvasObject> objs = new List<CanvasObject>();
             BoundingBox noBbox = new BoundingBox();
 
-            // Each line break ends one text object, all drawn from the same origin point.
+            // Each line break ends one text object, and any text after the last break forms one
+            // more; all are drawn from the same origin point.
             if (noText.IndexOf(invalid_structure_string) >= 0)
             {
                 string cur_line = "";
                 while (noText.IndexOf(invalid_structure_string) >= 0)
                 {
-                    // One character before each break is dropped from the line, as with a carriage
-                    // return before it.
-                    cur_line = noText.Substring(0, noText.IndexOf(invalid_structure_string) - 1);
+                    // A carriage return just before each break is dropped from the line.
+                    cur_line = noText.Substring(0, noText.IndexOf(invalid_structure_string)).TrimEnd('\r');
                     noText = noText.Substring(noText.IndexOf(invalid_structure_string) + 1);
                     CanvasText textObj2 = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, cur_line, 8, fontFamily, FontStyle.Regular, penColor);
 
@@ -134,6 +134,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     //Accumulate the bounding box
                     BoundingBox bbox = textObj2.BBox;
                     noBbox.IncorporateBoundingBox(bbox);
+                }
+                if (noText.Length > 0)
+                {
+                    CanvasText lastText = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, noText, 8, fontFamily, FontStyle.Regular, penColor);
+                    lastText.Selectable = false;
+                    objs.Add(lastText);
+                    noBbox.IncorporateBoundingBox(lastText.BBox);
                 }
             }
             else
