@@ -83,12 +83,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
 
             int fontTenths = 100;
-            // The complex text is always given size 10 here, whatever fontTenths the node reports.
-            float sizeTenths = (float)Math.Round(10.0);
+            // The complex text is given the size that the node reports, in points.
+            float sizeTenths;
             FontFamily family = prefs.ChemLabelFont.FontFamily;
             FontStyle style = ((ReagentText)textObj).GetFontStyle(prefs.ChemLabelFont.Style);
 
             ((ReagentText)textObj).GetFontFamilyAndSize(ref family, ref fontTenths, ((ReagentText)textObj).Size < 0.0001 ? fontTenths : ((ReagentText)textObj).Size);
+            sizeTenths = (float)(fontTenths / 10.0);
             Color color = ((ReagentText)textObj).PenColor;
             if (color.IsEmpty)
             {
