@@ -120,8 +120,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             var ctxts = new List<CanvasObject>();
 
-            // Each line ends at a newline; text after the last newline is not drawn, so a trailing
-            // newline adds no empty line.
+            // Each line ends at a newline or at the end of the text; a trailing newline adds no
+            // empty line.
             if (text.IndexOf(lineSeperator) >= 0)
             {
                 // read multiple lines
@@ -138,6 +138,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     // line.
                     pt.Translate(0, -fqsize * 1.3);
                     
+                    ctxts.Add(ct);
+                }
+
+                if (text.Length > 0)
+                {
+                    ct = molRenderer.GetText(textObj, this, pt.x, pt.y, (float)fqsize, text, 8, color, null);
+
+                    bbox.IncorporateBoundingBox(ct.BBox);
                     ctxts.Add(ct);
                 }
             }
