@@ -1053,9 +1053,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 								label = da.Markup;
 							}
 						}
-						// The configured abbreviation colour is applied only while a highlight is
-						// present, and it then replaces the highlight colour.
-						if (hinfo != null)
+						// The configured abbreviation colour is applied only when no highlight is
+						// present, so a highlight colour is kept.
+						if (hinfo == null)
 						{
 							if (da.Color != Color.Empty)
 							{
