@@ -191,7 +191,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						FontStyle fontStyle = dataSGroup.GetFontStyle(prefs.ChemLabelFont.Style);
 						// The font scales with the structure's bond length relative to the
 						// standard bond length.
-						float fontSizeScaled = parent.ScaleFontToBondLength((float)(fontSize / 10.0), prefs.StandardBondLength);
+						float fontSizeScaled = (parent ?? dataSGroup).ScaleFontToBondLength((float)(fontSize / 10.0), prefs.StandardBondLength);
 
 						graphicsObjects.Add(molRenderer.GetTextwithStyleAndFamily(tagData, this, point.x, point.y, fontSizeScaled, dataSGroupChar,
 							CanvasText.VerticalCenter | CanvasText.Center, penColor, null, fontStyle, fontFamily));
@@ -364,7 +364,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				}
 			}
 
-			double dataSGroupSafetyDistance = prefs.SGroupDataFontSize * SkcWriter.POINTS_PER_OBJECT_UNIT / 2f ;
+			double dataSGroupSafetyDistance = prefs.SGroupDataFontSize / SkcWriter.POINTS_PER_OBJECT_UNIT / 2f ;
 			double left = boundingBox.Left;
 			double right = boundingBox.Right;
 			// Min and Max make "up" and "bottom" hold regardless of which way the box's y-axis
