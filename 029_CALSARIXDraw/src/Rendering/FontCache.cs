@@ -78,10 +78,9 @@ namespace CALSARIX.Draw.Rendering
 				
 				Font result;
 								
-				// The key packs name hash, style and size into one int; sizes of 1000 or more
-				// overlap the style slot, and the multiply can overflow, so different fonts may
-				// share a key.
-				int key = (name.GetHashCode() * 100000) + ((int)style * 1000) + size;
+				// The key joins name, style and size into one string, so different fonts
+				// never share a key.
+				string key = name + "|" + (int)style + "|" + size;
 				// Lookup and insert stay inside one lock so two threads cannot add the same key
 				// and make Add throw.
 				lock(fonts)
