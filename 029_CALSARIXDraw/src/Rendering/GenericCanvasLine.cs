@@ -901,7 +901,7 @@ namespace CALSARIX.Draw.Rendering
 					// Interior vertices use a blend of the normals of the two adjoining segments.
 					// The last vertex falls back to the normal of the final segment.
 					cum=Point3d.Mid(d1,d);
-					cum.Scale(this.ArrowShaftSpace*0.5);
+					cum.ScaleTo(this.ArrowShaftSpace*0.5);
 				} else {
 					cum=new Point3d(d1);
 				}
@@ -935,6 +935,8 @@ namespace CALSARIX.Draw.Rendering
 			else 
 			{
 				toReturn=new List<CanvasObject>();
+				FirstArrowHead=null;
+				LastArrowHead=null;
 				// LineSegmentPoints shares Point3d references with Points, apart from the ends
 				// replaced below.
 				if(LineSegmentPoints==null || (LineSegmentPoints!=null && LineSegmentPoints.Length!=Points.Length))
