@@ -17,6 +17,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 			List<CanvasObject> ret = new List<CanvasObject>();
 			SketchMetafile obj_m = (SketchMetafile)obj;
 			CanvasMetafile cmeta = new CanvasMetafile(obj_m);
+			cmeta.CanvasLayer = obj_m.ZLayer;
 			Point3d[] ps = obj_m.Coords;
 			double minx = System.Math.Min(ps[0].x, ps[1].x);
 			double miny = System.Math.Min(ps[0].y, ps[1].y);
