@@ -100,7 +100,7 @@ namespace CALSARIX.Draw.Rendering
 						{
 							using (Graphics g = Graphics.FromImage(bmp))
 							{
-								g.Clear(Color.White);
+								g.Clear(bgcolor);
 							}
 							hBitmap = bmp.GetHbitmap();
 						}
