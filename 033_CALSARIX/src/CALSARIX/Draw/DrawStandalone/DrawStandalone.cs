@@ -478,8 +478,7 @@ namespace CALSARIX.Draw.DrawStandalone
 
             // Only CDX data (hint 7) is kept; any other format falls through OnOLELoad with
             // nothing to load.
-            if (DataFormatHint == 7)
-                OLECDData = Data;
+            OLECDData = (DataFormatHint == 7) ? Data : null;
 
             for (int i=0; invoker == null && i<1000; i++)
             {
