@@ -27,6 +27,17 @@ namespace CALSARIX.Draw.DrawStandalone
             string ipcType = "SingleDrawInstanceProxy";
             string uri = "ipc://" + ipcName + "/" + ipcType;
 
+            // The init mutex is taken before the main mutex, so a later launch cannot get past it
+            // until the first process has finished setting up its channel.
+            Mutex init = new Mutex(false, ipcName + "_init");
+            try
+            {
+                init.WaitOne();
+            }
+            catch (AbandonedMutexException)
+            {
+            }
+
             // The first process to own the named mutex becomes the server; every later launch is a
             // client.
             _TheMutex = new Mutex(true, ipcName, out _First);
@@ -50,9 +61,8 @@ namespace CALSARIX.Draw.DrawStandalone
                 };
                 Application.ApplicationExit += terminateIpc;
 
-                // Held while the channel is set up, so clients wait until the server is ready to
-                // accept calls.
-                Mutex init = new Mutex(true, ipcName + "_init");
+                // The init mutex stays held while the channel is set up, so clients wait until the
+                // server is ready to accept calls.
                 IDictionary channelProperties = new Hashtable();
                 channelProperties["portName"] = ipcName;
                 // exclusiveAddressUse stops another process from taking the port name, and
@@ -70,25 +80,14 @@ namespace CALSARIX.Draw.DrawStandalone
                 ChannelServices.RegisterChannel(_IChannel, false);
                 RemotingConfiguration.RegisterWellKnownServiceType(typeof(IPCDrawObject), ipcType, WellKnownObjectMode.Singleton);
                 _IObject = RemotingServices.Marshal(new IPCDrawObject(new NewDrawInstanceHandler(DrawStandalone.SecondDrawInstanceStarted)), ipcType);
+                init.ReleaseMutex();
                 init.Close();
             }
             else if (_First == false)
             {
-                // wait until the first instance has finished its initialization
-                while (true)
-                {
-                    try
-                    {
-                        Mutex.OpenExisting(ipcName + "_init").Close();
-                    }
-                    catch (WaitHandleCannotBeOpenedException)
-                    {
-                        break;
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
+                // the first instance has finished its initialization once the init mutex is held
+                init.ReleaseMutex();
+                init.Close();
                 // The client sends its arguments to the server and then releases its channel and
                 // mutex before the process returns.
                 _IChannel = new IpcClientChannel();
