@@ -63,7 +63,7 @@ namespace ElriTia
                 return;
             }
 
-            _Instance = new SpeedStart();
+            _Instance = new SpeedStart(new System.ComponentModel.Container());
             _Instance.Initialize();
 
             // Runs a message loop with no form and returns only after Application.Exit.
