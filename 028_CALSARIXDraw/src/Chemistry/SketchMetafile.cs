@@ -74,7 +74,7 @@ namespace CALSARIX.Draw.Chemistry
 		{
             DataLength = (int)length;
             DataBuffer = System.Array.CreateInstance(typeof(Byte), (int)length);
-			buffer.CopyTo(DataBuffer, 0);
+			System.Array.Copy(buffer, DataBuffer, (int)length);
             ClipboardAccess.Clipboard.LoadMetafile(Id, buffer); 
 		}
 		
