@@ -80,7 +80,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                 // instances, which is why the list slots are refreshed just below.
                 VALCNTSCRPT = "CALSARIXDrawValenceCheck(\"\");\n";
                 VALEXPTSCRPT = "CALSARIXDrawValenceCheck(\"export\");\n";
-                OLATOMCNTSCRPT = "CALSARIXDrawOverlappingAtomsCountAux(TRUE, '');\n";
+                OLATOMCNTSCRPT = "CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"\");\n";
                 OLATOMEXPTSCRPT = "CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"export\");\n";
                 OLBONDCNTSCRPT = "CALSARIXDrawOverlappingBondsCountAux(TRUE, \"\");\n";
                 OLBONDEXPTSCRPT = "CALSARIXDrawOverlappingBondsCountAux(TRUE, \"export\");\n";
