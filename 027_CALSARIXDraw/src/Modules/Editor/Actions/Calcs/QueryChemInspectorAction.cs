@@ -118,7 +118,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                 // construction resets the shared static fields for every instance.
                 VALCNTSCRPT = ("CALSARIXDrawValenceCheck(\"\");\n");
                 VALEXPTSCRPT = ("CALSARIXDrawValenceCheck(\"export\");\n");
-                OLATOMCNTSCRPT = ("CALSARIXDrawOverlappingAtomsCountAux(TRUE, '');\n");
+                OLATOMCNTSCRPT = ("CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"\");\n");
                 OLATOMEXPTSCRPT = ("CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"export\");\n");
                 OLBONDCNTSCRPT = ("CALSARIXDrawOverlappingBondsCountAux(TRUE, \"\");\n");
                 OLBONDEXPTSCRPT = ("CALSARIXDrawOverlappingBondsCountAux(TRUE, \"export\");\n");
