@@ -22,7 +22,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 		public static string VALCNTSCRPT = "CALSARIXDrawValenceCheck(\"\");\n";
 		public static string VALEXPTSCRPT = "CALSARIXDrawValenceCheck(\"export\");\n";
 
-		public static string OLATOMCNTSCRPT = "CALSARIXDrawOverlappingAtomsCountAux(TRUE, '');\n";
+		public static string OLATOMCNTSCRPT = "CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"\");\n";
 		public static string OLATOMEXPTSCRPT = "CALSARIXDrawOverlappingAtomsCountAux(TRUE, \"export\");\n";
 		public static string OLBONDCNTSCRPT = "CALSARIXDrawOverlappingBondsCountAux(TRUE, \"\");\n";
 		public static string OLBONDEXPTSCRPT = "CALSARIXDrawOverlappingBondsCountAux(TRUE, \"export\");\n";
