@@ -962,7 +962,7 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                 {
                     if (_oneLetterHash.ContainsKey(oneLetterDisplayName))
                     {
-                        if (_oneLetterHash[oneLetterDisplayName] is ArrayList && (_oneLetterHash[oneLetterDisplayName] as ArrayList).Count > 0)
+                        if (_oneLetterHash[oneLetterDisplayName] is ArrayList)
                         {
                             foreach (string one_name in (_oneLetterHash[oneLetterDisplayName] as ArrayList))
                             {
