@@ -230,7 +230,7 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors {
 
         public static NumberUnitV2 FromString(string val)
         {
-            return FromString(val, System.Globalization.CultureInfo.InvariantCulture);
+            return FromString(val, System.Globalization.CultureInfo.CurrentCulture);
         }
 
         public static NumberUnitV2 FromString(string val, CultureInfo cultureInfo) {
@@ -242,7 +242,7 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors {
             var nuString = val.Split(separator);
             if (nuString.Length == 2) {
                 var retVal = new NumberUnitV2();
-                // The number is parsed with the given culture, which is the invariant culture when
+                // The number is parsed with the given culture, which is the current culture when
                 // FromString is called without one.
                 retVal.Number = Convert.ToDouble(nuString[0],cultureInfo);
                 retVal.UnitString = nuString[1];
