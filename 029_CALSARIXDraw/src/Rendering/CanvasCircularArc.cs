@@ -338,6 +338,8 @@ namespace CALSARIX.Draw.Rendering
         public override List<CanvasObject> MakeArrowHeads()
         {
             List<CanvasObject> toReturn = new List<CanvasObject>();
+            FirstArrowHead = null;
+            LastArrowHead = null;
 
             // Bit 4 means "both" and is rewritten as bits 2 and 1, so ArrowHeads is changed
             // permanently.
