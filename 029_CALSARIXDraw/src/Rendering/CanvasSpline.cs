@@ -206,6 +206,7 @@ namespace CALSARIX.Draw.Rendering
         public override List<CanvasObject> MakeArrowHeads ()
         {
             List<CanvasObject> l = new List<CanvasObject>();
+            FirstArrowHead = LastArrowHead = null;
             if (_curvePoints == null || _curvePoints.Length < 3) return l;
 			// Setting both head bits draws an arrowhead at each end.
 			if ((ArrowHeads & (int)ArrowHeadPosition.HEAD_N_TORSO) != 0) {
