@@ -101,6 +101,7 @@ namespace CALSARIX.Draw.Rendering
         {
             ptLeftBottom.Translate(dx, dy);
             ptRightTop.Translate(dx, dy);
+            gp = null;
         }
 
         public override bool Intersects(double x, double y)
