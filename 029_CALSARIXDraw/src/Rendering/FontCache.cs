@@ -120,7 +120,7 @@ namespace CALSARIX.Draw.Rendering
 			
 			Font result;
 			
-			int key = (faceNameCode.GetHashCode() * 100000) + ((int)style * 1000) + size;
+			string key = "family|" + faceNameCode.Name + "|" + (int)style + "|" + size;
 			lock(fonts)
 			{
 				result = (Font)fonts[key];
