@@ -161,7 +161,7 @@ namespace CALSARIX.Draw.Rendering
 			Bitmap bmp = new Bitmap(Math.Max(1, pageWidth), Math.Max(1, pageHeight));
 			using (Graphics g = Graphics.FromImage(bmp))
 			{
-				g.Clear(Color.White);
+				g.Clear(bgcolor);
 				g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 				layout.Draw(g, doc, 0, 0, Color.Black, 0, 0, false);
 			}
