@@ -69,6 +69,16 @@ namespace CALSARIX.Draw.DrawStandalone
             string IPCNAME = "SingleDrawInstanceProxy";
             // Must match the portName and the URI that IPCNAME is published under.
             string URL = "ipc://" + IDONLY + "/" + IPCNAME;
+            // Held while the server channel is being set up. It is taken before the main mutex,
+            // so a later launch waits on it until the service is registered.
+            Mutex TheInitMutex = new Mutex(false, IDONLY + "_init");
+            try
+            {
+                TheInitMutex.WaitOne();
+            }
+            catch (AbandonedMutexException)
+            {
+            }
             this._TheMutex = new Mutex(true, IDONLY, out this._First);
 
             if (this._First)
@@ -91,10 +101,6 @@ namespace CALSARIX.Draw.DrawStandalone
                     }
                 });
 
-                // Held while the server channel is being set up. Later launches wait until this
-                // named mutex no longer exists, which means the service is registered.
-                Mutex TheInitMutex = new Mutex(true, IDONLY + "_init");
-
                 Hashtable ChannelProperties = new Hashtable();
                 ChannelProperties["portName"] = IDONLY;
                 // Only the current user's account may connect to the pipe.
@@ -115,7 +121,6 @@ namespace CALSARIX.Draw.DrawStandalone
                     // Mono shares no named mutex between processes: there a later copy learns it is
                     // not the first from the port the first copy already listens on.
                     this._First = false;
-                    TheInitMutex.ReleaseMutex();
                 }
 
                 if (this._First)
@@ -126,30 +131,12 @@ namespace CALSARIX.Draw.DrawStandalone
                     // publishes the object under IPCNAME, and Mono refuses a second entry under that URI.
                     this._IObject = RemotingServices.Marshal(new IPCDrawObject(new NewDrawInstanceHandler(DrawStandalone.SecondDrawInstanceStarted)), IPCNAME);
                 }
-
-                TheInitMutex.Close();
             }
+            // The first copy is set up once the init mutex is held here.
+            TheInitMutex.ReleaseMutex();
+            TheInitMutex.Close();
             if (!this._First)
             {
-                while (true)
-                {
-                    try
-                    {
-                        // Opening succeeds while the first copy is still initialising. It throws
-                        // WaitHandleCannotBeOpenedException once that mutex is closed. Any other
-                        // exception just retries.
-                        Mutex.OpenExisting(IDONLY + "_init").Close();
-                    }
-                    catch (WaitHandleCannotBeOpenedException)
-                    {
-                        break;
-                    }
-                    catch (Exception)
-                    {
-                        // ignored
-                    }
-                }
-
                 IChannel NewChannel = this._IChannel = new IpcClientChannel();
 
                 ChannelServices.RegisterChannel(NewChannel, false);
