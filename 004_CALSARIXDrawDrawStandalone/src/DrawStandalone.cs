@@ -792,12 +792,15 @@ namespace CALSARIX.Draw.DrawStandalone
             if (hook != null && hook.Activate())  //activating the window may be enough
                 return;
 
-			// Only hint 7 (CDX) is stored; any other hint leaves OLECDData as it was, and
-			// OnOLELoad may then return without loading.
+			// Only hint 7 (CDX) is stored; any other hint clears OLECDData, and OnOLELoad then
+			// returns without loading.
 			switch(DataFormatHint)
 			{
 				case 7: //cdx chem draw exchange format
 					OLECDData=Data;
+					break;
+				default:
+					OLECDData=null;
 					break;
 			}
 
