@@ -36,6 +36,12 @@ namespace CALSARIX.Draw.Tests
             Assert.Single(mol.Atoms);
             undo.Redo();
             Assert.Equal(1, atom.Charge);
+
+            // Undo while a block is still open takes back that block only; the step before it stays.
+            undo.BeginUndoBlock("charge again");
+            atom.Charge = 2;
+            undo.Undo();
+            Assert.Equal(1, atom.Charge);
         }
 
         // File > New in the embedded editor is one undo step that keeps the view: undo brings the old drawing back in sight, redo empties it again.
