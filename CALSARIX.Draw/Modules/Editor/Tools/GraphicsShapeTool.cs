@@ -1,652 +1,528 @@
 using System;
-using System.Collections;
-using System.Windows.Forms;
 using System.Drawing;
-using System.Drawing.Drawing2D;
-using CALSARIX.Draw.Rendering;
+using System.Windows.Forms;
+
+using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Nodes;
+using CALSARIX.Draw.Rendering;
 using CALSARIX.Draw.Chemistry;
 using CALSARIX.Draw.Chemistry.IO;
+using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Utils;
+
 
 namespace CALSARIX.Draw.Modules.Editor.Tools
 {
-    /*@Doc@
-    Exception, that indicates that Graphics Shape Tool creation is not allowed
-    @Doc@*/
-    public class DisabledToolException : ApplicationException
-    {
-        public DisabledToolException() : base()
-        {
-
-        }
-
-        public DisabledToolException(string s) : base(s)
-        {
-
-        }
-
-        /*@Doc@
-        If SketchEnabled = False, then an exception is thrown
-        @Doc@*/
-        public static void TestThrowSketchEnabled()
-        {
-            // Thrown rather than returning a flag, so a caller cannot build a tool while sketching
-            // is off.
-            if (!DrawUtil.SketchEnabled)
-                throw new DisabledToolException("Sketch is not enabled");
-        }
-    }
-
-
-    /*@Doc@
-    Abstract class, that implementes EditorTool for Graphics Shape object.
-    It encapsulates the realization of tool for Graphics Shape class and for class GraphicsText
-    
-    For resize dataObject (GraphicsText or custom class) should implement CDXObject(GraphicsText) or GraphicsObject interface to use common resize option
-    
-
-    @Doc@*/
-    public abstract class GraphicsShapeToolold : EditorTool
+    /// <summary>
+    /// Base class for all tools that create/edit graphics shapes
+    /// </summary>
+    public abstract class GraphicsShapeTool : EditorTool
     {
         /// <summary>
-        /// Handle hit radius in unzoomed screen pixels.
+        /// Drags that start on no marker and with no tool state are handed to this tool, so plain
+        /// selections still move objects while a shape tool is active.
         /// </summary>
-        const short MARGIN = 2;
-
-
-        /*@Doc@
-        Translation tool for moving GraphicsShape
-        @Doc@*/
         protected internal TranslateObjectTool translateTool;
 
-        protected bool isLastDragDone = false;
-
-        /*@Doc@
-        The boolean shows whether dragging was started or not
-        @Doc@*/
-        protected internal bool isDragged;
-        /*@Doc@
-        Bounding box of selection, that is used for resize.
-        This is equal to whole GraphicsShape
-        @Doc@*/
-        protected CALSARIX.Draw.Rendering.BoundingBox SelectionBounds;
-
-        protected int cu;
-        protected int cw;
-
-        protected double originx;
-        protected double originy;
-
-
-        protected GenericEditorTool.ResizeMode mode;
-
-        protected bool inobject = false;
-
-
+        /// <summary>
+        /// The object currently under the mouse pointer. May be null.
+        /// </summary>
         [CleanupHint(CleanupHint.Hint.SetNull)]
-        protected CanvasObject _lastObject;
+        private CanvasObject _pointedObject;
 
+        /// <summary>
+        /// The object the mouse pointer has been last pressed on. May be null.
+        /// </summary>
         [CleanupHint(CleanupHint.Hint.SetNull)]
-        protected CanvasText ratioLabel;
+        private CALSARIX.Draw.Chemistry.GraphicsObject _currentObject;
 
-        // while resizing this is a bounding box
+        /// <summary>
+        /// The marker the mouse pointer button has been last pressed on. May be null.
+        /// </summary>
+        private CanvasRectangleMarker.MarkerInfo _currentMarker;
+
+        /// <summary>
+        /// Holds the press point(s) and the latest drag point of the current gesture; null between
+        /// gestures, which makes drag and release fall through to the translate tool.
+        /// </summary>
+        private MouseInfo _mouseinfo;
+
+        /// <summary>
+        /// This represents the "ghost shape" that will be added later. Will automatically
+        /// cleans up when set to null
+        /// </summary>
         [CleanupHint(CleanupHint.Hint.SetNull)]
-        protected CanvasObject boundCanvObj;
+        private CanvasObject _outline;
 
-        protected ResizeStruct _rs;
+        /// <summary>
+        /// This represents ratio percentage.
+        /// Will automatically clean up when set to null
+        /// </summary>
+        [CleanupHint(CleanupHint.Hint.SetNull)]
+        private CanvasText _ratioLabel;
 
-        /*@Doc@
-        The constructor is called from module (editor).
-        Creates necessary Marker Renderers.
-        Sets the Tool Type.
-        @Doc@*/
-        public GraphicsShapeToolold(GenericEditorModule editor, Widget w)
-            : base(editor, w) 
+        /// <summary>
+        /// Color of ghost shape.
+        /// </summary>
+        public static Color OutlineColor = Color.Black;
+
+        public GraphicsShapeTool(GenericEditorModule editor, Widget w)
+            : base(editor, w)
         {
-            // Construction fails with DisabledToolException when sketching is disabled.
+            // Runs before the translate tool is built, so a disabled tool never gets a half-built
+            // instance.
             DisabledToolException.TestThrowSketchEnabled();
+            translateTool = new TranslateObjectTool(editor, null);
         }
 
-
-        /*@Doc@
-        Sets the drag mode. This mode indicates what tool is used for dragging,
-        since rectangle(ellipse) or markers are dragged.
-        @Doc@*/
-        protected virtual bool setMode(CanvasObject canvasObject, GenericEditorTool.ResizeMode m)
+        public override bool Init()
         {
-            this.mode = m;
-            return true;
+            bool inited = base.Init();
+
+            if (inited)
+            {
+                // Existing selection is dropped so that the new shape or edit starts with a clean
+                // selection.
+                if (this.Editor.HasTabs)
+                {
+                    this.Editor.UnselectAll();
+
+                    this.Editor.Renderer.Refresh();
+                }
+
+                // Subscribes only on the first initialization, so re-activating the tool does not
+                // attach the handler twice and clear the state twice per change.
+                if (!OneTimeInitHasBeenDone)
+                {
+                    this.Editor.EditorDataChanged += new EditorModule.EditorDataChangedEventHandler(Editor_EditorDataChanged);
+                }
+            }
+            return inited;
+        }
+
+        private void Editor_EditorDataChanged(EditorModule module, object data)
+        {
+            // Any data change, such as an undo, can remove the objects this tool points at, so the
+            // in-progress gesture is dropped rather than applied to stale objects.
+            cleanTmpData();
         }
 
         public override void CleanUp()
         {
             base.CleanUp();
-            // A pending object gets a synthetic exit with no button so its hover state is dropped
-            // before the tool goes away.
-            if(_lastObject != null)
-                ObjectExited(new MouseEventArgs(MouseButtons.None, 0, 0, 0, 0), _lastObject);
-            inobject = false;
+
+            cleanTmpData();
+
 
         }
 
-
-        protected virtual bool canEdit(CanvasObject co)
+        /// <summary>
+        /// Order is free, but the ghost shape goes through the Outline setter so its canvas object
+        /// is destroyed, not just forgotten.
+        /// </summary>
+        private void cleanTmpData()
         {
-            return false;
-
+            _pointedObject = null;
+            _ratioLabel = null;
+            _mouseinfo = null;
+            _currentObject = null;
+            _currentMarker = null;
+            Outline = null;
         }
 
-        protected bool setBoxMode(CanvasObject canvasObject, int x, int y, CALSARIX.Draw.Rendering.Canvas canvas)
+        #region Current Object and MarkerShape
+        /// <summary>
+        /// Named CurrentObject but backed by the hovered object, not the pressed one; setting it
+        /// also switches the cursor to show whether something editable is under the pointer.
+        /// </summary>
+        public CanvasObject CurrentObject
         {
-            // The hit margin scales with zoom but never falls below one screen pixel. Example:
-            // MARGIN 2 at zoom 0.3 gives 0, raised to 1.
-            int margin = (int)(MARGIN * canvas.MatrixHelper.ControlZoom);
-            if (margin < 1)
-                margin = 1;
-            CanvasGraphicsShape cgs = canvasObject as CanvasGraphicsShape;
-            if (cgs != null)
+            get { return _pointedObject; }
+            set
             {
-                Point[] points = null;
-                
-                // A single-selected shape exposes eight handles, corners and side midpoints in
-                // clockwise order from NW; otherwise only the first four points are tested as
-                // corners. The first handle within the margin wins.
-                if (cgs.IsSingleSelected)
-                {
-                    points = new Point[8];
-                    for (int i = 0; i < 8; i++)
-                        points[i] = new Point((int)canvas.screenx(cgs.Points[i].x), (int)canvas.screeny(cgs.Points[i].y));
+                _pointedObject = value;
 
-                    if (Math.Abs(points[0].X - x) <= margin && Math.Abs(points[0].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_NW);
-                    if (Math.Abs(points[1].X - x) <= margin && Math.Abs(points[1].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_North);
-                    if (Math.Abs(points[2].X - x) <= margin && Math.Abs(points[2].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_NE);
-                    if (Math.Abs(points[3].X - x) <= margin && Math.Abs(points[3].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_East);
-                    if (Math.Abs(points[4].X - x) <= margin && Math.Abs(points[4].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_SE);
-                    if (Math.Abs(points[5].X - x) <= margin && Math.Abs(points[5].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_South);
-                    if (Math.Abs(points[6].X - x) <= margin && Math.Abs(points[6].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_SW);
-                    if (Math.Abs(points[7].X - x) <= margin && Math.Abs(points[7].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_West);
+                if (_pointedObject == null)
+                {
+                    Editor.EditorCursor = Cursors.Default;
                 }
                 else
                 {
-                    points = new Point[4];
-
-                    for (int i = 0; i < 4; i++)
-                        points[i] = new Point((int)canvas.screenx(cgs.Points[i].x), (int)canvas.screeny(cgs.Points[i].y));
-
-                    if (Math.Abs(points[0].X - x) <= margin && Math.Abs(points[0].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_NW);
-                    if (Math.Abs(points[1].X - x) <= margin && Math.Abs(points[1].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_NE);
-                    if (Math.Abs(points[2].X - x) <= margin && Math.Abs(points[2].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_SE);
-                    if (Math.Abs(points[3].X - x) <= margin && Math.Abs(points[3].Y - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_SW);
-                }
-                
-            }
-            else
-            {
-                BoundingBox bounds = canvasObject.BBox;
-                int left = (int)canvas.screenx(bounds.Left);
-                // Top and bottom are taken as min and max in canvas units, so the test works
-                // whatever the sign of the box's Top and Bottom.
-                int top = (int)canvas.screeny(Math.Min(bounds.Top, bounds.Bottom));
-                int right = (int)canvas.screenx(bounds.Right);
-                int bottom = (int)canvas.screeny(Math.Max(bounds.Top, bounds.Bottom));
-
-                // Left and right columns are tested before the centre column; on a box narrower
-                // than the margin the left edge wins.
-                if (Math.Abs(left - x) <= margin)
-                {
-                    if (Math.Abs(top - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_NW);
-                    if (Math.Abs(bottom - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_SW);
-                    if (Math.Abs((bottom + top) / 2 - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_West);
-                }
-                else if (Math.Abs(right - x) <= margin)
-                {
-                    if (Math.Abs(top - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_NE);
-                    if (Math.Abs(bottom - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_SE);
-                    if (Math.Abs((bottom + top) / 2 - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_East);
-                }
-                else if (Math.Abs((left + right) / 2 - x) <= margin)
-                {
-                    if (Math.Abs(top - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_North);
-                    if (Math.Abs(bottom - y) <= margin)
-                        return setMode(canvasObject, GenericEditorTool.ResizeMode.mode_South);
+                    Editor.EditorCursor = Cursors.Hand;
                 }
             }
-            return false;
         }
 
-        /*@Doc@
-        Sets the mode when the GraphicsShape has control points or markers.
-        For Example CanvasSymbol.
-        @Doc@*/
-        public virtual bool setSpecificMode(CanvasObject canvasObject, int x, int y, CALSARIX.Draw.Rendering.Canvas canvas)
+        /// <summary>
+        /// A marker cursor takes priority over the hover cursor; clearing the marker falls back to
+        /// Hand or Default depending on the hovered object.
+        /// </summary>
+        public CanvasRectangleMarker.MarkerInfo CurrentMarker
         {
-            return false;
-        }
-
-        public override bool MouseMoved(MouseEventArgs e, Rendering.CanvasObject o)
-        {
-            return MouseMoved(e, o.TheCanvas);
-        }
-
-        public override bool IsInEditingObjectMode()
-        {
-            //because we have several inner states ( mode_NW, mode_North, mode_NE ...  mode_SW, mode_West) then we must not count steps
-            //in GenericEditorTool.MouseMoved.   see following
-            if (GenericEditorTool.IsCornerMode(mode) || GenericEditorTool.IsSideMode(mode) || mode == GenericEditorTool.ResizeMode.mode_OFF_OBJ || mode == GenericEditorTool.ResizeMode.mode_ON_OBJ)
-                return false;
-            
-            return true;
-
-        }
-
-
-        /*@Doc@
-        This method is called when mouse moves over editor and belongs to
-        either entered or exited from some selected GraphicsShape.
-        In this case cursor's form will change depending on mode.
-
-        - East or West modes => Cursors.SizeWE
-        - North or South modes => Cursors.NS
-        - NW or SE modes => Cursors.SizeNWSE
-        - NE or SW modes => Cursors.SizeNESW
-        - ON_OBJ mode => Cursors.Hand
-        The mode is set in setBoxMode function.
-        @Doc@*/
-        public override bool MouseMoved(MouseEventArgs e, CALSARIX.Draw.Rendering.Canvas canvas)
-        {
-            int x = e.X;
-            int y = e.Y;
-
-            // The mode is reset on every move from whether the pointer is over an object, then
-            // replaced by a handle mode if one is hit.
-            mode = inobject ? GenericEditorTool.ResizeMode.mode_ON_OBJ : GenericEditorTool.ResizeMode.mode_OFF_OBJ;
-
-            foreach (CanvasObject co in canvas.CanvasObjects)
+            get { return _currentMarker; }
+            set
             {
-                if (co is CanvasRectangleMarker)
-                {
-                    ArrayList arr = (co as CanvasRectangleMarker).ParentsTypes;
-                }
-            }
+                this._currentMarker = value;
 
-            ArrayList cobjects = canvas.CanvasObjects;
-
-            if (cobjects != null)
-            {
-                // Only selected objects this tool can edit are tested; the first that reports a
-                // handle hit stops the search.
-                for (int i = 0; i < cobjects.Count; i++)
+                if (this._currentMarker != null)
                 {
-                    if ((cobjects[i] as CanvasObject).Selected && this.canEdit((cobjects[i] as CanvasObject)))
+                    switch (this._currentMarker._type)
                     {
-                        if (setBoxMode((cobjects[i] as CanvasObject), x, y, canvas))
-                        {
+                        case CanvasObject.MarkerType.MT_CENTER:
+                        case CanvasObject.MarkerType.MT_POINT:
+                            Editor.EditorCursor = Cursors.SizeAll;
                             break;
-                        }
-                        else if (setSpecificMode((cobjects[i] as CanvasObject), x, y, canvas))
-                        {
-                            // Only an object that matches a specific mode is remembered, so
-                            // CleanUp can send it an exit event.
-                            _lastObject = (cobjects[i] as CanvasObject);
+                        case CanvasObject.MarkerType.MT_W:
+                        case CanvasObject.MarkerType.MT_E:
+                            Editor.EditorCursor = Cursors.SizeWE;
                             break;
-                        }
-
+                        case CanvasObject.MarkerType.MT_N:
+                        case CanvasObject.MarkerType.MT_S:
+                            Editor.EditorCursor = Cursors.SizeNS;
+                            break;
+                        case CanvasObject.MarkerType.MT_NW:
+                        case CanvasObject.MarkerType.MT_SE:
+                            Editor.EditorCursor = Cursors.SizeNWSE;
+                            break;
+                        case CanvasObject.MarkerType.MT_NE:
+                        case CanvasObject.MarkerType.MT_SW:
+                            Editor.EditorCursor = Cursors.SizeNESW;
+                            break;
                     }
+
+                    // Returns early so the hover cursor below does not overwrite the resize
+                    // cursor.
+                    return;
+                }
+
+                if (_pointedObject == null)
+                {
+                    Editor.EditorCursor = Cursors.Default;
+                }
+                else
+                {
+                    Editor.EditorCursor = Cursors.Hand;
                 }
             }
+        }
+        #endregion
 
+        #region Drag distance test utilities
+        /// <summary>
+        /// Both sides of the drag must exceed the minimum, so a long but flat drag such as dx 50,
+        /// dy 0 fails while a diagonal one passes.
+        /// </summary>
+        public static bool IsDragRectLargeEnough(MouseInfo mi)
+        {
+            return Math.Min(Math.Abs(mi.dV.x), Math.Abs(mi.dV.y)) > CALSARIX.Draw.Chemistry.IO.SkcWriter.MIN_OBJECT_DISTANCE;
+        }
 
+        /// <summary>
+        /// Uses the straight distance from the first press, so a 3 by 4 drag has length 5.
+        /// </summary>
+        public static bool IsDragLenghtLargeEnough(MouseInfo mi)
+        {
+            return mi.dV.Length > CALSARIX.Draw.Chemistry.IO.SkcWriter.MIN_OBJECT_DISTANCE;
+        }
 
-            setUpCursor();
+        /// <summary>
+        /// For multi-click tools, measures the diagonal of the box around all clicked points, e.g.
+        /// points (0,0),(6,0),(6,8) give a diagonal of 10.
+        /// </summary>
+        public static bool IsDragBoxLargeEnough(MouseInfo mi)
+        {
+            // With fewer than two clicks there is no box yet, so the press-to-drag length is used
+            // instead. This needs Dragged to be set.
+            if (mi.Count < 2)
+                return IsDragLenghtLargeEnough(mi);
 
+            double x1 = double.MaxValue, y1 = double.MaxValue, x2 = double.MinValue, y2 = double.MinValue;
+
+            for (int i = 0; i < mi.Count; i++)
+            {
+                x1 = Math.Min(x1, mi[i].x); x2 = Math.Max(x2, mi[i].x);
+                y1 = Math.Min(y1, mi[i].y); y2 = Math.Max(y2, mi[i].y);
+            }
+            return Math.Sqrt((x2 - x1) * (x2 - x1) + (y2 - y1) * (y2 - y1)) > CALSARIX.Draw.Chemistry.IO.SkcWriter.MIN_OBJECT_DISTANCE;
+        }
+        #endregion
+
+        #region subclass interface
+
+        /// <summary>
+        /// re define this method to let tool differentiate selected obj for modification 
+        /// </summary>
+        /// <param name="co">candidate objects</param>
+        /// <returns>true if the object is a proper one to modifying, false else </returns>
+        public virtual bool shCanEdit(CanvasObject co)
+        {
             return false;
         }
 
-
-        /*@Doc@
-        Sets the cursor's form
-        @Doc@*/
-        protected virtual void setUpCursor()
+        /// <summary>
+        /// re define this method to be a complex toolwhose construction need multi-clicks.
+        /// </summary>
+        /// <returns>true if the creation is complex, and need more click;false else </returns>
+        public virtual bool shIsComplexCreationTool()
         {
-            Cursor c;
-            if (mode == GenericEditorTool.ResizeMode.mode_NW)
-            {
-                c = Cursors.SizeNWSE;
-            }
-            else if (mode == GenericEditorTool.ResizeMode.mode_SW)
-            {
-                c = Cursors.SizeNESW;
-            }
-            else if (mode == GenericEditorTool.ResizeMode.mode_NE)
-            {
-                c = Cursors.SizeNESW;
-            }
-            else if (mode == GenericEditorTool.ResizeMode.mode_SE)
-            {
-                c = Cursors.SizeNWSE;
-            }
-            else if (mode == GenericEditorTool.ResizeMode.mode_East || mode == GenericEditorTool.ResizeMode.mode_West)
-            {
-                c = Cursors.SizeWE;
-            }
-            else if (mode == GenericEditorTool.ResizeMode.mode_North || mode == GenericEditorTool.ResizeMode.mode_South)
-            {
-                c = Cursors.SizeNS;
-            }
-            else if (mode == GenericEditorTool.ResizeMode.mode_ON_OBJ)
-            {
-                c = Cursors.Hand;
-            }
-            else
-            {
-                c = Cursors.Default;
-            }
-            this.Editor.EditorCursor = c;
+            return false;
         }
 
-        /*@Doc@
-        Checks if the GraphicsShape should be resized
-        @Doc@*/
-        protected virtual bool NeedResize()
+        /// <summary>
+        /// This method should produce a graphics object to be added to the screen
+        /// </summary>
+        public virtual GraphicsObject shCreateObject(MouseInfo inf)
         {
-            if (boundCanvObj != null)
+            return null;
+        }
+
+        /// <summary>
+        /// This method should produce a CanvasObject the user sees as the overlay outline of
+        /// the add shape
+        /// </summary>
+        public virtual CanvasObject shCreateObjectOutline(MouseInfo inf)
+        {
+            return null;
+        }
+
+        public virtual CanvasObject shCreateObjectOutline(MouseInfo inf, CanvasRectangleMarker.MarkerInfo controlmarker, GraphicsObject _object)
+        {
+            return null;
+        }
+
+        public virtual Draw.Chemistry.GraphicsObject shChangeObject(MouseInfo inf, CanvasRectangleMarker.MarkerInfo controlmarker, GraphicsObject _object)
+        {
+            return null;
+        }
+
+        
+        #endregion
+
+
+        /// <summary>
+        /// Assigning a new outline destroys the old one first, so only one ghost shape is ever on
+        /// the canvas; assigning null just removes it.
+        /// </summary>
+        protected CanvasObject Outline
+        {
+            get
+            {
+                return _outline;
+            }
+            set
+            {
+                if (_outline != null)
+                {
+                    _outline.Destroy();
+                    _outline = null;
+                }
+
+                _outline = value;
+            }
+        }
+
+        /// <summary>
+        /// Same replace-and-destroy rule as Outline, for the ratio text shown while dragging.
+        /// </summary>
+        protected CanvasText RatioLabel
+        {
+            get { return _ratioLabel;
+            }
+            set
+            {
+                if (_ratioLabel != null)
+                {
+                    _ratioLabel.Destroy();
+                    _ratioLabel = null;
+                }
+
+                _ratioLabel = value;
+            }
+        }
+
+        /// <summary>
+        /// Clicked points are kept in order, and the first one is the anchor for the drag vector.
+        /// </summary>
+        public class MouseInfo
+        {
+            public Point3d Dragged
+            {
+                get{return _dragged;}
+                set{_dragged = value;}
+            }
+
+            /// <summary>
+            /// Commits the current drag point as a new click, then clears it, so the next drag
+            /// starts fresh.
+            /// </summary>
+            public void Click()
+            {
+                if(_dragged != null)
+                {
+                    Click(_dragged);
+                }
+                Dragged = null;
+            }
+
+            public void Click(Point3d pos)
+            {
+                _vclicked.Add(pos);
+            }
+
+            public Point3d this[int n]
+            {
+                // Out-of-range indexes return null instead of throwing, so Clicked is null before
+                // the first press.
+                get{return (n >= 0 && n < _vclicked.Count)? _vclicked[n] : null;}
+            }
+
+            public int Count
+            {
+                get{return _vclicked.Count;}
+            }
+
+            public Point3d Clicked
+            {
+                get{return this[0];}
+            }
+
+            public Point3d dV
+            {
+                // Needs both Dragged and Clicked to be set; otherwise it throws. Press at (10,10)
+                // and drag to (13,14) give (3,4).
+                get{return new Point3d(Dragged.x - Clicked.x, Dragged.y - Clicked.y);}
+            }
+
+            public Point3d _initialDirection; 
+            
+            Point3d _dragged;
+            System.Collections.Generic.List<Point3d> _vclicked = new System.Collections.Generic.List<Point3d>();
+        }
+
+        /// <summary>
+        /// Maps points linearly so that box_before's two corners land on box_after's. E.g. before
+        /// (0,0)-(10,10) and after (0,0)-(20,10) give k_x 2, k_y 1. Before-corners that share an x
+        /// or y divide by zero.
+        /// </summary>
+        public static Point3d[] TransformPoints(Point3d[] pnts, Point3d[] box_before, Point3d[] box_after)
+        {
+            double k_x = (box_after[0].x - box_after[1].x)/(box_before[0].x - box_before[1].x);
+            double k_y = (box_after[0].y - box_after[1].y)/(box_before[0].y - box_before[1].y);
+            double tr_x = box_after[0].x - k_x * box_before[0].x;
+            double tr_y = box_after[0].y - k_y * box_before[0].y;
+
+            Point3d[] coords = new Point3d[pnts.Length];
+            for (int i = 0; i < coords.Length; ++i)
+            {
+                coords[i] = new Point3d(pnts[i].x * k_x + tr_x, pnts[i].y * k_y + tr_y);
+            }        
+            return coords;
+        }
+
+        /// <summary>
+        /// Corners are normalized to min/max first, and again on return, so a handle dragged past
+        /// the opposite edge flips the box instead of giving a negative size.
+        /// </summary>
+        public static Point3d[] TransformRect(Point3d[] coords, Point3d dv, CanvasObject.MarkerType type)
+        {
+            Point3d pos1 = new Point3d(Math.Min(coords[0].x, coords[1].x), Math.Min(coords[0].y, coords[1].y));
+            Point3d pos2 = new Point3d(Math.Max(coords[0].x, coords[1].x), Math.Max(coords[0].y, coords[1].y));
+            if (((int)type & CanvasObject.MT_MASK_N) != 0)
+            {
+                pos1.y += dv.y;
+            }
+            else if (((int)type & CanvasObject.MT_MASK_S) != 0)
+            {
+                pos2.y += dv.y;
+            }
+            if (((int)type & CanvasObject.MT_MASK_E) != 0)
+            {
+                pos1.x += dv.x;
+            }
+            else if (((int)type & CanvasObject.MT_MASK_W) != 0)
+            {
+                pos2.x += dv.x;
+            }
+
+            
+            return new Point3d[]{new Point3d(Math.Min(pos1.x, pos2.x), Math.Min(pos1.y, pos2.y)),
+                                 new Point3d(Math.Max(pos1.x, pos2.x), Math.Max(pos1.y, pos2.y))};
+        }
+
+        /// <summary>
+        /// Transforms a point and rotation angle to a rectangle around the rectangle with the same center and rotation. (rotation is clockwise)
+        /// </summary>
+        /// <param name="coords"> 2-element array containing 2 points of the rectangle's diameter</param>
+        /// <param name="angle">rotation angle</param>
+        /// <param name="dv">drag vector</param>
+        /// <returns>2-element array - positioned, rotated rectangle</returns>
+        public static Point3d[] TransformRotatedRect(Point3d[] coords, float angle, Point3d dv, CanvasObject.MarkerType type)
+        {
+            // The drag vector is rotated in place, which changes the caller's Point3d.
+            dv.RotateAroundOrigin(angle);
+            double tr_x = 0, tr_y = 0;
+            // Resizing one side of a rotated box moves its center; this offset shifts the result
+            // so the opposite edge stays put.
+            if (((int)type & (CanvasObject.MT_MASK_N | CanvasObject.MT_MASK_S)) != 0)
+            {
+                tr_x = -dv.y / 2 * Math.Sin(-angle);
+                tr_y = dv.y / 2 * Math.Cos(-angle) - dv.y / 2;
+            }
+            if (((int)type & (CanvasObject.MT_MASK_W | CanvasObject.MT_MASK_E)) != 0)
+            {
+                tr_x += dv.x / 2 * Math.Cos(-angle) - dv.x / 2;
+                tr_y += dv.x / 2 * Math.Sin(-angle);
+            }
+
+            Point3d[] pnts = TransformRect(coords, dv, type);
+            pnts[0].Translate(tr_x, tr_y);
+            pnts[1].Translate(tr_x, tr_y);
+
+            return pnts;
+        }
+
+        public override bool MouseDragged(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
+        {
+            if (_mouseinfo != null)
+            {
+                _mouseinfo.Dragged = new Point3d(canvas.objectx(e.X), canvas.objecty(e.Y));
+                // While the drag is still under the minimum length, the direction is kept up to
+                // date, so it freezes at the first direction once the drag becomes large enough.
+                if(!IsDragLenghtLargeEnough(_mouseinfo))
+                {
+                    _mouseinfo._initialDirection = new Point3d(_mouseinfo.Dragged);
+                    _mouseinfo._initialDirection.Subtract(_mouseinfo.Clicked);
+                }
+
+                // Three cases: nothing was pressed, so create a ghost for a new shape; a handle
+                // was pressed, so show a resize ghost; a body was pressed, so move it.
+                if (_currentObject == null)
+                {
+                    Outline = shCreateObjectOutline(_mouseinfo);
+                }
+                else if (_currentMarker != null)
+                {
+                    Outline = shCreateObjectOutline(_mouseinfo, _currentMarker, _currentObject);
+                }
+                else
+                {
+                    return translateTool.MouseDragged(e, canvas);
+                }
+
+                if (Outline != null)
+                {
+                    // The ghost is not selectable, so hover and hit tests do not treat it as a
+                    // real object.
+                    Outline.Selectable = false;
+                    canvas.Add(Outline);
+                }
+
                 return true;
-            return false;
-        }
-
-        /*@Doc@
-        Removes bounding box
-        @Doc@*/
-        protected virtual void ClearOutline()
-        {
-            if (boundCanvObj != null)
-            {
-                boundCanvObj.Destroy();
-                boundCanvObj = null;
             }
-            if (ratioLabel != null)
+            else
             {
-                ratioLabel.Destroy();
-                ratioLabel = null;
+                return translateTool.MouseDragged(e, canvas);
             }
-        }
-
-        /*@Doc@
-        Return bounding box from CanvasBox
-        @Doc@*/
-        protected virtual CALSARIX.Draw.Rendering.BoundingBox GetOutlineBBox()
-        {
-			if (boundCanvObj != null)
-	            return boundCanvObj.BBox;
-			return null;
-        }
-
-        /*@Doc@
-        Performs resize of GraphicsShape, called on dragging occures
-        @Doc@*/
-        protected void DoResize(CALSARIX.Draw.Rendering.Canvas canvas, Node obj)
-        {
-            CALSARIX.Draw.Chemistry.GraphicsObject gobj = obj as GraphicsObject;
-            if (gobj == null)
-                return;
-
-            if (canvas.CanvasObjects != null)
-            {
-                ArrayList selection = this.Editor.Selection;
-                
-                if (GenericEditorTool.IsDirectionMode(mode))
-                {
-                    if (this.NeedResize())
-                    {
-                        this.Editor.BeginUndoBlock("resize");
-
-						if (this._rs == null || boundCanvObj == null)
-						{
-	                        double bx = 0, by = 0;
-
-							// Ratios compare the outline drawn during the drag with the shape's
-							// box captured when the drag began; a zero-width or zero-height shape
-							// gives an infinite or undefined ratio. Example: outline width 30 over
-							// selection width 20 gives resizeX 1.5.
-							double resizeX = GetOutlineBBox().Width / SelectionBounds.Width;
-	                        double resizeY = GetOutlineBBox().Height / SelectionBounds.Height;
-
-							// The resize direction is recorded only for a rotation angle in (0,
-							// 2π]; an angle of zero or below leaves it untouched.
-							if (gobj.RotationAngle > 0 && gobj.RotationAngle <= 6.28318548f)
-								gobj.ResizeDirection = (int)mode;
-
-	                        // The anchor is the side or corner opposite the dragged handle, so
-	                        // that edge stays fixed while the shape scales. A North or NW drag
-	                        // anchors at Right/Top, matching the box's Top as the stored edge.
-	                        if (mode == GenericEditorTool.ResizeMode.mode_NW || mode == GenericEditorTool.ResizeMode.mode_North)
-	                        {
-	                            bx = SelectionBounds.Right;
-	                            by = SelectionBounds.Top;
-	                        }
-	                        else if (mode == GenericEditorTool.ResizeMode.mode_NE || mode == GenericEditorTool.ResizeMode.mode_East)
-	                        {
-	                            bx = SelectionBounds.Left;
-	                            by = SelectionBounds.Top;
-	                        }
-	                        else if (mode == GenericEditorTool.ResizeMode.mode_SW || mode == GenericEditorTool.ResizeMode.mode_West)
-	                        {
-	                            bx = SelectionBounds.Right;
-	                            by = SelectionBounds.Bottom;
-	                        }
-	                        else if (mode == GenericEditorTool.ResizeMode.mode_SE || mode == GenericEditorTool.ResizeMode.mode_South)
-	                        {
-	                            bx = SelectionBounds.Left;
-	                            by = SelectionBounds.Bottom;
-	                        }
-	                        gobj.Resize(bx, by, resizeX, resizeY);
-						}
-						else
-						{
-							// A pending ResizeStruct is used only when an outline still exists;
-							// its origin and ratios take the place of the ones computed from the
-							// outline box above.
-							gobj.Resize(_rs.ox, _rs.oy, _rs.rx, _rs.ry);
-						}
-						// Cleared after every resize so a stale origin and ratios are never reused
-						// by the next drag.
-						_rs = null;
-                        canvas.UpdateContents();
-                        canvas.ParentComponent.Invalidate();
-
-                        this.Editor.EndUndoBlock();
-                    }
-                }
-
-                else
-                {
-                    // Outside a direction mode the view is still refreshed and any open undo block
-                    // is closed.
-                    canvas.UpdateContents();
-                    canvas.ParentComponent.Invalidate();
-                    this.Editor.EndUndoBlock();
-                }
-            }
-
-            // The outline and ratio label are removed and the mode reset whether or not a resize
-            // happened, so the next pointer move starts from off-object.
-            ClearOutline();
-            
-            mode = GenericEditorTool.ResizeMode.mode_OFF_OBJ;
-            this.Editor.Renderer.UpdateContents();
-            this.Editor.EditorCursor = Cursors.Default;
-        }
-
-        protected virtual GraphicsObject CurrentGraphicsObject
-        {
-            get
-            {
-                return null;
-            }
-        }
-
-        /*@Doc@
-        Resize the GraphicsShape, creates bounding box and calls method resize in 
-        GraphicsShape object.
-        @Doc@*/
-        protected virtual bool ResizeBox(MouseEventArgs e, CALSARIX.Draw.Rendering.Canvas canvas)
-        {
-            GraphicsObject gobj = CurrentGraphicsObject;
-
-            if (gobj != null)
-            {
-                // Selection bounds are rebuilt from the shape's current canvas box on every drag
-                // step.
-                SelectionBounds = new BoundingBox();
-
-                CanvasObject graphicsShape = this.Editor.Renderer.GetFirstCanvasObjectForNode(gobj);
-                SelectionBounds.IncorporateBoundingBox(graphicsShape.BBox);
-
-                // Any outline from the previous drag step is removed before a new one is built, so
-                // only one outline is ever on the canvas.
-                this.ClearOutline();
-                
-                GenericEditorTool.ResizeHelperReturn rhr = ResizeHelper(canvas,
-                    SelectionBounds,
-                    mode,
-                    e,
-                    cu, cw);
-
-                CreateGraphicsObjectOutline(rhr);
-
-                if (boundCanvObj != null)
-                {
-                    // The outline is added as a non-selectable canvas object so hit testing during
-                    // the drag does not pick it up.
-                    boundCanvObj.Selectable = false;
-                    canvas.Add(boundCanvObj);
-
-                    double outlineHeight = boundCanvObj.BBox.Height;
-                    double shapeHeight = Math.Abs(gobj.Coords[0].y - gobj.Coords[1].y);
-                    // Height ratio as a percentage of the shape's current height. Example: outline
-                    // 15 over shape 10 shows "150%". A zero-height shape divides by zero here.
-                    double shapheHeightRatio = outlineHeight * 100 / shapeHeight;
-                    // The percentage label is shown only while a corner handle is dragged.
-                    if (GenericEditorTool.IsCornerMode(mode))
-                    {
-                        ratioLabel = new CanvasText(rhr.labelPoint.X, rhr.labelPoint.Y, (float)(rhr.labelHeight * SkcWriter.POINTS_PER_OBJECT_UNIT),
-                            canvas, string.Empty + (int)shapheHeightRatio + "%");
-                        ratioLabel.Selectable = false;
-                        canvas.Add(ratioLabel);
-                    }
-                    return true;
-                }
-            }
-
-            return false;
-        }
-
-        protected ResizeStruct getDefaultResizeStructfromRHelper(GenericEditorTool.ResizeHelperReturn rhr)
-        {
-            double resizeX = rhr.Width / SelectionBounds.Width;
-            double resizeY = rhr.Height / SelectionBounds.Height;
-            // The origin x is the left edge when an east-side handle is dragged, otherwise the
-            // right edge; origin y is the top when a north-side handle is dragged, otherwise the
-            // bottom. Example: dragging SE anchors at ptLeftBottom.x and ptLeftBottom.y.
-            return new ResizeStruct(mode == GenericEditorTool.ResizeMode.mode_East || mode == GenericEditorTool.ResizeMode.mode_SE || mode == GenericEditorTool.ResizeMode.mode_NE ?
-                rhr.ptLeftBottom.x : rhr.ptRightTop.x, mode == GenericEditorTool.ResizeMode.mode_North || mode == GenericEditorTool.ResizeMode.mode_NW || mode == GenericEditorTool.ResizeMode.mode_NE ?
-                rhr.ptRightTop.y : rhr.ptLeftBottom.y, resizeX, resizeY);
-        }
-
-
-        protected virtual void CreateGraphicsObjectOutline(GenericEditorTool.ResizeHelperReturn rhr)
-        {
-
-        }
-
-
-
-        // -------------------------------------------------------------------------
-        // EditorTool
-        // -------------------------------------------------------------------------
-        /*@Doc@
-        Called when the tool is instantiated.
-        @Doc@*/
-        public override bool Init()
-        {
-            bool result = base.Init();
-
-            // With tabs present, the selection is cleared and the view redrawn when the tool
-            // starts.
-            if (result && this.Editor.HasTabs)
-            {
-                this.Editor.UnselectAll();
-                this.Editor.Renderer.Refresh();
-            }
-                
-            return result;
-        }
-
-        static internal readonly NodeProperty[] toolObjectTypes = new NodeProperty[] { GraphicsRectangle.OTYPE , 
-            GraphicsEllipse.OTYPE };
-
-        /*@Doc@
-        Returns list of types of objects handled by this tool
-        @Doc@*/
-        public override NodeProperty[] HandledObjectTypes
-        {
-            get
-            {
-                return toolObjectTypes;
-            }
-        }
-
-
-        public override bool KeyDown(KeyEventArgs ev, CALSARIX.Draw.Rendering.Canvas canvas)
-        {
-            // Arrow keys move the selection first; other keys go to the base handler.
-            return this.Editor.MoveWithArrowKey(ev, canvas) || base.KeyDown(ev, canvas);
-        }
-
-        public override bool KeyDown(KeyEventArgs ev, CanvasObject canvasObj)
-        {
-            CALSARIX.Draw.Rendering.Canvas canvas = canvasObj.TheCanvas;
-
-            // Keys on an object are routed through its canvas when it has one.
-            if (canvas != null)
-                return this.KeyDown(ev, canvas);
-
-            return base.KeyDown(ev, canvasObj);
-        }
-
-        public override bool MousePressed(MouseEventArgs e, CALSARIX.Draw.Rendering.Canvas canvas)
-        {
-            return base.MousePressed(e, canvas);
-        }
-
-        public override bool MousePressed(MouseEventArgs e, CanvasObject o)
-        {
-            return base.MousePressed(e, o);
-        }
-
-        public override bool MouseDragged(MouseEventArgs e, CALSARIX.Draw.Rendering.Canvas canvas)
-        {
-            return base.MouseDragged(e, canvas);
         }
 
         public override bool MouseDragged(MouseEventArgs e, CanvasObject o)
@@ -654,151 +530,291 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return MouseDragged(e, o.TheCanvas);
         }
 
-        public override bool MouseDragOver(DragEventArgs dragEvent, CALSARIX.Draw.Rendering.Canvas canvas)
+        /// <summary>
+        /// Translate unhandled
+        /// </summary>
+        /// <param name="dragEvent"></param>
+        /// <param name="canvas"></param>
+        /// <returns></returns>
+        public override bool MouseDragOver(DragEventArgs dragEvent, Canvas canvas)
         {
-            return translateTool.MouseDragOver(dragEvent, canvas);
+            return this.translateTool.MouseDragOver(dragEvent, canvas);
         }
 
-        public override bool MouseReleased(MouseEventArgs e, CALSARIX.Draw.Rendering.Canvas canvas)
+        /// <summary>
+        /// The add happens inside one undo block, so undo removes the whole new shape in one step.
+        /// </summary>
+        void addShape(MoleculeRenderer r)
         {
-            // Any undo block left open by the drag is closed before the base release runs.
-            if(this.Editor != null)
+            _currentObject = shCreateObject(_mouseinfo);
+            if (_currentObject != null)
+            {
+                if (this.Editor != null)
+                {
+                    this.Editor.BeginUndoBlock("add shape");
+                }
+                Editor.SetGraphicObjectDefaults(_currentObject);
+                r.Molecule.AddChild(_currentObject);
+                if (this.Editor != null)
+                {
+                    this.Editor.EndUndoBlock();
+                }
+            }
+        }
+        /// <summary>
+        /// Calculates the size of a graphics object as square root of the squre of its bounding box
+        /// </summary>
+        /// <param name="o"></param>
+        /// <returns></returns>
+        public virtual double shObjectSize(GraphicsObject o)
+        {
+            // Only ChemGraphicsObject subclasses can pass here; any other GraphicsObject throws on
+            // the cast.
+            BoundingBox bbox = new BoundingBox();
+            foreach (Point3d pnt in ((ChemGraphicsObject)o).Coords)
+                bbox.IncorporatePoint(pnt);
+            
+            return Math.Sqrt(bbox.Height * bbox.Height + bbox.Width * bbox.Width);
+        }
+
+        /// <summary>
+        /// The change and a possible destroy share one undo block, so undo restores the shape even
+        /// if it collapsed.
+        /// </summary>
+        void changeShape()
+        {
+            if (this.Editor != null)
+            {
+                this.Editor.BeginUndoBlock("edit shape");
+            } 
+            _currentObject = shChangeObject(_mouseinfo, _currentMarker, _currentObject);
+            // A resize that shrinks the diagonal below the minimum distance destroys the object
+            // instead of leaving a degenerate shape.
+            if(shObjectSize(_currentObject) < SkcWriter.MIN_OBJECT_DISTANCE)
+            {
+                _currentObject.Destroy();
+            }
+            if (this.Editor != null)
+            {
                 this.Editor.EndUndoBlock();
-
-            bool baseRes = base.MouseReleased(e, canvas);
-
-            // A right-button release stops here, before normalization or resize.
-            if (e.Button == MouseButtons.Right)
-                return false;
-
-            this.isLastDragDone = true;
-            GraphicsObject gobj = this.CurrentGraphicsObject;
-
-            // A subclass that handles the release in a special mode skips resize and normalization
-            // entirely.
-            if (MakeSpecialMode())
-                return true;
-
-            if (GenericEditorTool.IsDirectionMode(mode))
-            {
-                DoResize(canvas, gobj);
-                return true;
             }
-            else if (gobj != null)
-            {
-                Point3d[] c = gobj.Coords;
-                // Corners are reordered so Coords[0] holds the minimum x and y and Coords[1] the
-                // maximum, whatever direction the drag went.
-                Point3d[] d = new Point3d[] { new Point3d((Math.Min(c[0].x, c[1].x)), (Math.Min(c[0].y, c[1].y))),
-                                    new Point3d((Math.Max(c[0].x, c[1].x)), (Math.Max(c[0].y, c[1].y)))};
-
-                gobj.Coords = d;
-
-
-                // A shape just drawn by dragging in empty space becomes the selection.
-                if (isDragged && mode == GenericEditorTool.ResizeMode.mode_OFF_OBJ)
-                    Editor.SelectObject(gobj);
-
-                isDragged = false;
-                Editor.EditorCursor = Cursors.Default;
-
-
-                // A shape whose diagonal is shorter than the minimum object distance is removed
-                // from its parents instead of kept.
-                if (gobj.Coords[0].Distance(gobj.Coords[1]) < SkcWriter.MIN_OBJECT_DISTANCE)
-                    gobj.RemoveFromParents();
-
-                return true;
-            }
-
-            return baseRes;
+            
         }
-
-        protected virtual bool MakeSpecialMode()
+        public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
-            return false;
+            if (_mouseinfo != null)
+            {
+                _mouseinfo.Dragged = new Point3d(canvas.objectx(e.X), canvas.objecty(e.Y));
+                // The ghost and label are removed before the real shape is added, so they never
+                // show together.
+                Outline = null;
+                RatioLabel = null;
+                // Multi-click tools never finish on release; their shape is added on double-click.
+                if (_currentObject == null && !shIsComplexCreationTool())
+                {
+                    addShape((MoleculeRenderer)canvas);
+                }
+                else if (_currentMarker != null)
+                {
+                    changeShape();
+                }
+                else
+                {
+                    return translateTool.MouseReleased(e, canvas);
+                }
+
+                // Focuses the selection on the shape just created or edited.
+                this.Editor.UnselectAll();
+                if (_currentObject != null)
+                {
+                    ((MoleculeRenderer)canvas).ValidateFoundationObject(_currentObject);
+                    this.Editor.SelectObject(_currentObject);
+                }
+                
+                this.Editor.Renderer.Refresh();
+            }
+            return base.MouseReleased(e, canvas);
         }
 
         public override bool MouseReleased(MouseEventArgs e, CanvasObject o)
         {
-            return base.MouseReleased(e, o);
-        }
-
-        public override bool ObjectEntered(MouseEventArgs e, CanvasObject canvasObject)
-        {
-            inobject = true;
-
-            if (!isDragged)
+            if (this.CurrentObject == o)
             {
-                // The hand cursor is set only from a hover mode; a handle mode set by MouseMoved
-                // keeps its resize cursor.
-                if ((mode == GenericEditorTool.ResizeMode.mode_OFF_OBJ) || (mode == GenericEditorTool.ResizeMode.mode_ON_OBJ))
-                {
-                    // cursor for graphicsshape
-                    Editor.EditorCursor = Cursors.Hand;
-                    mode = GenericEditorTool.ResizeMode.mode_ON_OBJ;
-                }
+                this.Editor.UnselectAll();
+                this.Editor.SelectObject(shGetGraphicsObject(o));
             }
-
-            return base.ObjectEntered(e, canvasObject);
+            
+            // Reports the event as handled if the canvas handler took it or if it was released on
+            // the hovered object.
+            return MouseReleased(e, o.TheCanvas) || this.CurrentObject == o;
         }
-
 
         public override bool ObjectEntered(DragEventArgs e, CanvasObject o)
         {
             return base.ObjectEntered(e, o);
         }
 
+        public override bool ObjectEntered(MouseEventArgs e, CanvasObject o)
+        {
+            // Only objects this tool can edit become hover targets, so others keep the default
+            // cursor.
+            if (shCanEdit(o))
+            {
+                this.CurrentObject = o;
+            }
+            return base.ObjectEntered(e, o);
+        }
+
         public override bool ObjectExited(DragEventArgs e, CanvasObject o)
         {
+            this.CurrentObject = null;
+            return base.ObjectExited(e, o);
+            
+        }
+
+        public override bool ObjectExited(MouseEventArgs e, CanvasObject o)
+        {
+            this.CurrentObject = null;
             return base.ObjectExited(e, o);
         }
 
-        public override bool ObjectExited(MouseEventArgs e, CanvasObject canvas)
+        public override bool ObjectIsHandled(CanvasObject canvasObject)
         {
-            inobject = false;
-
-            if (!isDragged)
-            {    // cursor for graphicsshape
-                // Leaving an object resets the cursor and mode only when no handle mode is active.
-                if ((mode == GenericEditorTool.ResizeMode.mode_OFF_OBJ) || (mode == GenericEditorTool.ResizeMode.mode_ON_OBJ))
-                {
-                    Editor.EditorCursor = Cursors.Default;
-                    mode = GenericEditorTool.ResizeMode.mode_OFF_OBJ;
-
-                    return base.ObjectExited(e, canvas);
-                }
-            }
-
-            // While dragging, the exit is reported as not handled whatever the base returns.
-            return base.ObjectExited(e, canvas) && (!isDragged);
+            return shCanEdit(canvasObject);
         }
 
-        /*@Doc@
-        Origin and ratios of a pending resize
-        @Doc@*/
-        public class ResizeStruct
+        public override NodeProperty[] HandledObjectTypes
         {
-            /// <summary>
-            /// Origin of the resize in canvas units, followed by the x and y scale ratios.
-            /// </summary>
-            public double ox;
-            public double oy;
-            public double rx;
-            public double ry;
+            get
+            {
+                return new NodeProperty[] 
+                {
+                 
+                };
+            }
+        }
+        public override bool KeyDown(KeyEventArgs ev, Canvas canvas)
+        {
+            if (this.Editor.MoveWithArrowKey(ev, canvas))
+                return true;
 
-            public ResizeStruct()
+            return base.KeyDown(ev, canvas);
+        }
+        public override bool KeyDown(KeyEventArgs ev, CanvasObject canvasObj)
+        {
+            Canvas canvas = canvasObj.TheCanvas;
+            if (canvas != null)
+                return KeyDown(ev, canvas);
+            return base.KeyDown(ev, canvasObj);
+        }
+
+        public override bool MouseMoved(MouseEventArgs e, Canvas canvas)
+        {
+            // During a multi-click creation, plain moves act as drags, so the ghost follows the
+            // pointer between clicks.
+            if (shIsComplexCreationTool() && _currentObject == null && _mouseinfo != null)
+            {
+                return this.MouseDragged(e, canvas);
+            }
+            // The marker is worked out again on each move; the last matching editable marker in
+            // canvas order wins.
+            CurrentMarker = null;
+            foreach (CanvasObject co in canvas.CanvasObjects)
+            {
+                if (co is CanvasRectangleMarker)
+                {
+                    CanvasRectangleMarker r = co as CanvasRectangleMarker;
+                    if (r.BoundingBoxIntersects(canvas.objectx(e.X), canvas.objecty(e.Y)))
+                    {
+                        if (shCanEdit(r.PointMarkerInfo._obj))
+                        {
+                            CurrentMarker = r.PointMarkerInfo;
+                        }
+                    }
+                }
+            }
+            return base.MouseMoved(e, canvas);
+        }
+
+        public override bool MouseMoved(MouseEventArgs e, CanvasObject o)
+        {
+            Canvas canvas = o.TheCanvas;
+            return MouseMoved(e, canvas);
+        }
+
+        public override bool MouseDoubleClick(MouseEventArgs e, Canvas canvas)
+        {
+            // A double-click finishes a multi-click shape. The gesture is reset to null so the
+            // next press starts a new one.
+            if (shIsComplexCreationTool() && _currentObject == null)
+            {
+                this.Outline = null;
+                this.RatioLabel = null;
+                addShape((MoleculeRenderer)canvas);
+                this._mouseinfo = null;
+                this.Editor.UnselectAll();
+                if (_currentObject != null)
+                {
+                    ((MoleculeRenderer)canvas).ValidateFoundationObject(_currentObject);
+                    this.Editor.SelectObject(_currentObject);
+                }
+                this.Editor.Renderer.Refresh();
+            }
+            return base.MouseDoubleClick(e, canvas);
+        }
+      
+
+        public override bool MouseDoubleClick(MouseEventArgs e, CanvasObject o)
+        {
+            return base.MouseDoubleClick(e, o.TheCanvas);
+        }
+        public override bool MousePressed(MouseEventArgs e, Canvas canvas)
+        {
+            this.Editor.UnselectAll();
+            // Multi-click creation keeps adding points to the same MouseInfo; every other press
+            // starts a new gesture.
+            if(shIsComplexCreationTool() && _currentObject == null)
+            {
+                if(_mouseinfo == null)
+                {
+                    _mouseinfo = new MouseInfo();
+                }
+            }
+            else
+            {
+                _mouseinfo = new MouseInfo();
+            }
+            _mouseinfo.Click(new Point3d(canvas.objectx(e.X), canvas.objecty(e.Y)));
+
+            // A pressed handle takes priority over the hovered body, so pressing a handle resizes
+            // instead of moving.
+            if (_currentMarker != null)
             {
 
+                _currentObject = shGetGraphicsObject(_currentMarker._obj);
+            }
+            else
+            {
+                _currentObject = (_pointedObject != null) ? shGetGraphicsObject(_pointedObject) : null;
+            }
+            return base.MousePressed(e, canvas);
+        }
+
+        public virtual GraphicsObject shGetGraphicsObject(CanvasObject co)
+        {
+            return null;
+        }
+
+        public override bool MousePressed(MouseEventArgs e, CanvasObject o)
+        {
+            // The translate tool is primed only when no handle is pressed, so it is ready if this
+            // press turns out to be a move.
+            if (_currentMarker == null)
+            {
+                this.translateTool.MousePressed(e, o);
             }
 
-            public ResizeStruct(double orx, double ory, double ratx, double raty)
-            {
-                ox = orx;
-                oy = ory;
-                rx = ratx;
-                ry = raty;
-            }
+            return MousePressed(e, o.TheCanvas);
         }
     }
 }
