@@ -65,9 +65,9 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 // Counts brace depth and returns text from the start of the next line up to and
                 // including the '}' that closes the first '{'.
-                var num = 0;
+                var depth = 0;
                 AdvanceToNextLine();
-                var num2 = CurLineOffset + CurLineParsePos;
+                var start = CurLineOffset + CurLineParsePos;
                 // Fgetc-style reads: at a line end it moves to the next line, and the line-break
                 // chars are never returned.
                 while (CurLineOffset < BufLen)
@@ -84,22 +84,22 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     if (c == '{')
                     {
-                        num++;
+                        depth++;
                     }
-                    if (c == '}' && --num == 0)
+                    if (c == '}' && --depth == 0)
                     {
                         break;
                     }
                 }
-                return new string(CharBuffer, num2, CurLineOffset + CurLineParsePos - num2);
+                return new string(CharBuffer, start, CurLineOffset + CurLineParsePos - start);
             }
         }
         public virtual string FieldText
         {
             get
             {
-                var num = 0;
-                var num2 = 0;
+                var depth = 0;
+                var backslashCount = 0;
                 string result = null;
                 while (CurLineOffset < BufLen)
                 {
@@ -115,11 +115,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     if (c == '{')
                     {
-                        num++;
+                        depth++;
                     }
                     // Stops at the '}' that brings the depth back to 1, then skips two lines
                     // before reading the field text.
-                    if (c == '}' && --num == 1)
+                    if (c == '}' && --depth == 1)
                     {
                         break;
                     }
@@ -140,11 +140,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     if (c == '\\')
                     {
-                        num2++;
+                        backslashCount++;
                     }
                     // The field value is the rest of the line after the first space that follows
                     // the second backslash.
-                    if (c == ' ' && num2 == 2)
+                    if (c == ' ' && backslashCount == 2)
                     {
                         break;
                     }
@@ -166,9 +166,9 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     if (c == '{')
                     {
-                        num++;
+                        depth++;
                     }
-                    if (c == '}' && --num == 0)
+                    if (c == '}' && --depth == 0)
                     {
                         break;
                     }
@@ -234,44 +234,44 @@ namespace CALSARIX.Draw.Chemistry.IO
         }
         public override bool AdvanceToNextLine()
         {
-            var array = CharBuffer;
-            var num = BufLen;
+            var buffer = CharBuffer;
+            var end = BufLen;
             CurLineParsePos = 0;
             CurLineOffset += CurLineLenWithEOLs;
-            var flag = false;
-            var flag2 = false;
+            var endedByLineFeed = false;
+            var endedByCarriageReturn = false;
             var i = CurLineOffset;
-            while (i < num)
+            while (i < end)
             {
-                var c = array[i++];
+                var c = buffer[i++];
                 if (c == '\n')
                 {
-                    flag = true;
+                    endedByLineFeed = true;
                     break;
                 }
                 if (c == '\r')
                 {
-                    flag2 = true;
+                    endedByCarriageReturn = true;
                     break;
                 }
             }
             // CurLineLen excludes the line-break char that ended the scan; for "AB\r\nCD" from
             // offset 0, i stops at 3 so CurLineLen is 2. When no break is found, i equals BufLen
             // and the line runs to the end of the buffer.
-            CurLineLen = i - CurLineOffset - ((flag || flag2) ? 1 : 0);
+            CurLineLen = i - CurLineOffset - ((endedByLineFeed || endedByCarriageReturn) ? 1 : 0);
             // A "\r\n" or "\n\r" pair counts as one line ending, so CurLineLenWithEOLs covers both
             // chars; a lone "\r" or "\n" covers one, and "\r\r" gives two lines.
-            if (i < num)
+            if (i < end)
             {
-                var c2 = array[i];
-                if (c2 == '\n')
+                var next = buffer[i];
+                if (next == '\n')
                 {
-                    if (flag2)
+                    if (endedByCarriageReturn)
                     {
                         i++;
                     }
                 }
-                else if (c2 == '\r' && flag)
+                else if (next == '\r' && endedByLineFeed)
                 {
                     i++;
                 }
@@ -287,7 +287,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             }
             // Returns false once the new line starts at or past the end of the buffer, which is
             // also when Feof becomes true.
-            return CurLineOffset < num;
+            return CurLineOffset < end;
         }
         public override string GetCurLineSubString(int offset, int len)
         {
@@ -311,12 +311,12 @@ namespace CALSARIX.Draw.Chemistry.IO
                 var stringBuilder = ReadLineStrBuf;
                 // Looks in the text left in ReadLineStrBuf by the last call and cuts it short
                 // before dis; offset is subtracted from that index.
-                var num = stringBuilder.ToString().IndexOf(dis);
-                if (num == -1)
+                var disIndex = stringBuilder.ToString().IndexOf(dis);
+                if (disIndex == -1)
                 {
                     return string.Empty;
                 }
-                stringBuilder.Length = num - offset;
+                stringBuilder.Length = disIndex - offset;
                 return stringBuilder.ToString();
             }
             return string.Empty;
@@ -338,20 +338,20 @@ namespace CALSARIX.Draw.Chemistry.IO
             // The next string lies between the first and second ch on the rest of the line; with
             // no second ch the text up to '\r' is used.
             var text = new string(GetCurLineSubString(CurLineParsePos).ToCharArray());
-            var num = text.IndexOf((char)ch);
-            var num2 = text.IndexOf((char)ch, num + 1);
-            if (num2 == -1)
+            var open = text.IndexOf((char)ch);
+            var close = text.IndexOf((char)ch, open + 1);
+            if (close == -1)
             {
-                num2 = text.IndexOf('\r');
-                if (num2 == -1)
+                close = text.IndexOf('\r');
+                if (close == -1)
                 {
                     return string.Empty;
                 }
             }
-            var result = new string(text.Substring(num + 1, num2 - (num + 1)).ToCharArray());
-            // num2 is relative to the current parse position, so it is added on, moving past the
+            var result = new string(text.Substring(open + 1, close - (open + 1)).ToCharArray());
+            // close is relative to the current parse position, so it is added on, moving past the
             // closing ch.
-            CurLineParsePos += num2 + 1;
+            CurLineParsePos += close + 1;
             return result;
         }
         public virtual string GetCurLineNextToken(int ch)
@@ -367,17 +367,17 @@ namespace CALSARIX.Draw.Chemistry.IO
             var text = new string(GetCurLineSubString(CurLineParsePos).ToCharArray());
             // A token ends at the first ch, or at '\r' when there is none; the separator is
             // consumed.
-            var num = text.IndexOf((char)ch);
-            if (num == -1)
+            var end = text.IndexOf((char)ch);
+            if (end == -1)
             {
-                num = text.IndexOf('\r');
-                if (num == -1)
+                end = text.IndexOf('\r');
+                if (end == -1)
                 {
                     return string.Empty;
                 }
             }
-            var result = new string(text.Substring(0, num).ToCharArray());
-            CurLineParsePos += num + 1;
+            var result = new string(text.Substring(0, end).ToCharArray());
+            CurLineParsePos += end + 1;
             return result;
         }
         public override string GetCurLineSubString(int offset)
@@ -404,46 +404,46 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 return 0;
             }
-            var array = CharBuffer;
+            var buffer = CharBuffer;
             start += CurLineOffset;
             // Each char minus '0' gives its digit value; a space gives -16 and '-' gives -3, which
             // are the only non-digit cases handled below.
-            int num = array[start++] - 48;
-            int num2 = array[start++] - 48;
-            int num3 = array[start++] - 48;
+            int hundreds = buffer[start++] - 48;
+            int tens = buffer[start++] - 48;
+            int units = buffer[start++] - 48;
             // A leading digit means three digit positions; an embedded space counts as
             // defaultvalue, so " 12" never reaches here but "1 2" with default 0 gives 102.
-            if (num >= 0)
+            if (hundreds >= 0)
             {
-                num = ((num == -16) ? defaultvalue : num);
-                num2 = ((num2 == -16) ? defaultvalue : num2);
-                num3 = ((num3 == -16) ? defaultvalue : num3);
-                return num * 100 + num2 * 10 + num3;
+                hundreds = ((hundreds == -16) ? defaultvalue : hundreds);
+                tens = ((tens == -16) ? defaultvalue : tens);
+                units = ((units == -16) ? defaultvalue : units);
+                return hundreds * 100 + tens * 10 + units;
             }
             // A leading minus makes a two-digit negative, e.g. "-12" gives -12.
-            if (num == -3)
+            if (hundreds == -3)
             {
-                return -(num2 * 10 + num3);
+                return -(tens * 10 + units);
             }
             // Leading space then digit: "  5" is handled below, " 42" gives 42.
-            if (num2 >= 0)
+            if (tens >= 0)
             {
-                num2 = ((num2 == -16) ? defaultvalue : num2);
-                num3 = ((num3 == -16) ? defaultvalue : num3);
-                return num2 * 10 + num3;
+                tens = ((tens == -16) ? defaultvalue : tens);
+                units = ((units == -16) ? defaultvalue : units);
+                return tens * 10 + units;
             }
             // " -7" gives -7.
-            if (num2 == -3)
+            if (tens == -3)
             {
-                return -num3;
+                return -units;
             }
-            num3 = ((num3 == -16) ? defaultvalue : num3);
-            return num3;
+            units = ((units == -16) ? defaultvalue : units);
+            return units;
         }
         public override int ParseInteger(int start, int len)
         {
-            var num = 0;
-            bool flag = false;
+            var value = 0;
+            bool negative = false;
             // Allows the field to end one char past the line, unlike the other fixed-width
             // parsers; digits are accumulated, a '-' anywhere makes the result negative, and all
             // other chars are skipped, so " 1 2" gives 12.
@@ -451,123 +451,123 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 return 0;
             }
-            var array = CharBuffer;
+            var buffer = CharBuffer;
             start += CurLineOffset;
             while (len-- > 0)
             {
-                var num2 = array[start++] - 48;
-                if (num2 >= 0 && num2 <= 9)
+                var digit = buffer[start++] - 48;
+                if (digit >= 0 && digit <= 9)
                 {
-                    num = 10 * num + num2;
+                    value = 10 * value + digit;
                 }
-                else if (num2 == -3)
+                else if (digit == -3)
                 {
-                    flag = true;
+                    negative = true;
                 }
             }
-            if (!flag)
+            if (!negative)
             {
-                return num;
+                return value;
             }
-            return -num;
+            return -value;
         }
         public override double Parse10dot4Double(int start)
         {
-            var flag = false;
+            var negative = false;
             // The whole 10-char field must lie inside the line, or 0.0 is returned.
             if (start + 10 > CurLineLen)
             {
                 return 0.0;
             }
-            var array = CharBuffer;
+            var buffer = CharBuffer;
             start += CurLineOffset;
             // Fast path for a 10-char field with the point at index 5, such as "  -12.3456": five
             // integer chars, the point, four decimals.
-            if (array[start + 5] == '.')
+            if (buffer[start + 5] == '.')
             {
-                var num = array[start++] - 48;
-                var num2 = array[start++] - 48;
-                var num3 = array[start++] - 48;
-                var num4 = array[start++] - 48;
-                var num5 = array[start++] - 48;
+                var digit1 = buffer[start++] - 48;
+                var digit2 = buffer[start++] - 48;
+                var digit3 = buffer[start++] - 48;
+                var digit4 = buffer[start++] - 48;
+                var digit5 = buffer[start++] - 48;
                 start++;
-                var num6 = array[start++] - 48;
-                var num7 = array[start++] - 48;
-                var num8 = array[start++] - 48;
-                var num9 = array[start] - 48;
+                var decimal1 = buffer[start++] - 48;
+                var decimal2 = buffer[start++] - 48;
+                var decimal3 = buffer[start++] - 48;
+                var decimal4 = buffer[start] - 48;
                 // Four decimal digits scaled by 0.0001, so "3456" gives 0.3456; these must be
                 // digits for the result to be right.
-                var num10 = (num6 * 1000 + num7 * 100 + num8 * 10 + num9) * 0.0001;
+                var fraction = (decimal1 * 1000 + decimal2 * 100 + decimal3 * 10 + decimal4) * 0.0001;
                 // Each step handles one more leading blank; a '-' seen before the first digit sets
                 // the sign, so "  -12.3456" gives -12.3456.
-                if (num >= 0)
+                if (digit1 >= 0)
                 {
-                    return num * 10000 + num2 * 1000 + num3 * 100 + num4 * 10 + num5 + num10;
+                    return digit1 * 10000 + digit2 * 1000 + digit3 * 100 + digit4 * 10 + digit5 + fraction;
                 }
-                if (num == -3)
+                if (digit1 == -3)
                 {
-                    flag = true;
+                    negative = true;
                 }
-                if (num2 >= 0)
+                if (digit2 >= 0)
                 {
-                    if (flag)
+                    if (negative)
                     {
-                        return -(num2 * 1000 + num3 * 100 + num4 * 10 + num5 + num10);
+                        return -(digit2 * 1000 + digit3 * 100 + digit4 * 10 + digit5 + fraction);
                     }
-                    return num2 * 1000 + num3 * 100 + num4 * 10 + num5 + num10;
+                    return digit2 * 1000 + digit3 * 100 + digit4 * 10 + digit5 + fraction;
                 }
-                if (num2 == -3)
+                if (digit2 == -3)
                 {
-                    flag = true;
+                    negative = true;
                 }
-                if (num3 >= 0)
+                if (digit3 >= 0)
                 {
-                    if (flag)
+                    if (negative)
                     {
-                        return -(num3 * 100 + num4 * 10 + num5 + num10);
+                        return -(digit3 * 100 + digit4 * 10 + digit5 + fraction);
                     }
-                    return num3 * 100 + num4 * 10 + num5 + num10;
+                    return digit3 * 100 + digit4 * 10 + digit5 + fraction;
                 }
-                if (num3 == -3)
+                if (digit3 == -3)
                 {
-                    flag = true;
+                    negative = true;
                 }
-                if (num4 >= 0)
+                if (digit4 >= 0)
                 {
-                    if (flag)
+                    if (negative)
                     {
-                        return -(num4 * 10 + num5 + num10);
+                        return -(digit4 * 10 + digit5 + fraction);
                     }
-                    return num4 * 10 + num5 + num10;
+                    return digit4 * 10 + digit5 + fraction;
                 }
-                if (num4 == -3)
+                if (digit4 == -3)
                 {
-                    flag = true;
+                    negative = true;
                 }
-                if (num5 >= 0)
+                if (digit5 >= 0)
                 {
-                    if (flag)
+                    if (negative)
                     {
-                        return -(num5 + num10);
+                        return -(digit5 + fraction);
                     }
-                    return num5 + num10;
+                    return digit5 + fraction;
                 }
-                if (num5 == -3)
+                if (digit5 == -3)
                 {
-                    flag = true;
+                    negative = true;
                 }
-                if (flag)
+                if (negative)
                 {
-                    return -num10;
+                    return -fraction;
                 }
-                return num10;
+                return fraction;
             }
             // Any other layout goes through the invariant-culture parser; a parse failure gives
             // 0.0.
             var result = 0.0;
             try
             {
-                result = double.Parse(new string(array, start, 10), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+                result = double.Parse(new string(buffer, start, 10), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
             }
             catch (Exception)
             {
@@ -576,34 +576,34 @@ namespace CALSARIX.Draw.Chemistry.IO
         }
         protected internal override bool EatLeadingSpace()
         {
-            var flag = false;
-            // num is one past the last char of the current line; returning false means only
+            var done = false;
+            // lineEnd is one past the last char of the current line; returning false means only
             // whitespace remains and no wrap continues the line.
-            var num = CurLineOffset + CurLineLen;
-            var num2 = CurLineParsePos;
-            var array = CharBuffer;
-            num2 += CurLineOffset;
-            while (!flag)
+            var lineEnd = CurLineOffset + CurLineLen;
+            var pos = CurLineParsePos;
+            var buffer = CharBuffer;
+            pos += CurLineOffset;
+            while (!done)
             {
                 // Reads at the current parse position before any bounds check, so the position
                 // must be inside the line when this is called.
-                var c = array[num2];
+                var c = buffer[pos];
                 if (char.IsWhiteSpace(c))
                 {
-                    num2++;
+                    pos++;
                 }
-                else if (LineWrapOffset > 0 && num2 == num - 1 && c == LineWrapChar)
+                else if (LineWrapOffset > 0 && pos == lineEnd - 1 && c == LineWrapChar)
                 {
-                    num2++;
+                    pos++;
                 }
                 else
                 {
-                    flag = true;
+                    done = true;
                 }
                 // Past the end of a wrapped line, parsing jumps to the next line and skips its
                 // first LineWrapOffset chars; the value is saved first because AdvanceToNextLine
                 // recomputes it for the new line.
-                if (num2 >= num)
+                if (pos >= lineEnd)
                 {
                     if (LineWrapOffset <= 0)
                     {
@@ -612,200 +612,200 @@ namespace CALSARIX.Draw.Chemistry.IO
                     var lineWrapOffset = LineWrapOffset;
                     AdvanceToNextLine();
                     CurLineParsePos = lineWrapOffset;
-                    num = CurLineOffset + CurLineLen;
-                    num2 = CurLineParsePos + CurLineOffset;
+                    lineEnd = CurLineOffset + CurLineLen;
+                    pos = CurLineParsePos + CurLineOffset;
                 }
             }
-            CurLineParsePos = num2 - CurLineOffset;
+            CurLineParsePos = pos - CurLineOffset;
             return true;
         }
         public override int ParseFreeFormInteger()
         {
-            var num = 0;
-            var flag = false;
+            var value = 0;
+            var negative = false;
             if (!EatLeadingSpace())
             {
                 return 0;
             }
-            var num2 = CurLineOffset + CurLineLen;
-            var num3 = CurLineParsePos;
-            var array = CharBuffer;
-            num3 += CurLineOffset;
-            var flag2 = false;
-            while (!flag2)
+            var lineEnd = CurLineOffset + CurLineLen;
+            var pos = CurLineParsePos;
+            var buffer = CharBuffer;
+            pos += CurLineOffset;
+            var done = false;
+            while (!done)
             {
-                var c = array[num3++];
+                var c = buffer[pos++];
                 if (c >= '0' && c <= '9')
                 {
-                    num = 10 * num + (c - '0');
+                    value = 10 * value + (c - '0');
                 }
                 else if (c == '-')
                 {
                     // A '-' that is the wrap char at the end of a wrapped line continues the
                     // number; any other '-' makes the value negative.
-                    if (LineWrapOffset <= 0 || num3 < num2 - 1 || c != LineWrapChar)
+                    if (LineWrapOffset <= 0 || pos < lineEnd - 1 || c != LineWrapChar)
                     {
-                        flag = true;
+                        negative = true;
                     }
                 }
                 else
                 {
-                    flag2 = true;
+                    done = true;
                     // Steps back so the char that ended the number is left for the next parse.
-                    num3--;
+                    pos--;
                 }
                 // A number can continue over a wrapped line in the same way as leading space.
-                if (num3 >= num2)
+                if (pos >= lineEnd)
                 {
                     if (LineWrapOffset > 0)
                     {
                         var lineWrapOffset = LineWrapOffset;
                         AdvanceToNextLine();
                         CurLineParsePos = lineWrapOffset;
-                        num2 = CurLineOffset + CurLineLen;
-                        num3 = CurLineParsePos + CurLineOffset;
+                        lineEnd = CurLineOffset + CurLineLen;
+                        pos = CurLineParsePos + CurLineOffset;
                     }
                     else
                     {
-                        flag2 = true;
+                        done = true;
                     }
                 }
             }
-            CurLineParsePos = num3 - CurLineOffset;
-            if (!flag)
+            CurLineParsePos = pos - CurLineOffset;
+            if (!negative)
             {
-                return num;
+                return value;
             }
-            return -num;
+            return -value;
         }
         public override double ParseFreeFormReal()
         {
-            var num = 0.0;
-            var flag = false;
-            var num2 = 0;
+            var value = 0.0;
+            var negative = false;
+            var pointPos = 0;
             if (!EatLeadingSpace())
             {
                 return 0.0;
             }
-            var num4 = CurLineOffset + CurLineLen;
-            var num5 = CurLineParsePos;
-            var array = CharBuffer;
-            num5 += CurLineOffset;
-            var flag3 = false;
-            var num6 = 0;
-            var num7 = 0;
-            while (!flag3)
+            var lineEnd = CurLineOffset + CurLineLen;
+            var pos = CurLineParsePos;
+            var buffer = CharBuffer;
+            pos += CurLineOffset;
+            var done = false;
+            var exponent = 0;
+            var charsRead = 0;
+            while (!done)
             {
-                var c = array[num5++];
-                num7++;
+                var c = buffer[pos++];
+                charsRead++;
                 if (c >= '0' && c <= '9')
                 {
-                    num = 10.0 * num + (c - '0');
+                    value = 10.0 * value + (c - '0');
                 }
                 else if (c == '-')
                 {
-                    if (LineWrapOffset <= 0 || num5 < num4 - 1 || c != LineWrapChar)
+                    if (LineWrapOffset <= 0 || pos < lineEnd - 1 || c != LineWrapChar)
                     {
-                        flag = true;
+                        negative = true;
                     }
                 }
                 else if (c == '.')
                 {
                     // Remembers the buffer index of the point so the digits after it can be
                     // counted at the end.
-                    num2 = num5 - 1;
+                    pointPos = pos - 1;
                 }
                 else if (c == 'e')
                 {
                     // For an exponent, moves the parse position over the chars read so far and
                     // parses the exponent as a free-form integer. That position count only holds
                     // while no line wrap has happened.
-                    CurLineParsePos += num7;
-                    num6 = ParseFreeFormInteger();
-                    flag3 = true;
-                    num5--;
+                    CurLineParsePos += charsRead;
+                    exponent = ParseFreeFormInteger();
+                    done = true;
+                    pos--;
                 }
                 else
                 {
-                    flag3 = true;
-                    num5--;
+                    done = true;
+                    pos--;
                 }
-                if (num5 >= num4)
+                if (pos >= lineEnd)
                 {
                     if (LineWrapOffset > 0)
                     {
                         var lineWrapOffset = LineWrapOffset;
                         AdvanceToNextLine();
                         CurLineParsePos = lineWrapOffset;
-                        num4 = CurLineOffset + CurLineLen;
-                        num5 = CurLineParsePos + CurLineOffset;
+                        lineEnd = CurLineOffset + CurLineLen;
+                        pos = CurLineParsePos + CurLineOffset;
                     }
                     else
                     {
-                        flag3 = true;
+                        done = true;
                     }
                 }
             }
-            if (num2 != 0)
+            if (pointPos != 0)
             {
                 // Number of chars between the point and the end of the number; "12.345" gives 3,
                 // so 12345 becomes 12.345. A point at buffer index 0 is never scaled.
-                var num8 = num5 - num2 - 1;
-                if (num8 > 0)
+                var decimals = pos - pointPos - 1;
+                if (decimals > 0)
                 {
-                    if (num8 == 1)
+                    if (decimals == 1)
                     {
-                        num /= 10.0;
+                        value /= 10.0;
                     }
-                    else if (num8 == 2)
+                    else if (decimals == 2)
                     {
-                        num /= 100.0;
+                        value /= 100.0;
                     }
-                    else if (num8 == 3)
+                    else if (decimals == 3)
                     {
-                        num /= 1000.0;
+                        value /= 1000.0;
                     }
-                    else if (num8 == 4)
+                    else if (decimals == 4)
                     {
-                        num /= 10000.0;
+                        value /= 10000.0;
                     }
-                    else if (num8 == 5)
+                    else if (decimals == 5)
                     {
-                        num /= 100000.0;
+                        value /= 100000.0;
                     }
-                    else if (num8 == 6)
+                    else if (decimals == 6)
                     {
-                        num /= 1000000.0;
+                        value /= 1000000.0;
                     }
-                    else if (num8 == 7)
+                    else if (decimals == 7)
                     {
-                        num /= 10000000.0;
+                        value /= 10000000.0;
                     }
                     else
                     {
-                        num /= 10000000.0;
-                        for (var num9 = 0; num9 < num8 - 7; num9++)
+                        value /= 10000000.0;
+                        for (var i = 0; i < decimals - 7; i++)
                         {
-                            num /= 10.0;
+                            value /= 10.0;
                         }
                     }
                 }
             }
             // With an exponent, ParseFreeFormInteger has already set the parse position, so it is
             // not overwritten here. An exponent of 0 falls into the else branch instead.
-            if (num6 != 0)
+            if (exponent != 0)
             {
-                num *= Math.Pow(10.0, num6);
+                value *= Math.Pow(10.0, exponent);
             }
             else
             {
-                CurLineParsePos = num5 - CurLineOffset;
+                CurLineParsePos = pos - CurLineOffset;
             }
-            if (!flag)
+            if (!negative)
             {
-                return num;
+                return value;
             }
-            return -num;
+            return -value;
         }
         public override string ParseFreeFormString(bool bNotKeywordValuePair, out bool ateof)
         {
@@ -818,16 +818,16 @@ namespace CALSARIX.Draw.Chemistry.IO
                 ateof = true;
                 return string.Empty;
             }
-            var num = CurLineOffset + CurLineLen;
+            var lineEnd = CurLineOffset + CurLineLen;
             LastKeyWordParsed = null;
             ReadLineStrBuf.Length = 0;
-            var num2 = CurLineParsePos;
-            var array = CharBuffer;
-            num2 += CurLineOffset;
-            var flag2 = false;
-            while (!flag2)
+            var pos = CurLineParsePos;
+            var buffer = CharBuffer;
+            pos += CurLineOffset;
+            var done = false;
+            while (!done)
             {
-                var c = array[num2++];
+                var c = buffer[pos++];
                 switch (c)
                 {
                     case '"':
@@ -835,14 +835,14 @@ namespace CALSARIX.Draw.Chemistry.IO
                         {
                             // Inside quotes, a doubled quote adds one literal '"'; a single quote
                             // closes the string and is not kept.
-                            if (array[num2] == '"')
+                            if (buffer[pos] == '"')
                             {
                                 ReadLineStrBuf.Append('"');
-                                num2++;
+                                pos++;
                             }
                             else
                             {
-                                flag2 = true;
+                                done = true;
                             }
                         }
                         else if (delim == '\0')
@@ -871,7 +871,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                         if (delim == ']')
                         {
                             ReadLineStrBuf.Append(c);
-                            flag2 = true;
+                            done = true;
                         }
                         else
                         {
@@ -889,9 +889,9 @@ namespace CALSARIX.Draw.Chemistry.IO
                             }
                             else
                             {
-                                num2--;
+                                pos--;
                             }
-                            flag2 = true;
+                            done = true;
                         }
                         else if (delim == '\0' && c == '=')
                         {
@@ -900,57 +900,57 @@ namespace CALSARIX.Draw.Chemistry.IO
                             // LastKeyWordParsed and parsing goes on with the value.
                             if (bNotKeywordValuePair)
                             {
-                                flag2 = true;
-                                num2--;
+                                done = true;
+                                pos--;
                             }
                             else
                             {
                                 LastKeyWordParsed = string.Intern(ReadLineStrBuf.ToString().ToUpper());
                                 ReadLineStrBuf.Length = 0;
-                                CurLineParsePos = num2 - CurLineOffset;
+                                CurLineParsePos = pos - CurLineOffset;
                                 if (!EatLeadingSpace())
                                 {
                                     return string.Empty;
                                 }
-                                num = CurLineOffset + CurLineLen;
-                                num2 = CurLineParsePos + CurLineOffset;
+                                lineEnd = CurLineOffset + CurLineLen;
+                                pos = CurLineParsePos + CurLineOffset;
                             }
                         }
-                        else if (delim == '\0' && char.IsWhiteSpace(c) && CheckForReagentName(array, num2, LastKeyWordParsed))
+                        else if (delim == '\0' && char.IsWhiteSpace(c) && CheckForReagentName(buffer, pos, LastKeyWordParsed))
                         {
-                            flag2 = true;
+                            done = true;
                         }
                         else if (delim != ']' || c != '-' && !char.IsWhiteSpace(c))
                         {
                             // A wrap char at the end of a wrapped line is not copied, so the value
                             // joins the next line's text.
-                            if (LineWrapOffset <= 0 || num2 < num - 1 || c != LineWrapChar)
+                            if (LineWrapOffset <= 0 || pos < lineEnd - 1 || c != LineWrapChar)
                             {
                                 ReadLineStrBuf.Append(c);
                             }
                         }
                         break;
                 }
-                if (num2 >= num)
+                if (pos >= lineEnd)
                 {
                     if (LineWrapOffset <= 0)
                     {
-                        flag2 = true;
+                        done = true;
                         continue;
                     }
                     var lineWrapOffset = LineWrapOffset;
                     AdvanceToNextLine();
                     CurLineParsePos = lineWrapOffset;
-                    num = CurLineOffset + CurLineLen;
-                    num2 = CurLineParsePos + CurLineOffset;
+                    lineEnd = CurLineOffset + CurLineLen;
+                    pos = CurLineParsePos + CurLineOffset;
                 }
             }
-            CurLineParsePos = num2 - CurLineOffset;
+            CurLineParsePos = pos - CurLineOffset;
             return ReadLineStrBuf.ToString();
         }
         private bool CheckForReagentName(char[] cb, int start, string lastKeyWord)
         {
-            var flag = true;
+            var endsToken = true;
             try
             {
                 // Returns true (end the token) for any other keyword. After NAME the space is kept
@@ -958,60 +958,60 @@ namespace CALSARIX.Draw.Chemistry.IO
                 // follows. Reading past the buffer also gives true.
                 if (lastKeyWord == "NAME")
                 {
-                    var num = start;
-                    if (cb[num++] == 'C')
+                    var pos = start;
+                    if (cb[pos++] == 'C')
                     {
-                        if (cb[num++] != 'O')
+                        if (cb[pos++] != 'O')
                         {
-                            flag = false;
+                            endsToken = false;
                         }
                     }
                     else
                     {
-                        flag = false;
+                        endsToken = false;
                     }
                 }
                 else if (lastKeyWord == "COMMENTS")
                 {
-                    var num = start;
-                    if (!char.IsWhiteSpace(cb[num++]))
+                    var pos = start;
+                    if (!char.IsWhiteSpace(cb[pos++]))
                     {
-                        flag = false;
+                        endsToken = false;
                     }
                 }
             }
             catch
             {
             }
-            return flag;
+            return endsToken;
         }
         public override bool ParseFixedLengthStringAndCheck(int numCharsToRead, string internStrToMatch)
         {
-            var num = CurLineOffset + CurLineLen;
+            var lineEnd = CurLineOffset + CurLineLen;
             LastKeyWordParsed = null;
             ReadLineStrBuf.Length = 0;
-            var num2 = CurLineParsePos;
-            var array = CharBuffer;
-            num2 += CurLineOffset;
+            var pos = CurLineParsePos;
+            var buffer = CharBuffer;
+            pos += CurLineOffset;
             while (numCharsToRead-- > 0)
             {
                 // Returns false, without moving, if fewer than numCharsToRead chars remain on the
                 // line.
-                if (num2 >= num)
+                if (pos >= lineEnd)
                 {
                     return false;
                 }
-                var c = array[num2++];
+                var c = buffer[pos++];
                 ReadLineStrBuf.Append(c);
             }
             // Interning lets the compare match by reference; the parse position moves only on a
             // match, so a failed check can be tried again with a different string.
-            var flag = string.Intern(ReadLineStrBuf.ToString()) == internStrToMatch;
-            if (flag)
+            var matched = string.Intern(ReadLineStrBuf.ToString()) == internStrToMatch;
+            if (matched)
             {
-                CurLineParsePos = num2 - CurLineOffset;
+                CurLineParsePos = pos - CurLineOffset;
             }
-            return flag;
+            return matched;
         }
         public int GetInteger()
         {
