@@ -299,20 +299,20 @@ namespace CALSARIX.Draw.Chemistry
         public int CurrentBondCount()
         {
             ArrayList bonds = this.Bonds;
-            int num = 0;
+            int count = 0;
             if (bonds != null)
             {
-                num = this.BondOrderCount;
+                count = this.BondOrderCount;
             }
             int rgroup = this.RgroupAttachmentPoint;
             rgroup = (rgroup > 1) ? (rgroup - 1) : rgroup;
-            num += rgroup;
+            count += rgroup;
             // An atom of type 0x114 with nothing attached still counts as having one bond.
-            if ((this.Type == 0x114) && (num == 0))
+            if ((this.Type == 0x114) && (count == 0))
             {
-                num++;
+                count++;
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -322,20 +322,20 @@ namespace CALSARIX.Draw.Chemistry
         public int CurrentValence()
         {
             ArrayList bonds = this.Bonds;
-            int num = 0;
+            int valence = 0;
             if (bonds != null)
             {
-                num = this.BondOrderCount;
+                valence = this.BondOrderCount;
             }
-            num += this.Charge;
+            valence += this.Charge;
             if (this.Radical > 0)
             {
-                num++;
+                valence++;
             }
             int rgroup = this.RgroupAttachmentPoint;
             rgroup = (rgroup > 1) ? (rgroup - 1) : rgroup;
-            num += rgroup;
-            return num;
+            valence += rgroup;
+            return valence;
         }
 
         /// <summary>
@@ -412,8 +412,8 @@ namespace CALSARIX.Draw.Chemistry
         public bool EqualsIgnoreCoordinates(Atom atom)
         {
             ArrayList properties = this.Properties;
-            ArrayList list2 = atom.Properties;
-            if ((properties != null) && (properties.Count == list2.Count))
+            ArrayList otherProperties = atom.Properties;
+            if ((properties != null) && (properties.Count == otherProperties.Count))
             {
                 for (int i = properties.Count - 1; i >= 0; i--)
                 {
@@ -586,14 +586,14 @@ namespace CALSARIX.Draw.Chemistry
                         Dictionary<int, string> alleneCenters = CaldaDexAPIIO.GetAlleneCenters(this.Molecule.MolfileString, out sMol);
                         if ((alleneCenters != null) && (alleneCenters.Count > 0))
                         {
-                            foreach (int num in alleneCenters.Keys)
+                            foreach (int atomIndex in alleneCenters.Keys)
                             {
-                                if (this.Molecule.Atoms.Count > num)
+                                if (this.Molecule.Atoms.Count > atomIndex)
                                 {
-                                    string strB = alleneCenters[num];
+                                    string strB = alleneCenters[atomIndex];
                                     if (string.Intern("M") == strB || string.Intern("P") == strB)
                                     {
-                                        if (((Atom) this.Molecule.Atoms[num]).equals(this))
+                                        if (((Atom) this.Molecule.Atoms[atomIndex]).equals(this))
                                         {
                                             return true;
                                         }
@@ -620,13 +620,13 @@ namespace CALSARIX.Draw.Chemistry
                     List<int> axialStereoAtoms = CaldaDexAPIIO.GetAxialStereoAtoms(this.Molecule);
                     if (axialStereoAtoms.Count > 0)
                     {
-                        foreach (int num in axialStereoAtoms)
+                        foreach (int atomIndex in axialStereoAtoms)
                         {
-                            if (this.Molecule.Atoms.Count <= num)
+                            if (this.Molecule.Atoms.Count <= atomIndex)
                             {
                                 continue;
                             }
-                            Atom atom = (Atom) this.Molecule.Atoms[num];
+                            Atom atom = (Atom) this.Molecule.Atoms[atomIndex];
                             if ((atom.Bonds != null) && ((object) this == (object) atom))
                             {
                                 foreach (Bond bond in atom.Bonds)
@@ -735,15 +735,15 @@ namespace CALSARIX.Draw.Chemistry
             {
                 return false;
             }
-            int num2 = PTable.AtomCalcPtGroup(this);
-            if ((num2 < 4) || (num2 > 6))
+            int ptGroup = PTable.AtomCalcPtGroup(this);
+            if ((ptGroup < 4) || (ptGroup > 6))
             {
                 return false;
             }
             ArrayList bonds = this.Bonds;
             if (bonds != null)
             {
-                if ((type == 6) || (type == 14) || (num2 == 4))
+                if ((type == 6) || (type == 14) || (ptGroup == 4))
                 {
                     foreach (Bond bond in bonds)
                     {
@@ -780,8 +780,8 @@ namespace CALSARIX.Draw.Chemistry
             {
                 return false;
             }
-            int num2 = PTable.AtomCalcPtGroup(this);
-            if ((num2 < 4) || (num2 > 6))
+            int ptGroup = PTable.AtomCalcPtGroup(this);
+            if ((ptGroup < 4) || (ptGroup > 6))
             {
                 return false;
             }
@@ -795,7 +795,7 @@ namespace CALSARIX.Draw.Chemistry
                         break;
 
                     default:
-                        if (num2 != 4)
+                        if (ptGroup != 4)
                         {
                             return true;
                         }
@@ -849,23 +849,23 @@ namespace CALSARIX.Draw.Chemistry
             {
                 return false;
             }
-            int num = this.ImplicitHydrogenCount;
-            if ((this.HydrogenCount + num) <= 1)
+            int implicitHydrogens = this.ImplicitHydrogenCount;
+            if ((this.HydrogenCount + implicitHydrogens) <= 1)
             {
-                int num3 = PTable.AtomCalcPtGroup(this);
-                int num4 = this.BondOrderCount + num;
-                int num5 = this.BondCount + num;
-                if (num3 == 5)
+                int ptGroup = PTable.AtomCalcPtGroup(this);
+                int bondOrders = this.BondOrderCount + implicitHydrogens;
+                int neighbours = this.BondCount + implicitHydrogens;
+                if (ptGroup == 5)
                 {
-                    if (((num5 != 3) || (num4 != 3)) && ((num5 != 4) || (num4 != 5)))
+                    if (((neighbours != 3) || (bondOrders != 3)) && ((neighbours != 4) || (bondOrders != 5)))
                     {
                         return false;
                     }
                     return true;
                 }
-                if (num3 == 6)
+                if (ptGroup == 6)
                 {
-                    if (((num5 != 3) || (num4 != 4)) && ((num5 != 4) || (num4 != 6)))
+                    if (((neighbours != 3) || (bondOrders != 4)) && ((neighbours != 4) || (bondOrders != 6)))
                     {
                         return false;
                     }
@@ -997,9 +997,9 @@ namespace CALSARIX.Draw.Chemistry
         public bool IsTransitionMetal()
         {
             int type = this.Type;
-            int num2 = ParentMoleculePTable.InstanceAtomTypeCalcRowNum(type);
-            int num3 = ParentMoleculePTable.InstanceAtomTypeCalcColNum(type);
-            if ((((num2 >= 3) && (num2 <= 5)) && ((num3 >= 2) && (num3 <= 11))) || (((num2 == 0) || (num2 == 1)) && ((num3 >= 2) && (num3 <= 0x10))))
+            int row = ParentMoleculePTable.InstanceAtomTypeCalcRowNum(type);
+            int col = ParentMoleculePTable.InstanceAtomTypeCalcColNum(type);
+            if ((((row >= 3) && (row <= 5)) && ((col >= 2) && (col <= 11))) || (((row == 0) || (row == 1)) && ((col >= 2) && (col <= 0x10))))
             {
                 return true;
             }
@@ -1156,10 +1156,10 @@ namespace CALSARIX.Draw.Chemistry
         /// </summary>
         public bool ValenceCheck(bool autoCorrect)
         {
-            bool flag = true;
+            bool valid = true;
             int type = this.Type;
             int freevalence = 0;
-            int num3 = PTable.Valence(this.Type, this.Charge, this.Radical, this.CurrentBondCount(), this.Valence, ref freevalence);
+            int valence = PTable.Valence(this.Type, this.Charge, this.Radical, this.CurrentBondCount(), this.Valence, ref freevalence);
             // Negative freevalence values are status codes from PTable.Valence. -1 means any
             // valence is accepted. -2 counts as valid. -4 is corrected only when autoCorrect is
             // set. Any other code below -1 fails.
@@ -1190,10 +1190,10 @@ namespace CALSARIX.Draw.Chemistry
                     return true;
                 }
             }
-            // num5 is how far the computed valence exceeds the nearest allowed valence. When it is
+            // excess is how far the computed valence exceeds the nearest allowed valence. When it is
             // zero or less, the atom is valid as drawn.
-            int num5 = ParentMoleculePTable.InstanceLeastOverValence(type - this.Charge, num3);
-            if (num5 > 0)
+            int excess = ParentMoleculePTable.InstanceLeastOverValence(type - this.Charge, valence);
+            if (excess > 0)
             {
                 AtomicElement element = ParentMoleculePTable.InstanceElementAt(type - this.Charge);
                 if (element != null)
@@ -1202,7 +1202,7 @@ namespace CALSARIX.Draw.Chemistry
                     // valence exists beyond the current one, the atom is still legal.
                     int[] valences = element.valences;
                     int i = 0;
-                    while ((i < 4) && (valences[i] != 0) && (valences[i] <= num3))
+                    while ((i < 4) && (valences[i] != 0) && (valences[i] <= valence))
                     {
                         i++;
                     }
@@ -1220,49 +1220,49 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     // The first pass skips single bonds and newly added bonds. It leaves aromatic
                     // bonds alone unless the excess could not be absorbed by the bonds still
-                    // ahead. num7 tracks the order left in the remaining bonds.
+                    // ahead. orderLeft tracks the order left in the remaining bonds.
                     int count = bonds.Count;
-                    int num7 = num3;
-                    for (int j = 0; (j < count) && (num5 > 0); j++)
+                    int orderLeft = valence;
+                    for (int j = 0; (j < count) && (excess > 0); j++)
                     {
                         Bond bond = (Bond) bonds[j];
                         Bond.BondTypeEnum order = bond.Order;
-                        num7 -= (int) order;
-                        if ((order != Bond.BondTypeEnum.SINGLE) && ((!bond.Prop_Aromatic || (num5 > (num7 - ((count - j) - 1)))) && !bond.Newly_Added))
+                        orderLeft -= (int) order;
+                        if ((order != Bond.BondTypeEnum.SINGLE) && ((!bond.Prop_Aromatic || (excess > (orderLeft - ((count - j) - 1)))) && !bond.Newly_Added))
                         {
                             // Demotes by the excess but never below SINGLE. Example: a TRIPLE with
                             // excess 1 becomes DOUBLE; with excess 2 or more it becomes SINGLE.
-                            Bond.BondTypeEnum newOrder = (num5 >= (((int) order) - 1)) ? Bond.BondTypeEnum.SINGLE : ((Bond.BondTypeEnum) Enum.ToObject(typeof(Bond.BondTypeEnum), ((int) order) - num5));
+                            Bond.BondTypeEnum newOrder = (excess >= (((int) order) - 1)) ? Bond.BondTypeEnum.SINGLE : ((Bond.BondTypeEnum) Enum.ToObject(typeof(Bond.BondTypeEnum), ((int) order) - excess));
                             bond.Order = newOrder;
-                            num5 -= ((int) order) - ((int) newOrder);
+                            excess -= ((int) order) - ((int) newOrder);
                         }
                     }
                     // The second pass also demotes aromatic bonds when excess remains after the
                     // first pass.
-                    if (num5 > 0)
+                    if (excess > 0)
                     {
-                        for (int k = 0; (k < count) && (num5 > 0); k++)
+                        for (int k = 0; (k < count) && (excess > 0); k++)
                         {
                             Bond b = (Bond) bonds[k];
-                            Bond.BondTypeEnum enum4 = b.Order;
-                            num7 -= (int) enum4;
-                            if ((enum4 != Bond.BondTypeEnum.SINGLE) && !b.Newly_Added)
+                            Bond.BondTypeEnum order = b.Order;
+                            orderLeft -= (int) order;
+                            if ((order != Bond.BondTypeEnum.SINGLE) && !b.Newly_Added)
                             {
-                                Bond.BondTypeEnum enum5 = (num5 >= (((int) enum4) - 1)) ? Bond.BondTypeEnum.SINGLE : ((Bond.BondTypeEnum) Enum.ToObject(typeof(Bond.BondTypeEnum), ((int) enum4) - num5));
-                                b.Order = enum5;
-                                num5 -= ((int) enum4) - ((int) enum5);
+                                Bond.BondTypeEnum newOrder = (excess >= (((int) order) - 1)) ? Bond.BondTypeEnum.SINGLE : ((Bond.BondTypeEnum) Enum.ToObject(typeof(Bond.BondTypeEnum), ((int) order) - excess));
+                                b.Order = newOrder;
+                                excess -= ((int) order) - ((int) newOrder);
                             }
                         }
                     }
                 }
-                if (num5 > 0)
+                if (excess > 0)
                 {
-                    flag = false;
-                    return flag;
+                    valid = false;
+                    return valid;
                 }
                 return true;
             }
-            return flag;
+            return valid;
         }
 
         public CALSARIX.Draw.Utils.Point3d VectorSumOfBonds()
@@ -1791,7 +1791,7 @@ namespace CALSARIX.Draw.Chemistry
         /// </summary>
         private void UpdateInorganicBond()
         {
-            bool flag = this.IsTransitionMetal();
+            bool isMetal = this.IsTransitionMetal();
             ArrayList bonds = this.Bonds;
             if (bonds != null)
             {
@@ -1801,7 +1801,7 @@ namespace CALSARIX.Draw.Chemistry
                     Bond.RingBondTypeEnum ringBondType = bond.Ring_Bond_Type;
                     if (ringBondType == Bond.RingBondTypeEnum.MARKUSH)
                     {
-                        if (flag)
+                        if (isMetal)
                         {
                             bond.Ring_Bond_Type = Bond.RingBondTypeEnum.INORGANIC;
                             Atom otherAtom = bond.GetOtherAtom(this);
@@ -1811,7 +1811,7 @@ namespace CALSARIX.Draw.Chemistry
                             }
                         }
                     }
-                    else if ((ringBondType == Bond.RingBondTypeEnum.INORGANIC) && !flag && !bond.GetOtherAtom(this).IsTransitionMetal())
+                    else if ((ringBondType == Bond.RingBondTypeEnum.INORGANIC) && !isMetal && !bond.GetOtherAtom(this).IsTransitionMetal())
                     {
                         bond.Ring_Bond_Type = Bond.RingBondTypeEnum.MARKUSH;
                         Molecule parent = (Molecule) base.GetParent(Molecule.OTYPE);
@@ -2023,9 +2023,9 @@ namespace CALSARIX.Draw.Chemistry
                     string str = group.GetStringProperty(Sgroup.TYPE);
                     if (str.Equals("DAT"))
                     {
-                        ArrayList list2 = group.GetChildrenOfType(OTYPE);
-                        ArrayList list3 = group.GetChildrenOfType(Bond.OTYPE);
-                        if (((list2 == null) || (list2.Count == 0)) && ((list3 == null) || (list3.Count == 0)))
+                        ArrayList childAtoms = group.GetChildrenOfType(OTYPE);
+                        ArrayList childBonds = group.GetChildrenOfType(Bond.OTYPE);
+                        if (((childAtoms == null) || (childAtoms.Count == 0)) && ((childBonds == null) || (childBonds.Count == 0)))
                         {
                             group.Destroy();
                         }
@@ -2092,9 +2092,9 @@ namespace CALSARIX.Draw.Chemistry
                             if (sgroupType.Equals("DAT") || sgroupType.Equals("SUP"))
                             {
                                 group5.RemoveChild(this);
-                                ArrayList list = group5.GetChildrenOfType(OTYPE);
-                                ArrayList list2 = group5.GetChildrenOfType(Bond.OTYPE);
-                                if (((list == null) || (list.Count == 0)) && ((list2 == null) || (list2.Count == 0)))
+                                ArrayList childAtoms = group5.GetChildrenOfType(OTYPE);
+                                ArrayList childBonds = group5.GetChildrenOfType(Bond.OTYPE);
+                                if (((childAtoms == null) || (childAtoms.Count == 0)) && ((childBonds == null) || (childBonds.Count == 0)))
                                 {
                                     group5.Destroy();
                                 }
@@ -2174,35 +2174,35 @@ namespace CALSARIX.Draw.Chemistry
             }
             else if (propertyName == NAME)
             {
-                string text4 = (string) propertyValue;
+                string name = (string) propertyValue;
                 char ch = ' ';
-                if ((text4 != null) && (text4.Length > 0))
+                if ((name != null) && (name.Length > 0))
                 {
-                    ch = text4[0];
+                    ch = name[0];
                 }
                 // A name such as "[C,N]" or "NOT [C,N]" becomes an atom list. Duplicates are
                 // dropped, the name is set to "L", and the NOT form sets the list logic flag.
-                if (((ch == '[') && text4.Contains(",")) || ((char.ToUpper(ch) == 'N') && (string.Compare(text4, 0, "NOT", 0, 3, true) == 0)))
+                if (((ch == '[') && name.Contains(",")) || ((char.ToUpper(ch) == 'N') && (string.Compare(name, 0, "NOT", 0, 3, true) == 0)))
                 {
                     ArrayList list = null;
-                    bool flag = false;
+                    bool notList = false;
                     if (ch == '[')
                     {
-                        text4 = text4.Substring(1, (text4.Length - 1) - 1);
+                        name = name.Substring(1, (name.Length - 1) - 1);
                     }
                     else
                     {
-                        flag = true;
-                        int num2 = text4.IndexOf("[");
-                        text4 = text4.Substring(num2 + 1, (text4.Length - 1) - (num2 + 1));
+                        notList = true;
+                        int bracket = name.IndexOf("[");
+                        name = name.Substring(bracket + 1, (name.Length - 1) - (bracket + 1));
                     }
-                    if (string.IsNullOrEmpty(text4))
+                    if (string.IsNullOrEmpty(name))
                     {
                         list = new ArrayList();
                     }
                     else
                     {
-                        string[] strArray = text4.Split(new char[] { ',' });
+                        string[] strArray = name.Split(new char[] { ',' });
                         if (strArray.Length != 0)
                         {
                             list = new ArrayList();
@@ -2218,9 +2218,9 @@ namespace CALSARIX.Draw.Chemistry
                     if (list != null)
                     {
                         this.AtomNameList = list;
-                        this.AtomListLogic = flag;
+                        this.AtomListLogic = notList;
                         base.SetProperty(NAME, "L");
-                        if (flag)
+                        if (notList)
                         {
                             this.Type = 0x10f;
                         }
@@ -2242,13 +2242,13 @@ namespace CALSARIX.Draw.Chemistry
                 // The labels are captured before they change, so that R-group definitions left
                 // without an atom can be deleted afterwards.
                 ArrayList rgroupVector = this.GetArrayListProperty(RGROUP_LABELLOCATION);
-                if (!text4.StartsWith("R"))
+                if (!name.StartsWith("R"))
                 {
                     this.RemoveProperty(RGROUP_LABELLOCATION);
                 }
                 else
                 {
-                    string s = text4.Substring(1);
+                    string s = name.Substring(1);
                     if ((this.GetArrayListProperty(RGROUP_LABELLOCATION) == null) && int.TryParse(s, out int result))
                     {
                         this.AddItemToVectorProperty(RGROUP_LABELLOCATION, result);
@@ -2471,14 +2471,14 @@ namespace CALSARIX.Draw.Chemistry
         /// </summary>
         public bool ValenceCheckWithMemory(bool autoCorrect)
         {
-            bool flag = true;
-            bool flag2 = this.ValenceCheck(autoCorrect);
-            if (flag2 || this._lastValenceCheck)
+            bool result = true;
+            bool valid = this.ValenceCheck(autoCorrect);
+            if (valid || this._lastValenceCheck)
             {
-                flag = flag2;
+                result = valid;
             }
-            this._lastValenceCheck = flag2;
-            return flag;
+            this._lastValenceCheck = valid;
+            return result;
         }
 
         /// <summary>
@@ -3897,16 +3897,16 @@ namespace CALSARIX.Draw.Chemistry
                 StringBuilder builder = new StringBuilder();
                 if (atomListLogic)
                 {
-                    bool flag2 = false;
+                    bool hasHydrogen = false;
                     for (int j = 0; j < atomNameList.Count; j++)
                     {
                         if ("H".Equals(atomNameList[j]))
                         {
-                            flag2 = true;
+                            hasHydrogen = true;
                             break;
                         }
                     }
-                    if (flag2)
+                    if (hasHydrogen)
                     {
                         builder.Append("NOT [");
                     }
@@ -4459,23 +4459,23 @@ namespace CALSARIX.Draw.Chemistry
                 Atom parent = (Atom) this.GetParent(OTYPE);
                 if (((parent != null) && parent.Ring_Atom) && (parent.GetChildrenOfType(OTYPE).IndexOf(this) >= 0))
                 {
-                    ArrayList list3 = parent.Bonds;
-                    if (list3 != null)
+                    ArrayList parentBonds = parent.Bonds;
+                    if (parentBonds != null)
                     {
                         if (bonds != null)
                         {
                             bonds = (ArrayList) bonds.Clone();
                             int i = 0;
-                            int num3 = list3.Count;
-                            while (i < num3)
+                            int count = parentBonds.Count;
+                            while (i < count)
                             {
-                                bonds.Add(list3[i]);
+                                bonds.Add(parentBonds[i]);
                                 i++;
                             }
                         }
                         else
                         {
-                            bonds = list3;
+                            bonds = parentBonds;
                         }
                     }
                 }
@@ -4488,13 +4488,13 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                int num = 0;
+                int count = 0;
                 ArrayList bonds = this.Bonds;
                 if (bonds != null)
                 {
-                    num = bonds.Count;
+                    count = bonds.Count;
                 }
-                return num;
+                return count;
             }
         }
 
@@ -4513,18 +4513,18 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     return 0;
                 }
-                int num = 0;
-                int num2 = 0;
+                int orderSum = 0;
+                int aromaticCount = 0;
                 foreach (Bond bond in this.Bonds)
                 {
                     Bond.BondTypeEnum order = bond.Order;
                     if (order == Bond.BondTypeEnum.DOUBLE)
                     {
-                        num += 2;
+                        orderSum += 2;
                     }
                     else if (order == Bond.BondTypeEnum.TRIPLE)
                     {
-                        num += 3;
+                        orderSum += 3;
                     }
                     else
                     {
@@ -4537,18 +4537,18 @@ namespace CALSARIX.Draw.Chemistry
                         {
                             continue;
                         }
-                        num++;
+                        orderSum++;
                     }
                     if (bond.Order == Bond.BondTypeEnum.AROMATIC)
                     {
-                        num2++;
+                        aromaticCount++;
                     }
                 }
-                if (num2 > 1)
+                if (aromaticCount > 1)
                 {
-                    num++;
+                    orderSum++;
                 }
-                return num;
+                return orderSum;
             }
         }
 
@@ -4821,9 +4821,9 @@ namespace CALSARIX.Draw.Chemistry
                 sproutDirection.Subtract(this.Xyz);
                 sproutDirection.Scale(-1.0);
             }
-            double num3 = Math.Sqrt((sproutDirection.x * sproutDirection.x) + (sproutDirection.y * sproutDirection.y));
-            double num = (avgBondLength * 1.2) / num3;
-            sproutDirection.Scale(num);
+            double length = Math.Sqrt((sproutDirection.x * sproutDirection.x) + (sproutDirection.y * sproutDirection.y));
+            double scale = (avgBondLength * 1.2) / length;
+            sproutDirection.Scale(scale);
             Point3d origin = new Point3d();
             origin.Set(this.Xyz);
             origin.Add(sproutDirection);
@@ -4858,11 +4858,11 @@ namespace CALSARIX.Draw.Chemistry
                         return this.SensibleSproutDirection;
                     }
                     Point3d p = Point3d.UnitVector(otherAtom.Xyz, this.Xyz);
-                    Point3d point3 = Point3d.NormalToLine(p.x, p.y);
-                    double num2 = Math.Cos(DrawUtil.DegreesToRadians(120.0));
-                    double num3 = Math.Sin(DrawUtil.DegreesToRadians(120.0));
+                    Point3d normal = Point3d.NormalToLine(p.x, p.y);
+                    double cos = Math.Cos(DrawUtil.DegreesToRadians(120.0));
+                    double sin = Math.Sin(DrawUtil.DegreesToRadians(120.0));
                     p.Negate();
-                    return new Point3d(((p.x * num2) + (point3.x * num3)), ((p.y * num2) + (point3.y * num3)), 0.0);
+                    return new Point3d(((p.x * cos) + (normal.x * sin)), ((p.y * cos) + (normal.y * sin)), 0.0);
                 }
                 return this.SensibleSproutDirection;
             }
