@@ -1184,7 +1184,7 @@ namespace CALSARIX.Draw.Chemistry
             // in 3..7. Example: type 30 gives 32 mod 8 = 0, so it is not accepted here.
             if (((this.Charge != 0) && (type > 20)) && (PTable.AtomCalcPtGroup(this) == 2))
             {
-                int num4 = Math.Abs((int) ((Math.Max(this.Type, 0) + 2) % 8));
+                int num4 = Math.Abs((Math.Max(this.Type, 0) + 2) % 8);
                 if ((num4 >= 3) && (num4 <= 7))
                 {
                     return true;
@@ -4737,7 +4737,7 @@ namespace CALSARIX.Draw.Chemistry
                 int bondCount = this.BondCount;
                 if (bondCount == 1)
                 {
-                    Atom otherAtom = ((Bond) this.GetBond(0)).GetOtherAtom(this);
+                    Atom otherAtom = this.GetBond(0).GetOtherAtom(this);
                     if (otherAtom != null)
                     {
                         return Point3d.UnitVector(otherAtom.Xyz, this.Xyz);
@@ -4774,7 +4774,7 @@ namespace CALSARIX.Draw.Chemistry
                 int bondCount = this.BondCount;
                 if (bondCount == 1)
                 {
-                    Atom otherAtom = ((Bond) this.GetBond(0)).GetOtherAtom(this);
+                    Atom otherAtom = this.GetBond(0).GetOtherAtom(this);
                     if (otherAtom != null)
                     {
                         return Point3d.UnitVector(otherAtom.Xyz, this.Xyz);
@@ -4852,7 +4852,7 @@ namespace CALSARIX.Draw.Chemistry
                 }
                 if (bondCount == 1)
                 {
-                    Atom otherAtom = ((Bond) this.GetBond(0)).GetOtherAtom(this);
+                    Atom otherAtom = this.GetBond(0).GetOtherAtom(this);
                     if (otherAtom == null)
                     {
                         return this.SensibleSproutDirection;

@@ -53,9 +53,9 @@ namespace CALSARIX.Draw.Chemistry
                     Bond bond = (Bond)bonds[i];
                     Atom atom = null;
                     if (bond.GetAtom(0).HasParent(this))
-                        atom = (Atom)bond.GetAtom(0);
+                        atom = bond.GetAtom(0);
                     else
-                        atom = (Atom)bond.GetAtom(1); 
+                        atom = bond.GetAtom(1); 
                     center.x += atom.Xyz.x;
                     center.y += atom.Xyz.y;
                     center.z += atom.Xyz.z;
@@ -677,9 +677,9 @@ namespace CALSARIX.Draw.Chemistry
                         // The neighbour is reached through the end of each crossing bond outside
                         // this group.
                         if (bond.GetAtom(0).HasParent(this))
-                            atom = (Atom)bond.GetAtom(1);
+                            atom = bond.GetAtom(1);
                         else
-                            atom = (Atom)bond.GetAtom(0);
+                            atom = bond.GetAtom(0);
                         //r Get all Sgroups (atom should only have one)
                         // for each Sgroup (which is not in the same bond as this Sgroup), add to return array
                         ArrayList sgroupNeighbors = atom.GetParentsOfType(Sgroup.OTYPE);
@@ -748,9 +748,9 @@ namespace CALSARIX.Draw.Chemistry
                     // Takes the in-group end of each crossing bond and keeps the one with the
                     // smallest X. Ties keep the earlier bond.
                     if (bond.GetAtom(0).HasParent(this)) {
-                        atm = (Atom)bond.GetAtom(0);
+                        atm = bond.GetAtom(0);
                     } else {
-                        atm = (Atom)bond.GetAtom(1);
+                        atm = bond.GetAtom(1);
                     }
                     if (reatm == null) {
                         reatm = atm;
@@ -801,9 +801,9 @@ namespace CALSARIX.Draw.Chemistry
                 foreach (Bond bond in btmbonds) {
                     Atom atm;
                     if (bond.GetAtom(0).HasParent(this)) {
-                        atm = (Atom)bond.GetAtom(0);
+                        atm = bond.GetAtom(0);
                     } else {
-                        atm = (Atom)bond.GetAtom(1);
+                        atm = bond.GetAtom(1);
                     }
                     if (reatm == null) {
                         reatm = atm;
