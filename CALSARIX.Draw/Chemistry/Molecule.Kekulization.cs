@@ -578,10 +578,10 @@ namespace CALSARIX.Draw.Chemistry
 				// Empty casts to 0, which every step reads as unassigned. The coordination number
 				// counts unassigned bonds in the list at each atom.
 				bondOrder[i] = Bond.BondTypeEnum.Empty;
-				int num = atomIndexFromBond[i];
-				int num2 = atomIndexToBond[i];
-				coordinationNumber[num]++;
-				coordinationNumber[num2]++;
+				int fromAtom = atomIndexFromBond[i];
+				int toAtom = atomIndexToBond[i];
+				coordinationNumber[fromAtom]++;
+				coordinationNumber[toAtom]++;
 			}
 
 		}
@@ -615,7 +615,7 @@ namespace CALSARIX.Draw.Chemistry
 					}
 				}
 			}
-			int num = 0;
+			int product = 0;
 			bestnumber = 0;
 			for (int k = 0; k < numberOfBonds; k++) 
 			{
@@ -628,11 +628,11 @@ namespace CALSARIX.Draw.Chemistry
 					// always taken because mMax starts at 0.
 					if (coordinationNumber[atom1] + coordinationNumber[atom2] == 6)
 					{
-						num = work[atom1] * work[atom2];
-						if (num < mMax || mMax == 0)
+						product = work[atom1] * work[atom2];
+						if (product < mMax || mMax == 0)
 						{
 							bestnumber = k;
-							mMax = num;
+							mMax = product;
 							if (mMax == 7 * 7) 
 							{
 								return bestnumber;
@@ -686,42 +686,42 @@ namespace CALSARIX.Draw.Chemistry
 			
 			for (i = start; i < numberOfAtoms; i++) 
 			{
-				bool flag = false;
-				int num = i;
+				bool done = false;
+				int atom = i;
 	
 				//only if the atom has a coordination number assigned to it of 1
-				if (coordinationNumber[num] == 1) 
+				if (coordinationNumber[atom] == 1) 
 				{
-					while (!flag)
+					while (!done)
 					{
-						//get the bond that has the atom (num as the index to the atom)
-						int num2 = KekuleBondFromAtom(num, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
+						//get the bond that has the atom (atom as the index to the atom)
+						int bond = KekuleBondFromAtom(atom, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
 
 						//if there isn't a bond then we are done with the atom
-						if (num2 == -1)
+						if (bond == -1)
 						{
-							flag = true;
+							done = true;
 						} 
 						else 
 						{
-							int num3 = KekuleBondOtherAtom(num, num2, atomIndexFromBond, atomIndexToBond);
+							int otherAtom = KekuleBondOtherAtom(atom, bond, atomIndexFromBond, atomIndexToBond);
 							
 							// A chain end has only one unassigned bond, so that bond must be
 							// double. The next unassigned bond along the chain is then forced
 							// single.
-							bondOrder[num2] = Bond.BondTypeEnum.DOUBLE;
-							coordinationNumber[num] = 0;
+							bondOrder[bond] = Bond.BondTypeEnum.DOUBLE;
+							coordinationNumber[atom] = 0;
 							
 							//decrease the coordination of the atom on the end of the bond
-							coordinationNumber[num3]--;
-							num = num3;
+							coordinationNumber[otherAtom]--;
+							atom = otherAtom;
 							//now the other atom end becomes the atom
-							num2 = KekuleBondFromAtom(num, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
+							bond = KekuleBondFromAtom(atom, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
 							
 							//if there isn't another bond - then we are done with the atom
-							if (num2 == -1)
+							if (bond == -1)
 							{
-								flag = true;
+								done = true;
 								// Resetting i rescans earlier atoms, whose counts may have dropped
 								// to 1 during this chain.
 								i = 0;
@@ -730,25 +730,25 @@ namespace CALSARIX.Draw.Chemistry
 							else 
 							{
 								//continue doing bonds as long as we are not at the end 
-								num3 = KekuleBondOtherAtom(num, num2, atomIndexFromBond, atomIndexToBond);
-								bondOrder[num2] = Bond.BondTypeEnum.SINGLE;
-								coordinationNumber[num]--;
-								coordinationNumber[num3]--;
-								if (coordinationNumber[num] == 1)
+								otherAtom = KekuleBondOtherAtom(atom, bond, atomIndexFromBond, atomIndexToBond);
+								bondOrder[bond] = Bond.BondTypeEnum.SINGLE;
+								coordinationNumber[atom]--;
+								coordinationNumber[otherAtom]--;
+								if (coordinationNumber[atom] == 1)
 								{
-									num2 = KekuleBondFromAtom(num, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
-									num3 = KekuleBondOtherAtom(num, num2, atomIndexFromBond, atomIndexToBond);
-									bondOrder[num2] = Bond.BondTypeEnum.SINGLE;
-									coordinationNumber[num]--;
-									coordinationNumber[num3]--;
-									flag = true;
+									bond = KekuleBondFromAtom(atom, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
+									otherAtom = KekuleBondOtherAtom(atom, bond, atomIndexFromBond, atomIndexToBond);
+									bondOrder[bond] = Bond.BondTypeEnum.SINGLE;
+									coordinationNumber[atom]--;
+									coordinationNumber[otherAtom]--;
+									done = true;
 								} 
 								else 
 								{
-									num = num3;
-									if (coordinationNumber[num] != 1)
+									atom = otherAtom;
+									if (coordinationNumber[atom] != 1)
 									{
-										flag = true;
+										done = true;
 									}
 								}
 							}
@@ -767,13 +767,13 @@ namespace CALSARIX.Draw.Chemistry
 			{
 				//find the bond between two atoms
 				//with coordination number 3 for both
-				int num = 0;
-				num = FindFromSecondOrderCoordinationNumber(coordinationNumber, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
-				if (num == 0) 
+				int bond = 0;
+				bond = FindFromSecondOrderCoordinationNumber(coordinationNumber, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
+				if (bond == 0) 
 				{
 					return;
 				}
-				KekuleFragment(num, 6, true, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
+				KekuleFragment(bond, 6, true, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
 			}
 		}
 
@@ -786,14 +786,14 @@ namespace CALSARIX.Draw.Chemistry
 				if ((int)bondOrder[i] == 0)
 				{
 					bondOrder[i] = Bond.BondTypeEnum.SINGLE;
-					int num = atomIndexFromBond[i];
-					int num2 = atomIndexToBond[i];
+					int fromAtom = atomIndexFromBond[i];
+					int toAtom = atomIndexToBond[i];
 					
 					//both atoms of the bond become chain ends
 
-					coordinationNumber[num] = 1;
-					coordinationNumber[num2] = 1;
-					TerminalReduction(num, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
+					coordinationNumber[fromAtom] = 1;
+					coordinationNumber[toAtom] = 1;
+					TerminalReduction(fromAtom, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
 				}
 			}
 		}
@@ -801,34 +801,34 @@ namespace CALSARIX.Draw.Chemistry
 		//Tries fragments at every unassigned bond if the current structure is not valid
 		private static void ExhaustiveFragment(Bond.BondTypeEnum [] bondOrder, int [] coordinationNumber, int [] atomIndexFromBond, int [] atomIndexToBond, int numberOfAtoms, int numberOfBonds)
 		{
-			int num = 5;
+			int adjacentSum = 5;
 			while (true) 
 			{
 				for (int i = 0; i < numberOfBonds; i++) 
 				{
-					if ((int)bondOrder[i] == 0 && num == coordinationNumber[atomIndexFromBond[i]] + coordinationNumber[atomIndexToBond[i]])
+					if ((int)bondOrder[i] == 0 && adjacentSum == coordinationNumber[atomIndexFromBond[i]] + coordinationNumber[atomIndexToBond[i]])
 					{
-						if (KekuleFragment(i, num, false, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds))
+						if (KekuleFragment(i, adjacentSum, false, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds))
 						{
 							// Whenever a fragment assigns its bond or fails, the scan restarts
 							// with sum 5 because the counts have changed.
 							if ((int)bondOrder[i] != 0)
 							{
-								num = 5;
+								adjacentSum = 5;
 								i = 0;
 								continue;
 							}
 						} 
 						else 
 						{
-							num = 5;
+							adjacentSum = 5;
 							i = 0;
 						}
 					}
 				}
-				if (num == 5) 
+				if (adjacentSum == 5) 
 				{
-                    num = 6;
+                    adjacentSum = 6;
 					continue;
 				}
 
@@ -842,7 +842,7 @@ namespace CALSARIX.Draw.Chemistry
 					coordinationNumber[atomIndexFromBond[index]] = 2;
 					coordinationNumber[atomIndexToBond[index]] = 2;
 					bondOrder[index] = Bond.BondTypeEnum.SINGLE;
-					num = 5;
+					adjacentSum = 5;
                     continue;
 				} 
 				
@@ -906,39 +906,39 @@ namespace CALSARIX.Draw.Chemistry
 			{
 				if ((int)bondOrder[i] == 0)
 				{
-					int num2 = atomIndexFromBond[i];
-					int num3 = atomIndexToBond[i];
+					int fromAtom = atomIndexFromBond[i];
+					int toAtom = atomIndexToBond[i];
 
 
-					if (stack[num2] == 0 && stack[num3] == 0)
+					if (stack[fromAtom] == 0 && stack[toAtom] == 0)
 					{
 						//neither atom belongs to a fragment so the bond starts a new one
 						numberOfFragments++;
-						stack[num2] = numberOfFragments;
-						stack[num3] = numberOfFragments;
+						stack[fromAtom] = numberOfFragments;
+						stack[toAtom] = numberOfFragments;
 					} 
 					//if only one atom belongs to a fragment the other joins it
-					else if (stack[num2] == 0) 
+					else if (stack[fromAtom] == 0) 
 					{
-						stack[num2] = stack[num3];
+						stack[fromAtom] = stack[toAtom];
 					} 
 
-					else if (stack[num3] == 0) 
+					else if (stack[toAtom] == 0) 
 					{
-						stack[num3] = stack[num2];
+						stack[toAtom] = stack[fromAtom];
 					}
 
 					//the bond joins two fragments: the larger number is merged into the
 					//smaller one and the numbers above it are moved down by one
-					else if (stack[num2] != stack[num3]) 
+					else if (stack[fromAtom] != stack[toAtom]) 
 					{
 						// The bond joins two different fragments. The higher label is folded into
 						// the lower one, and every label above it moves down by one, so labels
 						// stay 1..numberOfFragments for the parity check below. Example: labels
 						// 1,2,3 with a bond joining 2 and 3 leave 1,2; a bond joining 1 and 2
 						// leaves 1,2 with the old 3 now 2.
-						int value = ((stack[num2] <= stack[num3]) ? stack[num3] : stack[num2]);
-						int a = ((stack[num2] <= stack[num3]) ? stack[num2] : stack[num3]);
+						int value = ((stack[fromAtom] <= stack[toAtom]) ? stack[toAtom] : stack[fromAtom]);
+						int a = ((stack[fromAtom] <= stack[toAtom]) ? stack[fromAtom] : stack[toAtom]);
 						numberOfFragments--;
 						
 
@@ -983,20 +983,20 @@ namespace CALSARIX.Draw.Chemistry
 			{
 				for (int i = 1; i <= numberOfFragments; i++) 
 				{
-					int num5 = 0;
+					int atomCount = 0;
 					for (int j = 0; j < numberOfAtoms; j++) 
 					{
 						//count the atoms of the fragment; a fragment with an odd
 						//number of atoms has no kekule structure
 						if (stack[j] == i) 
 						{
-							num5++;
+							atomCount++;
 						}
 					}
 					// With the start bond single, a fragment with an odd atom count cannot be
 					// fully paired by double bonds. The start bond must then be double, and the
 					// result is false.
-					if (num5 % 2 == 1) 
+					if (atomCount % 2 == 1) 
 					{
 						result = false;
 						if (start == -1) 
@@ -1017,18 +1017,18 @@ namespace CALSARIX.Draw.Chemistry
 				return result;
 			}
 
-			int num6;
-			int num7;
-			// num6 is the end with two unassigned bonds, or atomIndex2 when neither end has two.
+			int twoBondEnd;
+			int otherEnd;
+			// twoBondEnd is the end with two unassigned bonds, or atomIndex2 when neither end has two.
 			if (coordinationNumber[atomIndex1] == 2) 
 			{
-				num6 = atomIndex1;
-				num7 = atomIndex2;
+				twoBondEnd = atomIndex1;
+				otherEnd = atomIndex2;
 			} 
 			else 
 			{
-				num6 = atomIndex2;
-				num7 = atomIndex1;
+				twoBondEnd = atomIndex2;
+				otherEnd = atomIndex1;
 			}
 
 
@@ -1037,50 +1037,50 @@ namespace CALSARIX.Draw.Chemistry
 				//if the adjacent coordination number is 5
 				if (adjacentCoordinationNumberSum == 5) 
 				{
-					coordinationNumber[num6] = 1;
-					coordinationNumber[num7] = 2;
-					TerminalReduction(num6, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
+					coordinationNumber[twoBondEnd] = 1;
+					coordinationNumber[otherEnd] = 2;
+					TerminalReduction(twoBondEnd, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
 				} 
 				else 
 				{
-					coordinationNumber[num6] = 2;
-					coordinationNumber[num7] = 2;
+					coordinationNumber[twoBondEnd] = 2;
+					coordinationNumber[otherEnd] = 2;
 				}
 			} 
 			else 
 			{
 				//get the index of an unassigned bond of the atom
-				int index = KekuleBondFromAtom(num6, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
+				int index = KekuleBondFromAtom(twoBondEnd, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
 				//get the atom on the other end of the bond
-				int num8 = KekuleBondOtherAtom(num6, index, atomIndexFromBond, atomIndexToBond);
+				int neighbour = KekuleBondOtherAtom(twoBondEnd, index, atomIndexFromBond, atomIndexToBond);
 				bondOrder[index] = Bond.BondTypeEnum.SINGLE;
-				coordinationNumber[num8]--;
+				coordinationNumber[neighbour]--;
 				
 				if (adjacentCoordinationNumberSum == 6) 
 				{
-					index = KekuleBondFromAtom(num6, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
-					num8 = KekuleBondOtherAtom(num6, index, atomIndexFromBond, atomIndexToBond);
+					index = KekuleBondFromAtom(twoBondEnd, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
+					neighbour = KekuleBondOtherAtom(twoBondEnd, index, atomIndexFromBond, atomIndexToBond);
 					bondOrder[index] = Bond.BondTypeEnum.SINGLE;
-					coordinationNumber[num8]--;
+					coordinationNumber[neighbour]--;
 				}
 				
 				
-				coordinationNumber[num6] = 0;
+				coordinationNumber[twoBondEnd] = 0;
 
 
 
 				//set the unassigned bonds of the other atom of the start bond to single
-				index = KekuleBondFromAtom(num7, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
-				num8 = KekuleBondOtherAtom(num7, index, atomIndexFromBond, atomIndexToBond);
+				index = KekuleBondFromAtom(otherEnd, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
+				neighbour = KekuleBondOtherAtom(otherEnd, index, atomIndexFromBond, atomIndexToBond);
 				bondOrder[index] = Bond.BondTypeEnum.SINGLE;
-				coordinationNumber[num8]--;
+				coordinationNumber[neighbour]--;
 
 
-				index = KekuleBondFromAtom(num7, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
-				num8 = KekuleBondOtherAtom(num7, index, atomIndexFromBond, atomIndexToBond);
+				index = KekuleBondFromAtom(otherEnd, bondOrder, atomIndexFromBond, atomIndexToBond, numberOfBonds);
+				neighbour = KekuleBondOtherAtom(otherEnd, index, atomIndexFromBond, atomIndexToBond);
 				bondOrder[index] = Bond.BondTypeEnum.SINGLE;
-				coordinationNumber[num8]--;
-				coordinationNumber[num7] = 0;
+				coordinationNumber[neighbour]--;
+				coordinationNumber[otherEnd] = 0;
 				// Lowering neighbour counts can create new chain ends, so reduction runs again
 				// over all atoms.
 				TerminalReduction(0, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
@@ -1138,10 +1138,10 @@ namespace CALSARIX.Draw.Chemistry
 					// Atoms in sequences are never moved.
 					if ( atom1.GetSequenceParent() == null && atom2.GetSequenceParent() == null )
 					{
-						int num1 = atom1.BondCount;
-						int num2 = atom2.BondCount;
+						int bondCount1 = atom1.BondCount;
+						int bondCount2 = atom2.BondCount;
 
-						if ( (pass == 0) == (num1 < 2 || num2 < 2) )
+						if ( (pass == 0) == (bondCount1 < 2 || bondCount2 < 2) )
 						{
 							// A zero-length bond gives NaN here, and both tests fail, so it is
 							// left alone.
@@ -1150,7 +1150,7 @@ namespace CALSARIX.Draw.Chemistry
 								// The atom with fewer bonds moves onto the other, and on a tie
 								// atom2 moves. A moved atom alters its other bonds, which later
 								// iterations see.
-								if ( num1 < num2 )
+								if ( bondCount1 < bondCount2 )
 								{
 									atom1.Xyz.x = atom2.Xyz.x;
 								}
@@ -1161,7 +1161,7 @@ namespace CALSARIX.Draw.Chemistry
 							}
 							else if ( Math.Abs(atom1.Xyz.y-atom2.Xyz.y) / len < MAX_RELATIVE_DIFF ) 
 							{
-								if ( num1 < num2 )
+								if ( bondCount1 < bondCount2 )
 								{
 									atom1.Xyz.y = atom2.Xyz.y;
 								}
