@@ -101,7 +101,7 @@ namespace CALSARIX.Draw.Chemistry {
                 foreach (Sgroup sgroup in arrayList) {
                     if (sgroup.IsSequenceAbbreviation()) {
                         Utils.Abbreviations.Abbreviation abbreviation = sgroup.ThreeLetterDisplay ? Sgroup.GetAbbreviationWithDisplayName(sgroup.Text, sgroup.SuperatomClass, true, this) : Sgroup.GetAbbreviationWithOneLetterDisplayName(sgroup.Text, sgroup.SuperatomClass, true, this);
-                        bool flag;
+                        bool hasFreeAttachment;
                         // Query-only residues have their star-atom name data groups gathered first
                         // and destroyed after the walk. This avoids destroying parents of atoms
                         // still being iterated.
@@ -123,30 +123,30 @@ namespace CALSARIX.Draw.Chemistry {
                             // A residue is expanded only for the marking below, and its collapsed
                             // state is restored afterwards.
                             if ((arrayList4 != null) && (arrayList4.Count != 1)) {
-                                bool flag2 = sgroup.ExpandedFlag;
-                                if (!flag2) {
+                                bool wasExpanded = sgroup.ExpandedFlag;
+                                if (!wasExpanded) {
                                     sgroup.ExpandedFlag = true;
                                 }
                                 ArrayList freeAttachmentGroups = sgroup.GetFreeAttachmentGroups();
                                 for (int i = 0; i < arrayList4.Count; i++) {
                                     Atom atom = arrayList4[i] as Atom;
-                                    flag = false;
+                                    hasFreeAttachment = false;
                                     if (freeAttachmentGroups != null) {
                                         foreach (AttachmentPointSgroup attachmentPointSgroup in freeAttachmentGroups) {
                                             if (attachmentPointSgroup.AttachmentAtom == atom) {
-                                                flag = true;
+                                                hasFreeAttachment = true;
                                                 break;
                                             }
                                         }
                                     }
                                     // Atoms without a free attachment point get substitution count
                                     // -2, unless a count is already set.
-                                    if (!flag && (atom.HasProperty(Atom.SUBSTITUTIONCOUNT) ? false : true)) {
+                                    if (!hasFreeAttachment && (atom.HasProperty(Atom.SUBSTITUTIONCOUNT) ? false : true)) {
                                         atom.SubstitutionCount = -2;
                                     }
                                 }
-                                if (!flag2) {
-                                    sgroup.ExpandedFlag = flag2;
+                                if (!wasExpanded) {
+                                    sgroup.ExpandedFlag = wasExpanded;
                                 }
                             }
                         }
@@ -265,7 +265,7 @@ namespace CALSARIX.Draw.Chemistry {
         }
 
         Point3d AlignSequence(Sgroup upperLeftSeq, int rowNum, int groupNum, double seqBondLength, double sequenceHeight, Hashtable visited, Point3d startingPos, bool includeCross) {
-            int num = 1;
+            int rowCount = 1;
             Sgroup other = upperLeftSeq;
             Point3d centerPosition = upperLeftSeq.GetCenterPosition();
             // An x of exactly 0 means no start was given, and the first chain stays where it is.
@@ -275,12 +275,12 @@ namespace CALSARIX.Draw.Chemistry {
             Sgroup abbrevAfter = null;
             // Ends when the chain runs out or comes back to its first residue.
             while ((other != null) && (abbrevAfter != upperLeftSeq)) {
-                bool flag = false;
-                double num2 = 0.0;
-                // num counts the residues already on the row, starting at 1 for the row's first
+                bool anyExpanded = false;
+                double maxLowerHeight = 0.0;
+                // rowCount counts the residues already on the row, starting at 1 for the row's first
                 // residue, so a row holds at most rowNum residues. rowNum 0 means one unbroken
                 // row.
-                while (((rowNum == 0) || (num < rowNum)) && (other != null)) {
+                while (((rowNum == 0) || (rowCount < rowNum)) && (other != null)) {
                     abbrevAfter = other.GetAbbrevAfter();
                     // Stops at the chain's first residue, so a cyclic chain is not laid out twice.
                     // Also stops at any residue another chain already placed.
@@ -290,23 +290,23 @@ namespace CALSARIX.Draw.Chemistry {
                     if (abbrevAfter != null) {
                         visited.Add(abbrevAfter, true);
                     }
-                    double num3 = seqBondLength;
+                    double spacing = seqBondLength;
                     if (other.Text.Length > 1) {
                         // Spacing between residue centres grows with label length: with
                         // seqBondLength 10 and a three-letter text, 10 + 0.45*10*(3*0.5) = 16.75.
                         // One-letter labels get the bare bond length.
-                        num3 += (0.45 * seqBondLength) * (other.Text.Length * 0.5);
+                        spacing += (0.45 * seqBondLength) * (other.Text.Length * 0.5);
                     }
                     if (other.ExpandedFlag) {
-                        num3 += (other.GetRightmostAtom().Xyz.x - other.GetLeftmostAtom().Xyz.x) / 2.0;
+                        spacing += (other.GetRightmostAtom().Xyz.x - other.GetLeftmostAtom().Xyz.x) / 2.0;
                     }
                     if ((abbrevAfter != null) && abbrevAfter.ExpandedFlag) {
-                        num3 += (abbrevAfter.GetRightmostAtom().Xyz.x - abbrevAfter.GetLeftmostAtom().Xyz.x) / 2.0;
+                        spacing += (abbrevAfter.GetRightmostAtom().Xyz.x - abbrevAfter.GetLeftmostAtom().Xyz.x) / 2.0;
                     }
                     // With groupNum 5, one extra bond length is added after residues 5, 10, 15 and
                     // so on of the row. It is never added when no residue follows.
-                    if (((groupNum > 0) && ((num % groupNum) == 0)) && (abbrevAfter != null)) {
-                        num3 += seqBondLength;
+                    if (((groupNum > 0) && ((rowCount % groupNum) == 0)) && (abbrevAfter != null)) {
+                        spacing += seqBondLength;
                     }
                     if (abbrevAfter != null) {
                         SequenceUnit relatedSeqUnit = abbrevAfter.RelatedSeqUnit;
@@ -315,19 +315,19 @@ namespace CALSARIX.Draw.Chemistry {
                         // group keeps its own layout.
                         if ((relatedSeqUnit != null) && (relatedSeqUnit.GetGroupModification() != null)) {
                             if (other.RelatedSeqUnit.GetGroupModification() == null) {
-                                MoveGroupSequenceTogether(abbrevAfter, other, num3, 1.0, sequenceHeight, upperLeftSeq, false);
+                                MoveGroupSequenceTogether(abbrevAfter, other, spacing, 1.0, sequenceHeight, upperLeftSeq, false);
                             }
                         } else {
-                            MoveSequenceTogether(abbrevAfter, other, num3, 1.0, sequenceHeight, upperLeftSeq, false);
+                            MoveSequenceTogether(abbrevAfter, other, spacing, 1.0, sequenceHeight, upperLeftSeq, false);
                         }
                     }
-                    num++;
+                    rowCount++;
                     other = abbrevAfter;
                     if ((abbrevAfter != null) && abbrevAfter.ExpandedFlag) {
-                        flag = true;
-                        double num4 = abbrevAfter.GetLowerHeightSequence();
-                        if (num2 < num4) {
-                            num2 = num4;
+                        anyExpanded = true;
+                        double lowerHeightSequence = abbrevAfter.GetLowerHeightSequence();
+                        if (maxLowerHeight < lowerHeightSequence) {
+                            maxLowerHeight = lowerHeightSequence;
                         }
                     }
                 }
@@ -335,14 +335,14 @@ namespace CALSARIX.Draw.Chemistry {
                     // The row pitch is sequenceHeight, plus the deepest lower extent of expanded
                     // residues on this row, plus the tallest upper extent of expanded residues on
                     // the next row.
-                    double num5 = sequenceHeight;
-                    if (flag) {
-                        num5 += num2;
+                    double rowPitch = sequenceHeight;
+                    if (anyExpanded) {
+                        rowPitch += maxLowerHeight;
                     }
                     double height = 0.0;
                     // Looks at most rowNum residues ahead. With rowNum 0 nothing is added.
                     if (GetNextExpanded(abbrevAfter, rowNum, out height)) {
-                        num5 += height;
+                        rowPitch += height;
                     }
                     abbrevAfter = other.GetAbbrevAfter();
                     if ((abbrevAfter != null) && visited.ContainsKey(abbrevAfter)) {
@@ -354,14 +354,14 @@ namespace CALSARIX.Draw.Chemistry {
                     if (((abbrevAfter != null) && (abbrevAfter != upperLeftSeq)) && abbrevAfter.IsSequenceAbbreviation()) {
                         // Each new row starts under the first residue of the chain, not under the
                         // previous row's start.
-                        MoveSequenceToNextLine(abbrevAfter, num5, other, upperLeftSeq, false);
+                        MoveSequenceToNextLine(abbrevAfter, rowPitch, other, upperLeftSeq, false);
                         if (abbrevAfter != null) {
                             // startingPos follows the latest row, so the next chain starts below
                             // it.
                             startingPos.y = abbrevAfter.GetCenterPosition().y;
                         }
                     }
-                    num = 1;
+                    rowCount = 1;
                     other = abbrevAfter;
                 }
             }
@@ -369,7 +369,7 @@ namespace CALSARIX.Draw.Chemistry {
         }
 
         bool GetNextExpanded(Sgroup nextSeq, int rowNum, out double height) {
-            bool flag = false;
+            bool anyExpanded = false;
             height = 0.0;
             // Scans the next rowNum residues and keeps the tallest upper extent among the expanded
             // ones.
@@ -378,7 +378,7 @@ namespace CALSARIX.Draw.Chemistry {
                     break;
                 }
                 if (nextSeq.ExpandedFlag) {
-                    flag = true;
+                    anyExpanded = true;
                     double upperHeightSequence = nextSeq.GetUpperHeightSequence();
                     if (height < upperHeightSequence) {
                         height = upperHeightSequence;
@@ -386,28 +386,28 @@ namespace CALSARIX.Draw.Chemistry {
                 }
                 nextSeq = nextSeq.GetAbbrevAfter();
             }
-            return flag;
+            return anyExpanded;
         }
 
         void MoveGroupSequenceTogether(Sgroup nextSeq, Sgroup beforeSeq, double seqBondLength, double lineWidth, double sequenceHeight, Sgroup upperLeftSeq, bool includeCross) {
             if ((nextSeq != null) && (beforeSeq != null)) {
                 Point3d centerPosition = beforeSeq.GetCenterPosition();
-                Point3d point2 = new Point3d();
+                Point3d centroid = new Point3d();
                 SequenceUnit relatedSeqUnit = nextSeq.RelatedSeqUnit;
                 if ((relatedSeqUnit != null) && (relatedSeqUnit.GetGroupModification() != null)) {
                     ArrayList children = relatedSeqUnit.GetGroupModification().GetChildrenOfType(SequenceUnit.OTYPE);
                     if (children != null) {
                         foreach (SequenceUnit unit2 in children) {
-                            Point3d point3 = unit2.RelatedAbbrev.GetCenterPosition();
-                            point2.x += point3.x;
-                            point2.y += point3.y;
+                            Point3d unitCenter = unit2.RelatedAbbrev.GetCenterPosition();
+                            centroid.x += unitCenter.x;
+                            centroid.y += unitCenter.y;
                         }
                         // The group is moved so that the centroid of all its residues lands one
                         // spacing to the right of beforeSeq's centre.
-                        point2.x /= (double)children.Count;
-                        point2.y /= (double)children.Count;
-                        double deltay = centerPosition.y - point2.y;
-                        double deltax = centerPosition.x - point2.x;
+                        centroid.x /= (double)children.Count;
+                        centroid.y /= (double)children.Count;
+                        double deltay = centerPosition.y - centroid.y;
+                        double deltax = centerPosition.x - centroid.x;
                         foreach (SequenceUnit unit2 in children) {
                             ArrayList atoms = unit2.RelatedAbbrev.Atoms;
                             if (atoms != null) {
@@ -417,12 +417,12 @@ namespace CALSARIX.Draw.Chemistry {
                             }
                             ArrayList children2 = unit2.RelatedAbbrev.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
                             if (children2 != null) {
-                                foreach (AttachmentPointSgroup point4 in children2) {
+                                foreach (AttachmentPointSgroup attachment in children2) {
                                     // Only Cross leaving atoms are moved with the group. Those
                                     // inside another residue are left unless includeCross is set.
-                                    if ((point4.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) && (point4.LeavingAtom != null)) {
-                                        if (includeCross || point4.LeavingAtom.GetSequenceParent() == null) {
-                                            TranslateConnectedAtom(point4.LeavingAtom, point4.AttachmentAtom.FindBondToAtom(point4.LeavingAtom), deltax + seqBondLength, deltay, upperLeftSeq);
+                                    if ((attachment.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) && (attachment.LeavingAtom != null)) {
+                                        if (includeCross || attachment.LeavingAtom.GetSequenceParent() == null) {
+                                            TranslateConnectedAtom(attachment.LeavingAtom, attachment.AttachmentAtom.FindBondToAtom(attachment.LeavingAtom), deltax + seqBondLength, deltay, upperLeftSeq);
                                         }
                                     }
                                 }
@@ -436,9 +436,9 @@ namespace CALSARIX.Draw.Chemistry {
         void MoveSequenceTogether(Sgroup nextSeq, Sgroup beforeSeq, double seqBondLength, double lineWidth, double sequenceHeight, Sgroup upperLeftSeq, bool includeCross) {
             if ((nextSeq != null) && (beforeSeq != null)) {
                 Point3d centerPosition = beforeSeq.GetCenterPosition();
-                Point3d point2 = nextSeq.GetCenterPosition();
-                double deltay = centerPosition.y - point2.y;
-                double deltax = centerPosition.x - point2.x;
+                Point3d nextCenter = nextSeq.GetCenterPosition();
+                double deltay = centerPosition.y - nextCenter.y;
+                double deltax = centerPosition.x - nextCenter.x;
                 // Tolerances of a tenth of sequenceHeight vertically and a tenth of the spacing
                 // horizontally keep near-placed residues still. The seqBondLength parameter here
                 // receives the computed spacing, not the bond length.
@@ -451,12 +451,12 @@ namespace CALSARIX.Draw.Chemistry {
                     }
                     ArrayList children = nextSeq.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
                     if (children != null) {
-                        foreach (AttachmentPointSgroup point3 in children) {
+                        foreach (AttachmentPointSgroup attachment in children) {
                             // Unlike the group and next-line moves, every leaving atom is carried
                             // here, not only Cross ones.
-                            if (point3.LeavingAtom != null) {
-                                if (includeCross || (point3.LeavingAtom.GetSequenceParent() == null)) {
-                                    TranslateConnectedAtom(point3.LeavingAtom, point3.AttachmentAtom.FindBondToAtom(point3.LeavingAtom), deltax + seqBondLength, deltay, upperLeftSeq);
+                            if (attachment.LeavingAtom != null) {
+                                if (includeCross || (attachment.LeavingAtom.GetSequenceParent() == null)) {
+                                    TranslateConnectedAtom(attachment.LeavingAtom, attachment.AttachmentAtom.FindBondToAtom(attachment.LeavingAtom), deltax + seqBondLength, deltay, upperLeftSeq);
                                 }
                             }
                         }
@@ -481,10 +481,10 @@ namespace CALSARIX.Draw.Chemistry {
                     }
                     ArrayList children = seq.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
                     if (children != null) {
-                        foreach (AttachmentPointSgroup point3 in children) {
-                            if ((point3.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) && (point3.LeavingAtom != null)) {
-                                if (includeCross || (point3.LeavingAtom.GetSequenceParent() == null)) {
-                                    TranslateConnectedAtom(point3.LeavingAtom, point3.AttachmentAtom.FindBondToAtom(point3.LeavingAtom), deltax, deltay + height, upperLeftSeq);
+                        foreach (AttachmentPointSgroup attachment in children) {
+                            if ((attachment.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) && (attachment.LeavingAtom != null)) {
+                                if (includeCross || (attachment.LeavingAtom.GetSequenceParent() == null)) {
+                                    TranslateConnectedAtom(attachment.LeavingAtom, attachment.AttachmentAtom.FindBondToAtom(attachment.LeavingAtom), deltax, deltay + height, upperLeftSeq);
                                 }
                             }
                         }
@@ -545,14 +545,14 @@ namespace CALSARIX.Draw.Chemistry {
                     }
                 }
 
-                ArrayList array = atom.Bonds;
-                if (array != null) {
+                ArrayList bonds = atom.Bonds;
+                if (bonds != null) {
                     int i = 0;
-                    int count = array.Count;
+                    int count = bonds.Count;
                     while (i < count) {
-                        Bond bond = array[i] as Bond;
+                        Bond bond = bonds[i] as Bond;
                         if (bond != pickedBond) {
-                            bool flag = false;
+                            bool intoSequence = false;
                             // An attachment atom of a Cross attachment with more than one atom
                             // does not pass the walk to its second atom when that atom sits in a
                             // sequence abbreviation and has no leaving-group parent. This keeps
@@ -562,13 +562,13 @@ namespace CALSARIX.Draw.Chemistry {
                                 if (arrayList2 != null) {
                                     foreach (Sgroup sgroup in arrayList2) {
                                         if (sgroup.IsSequenceAbbreviation()) {
-                                            flag = true;
+                                            intoSequence = true;
                                             break;
                                         }
                                     }
                                 }
                             }
-                            if (flag == false) {
+                            if (intoSequence == false) {
                                 IncludeSamePartOfAtoms(bond.GetOtherAtom(atom), selectedAtoms, pickedBond, upperLeftSg);
                             }
                         }
@@ -613,25 +613,25 @@ namespace CALSARIX.Draw.Chemistry {
                 int i = 0;
 
                 for (int count = children.Count; i < count; i++) {
-                    Sgroup obj2 = children[i] as Sgroup;
-                    if (obj2.GetStringProperty(Sgroup.TYPE) == "MUL") {
+                    Sgroup mulGroup = children[i] as Sgroup;
+                    if (mulGroup.GetStringProperty(Sgroup.TYPE) == "MUL") {
                         if (orderedList == null) {
                             orderedList = new ArrayList();
                         }
-                        bool flag = false;
+                        bool inserted = false;
                         int j = 0;
                         for (int count2 = orderedList.Count; j < count2; j++) {
                             // Keeps the list sorted by ascending atom count. A group is inserted
                             // before the first one of equal size, so among equal sizes the later
                             // one comes first.
-                            if ((orderedList[j] as Sgroup).AtomCount >= obj2.AtomCount) {
-                                orderedList.Insert(j, obj2);
-                                flag = true;
+                            if ((orderedList[j] as Sgroup).AtomCount >= mulGroup.AtomCount) {
+                                orderedList.Insert(j, mulGroup);
+                                inserted = true;
                                 break;
                             }
                         }
-                        if (!flag) {
-                            orderedList.Add(obj2);
+                        if (!inserted) {
+                            orderedList.Add(mulGroup);
                         }
                     }
                 }
@@ -640,15 +640,15 @@ namespace CALSARIX.Draw.Chemistry {
                     return true;
                 }
                 int index = 0;
-                int num4 = orderedList.Count;
-                while (index < num4) {
+                int groupCount = orderedList.Count;
+                while (index < groupCount) {
                     Sgroup sgroup = orderedList[index] as Sgroup;
                     // Groups with a variable repeat text are left unexpanded.
                     if ((sgroup.GetStringProperty(Sgroup.TYPE) == "MUL") && (sgroup.MultGroupVariableRepeat.Length <= 0)) {
                         sgroup.UpdateConnectingBond();
-                        ArrayList array = sgroup.GetChildrenOfType(Atom.OTYPE);
-                        if ((array != null) && (array.Count >= 1)) {
-                            foreach (Atom atom in array) {
+                        ArrayList groupAtoms = sgroup.GetChildrenOfType(Atom.OTYPE);
+                        if ((groupAtoms != null) && (groupAtoms.Count >= 1)) {
+                            foreach (Atom atom in groupAtoms) {
                                 sgroup.AddParent(atom);
                             }
                             ArrayList connectedBondArray = sgroup.GetChildrenOfType(Bond.OTYPE);
@@ -663,7 +663,7 @@ namespace CALSARIX.Draw.Chemistry {
                                     Bond bond = parentConnectedBondArray[k] as Bond;
                                     // Only bonds whose first atom lies inside the group and that
                                     // are not crossing bonds are counted.
-                                    if ((array != null) && (array.IndexOf(bond.GetAtom(0)) >= 0)) {
+                                    if ((groupAtoms != null) && (groupAtoms.IndexOf(bond.GetAtom(0)) >= 0)) {
                                         if ((connectedBondArray == null) || (connectedBondArray.IndexOf(bond) < 0)) {
                                             parentConnectingList.Add(bond);
                                         }
@@ -673,7 +673,7 @@ namespace CALSARIX.Draw.Chemistry {
                             // A multiplier of 1 or less adds no copies.
                             if (sgroup.MultGroupMultiplier > 1) {
                                 try {
-                                    CreateAndConnectNewAtomsForMultGroup(sgroup, array, parentConnectingList, connectedBondArray);
+                                    CreateAndConnectNewAtomsForMultGroup(sgroup, groupAtoms, parentConnectingList, connectedBondArray);
                                 } catch (Exception exception) {
                                     Log.Error(exception);
                                     return false;
