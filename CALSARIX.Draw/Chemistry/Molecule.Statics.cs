@@ -427,7 +427,7 @@ namespace CALSARIX.Draw.Chemistry
 		/// </summary>
 		private void AddToData(ChemGraphicsObject obj, ArrayList dataSgs, String fieldname, String data)
 		{
-			bool flag = false;
+			bool added = false;
 			if (!(obj is Sgroup))
 			{
 				foreach (Sgroup sgroup in dataSgs)
@@ -436,12 +436,12 @@ namespace CALSARIX.Draw.Chemistry
 						String.Compare(sgroup.DataText, data, true) == 0)
 					{
 						sgroup.AddChild(obj);
-						flag = true;
+						added = true;
 						break;
 					}
 				}
 			}
-			if (!flag)
+			if (!added)
 			{
 				Sgroup dataSgroup = new Sgroup();
 				dataSgroup.Type = "DAT";

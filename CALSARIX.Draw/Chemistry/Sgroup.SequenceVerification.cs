@@ -513,7 +513,7 @@ namespace CALSARIX.Draw.Chemistry
 		/// </summary>
 		public ArrayList GetListOfCrosslinkedResidue()
 		{
-			ArrayList list2 = null;
+			ArrayList residues = null;
 			ArrayList list = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
 			if (list != null)
 			{
@@ -524,10 +524,10 @@ namespace CALSARIX.Draw.Chemistry
 						Atom atom = (Atom)asg.Atoms[1];
 						if (atom != null && atom.GetSequenceParent() != null)
 						{
-							if (list2 == null)
-								list2 = new ArrayList();
-							if (!list2.Contains(atom.GetSequenceParent()))
-								list2.Add(atom.GetSequenceParent());
+							if (residues == null)
+								residues = new ArrayList();
+							if (!residues.Contains(atom.GetSequenceParent()))
+								residues.Add(atom.GetSequenceParent());
 						}
 						if (atom != null && atom.GetLeavingSgroupParent() != null && atom.BondCount > 1)
 						{
@@ -541,10 +541,10 @@ namespace CALSARIX.Draw.Chemistry
 										AttachmentPointSgroup attach = atom2.GetParent(AttachmentPointSgroup.OTYPE) as AttachmentPointSgroup;
 										if (attach.LeavingAtom == atom2 && attach.AttachmentAtom.GetSequenceParent() != null)
 										{
-											if (list2 == null)
-												list2 = new ArrayList();
-											if (!list2.Contains(attach.AttachmentAtom.GetSequenceParent()))
-												list2.Add(attach.AttachmentAtom.GetSequenceParent());
+											if (residues == null)
+												residues = new ArrayList();
+											if (!residues.Contains(attach.AttachmentAtom.GetSequenceParent()))
+												residues.Add(attach.AttachmentAtom.GetSequenceParent());
 										}
 									}
 								}
@@ -560,10 +560,10 @@ namespace CALSARIX.Draw.Chemistry
 								Sgroup jsg = atom.GetSequenceParent();
 								if (jsg.IsSequenceLinker() || IsSequenceLinker())
 								{
-									if (list2 == null)
-										list2 = new ArrayList();
-									if (!list2.Contains(jsg))
-										list2.Add(jsg);
+									if (residues == null)
+										residues = new ArrayList();
+									if (!residues.Contains(jsg))
+										residues.Add(jsg);
 								}
 
 								bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// SDV9389 -- cyclc dipeptides are weird
@@ -573,10 +573,10 @@ namespace CALSARIX.Draw.Chemistry
 									(isCyclicDipeptide || jsg.RelatedSeqUnit == null || RelatedSeqUnit == null ||
 									 Math.Abs(jsg.RelatedSeqUnit.Index - RelatedSeqUnit.Index) != 1))
 								{
-									if (list2 == null)
-										list2 = new ArrayList();
-									if (!list2.Contains(jsg))
-										list2.Add(jsg);
+									if (residues == null)
+										residues = new ArrayList();
+									if (!residues.Contains(jsg))
+										residues.Add(jsg);
 								}
 							}
 						}
@@ -592,10 +592,10 @@ namespace CALSARIX.Draw.Chemistry
 									{
 										if (jsg.IsSequenceLinker() || IsSequenceLinker())
 										{
-											if (list2 == null)
-												list2 = new ArrayList();
-											if (!list2.Contains(jsg))
-												list2.Add(jsg);
+											if (residues == null)
+												residues = new ArrayList();
+											if (!residues.Contains(jsg))
+												residues.Add(jsg);
 										}
 
 										bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// SDV9389 -- cyclc dipeptides are weird
@@ -608,10 +608,10 @@ namespace CALSARIX.Draw.Chemistry
 												jsg.RelatedSeqUnit == null || RelatedSeqUnit == null ||
 											 Math.Abs(jsg.RelatedSeqUnit.Index - RelatedSeqUnit.Index) != 1)
 											{
-												if (list2 == null)
-													list2 = new ArrayList();
-												if (!list2.Contains(jsg))
-													list2.Add(jsg);
+												if (residues == null)
+													residues = new ArrayList();
+												if (!residues.Contains(jsg))
+													residues.Add(jsg);
 											}
 										}
 									}
@@ -633,16 +633,16 @@ namespace CALSARIX.Draw.Chemistry
 							if (GetAttachmentPointSgroup(a) == null &&
 								jsg != null && jsg.GetAttachmentPointSgroup(na) == null)
 							{
-								if (list2 == null)
-									list2 = new ArrayList();
-								if (!list2.Contains(jsg))
-									list2.Add(jsg);
+								if (residues == null)
+									residues = new ArrayList();
+								if (!residues.Contains(jsg))
+									residues.Add(jsg);
 							}
 						}
 					}
 				}
 			}
-			return list2;
+			return residues;
 		}
 
 		#endregion

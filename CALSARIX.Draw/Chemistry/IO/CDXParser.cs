@@ -2395,12 +2395,12 @@ namespace CALSARIX.Draw.Chemistry.IO
 
                                 // Scale factors are full axis lengths over the template size, e.g.
                                 // a 30-unit half-axis on a 20-wide template gives 3.
-                                float num8 = (f2 * 2) / resultingMolecule.BBox.Width;
-                                float num10 = (f3 * 2) / resultingMolecule.BBox.Height;
+                                float xScale = (f2 * 2) / resultingMolecule.BBox.Width;
+                                float yScale = (f3 * 2) / resultingMolecule.BBox.Height;
 
-                                if ((num8 != 0) && (num10 != 0))
+                                if ((xScale != 0) && (yScale != 0))
                                 {
-                                    resultingMolecule.ResizNonStructureObjact(resultingMolecule.Center.x, resultingMolecule.Center.y, num8, num10, true);
+                                    resultingMolecule.ResizNonStructureObjact(resultingMolecule.Center.x, resultingMolecule.Center.y, xScale, yScale, true);
                                 }
 
                                 if (f2 != 0)
@@ -3024,11 +3024,11 @@ namespace CALSARIX.Draw.Chemistry.IO
 
                             if (!CDXConstants.IsOrbitalStandardSize(a))
                             {
-                                var num = a / CDXConstants.OrbitalAxisLenght;
+                                var scale = a / CDXConstants.OrbitalAxisLenght;
 
-                                if (num != 0)
+                                if (scale != 0)
                                 {
-                                    resultingMolecule.ResizNonStructureObjact(resultingMolecule.Center.x, resultingMolecule.Center.y, num, num, true);
+                                    resultingMolecule.ResizNonStructureObjact(resultingMolecule.Center.x, resultingMolecule.Center.y, scale, scale, true);
                                 }
                             }
 
