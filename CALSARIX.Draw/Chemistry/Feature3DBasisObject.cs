@@ -18,10 +18,10 @@ namespace CALSARIX.Draw.Chemistry
 
 		public override object Clone()
 		{
-			Feature3DBasisObject obj2 = new Feature3DBasisObject();
+			Feature3DBasisObject clone = new Feature3DBasisObject();
 			// Clone builds a fresh instance, then copies every property from this one onto it.
-			obj2.CopyProperties(this);
-			return obj2;
+			clone.CopyProperties(this);
+			return clone;
 		}
 	}
 }

@@ -940,12 +940,12 @@ namespace CALSARIX.Draw.Chemistry
                 int count = 0;
                 foreach (NodeProperty type in new NodeProperty[] { Atom.OTYPE, NoStruct.OTYPE, ReactionPlus.OTYPE, ReactionArrow.OTYPE, ReagentText.OTYPE })
                 {
-                    ArrayList array = this.GetChildrenOfType(type);
-                    if (array != null && array.Count > 0)
+                    ArrayList children = this.GetChildrenOfType(type);
+                    if (children != null && children.Count > 0)
                     {
-                        for (int i = 0; i < array.Count; i++)
+                        for (int i = 0; i < children.Count; i++)
                         {
-                            ChemObject obj = (ChemObject)array[i];
+                            ChemObject obj = (ChemObject)children[i];
                             center.Add(obj.Xyz);
                             count++;
                         }
@@ -994,12 +994,12 @@ namespace CALSARIX.Draw.Chemistry
                 int count = 0;
                 foreach (NodeProperty type in new NodeProperty[] { Atom.OTYPE, NoStruct.OTYPE, ReactionPlus.OTYPE, ReactionArrow.OTYPE, Sequence.OTYPE, ReagentText.OTYPE })
                 {
-                    ArrayList array = this.GetChildrenOfType(type);
-                    if (array != null && array.Count > 0)
+                    ArrayList children = this.GetChildrenOfType(type);
+                    if (children != null && children.Count > 0)
                     {
-                        for (int i = 0; i < array.Count; i++)
+                        for (int i = 0; i < children.Count; i++)
                         {
-                            ChemObject obj = (ChemObject)array[i];
+                            ChemObject obj = (ChemObject)children[i];
                             if (obj.Xyz != null)
                             {
                                 center.Add(obj.Xyz);
@@ -1010,10 +1010,10 @@ namespace CALSARIX.Draw.Chemistry
                 }
                 foreach (NodeProperty type in GraphicsObject.AllGraphicsObjectTypes)
                 {
-                    ArrayList array = this.GetChildrenOfType(type);
-                    if (array != null && array.Count > 0)
+                    ArrayList children = this.GetChildrenOfType(type);
+                    if (children != null && children.Count > 0)
                     {
-                        foreach (GraphicsObject obj in array)
+                        foreach (GraphicsObject obj in children)
                         {
                             center.Add(obj.ObjectCenter);
                             count++;

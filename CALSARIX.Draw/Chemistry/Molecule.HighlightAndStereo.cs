@@ -608,12 +608,12 @@ namespace CALSARIX.Draw.Chemistry
 
 						        if( Char.IsNumber(part, 0) && !hitReaction )
 						        {
-                                    int num;
+                                    int index;
 							        if(hitSGroup)
 							        {
 								        // The string counts from 1, so "1" selects index 0.
-								        num = int.Parse(part)-1;
-								        Sgroup sgroup = mol.GetSgroup(num);
+								        index = int.Parse(part)-1;
+								        Sgroup sgroup = mol.GetSgroup(index);
 								        if( sgroup != null )
 								        {
 									        highlightInfo.AddChild(sgroup);
@@ -625,8 +625,8 @@ namespace CALSARIX.Draw.Chemistry
 							        }
 							        else if(hitBond)
 							        {
-								        num = int.Parse(part)-1;
-								        Bond bond = mol.GetBond(num);
+								        index = int.Parse(part)-1;
+								        Bond bond = mol.GetBond(index);
 								        if( bond != null )
 								        {
 									        highlightInfo.AddChild(bond);
@@ -638,8 +638,8 @@ namespace CALSARIX.Draw.Chemistry
 							        }
 							        else
 							        {
-								        num = int.Parse(part)-1;
-                                        Atom atom = mol.GetAtom(num);
+								        index = int.Parse(part)-1;
+                                        Atom atom = mol.GetAtom(index);
 								        if( atom != null )
 								        {
 									        highlightInfo.AddChild(atom);

@@ -28,9 +28,9 @@ namespace CALSARIX.Draw.Chemistry {
                     if (child.IsBracketSgroupType()) {
                         // A non-empty result is an error message and is returned before any
                         // expansion is tried.
-                        string str2 = child.UpdateAtomChildrenNew(true);
-                        if (str2.Length > 0) {
-                            return str2;
+                        string error = child.UpdateAtomChildrenNew(true);
+                        if (error.Length > 0) {
+                            return error;
                         }
                     }
                 }

@@ -153,12 +153,12 @@ namespace CALSARIX.Draw.Chemistry
                                         if (ap.AttachmentAtom == leavingAtom && ap.AtomCount > 1 &&
                                             ap.Atoms[1] == attachAtom)
                                         {
-                                            int num = ap.LeavingGroupID - 64;
+                                            int pointNumber = ap.LeavingGroupID - 64;
                                             // A leaving group on point 1 attaches at the new
                                             // abbreviation's point 2, and any other number
                                             // attaches at point 1; for example an ID of 65 gives
-                                            // num 1 and rNum 2.
-                                            int rNum = num == 1 ? 2 : 1;
+                                            // pointNumber 1 and rNum 2.
+                                            int rNum = pointNumber == 1 ? 2 : 1;
 
                                             AttachmentPointSgroup attSgroup = newAbbrev.GetNthAttachSgroup(rNum);
                                             if (attSgroup != null)
@@ -529,10 +529,10 @@ namespace CALSARIX.Draw.Chemistry
 
         public static bool AtomInSingleContractedAbbreviation(Atom atom)
         {
-            ArrayList array = atom.GetParentsOfType(Sgroup.OTYPE);
-            if (array != null)
+            ArrayList parents = atom.GetParentsOfType(Sgroup.OTYPE);
+            if (parents != null)
             {
-                foreach (Sgroup sgroup in array)
+                foreach (Sgroup sgroup in parents)
                 {
                     if (sgroup.IsSingleAbbreviation() && !sgroup.ExpandedFlag)
                         return true;

@@ -496,10 +496,10 @@ namespace CALSARIX.Draw.Chemistry
 
 		public static bool BondInContractedAbbrev(Bond bond)
 		{
-			ArrayList array = bond.Atoms;
-			if (array != null)
+			ArrayList atoms = bond.Atoms;
+			if (atoms != null)
 			{
-				foreach (Atom atom in array)
+				foreach (Atom atom in atoms)
 				{
 					// A bond is hidden when it touches a hidden atom, unless it is a connecting
 					// bond of an abbreviation that is drawn to the outside.

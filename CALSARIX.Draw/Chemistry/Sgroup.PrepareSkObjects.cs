@@ -226,22 +226,22 @@ namespace CALSARIX.Draw.Chemistry
                 }
                 foreach (Node node in fList)
                 {
-                    System.Collections.ArrayList list2 = node is Fragment ? ((Fragment)node).Objects : node is Atom ? ((Atom)node).Objects : null;
+                    System.Collections.ArrayList parentObjects = node is Fragment ? ((Fragment)node).Objects : node is Atom ? ((Atom)node).Objects : null;
                     // A parent counts as wholly covered only if every atom in it is a child of
                     // this sgroup. A parent with no atoms counts as covered.
-                    bool flag = true;
-                    foreach (Node temNode in list2)
+                    bool covered = true;
+                    foreach (Node temNode in parentObjects)
                     {
                         if (temNode is Atom)
                         {
                             if (!HasChild(temNode))
                             {
-                                flag = false;
+                                covered = false;
                                 break;
                             }
                         }
                     }
-                    if (flag)
+                    if (covered)
                     {
                         crossingFrags.Add(node);
                     }
@@ -285,13 +285,13 @@ namespace CALSARIX.Draw.Chemistry
                         // first partial parent's object list. CList is re-pointed so later
                         // removals hit the right list.
                         Node node = (Node)fList[0];
-                        System.Collections.ArrayList list2 = node is Fragment ? ((Fragment)node).Objects : node is Atom ? ((Atom)node).Objects : null;
-                        list2.Add(this);
+                        System.Collections.ArrayList parentObjects = node is Fragment ? ((Fragment)node).Objects : node is Atom ? ((Atom)node).Objects : null;
+                        parentObjects.Add(this);
                         foreach (Fragment frag in crossingFrags)
                         {
                             frag.CList.Remove(frag);
-                            list2.Add(frag);
-                            frag.CList = list2;
+                            parentObjects.Add(frag);
+                            frag.CList = parentObjects;
                             frag.SetIntegerProperty(Fragment.SKCPROP_MOL_TYPE, 3);
                         }
                         {

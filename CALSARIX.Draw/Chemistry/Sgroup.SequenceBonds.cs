@@ -71,18 +71,18 @@ namespace CALSARIX.Draw.Chemistry
                 ArrayList atoms = GetChildrenOfType(Atom.OTYPE);
                 if (atoms != null) {
                     int i = 0;
-                    int num = atoms.Count;
-                    while (i < num) {
+                    int count = atoms.Count;
+                    while (i < count) {
                         Atom atom = (Atom)atoms[i];
                         center.x += atom.Xyz.x;
                         center.y += atom.Xyz.y;
                         center.z += atom.Xyz.z;
                         i++;
                     }
-                    if (num>0) {
-                        center.x /= num;
-                        center.y /= num;
-                        center.z /= num;
+                    if (count>0) {
+                        center.x /= count;
+                        center.y /= count;
+                        center.z /= count;
                     }
                 }
             }

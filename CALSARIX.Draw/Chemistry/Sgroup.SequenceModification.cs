@@ -920,12 +920,12 @@ namespace CALSARIX.Draw.Chemistry
                 }
                 else
                 {
-                    ArrayList array = this.GetConnectedPartOfAtoms(secondConnBondInUnit2, otherAtomInBond, true);
-                    if (array != null)
+                    ArrayList connectedAtoms = this.GetConnectedPartOfAtoms(secondConnBondInUnit2, otherAtomInBond, true);
+                    if (connectedAtoms != null)
                     {
-                        for (int i = array.Count - 1; i >= 0; i--)
+                        for (int i = connectedAtoms.Count - 1; i >= 0; i--)
                         {
-                            Atom anAtom = array[i] as Atom;
+                            Atom anAtom = connectedAtoms[i] as Atom;
                             if (anAtom.GetSequenceParent() == null)
                             {
                                 anAtom.Destroy();

@@ -402,27 +402,27 @@ namespace CALSARIX.Draw.Chemistry
 			if (groups != null && groups.Count > 0)
 			{
 				// set the next number.
-				int num = 1;
+				int nextNumber = 1;
 				StereoGroup group = null;
 				foreach (StereoGroup g in groups)
 				{
 					group = g;
-					if (num > g.Number)
+					if (nextNumber > g.Number)
 						break;
-					else if (num + 1 == g.Number)
-						num++;
-					else if (num + 1 < g.Number)
+					else if (nextNumber + 1 == g.Number)
+						nextNumber++;
+					else if (nextNumber + 1 < g.Number)
 					{
-						num++;
+						nextNumber++;
 						break;
 					}
 				}
 
-				// When the loop ends on a group that holds num, num is taken, so the counter moves
+				// When the loop ends on a group that holds nextNumber, nextNumber is taken, so the counter moves
 				// one past it.
-				if (group.Number == num)
-					num++;
-				SetCurrentNumber(num, groupType);
+				if (group.Number == nextNumber)
+					nextNumber++;
+				SetCurrentNumber(nextNumber, groupType);
 			}
 			else
 			{

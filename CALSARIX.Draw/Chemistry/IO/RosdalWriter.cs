@@ -331,7 +331,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			System.Collections.ArrayList children;
 			// The array has NL + 1 slots, so every number from 0 to NL is a valid index.
 			bool[] rgNums = new bool[NL + 1];
-			int i, num;
+			int i, rgNum;
 			Rgroup rg;
 
 			children = mtm.GetChildrenOfType(Rgroup.OTYPE);
@@ -343,14 +343,14 @@ namespace CALSARIX.Draw.Chemistry.IO
 				for (i = 0; i < children.Count; i++)
 				{
 					rg = (Rgroup) children[i];
-					num = rg.Number;
+					rgNum = rg.Number;
 
 					// Numbers outside 0 to NL are reported and skipped rather than indexed.
-					if (num > NL || num < 0)
+					if (rgNum > NL || rgNum < 0)
 					{
 						System.Console.Out.WriteLine("ERROR:  Rgroup number out of range.");
 					}
-					else if (rgNums[num])
+					else if (rgNums[rgNum])
 					{
 						components.Add(rg);
 					}
@@ -1833,7 +1833,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 		private static Atom CreateRgroupAtom(Molecule mtm, Atom insideAtom)
 		{
 			Atom ratom = new Atom(insideAtom);
-			int num;
+			int rgNum;
 			bool[] count = new bool[NL];
 			ArrayList rgroups = mtm.GetChildrenOfType(Rgroup.OTYPE);
 
@@ -1850,19 +1850,19 @@ namespace CALSARIX.Draw.Chemistry.IO
 				}
 
 				// Find the lowest R-group number not already taken; for example with R1 and R2
-				// present the new atom becomes R3. The loop reads count[num] before it checks num
+				// present the new atom becomes R3. The loop reads count[rgNum] before it checks rgNum
 				// < NL, so it relies on at least one free slot below NL.
-				for (num = 1; count[num] && num < NL; ++num)
+				for (rgNum = 1; count[rgNum] && rgNum < NL; ++rgNum)
 					;
 			}
 			else
 			{
-				num = 1;
+				rgNum = 1;
 			}
 
-			ratom.SetProperty(Atom.NAME, "R" + num);
+			ratom.SetProperty(Atom.NAME, "R" + rgNum);
 			ArrayList arrayList = ArrayList.Synchronized(new ArrayList(10));
-			arrayList.Add(num);
+			arrayList.Add(rgNum);
 			ratom.SetProperty(Atom.RGROUP_LABELLOCATION, arrayList);
 
 			((Fragment) insideAtom.GetParent(Fragment.OTYPE)).AddChild(ratom);
@@ -1882,7 +1882,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 			if (labels != null)
 			{
-				int num = CALSARIX.Draw.Utils.VectorUtil.GetIntFromArrayList(labels, 0);
+				int rgNum = CALSARIX.Draw.Utils.VectorUtil.GetIntFromArrayList(labels, 0);
 				RgroupFragmentInfo rgfinfo = (RgroupFragmentInfo) mtm.GetChild(RgroupFragmentInfo.OTYPE);
 
 				if (rgfinfo == null)
@@ -1892,7 +1892,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 					mtm.AddChild(rgfinfo);
 				}
 
-				Rgroup member = new Rgroup(num);
+				Rgroup member = new Rgroup(rgNum);
 
 				rgfinfo.AddChild(member);
 				mtm.AddChild(member);

@@ -477,9 +477,9 @@ namespace CALSARIX.Draw.Chemistry.IO
 					{
 						context.AddText("\n");
 					} else if (CWord.Equals("'")) {
-						int num;
-						num = int.Parse(Param, System.Globalization.NumberStyles.HexNumber);
-						char c = (char)num;
+						int code;
+						code = int.Parse(Param, System.Globalization.NumberStyles.HexNumber);
+						char c = (char)code;
 						context.AddText(c.ToString());
 					} else if (CWord.Equals("*")) {
 						context.AddText("*");
