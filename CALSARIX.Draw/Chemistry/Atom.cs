@@ -184,13 +184,13 @@ namespace CALSARIX.Draw.Chemistry
             else if (force)
             {
                 ChemText parent = base.GetParent(ChemText.OTYPE) as ChemText;
-                StereoGroup group2 = (StereoGroup) parent.GetParent(StereoGroup.OTYPE);
-                if ((group2 != null) && (group2.Type != StereoGroup.StereoGroupType.Absolute))
+                StereoGroup oldGroup = (StereoGroup) parent.GetParent(StereoGroup.OTYPE);
+                if ((oldGroup != null) && (oldGroup.Type != StereoGroup.StereoGroupType.Absolute))
                 {
-                    group2.RemoveChild(parent);
-                    StereoGroup group3 = new StereoGroup(StereoGroup.StereoGroupType.Absolute);
-                    ((Molecule) base.GetParent(Molecule.OTYPE)).AddChild(group3);
-                    group3.AddChild(parent);
+                    oldGroup.RemoveChild(parent);
+                    StereoGroup absGroup = new StereoGroup(StereoGroup.StereoGroupType.Absolute);
+                    ((Molecule) base.GetParent(Molecule.OTYPE)).AddChild(absGroup);
+                    absGroup.AddChild(parent);
                 }
             }
         }
@@ -590,8 +590,8 @@ namespace CALSARIX.Draw.Chemistry
                             {
                                 if (this.Molecule.Atoms.Count > atomIndex)
                                 {
-                                    string strB = alleneCenters[atomIndex];
-                                    if (string.Intern("M") == strB || string.Intern("P") == strB)
+                                    string descriptor = alleneCenters[atomIndex];
+                                    if (string.Intern("M") == descriptor || string.Intern("P") == descriptor)
                                     {
                                         if (((Atom) this.Molecule.Atoms[atomIndex]).equals(this))
                                         {
@@ -681,9 +681,9 @@ namespace CALSARIX.Draw.Chemistry
                 ArrayList property = this.GetArrayListProperty(ATOMNAMELIST);
                 if ((property != null) && ((property.Count == 2) && !this.AtomListLogic))
                 {
-                    foreach (string strB in property)
+                    foreach (string name in property)
                     {
-                        if ((string.Compare(strB, "N", true) != 0) && (string.Compare(strB, "O", true) != 0))
+                        if ((string.Compare(name, "N", true) != 0) && (string.Compare(name, "O", true) != 0))
                         {
                             return false;
                         }
@@ -705,9 +705,9 @@ namespace CALSARIX.Draw.Chemistry
                 ArrayList property = this.GetArrayListProperty(ATOMNAMELIST);
                 if ((property != null) && ((property.Count == 2) && !this.AtomListLogic))
                 {
-                    foreach (string strB in property)
+                    foreach (string name in property)
                     {
-                        if ((string.Compare(strB, "N", true) != 0) && (string.Compare(strB, "O", true) != 0))
+                        if ((string.Compare(name, "N", true) != 0) && (string.Compare(name, "O", true) != 0))
                         {
                             return false;
                         }
@@ -2033,15 +2033,15 @@ namespace CALSARIX.Draw.Chemistry
                 }
             }
             Sgroup parent = null;
-            InsideSgroup group3 = (InsideSgroup) base.GetParent(InsideSgroup.OTYPE);
-            if (group3 != null)
+            InsideSgroup inside = (InsideSgroup) base.GetParent(InsideSgroup.OTYPE);
+            if (inside != null)
             {
-                parent = (Sgroup) group3.GetParent(Sgroup.OTYPE);
+                parent = (Sgroup) inside.GetParent(Sgroup.OTYPE);
             }
-            OutsideSgroup group4 = (OutsideSgroup) base.GetParent(OutsideSgroup.OTYPE);
-            if (group4 != null)
+            OutsideSgroup outside = (OutsideSgroup) base.GetParent(OutsideSgroup.OTYPE);
+            if (outside != null)
             {
-                parent = (Sgroup) group4.GetParent(Sgroup.OTYPE);
+                parent = (Sgroup) outside.GetParent(Sgroup.OTYPE);
             }
             if ((parent != null) && parent.GetStringProperty(Sgroup.TYPE).Equals("LINKNODE"))
             {
@@ -2050,10 +2050,10 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     child.Destroy();
                 }
-                InsideSgroup group6 = (InsideSgroup) parent.GetChild(InsideSgroup.OTYPE);
-                if (group6 != null)
+                InsideSgroup insideChild = (InsideSgroup) parent.GetChild(InsideSgroup.OTYPE);
+                if (insideChild != null)
                 {
-                    group6.Destroy();
+                    insideChild.Destroy();
                 }
                 parent.Destroy();
             }
@@ -2066,16 +2066,16 @@ namespace CALSARIX.Draw.Chemistry
                 InsideSgroup parent = (InsideSgroup) base.GetParent(InsideSgroup.OTYPE);
                 if (parent != null)
                 {
-                    Sgroup group2 = (Sgroup) parent.GetParent(Sgroup.OTYPE);
-                    if ((group2 != null) && group2.GetStringProperty(Sgroup.TYPE).Equals("LINKNODE"))
+                    Sgroup linkNode = (Sgroup) parent.GetParent(Sgroup.OTYPE);
+                    if ((linkNode != null) && linkNode.GetStringProperty(Sgroup.TYPE).Equals("LINKNODE"))
                     {
-                        OutsideSgroup group3 = (OutsideSgroup) base.GetParent(OutsideSgroup.OTYPE);
-                        if (group3 != null)
+                        OutsideSgroup outside = (OutsideSgroup) base.GetParent(OutsideSgroup.OTYPE);
+                        if (outside != null)
                         {
-                            group3.Destroy();
+                            outside.Destroy();
                         }
                         parent.Destroy();
-                        group2.Destroy();
+                        linkNode.Destroy();
                     }
                 }
             }
@@ -2086,17 +2086,17 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     for (int i = parentsOfType.Count - 1; i >= 0; i--)
                     {
-                        Sgroup group5 = (Sgroup) parentsOfType[i];
-                        if (group5.GetStringProperty(Sgroup.TYPE).Equals(sgroupType))
+                        Sgroup sgroup = (Sgroup) parentsOfType[i];
+                        if (sgroup.GetStringProperty(Sgroup.TYPE).Equals(sgroupType))
                         {
                             if (sgroupType.Equals("DAT") || sgroupType.Equals("SUP"))
                             {
-                                group5.RemoveChild(this);
-                                ArrayList childAtoms = group5.GetChildrenOfType(OTYPE);
-                                ArrayList childBonds = group5.GetChildrenOfType(Bond.OTYPE);
+                                sgroup.RemoveChild(this);
+                                ArrayList childAtoms = sgroup.GetChildrenOfType(OTYPE);
+                                ArrayList childBonds = sgroup.GetChildrenOfType(Bond.OTYPE);
                                 if (((childAtoms == null) || (childAtoms.Count == 0)) && ((childBonds == null) || (childBonds.Count == 0)))
                                 {
-                                    group5.Destroy();
+                                    sgroup.Destroy();
                                 }
                             }
                         }
@@ -2206,11 +2206,11 @@ namespace CALSARIX.Draw.Chemistry
                         if (strArray.Length != 0)
                         {
                             list = new ArrayList();
-                            foreach (string str3 in strArray)
+                            foreach (string symbol in strArray)
                             {
-                                if (!list.Contains(str3))
+                                if (!list.Contains(symbol))
                                 {
-                                    list.Add(str3);
+                                    list.Add(symbol);
                                 }
                             }
                         }
@@ -2260,11 +2260,11 @@ namespace CALSARIX.Draw.Chemistry
                 // belonged to.
                 if ((this.Type != 1) && (this.Type != 8))
                 {
-                    Sgroup group2;
-                    if ((group2 = this.GetLeavingSgroupParent()) != null)
+                    Sgroup leavingGroup;
+                    if ((leavingGroup = this.GetLeavingSgroupParent()) != null)
                     {
-                        group2.ExpandedFlag = true;
-                        group2.Destroy();
+                        leavingGroup.ExpandedFlag = true;
+                        leavingGroup.Destroy();
                     }
                 }
                 AttachmentPointSgroup parent = base.GetParent(AttachmentPointSgroup.OTYPE) as AttachmentPointSgroup;
