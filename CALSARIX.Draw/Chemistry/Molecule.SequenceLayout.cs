@@ -56,13 +56,13 @@ namespace CALSARIX.Draw.Chemistry {
                         // empty.
                         if ((sgroup.RelatedSeqUnit.ModifiedFlag && (sgroup.SuperatomClass.Length > 0) && sgroup.SuperatomClass.StartsWith("MOD")) || (sgroup.RelatedSeqUnit.ModificationDescription.Length > 0))
                         {
-                            Sgroup sgroup2 = new Sgroup();
-                            sgroup2.Type = "DAT";
-                            sgroup2.Coordinate = new Point3d();
-                            this.AddChild(sgroup2);
-                            sgroup2.AddArrayListOfChildren(Atom.OTYPE, sgroup.Atoms, true);
-                            sgroup2.FieldDescription = "SMMX:modification";
-                            sgroup2.DataText = sgroup.RelatedSeqUnit.ModificationDescription;
+                            Sgroup dataSgroup = new Sgroup();
+                            dataSgroup.Type = "DAT";
+                            dataSgroup.Coordinate = new Point3d();
+                            this.AddChild(dataSgroup);
+                            dataSgroup.AddArrayListOfChildren(Atom.OTYPE, sgroup.Atoms, true);
+                            dataSgroup.FieldDescription = "SMMX:modification";
+                            dataSgroup.DataText = sgroup.RelatedSeqUnit.ModificationDescription;
                         }
                     }
                 }
@@ -86,8 +86,8 @@ namespace CALSARIX.Draw.Chemistry {
 
         public void BiopolymerToSubsequenceQuery() {
             ArrayList arrayList = GetChildrenOfType(Sgroup.OTYPE);
-            ArrayList arrayList2 = new ArrayList();
-            ArrayList arrayList3;
+            ArrayList starAtomNameGroups = new ArrayList();
+            ArrayList atoms;
             if (arrayList != null) {
                 // Leaving and terminal groups are destroyed back to front, before the residues are
                 // read.
@@ -108,28 +108,28 @@ namespace CALSARIX.Draw.Chemistry {
                         if ((abbreviation != null) && abbreviation.IsQueryOnly) {
                             if (sgroup.AtomCount > 0) {
                                 foreach (Atom atom in sgroup.Atoms) {
-                                    foreach (Sgroup sgroup2 in atom.GetParentsOfType(Sgroup.OTYPE)) {
-                                        string stringProperty = sgroup2.GetStringProperty(Sgroup.DATAOPERATOR);
+                                    foreach (Sgroup parentSgroup in atom.GetParentsOfType(Sgroup.OTYPE)) {
+                                        string stringProperty = parentSgroup.GetStringProperty(Sgroup.DATAOPERATOR);
                                         if ((stringProperty == null) || (stringProperty.Length == 0)) {
-                                            if (sgroup2.FieldDescription.Equals("CALSARIX_STARATOM_NAME") && (!arrayList2.Contains(sgroup2))) {
-                                                arrayList2.Add(sgroup2);
+                                            if (parentSgroup.FieldDescription.Equals("CALSARIX_STARATOM_NAME") && (!starAtomNameGroups.Contains(parentSgroup))) {
+                                                starAtomNameGroups.Add(parentSgroup);
                                             }
                                         }
                                     }
                                 }
                             }
                         } else {
-                            ArrayList arrayList4 = sgroup.GetChildrenOfType(Atom.OTYPE);
+                            ArrayList residueAtoms = sgroup.GetChildrenOfType(Atom.OTYPE);
                             // A residue is expanded only for the marking below, and its collapsed
                             // state is restored afterwards.
-                            if ((arrayList4 != null) && (arrayList4.Count != 1)) {
+                            if ((residueAtoms != null) && (residueAtoms.Count != 1)) {
                                 bool wasExpanded = sgroup.ExpandedFlag;
                                 if (!wasExpanded) {
                                     sgroup.ExpandedFlag = true;
                                 }
                                 ArrayList freeAttachmentGroups = sgroup.GetFreeAttachmentGroups();
-                                for (int i = 0; i < arrayList4.Count; i++) {
-                                    Atom atom = arrayList4[i] as Atom;
+                                for (int i = 0; i < residueAtoms.Count; i++) {
+                                    Atom atom = residueAtoms[i] as Atom;
                                     hasFreeAttachment = false;
                                     if (freeAttachmentGroups != null) {
                                         foreach (AttachmentPointSgroup attachmentPointSgroup in freeAttachmentGroups) {
@@ -153,15 +153,15 @@ namespace CALSARIX.Draw.Chemistry {
                     }
                 }
             }
-            if (arrayList2.Count > 0) {
-                for (int j = arrayList2.Count - 1; j >= 0; j--) {
-                    (arrayList2[j] as Sgroup).Destroy();
+            if (starAtomNameGroups.Count > 0) {
+                for (int j = starAtomNameGroups.Count - 1; j >= 0; j--) {
+                    (starAtomNameGroups[j] as Sgroup).Destroy();
                 }
             }
-            arrayList3 = Atoms;
-            if (arrayList3 != null) {
+            atoms = Atoms;
+            if (atoms != null) {
                 NodeProperty nameProperty = NodeProperty.Create("name");
-                foreach (Atom atom in arrayList3) {
+                foreach (Atom atom in atoms) {
                     if (atom.Type == 1) {
                         ArrayList dataSgroups = atom.GetDataSgroups();
                         if (dataSgroups != null) {
@@ -239,10 +239,10 @@ namespace CALSARIX.Draw.Chemistry {
             }
             Sgroup upperLeftSeq = null;
             Hashtable visited = new Hashtable();
-            foreach (Sgroup sgroup2 in frag.GetChildrenOfType(Sgroup.OTYPE)) {
+            foreach (Sgroup child in frag.GetChildrenOfType(Sgroup.OTYPE)) {
                 // visited is shared across all chains of the fragment, so each residue is placed
                 // by one chain only.
-                if (sgroup2.IsSequenceAbbreviation() && (visited[sgroup2] == null)) {
+                if (child.IsSequenceAbbreviation() && (visited[child] == null)) {
                     upperLeftSeq = frag.GetFirstSeqence(visited);
                     if (upperLeftSeq == null) {
                         upperLeftSeq = frag.GetUpperLeftSeqence(visited, seqBondLength);
@@ -397,8 +397,8 @@ namespace CALSARIX.Draw.Chemistry {
                 if ((relatedSeqUnit != null) && (relatedSeqUnit.GetGroupModification() != null)) {
                     ArrayList children = relatedSeqUnit.GetGroupModification().GetChildrenOfType(SequenceUnit.OTYPE);
                     if (children != null) {
-                        foreach (SequenceUnit unit2 in children) {
-                            Point3d unitCenter = unit2.RelatedAbbrev.GetCenterPosition();
+                        foreach (SequenceUnit unit in children) {
+                            Point3d unitCenter = unit.RelatedAbbrev.GetCenterPosition();
                             centroid.x += unitCenter.x;
                             centroid.y += unitCenter.y;
                         }
@@ -408,16 +408,16 @@ namespace CALSARIX.Draw.Chemistry {
                         centroid.y /= (double)children.Count;
                         double deltay = centerPosition.y - centroid.y;
                         double deltax = centerPosition.x - centroid.x;
-                        foreach (SequenceUnit unit2 in children) {
-                            ArrayList atoms = unit2.RelatedAbbrev.Atoms;
+                        foreach (SequenceUnit unit in children) {
+                            ArrayList atoms = unit.RelatedAbbrev.Atoms;
                             if (atoms != null) {
                                 foreach (Atom atom in atoms) {
                                     atom.Translate(deltax + seqBondLength, deltay);
                                 }
                             }
-                            ArrayList children2 = unit2.RelatedAbbrev.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
-                            if (children2 != null) {
-                                foreach (AttachmentPointSgroup attachment in children2) {
+                            ArrayList attachments = unit.RelatedAbbrev.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
+                            if (attachments != null) {
+                                foreach (AttachmentPointSgroup attachment in attachments) {
                                     // Only Cross leaving atoms are moved with the group. Those
                                     // inside another residue are left unless includeCross is set.
                                     if ((attachment.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) && (attachment.LeavingAtom != null)) {
@@ -538,9 +538,9 @@ namespace CALSARIX.Draw.Chemistry {
                 ArrayList parentsOfType = atom.GetParentsOfType(AttachmentPointSgroup.OTYPE);
                 AttachmentPointSgroup upperLeftAnchor = null;
                 if (parentsOfType != null) {
-                    foreach (AttachmentPointSgroup anchor2 in parentsOfType) {
-                        if ((((anchor2.AttachmentAtom == atom) && (anchor2.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)) && (anchor2.AtomCount > 1))) {
-                            upperLeftAnchor = anchor2;
+                    foreach (AttachmentPointSgroup anchor in parentsOfType) {
+                        if ((((anchor.AttachmentAtom == atom) && (anchor.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)) && (anchor.AtomCount > 1))) {
+                            upperLeftAnchor = anchor;
                         }
                     }
                 }
@@ -558,9 +558,9 @@ namespace CALSARIX.Draw.Chemistry {
                             // sequence abbreviation and has no leaving-group parent. This keeps
                             // the moved part from spilling into the partner residue.
                             if ((upperLeftAnchor != null) && (upperLeftAnchor.Atoms[1] == bond.GetOtherAtom(atom)) && ((upperLeftAnchor.Atoms[1] as Atom).GetLeavingSgroupParent() == null)) {
-                                ArrayList arrayList2 = bond.GetOtherAtom(atom).GetParentsOfType(Sgroup.OTYPE);
-                                if (arrayList2 != null) {
-                                    foreach (Sgroup sgroup in arrayList2) {
+                                ArrayList otherAtomSgroups = bond.GetOtherAtom(atom).GetParentsOfType(Sgroup.OTYPE);
+                                if (otherAtomSgroups != null) {
+                                    foreach (Sgroup sgroup in otherAtomSgroups) {
                                         if (sgroup.IsSequenceAbbreviation()) {
                                             intoSequence = true;
                                             break;
@@ -694,8 +694,8 @@ namespace CALSARIX.Draw.Chemistry {
             if ((nestedMultipleSgroups == null) || (nestedMultipleSgroups.Count <= 0)) {
                 return false;
             }
-            foreach (Sgroup sgroup2 in nestedMultipleSgroups) {
-                if (!processedList.Contains(sgroup2)) {
+            foreach (Sgroup nested in nestedMultipleSgroups) {
+                if (!processedList.Contains(nested)) {
                     return true;
                 }
             }
