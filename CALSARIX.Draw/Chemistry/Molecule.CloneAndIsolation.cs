@@ -49,11 +49,11 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     if (childtype != OleObj.OTYPE)
                     {
-                        foreach (Node node0 in this.GetChildrenOfType(childtype))
+                        foreach (Node child in this.GetChildrenOfType(childtype))
                         {
-                            if (node0 is ChemGraphicsObject)
+                            if (child is ChemGraphicsObject)
                             {
-                                ChemGraphicsObject objectnode = (ChemGraphicsObject)node0;
+                                ChemGraphicsObject objectnode = (ChemGraphicsObject)child;
                                 if (objectnode != null)
                                 {
                                     this.ChildrenArray[k] = objectnode;

@@ -387,27 +387,27 @@ namespace CALSARIX.Draw.Chemistry
                     atom.AddParent(this);
                     atom.Abbrev_atch = new ArrayList();
                     Node fn = null;
-                    System.Collections.ArrayList node3 = null;
+                    System.Collections.ArrayList parentObjects = null;
                     if (fList.Count > 0)
                     {
                         fn = (Node)fList[0];
-                        node3 = fn is Fragment ? ((Fragment)fn).Objects : fn is Atom ? ((Atom)fn).Objects : null;
+                        parentObjects = fn is Fragment ? ((Fragment)fn).Objects : fn is Atom ? ((Atom)fn).Objects : null;
                         System.Collections.ArrayList atomList = this.GetChildrenOfType(Atom.OTYPE);
                         System.Collections.ArrayList atchList = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
-                        // Walk backwards because matching bonds are removed from node3 during the
+                        // Walk backwards because matching bonds are removed from parentObjects during the
                         // loop.
-                        for (int ind = node3.Count - 1; ind >= 0; ind--)
+                        for (int ind = parentObjects.Count - 1; ind >= 0; ind--)
                         {
-                            if (node3[ind] is Bond)
+                            if (parentObjects[ind] is Bond)
                             {
-                                Bond tmpBond = (Bond)node3[ind];
+                                Bond tmpBond = (Bond)parentObjects[ind];
                                 Atom atom1 = (Atom)tmpBond.Atoms[0];
                                 Atom atom2 = (Atom)tmpBond.Atoms[1];
                                 // A bond with both ends inside moves into the abbreviation atom.
                                 if (atomList.Contains(atom1) && atomList.Contains(atom2))
                                 {
                                     atom.Objects.Add(tmpBond);
-                                    node3.Remove(tmpBond);
+                                    parentObjects.Remove(tmpBond);
                                 }
                                 else if (atomList.Contains(atom1) || atomList.Contains(atom2))
                                 {
@@ -490,15 +490,15 @@ namespace CALSARIX.Draw.Chemistry
                         // the atoms' old parents. Each moved atom is re-parented to the alias
                         // atom, and any ancestor sgroup swaps it for the alias atom, adding it
                         // only once.
-                        for (int ind = node3.Count - 1; ind >= 0; --ind)
+                        for (int ind = parentObjects.Count - 1; ind >= 0; --ind)
                         {
-                            if (node3[ind] is Atom)
+                            if (parentObjects[ind] is Atom)
                             {
-                                Atom tmpAtm = (Atom)node3[ind];
+                                Atom tmpAtm = (Atom)parentObjects[ind];
                                 if (atomList.Contains(tmpAtm))
                                 {
                                     atom.Objects.Add(tmpAtm);
-                                    node3.Remove(tmpAtm);
+                                    parentObjects.Remove(tmpAtm);
                                     tmpAtm.CNode = atom;
                                     tmpAtm.CList = atom.Objects;
                                     if (parants != null)
@@ -543,15 +543,15 @@ namespace CALSARIX.Draw.Chemistry
                         // fragment. Under a Molecule, a new intermediate fragment is inserted to
                         // hold it.
                         fn = (Node)((Fragment)crossingFrags[0]).CNode;
-                        node3 = ((Fragment)crossingFrags[0]).CList;
+                        parentObjects = ((Fragment)crossingFrags[0]).CList;
                         if (fn is Molecule)
                         {
                             Fragment frag = new Fragment();
                             frag.CNode = fn;
-                            frag.CList = node3;
-                            node3.Add(frag);
+                            frag.CList = parentObjects;
+                            parentObjects.Add(frag);
                             fn = frag;
-                            node3 = frag.Objects = new ArrayList();
+                            parentObjects = frag.Objects = new ArrayList();
                         }
                     }
                     // Fully covered fragments move inside the alias atom. Ancestor sgroups swap
@@ -590,8 +590,8 @@ namespace CALSARIX.Draw.Chemistry
                     // chosen parent list last, after all moves are done.
                     atom.Objects.Add(this);
                     atom.CNode = fn;
-                    atom.CList = node3;
-                    node3.Add(atom);
+                    atom.CList = parentObjects;
+                    parentObjects.Add(atom);
                 }
             }
             else
