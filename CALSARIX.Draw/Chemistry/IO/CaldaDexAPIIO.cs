@@ -644,8 +644,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 throw new ApplicationException("Null molfile cannot be converted to SMILES string");
             }
             string molfile = MoleculeIO.GenerateMolfileString((Molecule)inMol.Clone());
-            string xHelmString = MolfileStringToXHelm(molfile);
-            return xHelmString;
+            return MolfileStringToXHelm(molfile);
         }
 
         /// <summary>

@@ -771,8 +771,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 		
 		public virtual System.String UnpackTextInfo()
 		{
-			System.String textInfo = charIn.FieldText;
-			return textInfo;
+			return charIn.FieldText;
 		}
 		
 		/// <summary>

@@ -257,8 +257,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             if (theAssembly != null)
             {
                 // Yields null when no resource has this name, and XmlSchema.Read would then fail.
-                System.IO.Stream textStream = theAssembly.GetManifestResourceStream(s);
-                return textStream;
+                return theAssembly.GetManifestResourceStream(s);
             }
 
             return null;

@@ -82,8 +82,7 @@ namespace CALSARIX.Draw.Foundation.CaldaDexAPI
 
         static MolIO NewIO()
         {
-            MolIO io = CytaTorFactory.CreateMolIO();
-            return io;
+            return CytaTorFactory.CreateMolIO();
         }
 
         /// <summary>A MolIO set up with the HELM monomer, template and map files that exist.</summary>
