@@ -189,7 +189,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                             // truncates, e.g. 0x000E0000 (14.0) gives 14 and 0x000E8000 (14.5)
                             // also gives 14.
                             binaryReader.ReadInt16();
-                            var spValue = (int)binaryReader.ReadInt32();
+                            var spValue = binaryReader.ReadInt32();
                             bondLength = spValue / 65536;
                         }
                         else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_BoldWidth)
@@ -355,7 +355,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     // This and the point reads below assume the payload layouts they hard-code;
                     // any length word is consumed as the version field.
-                    bioshape.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    bioshape.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DPosition)
                 {
@@ -373,7 +373,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_BioshapeType)
                 {
-                    bioshape.BioshapeType = (int)GetPropertyIntValue(binaryReader);
+                    bioshape.BioshapeType = GetPropertyIntValue(binaryReader);
                     if (bioshape.BioshapeType == (int)CDXConstants.CDXBioshapeType.HIV_RT_INHIBITOR ||
                         bioshape.BioshapeType == (int)CDXConstants.CDXBioshapeType.HIV_RT_INHIBITOR_2)
                     {
@@ -525,11 +525,11 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_GeometricFeature)
                 {
-                    geometry.GeometricFeature = (int)GetPropertyIntValue(binaryReader);
+                    geometry.GeometricFeature = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ConstraintType)
                 {
-                    geometry.ConstraintType = (int)GetPropertyIntValue(binaryReader);
+                    geometry.ConstraintType = GetPropertyIntValue(binaryReader);
                 }
 
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ConstraintMin)
@@ -589,7 +589,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ChemicalPropertyDisplayID)
                 {
-                    chemProperty.DisplayID = (int)GetPropertyIntValue(binaryReader);
+                    chemProperty.DisplayID = GetPropertyIntValue(binaryReader);
                 }
                 else
                 {//skip
@@ -701,11 +701,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_Usage)
                 {
-                    bracketGroup.BracketUsage = (int)GetPropertyIntValue(binaryReader);
+                    bracketGroup.BracketUsage = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_ComponentOrder)
                 {
-                    bracketGroup.ComponentOrder = (int)GetPropertyIntValue(binaryReader);
+                    bracketGroup.ComponentOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_RepeatCount)
                 {
@@ -716,7 +716,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Polymer_RepeatPattern)
                 {
-                    bracketGroup.RepeatPattern = (int)GetPropertyIntValue(binaryReader);
+                    bracketGroup.RepeatPattern = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_BracketedObjects)
                 {
@@ -793,7 +793,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
-                    embeddedObj.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    embeddedObj.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_BoundingBox)
                 {
@@ -801,7 +801,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_RotationAngle)
                 {
-                    embeddedObj.RotationAngle = (int)GetPropertyIntValue(binaryReader);
+                    embeddedObj.RotationAngle = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_MacPICT || tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_WindowsMetafile)
                 {
@@ -827,7 +827,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_UnCompressedOLEObjectSize)
                 {
-                    embeddedObj.ObjectSize = (int)GetPropertyIntValue(binaryReader);
+                    embeddedObj.ObjectSize = GetPropertyIntValue(binaryReader);
                 }
                 else
                 {//skip
@@ -886,7 +886,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
-                    text.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    text.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_BoundingBox)
                 {
@@ -894,7 +894,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Justification)
                 {
-                    text.Justification = (int)GetPropertyIntValue(binaryReader);
+                    text.Justification = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_LineStarts)
                 {
@@ -911,7 +911,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_LineHeight)
                 {
-                    text.LineHeight = (int)GetPropertyIntValue(binaryReader);
+                    text.LineHeight = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_InterpretChemically)
                 {
@@ -922,7 +922,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     // Color indices in the file are offset by 2 relative to the color-table list,
                     // so file index 2 maps to colors[0]. Results below 0 mean no table color,
                     // which is why later lookups check for >= 0.
-                    text.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
+                    text.ForeColor = GetPropertyIntValue(binaryReader) - 2;
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Text)
                 {
@@ -986,7 +986,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 var r = binaryReader.ReadUInt16() / 256;
                 var g = binaryReader.ReadUInt16() / 256;
                 var b = binaryReader.ReadUInt16() / 256;
-                colors.Add(Color.FromArgb((int)r, (int)g, (int)b));
+                colors.Add(Color.FromArgb(r, g, b));
             }
         }
 
@@ -1001,7 +1001,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             reactions.Add(reaction);
             ushort tag = binaryReader.ReadUInt16();
 
-            while (tag != (ushort)0x0000)
+            while (tag != 0x0000)
             {
                 if (tag == (ushort)CDXConstants.CDXObject.ReactionStep)
                 {
@@ -1122,7 +1122,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
-                    graphic.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_BoundingBox)
                 {
@@ -1130,39 +1130,39 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_Type)
                 {
-                    graphic.GraphicType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.GraphicType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Line_Type)
                 {
-                    graphic.LineType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.LineType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Closed)
                 {
-                    graphic.FillType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.FillType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_HeadSize)
                 {
-                    graphic.ArrowHeadSize = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowHeadSize = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_HeadWidth)
                 {
-                    graphic.ArrowHeadWidht = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowHeadWidht = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowHeadType)
                 {
-                    graphic.ArrowHeadType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowHeadType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowTail)
                 {
-                    graphic.ArrowShaftType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowShaftType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowHeadCenterSize)
                 {
-                    graphic.ArrowTailType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowTailType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowEquilibriumRatio)
                 {
-                    graphic.ArrowShaftSpacing = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowShaftSpacing = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DHead)
                 {
@@ -1174,7 +1174,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ArrowHead)
                 {
-                    graphic.ArrowEquilibriumRatio = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowEquilibriumRatio = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Center3D)
                 {
@@ -1190,11 +1190,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arc_AngularSize)
                 {
-                    graphic.AngularSize = (int)GetPropertyIntValue(binaryReader);
+                    graphic.AngularSize = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
-                    graphic.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
+                    graphic.ForeColor = GetPropertyIntValue(binaryReader) - 2;
                 }
                 else
                 {//skip
@@ -1219,7 +1219,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
-                    graphic.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_BoundingBox)
                 {
@@ -1227,11 +1227,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Graphic_Type)
                 {
-                    graphic.GraphicType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.GraphicType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Line_Type)
                 {
-                    graphic.LineType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.LineType = GetPropertyIntValue(binaryReader);
 
                     if ((graphic.LineType & (int)CDXConstants.CDXLineType.kCDXLineType_Wavy) > 0)
                     {
@@ -1241,15 +1241,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Symbol_Type)
                 {
-                    graphic.SymbolType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.SymbolType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_Type)
                 {
-                    graphic.ArrowType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Rectangle_Type)
                 {
-                    graphic.RectangleType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.RectangleType = GetPropertyIntValue(binaryReader);
 
                     if ((graphic.RectangleType & (int)CDXConstants.CDXRectangleType.kCDXRectangleType_Shaded) > 0)
                     {
@@ -1261,11 +1261,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     // The corner radius is divided by 5 into the editor's units, with integer
                     // truncation.
-                    graphic.CornerRadius = (int)GetPropertyIntValue(binaryReader)/5;
+                    graphic.CornerRadius = GetPropertyIntValue(binaryReader)/5;
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Oval_Type)
                 {
-                    graphic.OvalType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.OvalType = GetPropertyIntValue(binaryReader);
 
                     if ((graphic.OvalType & (int)CDXConstants.CDXOvalType.kCDXOvalType_Shaded) > 0)
                     {
@@ -1275,7 +1275,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_Type)
                 {
-                    graphic.BracketType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.BracketType = GetPropertyIntValue(binaryReader);
 
                     if (graphic.BracketType == (int)CDXConstants.CDXBracketType.kCDXBracketType_Parenthesis)
                     {
@@ -1285,15 +1285,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bracket_LipSize)
                 {
-                    graphic.LipSize = (int)GetPropertyIntValue(binaryReader);
+                    graphic.LipSize = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arrow_HeadSize)
                 {
-                    graphic.ArrowHeadSize = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ArrowHeadSize = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Arc_AngularSize)
                 {
-                    graphic.AngularSize = (int)GetPropertyIntValue(binaryReader);
+                    graphic.AngularSize = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Center3D)
                 {
@@ -1309,18 +1309,18 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
-                    graphic.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
+                    graphic.ForeColor = GetPropertyIntValue(binaryReader) - 2;
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_FadePercent)
                 {
-                    graphic.FadePercent = (int)GetPropertyIntValue(binaryReader);
+                    graphic.FadePercent = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Orbital_Type)
                 {
                     // Oval-style orbitals become plain ovals, and their orbital type is reset to 0
                     // so they are not also drawn as orbital templates. Filled and shaded ovals
                     // both become filled ovals.
-                    graphic.OrbitalType = (int)GetPropertyIntValue(binaryReader);
+                    graphic.OrbitalType = GetPropertyIntValue(binaryReader);
                     if (graphic.OrbitalType == (int)CDXConstants.CDXOrbitalType.kCDXOrbitalType_oval)
                     {
                         graphic.OrbitalType = 0;
@@ -1344,7 +1344,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     // Records which later arrow object replaces this graphic, so ReadArrow can
                     // merge into it.
-                    graphic.ChildID = (int)GetPropertyIntValue(binaryReader);
+                    graphic.ChildID = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_RepresentsProperty)
                 {
@@ -1395,8 +1395,8 @@ namespace CALSARIX.Draw.Chemistry.IO
         private Point GetPointValue(BinaryReader binaryReader)
         {
             binaryReader.ReadInt16();
-            var x = (int)(binaryReader.ReadInt32() / 65536);
-            var y = (int)(binaryReader.ReadInt32() / 65536);
+            var x = binaryReader.ReadInt32() / 65536;
+            var y = binaryReader.ReadInt32() / 65536;
             x = (int)(x / SkcWriter.POINTS_PER_OBJECT_UNIT);
             y = (int)(y / SkcWriter.POINTS_PER_OBJECT_UNIT);
             return new Point(x, y);
@@ -1410,9 +1410,9 @@ namespace CALSARIX.Draw.Chemistry.IO
         {
             //struct {int16 version; int32 x; int32 y; int32 z}
             binaryReader.ReadInt16();
-            var x = (int)(binaryReader.ReadInt32() / 65536);
-            var y = (int)(binaryReader.ReadInt32() / 65536);
-            var z = (int)(binaryReader.ReadInt32() / 65536);
+            var x = binaryReader.ReadInt32() / 65536;
+            var y = binaryReader.ReadInt32() / 65536;
+            var z = binaryReader.ReadInt32() / 65536;
             x = (int)(x / SkcWriter.POINTS_PER_OBJECT_UNIT);
             y = (int)(y / SkcWriter.POINTS_PER_OBJECT_UNIT);
             z = (int)(z / SkcWriter.POINTS_PER_OBJECT_UNIT);
@@ -1563,7 +1563,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
-                    graphic.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
+                    graphic.ForeColor = GetPropertyIntValue(binaryReader) - 2;
                 }
                 else
                 {//skip
@@ -1623,7 +1623,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
-                    curve.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    curve.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_BoundingBox)
                 {
@@ -1631,7 +1631,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Curve_Type)
                 {
-                    curve.CurveType = (int)GetPropertyIntValue(binaryReader);
+                    curve.CurveType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Curve_Points)
                 {
@@ -1643,8 +1643,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                     for (int i = 0; i < pointsSum; i++)
                     {
                         p[i] = new Point3d();
-                        p[i].y = (int)(binaryReader.ReadInt32() / 65536);
-                        p[i].x = (int)(binaryReader.ReadInt32() / 65536);
+                        p[i].y = binaryReader.ReadInt32() / 65536;
+                        p[i].x = binaryReader.ReadInt32() / 65536;
                         p[i].y = (int)(p[i].y / SkcWriter.POINTS_PER_OBJECT_UNIT);
                         p[i].x = (int)(p[i].x / SkcWriter.POINTS_PER_OBJECT_UNIT);
                     }
@@ -1652,15 +1652,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
-                    curve.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
+                    curve.ForeColor = GetPropertyIntValue(binaryReader) - 2;
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_LineWidth)
                 {
-                    curve.LineWidth = (int)GetPropertyIntValue(binaryReader);
+                    curve.LineWidth = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Closed)
                 {
-                    curve.FillType = (int)GetPropertyIntValue(binaryReader);
+                    curve.FillType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_Curve_Closed)
                 {
@@ -1689,19 +1689,19 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
-                    node.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    node.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_Element)
                 {
-                    node.Element = (int)GetPropertyIntValue(binaryReader);
+                    node.Element = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_AltGroupID)
                 {
-                    node.AltGroupID = (uint)(int)GetPropertyIntValue(binaryReader);
+                    node.AltGroupID = (uint)GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_NumHydrogens)
                 {
-                    node.HydrogenCount = (int)GetPropertyIntValue(binaryReader);
+                    node.HydrogenCount = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_2DPosition)
                 {
@@ -1712,8 +1712,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                     // The extent is consumed to keep the stream aligned; its values are not
                     // stored.
                     binaryReader.ReadInt16();
-                    var tx = (int)(binaryReader.ReadInt32() / 65536);
-                    var ty = (int)(binaryReader.ReadInt32() / 65536);
+                    var tx = binaryReader.ReadInt32() / 65536;
+                    var ty = binaryReader.ReadInt32() / 65536;
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_3DPosition)
                 {
@@ -1732,19 +1732,19 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Node_Type)
                 {
-                    node.NodeType = (int)GetPropertyIntValue(binaryReader);
+                    node.NodeType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_ExternalConnectionType)
                 {
-                    node.ExtConnectionPointType = (int)GetPropertyIntValue(binaryReader);
+                    node.ExtConnectionPointType = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_LinkCountLow)
                 {
-                    node.LinkCountLow = (int)GetPropertyIntValue(binaryReader);
+                    node.LinkCountLow = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_LinkCountHigh)
                 {
-                    node.LinkCountHigh = (int)GetPropertyIntValue(binaryReader);
+                    node.LinkCountHigh = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_BondOrdering)
                 {
@@ -1752,15 +1752,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_Charge)
                 {
-                    node.Charge = (int)GetPropertyIntValue(binaryReader);
+                    node.Charge = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_Isotope)
                 {
-                    node.Isotop = (int)GetPropertyIntValue(binaryReader);
+                    node.Isotop = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_Radical)
                 {
-                    node.Radical = (int)GetPropertyIntValue(binaryReader);
+                    node.Radical = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_ElementList)
                 {
@@ -1776,7 +1776,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictRingBondCount)
                 {
-                    node.RingBondCount = (int)GetPropertyIntValue(binaryReader);
+                    node.RingBondCount = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictImplicitHydrogens)
                 {
@@ -1787,7 +1787,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictUnsaturatedBonds)
                 {
-                    node.UnsaturatedBonds = (int)GetPropertyIntValue(binaryReader);
+                    node.UnsaturatedBonds = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictRxnChange)
                 {
@@ -1796,7 +1796,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictRxnStereo)
                 {
-                    node.RxnStereo = (int)GetPropertyIntValue(binaryReader);
+                    node.RxnStereo = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictSubstituentsUpTo)
                 {
@@ -1805,7 +1805,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                     var value = GetPropertyIntValue(binaryReader);
                     if(value == 0)
                     {
-                        node.SubstitutionCount = (int)value;
+                        node.SubstitutionCount = value;
                     }
                     unsupportedObjectsExist = true;
                     AddUnsupportedProperty(typeof(CDXConstants.CDXDatumID), (CDXConstants.CDXDatumID)tag);
@@ -1818,22 +1818,22 @@ namespace CALSARIX.Draw.Chemistry.IO
                     var value = GetPropertyIntValue(binaryReader);
                     if (value == 0)
                     {
-                        node.SubstitutionCount = (int)value;
+                        node.SubstitutionCount = value;
                     }
                     AddUnsupportedProperty(typeof(CDXConstants.CDXDatumID), (CDXConstants.CDXDatumID)tag);
                 }
                 else if(tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_RestrictSubstituentsExactly)
                 {
                     var value = GetPropertyIntValue(binaryReader);
-                    node.SubstitutionCount = (int)value;
+                    node.SubstitutionCount = value;
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_EnhancedStereoType)
                 {
-                    node.StereoChemistry = (int)GetPropertyIntValue(binaryReader);
+                    node.StereoChemistry = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Atom_EnhancedStereoGroupNum)
                 {
-                    node.CDXStereoGroup = (int)GetPropertyIntValue(binaryReader);
+                    node.CDXStereoGroup = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXObject.fragment)
                 {
@@ -1900,7 +1900,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXDatumID.kCDXProp_NamedAlternativeGroup_Valence)
                 {
-                    altGroup.Valence = (int)GetPropertyIntValue(binaryReader);
+                    altGroup.Valence = GetPropertyIntValue(binaryReader);
                 }
                 else if (tagInt == (ushort)CDXConstants.CDXObject.Text)
                 {
@@ -1923,10 +1923,10 @@ namespace CALSARIX.Draw.Chemistry.IO
         private System.Drawing.Rectangle GetBoundingBoxValue(BinaryReader binaryReader)
         {
             binaryReader.ReadInt16();
-            var top = (int)(binaryReader.ReadInt32() / 65536);
-            var left = (int)(binaryReader.ReadInt32() / 65536);
-            var bottom = (int)(binaryReader.ReadInt32() / 65536);
-            var right = (int)(binaryReader.ReadInt32() / 65536);
+            var top = binaryReader.ReadInt32() / 65536;
+            var left = binaryReader.ReadInt32() / 65536;
+            var bottom = binaryReader.ReadInt32() / 65536;
+            var right = binaryReader.ReadInt32() / 65536;
             top = (int)(top / SkcWriter.POINTS_PER_OBJECT_UNIT);
             left = (int)(left / SkcWriter.POINTS_PER_OBJECT_UNIT);
             bottom = (int)(bottom / SkcWriter.POINTS_PER_OBJECT_UNIT);
@@ -2017,7 +2017,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             while (depth > 0)
             {
                 ushort tagInt = binaryReader.ReadUInt16();
-                if (tagInt == (ushort)0x0000)
+                if (tagInt == 0x0000)
                 {
                     depth--;
                 }
@@ -2067,7 +2067,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             {
                 if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_Order)
                 {
-                    bond.Order = (int)GetPropertyIntValue(binaryReader);
+                    bond.Order = GetPropertyIntValue(binaryReader);
                     
                     if (bond.IsUnsupportedOrder())
                     {
@@ -2077,23 +2077,23 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ZOrder)
                 {
-                    bond.ZOrder = (int)GetPropertyIntValue(binaryReader);
+                    bond.ZOrder = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_Begin)
                 {
-                    bond.atomFirstID = (int)GetPropertyIntValue(binaryReader);
+                    bond.atomFirstID = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_End)
                 {
-                    bond.atomSecondID = (int)GetPropertyIntValue(binaryReader);
+                    bond.atomSecondID = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_DoublePosition)
                 {
-                    bond.DoublePosition = (int)GetPropertyIntValue(binaryReader);
+                    bond.DoublePosition = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_Display)
                 {
-                    bond.Display = (int)GetPropertyIntValue(binaryReader);
+                    bond.Display = GetPropertyIntValue(binaryReader);
                     if (bond.IsUnsupportedDisplay(bond.Display))
                     {
                         unsupportedObjectsExist = true;
@@ -2102,7 +2102,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_Display2)
                 {
-                    bond.Display2 = (int)GetPropertyIntValue(binaryReader);
+                    bond.Display2 = GetPropertyIntValue(binaryReader);
                     if (bond.IsUnsupportedDisplay(bond.Display2))
                     {
                         unsupportedObjectsExist = true;
@@ -2111,19 +2111,19 @@ namespace CALSARIX.Draw.Chemistry.IO
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_CIPStereochemistry)
                 {
-                    bond.StereoChemistry = (int)GetPropertyIntValue(binaryReader);
+                    bond.StereoChemistry = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_RestrictRxnParticipation)
                 {
-                    bond.RxnParticipation = (int)GetPropertyIntValue(binaryReader);
+                    bond.RxnParticipation = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_RestrictTopology)
                 {
-                    bond.Topology = (int)GetPropertyIntValue(binaryReader);
+                    bond.Topology = GetPropertyIntValue(binaryReader);
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_ForegroundColor)
                 {
-                    bond.ForeColor = (int)GetPropertyIntValue(binaryReader) - 2;
+                    bond.ForeColor = GetPropertyIntValue(binaryReader) - 2;
                 }
                 else if (tag == (ushort)CDXConstants.CDXDatumID.kCDXProp_Bond_CrossingBonds)
                 {
@@ -2579,7 +2579,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             List<CDXNode> rGroupNodes = GetNodesByRGroupID(altGroup.ID);
             foreach (CDXNode node in rGroupNodes)
             {
-                Atom atom = GetAtomByRefID(molecule, (uint)node.ID);
+                Atom atom = GetAtomByRefID(molecule, node.ID);
                 if (atom != null)
                 {
                     atom.AddItemToVectorProperty(Atom.RGROUP_LABELLOCATION, rGroupOrdinal);
@@ -2650,13 +2650,13 @@ namespace CALSARIX.Draw.Chemistry.IO
                 // keeps the sweep direction.
                 if (cdxgr.AngularSize < 0)
                 {
-                    p[0] = cdxgr.ArrowHeadPoint.Clone() as Point3d;
-                    p[1] = cdxgr.ArrowTailPoint.Clone() as Point3d;
+                    p[0] = cdxgr.ArrowHeadPoint.Clone();
+                    p[1] = cdxgr.ArrowTailPoint.Clone();
                 }
                 else
                 {
-                    p[1] = cdxgr.ArrowHeadPoint.Clone() as Point3d;
-                    p[0] = cdxgr.ArrowTailPoint.Clone() as Point3d;
+                    p[1] = cdxgr.ArrowHeadPoint.Clone();
+                    p[0] = cdxgr.ArrowTailPoint.Clone();
                 }
 
                 double dist = cdxgr.ArrowHeadPoint.DistanceXY(cdxgr.CenterPoint);
@@ -2734,8 +2734,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                     graphics.RefId = (int)cdxgr.ID;
                     if (cdxgr.ArrowTailPoint != null && cdxgr.ArrowHeadPoint != null)
                     {
-                        (graphics as ReactionArrow).StartCoordinate = cdxgr.ArrowTailPoint.Clone() as Point3d;
-                        (graphics as ReactionArrow).EndCoordinate = cdxgr.ArrowHeadPoint.Clone() as Point3d;
+                        (graphics as ReactionArrow).StartCoordinate = cdxgr.ArrowTailPoint.Clone();
+                        (graphics as ReactionArrow).EndCoordinate = cdxgr.ArrowHeadPoint.Clone();
                     }
                     else
                     {
@@ -2752,8 +2752,8 @@ namespace CALSARIX.Draw.Chemistry.IO
 
                 if (cdxgr.ArrowTailPoint != null && cdxgr.ArrowHeadPoint != null)
                 {
-                    p[0] = cdxgr.ArrowTailPoint.Clone() as Point3d;
-                    p[1] = cdxgr.ArrowHeadPoint.Clone() as Point3d;
+                    p[0] = cdxgr.ArrowTailPoint.Clone();
+                    p[1] = cdxgr.ArrowHeadPoint.Clone();
                 }
                 else
                 {

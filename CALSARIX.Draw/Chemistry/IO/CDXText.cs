@@ -177,23 +177,23 @@ namespace CALSARIX.Draw.Chemistry.IO {
                 }
                 // A carriage return makes a paragraph only when no line starts are given, so
                 // breaks are not doubled.
-                if (Text[(UInt32)i] == 13) {
+                if (Text[i] == 13) {
                     if (LineStarts == null) {
                         rtf.Append("\\par\n");
                     }
                 } else if (shiftJis) {
-                    rtf.Append("\\'" + Text[(uint) i].ToString("x"));
-                } else if (Text[(uint)i] == '\\' || Text[(uint)i] == '{' ||
-                           Text[(uint)i] == '}') {
+                    rtf.Append("\\'" + Text[i].ToString("x"));
+                } else if (Text[i] == '\\' || Text[i] == '{' ||
+                           Text[i] == '}') {
                     // RTF control characters are escaped with a backslash.
-                    rtf.Append("\\" + ((char)Text[(uint)i]).ToString());
-                } else if (Text[(UInt32) i] >= 128) {
+                    rtf.Append("\\" + ((char)Text[i]).ToString());
+                } else if (Text[i] >= 128) {
                     
-                    rtf.Append("\\'" + Text[(uint) i].ToString("x"));
+                    rtf.Append("\\'" + Text[i].ToString("x"));
                 } else if (formula_mode == 1) {
-                    toAdd += ((char)Text[(uint)i]).ToString();
+                    toAdd += ((char)Text[i]).ToString();
                 } else {
-                    rtf.Append((char)Text[(uint)i]);
+                    rtf.Append((char)Text[i]);
                 }
             }
 

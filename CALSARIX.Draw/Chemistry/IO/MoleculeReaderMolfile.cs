@@ -155,7 +155,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			m.Origin = reader.GetCurLineSubString(6,9).Trim();
 			m.Date_String = reader.GetCurLineSubString(15,12).Trim();
 			// regno only if > 0
-			int regno = (int) reader.ParseInteger(27,7);
+			int regno = reader.ParseInteger(27,7);
 			if (regno != 0)
 				m.Regno = regno;
 			reader.AdvanceToNextLine();
@@ -406,7 +406,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 				iRet = 45;
 				// add the new rgroups to the container
 				reader.AdvanceToNextLine();
-				rgroupNumFromFile = (int) reader.ParseInteger(0, 4);
+				rgroupNumFromFile = reader.ParseInteger(0, 4);
 				if ((rgroupNumFromFile <= 0) || (rgroupNumFromFile > 999))
 				{
 					// this means a bad rgroup number, get out!
@@ -587,7 +587,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			mol.Origin = reader.GetCurLineSubString(2,8).Trim();
 			mol.Date_String  = reader.GetCurLineSubString(10,10).Trim();
 			mol.Dimensional_Code = reader.GetCurLineSubString(20, 2).Trim();
-			int regno = (int) reader.ParseInteger(46, 6);
+			int regno = reader.ParseInteger(46, 6);
 			if (regno != 0)
 				mol.Regno = regno;
                 

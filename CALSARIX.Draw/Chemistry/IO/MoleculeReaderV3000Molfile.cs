@@ -189,7 +189,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             if (chiral)
             {
                 owner.AddChild(new Chiral());
-                if (frag != null) m.AddChild((Node)owner.GetChild(Chiral.OTYPE));
+                if (frag != null) m.AddChild(owner.GetChild(Chiral.OTYPE));
                 MoleculeReaderMolfile.AddAbsGroup(owner);
             }
             else

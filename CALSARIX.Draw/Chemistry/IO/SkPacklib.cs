@@ -373,7 +373,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 					{
 						int id;
 						id = skPackPropTbl[i];
-						max = (int) System.Math.Max(max, id);
+						max = System.Math.Max(max, id);
 					}
 					skPackPropIndirectionArray = new int[max + 1];
 					// The loop runs while i < max, so the last slot, index max, is left at 0
@@ -780,10 +780,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 		/// </summary>
 		public virtual RectangleF UnpackRect()
 		{
-			float x1 = (float) UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
-			float y1 = (float) UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
-			float x2 = (float) UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
-			float y2 = (float) UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
+			float x1 = UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
+			float y1 = UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
+			float x2 = UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
+			float y2 = UnpackWord() / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT;
 			if (y2 < y1)
 			{
 				float tmp = y1;
@@ -953,7 +953,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 				for (int i = 0; i < count; i++)
 				{
 					// The values sit in fixed 3-character columns that start at column 6.
-					points[j++] = (int) charIn.FastMolfile3Int(6 + (3 * i));
+					points[j++] = charIn.FastMolfile3Int(6 + (3 * i));
 				}
 			}
 			return points;

@@ -715,7 +715,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 				((BinaryWriter)writer).Write((byte)c.Length);
 				for (int i = 0; i < c.Length; i++)
 					((BinaryWriter)writer).Write((byte)c[i]);
-				((BinaryWriter)writer).Write((Int16)size);
+				((BinaryWriter)writer).Write(size);
 				((BinaryWriter)writer).Write(flags);
 			}
 			else if (WriterMode == Mode.Text)

@@ -606,7 +606,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 
             // The fast path needs the layout "nnnnn.nnnn", with the point at column 5 of the
             // 10-column field; any other layout is handed to double.Parse.
-            if (aByteArray[start + 5] != (byte) ((byte) '.'))
+            if (aByteArray[start + 5] != (byte) '.')
             {
                 //no decimal at predicted position, fallback to doing this the slow
                 //easier way
@@ -626,18 +626,18 @@ namespace CALSARIX.Draw.Chemistry.IO
                 return retVal;
             }
             
-            int i1 = ((int) aByteArray[start++]) - ZERO;
-            int i2 = ((int) aByteArray[start++]) - ZERO;
-            int i3 = ((int) aByteArray[start++]) - ZERO;
-            int i4 = ((int) aByteArray[start++]) - ZERO;
-            int i5 = ((int) aByteArray[start++]) - ZERO;
+            int i1 = aByteArray[start++] - ZERO;
+            int i2 = aByteArray[start++] - ZERO;
+            int i3 = aByteArray[start++] - ZERO;
+            int i4 = aByteArray[start++] - ZERO;
+            int i5 = aByteArray[start++] - ZERO;
 
             start++; /* decimal has already been checked */
 
-            int i6 = ((int) aByteArray[start++]) - ZERO;
-            int i7 = ((int) aByteArray[start++]) - ZERO;
-            int i8 = ((int) aByteArray[start++]) - ZERO;
-            int i9 = ((int) aByteArray[start]) - ZERO;
+            int i6 = aByteArray[start++] - ZERO;
+            int i7 = aByteArray[start++] - ZERO;
+            int i8 = aByteArray[start++] - ZERO;
+            int i9 = aByteArray[start] - ZERO;
 
             // The four fractional digits scale down together, e.g. "1234" gives 1234 * 0.0001 =
             // 0.1234; they are assumed to be digits and are not checked.

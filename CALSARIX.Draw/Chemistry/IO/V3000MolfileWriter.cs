@@ -120,7 +120,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             sb.Append(' ').Append(atom.AtomAtomMappingNumber);
             if (atom.Charge != 0) sb.Append(" CHG=").Append(atom.Charge);
             if (atom.Radical > 0 && atom.Radical < 4) sb.Append(" RAD=").Append(atom.Radical);
-            if ((int)atom.StereoParity != 0) sb.Append(" CFG=").Append((int)atom.StereoParity);
+            if (atom.StereoParity != 0) sb.Append(" CFG=").Append((int)atom.StereoParity);
             int isotope = atom.Isotope;
             if (isotope != 0 && isotope != Atom.ISOTOPE_NIM && atom.GetProperty(Atom.ALIAS) == null)
             {
@@ -151,7 +151,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             int stereo = (int)bond.Stereo;
             int cfg = stereo == 1 ? 1 : stereo == 6 ? 3 : (stereo == 4 || stereo == 3) ? 2 : 0;
             if (cfg != 0) sb.Append(" CFG=").Append(cfg);
-            if ((int)bond.Topology != 0) sb.Append(" TOPO=").Append((int)bond.Topology);
+            if (bond.Topology != 0) sb.Append(" TOPO=").Append((int)bond.Topology);
             if (bond.ReactingCenterStatus != 0) sb.Append(" RXCTR=").Append(bond.ReactingCenterStatus);
             if (bond.Stereo_Care) sb.Append(" STBOX=1");
             return sb.ToString();

@@ -80,7 +80,7 @@ namespace CALSARIX.Draw.Foundation.Chemistry.IO {
 																	// and 'D' gives 1, which produces "PROTECT_1". IDs
 																	// below 'C' give a negative index and are skipped
 																	// below.
-																	protectionGroupIndex = ((ushort) ap.LeavingGroupID) - (ushort) 'C';
+																	protectionGroupIndex = ((ushort) ap.LeavingGroupID) - 'C';
 																}
 
 																if (protectionGroupIndex >= 0) {
