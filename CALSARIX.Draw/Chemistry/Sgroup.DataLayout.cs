@@ -558,14 +558,14 @@ namespace CALSARIX.Draw.Chemistry
           // The counter is post-incremented, so this atom takes the current number and the
           // caller's next number is one higher. Only one of the two bond atoms is numbered, with
           // the first atom preferred when both are in the group.
-          atom1.SkNumber = (short)(i++);
+          atom1.SkNumber = i++;
           // The group takes the position of its attachment atom, so the abbreviation is written at
           // the atom it replaces.
           this.Xyz = atom1.Xyz;
         }
         else if (atom2InSgroup)
         {
-          atom2.SkNumber = (short)(i++);
+          atom2.SkNumber = i++;
           this.Xyz = atom2.Xyz;
         }
       }

@@ -1051,7 +1051,7 @@ namespace CALSARIX.Draw.Chemistry
 						{
 							detachFromAttach.Atoms.Remove(detachFrom);
 							RemoveChild(toDetach);
-							Sgroup newParent = (Sgroup)detachFrom.GetAbbrevSgroupParent();
+							Sgroup newParent = detachFrom.GetAbbrevSgroupParent();
 							if (newParent != null)
 							{
 								return newParent.Detach(toDetach, detachFromAttach.AttachmentAtom);
@@ -1128,12 +1128,12 @@ namespace CALSARIX.Draw.Chemistry
 				{
 					AddChild(bond);
 				}
-				Sgroup pickAppAtomParent = (Sgroup)pickedAttach.AttachmentAtom.GetAbbrevSgroupParent();
+				Sgroup pickAppAtomParent = pickedAttach.AttachmentAtom.GetAbbrevSgroupParent();
 				if (pickAppAtomParent != null && addBond)
 				{
 					pickAppAtomParent.AddChild(bond);
 				}
-				Sgroup nearAppAtomParent = (Sgroup)nearAttach.AttachmentAtom.GetAbbrevSgroupParent();
+				Sgroup nearAppAtomParent = nearAttach.AttachmentAtom.GetAbbrevSgroupParent();
 				if (nearAppAtomParent != null && addBond)
 				{
 					nearAppAtomParent.AddChild(bond);
@@ -1183,7 +1183,7 @@ namespace CALSARIX.Draw.Chemistry
 				{
 					AddChild(bond);
 				}
-				Sgroup toAttachParent = (Sgroup)toAttach.GetAbbrevSgroupParent();
+				Sgroup toAttachParent = toAttach.GetAbbrevSgroupParent();
 				if (toAttachParent != null)
 				{
 					toAttachParent.AddChild(bond);

@@ -542,7 +542,7 @@ namespace CALSARIX.Draw.Chemistry
                         // Without a partial parent, the alias atom goes beside the first covered
                         // fragment. Under a Molecule, a new intermediate fragment is inserted to
                         // hold it.
-                        fn = (Node)((Fragment)crossingFrags[0]).CNode;
+                        fn = ((Fragment)crossingFrags[0]).CNode;
                         parentObjects = ((Fragment)crossingFrags[0]).CList;
                         if (fn is Molecule)
                         {

@@ -422,7 +422,7 @@ namespace CALSARIX.Draw.Chemistry
 								if (LeftIsRight(sgroupIn, bondLength) && RightIsLeft(sgroupIn, bondLength))
 								{
 									// Assumes flip left to right if both conditions are satisfied
-									tmpMol = tmpMol.Copy as Molecule; // Avoid stepping from the stool to the pitfall (unknown reason)
+									tmpMol = tmpMol.Copy; // Avoid stepping from the stool to the pitfall (unknown reason)
 									tmpMol.Rotate(tmpMol.GetMainAbbrev().DataCoord, 3.141592654);
 									isNeedRotate = true;
 								}
@@ -916,7 +916,7 @@ namespace CALSARIX.Draw.Chemistry
 						{
 							if (sgroupIn.AtomCount > 1)
 							{
-								sgroupIn = (Sgroup)ConvertFullToInternalSequence(sgroupIn, mol);
+								sgroupIn = ConvertFullToInternalSequence(sgroupIn, mol);
 							}
 
 							if (sgroupIn.AtomCount <= 1)
@@ -1055,7 +1055,7 @@ namespace CALSARIX.Draw.Chemistry
 				{
 					if (sgroupIn.AtomCount > 1)
 					{
-						sgroupIn = (Sgroup)ConvertFullToInternalSequence(sgroupIn, mol, true);
+						sgroupIn = ConvertFullToInternalSequence(sgroupIn, mol, true);
 					}
 
 					if (sgroupIn.AtomCount == 1)

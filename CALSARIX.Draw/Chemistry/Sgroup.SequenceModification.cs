@@ -558,12 +558,12 @@ namespace CALSARIX.Draw.Chemistry
                         // Swaps a left-polarity leaving group with ID 65 for a right-polarity one
                         // with ID 66, and the reverse, so the ends of a contracted one-atom
                         // residue trade places. A point matching neither pair keeps its values.
-                        if ((ushort)ap.LeavingGroupID == (ushort)65 && ap.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left)
+                        if ((ushort)ap.LeavingGroupID == 65 && ap.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Left)
                         {
                             ap.LeavingGroupID = 66;
                             ap.LeavingGroupPolarity = AttachmentPointSgroup.LeavingGroupPolarityEnum.Right;
                         }
-                        else if ((ushort)ap.LeavingGroupID == (ushort)66 && ap.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
+                        else if ((ushort)ap.LeavingGroupID == 66 && ap.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
                         {
                             ap.LeavingGroupID = 65;
                             ap.LeavingGroupPolarity = AttachmentPointSgroup.LeavingGroupPolarityEnum.Left;

@@ -104,20 +104,20 @@ namespace CALSARIX.Draw.Chemistry
 					if(str.Length > 0){
 						switch(str){
 							case "N":
-								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, (byte)1);
+								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, 1);
 								break;
 							case "F":
-								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, (byte)2);
+								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, 2);
 								break;
 							case "T":
-								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, (byte)3);
+								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, 3);
 								break;
 							default:
-								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, (byte)4);
+								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, 4);
 								break;
 						}
 					}else
-						w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, (byte)4);
+						w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, 4);
 					
 					//NUMERIC	 such as A, V, D
 					w.WriteStringProperty(SkcWriter.SkPropertiesType.DataSgrpUnits, this.FieldUnit != null ? this.FieldUnit : string.Empty, true);						
@@ -161,11 +161,11 @@ namespace CALSARIX.Draw.Chemistry
 					// With no crossing bonds, every Fragment in al2 is listed instead. Each gets
 					// bond -1, its own index, and a last byte of 1.
 					int ct = 0;
-					foreach(Node n in (ArrayList)al2)
+					foreach(Node n in al2)
 						if(n is Fragment) ct++;
 					ary.Add((byte)(ct));
 					ary.Add((byte)0);
-					foreach(Node n in (ArrayList)al2){
+					foreach(Node n in al2){
 						if(n is Fragment){
 							ary.Add((short)-1);
 							ary.Add((short)al2.IndexOf(n));
@@ -322,10 +322,10 @@ namespace CALSARIX.Draw.Chemistry
 				for(int i1=0, iM = this.crossingAtoms.Count; i1<iM; i1++){
 					Atom at = (Atom)this.crossingAtoms[i1];
 					Bond bd = i1 < this.crossingBonds.Count ? (Bond)this.crossingBonds[i1] : null;
-					ary.Add((short)(bd == null ? -1 : al2.IndexOf((object)bd)));
+					ary.Add((short)(bd == null ? -1 : al2.IndexOf(bd)));
 					// An atom not found in al2 is written as -1 here rather than raising an error
 					// as in the abbreviation branch.
-					ary.Add((short)al2.IndexOf((object)at));
+					ary.Add((short)al2.IndexOf(at));
 					ary.Add((byte)0);
 					ary.Add((byte)0);
 					ary.Add((byte)(bd!=null?0:1));

@@ -301,7 +301,7 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     // DataCoord is cloned and then assigned back, so the change goes through the
                     // property setter instead of changing the stored point in place.
-                    dataCoord = dataCoord.Clone() as Point3d;
+                    dataCoord = dataCoord.Clone();
                     dataCoord.Scale(scaleFactor);
                     dataCoord.Translate(xtrans, ytrans);
                     DataCoord = dataCoord;
@@ -639,7 +639,7 @@ namespace CALSARIX.Draw.Chemistry
                 Point3d coord = DataCoord;
                 if (coord != null && !TYPE_ABBREV.Equals(Type))
                 {
-                    coord = coord.Clone() as Point3d;
+                    coord = coord.Clone();
 
                     if (flipY)
                     {
