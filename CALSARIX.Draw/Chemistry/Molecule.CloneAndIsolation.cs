@@ -910,7 +910,7 @@ namespace CALSARIX.Draw.Chemistry
                                 }
                             }
                         }
-                        if ((object)node != al[i])
+                        if (node != al[i])
                         {
                             i--;
                             continue;

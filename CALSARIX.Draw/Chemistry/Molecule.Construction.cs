@@ -568,7 +568,7 @@ namespace CALSARIX.Draw.Chemistry
         /// </summary>
         public Point3d GetSulfurInCysPos(Sgroup cys, Atom sulfur)
         {
-            Point3d pnt = (cys.DataCoord.Clone() as Point3d);
+            Point3d pnt = cys.DataCoord.Clone();
             foreach (Atom a in cys.Atoms)
             {
                 if (a != sulfur && !a.HasBondToAtom(sulfur))

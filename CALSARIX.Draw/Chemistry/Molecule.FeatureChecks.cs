@@ -487,8 +487,8 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                int atomCount = (int)AtomCount;
-                int bondCount = (int)this.BondCount;
+                int atomCount = AtomCount;
+                int bondCount = this.BondCount;
                 ArrayList rgs = GetChildrenOfType(Rgroup.OTYPE);
                 ArrayList sgs = this.GetChildrenOfType(Sgroup.OTYPE);
 
@@ -498,8 +498,8 @@ namespace CALSARIX.Draw.Chemistry
                     // this molecule stays unexpanded.
                     Molecule tmpMol = (Molecule)this.Clone();
                     tmpMol.ExpandMultGroups();
-                    atomCount = (int)tmpMol.AtomCount;
-                    bondCount = (int)tmpMol.BondCount;
+                    atomCount = tmpMol.AtomCount;
+                    bondCount = tmpMol.BondCount;
                 }
 
                 // The limit is 999 per kind: 999 atoms stay V2000, 1000 need V3000.
@@ -749,7 +749,7 @@ namespace CALSARIX.Draw.Chemistry
             ReactionArrow arrow = (ReactionArrow)this.GetChild(ReactionArrow.OTYPE);
             if (arrow != null)
             {
-                if(((ReactionArrow)arrow).ReagentCount > 0)
+                if(arrow.ReagentCount > 0)
                 {
                     return true;
                 }
@@ -846,7 +846,7 @@ namespace CALSARIX.Draw.Chemistry
             {
                 ReactionArrow arrow = (ReactionArrow)GetChild(ReactionArrow.OTYPE);
                 // Only the first arrow child is checked.
-                if (arrow != null && ((ReactionArrow)arrow).FailedArrow != ReactionArrow.ReactionArrowFailedType.FAILED_NONE)
+                if (arrow != null && arrow.FailedArrow != ReactionArrow.ReactionArrowFailedType.FAILED_NONE)
                 {
                     return true;
                 }
@@ -1019,13 +1019,13 @@ namespace CALSARIX.Draw.Chemistry
                             {
                                 foreach (Fragment item in fragments)
                                 {
-                                    Point3d fragPoint = Fragment.GetAtomCoordinateCenter((Fragment)item);
+                                    Point3d fragPoint = Fragment.GetAtomCoordinateCenter(item);
                                     // The fragment's atom centre must lie strictly between the
                                     // arrow's start and end x, in either direction. With start 0
                                     // and end 10, a centre at 5 counts, but one at 0 or 10 does
                                     // not.
-                                    if ((fragPoint.x < ((ReactionArrow)arrow).StartCoordinate.x && fragPoint.x > ((ReactionArrow)arrow).EndCoordinate.x)
-                                        || (fragPoint.x > ((ReactionArrow)arrow).StartCoordinate.x && fragPoint.x < ((ReactionArrow)arrow).EndCoordinate.x))
+                                    if ((fragPoint.x < arrow.StartCoordinate.x && fragPoint.x > arrow.EndCoordinate.x)
+                                        || (fragPoint.x > arrow.StartCoordinate.x && fragPoint.x < arrow.EndCoordinate.x))
                                     {
                                         return true;
                                     }

@@ -816,7 +816,7 @@ namespace CALSARIX.Draw.Chemistry
 			{
 				// Only atoms, bonds, fragments, sgroups and Rgroups are considered, and each child
 				// of these types must be a ChemGraphicsObject.
-				if(t == (object)Atom.OTYPE || t == (object)Bond.OTYPE || t == (object)Fragment.OTYPE || t == (object)Sgroup.OTYPE || t == (object)Rgroup.OTYPE)
+				if(t == Atom.OTYPE || t == Bond.OTYPE || t == Fragment.OTYPE || t == Sgroup.OTYPE || t == Rgroup.OTYPE)
 				{
 					ArrayList objs = GetChildrenOfType(t);
 					if(objs != null)
@@ -843,7 +843,7 @@ namespace CALSARIX.Draw.Chemistry
 				ArrayList objList = null;
 				foreach(NodeProperty t  in types)
 				{
-					if(t == (object)Atom.OTYPE || t == (object)Bond.OTYPE || t == (object)Fragment.OTYPE || t == (object)Sgroup.OTYPE || t == (object)Rgroup.OTYPE)
+					if(t == Atom.OTYPE || t == Bond.OTYPE || t == Fragment.OTYPE || t == Sgroup.OTYPE || t == Rgroup.OTYPE)
 					{
 						ArrayList objs = GetChildrenOfType(t);
 						if(objs != null)

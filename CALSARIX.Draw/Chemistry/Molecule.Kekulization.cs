@@ -530,7 +530,7 @@ namespace CALSARIX.Draw.Chemistry
 				Bond b = (Bond)bonds[i];
 				// Unassigned bonds become single, and any other non-single order becomes double.
 				// The bonds and bondOrder indexes must match.
-				if (bondOrder[i] == Bond.BondTypeEnum.SINGLE || (int)bondOrder[i] == 0)
+				if (bondOrder[i] == Bond.BondTypeEnum.SINGLE || bondOrder[i] == 0)
 				{
 					b.Order = Bond.BondTypeEnum.SINGLE;
 				}
@@ -599,7 +599,7 @@ namespace CALSARIX.Draw.Chemistry
 			}
 			for (int j = 0; j < numberOfBonds; j++) 
 			{
-				if ((int)bondOrder[j] == 0)
+				if (bondOrder[j] == 0)
 				{
 					int atom1 = atomIndexFromBond[j];
 					int atom2 = atomIndexToBond[j];
@@ -619,7 +619,7 @@ namespace CALSARIX.Draw.Chemistry
 			bestnumber = 0;
 			for (int k = 0; k < numberOfBonds; k++) 
 			{
-				if ((int)bondOrder[k] == 0)
+				if (bondOrder[k] == 0)
 				{
 					int atom1 = atomIndexFromBond[k];
 					int atom2 = atomIndexToBond[k];
@@ -652,7 +652,7 @@ namespace CALSARIX.Draw.Chemistry
 		{
 			for (int i = 0; i < numberOfBonds; i++) 
 			{
-				if ((int)bondOrder[i] == 0)
+				if (bondOrder[i] == 0)
 				{
 					if (atomIndexFromBond[i] == atomIndex)
 					{
@@ -783,7 +783,7 @@ namespace CALSARIX.Draw.Chemistry
 		{
 			for (int i = 0; i < numberOfBonds; i++) 
 			{
-				if ((int)bondOrder[i] == 0)
+				if (bondOrder[i] == 0)
 				{
 					bondOrder[i] = Bond.BondTypeEnum.SINGLE;
 					int fromAtom = atomIndexFromBond[i];
@@ -806,13 +806,13 @@ namespace CALSARIX.Draw.Chemistry
 			{
 				for (int i = 0; i < numberOfBonds; i++) 
 				{
-					if ((int)bondOrder[i] == 0 && adjacentSum == coordinationNumber[atomIndexFromBond[i]] + coordinationNumber[atomIndexToBond[i]])
+					if (bondOrder[i] == 0 && adjacentSum == coordinationNumber[atomIndexFromBond[i]] + coordinationNumber[atomIndexToBond[i]])
 					{
 						if (KekuleFragment(i, adjacentSum, false, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds))
 						{
 							// Whenever a fragment assigns its bond or fails, the scan restarts
 							// with sum 5 because the counts have changed.
-							if ((int)bondOrder[i] != 0)
+							if (bondOrder[i] != 0)
 							{
 								adjacentSum = 5;
 								i = 0;
@@ -860,7 +860,7 @@ namespace CALSARIX.Draw.Chemistry
 			{
 				// Counts change as fragments are settled, so later bonds are tested against the
 				// updated counts.
-				if ((int)bondOrder[i] == 0 && coordinationNumber[atomIndexFromBond[i]] + coordinationNumber[atomIndexToBond[i]] == adjacentCoordinationNumberSum)
+				if (bondOrder[i] == 0 && coordinationNumber[atomIndexFromBond[i]] + coordinationNumber[atomIndexToBond[i]] == adjacentCoordinationNumberSum)
 				{
 					KekuleFragment(i, adjacentCoordinationNumberSum, cut, bondOrder, coordinationNumber, atomIndexFromBond, atomIndexToBond, numberOfAtoms, numberOfBonds);
 				}
@@ -904,7 +904,7 @@ namespace CALSARIX.Draw.Chemistry
 			//this loop goes through all the unassigned bonds
 			for (int i = 0; i < numberOfBonds; i++) 
 			{
-				if ((int)bondOrder[i] == 0)
+				if (bondOrder[i] == 0)
 				{
 					int fromAtom = atomIndexFromBond[i];
 					int toAtom = atomIndexToBond[i];

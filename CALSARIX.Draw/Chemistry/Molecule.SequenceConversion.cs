@@ -259,7 +259,7 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         // Each sequence is anchored at the data coordinate of its first unit;
                         // empty sequences keep their Xyz.
-                        SequenceUnit aUnit = aSeq.SequenceList != null && aSeq.SequenceList.Count > 0 ? (SequenceUnit)aSeq.SequenceList[0] : null;
+                        SequenceUnit aUnit = aSeq.SequenceList != null && aSeq.SequenceList.Count > 0 ? aSeq.SequenceList[0] : null;
                         if (aUnit != null)
                             aSeq.Xyz = aUnit.RelatedAbbrev.DataCoord;
                     }
@@ -415,7 +415,7 @@ namespace CALSARIX.Draw.Chemistry
                                                 }
                                             }
                                             // get the first seq unit and set xyz
-                                            SequenceUnit aUnit1 = aSeq.SequenceList != null && aSeq.SequenceList.Count > 0 ? (SequenceUnit)aSeq.SequenceList[0] : null;
+                                            SequenceUnit aUnit1 = aSeq.SequenceList != null && aSeq.SequenceList.Count > 0 ? aSeq.SequenceList[0] : null;
                                             if (aUnit1 != null)
                                                 aSeq.Xyz = aUnit1.RelatedAbbrev.DataCoord;
                                         }
@@ -495,7 +495,7 @@ namespace CALSARIX.Draw.Chemistry
                             // Only expanded abbreviations with a pending change mark are
                             // rechecked. Clearing the marks afterwards keeps the same edit from
                             // being processed twice.
-                            if ((int)aMark != 0)
+                            if (aMark != 0)
                             {
                                 // has changes
                                 this.CheckSequenceSgroupUpdate(aGroup, labelHeight);
@@ -737,7 +737,7 @@ namespace CALSARIX.Draw.Chemistry
                     // end if conversion removes Sgroups from the list.
                     if (i >= sgList.Count)
                         continue;
-                    Sgroup aGroup = (Sgroup)sgList[i] as Sgroup;
+                    Sgroup aGroup = (Sgroup)sgList[i];
                     if (aGroup.Type == "SUP")
                     {
                         Sgroup.ConvertFromInternalSequence(aGroup, this);

@@ -404,8 +404,8 @@ namespace CALSARIX.Draw.Chemistry {
                         }
                         // The group is moved so that the centroid of all its residues lands one
                         // spacing to the right of beforeSeq's centre.
-                        centroid.x /= (double)children.Count;
-                        centroid.y /= (double)children.Count;
+                        centroid.x /= children.Count;
+                        centroid.y /= children.Count;
                         double deltay = centerPosition.y - centroid.y;
                         double deltax = centerPosition.x - centroid.x;
                         foreach (SequenceUnit unit in children) {
