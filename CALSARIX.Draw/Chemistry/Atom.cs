@@ -627,7 +627,7 @@ namespace CALSARIX.Draw.Chemistry
                                 continue;
                             }
                             Atom atom = (Atom) this.Molecule.Atoms[atomIndex];
-                            if ((atom.Bonds != null) && ((object) this == (object) atom))
+                            if ((atom.Bonds != null) && (this == atom))
                             {
                                 foreach (Bond bond in atom.Bonds)
                                 {
@@ -758,7 +758,7 @@ namespace CALSARIX.Draw.Chemistry
                     if (bond2 != null)
                     {
                         Bond.StereoBondTypeEnum stereo = bond2.Stereo;
-                        if (((stereo != Bond.StereoBondTypeEnum.UP) && (stereo != Bond.StereoBondTypeEnum.DOWN)) || (!(bond2.AtomCount > 0) || ((object) this != (object) bond2.GetAtom(0))))
+                        if (((stereo != Bond.StereoBondTypeEnum.UP) && (stereo != Bond.StereoBondTypeEnum.DOWN)) || (!(bond2.AtomCount > 0) || (this != bond2.GetAtom(0))))
                         {
                             continue;
                         }
@@ -1549,7 +1549,7 @@ namespace CALSARIX.Draw.Chemistry
                 if (otherAtom.BondCount == 2)
                 {
                     farAtom = otherAtom.GetBond(0).GetOtherAtom(otherAtom);
-                    if ((object) farAtom == (object) this)
+                    if (farAtom == this)
                     {
                         farAtom = otherAtom.GetBond(1).GetOtherAtom(otherAtom);
                     }
@@ -2118,7 +2118,7 @@ namespace CALSARIX.Draw.Chemistry
                         {
                             foreach (Atom atom in group.GetChildrenOfType(OTYPE))
                             {
-                                if ((object)atom != (object)this)
+                                if (atom != this)
                                 {
                                     atom.PenColor = c;
                                 }
@@ -2130,7 +2130,7 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     foreach (Atom atom in ((Fragment)base.GetParent(Fragment.OTYPE)).GetChildrenOfType(OTYPE))
                     {
-                        if (((object)atom != (object)this) && atom.MultiEndAtom)
+                        if ((atom != this) && atom.MultiEndAtom)
                         {
                             atom.AgeUp();
                         }
@@ -2665,7 +2665,7 @@ namespace CALSARIX.Draw.Chemistry
             }
             if (this.FixedPosition)
             {
-                w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_fixed, (byte) 1);
+                w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_fixed, 1);
             }
             if (this.ExactChangeFlag)
             {
@@ -2694,32 +2694,32 @@ namespace CALSARIX.Draw.Chemistry
                 switch (molecule.HydrogenDisplayMode)
                 {
                     case Renderer.Preferences.HydrogenDisplayMode.All:
-                        w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 3);
+                        w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, 3);
                         break;
 
                     case Renderer.Preferences.HydrogenDisplayMode.Hetero:
                         if ((this.Type != 6) && (this.Type != 1))
                         {
-                            w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 1);
+                            w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, 1);
                         }
                         break;
 
                     case Renderer.Preferences.HydrogenDisplayMode.Terminal:
                         if (this.BondCount == 1)
                         {
-                            w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 2);
+                            w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, 2);
                         }
                         break;
 
                     case Renderer.Preferences.HydrogenDisplayMode.HeteroOrTerminal:
                         if (((this.Type != 6) && (this.Type != 1)) || (this.BondCount == 1))
                         {
-                            w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 2);
+                            w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, 2);
                         }
                         break;
 
                     case Renderer.Preferences.HydrogenDisplayMode.Off:
-                        w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, (byte) 0);
+                        w.WriteByteProperty(SkcWriter.SkPropertiesType.Atom_hshow, 0);
                         break;
                 }
             }
@@ -2870,7 +2870,7 @@ namespace CALSARIX.Draw.Chemistry
             {
                 isotope = 0;
             }
-            builder.Append(f2d.Form((long) isotope));
+            builder.Append(f2d.Form(isotope));
             int charge = atom.Charge;
             if (charge != 0)
             {
@@ -2889,8 +2889,8 @@ namespace CALSARIX.Draw.Chemistry
             {
                 charge = 4;
             }
-            builder.Append(f3d.Form((long) charge));
-            builder.Append(f3d.Form((long) ((int) atom.StereoParity)));
+            builder.Append(f3d.Form(charge));
+            builder.Append(f3d.Form((int) atom.StereoParity));
             // A hydrogen count of 0 falls back to the query minimum. -1 means explicitly none and
             // is written as 1. Any other n is written as n+1.
             int hydrogenCount = atom.HydrogenCount;
@@ -2902,16 +2902,16 @@ namespace CALSARIX.Draw.Chemistry
             {
                 hydrogenCount = (hydrogenCount == -1) ? 1 : (hydrogenCount + 1);
             }
-            builder.Append(f3d.Form((long) hydrogenCount));
-            builder.Append(f3d.Form((long) atom.StereoCareBox));
-            builder.Append(f3d.Form((long) atom.Valence));
+            builder.Append(f3d.Form(hydrogenCount));
+            builder.Append(f3d.Form(atom.StereoCareBox));
+            builder.Append(f3d.Form(atom.Valence));
             // The H0 column is set only when hydrogen count code 1 (no hydrogens) was written.
-            builder.Append(f3d.Form((long) ((hydrogenCount == 1) ? 1 : 0)));
-            builder.Append(f3d.Form((long) atom.ReactionComponentType));
-            builder.Append(f3d.Form((long) atom.ReactionComponentNumber));
-            builder.Append(f3d.Form((long) atom.AtomAtomMappingNumber));
-            builder.Append(f3d.Form((long) atom.InversionRetentionFlag));
-            builder.Append(f3d.Form((long) (atom.ExactChangeFlag ? 1 : 0)));
+            builder.Append(f3d.Form((hydrogenCount == 1) ? 1 : 0));
+            builder.Append(f3d.Form(atom.ReactionComponentType));
+            builder.Append(f3d.Form(atom.ReactionComponentNumber));
+            builder.Append(f3d.Form(atom.AtomAtomMappingNumber));
+            builder.Append(f3d.Form(atom.InversionRetentionFlag));
+            builder.Append(f3d.Form(atom.ExactChangeFlag ? 1 : 0));
             builder.Append(lineEnd);
             return builder.ToString();
         }
@@ -2942,7 +2942,7 @@ namespace CALSARIX.Draw.Chemistry
                     if (remaining > 0)
                     {
                         builder.Append(prefix);
-                        builder.Append(f3d.Form((long) remaining));
+                        builder.Append(f3d.Form(remaining));
                         builder.Append(entries);
                         builder.Append(lineEnd);
                         count -= remaining;
@@ -2980,7 +2980,7 @@ namespace CALSARIX.Draw.Chemistry
                 if (!alias.Equals(string.Empty))
                 {
                     builder.Append("A  ");
-                    builder.Append(f3d.Form((long) number));
+                    builder.Append(f3d.Form(number));
                     builder.Append(lineEnd);
                     builder.Append(alias);
                     builder.Append(lineEnd);
@@ -2989,7 +2989,7 @@ namespace CALSARIX.Draw.Chemistry
                 if (!value.Equals(string.Empty))
                 {
                     builder.Append("V  ");
-                    builder.Append(f3d.Form((long) number));
+                    builder.Append(f3d.Form(number));
                     builder.Append(" ");
                     builder.Append(value);
                     builder.Append(lineEnd);
@@ -3002,8 +3002,8 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         charges = new StringBuilder();
                     }
-                    charges.Append(f4d.Form((long) number));
-                    charges.Append(f4d.Form((long) charge));
+                    charges.Append(f4d.Form(number));
+                    charges.Append(f4d.Form(charge));
                 }
                 int radical = atom.Radical;
                 if (radical != 0)
@@ -3013,9 +3013,9 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         radicals = new StringBuilder();
                     }
-                    radicals.Append(f4d.Form((long) number));
+                    radicals.Append(f4d.Form(number));
                     // Radical value 4 is written as 0 in M  RAD.
-                    radicals.Append(f4d.Form((long) ((radical == 4) ? 0 : radical)));
+                    radicals.Append(f4d.Form((radical == 4) ? 0 : radical));
                 }
                 int isotope = atom.Isotope;
                 // Aliased atoms get no M  ISO entry.
@@ -3026,7 +3026,7 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         isotopes = new StringBuilder();
                     }
-                    isotopes.Append(f4d.Form((long) number));
+                    isotopes.Append(f4d.Form(number));
                     string name = atom.GetStringProperty(NAME);
                     int atomType = atom.ParentMoleculePTable.InstanceGetAtomTypeFromSymbol(name);
                     // ISOTOPE_EXPLICIT and ISOTOPE_NIM are markers, not offsets, so they add
@@ -3038,7 +3038,7 @@ namespace CALSARIX.Draw.Chemistry
                     // The absolute mass is the element's table mass plus the stored offset.
                     // Example: offset 1 on a mass-12 element writes 13.
                     int mass = isotope + atom.ParentMoleculePTable.InstanceAtomTypeCalcMass(atomType);
-                    isotopes.Append(f4d.Form((long) mass));
+                    isotopes.Append(f4d.Form(mass));
                 }
                 int ringBond = atom.RingBondCount;
                 if (ringBond != 0)
@@ -3048,8 +3048,8 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         ringBonds = new StringBuilder();
                     }
-                    ringBonds.Append(f4d.Form((long) number));
-                    ringBonds.Append(f4d.Form((long) ringBond));
+                    ringBonds.Append(f4d.Form(number));
+                    ringBonds.Append(f4d.Form(ringBond));
                 }
                 int substitution = atom.SubstitutionCount;
                 if (substitution != 0)
@@ -3059,13 +3059,13 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         substitutions = new StringBuilder();
                     }
-                    substitutions.Append(f4d.Form((long) number));
+                    substitutions.Append(f4d.Form(number));
                     // The substitution count is capped at 6 in the file.
                     if (substitution > 6)
                     {
                         substitution = 6;
                     }
-                    substitutions.Append(f4d.Form((long) substitution));
+                    substitutions.Append(f4d.Form(substitution));
                 }
                 if (atom.Unsaturated)
                 {
@@ -3074,7 +3074,7 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         unsaturated = new StringBuilder();
                     }
-                    unsaturated.Append(f4d.Form((long) number));
+                    unsaturated.Append(f4d.Form(number));
                     unsaturated.Append(f4d.Form(1L));
                 }
             }
@@ -3133,11 +3133,11 @@ namespace CALSARIX.Draw.Chemistry
                         if (first > second)
                         {
                             builder.Append("M  AAL");
-                            builder.Append(f4d.Form((long) ((int) atomNumbers[atom])));
+                            builder.Append(f4d.Form((int) atomNumbers[atom]));
                             builder.Append(f3d.Form(2L));
-                            builder.Append(f4d.Form((long) first));
+                            builder.Append(f4d.Form(first));
                             builder.Append(f4d.Form(1L));
-                            builder.Append(f4d.Form((long) second));
+                            builder.Append(f4d.Form(second));
                             builder.Append(f4d.Form(2L));
                             builder.Append(lineEnd);
                         }
@@ -3168,8 +3168,8 @@ namespace CALSARIX.Draw.Chemistry
                         {
                             int label = DrawUtil.GetIntFromArrayList(labels, i);
                             int number = (int) atomNumbers[atom];
-                            entries.Append(f4d.Form((long) number));
-                            entries.Append(f4d.Form((long) label));
+                            entries.Append(f4d.Form(number));
+                            entries.Append(f4d.Form(label));
                             count++;
                         }
                     }
@@ -3240,19 +3240,19 @@ namespace CALSARIX.Draw.Chemistry
                         {
                             builder.Append("M  LIN");
                             int remaining = Math.Abs(count - line * 4);
-                            builder.Append(f3d.Form((long) ((remaining >= 4) ? 4 : remaining)));
+                            builder.Append(f3d.Form((remaining >= 4) ? 4 : remaining));
                             int written = 0;
                             while (keys.MoveNext())
                             {
                                 Atom atom = (Atom) keys.Current;
                                 Sgroup linkNode = (Sgroup) linkNodes[atom];
-                                builder.Append(f4d.Form((long) (atoms.IndexOf(atom) + 1)));
-                                builder.Append(f4d.Form((long) linkNode.LinkNodeMaxValue));
+                                builder.Append(f4d.Form(atoms.IndexOf(atom) + 1));
+                                builder.Append(f4d.Form(linkNode.LinkNodeMaxValue));
                                 ArrayList outsideAtoms = linkNode.GetChild(OutsideSgroup.OTYPE).GetChildrenOfType(OTYPE);
                                 if (outsideAtoms != null)
                                 {
-                                    builder.Append(f4d.Form((long) (atoms.IndexOf(outsideAtoms[0]) + 1)));
-                                    builder.Append(f4d.Form((long) (atoms.IndexOf(outsideAtoms[1]) + 1)));
+                                    builder.Append(f4d.Form(atoms.IndexOf(outsideAtoms[0]) + 1));
+                                    builder.Append(f4d.Form(atoms.IndexOf(outsideAtoms[1]) + 1));
                                 }
                                 written++;
                                 if (written >= 4)
@@ -3280,8 +3280,8 @@ namespace CALSARIX.Draw.Chemistry
                     if (attachmentPoint > 0)
                     {
                         apoNum++;
-                        builder.Append(f4d.Form((long) (i + 1)));
-                        builder.Append(f4d.Form((long) attachmentPoint));
+                        builder.Append(f4d.Form(i + 1));
+                        builder.Append(f4d.Form(attachmentPoint));
                     }
                 }
             }
@@ -3308,9 +3308,9 @@ namespace CALSARIX.Draw.Chemistry
                         foreach (RgroupLogicItem item in items)
                         {
                             builder.Append("M  LOG  1");
-                            builder.Append(f4d.Form((long) rgroup.Number));
-                            builder.Append(f4d.Form((long) item.IfThenRgroupNumber));
-                            builder.Append(f4d.Form((long) item.RestH));
+                            builder.Append(f4d.Form(rgroup.Number));
+                            builder.Append(f4d.Form(item.IfThenRgroupNumber));
+                            builder.Append(f4d.Form(item.RestH));
                             string frequency = item.GetStringProperty(RgroupLogicItem.FREQUENCY);
                             string occurence = item.GetStringProperty(RgroupLogicItem.OCCURENCE);
                             if ((occurence != null) && (occurence.Length > 0))
@@ -3340,7 +3340,7 @@ namespace CALSARIX.Draw.Chemistry
                     else
                     {
                         builder.Append("M  LOG  1");
-                        builder.Append(f4d.Form((long) rgroup.Number));
+                        builder.Append(f4d.Form(rgroup.Number));
                         builder.Append(f4d.Form(0L));
                         builder.Append(f4d.Form(0L));
                         builder.Append("   >0");
@@ -3376,8 +3376,8 @@ namespace CALSARIX.Draw.Chemistry
                         {
                             int lineCount = (Math.Abs(count - line * 16) >= 16) ? 16 : Math.Abs(count - line * 16);
                             builder.Append("M  ALS");
-                            builder.Append(f4d.Form((long) number));
-                            builder.Append(f3d.Form((long) lineCount));
+                            builder.Append(f4d.Form(number));
+                            builder.Append(f3d.Form(lineCount));
                             if (atom.AtomListLogic)
                             {
                                 builder.Append(" T ");
@@ -3421,7 +3421,7 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         builder = new StringBuilder();
                     }
-                    builder.Append(f3d.Form((long) number));
+                    builder.Append(f3d.Form(number));
                     if (atom.AtomListLogic)
                     {
                         builder.Append(" T  ");
@@ -3430,11 +3430,11 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         builder.Append(" F  ");
                     }
-                    builder.Append(f3d.Form((long) ((count > 5) ? 5 : count)));
+                    builder.Append(f3d.Form((count > 5) ? 5 : count));
                     for (int j = 0; (j < count) && (j < 5); j++)
                     {
                         int atomType = atom.ParentMoleculePTable.InstanceGetAtomTypeFromSymbol((string) names[j]);
-                        builder.Append(f4d.Form((long) atomType));
+                        builder.Append(f4d.Form(atomType));
                     }
                     builder.Append(lineEnd);
                 }
@@ -3826,7 +3826,7 @@ namespace CALSARIX.Draw.Chemistry
             }
             set
             {
-                this.SetIntegerProperty(NPOS, (int)value);
+                this.SetIntegerProperty(NPOS, value);
             }
         }
 
@@ -4253,7 +4253,7 @@ namespace CALSARIX.Draw.Chemistry
             }
             set
             {
-                this.SetIntegerProperty(MARGINWIDTH, (int)value);
+                this.SetIntegerProperty(MARGINWIDTH, value);
             }
         }
 
@@ -4266,7 +4266,7 @@ namespace CALSARIX.Draw.Chemistry
             }
             set
             {
-                this.SetIntegerProperty(DOTWIDTH, (int)value);
+                this.SetIntegerProperty(DOTWIDTH, value);
             }
         }
 
@@ -4340,7 +4340,7 @@ namespace CALSARIX.Draw.Chemistry
                                 {
                                     foreach (Atom otheratom in sgroup.Atoms)
                                     {
-                                        if (((object)otheratom != (object)this) && ! otheratom.HasBondToAtom(this))
+                                        if ((otheratom != this) && ! otheratom.HasBondToAtom(this))
                                         {
                                             p.y -= otheratom.GetBond(0).Length();
                                             break;
@@ -4906,7 +4906,7 @@ namespace CALSARIX.Draw.Chemistry
                             continue;
                         }
                         Bond.StereoBondTypeEnum stereo = bond2.Stereo;
-                        if (((stereo != Bond.StereoBondTypeEnum.UP) && (stereo != Bond.StereoBondTypeEnum.DOWN)) || (!(bond2.AtomCount > 0) || ((object) this != (object) bond2.GetAtom(0))))
+                        if (((stereo != Bond.StereoBondTypeEnum.UP) && (stereo != Bond.StereoBondTypeEnum.DOWN)) || (!(bond2.AtomCount > 0) || (this != bond2.GetAtom(0))))
                         {
                             continue;
                         }

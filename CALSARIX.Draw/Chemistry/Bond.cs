@@ -33,7 +33,7 @@ namespace CALSARIX.Draw.Chemistry
 	{
 		#region Properties
 		public static NodeProperty OTYPE = NodeProperty.Create("bond");
-		public static NodeProperty PROP_AROMATIC = NodeProperty.Create("aromatic", (sbyte)1);
+		public static NodeProperty PROP_AROMATIC = NodeProperty.Create("aromatic", 1);
 		public static NodeProperty BOND_CROSSED = NodeProperty.Create("bond crossed");
 		public static NodeProperty REACTINGCENTERSTATUS = NodeProperty.Create("reacting center status");
 		public static NodeProperty ZEROORDERBONDDISPLAY = NodeProperty.Create("zero order bond display");
@@ -243,7 +243,7 @@ namespace CALSARIX.Draw.Chemistry
 #endregion
 #endregion
 #region ALTERNATE_DOUBLE
-		public static NodeProperty ALTERNATE_DOUBLE = NodeProperty.Create("alternate_double", (sbyte)1);
+		public static NodeProperty ALTERNATE_DOUBLE = NodeProperty.Create("alternate_double", 1);
 #endregion
 #region ShowHide
 		public enum ShowHideEnum
@@ -263,7 +263,7 @@ namespace CALSARIX.Draw.Chemistry
 		}
 #endregion
 #region NEWLY_ADDED
-		public static NodeProperty NEWLY_ADDED = NodeProperty.Create("newly added", (sbyte)1);
+		public static NodeProperty NEWLY_ADDED = NodeProperty.Create("newly added", 1);
         [System.Xml.Serialization.XmlIgnore]
 		public bool Newly_Added
 		{
@@ -2374,7 +2374,7 @@ namespace CALSARIX.Draw.Chemistry
                                         // Spacing is in hundredths. A value of 0 or less falls
                                         // back to def_dbl_bond_width. A double bond spans half the
                                         // perpendicular offset on each side.
-                                        double bond_spacing = (double)bond.Spacing /
+                                        double bond_spacing = bond.Spacing /
                                             100.0;
                                         double bondLength = xyz1.DistanceXY(xyz2);
                                         if (bond.Spacing <= 0)

@@ -204,7 +204,7 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                return (string)GetStringProperty(CHAIN_TYPE);
+                return GetStringProperty(CHAIN_TYPE);
             }
             set
             {
@@ -217,7 +217,7 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                return (string)GetStringProperty(CHAIN_NAME);
+                return GetStringProperty(CHAIN_NAME);
             }
             set
             {
@@ -230,7 +230,7 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                return (string)GetStringProperty(CHAIN_COLOR);
+                return GetStringProperty(CHAIN_COLOR);
             }
             set
             {
@@ -381,7 +381,7 @@ namespace CALSARIX.Draw.Chemistry
                     else if (tag.Equals("sketch"))
                     {
                         sketch = tag;
-                        string[] indexes = (value as string).Split(new char[] { '-' });
+                        string[] indexes = value.Split(new char[] { '-' });
                         if (indexes.Length == 2)
                         {
                             indexes1 = indexes[0];

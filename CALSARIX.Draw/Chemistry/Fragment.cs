@@ -2651,7 +2651,7 @@ namespace CALSARIX.Draw.Chemistry
             }
             else
             {
-                return (Fragment)curr_frag;
+                return curr_frag;
             }
         }
 
@@ -3537,7 +3537,7 @@ namespace CALSARIX.Draw.Chemistry
             // The reaction link fields hold list indexes. A missing previous link writes the
             // current list length inside an R-group and -1 otherwise; a missing next link writes
             // -1.
-            w.WritePropertyList(SkcWriter.SkPropertiesType.RxnAtch, new object[]{(short)(RxnAtchPrevious == null ? (GetParent(Rgroup.OTYPE) != null ? (short)(al.Count) : (short)(-1)) : al.IndexOf(RxnAtchPrevious)), (short)(RxnAtchNext == null ? (short)(-1) : al.IndexOf(RxnAtchNext))});
+            w.WritePropertyList(SkcWriter.SkPropertiesType.RxnAtch, new object[]{(short)(RxnAtchPrevious == null ? (GetParent(Rgroup.OTYPE) != null ? (short)(al.Count) : (short)(-1)) : al.IndexOf(RxnAtchPrevious)), (short)(RxnAtchNext == null ? -1 : al.IndexOf(RxnAtchNext))});
             if (HasProperty(SKCPROP_MOL_TYPE))
             {
                 w.WriteByteProperty(SkcWriter.SkPropertiesType.Mol_type, (byte)GetIntegerProperty(SKCPROP_MOL_TYPE));

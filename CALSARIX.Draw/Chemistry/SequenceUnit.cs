@@ -646,8 +646,8 @@ namespace CALSARIX.Draw.Chemistry
             Disulfide d = GetDisulfide();
             if (d != null)
             {
-                SequenceUnit start = d.Start as SequenceUnit;
-                SequenceUnit stop = d.Stop as SequenceUnit;
+                SequenceUnit start = d.Start;
+                SequenceUnit stop = d.Stop;
                 // Returns whichever end of the first disulfide is not this unit.
                 if (this != start)
                 {
