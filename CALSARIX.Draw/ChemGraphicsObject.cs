@@ -389,7 +389,7 @@ namespace CALSARIX.Draw
                     {
                         if (val is string)
                         {
-                            val = (object)Convert.ToDouble(val as string, 
+                            val = Convert.ToDouble(val as string, 
                                 CultureInfo.InvariantCulture);
                         }
                         result.val = (double)val;
@@ -399,7 +399,7 @@ namespace CALSARIX.Draw
                     {
                         if (val is string)
                         {
-                            val = (object) Convert.ToInt32 (val as string,
+                            val = Convert.ToInt32 (val as string,
                                 CultureInfo.InvariantCulture);
                         }
                         result.units = (ArrowSizeType) val;
@@ -446,11 +446,11 @@ namespace CALSARIX.Draw
             switch (this.ArrowStyle)
             {
                 case ArrowStyleType.Block:
-                    return (byte) 4;
+                    return 4;
                 case ArrowStyleType.FilledBlock:
-                    return (byte) 16;
+                    return 16;
                 case ArrowStyleType.OpenBlock:
-                    return (byte) 3;
+                    return 3;
                 default:
                     return (byte) this.ArrowStyle;
             }
@@ -479,7 +479,7 @@ namespace CALSARIX.Draw
                     {
                         if (val is string)
                         {
-                            val = (object) Convert.ToDouble(val as string,
+                            val = Convert.ToDouble(val as string,
                                 CultureInfo.InvariantCulture);
                         }
                         result.WidthValue = (double)val;
@@ -490,7 +490,7 @@ namespace CALSARIX.Draw
                     {
                         if (val is string)
                         {
-                            val = (object) Convert.ToDouble(val as string,
+                            val = Convert.ToDouble(val as string,
                                 CultureInfo.InvariantCulture);
                         }
                         result.LengthValue = (double)val;
@@ -501,7 +501,7 @@ namespace CALSARIX.Draw
                     {
                         if (val is string)
                         {
-                            val = (object) Convert.ToInt32(val as string,
+                            val = Convert.ToInt32(val as string,
                                 CultureInfo.InvariantCulture);
                         }
                         result.WidthUnit = (ArrowSizeType)val;
@@ -513,7 +513,7 @@ namespace CALSARIX.Draw
 
                         if (val is string)
                         {
-                            val = (object) Convert.ToInt32(val as string,
+                            val = Convert.ToInt32(val as string,
                                 CultureInfo.InvariantCulture);
                         }
                         result.LengthUnit = (ArrowSizeType)val;
@@ -798,7 +798,7 @@ namespace CALSARIX.Draw
             }
             set
             {
-                this.SetProperty(FILL_STYLE, (object)value);
+                this.SetProperty(FILL_STYLE, value);
             }
         }  // end FillStyle
 

@@ -24,9 +24,9 @@ namespace CALSARIX.Draw.Chemistry {
 
         public static NodeProperty OTYPE = NodeProperty.Create("3d feature");
 		    
-        public static NodeProperty PROP_DEFFERED_3D_NUM_BASIS_OBJS = NodeProperty.Create("3D_num_basis_objs DEFFERED", (sbyte)1);
+        public static NodeProperty PROP_DEFFERED_3D_NUM_BASIS_OBJS = NodeProperty.Create("3D_num_basis_objs DEFFERED", 1);
 
-        public static NodeProperty PROP_DEFFERED_3D_BASIS_OBJS = NodeProperty.Create("3D_basis_objs DEFFERED", (sbyte)1);
+        public static NodeProperty PROP_DEFFERED_3D_BASIS_OBJS = NodeProperty.Create("3D_basis_objs DEFFERED", 1);
 
         public static NodeProperty DefineD_FLAG = NodeProperty.Create("Defined");
 
@@ -943,8 +943,8 @@ namespace CALSARIX.Draw.Chemistry {
 
         protected internal virtual void DefineTwoPlaneAngle()
         {
-            Feature3D plane1 = (Feature3D)GetFeature(0);
-		    Feature3D plane2 = (Feature3D)GetFeature(1);
+            Feature3D plane1 = GetFeature(0);
+		    Feature3D plane2 = GetFeature(1);
         }
 	    /*
 			 *
@@ -1378,12 +1378,12 @@ namespace CALSARIX.Draw.Chemistry {
             if (feature.GetBasisObject(0) is Feature3D && (feature.GetBasisObject(0) as Feature3D).IsPlane)
             {
                 fplane = (Feature3D)feature.GetBasisObject(0);
-                otherObject = (ChemObject)feature.GetBasisObject(1);
+                otherObject = feature.GetBasisObject(1);
             }
             else
             {
                 fplane = (Feature3D)feature.GetBasisObject(1);
-                otherObject = (ChemObject)feature.GetBasisObject(0);
+                otherObject = feature.GetBasisObject(0);
             }
             result[0] = new Point3d((otherObject is Feature3D) ? (otherObject as Feature3D).xyz : otherObject.Xyz);
             result[1] = new Point3d(fplane.xyz);
@@ -1720,7 +1720,7 @@ namespace CALSARIX.Draw.Chemistry {
                         String _s1;
                         if(k >= 0)
                         {
-                            _s1 = buff.Insert((int)k, "+");
+                            _s1 = buff.Insert(k, "+");
                         }else
                             _s1 = "+" + buff;
             			
@@ -1742,7 +1742,7 @@ namespace CALSARIX.Draw.Chemistry {
                         String _s1;
                         if(k >= 0)
                         {
-                            _s1 = buff.Insert((int)k,"+");
+                            _s1 = buff.Insert(k,"+");
                         }
                         else
                             _s1 = "+" + buff;

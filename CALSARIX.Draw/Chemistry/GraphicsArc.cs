@@ -187,7 +187,7 @@ namespace CALSARIX.Draw.Chemistry
 			// Sin*Cos of (angle + PI/4) is negative for angles between PI/4 and 3PI/4 or between
 			// 5PI/4 and 7PI/4; there the arc lies nearer upright, so the x and y ratios are
 			// swapped.
-			if (Math.Sin(RotationAngle + 0.7853981633974483) * Math.Cos(RotationAngle + 0.7853981633974483) < (double)0)
+			if (Math.Sin(RotationAngle + 0.7853981633974483) * Math.Cos(RotationAngle + 0.7853981633974483) < 0)
 			{
 				double aa = ratiox;
 				ratiox = ratioy;
@@ -257,7 +257,7 @@ namespace CALSARIX.Draw.Chemistry
 				//shift to the right angle;
 				if (rotateAngle >= 0 && rotateAngle <= MathUtils.PI / 2)
 				{
-					if (Math.Abs(originx - (double)oldinits[0].x) <= Math.Abs(originx - (double)oldinits[1].x))
+					if (Math.Abs(originx - oldinits[0].x) <= Math.Abs(originx - oldinits[1].x))
 					{
 						originx = oldinits[0].x;
 						originy = oldinits[0].y;
@@ -271,7 +271,7 @@ namespace CALSARIX.Draw.Chemistry
 				}
 				else if (rotateAngle > MathUtils.PI / 2 && rotateAngle <= MathUtils.PI)
 				{
-					if (Math.Abs(originx - (double)oldinits[0].x) <= Math.Abs(originx - (double)oldinits[1].x))
+					if (Math.Abs(originx - oldinits[0].x) <= Math.Abs(originx - oldinits[1].x))
 					{
 						originx = oldinits[1].x;
 						originy = oldinits[0].y;
@@ -286,7 +286,7 @@ namespace CALSARIX.Draw.Chemistry
 				}
 				else if (rotateAngle > MathUtils.PI && rotateAngle <= (MathUtils.PI * 3 / 2))
 				{
-					if (Math.Abs(originx - (double)oldinits[0].x) <= Math.Abs(originx - (double)oldinits[1].x))
+					if (Math.Abs(originx - oldinits[0].x) <= Math.Abs(originx - oldinits[1].x))
 					{
 						originx = oldinits[1].x;
 						originy = oldinits[1].y;
@@ -526,10 +526,10 @@ namespace CALSARIX.Draw.Chemistry
 		public static void GetArcParams(Point3d[] coords, Point3d[] endPt, out Point3d oCoord, out double astart, out double sweep_angle)
 		{
 			oCoord = Point3d.Mid(coords[0], coords[1]);
-			double rx = Math.Abs((double)coords[1].x - oCoord.x);
-			double ry = Math.Abs((double)coords[1].y - oCoord.y);
-			astart = Point3d.getAngle(((double)endPt[0].x - oCoord.x) / rx, ((double)endPt[0].y - oCoord.y) / ry);
-			double a2 = Point3d.getAngle(((double)endPt[1].x - oCoord.x) / rx, ((double)endPt[1].y - oCoord.y) / ry);
+			double rx = Math.Abs(coords[1].x - oCoord.x);
+			double ry = Math.Abs(coords[1].y - oCoord.y);
+			astart = Point3d.getAngle((endPt[0].x - oCoord.x) / rx, (endPt[0].y - oCoord.y) / ry);
+			double a2 = Point3d.getAngle((endPt[1].x - oCoord.x) / rx, (endPt[1].y - oCoord.y) / ry);
 			sweep_angle = astart - a2;
 			if (sweep_angle < 0)
 				sweep_angle += Math.PI * 2;

@@ -131,7 +131,7 @@ namespace CALSARIX.Draw.Chemistry
 
 			w.WritePropertyArray(SkcWriter.SkPropertiesType.SGroupNewAtch,
 									 new object[2] { (byte)0x00, (byte)0x00 });
-			w.WriteByteProperty(SkcWriter.SkPropertiesType.SGroupType, (byte)17);
+			w.WriteByteProperty(SkcWriter.SkPropertiesType.SGroupType, 17);
 			ArrayList points = new ArrayList();
 			// The corners go out in the order 1, 0, 2, 3, so Coords must hold at least four
 			// points. Each coordinate is cast to a short, so values outside the short range wrap

@@ -267,7 +267,7 @@ namespace CALSARIX.Draw.Chemistry
 			if (DrawAsLine)
 			{
 				w.WriteByteProperty(SkcWriter.SkPropertiesType.SKPACKDT_CIRC_ARC_DRAWNASLINE,
-					(byte)1);
+					1);
 			}
 		}
 	}

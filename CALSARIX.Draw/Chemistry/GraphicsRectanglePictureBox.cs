@@ -52,8 +52,8 @@ namespace CALSARIX.Draw.Chemistry
 		public GraphicsRectanglePictureBox(Point3d coord1, Point3d coord2) : this()
 		{
 			Point3d [] coords = new Point3d[2];
-			coords[0] = (Point3d)coord1.Clone();
-			coords[1] = (Point3d)coord2.Clone();
+			coords[0] = coord1.Clone();
+			coords[1] = coord2.Clone();
 			Coords = coords;
 		}
 		public GraphicsRectanglePictureBox(Point3d coord) : this(coord, coord)

@@ -46,7 +46,7 @@ namespace CALSARIX.Draw.Chemistry
         {
             base.Rotate(centerOfRotation, theta);
             // do this twice to keep the same midpoint
-            Point3d[] coords = (Coords as Point3d[]).Clone() as Point3d[];
+            Point3d[] coords = Coords.Clone() as Point3d[];
             // The midpoint is taken after base.Rotate has already moved the coords.
             Point3d mid = Point3d.Mid(coords[0], coords[1]);
             Point3d newMid = new Point3d(mid) ;

@@ -65,7 +65,7 @@ namespace CALSARIX.Draw.Chemistry
             // Resolve posNum only while it is still set and within the sequence.
             if (posNum > 0 && this.Sequence != null && this.Sequence.SequenceList != null && this.Sequence.SequenceList.Count >= posNum)
             {
-                SequencePos = this.Sequence.SequenceList[posNum - 1] as SequenceUnit;
+                SequencePos = this.Sequence.SequenceList[posNum - 1];
                 posNum = 0;
             }
         }

@@ -81,7 +81,7 @@ namespace CALSARIX.Draw.Chemistry {
 					// Only units from the removed position onward shift down by one, so earlier
 					// indexes stay as they were.
 					for (int i = prevIndex; i < this.SequenceList.Count; i++) {
-						SequenceUnit unit = (SequenceUnit)this.SequenceList[i];
+						SequenceUnit unit = this.SequenceList[i];
 						if (unit != null) {
 							unit.SequenceIndex = this.SequenceList.IndexOf(unit);
 						}
@@ -148,7 +148,7 @@ namespace CALSARIX.Draw.Chemistry {
 			newUnit.SequenceIndex = this.SequenceList.IndexOf(newUnit);
 			// Units after the inserted one move up by one position and are renumbered here.
 			for (int i = newUnit.SequenceIndex + 1; i < this.SequenceList.Count; i++) {
-				SequenceUnit unit1 = (SequenceUnit)this.SequenceList[i];
+				SequenceUnit unit1 = this.SequenceList[i];
 				if (unit1 != null) {
 					unit1.SequenceIndex = this.SequenceList.IndexOf(unit1);
 				}
@@ -326,7 +326,7 @@ namespace CALSARIX.Draw.Chemistry {
 			if (seqIndex < 0)
 				return -1;
 			if (wrapLength > 0 && wrapLength <= seqIndex)
-				return ((int)(seqIndex / wrapLength) + 1);
+				return (seqIndex / wrapLength + 1);
 			else
 				return 1;
 		}
@@ -454,14 +454,14 @@ namespace CALSARIX.Draw.Chemistry {
 			public int Compare(SequenceUnit o1, SequenceUnit o2) {
 				// Subtraction of two ints; ordering is only correct while the difference does not
 				// overflow.
-				return (int)(o1.SequenceIndex - o2.SequenceIndex);
+				return o1.SequenceIndex - o2.SequenceIndex;
 			}
 		}
 
 		public class SequenceUnitListComparer : IComparer {
 			int IComparer.Compare(Object x, Object y) {
 				if (!(x is SequenceUnit) || !(y is SequenceUnit)) return 0;
-				return (int)((x as SequenceUnit).SequenceIndex - (y as SequenceUnit).SequenceIndex);
+				return (x as SequenceUnit).SequenceIndex - (y as SequenceUnit).SequenceIndex;
 			}
 		}
 		public static void MergeSequenceID(Sequence seq1, Sequence seq2) {

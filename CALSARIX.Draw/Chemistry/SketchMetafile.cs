@@ -100,17 +100,17 @@ namespace CALSARIX.Draw.Chemistry
             { // merge in Int32 size for defensive purposes
                 type = SkcWriter.SkPropertiesType.BigMetaData;
                 buffer = new byte[len + 4];  //for size
-                buffer[0] = (byte)(((int)len) & 0xff);
-                buffer[1] = (byte)((((int)len) >> 8) & 0xff);
-                buffer[2] = (byte)((((int)len) >> 16) & 0xff);
-                buffer[3] = (byte)((((int)len) >> 24) & 0xff);
+                buffer[0] = (byte)(len & 0xff);
+                buffer[1] = (byte)((len >> 8) & 0xff);
+                buffer[2] = (byte)((len >> 16) & 0xff);
+                buffer[3] = (byte)((len >> 24) & 0xff);
                 System.Array.Copy(DataBuffer, 0, buffer, 4, len);
             }
             else
             {
                 buffer = new byte[len + 2];  //for size
-                buffer[0] = (byte)(((int)len) & 0xff);
-                buffer[1] = (byte)((((int)len) >> 8) & 0xff);
+                buffer[0] = (byte)(len & 0xff);
+                buffer[1] = (byte)((len >> 8) & 0xff);
                 System.Array.Copy(DataBuffer, 0, buffer, 2, len);
             }
             w.WritePropertyBinary(type, buffer);

@@ -113,8 +113,8 @@ namespace CALSARIX.Draw.Chemistry
         {
             if (startNum > 0 && endNum > 0 && this.Sequence != null && this.Sequence.SequenceList != null && this.Sequence.SequenceList.Count >= startNum && this.Sequence.SequenceList.Count >= endNum)
             {
-                Start = this.Sequence.SequenceList[startNum - 1] as SequenceUnit;
-                Stop = this.Sequence.SequenceList[endNum - 1] as SequenceUnit;
+                Start = this.Sequence.SequenceList[startNum - 1];
+                Stop = this.Sequence.SequenceList[endNum - 1];
                 startNum = 0;
                 endNum = 0;
             }

@@ -1086,7 +1086,7 @@ namespace CALSARIX.Draw.Nodes {
 						var child = (Node) children[j];
 
 						if (!child.LockParentsAndChildren) {
-							if ((object)child.TypeName == (object)childType) {
+							if (child.TypeName == childType) {
 								// For pseudo objects, with the class type being distinct from the
 								// child / parent for a node like atom groups where
 								// (class atomgroup name fred isa aminoacid) where aminoacid is
@@ -1559,7 +1559,7 @@ namespace CALSARIX.Draw.Nodes {
 			} else {
 				if (SingleParent != null) {
 					if (TypeName == SingleParent.TypeName) {
-						results = (Node) SingleParent;
+						results = SingleParent;
 					}
 				}
 			}
@@ -1599,7 +1599,7 @@ namespace CALSARIX.Draw.Nodes {
 		/// <returns></returns>
 		public Node GetAnyChild() {
 			if (Children == null) {
-				return (Node) null; // no children
+				return null; // no children
 			}
 			var enumerator = Children.GetEnumerator();
 
@@ -1617,7 +1617,7 @@ namespace CALSARIX.Draw.Nodes {
 				}
 			}
 
-			return (Node) null;
+			return null;
 		}
 
 
@@ -1638,7 +1638,7 @@ namespace CALSARIX.Draw.Nodes {
 				foreach (Node child in children) {
 					// Recursion follows only children of `type`. Children of other types are
 					// checked one level deep through HasChild.
-					if (child == (Node) obj || child.HasChild(obj) || child.HasDescendant(obj, type)) {
+					if (child == obj || child.HasChild(obj) || child.HasDescendant(obj, type)) {
 						return true;
 					}
 				}

@@ -216,7 +216,7 @@ namespace CALSARIX.Draw.Utils
         {
             PropertyDescriptorCollection props = TypeDescriptor.GetProperties(_obj, true);
             // A collection built from a null array starts empty and still accepts Add.
-            PropertyDescriptorCollection newProps = new PropertyDescriptorCollection((PropertyDescriptor[]) null);
+            PropertyDescriptorCollection newProps = new PropertyDescriptorCollection(null);
 
             foreach (PropertyDescriptor oldProp in props)
             {
@@ -245,7 +245,7 @@ namespace CALSARIX.Draw.Utils
                     _obj, attributes, true);
             PropertyDescriptorCollection newProps =
                 new PropertyDescriptorCollection(
-                    (PropertyDescriptor[]) null);
+                    null);
 
             foreach (PropertyDescriptor oldProp in props)
             {
