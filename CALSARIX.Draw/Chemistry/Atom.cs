@@ -664,7 +664,7 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     foreach (Bond bond in bonds)
                     {
-                        if ((bond.Order == Bond.BondTypeEnum.DOUBLE) && (bond.GetOtherAtom(this).Type == 8))
+                        if ((bond.Order == Bond.BondTypeEnum.DOUBLE) && (bond.GetOtherAtom(this).Type == (int) ELEMENTS.OXYGEN))
                         {
                             return true;
                         }
@@ -698,7 +698,7 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                if ((this.Type == 8) || (this.Type == 7))
+                if ((this.Type == (int) ELEMENTS.OXYGEN) || (this.Type == (int) ELEMENTS.NITROGEN))
                 {
                     return true;
                 }
@@ -1719,7 +1719,7 @@ namespace CALSARIX.Draw.Chemistry
                     }
                 }
             }
-            if ((((this.Type == 0x103) && this.MultiEndAtom) && (this.Atoms != null)) && (this.Atoms.Count > 0))
+            if ((((this.Type == (int) ELEMENTS.STAR) && this.MultiEndAtom) && (this.Atoms != null)) && (this.Atoms.Count > 0))
             {
                 foreach (Atom atom in this.Atoms)
                 {
@@ -2258,7 +2258,7 @@ namespace CALSARIX.Draw.Chemistry
                 this.CheckStereoStatus();
                 // Renaming to anything other than H or O removes the leaving group this atom
                 // belonged to.
-                if ((this.Type != 1) && (this.Type != 8))
+                if ((this.Type != 1) && (this.Type != (int) ELEMENTS.OXYGEN))
                 {
                     Sgroup leavingGroup;
                     if ((leavingGroup = this.GetLeavingSgroupParent()) != null)
@@ -4321,7 +4321,7 @@ namespace CALSARIX.Draw.Chemistry
             get
             {
                 CALSARIX.Draw.Utils.Point3d p = this._xyz;
-                if (this.Type == 16)
+                if (this.Type == (int) ELEMENTS.SULFUR)
                 {
                     Sgroup sgroup = this.GetSequenceParent();
                     if (sgroup != null)

@@ -1244,14 +1244,14 @@ namespace CALSARIX.Draw.Chemistry
                             {
                                 // The first atom of type 259 or -1 with exactly one bond becomes
                                 // the multi-end atom, and its type is normalised to 259.
-                                if(anAtom.Type == 259 || anAtom.Type == -1)
+                                if(anAtom.Type == (int)ELEMENTS.STAR || anAtom.Type == -1)
                                 {
                                     if(anAtom.BondCount == 1)
                                     {
                                         anAtom.Ring_Atom = true;
                                         anAtom.MultiEndAtom = true;
                                         anAtom.Name = "*";
-                                        anAtom.Type = 259;
+                                        anAtom.Type = (int)ELEMENTS.STAR;
                                         // set Bond end points data
                                         ((Bond)anAtom.GetParent(Bond.OTYPE)).MultiEndPoints = (Bond.MultiEndPointsEnum)Enum.Parse(typeof(Bond.MultiEndPointsEnum), dataGrp.DataText, true);
                                         // The end-point setting above comes from DataText through

@@ -155,7 +155,7 @@ namespace CALSARIX.Draw.Chemistry
 			if (cys == null || cys.Atoms == null)
 				return;
 			foreach (Atom a in cys.Atoms)
-				if (a.Type == 16)
+				if (a.Type == (int)ELEMENTS.SULFUR)
 					a.AdditionalXyz = new Point3d();
 		}
 	}

@@ -448,7 +448,7 @@ namespace CALSARIX.Draw.Chemistry
 
 			// With displaySinCys set, a sulfur atom (element 16) of a Cys residue sequence is
 			// reported as visible, even inside a contracted label.
-			if (displaySinCys && obj is Atom && (obj as Atom).Type == 16)
+			if (displaySinCys && obj is Atom && (obj as Atom).Type == (int)ELEMENTS.SULFUR)
 			{
 				Sgroup parentOfBasisAtom = (obj as Atom).GetSequenceParent();
 				if (parentOfBasisAtom != null && parentOfBasisAtom.IsCysSequence)

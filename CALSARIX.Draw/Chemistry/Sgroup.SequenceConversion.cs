@@ -824,9 +824,9 @@ namespace CALSARIX.Draw.Chemistry
 			// implicit. Halogen atom's valence is 1, in PubChem data's sometimes X isn't distinguish
 			// by consistent number. Therefore, we use Z ~ X from RGroup3 to X ~ Z to store to PubChem
 			// data.
-			if (atom.Type == 8 ||  // oxygen
-			    atom.Type == 16 || // sulfur
-			    atom.Type == 34)   // selenium
+			if (atom.Type == (int)ELEMENTS.OXYGEN ||  // oxygen
+			    atom.Type == (int)ELEMENTS.SULFUR || // sulfur
+			    atom.Type == (int)ELEMENTS.SELENIUM)   // selenium
 			{
 				// Oxygen, sufur and selenium, if valence = 1, it also is the implicit attachment point
 				// of a monomer. Otherwise, it may be defined as regular atom in a sequence.
@@ -835,7 +835,7 @@ namespace CALSARIX.Draw.Chemistry
 					return true;
 				}
 			}
-			if (atom.Type == 7) // nitrogen
+			if (atom.Type == (int)ELEMENTS.NITROGEN) // nitrogen
 			{
 				// Nitrogen's attachment point still need more algorithm on checking. A valence = 3
 				// nitrogen may also be an implicit attachment point.
@@ -934,7 +934,7 @@ namespace CALSARIX.Draw.Chemistry
 
 								// 259 is the star atom type, so the collapsed atom takes the star
 								// symbol while showing the display name.
-								sgAtom.Type = 259; // '*'
+								sgAtom.Type = (int)ELEMENTS.STAR; // '*'
 								// make sure all ap's are toggled back to their internal normal
 								// representation - leaving atom is a dummy atom on
 								// a bond only to set attachment point

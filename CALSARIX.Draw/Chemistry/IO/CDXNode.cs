@@ -229,7 +229,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 if (t.Text.Length == 1 && t.Text[0] == '*')
                 {
                     a.Name = "*";
-                    a.Type = 259;
+                    a.Type = (int)ELEMENTS.STAR;
                 }
                 else if(GenericNikName != null  && GenericNikName.Equals("R"))
                 {
