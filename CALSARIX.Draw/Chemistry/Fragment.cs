@@ -2101,25 +2101,25 @@ namespace CALSARIX.Draw.Chemistry
                         // the list.
                         if (list.Count > 1)
                         {
-                            Fragment dominatFragment = list[0] as Fragment;
+                            Fragment dominantFragment = list[0] as Fragment;
                             for (int i = list.Count - 1; i >= 1; i--)
                             {
                                 if (i < list.Count)
                                 {
                                     Fragment f = list[i] as Fragment;
-                                    AddFragment(dominatFragment, f);
+                                    AddFragment(dominantFragment, f);
                                 }
                             }
                         }
                         if (list.Count >= 1)
                         {
-                            Fragment dominatFragment = list[0] as Fragment;
+                            Fragment dominantFragment = list[0] as Fragment;
                             Node parent = obj.GetParentInGivenParent(Fragment.OTYPE, molecule);
                             // The feature is moved only when it is not already owned by the main
                             // fragment, and it is removed from any previous owner.
-                            if (parent == null || parent != dominatFragment)
+                            if (parent == null || parent != dominantFragment)
                             {
-                                dominatFragment.AddChild(obj);
+                                dominantFragment.AddChild(obj);
                                 if (parent != null)
                                 {
                                     parent.RemoveChild(obj);

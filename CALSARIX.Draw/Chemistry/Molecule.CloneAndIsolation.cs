@@ -59,15 +59,15 @@ namespace CALSARIX.Draw.Chemistry
                                     this.ChildrenArray[k] = objectnode;
                                     k++;
 
-                                    ArrayList proprtys = objectnode.Properties;
-                                    if (proprtys != null && proprtys.Count > 0)
+                                    ArrayList properties = objectnode.Properties;
+                                    if (properties != null && properties.Count > 0)
                                     {
                                         int i = 0;
                                         // The array is sized for every declared property, so
                                         // transient or null-valued entries leave unused slots at
                                         // its end.
-                                        objectnode.PropertyList = new BaseProperty[proprtys.Count];
-                                        foreach (NodeProperty prop in proprtys)
+                                        objectnode.PropertyList = new BaseProperty[properties.Count];
+                                        foreach (NodeProperty prop in properties)
                                         {
                                             if (prop.IsTransient)
                                                 continue;

@@ -230,11 +230,11 @@ namespace CALSARIX.Draw.Chemistry
                     // A parent counts as wholly covered only if every atom in it is a child of
                     // this sgroup. A parent with no atoms counts as covered.
                     bool covered = true;
-                    foreach (Node temNode in parentObjects)
+                    foreach (Node child in parentObjects)
                     {
-                        if (temNode is Atom)
+                        if (child is Atom)
                         {
-                            if (!HasChild(temNode))
+                            if (!HasChild(child))
                             {
                                 covered = false;
                                 break;
