@@ -699,7 +699,7 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                // bug 3620 -- for reagents we must save the
+                // For reagents we must save the
                 // complete new format structure
                 if (this.ChildrenTypes != null)
                 {

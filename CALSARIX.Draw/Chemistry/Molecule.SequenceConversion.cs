@@ -811,7 +811,7 @@ namespace CALSARIX.Draw.Chemistry
                         Sgroup bigMole = Sgroup.ConvertInternalToFullSequence(aGroup, this);
                         // Sketch writing keeps SequenceID and the superatom class on the converted
                         // group.
-                        if (!isSketchWriting) // Don't clear ID and Seq Class when writing to redraw ctab.  Fix for Redmine 136 and 145
+                        if (!isSketchWriting) // Don't clear ID and Seq Class when writing to redraw ctab.
                         {
                             if (bigMole.SequenceID != 0)
                             {
