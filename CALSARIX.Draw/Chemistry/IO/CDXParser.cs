@@ -2390,25 +2390,25 @@ namespace CALSARIX.Draw.Chemistry.IO
                                 }
 
 
-                                float f2 = (float)bioshape.CenterPoint.Distance(bioshape.MajorAxisEndPoint); //x
-                                float f3 = (float)bioshape.CenterPoint.Distance(bioshape.MinorAxisEndPoint); //y
+                                float majorHalfAxis = (float)bioshape.CenterPoint.Distance(bioshape.MajorAxisEndPoint); //x
+                                float minorHalfAxis = (float)bioshape.CenterPoint.Distance(bioshape.MinorAxisEndPoint); //y
 
                                 // Scale factors are full axis lengths over the template size, e.g.
                                 // a 30-unit half-axis on a 20-wide template gives 3.
-                                float xScale = (f2 * 2) / resultingMolecule.BBox.Width;
-                                float yScale = (f3 * 2) / resultingMolecule.BBox.Height;
+                                float xScale = (majorHalfAxis * 2) / resultingMolecule.BBox.Width;
+                                float yScale = (minorHalfAxis * 2) / resultingMolecule.BBox.Height;
 
                                 if ((xScale != 0) && (yScale != 0))
                                 {
                                     resultingMolecule.ResizNonStructureObjact(resultingMolecule.Center.x, resultingMolecule.Center.y, xScale, yScale, true);
                                 }
 
-                                if (f2 != 0)
+                                if (majorHalfAxis != 0)
                                 {
                                     // The rotation comes from the major axis direction: acos of
                                     // its x part over its length, negated when the end lies above
                                     // the centre.
-                                    angleRad = Math.Acos((bioshape.MajorAxisEndPoint.x - bioshape.CenterPoint.x) / f2);
+                                    angleRad = Math.Acos((bioshape.MajorAxisEndPoint.x - bioshape.CenterPoint.x) / majorHalfAxis);
                                     var sign = bioshape.CenterPoint.y > bioshape.MajorAxisEndPoint.y ? -1 : 1;
                                     resultingMolecule.Rotate(bioshape.CenterPoint, sign * angleRad);
                                 }
