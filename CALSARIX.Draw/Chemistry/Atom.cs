@@ -2020,8 +2020,8 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         break;
                     }
-                    string str = group.GetStringProperty(Sgroup.TYPE);
-                    if (str.Equals("DAT"))
+                    string sgroupType = group.GetStringProperty(Sgroup.TYPE);
+                    if (sgroupType.Equals("DAT"))
                     {
                         ArrayList childAtoms = group.GetChildrenOfType(OTYPE);
                         ArrayList childBonds = group.GetChildrenOfType(Bond.OTYPE);
@@ -4900,17 +4900,17 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     for (int i = 0; i < bonds.Count; i++)
                     {
-                        Bond bond2 = (Bond) bonds[i];
-                        if (bond2 == null)
+                        Bond candidate = (Bond) bonds[i];
+                        if (candidate == null)
                         {
                             continue;
                         }
-                        Bond.StereoBondTypeEnum stereo = bond2.Stereo;
-                        if (((stereo != Bond.StereoBondTypeEnum.UP) && (stereo != Bond.StereoBondTypeEnum.DOWN)) || (!(bond2.AtomCount > 0) || (this != bond2.GetAtom(0))))
+                        Bond.StereoBondTypeEnum stereo = candidate.Stereo;
+                        if (((stereo != Bond.StereoBondTypeEnum.UP) && (stereo != Bond.StereoBondTypeEnum.DOWN)) || (!(candidate.AtomCount > 0) || (this != candidate.GetAtom(0))))
                         {
                             continue;
                         }
-                        bond = bond2;
+                        bond = candidate;
                         break;
                     }
                 }
