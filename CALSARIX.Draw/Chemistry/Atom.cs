@@ -4562,10 +4562,9 @@ namespace CALSARIX.Draw.Chemistry
                     Bond bond = (Bond) bonds[0];
                     Bond bond2 = (Bond) bonds[1];
                     Atom otherAtom = bond.GetOtherAtom(this);
-                    Atom atom2 = this;
-                    Atom atom3 = bond2.GetOtherAtom(this);
-                    Point3d p = Point3d.Vector(atom2.Xyz, otherAtom.Xyz);
-                    Point3d d2 = Point3d.Vector(atom2.Xyz, atom3.Xyz);
+                    Atom secondOtherAtom = bond2.GetOtherAtom(this);
+                    Point3d p = Point3d.Vector(this.Xyz, otherAtom.Xyz);
+                    Point3d d2 = Point3d.Vector(this.Xyz, secondOtherAtom.Xyz);
                     if ((p.x + d2.x) < (bond.Length() / 100.0))
                     {
                         return true;
