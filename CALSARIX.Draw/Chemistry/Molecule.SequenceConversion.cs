@@ -83,9 +83,8 @@ namespace CALSARIX.Draw.Chemistry
                 if (SequenceDictionary.Count > 1 || SequenceDictionary.ContainsKey(-1) == false)
                 {
                     // build internal sequence
-                    Molecule seqMol = this;
                     Sequence aSequence = new Sequence();
-                    seqMol.AddChild(aSequence);
+                    this.AddChild(aSequence);
                     ArrayList seqList = new ArrayList();
                     seqList.Add(aSequence);
 
@@ -116,7 +115,7 @@ namespace CALSARIX.Draw.Chemistry
                                 // closed and a new one started.
                                 aSequence = new Sequence();
                                 seqList.Add(aSequence);
-                                seqMol.AddChild(aSequence);
+                                this.AddChild(aSequence);
                             }
                             if (sgpList.Count == 1)
                             {
@@ -134,7 +133,7 @@ namespace CALSARIX.Draw.Chemistry
                                         // start a new sequence
                                         aSequence = new Sequence();
                                         seqList.Add(aSequence);
-                                        seqMol.AddChild(aSequence);
+                                        this.AddChild(aSequence);
                                     }
                                     else if (aSgroup.IsSequenceLeftOpen() == true)
                                     {
@@ -249,7 +248,7 @@ namespace CALSARIX.Draw.Chemistry
                         {
                             aSequence = new Sequence();
                             seqList.Add(aSequence);
-                            seqMol.AddChild(aSequence);
+                            this.AddChild(aSequence);
                             aSequence.CreateSequenceUnit(aGroup); // create seq unit
                         }
                     }
@@ -278,7 +277,7 @@ namespace CALSARIX.Draw.Chemistry
                             Sgroup aSgroup = Sgroups[i] as Sgroup;
                             if (aSgroup.IsChainData == true)
                             {
-                                Chain.CreateChainFromData(aSgroup, seqMol);
+                                Chain.CreateChainFromData(aSgroup, this);
                                 aSgroup.Destroy();
                             }
                             if (aSgroup.IsMutationData == true)
@@ -326,7 +325,7 @@ namespace CALSARIX.Draw.Chemistry
                                                     // and this check leaves a single disulfide per pair.
                                                     if (seqUnit.GetDisulfideWith(otherUnit) == null)
                                                     {
-                                                        Disulfide.CreateDisulfide(seqUnit, otherUnit, seqMol, seqUnit.IsCrosslinked);
+                                                        Disulfide.CreateDisulfide(seqUnit, otherUnit, this, seqUnit.IsCrosslinked);
                                                     }
                                                 }
                                             }
@@ -339,7 +338,7 @@ namespace CALSARIX.Draw.Chemistry
 
                     // Both return paths re-enable ageing before returning.
                     this.DisableAgeUp = false;
-                    return seqMol;
+                    return this;
                 }
             }
 
