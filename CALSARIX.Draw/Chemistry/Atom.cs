@@ -134,12 +134,12 @@ namespace CALSARIX.Draw.Chemistry
                 for (int k = properties.Count - 1; k >= 0; k--)
                 {
                     CALSARIX.Draw.Nodes.NodeProperty property = (CALSARIX.Draw.Nodes.NodeProperty) properties[k];
-                    object property2 = atom.GetProperty(property);
-                    if (property2 is Point3d)
+                    object propertyValue = atom.GetProperty(property);
+                    if (propertyValue is Point3d)
                     {
-                        property2 = new Point3d((Point3d) property2);
+                        propertyValue = new Point3d((Point3d) propertyValue);
                     }
-                    this.SetProperty(property, property2);
+                    this.SetProperty(property, propertyValue);
                 }
             }
             this._xyz.x = atom._xyz.x;
@@ -1977,8 +1977,8 @@ namespace CALSARIX.Draw.Chemistry
             ChemText parent = base.GetParent(ChemText.OTYPE) as ChemText;
             if (((parent != null) && (force || !parent.Explicit)) && (((StereoGroup) parent.GetParent(StereoGroup.OTYPE)) != null))
             {
-                StereoGroup parent2 = (StereoGroup) parent.GetParent(StereoGroup.OTYPE);
-                if ((parent2 != null) && (parent2.Type == StereoGroup.StereoGroupType.Absolute))
+                StereoGroup group = (StereoGroup) parent.GetParent(StereoGroup.OTYPE);
+                if ((group != null) && (group.Type == StereoGroup.StereoGroupType.Absolute))
                 {
                     parent.Destroy();
                 }
