@@ -678,10 +678,10 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                ArrayList property = this.GetArrayListProperty(ATOMNAMELIST);
-                if ((property != null) && ((property.Count == 2) && !this.AtomListLogic))
+                ArrayList atomNames = this.GetArrayListProperty(ATOMNAMELIST);
+                if ((atomNames != null) && ((atomNames.Count == 2) && !this.AtomListLogic))
                 {
-                    foreach (string name in property)
+                    foreach (string name in atomNames)
                     {
                         if ((string.Compare(name, "N", true) != 0) && (string.Compare(name, "O", true) != 0))
                         {
@@ -702,10 +702,10 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     return true;
                 }
-                ArrayList property = this.GetArrayListProperty(ATOMNAMELIST);
-                if ((property != null) && ((property.Count == 2) && !this.AtomListLogic))
+                ArrayList atomNames = this.GetArrayListProperty(ATOMNAMELIST);
+                if ((atomNames != null) && ((atomNames.Count == 2) && !this.AtomListLogic))
                 {
-                    foreach (string name in property)
+                    foreach (string name in atomNames)
                     {
                         if ((string.Compare(name, "N", true) != 0) && (string.Compare(name, "O", true) != 0))
                         {
@@ -814,8 +814,8 @@ namespace CALSARIX.Draw.Chemistry
 
         public bool IsRgroupAtom()
         {
-            ArrayList property = this.GetArrayListProperty(RGROUP_LABELLOCATION);
-            return ((property != null) && (property.Count > 0));
+            ArrayList labels = this.GetArrayListProperty(RGROUP_LABELLOCATION);
+            return ((labels != null) && (labels.Count > 0));
         }
 
         public bool IsStereoAtomType()
@@ -1707,12 +1707,12 @@ namespace CALSARIX.Draw.Chemistry
         /// </summary>
         public override void Destroy()
         {
-            ArrayList childrenOfType = this.GetChildrenOfType(TagData.OTYPE);
-            if (childrenOfType != null)
+            ArrayList tags = this.GetChildrenOfType(TagData.OTYPE);
+            if (tags != null)
             {
-                for (int i = childrenOfType.Count - 1; i >= 0; i--)
+                for (int i = tags.Count - 1; i >= 0; i--)
                 {
-                    TagData data = (TagData) childrenOfType[i];
+                    TagData data = (TagData) tags[i];
                     if (data != null)
                     {
                         data.Destroy();
