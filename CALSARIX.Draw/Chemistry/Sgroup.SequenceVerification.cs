@@ -149,13 +149,13 @@ namespace CALSARIX.Draw.Chemistry
 
 							if (otherUnit == null)
 								return Sgroup.SequenceVerificationEnum.Other;
-							SequenceModificationElement.PositionEnum p2 = otherUnit.GetCurrentPosition();
+							SequenceModificationElement.PositionEnum otherPosition = otherUnit.GetCurrentPosition();
 
 							// A missing first attachment point is allowed only at the N-terminus,
 							// and a missing second one only at the C-terminus.
-							if ((sgin.GetFirstAttachPoint() == null) && (p2 != SequenceModificationElement.PositionEnum.NTerminal))
+							if ((sgin.GetFirstAttachPoint() == null) && (otherPosition != SequenceModificationElement.PositionEnum.NTerminal))
 								return Sgroup.SequenceVerificationEnum.Other;
-							if ((sgin.GetSecondAttachPoint() == null) && (p2 != SequenceModificationElement.PositionEnum.CTerminal))
+							if ((sgin.GetSecondAttachPoint() == null) && (otherPosition != SequenceModificationElement.PositionEnum.CTerminal))
 								return Sgroup.SequenceVerificationEnum.Other;
 						}
 					}

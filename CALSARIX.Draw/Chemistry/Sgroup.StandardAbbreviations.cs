@@ -949,8 +949,8 @@ namespace CALSARIX.Draw.Chemistry
 
                                 ArrayList sgroups = childAtom.GetParentsOfType(OTYPE);
                                 if (sgroups != null)
-                                    foreach (Sgroup p2 in sgroups)
-                                        expandedMol.AddChild(p2);
+                                    foreach (Sgroup parentSgroup in sgroups)
+                                        expandedMol.AddChild(parentSgroup);
 
                                 ArrayList atomBonds = childAtom.Bonds;
                                 if (atomBonds != null)
