@@ -1176,10 +1176,10 @@ namespace CALSARIX.Draw.Chemistry
 		#endregion
 
 		#region  Static methods
-		public static bool IsIdenticalStructure(Molecule mol1, Molecule mo2)
+		public static bool IsIdenticalStructure(Molecule mol1, Molecule mol2)
 		{
             string nemakey1 = CaldaDexAPIIO.GetNEMAKey(mol1);
-            string nemakey2 = CaldaDexAPIIO.GetNEMAKey(mo2);
+            string nemakey2 = CaldaDexAPIIO.GetNEMAKey(mol2);
 
             // The comparison is case-sensitive, and two null keys compare equal.
             return (String.Compare(nemakey1, nemakey2, false) == 0);
