@@ -2371,10 +2371,10 @@ namespace CALSARIX.Draw.Chemistry.IO
                             {
                                 resultingMolecule.Translate(bioshape.BoundingRect.Left - resultingMolecule.BBox.X, bioshape.BoundingRect.Top - resultingMolecule.BBox.Y);
                                 var majorAxis = new Point3d(bioshape.BoundingRect.Right, bioshape.BoundingRect.Bottom - resultingMolecule.BBox.Height / 2);
-                                var origionalMinorAxis = new Point3d(bioshape.BoundingRect.Left, bioshape.BoundingRect.Top);
+                                var originalMinorAxis = new Point3d(bioshape.BoundingRect.Left, bioshape.BoundingRect.Top);
                                 var minorAxis = new Point3d(bioshape.BoundingRect.Right, bioshape.BoundingRect.Bottom);
 
-                                double angleRad = bioshape.CenterPoint.AngleInRadians(bioshape.MinorAxisEndPoint, origionalMinorAxis);
+                                double angleRad = bioshape.CenterPoint.AngleInRadians(bioshape.MinorAxisEndPoint, originalMinorAxis);
 
                                 resultingMolecule.ZLayer = bioshape.ZOrder;
                                 foreach (NodeProperty nodeProperty in GraphicsObject.AllGraphicsObjectTypes)
