@@ -598,7 +598,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					imaginaryBoundaryY = fragXyz.y;
 				}
 
-				RotateFlipTool.Mode flag = RotateFlipTool.Mode.Empty;
+				RotateFlipTool.Mode flipMode = RotateFlipTool.Mode.Empty;
 
 				// The fragment should be mirrored exactly when the press point and the current
 				// pointer lie on opposite sides of the centre. Same side with a flip pending
@@ -607,14 +607,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					if (hFlipped)
 					{
-						flag = RotateFlipTool.Mode.HORIZONTALFLIP;
+						flipMode = RotateFlipTool.Mode.HORIZONTALFLIP;
 						dirty = true;
 						hFlipped = false;
 					}
 				}
 				else if (!hFlipped)
 				{
-					flag = RotateFlipTool.Mode.HORIZONTALFLIP;
+					flipMode = RotateFlipTool.Mode.HORIZONTALFLIP;
 					dirty = true;
 					hFlipped = true;
 				}
@@ -623,21 +623,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					if (vFlipped)
 					{
-						flag = RotateFlipTool.Mode.VERTICALFLIP;
+						flipMode = RotateFlipTool.Mode.VERTICALFLIP;
 						dirty = true;
 						vFlipped = false;
 					}
 				}
 				else if (!vFlipped)
 				{
-					flag = RotateFlipTool.Mode.VERTICALFLIP;
+					flipMode = RotateFlipTool.Mode.VERTICALFLIP;
 					dirty = true;
 					vFlipped = true;
 				}
 
-				// flag holds one axis. If both axes change in the same event, the vertical one is
+				// flipMode holds one axis. If both axes change in the same event, the vertical one is
 				// set last.
-				if (flag != RotateFlipTool.Mode.Empty)
+				if (flipMode != RotateFlipTool.Mode.Empty)
 				{
 					if (selectedFrags != null && selectedFrags.Count > 0)
 					{
@@ -649,13 +649,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							// parent recurses into it, and a second flip would undo the first.
 							if (parFrag == null || selectedFrags.IndexOf(parFrag) < 0)
 							{
-								flip(frag, flag);
+								flip(frag, flipMode);
 							}
 						}
 					}
 					else
 					{
-						flip((Fragment) objectPressed, flag);
+						flip((Fragment) objectPressed, flipMode);
 					}
 				}
 			}
@@ -899,8 +899,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// method flip to flip the fragment
         /// </summary>
         /// <param name="frag">The fragment Fragment</param>
-        /// <param name="flag">The flag Mode</param>
-        private void flip(Fragment frag, RotateFlipTool.Mode flag)
+        /// <param name="flipMode">The flip Mode</param>
+        private void flip(Fragment frag, RotateFlipTool.Mode flipMode)
         {
             
             if (fragXyz == null)
@@ -911,17 +911,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 fragXyz.x = boundingBox.Left + boundingBox.Width / 2;
                 fragXyz.y = boundingBox.Bottom + boundingBox.Height / 2;
             }
-            flipFragment(frag, flag, fragXyz.x, fragXyz.y);
+            flipFragment(frag, flipMode, fragXyz.x, fragXyz.y);
         }
 
         /// <summary>
         /// Flip fragment method
         /// </summary>
         /// <param name="frag">The fragment Fragment</param>
-        /// <param name="flag">RotateFlipTool.Mode flag</param>
+        /// <param name="flipMode">RotateFlipTool.Mode flipMode</param>
         /// <param name="centerX">double centerX</param>
         /// <param name="centerY">double centerY</param>
-        internal void flipFragment(Fragment frag, RotateFlipTool.Mode flag, double centerX, double centerY)
+        internal void flipFragment(Fragment frag, RotateFlipTool.Mode flipMode, double centerX, double centerY)
         {
             ArrayList children = frag.ChildrenTypes;
             if (children != null)
@@ -930,11 +930,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					Editor.BeginUndoBlock("flip");
 				}
-                for (int i = 0, num = children.Count; i < num; i++)
+                for (int i = 0, childTypeCount = children.Count; i < childTypeCount; i++)
                 {
                     NodeProperty t = (NodeProperty)children[i];
                     ArrayList ali = frag.GetChildrenOfType(t);
-                    if (flag == RotateFlipTool.Mode.HORIZONTALFLIP)
+                    if (flipMode == RotateFlipTool.Mode.HORIZONTALFLIP)
                     {
                         if (ali != null)
                         {
@@ -966,7 +966,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         fragXyz.x = boundingBox.Left + boundingBox.Width / 2;
                                         fragXyz.y = boundingBox.Bottom + boundingBox.Height / 2;
                                     }
-                                    flipFragment((Fragment)n, flag, fragXyz.x, fragXyz.y);
+                                    flipFragment((Fragment)n, flipMode, fragXyz.x, fragXyz.y);
                                 }
                                 else if (t == ReactionArrow.OTYPE)
                                 {
@@ -987,7 +987,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             }
                         }
                     }
-                    else if (flag == RotateFlipTool.Mode.VERTICALFLIP)
+                    else if (flipMode == RotateFlipTool.Mode.VERTICALFLIP)
                     {
                         if (ali != null)
                         {
@@ -1012,7 +1012,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         fragXyz.x = boundingBox.Left + boundingBox.Width / 2;
                                         fragXyz.y = boundingBox.Bottom + boundingBox.Height / 2;
                                     }
-                                    flipFragment((Fragment)n, flag, fragXyz.x, fragXyz.y);
+                                    flipFragment((Fragment)n, flipMode, fragXyz.x, fragXyz.y);
                                 }
                             }
                         }
@@ -1049,23 +1049,23 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// method to flip the atom
         /// </summary>
         /// <param name="atom">The atom Atom</param>
-        /// <param name="flag">The flag Mode</param>
-        private void flipAtom(Atom atom, RotateFlipTool.Mode flag)
+        /// <param name="flipMode">The flip Mode</param>
+        private void flipAtom(Atom atom, RotateFlipTool.Mode flipMode)
         {
             // Mirrors the atom's whole parent fragment about the atom's own position.
             Fragment frag = (Fragment)atom.GetParent(Fragment.OTYPE);
             double xpt = atom.Xyz.x;
             double ypt = atom.Xyz.y;
-            flipFragment(frag, flag, xpt, ypt);
+            flipFragment(frag, flipMode, xpt, ypt);
         }
 
         /// <summary>
         /// method to calculate imaginary line between the two atoms to create the boundary
         /// </summary>
         /// <param name="atom">The atom Atom</param>
-        /// <param name="flag">The flag Mode</param>
+        /// <param name="flipMode">The flip Mode</param>
         ///<returns>double</returns>
-        private double calculateImaginaryLine(Atom atom, RotateFlipTool.Mode flag)
+        private double calculateImaginaryLine(Atom atom, RotateFlipTool.Mode flipMode)
         {
             double distance = 0;
             Fragment parent = (Fragment)atom.GetParent(Fragment.OTYPE);
@@ -1081,7 +1081,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         Point3d pt2 = (Point3d)al2.GetProperty(ChemGraphicsObject.XYZ);
                         double numToBeCompared;
-                        if (flag == RotateFlipTool.Mode.HORIZONTALFLIP)
+                        if (flipMode == RotateFlipTool.Mode.HORIZONTALFLIP)
                         {
                             numToBeCompared = Math.Abs(pt1.x - pt2.x);
                         }
@@ -1092,7 +1092,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         if (numToBeCompared > diff)
                         {
                             diff = numToBeCompared;
-                            if (flag == RotateFlipTool.Mode.HORIZONTALFLIP)
+                            if (flipMode == RotateFlipTool.Mode.HORIZONTALFLIP)
                             {
                                 distance = pt2.x;
                             }
@@ -1111,9 +1111,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <summary>
         /// method to flip all the fragments in the document editor
         /// </summary>
-        /// <param name="flag">The flag Mode</param>
+        /// <param name="flipMode">The flip Mode</param>
         /// <param name="centerSpecified">bool centerSpecified</param>
-        private void flipAll(RotateFlipTool.Mode flag, bool centerSpecified)
+        private void flipAll(RotateFlipTool.Mode flipMode, bool centerSpecified)
         {
             Point3d coordinateCenter = null;
 
@@ -1136,11 +1136,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             if (fragments != null)
             {
-                for (int i = 0, num = fragments.Count; i < num; i++)
+                for (int i = 0, fragmentCount = fragments.Count; i < fragmentCount; i++)
                 {
                     Fragment frag = (Fragment)fragments[i];
                     ArrayList atoms = frag.GetChildrenOfType(Atom.OTYPE);
-                    if (flag == RotateFlipTool.Mode.HORIZONTALFLIP)
+                    if (flipMode == RotateFlipTool.Mode.HORIZONTALFLIP)
                     {
                         if (atoms != null)
                         {
@@ -1152,7 +1152,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             }
                         }
                     }
-                    else if (flag == RotateFlipTool.Mode.VERTICALFLIP)
+                    else if (flipMode == RotateFlipTool.Mode.VERTICALFLIP)
                     {
                         if (atoms != null)
                         {
@@ -1190,7 +1190,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 for (int p = 0, n = arrows.Count; p < n; p++)
                 {
                     ReactionArrow arrow = (ReactionArrow)arrows[p];
-                    if (flag == RotateFlipTool.Mode.HORIZONTALFLIP)
+                    if (flipMode == RotateFlipTool.Mode.HORIZONTALFLIP)
                     {
                         // The arrow's ends are swapped first, then the arrow moves by the mean of
                         // the two mirror shifts. For example, with start 1, end 3 and centre 5,
@@ -1203,7 +1203,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         double newEndX = -((arrow.EndCoordinate.x - coordinateCenter.x) * 2);
                         arrow.Translate((newStartX + newEndX) / 2, 0);
                     }
-                    else if (flag == RotateFlipTool.Mode.VERTICALFLIP)
+                    else if (flipMode == RotateFlipTool.Mode.VERTICALFLIP)
                     {
                         double coordY1 = arrow.StartCoordinate.y;
                         double coordY2 = arrow.EndCoordinate.y;
@@ -1220,12 +1220,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 for (int q = 0, n = reactionPluses.Count; q < n; q++)
                 {
                     ReactionPlus plus = (ReactionPlus)reactionPluses[q];
-                    if (flag == RotateFlipTool.Mode.HORIZONTALFLIP)
+                    if (flipMode == RotateFlipTool.Mode.HORIZONTALFLIP)
                     {
                         double newX = -((plus.Coordinate.x - coordinateCenter.x) * 2);
                         plus.Translate(newX, 0);
                     }
-                    else if (flag == RotateFlipTool.Mode.VERTICALFLIP)
+                    else if (flipMode == RotateFlipTool.Mode.VERTICALFLIP)
                     {
                         double newY = -((plus.Coordinate.y - coordinateCenter.y) * 2);
                         plus.Translate(0, newY);
