@@ -271,7 +271,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// </summary>
         protected void SetIsotope(Atom atom, int inputVal, int mass)
         {
-            int num = inputVal - mass;
+            int massOffset = inputVal - mass;
 
             DisplayPreferences dps = Editor.Renderer.Preferences;
 
@@ -279,16 +279,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             // For hydrogen with an offset of 1 or 2, the isotope property is replaced by the D or
             // T name.
-            if (atomType == 1 && (num < 3 && num > 0) && dps.DisplayDandT)
+            if (atomType == 1 && (massOffset < 3 && massOffset > 0) && dps.DisplayDandT)
             {
                 // Convert to deuterium and tritium
 
-                if (num == 1)
+                if (massOffset == 1)
                 {
                     atom.Name = "D";
                     atom.RemoveProperty(Atom.ISOTOPE);
                 }
-                else if (num == 2)
+                else if (massOffset == 2)
                 {
                     atom.Name = "T";
                     atom.RemoveProperty(Atom.ISOTOPE);
@@ -296,10 +296,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             else
             {
-                if (atomType == 1 && (num < 3 && num > 0))
+                if (atomType == 1 && (massOffset < 3 && massOffset > 0))
                 {
                     // set isotope minus mass
-                    atom.Isotope = num;
+                    atom.Isotope = massOffset;
                 }
                     // Check if is ??H
                 else if (atomType == PTable.UNQ)
@@ -308,16 +308,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     if (dps.DisplayDandT)
                     {
                         // Offset 1 falls through every branch here and leaves the atom unchanged.
-                        if (num == 2)
+                        if (massOffset == 2)
                         {
                             atom.Name = "T";
                         }
-                        else if (num > 2)
+                        else if (massOffset > 2)
                         {
                             atom.Name = "H";
-                            atom.Isotope = num;
+                            atom.Isotope = massOffset;
                         }
-                        else if (num == 0)
+                        else if (massOffset == 0)
                         {
                             atom.Name = "H";
                         }
@@ -326,7 +326,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         atom.Name = "H";
                         // set isotope minus mass
-                        atom.Isotope = num;
+                        atom.Isotope = massOffset;
                     }
                 }
                     // Check if is ?H
@@ -336,17 +336,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     if (dps.DisplayDandT)
                     {
                         // Offset 2 falls through every branch here and leaves the atom unchanged.
-                        if (num == 1)
+                        if (massOffset == 1)
                         {
                             atom.Name = "D";
                         }
-                        else if (num > 2)
+                        else if (massOffset > 2)
                         {
                             atom.SetProperty(Atom.NAME, "H");
                             // set isotope minus mass
-                            atom.Isotope = num;
+                            atom.Isotope = massOffset;
                         }
-                        else if (num == 0)
+                        else if (massOffset == 0)
                         {
                             atom.Name = "H";
                         }
@@ -355,10 +355,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         atom.Name = "H";
                         // set isotope minus mass
-                        atom.Isotope = num;
+                        atom.Isotope = massOffset;
                     }
                 }
-                else if(num==0)
+                else if(massOffset==0)
                 {
                     // For other elements an offset of 0 is stored as 200, not as 0.
                     atom.Isotope = 200; 
@@ -366,7 +366,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else
                 {
                     // Otherwise, set isotope
-                    atom.Isotope = num;
+                    atom.Isotope = massOffset;
                 }
 			}
 

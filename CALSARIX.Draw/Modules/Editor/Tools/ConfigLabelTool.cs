@@ -313,12 +313,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// </summary>
         private bool IsFragMenuVisible()
         {
-            var obj = Editor.Molecule.GetChild(Fragment.OTYPE);
+            var firstFragment = Editor.Molecule.GetChild(Fragment.OTYPE);
             if (selectedObjectsHash[Fragment.OTYPE] != null)
             {
                 return true;
             }
-            else if (obj != null && selectedObjectsHash.Count <= 0)
+            else if (firstFragment != null && selectedObjectsHash.Count <= 0)
             {
                 return true;
             }

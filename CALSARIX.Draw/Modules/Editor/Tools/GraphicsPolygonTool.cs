@@ -66,13 +66,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					addSplinePoint(spline_points, inf[i]); // source co ordinates
 				}
 				addSplinePoint(spline_points, inf.Dragged);
-				GraphicsPolygon obj = new GraphicsPolygon();
-				obj.PolyPoints = spline_points.ToArray(); // "move outline" values
+				GraphicsPolygon polygon = new GraphicsPolygon();
+				polygon.PolyPoints = spline_points.ToArray(); // "move outline" values
 				
-				if (obj.PolyPoints.Length <= 1)
+				if (polygon.PolyPoints.Length <= 1)
 				    return null;
                 
-				return obj;
+				return polygon;
 			}
 			return null;
 		}

@@ -2601,10 +2601,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             ArrayList canvasObjects = canvas.CanvasObjects;
             if (canvasObjects != null)
             {
-                int num;
-                if ((num = canvasObjects.Count) > 0)
+                int objectCount;
+                if ((objectCount = canvasObjects.Count) > 0)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < objectCount; i++)
                     {
                         CanvasObject o = (CanvasObject)canvasObjects[i];
                         if ((o != null) && o.Selected)

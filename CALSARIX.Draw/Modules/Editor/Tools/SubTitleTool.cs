@@ -183,7 +183,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // still checked and the menu is still displayed.
                         if (this.CheckForReagentFragment())
                             continue;
-                        bool flag = true;
+                        bool showGraphics = true;
 
                         try
                         {
@@ -211,18 +211,18 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         }
                                     }
                                     if (ellipse && chemline)
-                                        flag = false;
+                                        showGraphics = false;
                                 }                                
                             }
                         }
                         catch
                         {
-                            flag = true;
+                            showGraphics = true;
                         }
 
-                        if (flag)
+                        if (showGraphics)
                         {
-                            Nodes.NodeProperty[] array = new Nodes.NodeProperty[]
+                            Nodes.NodeProperty[] plainShapeTypes = new Nodes.NodeProperty[]
 					        {
 						        GraphicsRectangle.OTYPE,
 						        GraphicsRoundedRectangle.OTYPE,
@@ -237,21 +237,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             // Counts how many of the listed shape types are in the selection; for
                             // example, a rectangle plus an atom gives a count of 1 against a hash
                             // count of 2.
-                            int num = 0;
-                            for (int j = 0; j < array.Length; j++)
+                            int plainShapeCount = 0;
+                            for (int j = 0; j < plainShapeTypes.Length; j++)
                             {
-                                if (this.selectedObjectsHash[array[j]] != null)
-                                    num++;
+                                if (this.selectedObjectsHash[plainShapeTypes[j]] != null)
+                                    plainShapeCount++;
                             }
                             if (this.childObject == null)
                             {
                                 // The section shows only when something besides these plain shapes
                                 // is selected, so a selection of shapes alone gets no graphics
                                 // heading.
-                                if (this.selectedObjectsHash.Count > num)
+                                if (this.selectedObjectsHash.Count > plainShapeCount)
                                     this.AddToActiveMenuItems((System.ComponentModel.Component)component, GraphicsObject.OTYPE);
                             }
-                            else if ((this.childObject is GraphicsGenericLine || this.childObject is GraphicsShape || this.childObject is ChemObject) && this.selectedObjectsHash.Count > num)
+                            else if ((this.childObject is GraphicsGenericLine || this.childObject is GraphicsShape || this.childObject is ChemObject) && this.selectedObjectsHash.Count > plainShapeCount)
                             {
                                 this.AddToActiveMenuItems((System.ComponentModel.Component)component, GraphicsObject.OTYPE);
                             }
