@@ -139,9 +139,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override void menuItem_click(object sender, System.EventArgs e)
         {
-            object obj = sender;
-
-            string command = ((DrawMenuItem)obj).MenuName;
+            string command = ((DrawMenuItem)sender).MenuName;
             // "Off" clears the labels directly without opening a palette.
             if (command.Equals(OFF))
             {
@@ -159,7 +157,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 // The group list is loaded lazily before it is first needed.
                 if (this.ArraySymbols == null) GetIxlarix(this.ixlarixObj);
-                string title = ((DrawMenuItem)obj).Text;
+                string title = ((DrawMenuItem)sender).Text;
                 this.CreatePaletteDialog(command, title);
             }
         }
@@ -170,8 +168,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// </summary>
         void ActionPerformed(System.Object event_sender, System.EventArgs event_Renamed)
         {
-            var obj = event_sender as ToggleButton;
-            String command = obj.Command;
+            var toggleButton = event_sender as ToggleButton;
+            String command = toggleButton.Command;
             // Set the property for each atom in the selection list.
             this.Editor.BeginUndoBlock("set property for ixlarix " + command);
 
@@ -179,7 +177,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             for (int i = 0; i < this.atoms.Count; i++)
             {
                 var atom = (Atom)this.atoms[i];
-                this.SetPropertyForIxlarix(atom, obj.Tag as string);
+                this.SetPropertyForIxlarix(atom, toggleButton.Tag as string);
             }
 
             this.Editor.EndUndoBlock();

@@ -333,15 +333,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 	  public void actionPerformed(object event_sender, System.EventArgs event_Renamed)
 	  {
-		object obj = event_sender;
-		if (obj is DrawMenuItem)
+		if (event_sender is DrawMenuItem)
 		{
-		  if (((DrawMenuItem) obj).MenuName.Equals(REPEAT))
+		  if (((DrawMenuItem) event_sender).MenuName.Equals(REPEAT))
 		  {
 			createPaletteDialog(LinkNodes.LINKNODE_MAX_VALUE.PropertyName, "Repeat atom 1 to N");
 		  }
 		}
-		else if (obj is ToggleButton)
+		else if (event_sender is ToggleButton)
 		{
 		  // The button text is either "Off" or a number from 2 to 100, which int.Parse below
 		  // depends on.
