@@ -1779,9 +1779,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             if (pattern == null) pattern = string.Empty;
             if (i == -1) pattern = text;
-            // The flag 1 equals SIMILARSEARCH, so a find-next call always uses prefix matching,
+            // The search mode is SIMILARSEARCH, so a find-next call always uses prefix matching,
             // even when the first search was exact.
-            pathchild = Search(i, 1, usePseudoAtomCode);
+            pathchild = Search(i, SIMILARSEARCH, usePseudoAtomCode);
             return pathchild;
         }
 
@@ -1844,7 +1844,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// of path. A hit leaves path pointing at the node that holds the hit, and a miss pops
         /// every node it pushed.
         /// </summary>
-        private ListViewItem SearchImpl(int i, int flag, bool usePseudoAtomCode)
+        private ListViewItem SearchImpl(int i, int searchMode, bool usePseudoAtomCode)
         {
             int n = path.Count;
             //Get top node in path
@@ -1883,12 +1883,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         }
                     }
                     //check if the item name is the same as pattern
-                    if (flag == SIMILARSEARCH && string.Compare(pattern, 0, s, 0, length, true) == 0)
+                    if (searchMode == SIMILARSEARCH && string.Compare(pattern, 0, s, 0, length, true) == 0)
                     {
                         item = child;
                         break;
                     }
-                    else if (flag == EXACTSEARCH && pattern.ToUpper().Equals(s.ToUpper()))
+                    else if (searchMode == EXACTSEARCH && pattern.ToUpper().Equals(s.ToUpper()))
                     {
                         item = child;
                         break;
@@ -1907,7 +1907,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     //push that child node onto path
                     path.Add(child);
                     //recursively call SearchImpl on that child node
-                    item = SearchImpl(-1, flag, usePseudoAtomCode);
+                    item = SearchImpl(-1, searchMode, usePseudoAtomCode);
                     // item != null, find it
                     if (item != null)
                         break;
@@ -1926,7 +1926,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// first, then its child tree nodes. When nothing is found under the top node, the loop
         /// further down climbs back up the path and continues with the top node's next sibling.
         /// </summary>
-        private ListViewItem Search(int i, int flag, bool usePseudoAtomCode)
+        private ListViewItem Search(int i, int searchMode, bool usePseudoAtomCode)
         {
             int n = path.Count;
             //Get top node in path
@@ -1960,12 +1960,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         }
                     }
                     //check if the item name is the same as pattern
-                    if (flag == SIMILARSEARCH && string.Compare(pattern, 0, s, 0, length, true) == 0)
+                    if (searchMode == SIMILARSEARCH && string.Compare(pattern, 0, s, 0, length, true) == 0)
                     {
                         item = child;
                         break;
                     }
-                    else if (flag == EXACTSEARCH && pattern.ToUpper().Equals(s.ToUpper()))
+                    else if (searchMode == EXACTSEARCH && pattern.ToUpper().Equals(s.ToUpper()))
                     {
                         item = child;
                         break;
@@ -1984,7 +1984,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     //push that child node onto path
                     path.Add(child);
                     //recursively call SearchImpl on that child node
-                    item = SearchImpl(-1, flag, usePseudoAtomCode);
+                    item = SearchImpl(-1, searchMode, usePseudoAtomCode);
                     // item != null, find it
                     if (item != null)
                         break;
@@ -2007,7 +2007,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     index += (old.Tag as ArrayList).Count;
                 }
                 path.Remove(top);
-                item = SearchImpl(index, flag, usePseudoAtomCode);
+                item = SearchImpl(index, searchMode, usePseudoAtomCode);
                 if (item == null)
                 {
                     n--;
