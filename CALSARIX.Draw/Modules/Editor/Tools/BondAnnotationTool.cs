@@ -1222,9 +1222,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// createPaletteDialog shows the dialog modally, so commitchanges and the rxn
 				// fields already hold the user's choice by the time the next line runs.
-				String str = (((DrawMenuItem) source).Text);
+				String title = (((DrawMenuItem) source).Text);
 				commitchanges = false;
-				createPaletteDialog(Bond.RXN_ORDER.PropertyName, str);
+				createPaletteDialog(Bond.RXN_ORDER.PropertyName, title);
 				
 				if (commitchanges)
 				{

@@ -3020,9 +3020,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     bool onlyAdd = true;
                     if (parBig != null && parBig.Count > 0)
                     {
-                        foreach (Sgroup s1 in parBig)
+                        foreach (Sgroup parentSgroup in parBig)
                         {
-                            if (currentSgroups.Contains(s1) && expand != s1.ExpandedFlag)
+                            if (currentSgroups.Contains(parentSgroup) && expand != parentSgroup.ExpandedFlag)
                             {
                                 onlyAdd = false;
                                 break;
@@ -3055,9 +3055,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     bool onlyCan = true;
                     if (childBig != null && childBig.Count > 0)
                     {
-                        foreach (Sgroup s1 in childBig)
+                        foreach (Sgroup childSgroup in childBig)
                         {
-                            if (currentSgroups.Contains(s1))
+                            if (currentSgroups.Contains(childSgroup))
                             {
                                 onlyCan = false;
                                 break;
@@ -3776,9 +3776,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             string prefPathFileName = this.Editor.PreferencesPathFileName;
             if (prefPathFileName != null)
             {
-                using (System.IO.Stream s1 = new System.IO.FileStream(prefPathFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                using (System.IO.Stream prefStream = new System.IO.FileStream(prefPathFileName, System.IO.FileMode.Create, System.IO.FileAccess.Write))
                 {
-                    this.SavePreferenceChange(s1);
+                    this.SavePreferenceChange(prefStream);
                 }
             }
             

@@ -3065,19 +3065,19 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             MoleculeRenderer renderer = (MoleculeRenderer)this.TheCanvas;
             Atom createdOrChangedAtom = null;
 
-            string str = this.currentstring;
+            string typedText = this.currentstring;
 
             // Charge and radical are parsed afresh from the typed text for each in-place edit.
             charge = 0;
             radical = 0;
 
-            if (str.Length == 0)
+            if (typedText.Length == 0)
             {
-                str = "C";
+                typedText = "C";
             }
             bool isPriorityTemplate = false;
 
-            if ((this.Editor.TemplatesExceptional != null) && (IsPriorityTemplateString(str)))
+            if ((this.Editor.TemplatesExceptional != null) && (IsPriorityTemplateString(typedText)))
             {
                 isPriorityTemplate = true;
             }
@@ -3087,15 +3087,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 // Text that already matches what is shown changes nothing. Atoms are compared
                 // case-insensitively, abbreviation text exactly.
-                if ((currentatom != null && GetAtomSymbol(currentatom).ToUpper().Equals(str.ToUpper()))
-                    || (pickedAbbrev != null && pickedAbbrev.Text.Equals(str)))
+                if ((currentatom != null && GetAtomSymbol(currentatom).ToUpper().Equals(typedText.ToUpper()))
+                    || (pickedAbbrev != null && pickedAbbrev.Text.Equals(typedText)))
                 {
                     return;
                 }
 
-                if (isPriorityTemplate || !UpdateAtom(currentatom, str))
+                if (isPriorityTemplate || !UpdateAtom(currentatom, typedText))
                 {
-                    sgroup = UpdateToAbbrev(currentatom, str);
+                    sgroup = UpdateToAbbrev(currentatom, typedText);
 
                     // A template placed expanded loses its sgroup, leaving only the atoms. A
                     // contracted one is kept as an abbreviation.
@@ -3110,12 +3110,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         if (isPriorityTemplate)
                         {
-                            UpdateAtom(currentatom, str);
+                            UpdateAtom(currentatom, typedText);
                             createdOrChangedAtom = currentatom;
                         }
                         else
                         {
-                            sgroup = CreateAbbrev(currentatom, str);
+                            sgroup = CreateAbbrev(currentatom, typedText);
                         }
                     }
                 }
@@ -3133,12 +3133,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 else
                 {
-                    createdOrChangedAtom = AddAtom(renderer, currentPos, str);
+                    createdOrChangedAtom = AddAtom(renderer, currentPos, typedText);
                 }
 
                 if (createdOrChangedAtom == null)
                 {
-                    sgroup = AddAbbrev(currentPos, str);
+                    sgroup = AddAbbrev(currentPos, typedText);
 
                     if (sgroup != null && sgroup.ExpandedFlag)
                     {
@@ -3152,11 +3152,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         if (isPriorityTemplate)
                         {
-                            createdOrChangedAtom = AddAtom(renderer, currentPos, str);
+                            createdOrChangedAtom = AddAtom(renderer, currentPos, typedText);
                         }
                         else
                         {
-                            sgroup = CreateAbbrev(currentPos, str);
+                            sgroup = CreateAbbrev(currentPos, typedText);
                         }
                     }
                 }
@@ -3185,7 +3185,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// </summary>
         private String GetAtomSymbol(Atom atom, bool includeHydrogens)
         {
-            String str;
+            String label;
             String atyped = atom.Name;
             if (atom.AtomNameList != null)
             {
@@ -3203,30 +3203,30 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     theValue = this.Editor.EditorModulePtable.InstanceAtomTypeCalcMass(atom.Type);
 
-                    str = theValue.ToString();
+                    label = theValue.ToString();
                 }
                 else
                 {
                     theValue = isot + this.Editor.EditorModulePtable.InstanceAtomTypeCalcMass(atom.Type);
 
-                    str = theValue.ToString();
+                    label = theValue.ToString();
                 }
 
-                str += atyped;
+                label += atyped;
             }
             else
             {
-                str = atyped;
+                label = atyped;
             }
             if (includeHydrogens)
             {
                 int hcount = atom.ImplicitHydrogenCount;
                 if (hcount > 0 && NeedsHydrogenLabel(atom))
                 {
-                    str += "H";
+                    label += "H";
                     if (hcount > 1)
                     {
-                        str = str + hcount;
+                        label = label + hcount;
                     }
                 }
             }
@@ -3235,15 +3235,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 // Charge magnitude is written only when above 1, so +1 is "+", -2 is "2-".
                 if ((atom.Charge > 1) || (atom.Charge < -1))
                 {
-                    str = str + Math.Abs(atom.Charge);
+                    label = label + Math.Abs(atom.Charge);
                 }
                 if (atom.Charge > 0)
                 {
-                    str += "+";
+                    label += "+";
                 }
                 else
                 {
-                    str += "-";
+                    label += "-";
                 }
             }
             if (atom.Radical != 0)
@@ -3259,13 +3259,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         case 1:
                         case 3:
-                            str = str + "2.";
+                            label = label + "2.";
                             break;
                         case 2:
-                            str = str + "1.";
+                            label = label + "1.";
                             break;
                         default:
-                            str = (str + String.Empty) + (radical - 1) + ".";
+                            label = (label + String.Empty) + (radical - 1) + ".";
                             break;
                     }
                 }
@@ -3276,21 +3276,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     switch (rad)
                     {
                         case 1:
-                            str = str + ":";
+                            label = label + ":";
                             break;
                         case 2:
-                            str = str + ".";
+                            label = label + ".";
                             break;
                         case 3:
-                            str = str + "^^";
+                            label = label + "^^";
                             break;
                         default:
-                            str = str + ":";
+                            label = label + ":";
                             break;
                     }
                 }
             }
-            return str;
+            return label;
         }
 
         /// <summary>
@@ -3599,9 +3599,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             atom = ConvertAbbreviationIntoAtom(pickedAbbrev);
                             pickedAbbrev = null;
                         }
-                        string str = atom.RGroupLabel;
+                        string rgroupLabel = atom.RGroupLabel;
 
-                        if (str != null && str.Length > 0)
+                        if (rgroupLabel != null && rgroupLabel.Length > 0)
                         {
                             atom.DeleteSecondAttachment();
                         }

@@ -157,7 +157,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		  }
 		}
 
-		string str = "Off";
+		string offLabel = "Off";
 		Graphics g = this.Editor.CreateGraphics();
 		SizeF size = g.MeasureString("100", ButtonFont8R);
 		// Cells are square-ish and sized from the width of "100", the widest label in the palette.
@@ -166,7 +166,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		g.Dispose();
 		// "Off" fills the first cell, (0,0); numbers start at 2 because a repeat count of 1 would
 		// add nothing.
-		button = new ToggleButton(str, ButtonFont8R, widthPerEntry, heightPerEntry);
+		button = new ToggleButton(offLabel, ButtonFont8R, widthPerEntry, heightPerEntry);
 		button.Click += this.actionPerformed;
 		button.Location = new Point(0, 0);
 		dialog.Controls.Add(button);

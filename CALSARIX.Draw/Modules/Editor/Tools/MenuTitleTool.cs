@@ -187,9 +187,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			  }
 			  else if (childObject is Sgroup && name.Equals(SGROUP))
 			  {
-				string str = ((Sgroup) childObject).GetStringProperty(CALSARIX.Draw.Chemistry.Sgroup.TYPE);
+				string sgroupType = ((Sgroup) childObject).GetStringProperty(CALSARIX.Draw.Chemistry.Sgroup.TYPE);
 				// Only superatom ("SUP") Sgroups get the fragment Sgroup entry.
-				if ("SUP".Equals(str))
+				if ("SUP".Equals(sgroupType))
 				{
 				  AddToActiveMenuItems(component, Sgroup.OTYPE);
 				}
@@ -265,10 +265,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			  for (int j = 0, k = sgroups.Count; j < k; j++)
 			  {
 				Sgroup sgroup = (Sgroup) sgroups[j];
-				string str = sgroup.GetStringProperty(CALSARIX.Draw.Chemistry.Sgroup.TYPE);
+				string sgroupType = sgroup.GetStringProperty(CALSARIX.Draw.Chemistry.Sgroup.TYPE);
 				// One superatom anywhere in the selected Sgroups is enough; break prevents adding
 				// the same entry twice.
-				if ("SUP".Equals(str))
+				if ("SUP".Equals(sgroupType))
 				{
 				  AddToActiveMenuItems(component, Sgroup.OTYPE);
 				  break;

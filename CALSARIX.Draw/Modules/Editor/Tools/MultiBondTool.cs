@@ -351,20 +351,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			ICollection atomsExceedinglikelyValence = null;
 			if (Editor != null)
 			{
-				ArrayList arrayList = null;
+				ArrayList changedObjects = null;
 				if (bondStack != null && bondStack.Count >= 1)
 				{
-					arrayList = new ArrayList(bondStack);
+					changedObjects = new ArrayList(bondStack);
 					if (atomStack != null && atomStack.Count >= 1)
 					{
-						arrayList.AddRange(atomStack);
+						changedObjects.AddRange(atomStack);
 					}
 				}
 				else if (atomStack != null && atomStack.Count >= 1)
 				{
-					arrayList = new ArrayList(atomStack);
+					changedObjects = new ArrayList(atomStack);
 				}
-				atomsExceedinglikelyValence = (arrayList != null) ? Editor.GetExceededValenceAtoms(arrayList) : null;
+				atomsExceedinglikelyValence = (changedObjects != null) ? Editor.GetExceededValenceAtoms(changedObjects) : null;
 			}
 
 			//**************<FB 18269 Add a sequence or chain by clicking on single abbreviation>**************

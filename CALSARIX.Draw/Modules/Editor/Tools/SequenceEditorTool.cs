@@ -88,10 +88,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             sequenceChainTool = new SequenceChainTool(editor, w);
             sequenceChainTool.SequenceTool = this;
-            string str = w.GetAttributeValue("mode");
-            if (str != null && str.Length > 0)
+            string modeName = w.GetAttributeValue("mode");
+            if (modeName != null && modeName.Length > 0)
             {
-                SetMode((Mode)Enum.Parse(typeof(Mode), str, true));
+                SetMode((Mode)Enum.Parse(typeof(Mode), modeName, true));
             }
 
             // load abbreviation pallet
@@ -634,7 +634,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         private Abbreviation SearchAbbreviaiton(char key)
         {
-            string str = key.ToString();
+            string keyText = key.ToString();
 
             if (Editor.AbbrevationToolbarList != null)
             {
@@ -651,11 +651,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 // The one-letter lookup follows the case-sensitivity preference.
                                 // The first visible toolbar button that matches wins, so toolbar
                                 // order decides between duplicates.
-                                if (Editor.Renderer.prefs.MakeSequenceToolCaseSensitive && string.Compare(a.OneLetterDisplayName, str, false) == 0)
+                                if (Editor.Renderer.prefs.MakeSequenceToolCaseSensitive && string.Compare(a.OneLetterDisplayName, keyText, false) == 0)
                                 {
                                     return a;
                                 }
-                                else if (!Editor.Renderer.prefs.MakeSequenceToolCaseSensitive && string.Compare(a.OneLetterDisplayName, str, true) == 0)
+                                else if (!Editor.Renderer.prefs.MakeSequenceToolCaseSensitive && string.Compare(a.OneLetterDisplayName, keyText, true) == 0)
                                 {
                                     return a;
                                 }

@@ -164,19 +164,19 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					var s = idat.GetData(DataFormats.StringFormat, true);
 					if (s != null)
 					{
-						String s1 = s.ToString();
+						String clipboardText = s.ToString();
 						// If Length > 0 then interpret this as a string of text which possibly contains a sequence.
-						if (s1 != null && s1.Length > 0)
+						if (clipboardText != null && clipboardText.Length > 0)
 						{
 							// Get all the characters and store in the ArrayList.
 							string temp = string.Empty;
 							ArrayList lines = new ArrayList();
-							for (int i = 0; i < s1.Length; i++)
+							for (int i = 0; i < clipboardText.Length; i++)
 							{
 								// Both '\n' and '\r' end a line, so a CRLF pair only ends one
 								// line, and the empty piece between them is skipped. For example,
 								// "AC\r\n\r\nGT" gives two lines, "AC" and "GT".
-								if (s1[i].Equals('\n') || s1[i].Equals('\r'))
+								if (clipboardText[i].Equals('\n') || clipboardText[i].Equals('\r'))
 								{
 									// Blank lines are never passed on, so PasteSequence only ever
 									// receives non-empty strings.
@@ -185,7 +185,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 									temp = string.Empty;
 								}
 								else
-									temp += s1[i].ToString();
+									temp += clipboardText[i].ToString();
 							}
 							// Add the last piece of string, if any.
 							if (temp.Length > 0)
@@ -203,7 +203,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 									// On failure the raw clipboard text is shown as the message,
 									// so the user sees what was rejected. If Integrator is not a
 									// Form, the cast yields null and the box has no owner.
-									MessageBox.Show(this.Editor.Integrator as System.Windows.Forms.Form, s1, "Unable to paste this text as a sequence");
+									MessageBox.Show(this.Editor.Integrator as System.Windows.Forms.Form, clipboardText, "Unable to paste this text as a sequence");
 								}
 							}
 						}

@@ -344,10 +344,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         // Takes the text after the last colon, so "SIDECHAIN:
                                         // DOWN" yields "DOWN". A blank value leaves the default
                                         // and keeps searching.
-                                        string str = sGroup.FieldDescription.Substring(sGroup.FieldDescription.LastIndexOf(":") + 1).Trim();
-                                        if (!string.IsNullOrEmpty(str))
+                                        string sideChainValue = sGroup.FieldDescription.Substring(sGroup.FieldDescription.LastIndexOf(":") + 1).Trim();
+                                        if (!string.IsNullOrEmpty(sideChainValue))
                                         {
-                                            strSideChain = str;
+                                            strSideChain = sideChainValue;
                                             break;
                                         }
                                     }

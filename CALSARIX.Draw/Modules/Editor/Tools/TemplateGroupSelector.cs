@@ -395,20 +395,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         }
       }
       if (changedOnes != null && changedOnes.Count > 0) {
-        String str = String.Empty;
+        String message = String.Empty;
         if (changedOnes.Count == 1)
-          str = "The " + changedOnes[0] + " template group has unsaved changes.";
+          message = "The " + changedOnes[0] + " template group has unsaved changes.";
         else {
-          str = "The following template groups have unsaved changes:";
+          message = "The following template groups have unsaved changes:";
           foreach (String s in changedOnes) {
-            str = str + "\n- " + s;
+            message = message + "\n- " + s;
           }
         }
-        str += "\n\nTo save your changes, click Cancel and save them.";
-        str += "\nTo discard your changes, click OK.";
+        message += "\n\nTo save your changes, click Cancel and save them.";
+        message += "\nTo discard your changes, click OK.";
         // Cancel is the default button; choosing it returns false so the caller can stop closing
         // and let the user save first.
-        if (MessageBox.Show(Editor.Integrator as Form, str,
+        if (MessageBox.Show(Editor.Integrator as Form, message,
           "Unsaved Template Toolbar", MessageBoxButtons.OKCancel, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button2) == DialogResult.Cancel)
           return false;
       }
@@ -524,10 +524,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         if (node != null) {
           PathListViewItem item = new PathListViewItem(text);
           item.State = MoleculeButton.ButtonState.BrandNew;
-          ArrayList arrayList = new ArrayList(3);
-          arrayList.Add(image);
-          arrayList.Add(molecule);
-          item.Tag = arrayList;
+          ArrayList itemData = new ArrayList(3);
+          itemData.Add(image);
+          itemData.Add(molecule);
+          item.Tag = itemData;
           String phrase = molecule.Name;
           Sgroup abbreviation = molecule.GetMainAbbrev();
           Boolean hasText = false;
@@ -616,10 +616,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 
           PathListViewItem item = null;
           if (node.Tag != null && node.Tag is ArrayList) {
-            ArrayList arrayList = node.Tag as ArrayList;
+            ArrayList nodeItems = node.Tag as ArrayList;
             if (index >= 0) {
-              if (arrayList.Count > index)
-                item = arrayList[index] as PathListViewItem;
+              if (nodeItems.Count > index)
+                item = nodeItems[index] as PathListViewItem;
 
             }
           }
@@ -685,10 +685,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 
           PathListViewItem item = null;
           if (node.Tag != null && node.Tag is ArrayList) {
-            ArrayList arrayList = node.Tag as ArrayList;
+            ArrayList nodeItems = node.Tag as ArrayList;
             if (index >= 0) {
-              if (arrayList.Count > index)
-                item = arrayList[index] as PathListViewItem;
+              if (nodeItems.Count > index)
+                item = nodeItems[index] as PathListViewItem;
             }
             if (item != null) {
               if (item.FilePath == null)
@@ -887,38 +887,38 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                 mb.FileNameOnly = item.FilePath;
               }
             }
-            String str = String.Empty;
+            String templateName = String.Empty;
             if ((item.Tag as ArrayList).Count > 2 && (item.Tag as ArrayList)[2] is Abbreviation) {
-              str = ((item.Tag as ArrayList)[2] as Abbreviation).FullName;
+              templateName = ((item.Tag as ArrayList)[2] as Abbreviation).FullName;
               mb.FromAbbreviationFullName = true;
               Molecule tm = mb.Molecule;
               if (tm != null)
-                tm.Name = str;
+                tm.Name = templateName;
             }
             if ((item.Tag as ArrayList).Count > 2 && (item.Tag as ArrayList)[2] is AbbrevElement)
             {
               mb.Tag = (item.Tag as ArrayList)[2] as AbbrevElement;
-              str = ((item.Tag as ArrayList)[2] as AbbrevElement).FullName;
+              templateName = ((item.Tag as ArrayList)[2] as AbbrevElement).FullName;
             }
-            if (str == null || str.Length == 0) {
+            if (templateName == null || templateName.Length == 0) {
               mb.FromAbbreviationFullName = false;
               Molecule tm = mb.Molecule;
               if (tm != null)
-                str = tm.GetGuiName();
-              if (str == null || str.Length <= 0) {
+                templateName = tm.GetGuiName();
+              if (templateName == null || templateName.Length <= 0) {
                 if (item.FilePath != null) {
-                  str = item.FilePath.Substring(item.FilePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
-                  if (str.Contains("/")) {
-                    str = item.FilePath.Substring(item.FilePath.LastIndexOf("/") + 1);
+                  templateName = item.FilePath.Substring(item.FilePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
+                  if (templateName.Contains("/")) {
+                    templateName = item.FilePath.Substring(item.FilePath.LastIndexOf("/") + 1);
                   }
                 }
               }
             }
-            if (str == null && item.Text != null) {
+            if (templateName == null && item.Text != null) {
               mb.ToolTipText = item.Text;
             }
             else {
-              mb.ToolTipText = str;
+              mb.ToolTipText = templateName;
             }
             if (mb.State >= MoleculeButton.ButtonState.Saved)
               SetButtonToolTipText(mb);
@@ -1082,11 +1082,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
           DirectoryInfo folderInfo = newPathExists ? new DirectoryInfo(newPath) : null;
           DirectoryInfo folder2Info = new DirectoryInfo(path);
           if (newPathExists) {
-            String s1 = folderInfo.FullName.ToUpper();
-            String s2 = folder2Info.FullName.ToUpper();
+            String newFolderPath = folderInfo.FullName.ToUpper();
+            String folderPath = folder2Info.FullName.ToUpper();
             // Paths are compared upper-cased because Windows paths are case-insensitive; when the
             // source is the target folder itself, nothing is deleted or copied.
-            sameFolder = s2.CompareTo(s1) == 0;
+            sameFolder = folderPath.CompareTo(newFolderPath) == 0;
           }
           // An existing target is reused as is unless an update is asked for, so a second import
           // under the same name does not overwrite it.

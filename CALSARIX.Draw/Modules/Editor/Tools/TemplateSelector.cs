@@ -709,10 +709,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					if (currItem != null && currItem.Tag != null)
 					{
-						ArrayList arrayList;
-						if ((arrayList = currItem.Tag as ArrayList) != null)
+						ArrayList itemData;
+						if ((itemData = currItem.Tag as ArrayList) != null)
 						{
-							Molecule mol = (Molecule)arrayList[1];
+							Molecule mol = (Molecule)itemData[1];
 							mol.Name = e.Label;
 							mol.SetGuiName(e.Label);
 							SaveStructureFile(((PathListViewItem) currItem).FilePath, mol);
@@ -1661,11 +1661,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if (lvItem != null)
 				{
 					PathListViewItem newLVItem = (PathListViewItem)lvItem.Clone();
-					IList array;
-					if ((array = tnode.Tag as IList) != null)
+					IList folderItems;
+					if ((folderItems = tnode.Tag as IList) != null)
 					{
 						// Pasting an item into the folder that already lists it does nothing.
-						if (array.Contains(lvItem))
+						if (folderItems.Contains(lvItem))
 						{
 							return FileManageStatus.Success;
 						}

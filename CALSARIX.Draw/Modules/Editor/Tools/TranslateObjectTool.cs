@@ -795,10 +795,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 															AttachmentPointSgroup.LeavingGroupPolarityEnum polarity = aps.LeavingGroupPolarity;
 															if (!polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross))
 															{
-																Sgroup s1 = aps.LeavingAtom.GetLeavingSgroupParent();
-																if (s1 != null)
+																Sgroup leavingSgroup = aps.LeavingAtom.GetLeavingSgroupParent();
+																if (leavingSgroup != null)
 																{
-																	s1.Translate(dx, dy);
+																	leavingSgroup.Translate(dx, dy);
 																}
 															}
 														}
@@ -822,10 +822,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 															AttachmentPointSgroup.LeavingGroupPolarityEnum polarity = aps.LeavingGroupPolarity;
 															if (polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross))
 															{
-																Sgroup s1 = aps.LeavingAtom.GetLeavingSgroupParent();
-																if (s1 != null)
+																Sgroup leavingSgroup = aps.LeavingAtom.GetLeavingSgroupParent();
+																if (leavingSgroup != null)
 																{
-																	s1.Translate(dx, dy);
+																	leavingSgroup.Translate(dx, dy);
 																}
 															}
 														}
@@ -849,10 +849,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 															AttachmentPointSgroup.LeavingGroupPolarityEnum polarity = aps.LeavingGroupPolarity;
 															if (polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) == true)
 															{
-																Sgroup s1 = aps.LeavingAtom.GetLeavingSgroupParent();
-																if (s1 != null)
+																Sgroup leavingSgroup = aps.LeavingAtom.GetLeavingSgroupParent();
+																if (leavingSgroup != null)
 																{
-																	s1.Translate(dx, dy);
+																	leavingSgroup.Translate(dx, dy);
 																}
 															}
 														}
@@ -1035,10 +1035,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 											AttachmentPointSgroup.LeavingGroupPolarityEnum polarity=aps.LeavingGroupPolarity;
 											if(!polarity.Equals(AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross))
 											{
-												Sgroup s1 =aps.LeavingAtom.GetLeavingSgroupParent();
-												if (s1 !=null)
+												Sgroup leavingSgroup =aps.LeavingAtom.GetLeavingSgroupParent();
+												if (leavingSgroup !=null)
 												{
-													s1.Translate(dx, dy);
+													leavingSgroup.Translate(dx, dy);
 												}
 											}
 										}
