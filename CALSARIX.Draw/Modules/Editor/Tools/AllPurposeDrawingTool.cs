@@ -1236,7 +1236,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				bondOrderTool = new BondOrderTool(Editor, null);
 				translateTool = new TranslateObjectTool(Editor, null);
 				lassoTool = new LassoTool(Editor, null);
-				bondTool = new BondTool((GenericEditorModule)Editor, (Widget) null);
+				bondTool = new BondTool(Editor, null);
 				
 			}
 			bool ret = base.Init();

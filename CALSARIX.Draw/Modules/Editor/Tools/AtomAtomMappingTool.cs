@@ -120,7 +120,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				if(mapLine != null)
 				{
-					d.Remove((CanvasObject)mapLine);
+					d.Remove(mapLine);
 					mapLine = null;
 				}
 				mapLine = new CanvasLine(Color.Gray);
@@ -186,7 +186,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				return false;
 			if(mapLine != null)
 			{
-				d.Remove((CanvasObject)mapLine);
+				d.Remove(mapLine);
 				mapLine = null;
 			}
 			if(!firstAtom)
@@ -305,7 +305,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			
 			if(mapLine != null)
 			{
-				c.Remove((CanvasObject)mapLine);
+				c.Remove(mapLine);
 				mapLine = null;
 			}
 			c.Cursor = Cursors.Default;

@@ -355,7 +355,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// The left point must sit in the first attachment slot and carry the first
 				// polarity; a matching slot with another polarity does not count.
-				AttachmentPointSgroup apSgroup = (AttachmentPointSgroup)mainAbbrev.GetNthAttachSgroup(1);
+				AttachmentPointSgroup apSgroup = mainAbbrev.GetNthAttachSgroup(1);
 				if (apSgroup != null && apSgroup.LeavingGroupPolarity ==
 						AttachmentPointSgroup.LeavingGroupPolarityEnum.Left)
 				{
@@ -372,7 +372,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// The right point is looked for only in the second attachment slot, with the
 				// second polarity.
-				AttachmentPointSgroup apSgroup = (AttachmentPointSgroup)mainAbbrev.GetNthAttachSgroup(2);
+				AttachmentPointSgroup apSgroup = mainAbbrev.GetNthAttachSgroup(2);
 				if (apSgroup != null && apSgroup.LeavingGroupPolarity ==
 						AttachmentPointSgroup.LeavingGroupPolarityEnum.Right)
 				{
@@ -389,7 +389,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// Cross points are looked up by slot number, and only the "either" polarity counts
 				// as a cross point.
-				AttachmentPointSgroup apSgroup = (AttachmentPointSgroup)mainAbbrev.GetNthAttachSgroup(count);
+				AttachmentPointSgroup apSgroup = mainAbbrev.GetNthAttachSgroup(count);
 				if (apSgroup != null && apSgroup.LeavingGroupPolarity ==
 						AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross)
 				{

@@ -30,7 +30,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             //Only add something if only one atom is selected. Otherwise do nothing!:)
             UpdateAtoms();
             bool hasReagentFragment = CheckForReagentFragment();
-            if( atoms != null && ( atoms as ArrayList ).Count == 1 && !hasReagentFragment )
+            if( atoms != null && atoms.Count == 1 && !hasReagentFragment )
             {
                 bool noLassoAtom = true;
                 foreach( Atom atom in atoms )
@@ -69,12 +69,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public override void menuItem_click( System.Object sender, System.EventArgs e )
         {
             // The count must be exactly 1, so the else branch below never runs.
-            if( atoms != null && ( atoms as ArrayList ).Count > 0 && ( atoms as ArrayList ).Count <= 1 )
+            if( atoms != null && atoms.Count > 0 && atoms.Count <= 1 )
             {
                 AtomNumberDialog dialog = new AtomNumberDialog( ( this.Editor.Integrator ) as System.Windows.Forms.Form, "Atom Number" );
-                if( ( atoms as ArrayList ).Count == 1 )
+                if( atoms.Count == 1 )
                 {
-                    Atom atom = ( atoms as ArrayList )[0] as Atom;
+                    Atom atom = atoms[0] as Atom;
                     // Numbers of 0 or below count as unset, so the dialog keeps its own default
                     // text.
                     if( atom.Number > 0 )
@@ -90,7 +90,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     if( this.Editor != null )
                         this.Editor.BeginUndoBlock( "set atom number" );
-                    Atom atom = (Atom)( atoms as ArrayList )[0];
+                    Atom atom = (Atom)atoms[0];
 
                     // Convert.ToInt32 throws on text that is not a number, and then EndUndoBlock
                     // is never reached.
@@ -104,7 +104,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 dialog.Close();
                 dialog.Dispose();
 
-                ( (Canvas)this.Editor.Renderer ).Refresh();
+                this.Editor.Renderer.Refresh();
             }
         }
     }

@@ -845,7 +845,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // so the drawing matches the new atoms.
             this.Editor.Molecule.FindRings();
             this.Editor.Molecule.MakeRingsAromatic();
-			((Canvas)this.Editor.Renderer).Refresh();
+			this.Editor.Renderer.Refresh();
 			if (this.Editor.Renderer.prefs.SelectLastDrawnItems)
 			{
 				if (atom != null) 
@@ -1398,7 +1398,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// place.
 				if (x == double.MaxValue || y == double.MaxValue)
 				{
-					Canvas canvas = (Canvas)Editor.Renderer;
+					Canvas canvas = Editor.Renderer;
 					x = canvas.XOriginObj;
 					y = canvas.YOriginObj;
 				}
@@ -1709,7 +1709,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			mol.FindRings();
 			mol.MakeRingsAromatic ();
-			((Canvas)Editor.Renderer).Refresh();
+			Editor.Renderer.Refresh();
 		}
 		#endregion		
 
@@ -1753,7 +1753,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				Editor.UnselectAll();
 				Editor.SelectObject(abbrev);
 			}
-			((Canvas)(Editor.Renderer)).Refresh();
+			Editor.Renderer.Refresh();
 		}
 
         [CleanupHint(CleanupHint.Hint.NoChange)]

@@ -31,7 +31,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             UpdateAtoms();
             bool hasReagentFragment = CheckForReagentFragment();
-            if( atoms != null && ( atoms as ArrayList ).Count > 0 && !hasReagentFragment )
+            if( atoms != null && atoms.Count > 0 && !hasReagentFragment )
             {
                 bool noLassoAtom = true;
                 foreach( Atom atom in atoms )
@@ -66,16 +66,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override void menuItem_click( System.Object sender, System.EventArgs e )
         {
-            if( atoms != null && (atoms as ArrayList).Count > 0 )
+            if( atoms != null && atoms.Count > 0 )
             {
                 // The dialog is created once and reused across clicks and is never disposed here,
                 // so it keeps its owner form from the first use.
                 if( dialog == null )
                     dialog = new AtomValueDialog( this.Editor.Integrator as System.Windows.Forms.Form, "Atom value" );
 
-                if( ( atoms as ArrayList ).Count == 1 )
+                if( atoms.Count == 1 )
                 {
-                    Atom atom = ( atoms as ArrayList )[0] as Atom;
+                    Atom atom = atoms[0] as Atom;
                     dialog.ValueText = atom.Value;
                 }
                 else
@@ -96,7 +96,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     this.Editor.EndUndoBlock();
                 }
-                ( (Canvas)this.Editor.Renderer ).Refresh();
+                this.Editor.Renderer.Refresh();
             }
         }
 	}

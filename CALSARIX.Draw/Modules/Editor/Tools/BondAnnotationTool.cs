@@ -981,7 +981,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			// is recorded before it is made.
 			for (int i = 0;i < bonds.Count; i++)
 			{
-				((Node)(Bond)bonds[i]).AgeUp();
+				((Bond)bonds[i]).AgeUp();
 			}
 			if ((String.Equals(command,SORDER))||
 				(String.Equals(command,DORDER))||
