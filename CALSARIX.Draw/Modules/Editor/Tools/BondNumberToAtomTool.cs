@@ -186,7 +186,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// are left unmodified.
 				foreach (object node in atoms)
 				{
-					((Node) (Atom) node).AgeUp();
+					((Atom) node).AgeUp();
 				}
 				if (menuName.Equals(SATON) || menuName.Equals(SATOFF))
 				{

@@ -105,7 +105,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                     }
                     foreach (object obj in pickedBond.Atoms)
                     {
-                        ((Node) (Atom) obj).AgeUp();
+                        ((Atom) obj).AgeUp();
                     }
                     b = true;
                     // Over-valence atoms are collected before the canvas refresh and corrected

@@ -576,7 +576,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						Fragment fragment = pickedAtom.Fragment;
 						if(fragment != null && fragment.Bonds != null)
 						{
-							disV.Scale(((Molecule)fragment).ModeBondLength);
+							disV.Scale(fragment.ModeBondLength);
 							done = true;
 						}
 					}
@@ -1100,7 +1100,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Fragment fragment = pickedAtom.Fragment;
                 if (fragment != null && fragment.Bonds != null)
                 {
-                    averageBondLength = ((Molecule)fragment).ModeBondLength;
+                    averageBondLength = fragment.ModeBondLength;
                 }
             }
 

@@ -293,7 +293,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // Each crossing bond is taken by its end outside the Sgroup. That end
                         // counts as a star candidate only if it has type 6 and a single bond, so
                         // it is a terminal atom.
-                        if (((ArrayList)CurrentSgroup.Atoms).Contains(b.GetAtom(0)))
+                        if (CurrentSgroup.Atoms.Contains(b.GetAtom(0)))
                         {
                             a = b.GetAtom(1);
                         }
@@ -1338,7 +1338,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             // ouratom is a fresh atom that is never in oldInsideAtoms, so the check at 1215 lets
             // every old atom be removed.
-            CALSARIX.Draw.Chemistry.Atom ouratom = new CALSARIX.Draw.Chemistry.Atom(this.Editor as IPTableHolder);
+            CALSARIX.Draw.Chemistry.Atom ouratom = new CALSARIX.Draw.Chemistry.Atom(this.Editor);
             bool state = sgroup.NeverLooseWillTolive;
             // NeverLooseWillTolive is held true while the atoms are removed and re-added, so the
             // Sgroup is not dropped while empty. Its previous value is restored afterwards.

@@ -213,7 +213,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 			RemoveLastGeneratedAtoms();
 			double bondLength=renderer.ObjectLength;
 			if (!Editor.prefs.SproutBondsAtStandardBondLength) {
-				Fragment pickedFragment = (Fragment)pickedAtom.Fragment;
+				Fragment pickedFragment = pickedAtom.Fragment;
 				if (pickedFragment != null && pickedFragment.Bonds != null) {
 					bondLength = pickedFragment.ModeBondLength;
 				}

@@ -199,7 +199,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 			MoleculeRenderer renderer = (MoleculeRenderer) TheCanvas;
 			int lonePairs = 0;
 			if(renderer!=null) {
-				Molecule molecule = (Molecule) renderer.Molecule;
+				Molecule molecule = renderer.Molecule;
 				if(molecule!=null) {
 					lonePairs = CaldaDexAPIIO.GetAtomLonePairs(atom, molecule, Editor.Molecule.IsReaction());
 				}

@@ -47,7 +47,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       if (res && this.Editor.HasTabs && !this.Editor.DontUnselectDuringToolInit)
       {
         this.Editor.UnselectAll();
-        ((Canvas)this.Editor.Renderer).Refresh();
+        this.Editor.Renderer.Refresh();
       }
       return res;
     }
