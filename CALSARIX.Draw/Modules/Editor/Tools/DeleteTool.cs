@@ -201,7 +201,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             Editor.Molecule.FindRings();
             Editor.Molecule.MakeRingsAromatic();
             Editor.Molecule.CheckForMesoMolecule();
-            ((Canvas)Editor.Renderer).Refresh();
+            Editor.Renderer.Refresh();
 
             if (Editor != null)
                 Editor.EndUndoBlock();
@@ -253,7 +253,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             Editor.EndUndoBlock();
             currentLassoTool.translateTool.Enabled = true;
 
-            ((Canvas)Editor.Renderer).UpdateContents();
+            Editor.Renderer.UpdateContents();
             return true;
 
         }

@@ -82,7 +82,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	                SetBondLength(bonds, dialog.BondLength.NumberInDecipoint);
                     if (Editor != null)
                         Editor.EndUndoBlock();
-	                ((Canvas) Editor.Renderer).Refresh();
+	                Editor.Renderer.Refresh();
 	            }
 	        }
 	    }

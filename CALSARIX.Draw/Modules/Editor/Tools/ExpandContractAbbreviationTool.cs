@@ -1725,7 +1725,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     this.Editor.EndUndoBlock();
                 }
             }
-            ((Canvas)this.Editor.Renderer).Refresh();
+            this.Editor.Renderer.Refresh();
             this.Editor.HideFormattingToolbar();
             
         }
@@ -2842,7 +2842,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                     this.Editor.Renderer.Preferences.AtomHighlightDotWidth = atomhighlightdotwidth;
                 }
-                ((Canvas)this.Editor.Renderer).Refresh();
+                this.Editor.Renderer.Refresh();
             }
         }
 
@@ -2863,7 +2863,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 this.Editor.Molecule.RemoveHighlightChildren(objs);
                 this.Editor.Renderer.Preferences.AtomHighlightDotWidth = atomhighlightdotwidth;
             }
-            ((Canvas)this.Editor.Renderer).Refresh();
+            this.Editor.Renderer.Refresh();
         }
 
         private void SetSpecialCharacteristics(CheckSpecialCharacteristics characteristics, Bond b)

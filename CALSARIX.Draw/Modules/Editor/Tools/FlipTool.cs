@@ -301,7 +301,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     HighlighCanvasObject(objectPressed);
                     // Every selected fragment in the molecule joins the drag. The pressed fragment
                     // is added below even if it is not selected, and never twice.
-                    ArrayList frags = ((Node)((MoleculeRenderer)TheCanvas).Molecule).GetChildrenOfType(Fragment.OTYPE);
+                    ArrayList frags = ((MoleculeRenderer)TheCanvas).Molecule.GetChildrenOfType(Fragment.OTYPE);
                     for (int i = 0, n = frags.Count; i < n; i++)
                     {
                         Fragment frag = (Fragment)frags[i];
@@ -339,7 +339,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 if (objectPressed is Atom)
                 {
-                    ChemGraphicsObject atom = (ChemGraphicsObject) (Atom) objectPressed;
+                    ChemGraphicsObject atom = (Atom) objectPressed;
                     double posX = atom.Xyz.x;
                     double posY = atom.Xyz.y;
                     setFlipCenterPoint(posX, posY);
@@ -661,7 +661,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			if (dirty)
 			{
-				((Canvas)Editor.Renderer).Refresh();
+				Editor.Renderer.Refresh();
 				// The local is cleared after the refresh, so this handler returns false whenever
 				// it redrew.
 				dirty = false;
@@ -1123,10 +1123,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             else
             {
-                coordinateCenter = MoleculeRenderer.GetAtomCoordinateCenter((ChemObject)((MoleculeRenderer)TheCanvas).Molecule);
+                coordinateCenter = MoleculeRenderer.GetAtomCoordinateCenter(((MoleculeRenderer)TheCanvas).Molecule);
             }
 
-            Node node = (Node)((MoleculeRenderer)TheCanvas).Molecule;
+            Node node = ((MoleculeRenderer)TheCanvas).Molecule;
             ArrayList fragments = node.GetChildrenOfType(Fragment.OTYPE);
             ArrayList arrows = node.GetChildrenOfType(ReactionArrow.OTYPE);
             ArrayList reactionPluses = node.GetChildrenOfType(ReactionPlus.OTYPE);
@@ -1260,13 +1260,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // The marker is drawn on the text layer and is not selectable, so presses fall through
             // to the chemistry under it.
             centerPointObject.CanvasLayer = MoleculeRenderer.CHEMTEXT_LAYER;
-            ((Canvas)renderer).Add(centerPointObject, null);
+            renderer.Add(centerPointObject, null);
 
             flipCenterPoint.SetProperty(ChemGraphicsObject.XYZ, new Point3d(centerX, centerY))  ;
-            ((Canvas)renderer).UpdateContents();
+            renderer.UpdateContents();
             
             // Refresh editor window
-            ((Canvas)renderer).ParentComponent.Refresh();
+            renderer.ParentComponent.Refresh();
             
            
 
@@ -1296,8 +1296,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             MoleculeRenderer renderer = Editor.Renderer;
             if (renderer != null)
             {
-                ((Canvas)renderer).UpdateContents();
-                ((Canvas)renderer).ParentComponent.Refresh();
+                renderer.UpdateContents();
+                renderer.ParentComponent.Refresh();
             }
         }
 

@@ -393,7 +393,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // in parentCanvasObjects, so the matching release can undo the highlight.
             if (atom != null && atom.MultiEndAtom)
             {
-                foreach (Atom atomInTail in (atom as Node).GetChildrenOfType(Atom.OTYPE))
+                foreach (Atom atomInTail in atom.GetChildrenOfType(Atom.OTYPE))
                 {
                     CanvasObject ccoAtom = TheCanvas.GetFirstCanvasObjectForNode(atomInTail);
 

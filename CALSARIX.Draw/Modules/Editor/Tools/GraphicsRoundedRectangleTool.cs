@@ -83,15 +83,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else
                 {
                     grr.RoundedRectCurve = new Point3d(grr.RoundedRectCurve.x / (grr.Coords[0].x - grr.Coords[1].x), grr.RoundedRectCurve.y / (grr.Coords[0].y - grr.Coords[1].y));
-                    grr.Coords = TransformRotatedRect(grr.Coords, grr.RotationAngle, realDv, (CanvasObject.MarkerType)controlmarker._type);
+                    grr.Coords = TransformRotatedRect(grr.Coords, grr.RotationAngle, realDv, controlmarker._type);
                     grr.RoundedRectCurve = new Point3d(grr.RoundedRectCurve.x * (grr.Coords[0].x - grr.Coords[1].x), grr.RoundedRectCurve.y * (grr.Coords[0].y - grr.Coords[1].y));
 
                 }
                 
-                return (GraphicsObject)grr;
+                return grr;
             }
             else
-                return (GraphicsObject)_object;
+                return _object;
         }
         private Point3d getDVChange4Curve(Point3d realDv, CanvasRectangleMarker.MarkerInfo controlmarker)
         {
@@ -138,7 +138,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else
                 {
                     curve = new Point3d(grr.RoundedRectCurve.x / (coords[0].x - coords[1].x), grr.RoundedRectCurve.y / (coords[0].y - coords[1].y));
-                    coords = TransformRotatedRect(grr.Coords, grr.RotationAngle, realDv, (CanvasObject.MarkerType)controlmarker._type);
+                    coords = TransformRotatedRect(grr.Coords, grr.RotationAngle, realDv, controlmarker._type);
                     curve = new Point3d(curve.x * (coords[0].x - coords[1].x), curve.y * (coords[0].y - coords[1].y));
 
                 }

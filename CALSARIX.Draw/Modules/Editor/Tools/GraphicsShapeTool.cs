@@ -571,7 +571,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // Only ChemGraphicsObject subclasses can pass here; any other GraphicsObject throws on
             // the cast.
             BoundingBox bbox = new BoundingBox();
-            foreach (Point3d pnt in ((ChemGraphicsObject)o).Coords)
+            foreach (Point3d pnt in o.Coords)
                 bbox.IncorporatePoint(pnt);
             
             return Math.Sqrt(bbox.Height * bbox.Height + bbox.Width * bbox.Width);
