@@ -1556,7 +1556,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 else if (simple && abbrevDialog == null)
                 {
-                    abbrevDialog = new KeyboardDialogSimple((Form)(this.Editor.Integrator as DrawApp), "KeyboardDialog", this);
+                    abbrevDialog = new KeyboardDialogSimple(this.Editor.Integrator as DrawApp, "KeyboardDialog", this);
                     abbrevDialog.Handler = this;
                 }
 
@@ -1919,7 +1919,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             {
                                 sgroup = CreateSGroup(newObject, mol, templateTargetAtom, newObjects, template);
 
-                                Atom lastAtom = (Atom)newObject.GetAtom(newObject.AtomCount - 1);
+                                Atom lastAtom = newObject.GetAtom(newObject.AtomCount - 1);
                                 Bond lastBond = (Bond)lastAtom.Bonds[0];
                                 Atom bondAtom = lastBond.GetOtherAtom(lastAtom);
                                 lastBond.Destroy();

@@ -42,7 +42,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                 int Id = ((OleObj)o.RenderedObject).Id;
                 // The OLE object is activated with the canvas host window as its owner.
-                IntPtr hWnd = (Editor.Renderer as Canvas).parentComponent.Handle;
+                IntPtr hWnd = Editor.Renderer.parentComponent.Handle;
                 ClipboardAccess.Clipboard.ActivateOLEObject(Id, hWnd);
 
                 return true;
@@ -201,7 +201,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     Fragment parentFragment = (Fragment)objectUnderMouse.GetParent(Fragment.OTYPE);
                     // A child of a selected fragment is not selected separately, except inside a
                     // reaction arrow, so the fragment and its child are not both selected.
-                    if (parentFragment == null || parentFragment.GetParent(ReactionArrow.OTYPE) != null || !((ChemGraphicsObject)parentFragment).Selected)
+                    if (parentFragment == null || parentFragment.GetParent(ReactionArrow.OTYPE) != null || !parentFragment.Selected)
                     {
                         if (objectUnderMouse is GraphicsShape)
                         {
@@ -506,7 +506,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 // The font size is divided by the zoom so the feedback text stays the same size on
                 // screen at any zoom level.
                 double ratioValue;
-                float temporaryUserFeedbackFontSize = ((Canvas)Editor.Renderer).TemporaryUserFeedbackFontSize / (float)((Canvas)Editor.Renderer).MatrixHelper.ControlZoom;
+                float temporaryUserFeedbackFontSize = Editor.Renderer.TemporaryUserFeedbackFontSize / (float)Editor.Renderer.MatrixHelper.ControlZoom;
                 if (mode == ResizeMode.mode_ROTATE)
                 {
                     rotater.Rotate(new Point3d(x, y), canvas);
@@ -515,7 +515,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                                 temporaryUserFeedbackFontSize, canvas,
                                                 "" + (int)ratioValue + "°",
                                                 8, FontFamily.GenericSansSerif, System.Drawing.FontStyle.Regular,
-                                                ((Canvas)Editor.Renderer).TemporaryUserFeedbackFontColor);
+                                                Editor.Renderer.TemporaryUserFeedbackFontColor);
                 }
                 else
                 {
@@ -529,7 +529,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                     ratioLabel = new CanvasText(labelx, labely,
                                                 temporaryUserFeedbackFontSize, canvas, "" + (int)ratioValue + "%",
-                                                FontFamily.GenericSansSerif, System.Drawing.FontStyle.Regular, ((Canvas)Editor.Renderer).TemporaryUserFeedbackFontColor);
+                                                FontFamily.GenericSansSerif, System.Drawing.FontStyle.Regular, Editor.Renderer.TemporaryUserFeedbackFontColor);
                 }
                 ratioLabel.Selectable = false;
                 ratioLabel.DrawWhenPanning = true;
@@ -1155,7 +1155,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 DropAttachmentPoint();
                 AttachClean();
-                ((Canvas)Editor.Renderer).Refresh();
+                Editor.Renderer.Refresh();
                 return true;
             }
 
@@ -1547,7 +1547,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 // Pop-ups for modified or mutated residues open only when the sequence is
                 // unselected, Ctrl is not held, and the sequence view is closed.
-                if (su.Sequence != null && !((ChemGraphicsObject)su.Sequence).Selected && (Control.ModifierKeys & Keys.Control) == 0)
+                if (su.Sequence != null && !su.Sequence.Selected && (Control.ModifierKeys & Keys.Control) == 0)
                 {
                     if (su != null && su.ModifiedFlag && !Editor.IsSequeneViewOpen)
                         Editor.OpenExpandStructureDialog(su, e);
@@ -1581,7 +1581,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 // When the sequence is selected or Ctrl is held, hover is redirected to the whole
                 // sequence.
-                if (su.Sequence != null && (((ChemGraphicsObject)su.Sequence).Selected || (Control.ModifierKeys & Keys.Control) != 0))
+                if (su.Sequence != null && (su.Sequence.Selected || (Control.ModifierKeys & Keys.Control) != 0))
                 {
                     CanvasObject seq = TheCanvas.GetFirstCanvasObjectForNode(su.Sequence);
                     if (seq != null)
@@ -1737,13 +1737,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 // The name is set only so the clone is a valid atom; its text never matters
                 // because the clone is destroyed when the attachment point is dropped.
                 dummyAtom.SetProperty(Atom.NAME, " "); // Any name will do...
-                ((ChemGraphicsObject)dummyAtom).Xyz = new Point3d(((ChemGraphicsObject)pickedAtom).Xyz);
+                dummyAtom.Xyz = new Point3d(pickedAtom.Xyz);
 
                 int attachmentPoint = (attachment1) ? 1 : 2;
                 Point3d attachmentDir = pickedAtom.GetAttachmentDirection(attachmentPoint);
 
                 Point3d attachmentPos = new Point3d(pickedAtom.GetAttachmentPosition(attachmentDir, Editor.Molecule.AverageBondLength));
-                attachmentPos.Subtract(((ChemGraphicsObject)pickedAtom).Xyz);
+                attachmentPos.Subtract(pickedAtom.Xyz);
                 attachmentPos.Normalise();
                 dummyAtom.SetProperty(Atom.RGROUP_ATTACHMENT_DIRECTION, attachmentPos);
                 dummyAtom.RgroupAttachmentPoint = attachmentPoint;
@@ -1781,7 +1781,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                 }
                 pickedAtom = null;
-                ((Canvas)Editor.Renderer).Refresh();
+                Editor.Renderer.Refresh();
             }
             return result;
         }

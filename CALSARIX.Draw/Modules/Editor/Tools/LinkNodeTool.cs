@@ -223,7 +223,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		  theSgroup.LinkNodeMaxValue = linkVal;
 		  return;
 		}
-		ArrayList brackets = ((Node) atom.Molecule).GetChildrenOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
+		ArrayList brackets = atom.Molecule.GetChildrenOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
 		if (brackets != null)
 		{
 		  // The current Sgroup count is passed to the new Sgroup, giving it a number after the

@@ -132,7 +132,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                 }
 
-				((Canvas)this.Editor.Renderer).Refresh();
+				this.Editor.Renderer.Refresh();
                 if (this.Editor != null)
 					this.Editor.EndUndoBlock();
 			}

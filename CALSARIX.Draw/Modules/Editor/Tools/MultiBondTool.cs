@@ -506,7 +506,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				return true;
 			}
 			else
-				return MouseReleased(e, (Canvas)o.TheCanvas);
+				return MouseReleased(e, o.TheCanvas);
 		}
 
 		public virtual bool AtomIsJustBelowTopOfStack(Atom a)

@@ -491,7 +491,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                        sg.DataText = "";
 
                     Point3d newPosition = _multiEndAtom.Xyz;
-                       Atom OldAtom = _multiBond.GetOtherAtom(_multiEndAtom) as Atom;
+                       Atom OldAtom = _multiBond.GetOtherAtom(_multiEndAtom);
                     if (OldAtom != null)
                     {
                         // Starts at 1 because the original bond already counts as the first of
@@ -913,7 +913,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             _duringSession = false;
             BondChooserTool bondchooser = Editor.GetTool(typeof(BondChooserTool)) as BondChooserTool;
             //1 : Markush bond button clicked, 2 : Haptic bond button clicked
-            Bond.MultiEndPointsEnum currentSelected = bondchooser != null ? ((BondChooserTool)bondchooser).MultiEndPoints : Bond.MultiEndPointsEnum.Empty;
+            Bond.MultiEndPointsEnum currentSelected = bondchooser != null ? bondchooser.MultiEndPoints : Bond.MultiEndPointsEnum.Empty;
             if (oldTool != null)
             {
                 GenericEditor.GenericTool = oldTool;

@@ -108,7 +108,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             if (frag is FragmentGroup)
             {
-                ArrayList fragments = ((Node)frag).GetChildrenOfType(Fragment.OTYPE);               
+                ArrayList fragments = frag.GetChildrenOfType(Fragment.OTYPE);               
                 if (fragments != null)
                     foreach (Fragment frg in fragments)
                     {
@@ -207,7 +207,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             if (Sgroup.ObjectInContractedAbbrev(atom1))
                             {
                                 // The contracted parent is added ahead of the atom.
-                                Sgroup parentSgroup = (atom1 as ChemObject).GetContractedSuperParent();
+                                Sgroup parentSgroup = atom1.GetContractedSuperParent();
                                 if (currentSelection.IndexOf(parentSgroup) < 0)
                                     currentSelection.Add(parentSgroup);
                             }
@@ -218,7 +218,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         {
                             if (Sgroup.ObjectInContractedAbbrev(atom2))
                             {
-                                Sgroup parentSgroup = (atom2 as ChemObject).GetContractedSuperParent();
+                                Sgroup parentSgroup = atom2.GetContractedSuperParent();
                                 if (currentSelection.IndexOf(parentSgroup) < 0)
                                     currentSelection.Add(parentSgroup);
                             }
@@ -227,7 +227,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 					else if ( (selectedObj is Sgroup) && (selectedObj as Sgroup).Type == "SUP") 
 					{
-						ArrayList sgroupAtoms = ((ChemObject)selectedObj).Atoms;
+						ArrayList sgroupAtoms = selectedObj.Atoms;
 						foreach(Atom a in sgroupAtoms) 
 						{
 							if (currentSelection.IndexOf(a) < 0)
@@ -337,7 +337,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					    ArrayList otherSGroupAtoms = new ArrayList();
 					    foreach (Atom a in sgroupParents)
 					    {
-						    ArrayList sgroupCoatomParents = (a as ChemObject).GetAbbrevSgroupParents();
+						    ArrayList sgroupCoatomParents = a.GetAbbrevSgroupParents();
 						    if (sgroupCoatomParents != null)
 							    foreach (Sgroup sg in sgroupCoatomParents)
 							    {
@@ -398,7 +398,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 									 ; i < iLen; i++) 
 								{
 									ChemObject selectedObj = (ChemObject)currentSelection[i];
-									if (selectedObj is Atom && !(sg as ChemObject).HasChild(selectedObj))
+									if (selectedObj is Atom && !sg.HasChild(selectedObj))
 										return true;
 								}
 								// Only the first missing atom of each Sgroup needs checking.
