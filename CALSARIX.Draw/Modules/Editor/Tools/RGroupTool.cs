@@ -1646,7 +1646,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (inRGroup[i])
                 {
                     var rgroups =
-                        (ArrayList) myPickedAtom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
+                        myPickedAtom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
                     if (rgroups == null)
                         rgroups = new ArrayList();
                     rgroups.Add(i);
@@ -1679,7 +1679,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
 
             var rGroupPoint =
-                (ArrayList) myPickedAtom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
+                myPickedAtom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
             // An atom left with no group labels goes back to a plain carbon and loses its second
             // attachment.
             if (rGroupPoint == null || rGroupPoint.Count <= 0)
@@ -1935,7 +1935,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             for (var k = 0; k < atomCount; k++)
             {
                 var rgroups =
-                    (ArrayList) ((Atom) allAtoms[k]).GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
+                    ((Atom) allAtoms[k]).GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
                 if (rgroups != null)
                 {
                     var rgroupCount = rgroups.Count;

@@ -135,7 +135,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     // Otherwise the item is still offered when the arrow's
                                     // molecule holds two or more fragments, e.g. reactant and
                                     // product not yet assigned to the arrow.
-                                    Molecule mol = (Molecule)react.Molecule;
+                                    Molecule mol = react.Molecule;
                                     if (mol != null)
                                     {
                                         ArrayList frags = mol.GetChildrenOfType(CALSARIX.Draw.Chemistry.Fragment.OTYPE);

@@ -122,7 +122,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						for (int ai = 0, an = atoms.Count; ai < an; ai++)
 						{
 							Atom c = (Atom)atoms[ai];
-							if (!((Node)p).HasChild(c))
+							if (!p.HasChild(c))
 							{
 								create = false;
 								break;
@@ -138,15 +138,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     if (!create)
                     {
                         // Create atom to represent the ring.
-                        pickedRingAtom = new Atom((IPTableHolder)this.Editor);
+                        pickedRingAtom = new Atom(this.Editor);
                         pickedRingAtom.Ring_Atom = true;
                         if (atoms != null)
 						{
 							for (int ai = 0, an = atoms.Count; ai < an; ai++)
 							{
 								Atom c = (Atom)atoms[ai];
-                                if (!((Node)pickedRingAtom).HasChild(c))
-                                    ((Node)pickedRingAtom).AddChild(c);
+                                if (!pickedRingAtom.HasChild(c))
+                                    pickedRingAtom.AddChild(c);
 							}
 						}
 
@@ -157,13 +157,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							for (int ri = 0, rn = r.Count; ri < rn; ri++)
 							{
 								Bond c = (Bond)r[ri];
-                                if (!((Node)pickedRingAtom).HasChild(c))
-                                    ((Node)pickedRingAtom).AddChild(c);
+                                if (!pickedRingAtom.HasChild(c))
+                                    pickedRingAtom.AddChild(c);
 							}
 						}
 
-                        ((Node)pickedRingAtom).SetProperty(ChemGraphicsObject.XYZ, ring.RingCenter());
-                        ((Node)pickedMolecule).AddChild(pickedRingAtom);
+                        pickedRingAtom.SetProperty(ChemGraphicsObject.XYZ, ring.RingCenter());
+                        pickedMolecule.AddChild(pickedRingAtom);
 
                         // The ring atom also joins the ring's fragment, so atoms drawn from it can
                         // find that fragment.
@@ -281,7 +281,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // searching or it would always be found as the nearest.
                         if (newAtom != null)
                         { // Temporarily remove new atom from its molucule
-                            ((Node)pickedMolecule).RemoveChild(newAtom);
+                            pickedMolecule.RemoveChild(newAtom);
                         }
                         neareratom = pickedMolecule.FindNearestAtomWithin(end, atomSnapTolerance);
                         // Ring atoms are excluded here; rings are matched by the ring search
@@ -290,7 +290,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             neareratom = null;
                         if (newAtom != null)
                         {
-                            ((Node)pickedMolecule).AddChild(newAtom);
+                            pickedMolecule.AddChild(newAtom);
                         }
                     }
 
@@ -302,7 +302,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // A ring member within the normal tolerance must also lie within half of
                         // it (0.105 for a 0.21 tolerance); if it does, the event is dropped and
                         // the previous temporary bond stays.
-                        if (((Node)pickedRingAtom).HasChild((Node)neareratom))
+                        if (pickedRingAtom.HasChild(neareratom))
                         {
                             neareratom = pickedMolecule.FindNearestAtomWithin(end, atomSnapTolerance * 0.5);
                             if (neareratom != null && neareratom.Ring_Atom)
@@ -354,7 +354,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 									for (int ai = 0, an = atoms.Count; ai < an; ai++)
 									{
 										Atom child = (Atom)atoms[ai];
-										if (!((Node)p).HasChild(child))
+										if (!p.HasChild(child))
 										{
 											create = false;
 											break;
@@ -371,7 +371,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 if (!create)
                                 {
                                     // Create atom to represent the ring.
-                                    nearRingAtom = new Atom((IPTableHolder)this.Editor);
+                                    nearRingAtom = new Atom(this.Editor);
                                     nearRingAtomCreated = true;
                                     nearRingAtom.Ring_Atom = true;
                                     if (atoms != null)
@@ -379,8 +379,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										for (int ai = 0, an = atoms.Count; ai < an; ai++)
 										{
 											Atom child = (Atom)atoms[ai];
-                                            if (!((Node)nearRingAtom).HasChild(child))
-                                                ((Node)nearRingAtom).AddChild(child);
+                                            if (!nearRingAtom.HasChild(child))
+                                                nearRingAtom.AddChild(child);
 										}
 									}
 
@@ -391,13 +391,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										for (int ri = 0, rn = r.Count; ri < rn; ri++)
 										{
 											Bond child = (Bond)r[ri];
-                                            if (!((Node)nearRingAtom).HasChild(child))
-                                                ((Node)nearRingAtom).AddChild(child);
+                                            if (!nearRingAtom.HasChild(child))
+                                                nearRingAtom.AddChild(child);
 										}
 									}
 
-                                    ((Node)nearRingAtom).SetProperty(ChemGraphicsObject.XYZ, neareratomring.RingCenter());
-                                    ((Node)pickedMolecule).AddChild(nearRingAtom);
+                                    nearRingAtom.SetProperty(ChemGraphicsObject.XYZ, neareratomring.RingCenter());
+                                    pickedMolecule.AddChild(nearRingAtom);
 
                                     Fragment f = (Fragment)neareratomring.GetParent(Fragment.OTYPE);
                                     if (f != null)
@@ -587,8 +587,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                     if (!pickedRingAtom.HasBondToAtom(a))
                     {
-                        newBond = new Bond(pickedRingAtom, a, bondOrder, ((Node)pickedMolecule).UndoableEditListener);
-                        ((Node)pickedMolecule).AddChild(newBond);
+                        newBond = new Bond(pickedRingAtom, a, bondOrder, pickedMolecule.UndoableEditListener);
+                        pickedMolecule.AddChild(newBond);
                     }
                 }
             }

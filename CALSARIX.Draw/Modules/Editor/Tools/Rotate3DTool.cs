@@ -284,7 +284,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
               if (c is Fragment)
               {
-                ArrayList atoms = ((((Fragment)c) as Node).GetChildrenOfType(Atom.OTYPE));
+                ArrayList atoms = (((Fragment)c).GetChildrenOfType(Atom.OTYPE));
                 if (atoms != null)
                 {
                   for (int j = 0; j < atoms.Count; j++)

@@ -343,7 +343,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                         if (objectPressed is Bond)
                         {
-                            ChemGraphicsObject atomPress0 = (ChemGraphicsObject) (((Bond)objectPressed).GetAtom(0));
+                            ChemGraphicsObject atomPress0 = ((Bond)objectPressed).GetAtom(0);
                             Atom atomPress1 = ((Bond)objectPressed).GetAtom(1);
                             double xBondCenter = (atomPress0.Xyz.x + atomPress1.Xyz.x) / 2;
                             double yBondCenter = (atomPress0.Xyz.y + atomPress1.Xyz.y) / 2;
@@ -356,7 +356,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         }
                         else if (objectPressed is Atom)
                         {
-                            ChemGraphicsObject atomPressed = (ChemGraphicsObject)(Atom)objectPressed;
+                            ChemGraphicsObject atomPressed = (Atom)objectPressed;
                             double xAtom = atomPressed.Xyz.x;
                             double yAtom = atomPressed.Xyz.y;
 
@@ -901,7 +901,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				else
 				{
 					CALSARIX.Draw.Chemistry.Molecule molecule = ((MoleculeRenderer)TheCanvas).Molecule;
-					Node moduleselection = (Node)molecule;
+					Node moduleselection = molecule;
 					ArrayList fragments = moduleselection.GetChildrenOfType(CALSARIX.Draw.Chemistry.Fragment.OTYPE);
 					ArrayList reasPluses = moduleselection.GetChildrenOfType(CALSARIX.Draw.Chemistry.ReactionPlus.OTYPE);
 					ArrayList reasArrows = moduleselection.GetChildrenOfType(CALSARIX.Draw.Chemistry.ReactionArrow.OTYPE);
@@ -1042,7 +1042,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             CALSARIX.Draw.Utils.Point3d pt1 = bondAtom1.Xyz;
             CALSARIX.Draw.Utils.Point3d pt2 = bondAtom2.Xyz;
 
-            CanvasObject bond0 = ((Canvas)Editor.Renderer).GetFirstCanvasObjectForNode(bond);
+            CanvasObject bond0 = Editor.Renderer.GetFirstCanvasObjectForNode(bond);
 
             BoundingBox box = bond0.BBox;
             double xCenterClick = box.Left + (box.Width / 2);
@@ -1333,9 +1333,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							
 							if (item is GraphicsSkText)
 							{
-							    if (((GraphicsSkText)(item as GraphicsSkText)).ObjectCenter != null)
+							    if ((item as GraphicsSkText).ObjectCenter != null)
 							    {
-							        COM.Add(((GraphicsSkText)(item as GraphicsSkText)).ObjectCenter);
+							        COM.Add((item as GraphicsSkText).ObjectCenter);
 							        n++;
 							    }
 							}
@@ -1350,7 +1350,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							}
 							else if (item is Bond)
 							{
-							    ChemGraphicsObject bond0 = (ChemGraphicsObject)((Bond)item).GetAtom(0);
+							    ChemGraphicsObject bond0 = ((Bond)item).GetAtom(0);
 							    Atom bond1 = ((Bond)item).GetAtom(1);
 							    double xBondCenter = (bond0.Xyz.x + bond1.Xyz.x) / 2;
 							    double yBondCenter = (bond0.Xyz.y + bond1.Xyz.y) / 2;
@@ -1400,7 +1400,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 									{
 										for (int k = 0, canvObjsCount = canvObjs.Count; k < canvObjsCount; k++)
 										{
-											CanvasObject canvObj = (CanvasObject) canvObjs[k];
+											CanvasObject canvObj = canvObjs[k];
 											if (canvObj != null && canvObj.Selected)
 											{
 												tempAtomSelected = true;
@@ -1409,10 +1409,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										}
 									}
 						
-									if (!tempAtomSelected && connectedAtoms.IndexOf((Atom)tempAtom) < 0 &&
+									if (!tempAtomSelected && connectedAtoms.IndexOf(tempAtom) < 0 &&
 										 !(Sgroup.ObjectInContractedAbbrev(tempAtom)))
 									{
-										connectedAtoms.Add((Atom)tempAtom);
+										connectedAtoms.Add(tempAtom);
 									}
 								}
 							}
@@ -1421,7 +1421,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						// connecting atom, but only while no candidate has been recorded yet.
 						if (retVal.Count < 1 && retVal.IndexOf((Atom)atomPressed) < 0 && connectedAtoms != null && connectedAtoms.Count > 1)
 						{
-							retVal.Add((Atom)(Atom)atomPressed);
+							retVal.Add((Atom)atomPressed);
 						}
 						else
 						{
@@ -1451,7 +1451,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					                {
 					                    for (int j = 0, canvObjsCount = canvObjs.Count; j < canvObjsCount; j++)
 					                    {
-					                        CanvasObject canvObj = (CanvasObject) canvObjs[j];
+					                        CanvasObject canvObj = canvObjs[j];
 					                        if (canvObj != null && canvObj.Selected)
 					                        {
 					                            tempAtomSelected = true;

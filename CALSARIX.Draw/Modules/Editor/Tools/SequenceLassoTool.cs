@@ -127,7 +127,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				ChemObject fragSeqParent = LassoTool.GetFragmentSequenceParent(canvasObject);
 				if (fragSeqParent != null)
 				{
-					this.objectUnderMouse = fragSeqParent as ChemGraphicsObject;
+					this.objectUnderMouse = fragSeqParent;
 				}
 			}
 
@@ -208,7 +208,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if (!objectUnderMouse.Selected)
 				{
 					// only select the object directly when it has no parent fragment
-					if ((objectUnderMouse as Node).GetParent(Fragment.OTYPE) as Fragment == null)
+					if (objectUnderMouse.GetParent(Fragment.OTYPE) as Fragment == null)
 						this.Editor.SelectObject(objectUnderMouse);
 
 					if (objectUnderMouse is Fragment)

@@ -481,7 +481,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                                 if (sg != null)
                                 {
-                                    str = (this.Editor.GetAbbrevExpandedStructure(sg, sg.RelatedSeqUnit) as ChemObject).MolfileString;
+                                    str = this.Editor.GetAbbrevExpandedStructure(sg, sg.RelatedSeqUnit).MolfileString;
                                 }
                                 if (listOfAtomsToDel != null)
                                 {
@@ -709,7 +709,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                             }
 
                                             // convert to name abbreviation if not crosslinked
-                                            start.RelatedAbbrev = Sgroup.ConvertFullToInternalSequence((start as SequenceUnit).RelatedAbbrev, this.Editor.Renderer.Molecule);
+                                            start.RelatedAbbrev = Sgroup.ConvertFullToInternalSequence(start.RelatedAbbrev, this.Editor.Renderer.Molecule);
                                         }
 
                                         if (stop.GetDisulfide() == null)
@@ -721,7 +721,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                                 stop.RelatedAbbrev.ExpandedFlag = false;
                                             }
                                             // convert to name abbreviation if not crosslinked
-                                            stop.RelatedAbbrev = Sgroup.ConvertFullToInternalSequence((stop as SequenceUnit).RelatedAbbrev, this.Editor.Renderer.Molecule);
+                                            stop.RelatedAbbrev = Sgroup.ConvertFullToInternalSequence(stop.RelatedAbbrev, this.Editor.Renderer.Molecule);
                                         }
 
                                         // remove possible hangling attachment point on residues
@@ -885,7 +885,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 this.Editor.SequenceStructureTab = this.Editor.SandDockManager.ActiveTabbedDocument as TabbedDocument;
 
                                 this.Editor.SequenceToolToReturn = this.Editor.GenericTool;
-                                this.Editor.OriginalLayoutSystemOnMouseDown = ((DockControl)this.Editor.SequenceStructureTab).LayoutSystem;
+                                this.Editor.OriginalLayoutSystemOnMouseDown = this.Editor.SequenceStructureTab.LayoutSystem;
 
                                 // Create a new tab next to current one
                                 this.Editor.CreateNewTab();
@@ -1295,7 +1295,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                 }
                 Abbreviation abbrev = Sgroup.GetAbbreviationWithOneLetterDisplayName(abbrevName,
-                    unit.RelatedAbbrev.SuperatomClass, false, (unit as ChemObject).Molecule);
+                    unit.RelatedAbbrev.SuperatomClass, false, unit.Molecule);
 
                 if (abbrev != null && modificationText.Substring(2).StartsWith(abbrev.FullName.Substring(2)))
                 {
