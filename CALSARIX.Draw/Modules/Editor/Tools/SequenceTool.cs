@@ -327,7 +327,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			if( DelegatingToTemplateTool && this.privateTemplateTool!=null)
 			{
 				Bond pickedBondTest = canvasObject.GetRenderedBond();				
-				if( ( (object)pickedBondTest != null ) )
+				if( ( pickedBondTest != null ) )
 				{
 					return privateTemplateTool.MousePressed(e, this.theCanvas);
 				}
@@ -347,7 +347,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			Bond pickedBond=canvasObject.GetRenderedBond();
 				
-			if( ( (object)pickedBond != null ) && pickedBond.IsSequenceBond())
+			if( ( pickedBond != null ) && pickedBond.IsSequenceBond())
 			{
 				currentObject=pickedBond;
 				currentAbbrevToConnect=GetAbbrevAfter(pickedBond);
@@ -368,9 +368,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				return false;
 			}
 			Atom pickedAtom=canvasObject.GetRenderedAtom();
-			Sgroup pickedSgroup= (Sgroup) canvasObject.GetRenderedSgroup();
+			Sgroup pickedSgroup= canvasObject.GetRenderedSgroup();
 			Fragment pickedFragment=canvasObject.GetRenderedFragment();
-			if( (object)pickedAtom != null || (object)pickedSgroup != null)
+			if( pickedAtom != null || pickedSgroup != null)
 			{
 				currentAbbrevToConnect=null;
 				currentColNum=0;
@@ -379,7 +379,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				EndEditing();
 				Editing=false;
 			}
-			else if( (object)pickedFragment != null)
+			else if( pickedFragment != null)
 			{
 				// A click near an existing residue ends typing; a click on open space in a
 				// fragment starts it.
@@ -414,7 +414,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			SequenceUnit seqU=canvasObject.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
 			if( seqU!=null && seqU.RelatedAbbrev!=null && seqU.RelatedAbbrev.SequenceCanBeSpouted())
 				return (seqU.RelatedAbbrev);
-			sgp = (Sgroup) canvasObject.GetRenderedSgroup();
+			sgp = canvasObject.GetRenderedSgroup();
 			if( sgp!=null && sgp.SequenceCanBeSpouted())
 				return sgp;
 			return null;
@@ -757,7 +757,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			else
 			{
-				ArrayList selectedResidues=(ArrayList) this.GetSelectedResidue(canvas);
+				ArrayList selectedResidues=this.GetSelectedResidue(canvas);
 				if( selectedResidues!=null)
 				{
 					if( e.KeyData.Equals(Keys.Back)) 
@@ -1294,7 +1294,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			this.InitTemplateStore();
 			Molecule mto = this.SearchProtectingTemplate(text.ToUpper(), true);
-			if( (object)mto!=null)
+			if( mto!=null)
 			{
 				this.Editor.BeginUndoBlock("Sprout template");
 				if( !(this.currentObject is Atom))
@@ -1319,7 +1319,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// Text that is a prefix of a protecting group keeps the box open; unknown text
 				// drops the last typed character.
-				if( (object)this.SearchProtectingTemplate(text.ToUpper(),false)!=null)
+				if( this.SearchProtectingTemplate(text.ToUpper(),false)!=null)
 					this.StartEditing(textbox.Text);
 				else
 				{
@@ -1334,7 +1334,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 			this.InitTemplateStore();
 			Molecule mto=this.SearchStandardAbbreviations(text,true);
-			if( (object)mto!=null)
+			if( mto!=null)
 			{
 				this.Editor.BeginUndoBlock("add sequence");
 				TemplateErrorEnum error=this.AddTemplate(mto,dXdownStruct,dYdownStruct);
@@ -1520,7 +1520,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			
 			TemplateErrorEnum returnCode=TemplateErrorEnum.NotFound;
 			Point3d center=residueToReplace.GetCenterPosition();
-			Molecule newMoltInst=TemplateSupport.AddTemplateToMolecule((Molecule) this.Editor.Molecule,mto,center.x,center.y);
+			Molecule newMoltInst=TemplateSupport.AddTemplateToMolecule(this.Editor.Molecule,mto,center.x,center.y);
 			if( newMoltInst!=null)
 			{
 				Sgroup newAbbrev=newMoltInst.GetMainAbbrev();
@@ -2000,7 +2000,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						return;
 					}
 				}
-				Sgroup sg=(Sgroup) canvasObject.GetRenderedSgroup();
+				Sgroup sg=canvasObject.GetRenderedSgroup();
 				
 				if( sg!=null && !sg.SequenceCanBeSpouted()) 
 				{
@@ -2217,8 +2217,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								{
 									if( mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_A()!=null&&mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_B()!=null)
 									{
-										Bond newBond=Edit.AddBond((Molecule)this.Editor.Molecule,A_id1.AttachmentAtom,mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_A().AttachmentAtom,Bond.BondTypeEnum.SINGLE);		
-										Bond anotherBond=Edit.AddBond((Molecule)this.Editor.Molecule,A_id2.AttachmentAtom,mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_B().AttachmentAtom,Bond.BondTypeEnum.SINGLE);
+										Bond newBond=Edit.AddBond(this.Editor.Molecule,A_id1.AttachmentAtom,mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_A().AttachmentAtom,Bond.BondTypeEnum.SINGLE);		
+										Bond anotherBond=Edit.AddBond(this.Editor.Molecule,A_id2.AttachmentAtom,mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_B().AttachmentAtom,Bond.BondTypeEnum.SINGLE);
 										mainAbbrevOfLinkMolecule.UpdateAttachmentInfo(mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_A(),newBond,true);
 										mainAbbrevOfLinkMolecule.UpdateAttachmentInfo(mainAbbrevOfLinkMolecule.GetAttachmentPointSgroup_B(),anotherBond,true);
 										FirstResidueToLink.UpdateAttachmentInfo(A_id1,newBond,true);
@@ -2770,25 +2770,25 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if(this.Editor.Molecule.AtomCount>0)
 				{
 					foreach(Atom atom in this.Editor.Molecule.Atoms)
-						(atom as Node).UndoableEditListener=this.Editor.UndoManager;
+						atom.UndoableEditListener=this.Editor.UndoManager;
 				}
 				if(this.Editor.Molecule.BondCount>0)
 				{
 					foreach(Bond bond in this.Editor.Molecule.Bonds)
-						(bond as Node).UndoableEditListener=this.Editor.UndoManager;
+						bond.UndoableEditListener=this.Editor.UndoManager;
 				}
 				ArrayList fragments=this.Editor.Molecule.GetChildrenOfType(Fragment.OTYPE);
 				if( fragments!=null && fragments.Count>0)
 				{
 					foreach(Fragment fragment in fragments)
-						(fragment as Node).UndoableEditListener=this.Editor.UndoManager;
+						fragment.UndoableEditListener=this.Editor.UndoManager;
 				}
 				ArrayList residues=this.Editor.Molecule.GetChildrenOfType(Sgroup.OTYPE);
 				if( residues!=null && residues.Count>0)
 				{
 					foreach(Sgroup residue in residues)
 					{
-						(residue as Node).UndoableEditListener=this.Editor.UndoManager;
+						residue.UndoableEditListener=this.Editor.UndoManager;
 					}
 				}
 				ArrayList attachmentPoints=this.Editor.Molecule.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
@@ -2796,7 +2796,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					foreach(AttachmentPointSgroup attach in attachmentPoints)
 					{
-						(attach as Node).UndoableEditListener=this.Editor.UndoManager;
+						attach.UndoableEditListener=this.Editor.UndoManager;
 					}
 				}
 			}
@@ -3061,7 +3061,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 					// Bonding the new residue's right attachment atom to the target's left one
 					// inserts the new residue in front of currentAbbrevToConnect.
-					Bond newBond=Edit.AddBond((Molecule)this.Editor.Molecule,rightAtom,otherLeftAtom,Bond.BondTypeEnum.SINGLE);
+					Bond newBond=Edit.AddBond(this.Editor.Molecule,rightAtom,otherLeftAtom,Bond.BondTypeEnum.SINGLE);
 					this.currentObject=newBond;
 					this.currentColNum+=1;
 					ArrayList otherBonds=otherLeftAtom.Bonds;
@@ -3088,7 +3088,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							Atom metalLeftAtom=preAbbrev.GetSecondAttachPoint();
 							if( metalLeftAtom==null)
 								metalLeftAtom=preAbbrev.GetRightAttachPoint();
-							Bond metalBond=Edit.AddBond((Molecule)this.Editor.Molecule,firstAtom,metalLeftAtom,Bond.BondTypeEnum.SINGLE);
+							Bond metalBond=Edit.AddBond(this.Editor.Molecule,firstAtom,metalLeftAtom,Bond.BondTypeEnum.SINGLE);
 							
 							if( abbrev.ExpandedFlag)
 							{
@@ -3290,7 +3290,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					// No residue to connect to: the new residue starts its own Sequence, and its
 					// SequenceID is its index plus one, so the first residue is 1.
 					Sequence first_seq=new Sequence();
-					((Molecule) Editor.Molecule).AddChild(first_seq);
+					Editor.Molecule.AddChild(first_seq);
 					first_seq.Xyz=abbrev.DataCoord;
 					first_seq.CreateSequenceUnit(abbrev);
 					abbrev.SequenceID=abbrev.RelatedSeqUnit.SequenceIndex+1;
@@ -3839,7 +3839,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							// residue, so a translation moves only this residue's own side.
 							if(firstAtomParent!=null && firstAtomParent.Atoms[1]==conBond.GetOtherAtom(atom) &&  (firstAtomParent.Atoms[1] as Atom).GetLeavingSgroupParent()==null)
 							{
-								ArrayList partner=conBond.GetOtherAtom(atom).GetParentsOfType(Sgroup.OTYPE) as ArrayList;
+								ArrayList partner=conBond.GetOtherAtom(atom).GetParentsOfType(Sgroup.OTYPE);
 								if( partner!=null)
 								{
 									foreach( object o in partner)

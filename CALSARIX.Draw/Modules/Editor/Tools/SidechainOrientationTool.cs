@@ -480,7 +480,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // Closes the block opened above; the refresh and toolbar hiding come after so
                     // they are not part of the undo step.
                     Editor.EndUndoBlock();
-                    ((Canvas)Editor.Renderer).Refresh();
+                    Editor.Renderer.Refresh();
 
                     Editor.HideFormattingToolbar();
 

@@ -487,7 +487,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // Objects are revalidated before the repaint so the edited text and tag are
                     // redrawn from the new values.
                     Editor.Renderer.ValidateAllObjects();
-                    ((Canvas)Editor.Renderer).Refresh();
+                    Editor.Renderer.Refresh();
                 }
             }
             else if (menuName.Equals(ATTACHMOL) || menuName.Equals(ATTACHFRAG) || menuName.Equals(ATTACHATOM) || menuName.Equals(ATTACHBOND) || menuName.Equals(ATTACHCOL) || menuName.Equals(ATTACHSGROUP))
@@ -566,8 +566,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     Editor.EndUndoBlock();
                     // After creation, only the new group stays selected.
                     Editor.UnselectAll();
-                    ((ChemGraphicsObject)newSgroup).Selected = true;
-                    ((Canvas)Editor.Renderer).Refresh();
+                    newSgroup.Selected = true;
+                    Editor.Renderer.Refresh();
                 }
             }
         }
@@ -639,7 +639,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         if ("DAT".Equals(s.GetProperty(Sgroup.TYPE)))
                         {
                             Point3d sgdatacoord = (Point3d)s.GetProperty(Sgroup.DATACOORD);
-                            List<CanvasObject> dataCanvasObjects = ((Canvas)Editor.Renderer).GetCanvasObjectsForNode(s);
+                            List<CanvasObject> dataCanvasObjects = Editor.Renderer.GetCanvasObjectsForNode(s);
                             if (dataCanvasObjects != null)
                             {
                                 for (int j = 0; j < dataCanvasObjects.Count; j++)
@@ -786,7 +786,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             // Sgroup-to-fragment associations are rebuilt for every Sgroup in the molecule once
             // the new group has its members.
-            Fragment.AddSgroupToFragment(((Molecule)Editor.Molecule).GetChildrenOfType(Sgroup.OTYPE), Editor.Molecule);
+            Fragment.AddSgroupToFragment(Editor.Molecule.GetChildrenOfType(Sgroup.OTYPE), Editor.Molecule);
         }
 
         /// <summary>

@@ -231,7 +231,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 selectedAtoms = molecule.Atoms;
             }
 
-            object source_inst = (System.Object)event_sender;
+            object source_inst = event_sender;
             if (source_inst is DrawMenuItem)
             {
                 string actionCommand = ((DrawMenuItem)source_inst).MenuName;
@@ -423,7 +423,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         Collection collection = actMol.GetCollection("XMDLDRAW", "STEREO");
                         if (collection != null)
                         {
-                            ArrayList atmList = ((Node)collection).GetChildrenOfType(Atom.OTYPE).Clone() as ArrayList;
+                            ArrayList atmList = collection.GetChildrenOfType(Atom.OTYPE).Clone() as ArrayList;
                             if (atmList != null)
                                 allNewStereoSgroupAtoms.AddRange(atmList);
                         }

@@ -118,8 +118,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             // Bonds touching an atom inside a contracted abbreviation do not
                             // count, since their wedges are hidden and the flag would not apply to
                             // them.
-                            if (bond.AtomCount >= 2 && ((Atom)bond.GetAtom(0)).GetContractedSuperParent() == null
-                                && ((Atom)bond.GetAtom(1)).GetContractedSuperParent() == null && bond.IsStereoBond())
+                            if (bond.AtomCount >= 2 && bond.GetAtom(0).GetContractedSuperParent() == null
+                                && bond.GetAtom(1).GetContractedSuperParent() == null && bond.IsStereoBond())
                             {
                                 return true;
                             }

@@ -202,7 +202,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			if(this.selection == null) return;
 
-			ArrayList newChildren = ((Node)selection).ChildrenTypes;
+			ArrayList newChildren = selection.ChildrenTypes;
 
 			if(newChildren!=null && newChildren.Count>0)
 			{
@@ -210,7 +210,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				for (int i = 0; i < noc; i++) 
 				{
                     NodeProperty nodeType = (NodeProperty)newChildren[i];
-					ArrayList customObjs = ((Node)selection).GetChildrenOfType(nodeType);
+					ArrayList customObjs = selection.GetChildrenOfType(nodeType);
 					if(customObjs != null)
 					{
 						int size = customObjs.Count;

@@ -59,14 +59,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     // A lone atom selection does not get the section; it needs a
                                     // bond or fragment selected with it.
                                     if (this.selectedObjectsHash[Bond.OTYPE] != null || this.selectedObjectsHash[Fragment.OTYPE] != null)
-                                        this.AddToActiveMenuItems((System.ComponentModel.Component)component, Atom.OTYPE);
+                                        this.AddToActiveMenuItems(component, Atom.OTYPE);
                                 }
                                 else
                                 {
                                     // With no atom entry, a selected fragment alone is enough to
                                     // offer the atom section.
                                     if (this.selectedObjectsHash[Fragment.OTYPE] != null)
-                                        this.AddToActiveMenuItems((System.ComponentModel.Component)component, Atom.OTYPE);
+                                        this.AddToActiveMenuItems(component, Atom.OTYPE);
                                     else
                                     {
                                         // Nothing selected: the atom section still appears if the
@@ -75,7 +75,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         if (this.selectedObjectsHash.Count <= 0)
                                         {
                                             if (molecule.AtomCount > 0)
-                                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Atom.OTYPE);
+                                                this.AddToActiveMenuItems(component, Atom.OTYPE);
                                         }
                                     }
                                 }
@@ -84,14 +84,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         else if (this.selectedObjectsHash[Atom.OTYPE] != null && !(this.childObject is Atom))
                         {
                             if (!this.ReagentFragment(this.selectedObjectsHash))
-                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Atom.OTYPE);
+                                this.AddToActiveMenuItems(component, Atom.OTYPE);
                         }
                         else if (this.childObject is Fragment)
                         {
                             // The fragment under the cursor must have atoms and must not be a
                             // reagent fragment.
                             if (((Fragment)this.childObject).AtomCount > 0 && (!this.CheckForReagentFragment()))
-                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Atom.OTYPE);
+                                this.AddToActiveMenuItems(component, Atom.OTYPE);
                         }
                     }
 
@@ -106,12 +106,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     // Same rule as for atoms: bonds alone do not bring up the bond
                                     // section, only bonds together with atoms or a fragment.
                                     if (this.selectedObjectsHash[Atom.OTYPE] != null || this.selectedObjectsHash[Fragment.OTYPE] != null)
-                                        this.AddToActiveMenuItems((System.ComponentModel.Component)component, Bond.OTYPE);
+                                        this.AddToActiveMenuItems(component, Bond.OTYPE);
                                 }
                                 else
                                 {
                                     if (this.selectedObjectsHash[Fragment.OTYPE] != null)
-                                        this.AddToActiveMenuItems((System.ComponentModel.Component)component, Bond.OTYPE);
+                                        this.AddToActiveMenuItems(component, Bond.OTYPE);
                                     else
                                     {
                                         // Empty selection falls back to whether the molecule holds
@@ -119,7 +119,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                         if (this.selectedObjectsHash.Count <= 0)
                                         {
                                             if (molecule.BondCount > 0)
-                                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Bond.OTYPE);
+                                                this.AddToActiveMenuItems(component, Bond.OTYPE);
                                         }
                                     }
                                 }
@@ -128,14 +128,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         else if (this.selectedObjectsHash[Bond.OTYPE] != null && !(this.childObject is Bond))
                         {
                             if (!this.ReagentFragment(this.selectedObjectsHash))
-                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Bond.OTYPE);
+                                this.AddToActiveMenuItems(component, Bond.OTYPE);
                         }
                         else if (this.childObject is Fragment)
                         {
                             // The fragment under the cursor must have bonds and must not be a
                             // reagent fragment.
                             if (((Fragment)this.childObject).BondCount > 0 && (!this.CheckForReagentFragment()))
-                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Bond.OTYPE);
+                                this.AddToActiveMenuItems(component, Bond.OTYPE);
                         }
                     }
 
@@ -150,7 +150,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 ArrayList atoms = SubTitleTool.getSelectedObjectsOfGivenType(canvas, typeof(Atom));
                                 ArrayList bonds = SubTitleTool.getSelectedObjectsOfGivenType(canvas, typeof(Bond));
                                 if (atoms.Count > 0 || bonds.Count > 0)
-                                    this.AddToActiveMenuItems((System.ComponentModel.Component)component, Fragment.OTYPE);
+                                    this.AddToActiveMenuItems(component, Fragment.OTYPE);
                             }
                             else
                             {
@@ -159,7 +159,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     // With nothing selected, the molecule section appears if the
                                     // molecule has any fragment child.
                                     if (molecule.GetChild(Fragment.OTYPE) != null)
-                                        this.AddToActiveMenuItems((System.ComponentModel.Component)component, Fragment.OTYPE);
+                                        this.AddToActiveMenuItems(component, Fragment.OTYPE);
                                 }
                             }
                         }
@@ -168,12 +168,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             ArrayList atoms = SubTitleTool.getSelectedObjectsOfGivenType(canvas, typeof(Atom));
                             ArrayList bonds = SubTitleTool.getSelectedObjectsOfGivenType(canvas, typeof(Bond));
                             if (atoms.Count > 0 || bonds.Count > 0)
-                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Fragment.OTYPE);
+                                this.AddToActiveMenuItems(component, Fragment.OTYPE);
                         }
                         else
                         {
                             if (this.selectedObjectsHash[Fragment.OTYPE] != null)
-                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, Fragment.OTYPE);
+                                this.AddToActiveMenuItems(component, Fragment.OTYPE);
                         }
                     }
 
@@ -249,36 +249,36 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 // is selected, so a selection of shapes alone gets no graphics
                                 // heading.
                                 if (this.selectedObjectsHash.Count > plainShapeCount)
-                                    this.AddToActiveMenuItems((System.ComponentModel.Component)component, GraphicsObject.OTYPE);
+                                    this.AddToActiveMenuItems(component, GraphicsObject.OTYPE);
                             }
                             else if ((this.childObject is GraphicsGenericLine || this.childObject is GraphicsShape || this.childObject is ChemObject) && this.selectedObjectsHash.Count > plainShapeCount)
                             {
-                                this.AddToActiveMenuItems((System.ComponentModel.Component)component, GraphicsObject.OTYPE);
+                                this.AddToActiveMenuItems(component, GraphicsObject.OTYPE);
                             }
                         }
                     }
 
                     else if (menuName.Equals(OBJECTTITLE))
-                        this.AddToActiveMenuItems((System.ComponentModel.Component)component, Nodes.Node.OTYPE);
+                        this.AddToActiveMenuItems(component, Nodes.Node.OTYPE);
 
                     else if (menuName.Equals(THREEDOBJECTTITLE))
                     {
                         // 3D features and R-groups get their section only when exactly one object
                         // is selected and it is the item under the cursor.
                         if (this.Editor.Selection.Count == 1 && this.childObject is Feature3D)
-                            this.AddToActiveMenuItems((System.ComponentModel.Component)component, Feature3D.OTYPE);
+                            this.AddToActiveMenuItems(component, Feature3D.OTYPE);
                     }
 
                     else if (menuName.Equals(RGROUPTTITLE))
                     {
                         if (this.Editor.Selection.Count == 1 && this.childObject is Rgroup)
-                            this.AddToActiveMenuItems((System.ComponentModel.Component)component, Rgroup.OTYPE);
+                            this.AddToActiveMenuItems(component, Rgroup.OTYPE);
                     }
 
                     else if (menuName.Equals(OLEOBJECTTITLE))
                     {
                         if (this.Editor.Selection.Count == 1)
-                            this.AddToActiveMenuItems((System.ComponentModel.Component)component, OleObj.OTYPE);
+                            this.AddToActiveMenuItems(component, OleObj.OTYPE);
                     }
                     else if (menuName.Equals(SGROUPTITLE))
                     {
@@ -289,7 +289,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             if (node != null)
                             {
                                 if (!node.Type.Equals("DAT"))
-                                    this.AddToActiveMenuItems((System.ComponentModel.Component)component, Sgroup.OTYPE);
+                                    this.AddToActiveMenuItems(component, Sgroup.OTYPE);
                             }
                         }
                     }
