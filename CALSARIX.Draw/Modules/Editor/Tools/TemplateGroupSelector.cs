@@ -1180,8 +1180,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       MenuItemBase item = sender as MenuItemBase;
       Group g = null;
       foreach (Group folder in UserFolders) {
-        if (((ToolbarItemBase) item).Text == folder.MenuItem.Text) {
-          g = folder as Group;
+        if (item.Text == folder.MenuItem.Text) {
+          g = folder;
           break;
         }
       }
@@ -1296,7 +1296,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
         foreach (Group group in UserFolders) {
           // Groups are matched by menu text, so the rename relies on group names being unique in
           // UserFolders.
-          if (((ToolbarItemBase) item).Text == group.MenuItem.Text) {
+          if (item.Text == group.MenuItem.Text) {
             group.Name = dialog.TextValue;
             group.MenuItem.Text = dialog.TextValue;
             TreeView tree = Editor.TemplateStore.TemplateSet_TreeView;
@@ -1341,7 +1341,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
             MessageBoxButtons.YesNo, MessageBoxIcon.Question);
       if (result == DialogResult.Yes) {
         foreach (Group group in UserFolders) {
-          if (((ToolbarItemBase) item).Text == group.MenuItem.Text) {
+          if (item.Text == group.MenuItem.Text) {
             RemoveFromTemplateStore(group);
             RemoveUserFolder(group, true);
             if (!needsSaving) {
@@ -1363,7 +1363,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       try {
         if (sender is MenuItemBase) {
         MenuItemBase item = sender as MenuItemBase;
-        if (((ToolbarItemBase) item).Text.Equals(CREATE)) {
+        if (item.Text.Equals(CREATE)) {
           TextDialog dialog = new TextDialog(Editor.Integrator as Form, "Name Template Toolbar");
           dialog.TextValue = String.Empty;
           DialogResult result = DialogResult.OK;
@@ -1388,7 +1388,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
             }
           }
         }
-        else if (((ToolbarItemBase) item).Text.Equals(IMPORT)) {
+        else if (item.Text.Equals(IMPORT)) {
           if (OpenFolderDialog == null)
             OpenFolderDialog = new FolderBrowserDialog();
           OpenFolderDialog.Description = ResourceFormatter.GetString("OpenFile_TemplGroup3");

@@ -1149,7 +1149,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			isDragging = true;
 			DraggedObject = (PathTreeNode)e.Item;
-			treeView1.SelectedNode = (TreeNode)(PathTreeNode)e.Item;
+			treeView1.SelectedNode = (PathTreeNode)e.Item;
 			
 			if (!IsMapDrive())
 			{
@@ -1261,7 +1261,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				string molName = mol.Name;
 				bool isSketch = mol.ContainsGraphicsObjects || mol.ContainsMultipleReactionArrows || mol.HasComponentAroundSingleArrow
-					|| ((ChemGraphicsObject)mol).HasNonDefaultProperty || mol.ContainsRgroupInReaction;
+					|| mol.HasNonDefaultProperty || mol.ContainsRgroupInReaction;
                 FileInfo fiInfo = GetNewTemplateName(((PathTreeNode)DropNode).FilePath, ref molName, mol.IsReaction(), isSketch, true);
 				
 				if (fiInfo == null)

@@ -1771,7 +1771,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             int i = -1;
             if (pathchild != null)
             {
-                TreeNode top = (TreeNode)path[path.Count - 1] as TreeNode;
+                TreeNode top = (TreeNode)path[path.Count - 1];
                 if (top.Tag != null)
                 {
                     i = (top.Tag as ArrayList).IndexOf(pathchild);

@@ -640,7 +640,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if(!scaled)
                     mtm.ScaleModeBondLengthTo(templateMBL);
 
-                templateAttachmentAtom = (Atom)mtm.GetAtom(templateIndexOfAttachmentAtom);
+                templateAttachmentAtom = mtm.GetAtom(templateIndexOfAttachmentAtom);
 
                 int bondedAtoms1 = targetAtom.BondCount;
                 int bondedAtoms2 = templateAttachmentAtom.BondCount;

@@ -359,8 +359,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         {
                             bestSproutPosition = leavingAtom.Xyz;
 
-                            Atom name1 = newAtSgroup.GetAtom(0) as Atom;
-                            Atom name2 = newAtSgroup.GetAtom(1) as Atom;
+                            Atom name1 = newAtSgroup.GetAtom(0);
+                            Atom name2 = newAtSgroup.GetAtom(1);
                             // The hydrogen leaving atom, its leaving Sgroup and the matching
                             // attachment group on the sequence are removed only when the leaving
                             // atom has at most one bond, the attachment atom is not "*" or "S",
@@ -947,7 +947,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             }
                         }
                     }
-                    ((MoleculeRenderer)this.Editor.Renderer).UpdateContents();
+                    this.Editor.Renderer.UpdateContents();
 
                     if (beforeCountergrowth != null && beforeCountergrowth.Count > 0)
                     {
@@ -1025,7 +1025,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         beforeCountergrowth = Editor.GetExceededValenceAtoms(subarray);
                     }
-                    ((MoleculeRenderer)this.Editor.Renderer).UpdateContents();
+                    this.Editor.Renderer.UpdateContents();
                     if (beforeCountergrowth != null && beforeCountergrowth.Count > 0)
                     {
                         Editor.DoValenceChange(beforeCountergrowth);

@@ -1170,7 +1170,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // same undo block as the addition. The new text is not yet in the molecule, so
                     // it is never removed here.
                     if ((cObj is CanvasGraphicsSkText) &&
-                        (((CanvasGraphicsSkText) cObj).rich_edit as CTxtWinHost).GetTextLength() == 0)
+                        ((CanvasGraphicsSkText) cObj).rich_edit.GetTextLength() == 0)
                     {
                       gsText.Destroy();
                     }

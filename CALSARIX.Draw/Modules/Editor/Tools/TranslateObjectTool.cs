@@ -149,7 +149,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 				foreach(Node n in selectedItems)
 				{
-					if(((Canvas)Editor.Renderer).HaveSelectedParent(n))
+					if(Editor.Renderer.HaveSelectedParent(n))
 					{
 						parentlessSelected.Add(n);
 					}
@@ -197,7 +197,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     if (chemGraphicsObject is Fragment || chemGraphicsObject is Bond)
                     {
                         ArrayList atoms = ((ChemObject)chemGraphicsObject).Atoms;
-                        ArrayList sgroups = ((Node)chemGraphicsObject).GetParentsOfType(Sgroup.OTYPE);
+                        ArrayList sgroups = chemGraphicsObject.GetParentsOfType(Sgroup.OTYPE);
                         if (sgroups != null && sgroups.Count > 0)
                         {
                             for (int i = 0, n = sgroups.Count; i < n; i++)
@@ -285,7 +285,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             else
                             {
                                 ArrayList atoms = chemObject.Atoms;
-                                ArrayList sgroups = ((Node)chemObject).GetParentsOfType(Sgroup.OTYPE);
+                                ArrayList sgroups = chemObject.GetParentsOfType(Sgroup.OTYPE);
                                 if (sgroups != null && sgroups.Count > 0)
                                 {
                                     for (int k = 0, n = sgroups.Count; k < n; k++)
@@ -448,7 +448,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     else
                     {
                         isDragged = DoDrag(canvas, e);
-                        ((Canvas)Editor.Renderer).Refresh();
+                        Editor.Renderer.Refresh();
                     }
 					Application.RemoveMessageFilter(_fmm);
 					return isDragged;
@@ -517,7 +517,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 											reusableMtm.RemoveChild(child);
 										}
 									DeleteSupport.DestroyNodeChildren(reusableMtm,Editor);
-									((Canvas)Editor.Renderer).Refresh();
+									Editor.Renderer.Refresh();
 								}
 							}
 							// Finishes the press here because the drag-and-drop loop consumed the
@@ -779,10 +779,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										// internal groups show as structure, or as text for
 										// leaving atoms of the matching type. This keeps attached
 										// groups in place relative to the abbreviation.
-										if (((CALSARIX.Draw.Renderer.Preferences.DisplayPreferences)Editor.Renderer.prefs).DisplayTerminalGroup ==
+										if (Editor.Renderer.prefs.DisplayTerminalGroup ==
 											CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.ShortForm)
 										{
-											Sgroup sg = (Sgroup)atom as Sgroup;
+											Sgroup sg = (Sgroup)atom;
 											if (sg.IsSequenceAbbreviation())
 											{
 												ArrayList aList = atom.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
@@ -806,10 +806,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 												}
 											}
 										}
-										if (((CALSARIX.Draw.Renderer.Preferences.DisplayPreferences)Editor.Renderer.prefs).DisplayInternalGroup ==
+										if (Editor.Renderer.prefs.DisplayInternalGroup ==
 											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.On)
 										{
-											Sgroup sg = (Sgroup)atom as Sgroup;
+											Sgroup sg = (Sgroup)atom;
 											if (sg.IsSequenceAbbreviation())
 											{
 												ArrayList aList = (atom as Sgroup).GetChildrenOfType(AttachmentPointSgroup.OTYPE);
@@ -833,10 +833,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 												}
 											}
 										}
-										if (((CALSARIX.Draw.Renderer.Preferences.DisplayPreferences)Editor.Renderer.prefs).DisplayInternalGroup ==
+										if (Editor.Renderer.prefs.DisplayInternalGroup ==
 											CALSARIX.Draw.Renderer.Preferences.InternalGroupDisplayMode.HideAll)
 										{
-											Sgroup sg = (Sgroup)atom as Sgroup;
+											Sgroup sg = (Sgroup)atom;
 											if (sg.IsSequenceAbbreviation())
 											{
 												ArrayList aList = atom.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
@@ -898,7 +898,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										}
 									}
 								}
-								else if (((Node)atom).TypeName == Chiral.OTYPE)
+								else if (atom.TypeName == Chiral.OTYPE)
 								{
 									if (!movedChirals.Contains(atom))
 									{
@@ -906,7 +906,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 										atom.Translate(dx, dy);
 									}
 								}
-								else if (((Node)atom).TypeName == NoStruct.OTYPE)
+								else if (atom.TypeName == NoStruct.OTYPE)
 								{
 									atom.Translate(dx, dy);
 								}
@@ -915,9 +915,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 									// Moving a non-multi-end ring atom also moves its child atoms
 									// that are not themselves selected, so wrapped atoms stay
 									// together.
-									if (((Node)atom).GetBooleanProperty(Atom.RING_ATOM) && atom is CALSARIX.Draw.Chemistry.Atom && !((Atom)atom).MultiEndAtom )
+									if (atom.GetBooleanProperty(Atom.RING_ATOM) && atom is CALSARIX.Draw.Chemistry.Atom && !((Atom)atom).MultiEndAtom )
 									{
-										ArrayList atomChildren = ((Node)atom).GetChildrenOfType(Atom.OTYPE);
+										ArrayList atomChildren = atom.GetChildrenOfType(Atom.OTYPE);
 										if(atomChildren!=null)
 											for(int a=0, childCount=atomChildren.Count; a < childCount; a++)
 											{
@@ -970,7 +970,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 											// abbreviation moves with the sequence unless it is
 											// selected, so the sequence stays connected.
 											Fragment seqAttachedFrag= (seq.SequenceList[0].RelatedAbbrev!=null)?
-												(((ChemObject)seq.SequenceList[0].RelatedAbbrev).Atoms[0] as Atom).Fragment : null;
+												(seq.SequenceList[0].RelatedAbbrev.Atoms[0] as Atom).Fragment : null;
 											if(seqAttachedFrag!=null && !chemGraphicsObjects.Contains(seqAttachedFrag))
 												seqAttachedFrag.Translate(dx, dy);
 										}
@@ -980,7 +980,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 						else
 						{
-							((Node)cGO).Translate(dx, dy);
+							cGO.Translate(dx, dy);
 						}
 					}
 				}
@@ -1062,7 +1062,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 					else
 					{
-						((Node)chemGraphicsObject).Translate(dx, dy);
+						chemGraphicsObject.Translate(dx, dy);
 					}
 					#endregion 
 				}
@@ -1141,9 +1141,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					{
 						if(chemObj is Fragment)
 						{
-							Sgroup linkNodeAbrv=((Node)chemObj).GetChild(Sgroup.OTYPE) as Sgroup;
+							Sgroup linkNodeAbrv=chemObj.GetChild(Sgroup.OTYPE) as Sgroup;
 							if(linkNodeAbrv!=null 
-							   && "LINKNODE".Equals(((Node)linkNodeAbrv).GetStringProperty(Sgroup.TYPE)))
+							   && "LINKNODE".Equals(linkNodeAbrv.GetStringProperty(Sgroup.TYPE)))
 							{
 								isLinkNodeAbrv=true;
 							}
@@ -1172,7 +1172,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					Fragment toAtmFrag = (Fragment)toAtom.GetParent(CALSARIX.Draw.Chemistry.Fragment.OTYPE);
 					if(toAtmFrag != null)
 					{
-					   ArrayList atomsInThisFrag = ((Node)toAtmFrag).GetChildrenOfType(Atom.OTYPE);
+					   ArrayList atomsInThisFrag = toAtmFrag.GetChildrenOfType(Atom.OTYPE);
 					   // An atom or bond that is the whole fragment counts as dragging that
 					   // fragment.
 					   if(atomsInThisFrag != null && atomsInThisFrag.Count == 1)
@@ -1197,7 +1197,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					Fragment toBndFrag = (Fragment)toBond.GetParent(CALSARIX.Draw.Chemistry.Fragment.OTYPE);
 					if(toBndFrag != null)
 					{
-					   ArrayList bondsInFrag = ((Node)toBndFrag).GetChildrenOfType(Bond.OTYPE);
+					   ArrayList bondsInFrag = toBndFrag.GetChildrenOfType(Bond.OTYPE);
 					   if(bondsInFrag != null && bondsInFrag.Count == 1)
 					   {
 						   toFrag = toBndFrag;
@@ -1206,7 +1206,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				}
 
 				ChemObject toNoStruct = null;
-				if(chemGraphicsObject != null && ((Node)chemGraphicsObject).TypeName == NoStruct.OTYPE)
+				if(chemGraphicsObject != null && chemGraphicsObject.TypeName == NoStruct.OTYPE)
 				{
 					toNoStruct = chemGraphicsObject as ChemObject;
 				}
@@ -1214,7 +1214,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					&& chemGraphicsObjects[0] is ChemObject)
 				{
 					ChemObject test = chemGraphicsObjects[0] as ChemObject;
-					if(((Node)test).TypeName == NoStruct.OTYPE)
+					if(test.TypeName == NoStruct.OTYPE)
 					{
 						toNoStruct = test;
 					}
@@ -1231,7 +1231,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				Sgroup toSuper = null;
 				if (chemGraphicsObject != null && chemGraphicsObject is Sgroup)
 				{
-                    if("SUP".Equals(((Node)chemGraphicsObject).GetStringProperty(Sgroup.TYPE)))
+                    if("SUP".Equals(chemGraphicsObject.GetStringProperty(Sgroup.TYPE)))
 					{
 						toSuper=chemGraphicsObject as Sgroup;
 					}
@@ -1240,7 +1240,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					&& chemGraphicsObjects[0] is ChemObject)
 				{
 					ChemObject so = chemGraphicsObjects[0] as ChemObject;
-					if("SUP".Equals(((Node)so).GetStringProperty(Sgroup.TYPE)))
+					if("SUP".Equals(so.GetStringProperty(Sgroup.TYPE)))
 					{
 						toSuper = so as Sgroup;
 					}
@@ -1251,7 +1251,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					if(toSupFrag != null)
 					{
 						// make sure all the atoms are a part of this supGrp
-						ArrayList atmsInFrag = ((Node)toSupFrag).GetChildrenOfType(Atom.OTYPE);
+						ArrayList atmsInFrag = toSupFrag.GetChildrenOfType(Atom.OTYPE);
 						// A superatom counts as its fragment only if it holds every atom of that
 						// fragment.
 						bool containsAll = true;
@@ -1259,7 +1259,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						{
 							foreach (Atom atmInFrag in atmsInFrag)
 							{
-								if(!((Node)toSuper).HasChild(atmInFrag))
+								if(!toSuper.HasChild(atmInFrag))
 								{
 									containsAll = false;
 								}
@@ -1284,7 +1284,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						{
 							rgrpt.pickedRgroup =  rgrp;
 							rgrpt.pickedFragment =  toFrag;
-							doneEve = rgrpt.MouseReleased(e, ((Canvas)this.Editor.Renderer).GetFirstCanvasObjectForNode(rgrp));
+							doneEve = rgrpt.MouseReleased(e, this.Editor.Renderer.GetFirstCanvasObjectForNode(rgrp));
 						}
 					}
 					catch(System.Exception) {}
@@ -1305,7 +1305,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 						else
 						{
-							ArrayList frags = ((Node)tlMol).GetChildrenOfType(Fragment.OTYPE);
+							ArrayList frags = tlMol.GetChildrenOfType(Fragment.OTYPE);
 							if(frags != null && frags.Count > 2 && toFrag != null)
 							{
 								doArrow = true;
@@ -1320,7 +1320,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								{
 									ar.pickedFragment = toFrag;
 									ar.currentMolecule = tlMol;
-									doneEve = ar.MouseReleased(e, ((Canvas)this.Editor.Renderer).GetFirstCanvasObjectForNode(ra));
+									doneEve = ar.MouseReleased(e, this.Editor.Renderer.GetFirstCanvasObjectForNode(ra));
 								}
 							}
 							catch(System.Exception) {}
@@ -1351,7 +1351,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				double dx = end.x - st.x;
 				double dy = end.y - st.y;
 				TranslateChemGraphicsObjects(chemGraphicsObjects, chemGraphicsObject, Editor, dx, dy);
-				((Canvas)Editor.Renderer).Refresh();
+				Editor.Renderer.Refresh();
 			}
 			// Repeats the Shift axis lock so the release point agrees with the last drag point.
 			if (pressedAt != null && (System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
@@ -1397,7 +1397,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 					else 
 					{
-						atom = (ChemObject)((Node)atom).GetParent(Fragment.OTYPE);
+						atom = (ChemObject)atom.GetParent(Fragment.OTYPE);
 						if(atom != null && atom.Atoms != null && atom.Atoms.Count > 0)
 						{
 							retVals.AddRange(atom.Atoms);
@@ -1419,7 +1419,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         }
                         if (cGO is Fragment)
                         {
-                            ArrayList atomsInFrag = ((Node)(Fragment)cGO).GetChildrenOfType(Atom.OTYPE);
+                            ArrayList atomsInFrag = ((Fragment)cGO).GetChildrenOfType(Atom.OTYPE);
                             if (atomsInFrag != null)
                             {
                                 for (int j = 0; j < atomsInFrag.Count; j++)
@@ -1519,7 +1519,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 this.Editor.Molecule.MustPerceiveStereo = true;
             }
 			Editor.EndUndoBlock();
-			((Canvas)Editor.Renderer).Refresh();
+			Editor.Renderer.Refresh();
 
 			//selection objects could be moved by alt-drag previously, so reset it
 			Editor.TranslatedSelection = null;
@@ -1593,7 +1593,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     if (chO is Fragment)
                     {
                         Fragment thisFrag = (Fragment)chO;
-                        ArrayList atomsInThisFragment = ((Node)thisFrag).GetChildrenOfType(Atom.OTYPE);
+                        ArrayList atomsInThisFragment = thisFrag.GetChildrenOfType(Atom.OTYPE);
                         if (atomsInThisFragment != null)
                         {
                             // Iterates backwards because unwinding can destroy atoms and change
@@ -1615,7 +1615,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             else if (chemGraphicsObject is Fragment)
             {
                 Fragment sFrag = (Fragment)chemGraphicsObject;
-                ArrayList atomsInFrag = ((Node)sFrag).GetChildrenOfType(Atom.OTYPE);
+                ArrayList atomsInFrag = sFrag.GetChildrenOfType(Atom.OTYPE);
                 if (atomsInFrag != null)
                 {
                     for (int j = atomsInFrag.Count - 1; j >= 0; j--)
@@ -1628,7 +1628,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             else if (chemGraphicsObject is Bond)
             {
                 Bond sBond = (Bond)chemGraphicsObject;
-                ArrayList atomsInBond = ((Node)sBond).GetChildrenOfType(Atom.OTYPE);
+                ArrayList atomsInBond = sBond.GetChildrenOfType(Atom.OTYPE);
                 if (atomsInBond != null)
                 {
                     for (int j = atomsInBond.Count - 1; j >= 0; j--)
@@ -1763,7 +1763,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         Fragment thisFrag = (Fragment)chO;
                         ArrayList atomsInThisFragment =
-                            ((Node)thisFrag).GetChildrenOfType(Atom.OTYPE);
+                            thisFrag.GetChildrenOfType(Atom.OTYPE);
                         if (atomsInThisFragment != null)
                         {
                             for (int j = 0; j < atomsInThisFragment.Count; j++)
@@ -1818,7 +1818,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 Fragment sFrag = (Fragment)chemGraphicsObject;
                 ArrayList atomsInSFrag =
-                    ((Node)sFrag).GetChildrenOfType(Atom.OTYPE);
+                    sFrag.GetChildrenOfType(Atom.OTYPE);
                 if (atomsInSFrag != null)
                 {
                     for (int j = 0; j < atomsInSFrag.Count; j++)
@@ -1849,7 +1849,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 Bond sBond = (Bond)chemGraphicsObject;
                 ArrayList atomsInSFrag =
-                    ((Node)sBond).GetChildrenOfType(Atom.OTYPE);
+                    sBond.GetChildrenOfType(Atom.OTYPE);
                 if (atomsInSFrag != null)
                 {
                     for (int j = 0; j < atomsInSFrag.Count; j++)
@@ -1909,7 +1909,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         Fragment thisFrag = (Fragment)chO;
                         ArrayList atomsInThisFragment =
-                            ((Node)thisFrag).GetChildrenOfType(Atom.OTYPE);
+                            thisFrag.GetChildrenOfType(Atom.OTYPE);
                         if (atomsInThisFragment != null)
                         {
                             // Backwards, because the wrapping replaces children of the fragment
@@ -1938,7 +1938,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 Fragment sFrag = (Fragment)chemGraphicsObject;
                 ArrayList atomsInFrag =
-                    ((Node)sFrag).GetChildrenOfType(Atom.OTYPE);
+                    sFrag.GetChildrenOfType(Atom.OTYPE);
                 if (atomsInFrag != null)
                 {
                     for (int j = atomsInFrag.Count - 1; j >= 0; j--)
@@ -1954,7 +1954,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 Bond sBond = (Bond)chemGraphicsObject;
                 ArrayList atomsInBond =
-                    ((Node)sBond).GetChildrenOfType(Atom.OTYPE);
+                    sBond.GetChildrenOfType(Atom.OTYPE);
                 if (atomsInBond != null)
                 {
                     for (int j = atomsInBond.Count - 1; j >= 0; j--)
@@ -2039,10 +2039,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						// Fuses only to a free atom, or to one whose only atom parent is a ring
 						// atom. This keeps an atom that already belongs to another preview from
 						// being taken by two parents.
-						if(ovParent == null || (ovParent.Ring_Atom && ((Node)overlappedAtm).GetParentsOfType(Atom.OTYPE).Count <= 1))
+						if(ovParent == null || (ovParent.Ring_Atom && overlappedAtm.GetParentsOfType(Atom.OTYPE).Count <= 1))
 						{
 							mat.TranslateTo(overlappedAtm.Xyz);
-							((Node)mat).AddChild(overlappedAtm);
+							mat.AddChild(overlappedAtm);
 							// The overlapped atom now lives under the moved atom, so it leaves the
 							// molecule's direct children. It is not drawn twice and is not found
 							// by the next search.
@@ -2069,7 +2069,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					// the overlap partner is taken from the second slot.
 					if(chld.Ring_Atom)
 					{
-						ArrayList chldList = ((Node)chld).GetChildrenOfType(Atom.OTYPE);
+						ArrayList chldList = chld.GetChildrenOfType(Atom.OTYPE);
 						if(chldList != null && chldList.Count > 1) ch = (Atom)chldList[1];
 					}
 
@@ -2088,7 +2088,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 // The released partner goes back into the molecule only if it no
                                 // longer hangs under another non-ring atom. Otherwise it would
                                 // show up at two places in the tree.
-                                if (chParent == null || (chParent.Ring_Atom && ((Node)ch).GetParentsOfType(Atom.OTYPE).Count <= 1))
+                                if (chParent == null || (chParent.Ring_Atom && ch.GetParentsOfType(Atom.OTYPE).Count <= 1))
                                 {
                                     if (!mtm.HasChild(ch)) mtm.AddChild(ch);
                                 }
@@ -2104,13 +2104,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             // common snap offset, so the previous preview is undone while the
                             // selection still snaps.
                             chld.RemoveChild(ch);
-							Atom chParent = (Atom)ch.GetParent(Atom.OTYPE) as Atom;
-							if(chParent == null || (chParent.Ring_Atom && ((Node)ch).GetParentsOfType(Atom.OTYPE).Count <= 1))
+							Atom chParent = (Atom)ch.GetParent(Atom.OTYPE);
+							if(chParent == null || (chParent.Ring_Atom && ch.GetParentsOfType(Atom.OTYPE).Count <= 1))
 							{
 								if(!mtm.HasChild(ch))mtm.AddChild(ch);
 							}
 							chld.TranslateTo(mat.Xyz);
-							((Node)chld).Translate(delta.x, delta.y);
+							chld.Translate(delta.x, delta.y);
                             return;
                         }
 
@@ -2119,7 +2119,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						if(overlappedAtm != null && !IsMovingObject(overlappedAtm) && !overlappedAtm.Ring_Atom)
 					{
 						chld.TranslateTo(overlappedAtm.Xyz);
-						((Node)chld).AddChild(overlappedAtm);
+						chld.AddChild(overlappedAtm);
 						if (mtm.HasChild(overlappedAtm))
 						{
 							mtm.RemoveChild(overlappedAtm);
@@ -2167,14 +2167,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				ch = (Atom)chld.GetChild(CALSARIX.Draw.Chemistry.Atom.OTYPE);
 				if (chld.Ring_Atom)
 				{
-					ArrayList chldList = ((Node)chld).GetChildrenOfType(Atom.OTYPE);
+					ArrayList chldList = chld.GetChildrenOfType(Atom.OTYPE);
 					if (chldList != null && chldList.Count > 1) ch = (Atom)chldList[1];
 				}
 				if (ch != null)
 				{
-					((Node)chld).RemoveChild(ch);
+					chld.RemoveChild(ch);
 					Atom chParent = (Atom)ch.GetParent(Atom.OTYPE);
-					if(chParent == null || (chParent.Ring_Atom && ((Node)ch).GetParentsOfType(Atom.OTYPE).Count <= 1))
+					if(chParent == null || (chParent.Ring_Atom && ch.GetParentsOfType(Atom.OTYPE).Count <= 1))
 					{
 						if(!mtm.HasChild(ch)) mtm.AddChild(ch);
 					}
@@ -2196,7 +2196,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					if(cGO is Fragment)
 					{
 						if(cGO.Equals(obj) 
-						   || ((Node)(cGO as Fragment)).HasChild(obj))
+						   || (cGO as Fragment).HasChild(obj))
 						{
 							return true;
 						}
@@ -2210,7 +2210,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			else if(chemGraphicsObject is Fragment)
 			{
 				Fragment frag = (Fragment)chemGraphicsObject;
-				if(frag.Equals(obj) || ((Node)frag).HasChild(obj))
+				if(frag.Equals(obj) || frag.HasChild(obj))
 				{
 					return true;
 				}
@@ -2218,7 +2218,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			else if(chemGraphicsObject is Bond)
 			{
 				Bond bond = (Bond)chemGraphicsObject;
-				if(bond.Equals(obj) || ((Node)bond).HasChild(obj))
+				if(bond.Equals(obj) || bond.HasChild(obj))
 				{
 					return true;
 				}

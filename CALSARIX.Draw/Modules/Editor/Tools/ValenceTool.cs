@@ -47,7 +47,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                 for (int ii = 0; ii < currentMenuItems.Count; ii++)
                 {
-                    Component comp = ((Component)(((ArrayList)currentMenuItems)[ii]));
+                    Component comp = ((Component)(currentMenuItems[ii]));
                     string s = string.Empty;
                     if (comp is DrawMenuItem)
                         s = (comp as DrawMenuItem).MenuName;
