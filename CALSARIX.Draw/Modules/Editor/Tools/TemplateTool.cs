@@ -334,7 +334,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					// point is one unit above it, and the angle starts at 180 degrees.
 					verticalPoint.Set(centerOfRotation.x, centerOfRotation.y + 1, 0);
 					norm.Set(centerOfRotation.x, centerOfRotation.y, -1);
-					theta = (double)180;
+					theta = 180;
 				}
 				else if (o.RenderedObject is Sgroup || o.RenderedObject is SequenceUnit)
 				{
@@ -390,7 +390,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					this.centerOfRotation.Set(pickedAtom.Xyz);
 					this.verticalPoint.Set(this.centerOfRotation.x, this.centerOfRotation.y + 1, 0);
 					this.norm.Set(this.centerOfRotation.x, this.centerOfRotation.y, -1);
-					this.theta = (double)180;
+					this.theta = 180;
 				}
 
 				return true;

@@ -414,9 +414,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if (pressedAt != null && (System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
 				{
 					if (Math.Abs(pressedAt.X - e.X) > Math.Abs(pressedAt.Y - e.Y))
-						e = new MouseEventArgs(e.Button, e.Clicks, (int)e.X, (int)pressedAt.Y, e.Delta);
+						e = new MouseEventArgs(e.Button, e.Clicks, e.X, pressedAt.Y, e.Delta);
 					else
-						e = new MouseEventArgs(e.Button, e.Clicks, (int)pressedAt.X, (int)e.Y, e.Delta);
+						e = new MouseEventArgs(e.Button, e.Clicks, pressedAt.X, e.Y, e.Delta);
 				}
                 #endregion
                 // The undo block opens on the first drag step and is closed in the release
@@ -1357,9 +1357,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			if (pressedAt != null && (System.Windows.Forms.Control.ModifierKeys & Keys.Shift) != 0)
 			{
 				if (Math.Abs(pressedAt.X - e.X) > Math.Abs(pressedAt.Y - e.Y))
-					e = new MouseEventArgs(e.Button, e.Clicks, (int)e.X, (int)pressedAt.Y, e.Delta);
+					e = new MouseEventArgs(e.Button, e.Clicks, e.X, pressedAt.Y, e.Delta);
 				else
-					e = new MouseEventArgs(e.Button, e.Clicks, (int)pressedAt.X, (int)e.Y, e.Delta);
+					e = new MouseEventArgs(e.Button, e.Clicks, pressedAt.X, e.Y, e.Delta);
 			}
 			base.MouseReleased(e, canvas);
 			// Ctrl release skips fusion, valence checks, undo closing and the drag reset.
