@@ -58,8 +58,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             GraphicsRoundedRectangle gro = (GraphicsRoundedRectangle)shCreateObject(inf);
             if (gro == null)
                 return null;
-            CanvasRoundedRectangle shape = new CanvasRoundedRectangle(gro.Coords[0], gro.Coords[1], gro.RoundedRectCurve, gro.RotationAngle, true, Color.Empty, OutlineColor, 1, DashStyle.Solid);
-            return shape;
+            return new CanvasRoundedRectangle(gro.Coords[0], gro.Coords[1], gro.RoundedRectCurve, gro.RotationAngle, true, Color.Empty, OutlineColor, 1, DashStyle.Solid);
         }
 
 

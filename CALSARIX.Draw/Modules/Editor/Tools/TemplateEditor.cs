@@ -1948,8 +1948,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         private int LeavingGroupPolarity2ComboIndex(AttachmentPointSgroup.LeavingGroupPolarityEnum val)
         {
             string strVal = AttachmentPointSgroup.LeavingGroupPolarity2String(val);
-            int index = this.ComboString2LeavingGroupPolarityComboIndex(strVal);
-            return index;
+            return this.ComboString2LeavingGroupPolarityComboIndex(strVal);
         }
 
         private static AttachmentPointSgroup.LeavingGroupPolarityEnum ComboString2LeavingGroupPolarity(string strVal)
