@@ -546,11 +546,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
     public void ActionPerformed(object event_sender, EventArgs cv)
     {
-      object sender = event_sender;
-      if (sender is DrawMenuItem)
+      if (event_sender is DrawMenuItem)
       {
-        string menuName = ((DrawMenuItem)sender).MenuName;
-        string menuText = ((DrawMenuItem)sender).Text;
+        string menuName = ((DrawMenuItem)event_sender).MenuName;
+        string menuText = ((DrawMenuItem)event_sender).Text;
 
         if (menuName.Equals(AtomNameTool.SYMBOL))
         {
@@ -869,7 +868,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           AddAttachmentAtom();
         }
       }
-      else if (sender is ToggleButton)
+      else if (event_sender is ToggleButton)
       {
         ToggleButton button = (ToggleButton)event_sender;
         string buttonText = button.Text;

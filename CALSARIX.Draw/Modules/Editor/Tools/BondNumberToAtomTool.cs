@@ -175,12 +175,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// </summary>
 		public void  ActionPerformed(System.Object event_sender, System.EventArgs event_Renamed)
 		{
-			System.Object btn = event_sender;
 			if (atoms == null)
 				return ;
-			if (btn is Gui.DrawMenuItem)
+			if (event_sender is Gui.DrawMenuItem)
 			{
-				System.String menuName = ((Gui.DrawMenuItem) btn).MenuName;
+				System.String menuName = ((Gui.DrawMenuItem) event_sender).MenuName;
 				int newbondcount = 0;
 				// Ages every selected atom up before any change, including multi-end atoms that
 				// are left unmodified.

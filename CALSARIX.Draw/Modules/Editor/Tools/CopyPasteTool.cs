@@ -153,8 +153,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     }
     public override void menuItem_click(object event_sender, EventArgs event_Renamed)
     {
-      object tempObject = event_sender;
-      if (tempObject is DrawMenuItem)
+      if (event_sender is DrawMenuItem)
       {
         string menuName = ((DrawMenuItem)event_sender).MenuName;
         // Dispatch is by prefix, so "copyAtom" and "copyBond" run the same CopyAction as "copy".

@@ -86,12 +86,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		private void ActionPerformed(object event_sender, EventArgs event_Renamed)
 		{
 			# region obtan selected style
-			object src = event_sender;
 			ArrayList list = new ArrayList();
 
-			if (src is DrawMenuItem)
+			if (event_sender is DrawMenuItem)
 			{
-				string menuName = ((DrawMenuItem) src).MenuName;
+				string menuName = ((DrawMenuItem) event_sender).MenuName;
 				// A menu name that matches none of the four constants leaves the style at 0.
 				int style = 0;
 				if (menuName.Equals(LINE))

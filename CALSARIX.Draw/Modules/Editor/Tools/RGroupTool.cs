@@ -1132,10 +1132,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override void menuItem_click(object sender, EventArgs e)
         {
-            var o = sender;
-            if (o is DrawMenuItem)
+            if (sender is DrawMenuItem)
             {
-                var cmd = ((DrawMenuItem) o).MenuName;
+                var cmd = ((DrawMenuItem) sender).MenuName;
                 if (cmd != null && cmd.Length > 0)
                 {
                     if (string.Compare(cmd, "deleteRgroup", true) == 0)

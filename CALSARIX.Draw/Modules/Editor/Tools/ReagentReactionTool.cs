@@ -164,10 +164,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <param name="e">EventArgs</param>
         public override void menuItem_click(object sender, System.EventArgs e)
         {
-            object o = sender;
-            if (o is DrawMenuItem)
+            if (sender is DrawMenuItem)
             {
-                DrawMenuItem mItem = (DrawMenuItem)o;
+                DrawMenuItem mItem = (DrawMenuItem)sender;
                 string mName = mItem.MenuName;
                 // Both items run the same ReagentAction; only Edit Reagent sets pickedFragment
                 // first, so Add Reagent runs with whatever fragment was picked before.

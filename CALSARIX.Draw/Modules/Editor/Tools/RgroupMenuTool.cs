@@ -132,10 +132,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <param name="e">EventArgs</param>
         public override void menuItem_click(object sender, System.EventArgs e)
         {
-            object o = sender;
-            if (o is DrawMenuItem)
+            if (sender is DrawMenuItem)
             {
-                DrawMenuItem mItem = (DrawMenuItem)o;
+                DrawMenuItem mItem = (DrawMenuItem)sender;
                 string mName = mItem.MenuName;
                 Rgroup curRgroup = childObject as Rgroup;
                 if (mName != null && mName.Length > 0)

@@ -408,13 +408,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         // See how we were clicked, and perform appropriate action
         public override void menuItem_click(object event_sender, EventArgs event_Renamed)
         {
-            object clickedObject = event_sender;
-
             SequenceUnit unit = childObject as SequenceUnit;
             ArrayList seqUnitList = (ArrayList)this.Editor.GetSelectedObjectsHash()[SequenceUnit.OTYPE];
-            if (clickedObject is DrawMenuItem)
+            if (event_sender is DrawMenuItem)
             {
-                String mName = ((DrawMenuItem)clickedObject).MenuName;
+                String mName = ((DrawMenuItem)event_sender).MenuName;
                 if (unit != null)
                 {
                     // Matching uses StartsWith, so order matters where one name is a prefix of

@@ -231,10 +231,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 selectedAtoms = molecule.Atoms;
             }
 
-            object source_inst = event_sender;
-            if (source_inst is DrawMenuItem)
+            if (event_sender is DrawMenuItem)
             {
-                string actionCommand = ((DrawMenuItem)source_inst).MenuName;
+                string actionCommand = ((DrawMenuItem)event_sender).MenuName;
                 if (actionCommand.Equals(OFF))
                 {
                     if (Editor != null)

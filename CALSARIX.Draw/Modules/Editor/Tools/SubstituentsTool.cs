@@ -71,16 +71,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
             // Nothing happens when no atoms are selected, and that includes the refresh below.
             if (this.atoms == null) return;
-			object sender = event_sender;
-			if (sender is DrawMenuItem)
+			if (event_sender is DrawMenuItem)
 			{			
-				if(((DrawMenuItem) sender).MenuName.Equals(SUB))
+				if(((DrawMenuItem) event_sender).MenuName.Equals(SUB))
 				{
-					string txt = ((DrawMenuItem)sender).Text;
+					string txt = ((DrawMenuItem)event_sender).Text;
 					CreatePaletteDialog(txt);
 				}
 			}
-			else if (sender is ToggleButton)
+			else if (event_sender is ToggleButton)
 			{
 				string txt = ((ToggleButton) event_sender).Text;
 				int result=0;	

@@ -166,13 +166,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             if (atoms == null) return;
 
-            object o = event_sender;
-            if (o is DrawMenuItem)
+            if (event_sender is DrawMenuItem)
             {
-                if (((DrawMenuItem)o).MenuName.Equals(VALENCE))
+                if (((DrawMenuItem)event_sender).MenuName.Equals(VALENCE))
                     CreatePaletteDialog("Valence");
             }
-            else if (o is ToggleButton)
+            else if (event_sender is ToggleButton)
             {
                 String s = ((ToggleButton)event_sender).Text;
                 int val = 0;
