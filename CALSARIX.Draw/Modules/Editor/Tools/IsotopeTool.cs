@@ -312,9 +312,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						commonIso=atom1.Isotope;
 					else
 					{
-						if (commonIso!=0x7fffffff && commonIso!=atom1.Isotope)
+						if (commonIso!=int.MaxValue && commonIso!=atom1.Isotope)
 						{
-							commonIso=0x7fffffff;
+							commonIso=int.MaxValue;
 						}
 					}
 				}
