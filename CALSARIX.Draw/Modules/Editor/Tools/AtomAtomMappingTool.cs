@@ -28,7 +28,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// A drag shorter than this many pixels on both axes is treated as a click and not as a
 		/// mapping drag.
 		/// </summary>
-		public const int MOUSE_TOLERANCE = 5;	//Fix for bug#8241
+		public const int MOUSE_TOLERANCE = 5;
 
 		/// <summary>
 		/// True while waiting for the first atom of a pair. ResetFlags sets it back after each
@@ -162,8 +162,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// side already holds it.
 				if(atomAAMap != 0) 
 				{
-					// Bug #3578
-					// 3. If try to map an atom that already has an atom-atom map number and there is another atom that already has that mapping number,
+					// If try to map an atom that already has an atom-atom map number and there is another atom that already has that mapping number,
 					// then notify user and return.
 					if(multipleMappingsIsPresent(a1, (MoleculeRenderer)c, atomAAMap, atomOnReactantOrProduct))
 					{
@@ -212,8 +211,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					int atomAAMap = a2.AtomAtomMappingNumber;
 					if(atomAAMap != 0) 
 					{
-						// Bug #3578
-						// 3. If try to map an atom that already has an atom-atom map number and there is another atom that already has that mapping number,
+						// If try to map an atom that already has an atom-atom map number and there is another atom that already has that mapping number,
 						// then notify user and return.
 						if(multipleMappingsIsPresent(a2, (MoleculeRenderer)c, atomAAMap, atomOnReactantOrProduct))
 						{
@@ -237,7 +235,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						// first atom is mapped, its number is copied to the second.
 						if(atomAAMap2 == 0)
 						{
-							// Bug #7818:
 							// If both atoms dont have any mapping yet, make the same new one for both.
 							// otherwise, make it the same as that closer to the arrow location.
 							if(firstAtomMapNum == 0)
@@ -253,14 +250,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							// The undo block makes one undo remove the whole mapping pair.
 							if(a2 != null && atom1 != null && a2 != atom1)
 							{
-								// Code added to fix Bug#11035: Multi-Step Undo last step undoes multiple actions
+								// One undo block, so a single undo step does not undo multiple actions.
 								if(Editor != null)
 								{
 									Editor.BeginUndoBlock("add atom-atom mapping");
 								}
 								a2.AtomAtomMappingNumber = curAAMap;
 								atom1.AtomAtomMappingNumber = curAAMap;
-								// Code added to fix Bug#11035: Multi-Step Undo last step undoes multiple actions
+								// One undo block, so a single undo step does not undo multiple actions.
 								if(Editor != null)
 								{
 									Editor.EndUndoBlock();
@@ -269,21 +266,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 						else if(firstAtomMapNum == 0)
 						{
-							// Bug #3578
-							// 3. If try to map an atom that already has an atom-atom map number and there is another atom that already has that mapping number,
+							// If try to map an atom that already has an atom-atom map number and there is another atom that already has that mapping number,
 							// then notify user and return.
 							// Special Case: If first atom is unmapped but the second one has a mapping number, we still dont want to have duplicates.
 							if(!multipleMappingsIsPresent(a2, (MoleculeRenderer)c, atomAAMap2, atomOnReactantOrProduct2))
 							{
 								if(a2 != null && atom1 != null && a2 != atom1)
 								{
-									// Code added to fix Bug#11035: Multi-Step Undo last step undoes multiple actions
+									// One undo block, so a single undo step does not undo multiple actions.
 									if(Editor != null)
 									{
 										Editor.BeginUndoBlock("add atom-atom mapping");
 									}
 									atom1.AtomAtomMappingNumber = atomAAMap2;
-									// Code added to fix Bug#11035: Multi-Step Undo last step undoes multiple actions
+									// One undo block, so a single undo step does not undo multiple actions.
 									if(Editor != null)
 									{
 										Editor.EndUndoBlock();

@@ -76,7 +76,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 						if (!isPolymer && !IxlarixTool.IsIxlarixGenericGroup(atoms))
 						{
-							// Bug#11518: A Carbon that does not need its label should not show these choices.
+							// A Carbon that does not need its label should not show these choices.
 							if (isBelow)
 								AddToActiveMenuItems(j, Atom.OTYPE);
 						}
@@ -177,7 +177,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			if (menuSource is DrawMenuItem) 
 			{
 				String selection = ((DrawMenuItem)menuSource).MenuName;
-				//Code added to fix Bug#11035: Multi-Step Undo last step undoes multiple actions
+				// One undo block, so a single undo step does not undo multiple actions.
 				Editor.BeginUndoBlock("Show/Hide carbon");
 				if (selection.Equals(CSHOW))
 				{
@@ -199,7 +199,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							a.Cexplicit = false;	
 					}
 				}
-				//Code added to fix Bug#11035: Multi-Step Undo last step undoes multiple actions
+				// One undo block, so a single undo step does not undo multiple actions.
 				Editor.EndUndoBlock();
 				Editor.Renderer.Refresh();
 			}

@@ -2422,7 +2422,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         protected Sgroup ProcessSgroup(Sgroup toProcess, Abbreviation processInto, Molecule useForCorrespondence)
         {
             Sgroup ret = toProcess;
-            // step 1: set text
+            // set text
             if (toProcess != null && processInto != null)
             {
                 ret.DisplayName = processInto.DisplayName;

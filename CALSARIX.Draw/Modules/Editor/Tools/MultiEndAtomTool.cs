@@ -440,7 +440,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 //add also the bond to the other side
                 IncludeSgroupBase(_multiEndAtom);
 
-                // Bugs 48416 - GLC 2.9
                 //Sync up markush sgroup for multiEndAtom. The sgroup might be not synced.
                 Sgroup sgroup = _multiEndAtom.GetMarkushGroupData();
                 if (sgroup != null)
@@ -814,7 +813,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				lasso.AddPoint(d.objectx(e.X>0 ? e.X :0), d.objecty(e.Y>0 ? e.Y :0));
 				ArrayList l = d.FindObjectsContainedBy(lasso, true);
 
-                // Rev 4.20 Bug54484
                 if (l != null && l.Count > 0)
                 {
                     // Goes backward because non-atom objects are removed with l.Remove. Added
