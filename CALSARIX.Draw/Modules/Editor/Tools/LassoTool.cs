@@ -733,8 +733,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // When only part of the structure is selected, label sizes use the mean of the
                     // two axis ratios.
                     double resizeRatio = (ratiox + ratioy) / 2.0;
-                    ArrayList as2 = FragmentGroup.GetAllObjectFromSelection(Editor.Selection, true);
-                    foreach (Node node in as2)
+                    ArrayList selectedObjects = FragmentGroup.GetAllObjectFromSelection(Editor.Selection, true);
+                    foreach (Node node in selectedObjects)
                     {
                         if (node is Atom)
                         {
@@ -916,8 +916,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             groups.Clear();
             _frags.Clear();
 
-            ArrayList as2 = FragmentGroup.GetAllObjectFromSelection(Editor.Selection, false);
-            foreach (Node node in as2)
+            ArrayList selectedObjects = FragmentGroup.GetAllObjectFromSelection(Editor.Selection, false);
+            foreach (Node node in selectedObjects)
             {
                 if (!(node is FragmentGroup))
                 {

@@ -359,24 +359,24 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         {
                             bestSproutPosition = leavingAtom.Xyz;
 
-                            Atom name1 = newAtSgroup.GetAtom(0);
-                            Atom name2 = newAtSgroup.GetAtom(1);
+                            Atom firstAtom = newAtSgroup.GetAtom(0);
+                            Atom secondAtom = newAtSgroup.GetAtom(1);
                             // The hydrogen leaving atom, its leaving Sgroup and the matching
                             // attachment group on the sequence are removed only when the leaving
                             // atom has at most one bond, the attachment atom is not "*" or "S",
                             // and the leaving atom is "H".
-                            if (leavingAtom.BondCount <= 1 && name1 != null && !name1.Name.Equals("*")
-                                && !name1.Name.Equals("S") && name2 != null && name2.Name.Equals("H"))
+                            if (leavingAtom.BondCount <= 1 && firstAtom != null && !firstAtom.Name.Equals("*")
+                                && !firstAtom.Name.Equals("S") && secondAtom != null && secondAtom.Name.Equals("H"))
                             {
                                 AttachmentPointSgroup sequenceAtSgroup = null;
-                                ArrayList sequenceParents = name1.GetAbbrevSgroupParents();
+                                ArrayList sequenceParents = firstAtom.GetAbbrevSgroupParents();
                                 if (sequenceParents != null && sequenceParents.Count > 0)
                                 {
                                     foreach (Sgroup parent in sequenceParents)
                                     {
-                                        if (parent.GetAttachmentPointSgroup(name1) != null)
+                                        if (parent.GetAttachmentPointSgroup(firstAtom) != null)
                                         {
-                                            sequenceAtSgroup = parent.GetAttachmentPointSgroup(name1);
+                                            sequenceAtSgroup = parent.GetAttachmentPointSgroup(firstAtom);
                                             break;
                                         }
                                     }
