@@ -86,12 +86,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			GraphicsObject obj = shCreateObject(inf); // object to draw
 			if (obj != null && obj is GraphicsPolygon)
 			{ // the outline is a polyline
-			    return getCavasObject((obj as GraphicsPolygon).PolyPoints);
+			    return getCanvasObject((obj as GraphicsPolygon).PolyPoints);
 			}
 			return null;
 		}
 
-		private CanvasObject getCavasObject(Point3d[] polyPoints)
+		private CanvasObject getCanvasObject(Point3d[] polyPoints)
 		{
 			return new CanvasGraphicsPolygon(polyPoints, System.Drawing.Color.Empty, OutlineColor, false);
 		}
@@ -145,7 +145,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					bounds = TransformRect(from, inf.dV,controlmarker._type);
 					pnts = TransformPoints(pnts, from, bounds);
 				}
-				return getCavasObject(pnts);
+				return getCanvasObject(pnts);
 			}
 			return null;			
 		}

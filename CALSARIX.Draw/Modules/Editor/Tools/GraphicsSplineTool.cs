@@ -106,7 +106,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			
 			{
 				if (_object is GraphicsSpline)
-					return getCavasObject(((GraphicsSpline)_object).PolyPoints, Smooth);
+					return getCanvasObject(((GraphicsSpline)_object).PolyPoints, Smooth);
 				if (_object is GraphicsPolygon)
 					return new CanvasGraphicsPolygon(((GraphicsPolygon)_object).PolyPoints, ((GraphicsPolygon)_object).FillColor, OutlineColor, ((GraphicsPolygon)_object).Poly_Smoothed);
 			}
@@ -116,7 +116,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// <summary>
 		/// Two points preview as a plain line, whatever the smoothing setting.
 		/// </summary>
-		private static CanvasObject getCavasObject(Point3d[] polyPoints, bool smooth)
+		private static CanvasObject getCanvasObject(Point3d[] polyPoints, bool smooth)
 		{
 			if (polyPoints.Length == 2)
 				return new CanvasGraphicsLine(polyPoints, OutlineColor, 1, DashStyle.Solid);
@@ -217,7 +217,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						markerp = GraphicsShapeTool.TransformRect(fixedRect, inf.dV, controlmarker._type);
 						points = GraphicsShapeTool.TransformPoints(points, fixedRect, markerp);
 					}
-					return getCavasObject(points, Smooth);
+					return getCanvasObject(points, Smooth);
 				}
 				if (_object is GraphicsPolygon)
 				{

@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // Substring call here throws.
                     string folderName = toolBarType.Substring(toolBarType.LastIndexOf('-') + 1);
                     string libraryName = toolBarType.Substring(0, toolBarType.IndexOf('-'));
-                    AddNewAbbrevationToolbar(folderName + " (" + libraryName + ")", Sgroup.ConfigPath, toolBarType);
+                    AddNewAbbreviationToolbar(folderName + " (" + libraryName + ")", Sgroup.ConfigPath, toolBarType);
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <param name="name">Toolbar name</param>
         /// <param name="path">Toolbar path format</param>
         /// <param name="toolbarType">Toolbat type with library and folder name seperated by '-'</param>
-        private void AddNewAbbrevationToolbar(string name, string path, string toolbarType)
+        private void AddNewAbbreviationToolbar(string name, string path, string toolbarType)
         {
             // The check is by display text, so a second library/folder pair that produces the same
             // "folder (library)" name is skipped. Repeated calls therefore add no duplicate
@@ -632,7 +632,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return base.KeyPressed(e, canvas);
         }
 
-        private Abbreviation SearchAbbreviaiton(char key)
+        private Abbreviation SearchAbbreviation(char key)
         {
             string keyText = key.ToString();
 
