@@ -38,7 +38,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	        {
 	            // A bond length of zero is used as the "not yet read" marker, so a zero-length
 	            // bond is skipped as the reference rather than compared.
-	            bool allBondlenghtAreSame = true;
+	            bool allBondLengthsAreSame = true;
 	            double currentBondLengthDecipoint = 0;
 	            foreach (var o in bonds)
 	            {
@@ -47,11 +47,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	                    currentBondLengthDecipoint = bond.Length();
 	                else if (currentBondLengthDecipoint != bond.Length())
 	                {
-	                    allBondlenghtAreSame = false;
+	                    allBondLengthsAreSame = false;
 	                    break;
 	                }
 	            }
-	            if(allBondlenghtAreSame)
+	            if(allBondLengthsAreSame)
 	            {
                     // This value is rounded before conversion and again after, unlike the
                     // single-bond case, which rounds only after conversion.

@@ -511,7 +511,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						
 						int _total = 0;
 						int _original_sm_num = 0;
-						int _orignal_usm_num = 0;
+						int _original_usm_num = 0;
 						
 						if (arr_spline != null)
 						{
@@ -524,7 +524,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								}
 								else
 								{
-									++_orignal_usm_num;
+									++_original_usm_num;
 								}
 							}
 						}
@@ -540,12 +540,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								}
 								else
 								{
-									++_orignal_usm_num;
+									++_original_usm_num;
 								}
 							}
 						}
 						
-						if (_original_sm_num > 0 || _orignal_usm_num > 0)
+						if (_original_sm_num > 0 || _original_usm_num > 0)
 						{
 							foreach (DrawMenuItem item in ((ToolStripMenuItem)currentMenuItems[i]).DropDown.Items)
 							{
@@ -558,7 +558,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								
 								if (item.MenuName.Equals("Unsmooth"))
 								{
-									item.Checked = (_total == _orignal_usm_num);
+									item.Checked = (_total == _original_usm_num);
 								}
 							}
 						}

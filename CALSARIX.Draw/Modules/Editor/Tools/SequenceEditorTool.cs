@@ -528,8 +528,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject)
         {
             isUnitPressed = false;
-            SequenceUnit sequnce = canvasObject.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
-            if (sequnce != null)
+            SequenceUnit sequenceUnit = canvasObject.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
+            if (sequenceUnit != null)
             {
                 // Pressing on a unit ends any in-progress typing, so the next keystroke starts a
                 // fresh insertion point instead of continuing the previous abbreviation chain.
@@ -553,9 +553,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // the base tool never sees it.
             if (ToolType == SequenceToolTypeEnum.CHAINEDIT)
             {
-                if (sequnce != null)
+                if (sequenceUnit != null)
                 {
-                    Chain c = FindChain(sequnce);
+                    Chain c = FindChain(sequenceUnit);
                     if (c != null)
                     {
                         Editor.OpenChainEditDialog(c, e);
@@ -674,13 +674,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override bool ObjectEntered(MouseEventArgs e, CanvasObject canvasObject)
         {
-            SequenceUnit sequnce = canvasObject.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
+            SequenceUnit sequenceUnit = canvasObject.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
             // In chain-edit mode, hovering a unit highlights its whole chain and returns early, so
             // the modification and mutation popups below are not shown. ObjectExited clears the
             // same objects.
-            if (sequnce != null && ToolType == SequenceToolTypeEnum.CHAINEDIT)
+            if (sequenceUnit != null && ToolType == SequenceToolTypeEnum.CHAINEDIT)
             {
-                Chain c = FindChain(sequnce);
+                Chain c = FindChain(sequenceUnit);
                 if (c != null)
                 {
                     ArrayList list = Editor.FindChainObjects(c);
@@ -700,14 +700,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             // The modification and mutation popups are suppressed while the sequence view is open,
             // so the two windows are never shown together.
-            if (sequnce != null && sequnce.ModifiedFlag && !Editor.IsSequeneViewOpen)
+            if (sequenceUnit != null && sequenceUnit.ModifiedFlag && !Editor.IsSequeneViewOpen)
             {
-                Editor.OpenExpandStructureDialog(sequnce, e);
+                Editor.OpenExpandStructureDialog(sequenceUnit, e);
             }
 
-            if (sequnce != null && sequnce.MutatedLabel != string.Empty && !Editor.IsSequeneViewOpen)
+            if (sequenceUnit != null && sequenceUnit.MutatedLabel != string.Empty && !Editor.IsSequeneViewOpen)
             {
-                Editor.OpenMutationDialog(sequnce, e);
+                Editor.OpenMutationDialog(sequenceUnit, e);
             }
             if (canvasObject.RealRenderedObject != null && canvasObject.RealRenderedObject is Chain)
             {
@@ -727,7 +727,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
             }
             // While Control is held, hovering a unit turns off base highlighting.
-            if (sequnce != null && (Control.ModifierKeys & Keys.Control) != 0)
+            if (sequenceUnit != null && (Control.ModifierKeys & Keys.Control) != 0)
             {
                 Highlighting = false;
             }
@@ -737,10 +737,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         public override bool ObjectExited(MouseEventArgs e, CanvasObject canvasObject)
         {
             Editor.CloseInformationDialog();
-            SequenceUnit sequnce = canvasObject.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
-            if (sequnce != null && ToolType == SequenceToolTypeEnum.CHAINEDIT)
+            SequenceUnit sequenceUnit = canvasObject.GetRenderedOfType(typeof(SequenceUnit)) as SequenceUnit;
+            if (sequenceUnit != null && ToolType == SequenceToolTypeEnum.CHAINEDIT)
             {
-                Chain c = FindChain(sequnce);
+                Chain c = FindChain(sequenceUnit);
                 if (c != null)
                 {
                     ArrayList list = Editor.FindChainObjects(c);

@@ -3499,9 +3499,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				else
 				{
 					Molecule tempTemplate=template.Copy;
-					double standardBondLenght=this.Editor.Renderer.prefs.StandardBondLength;
-					if( standardBondLenght>0)
-						tempTemplate.ScaleAverageBondLengthTo(standardBondLenght);
+					double standardBondLength=this.Editor.Renderer.prefs.StandardBondLength;
+					if( standardBondLength>0)
+						tempTemplate.ScaleAverageBondLengthTo(standardBondLength);
 					ArrayList seqUnitArray=tempTemplate.GetChildrenOfType(SequenceUnit.OTYPE);
 					if( seqUnitArray!=null)
 					{
