@@ -219,7 +219,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             initialiseEditing(e);
             return false;
         }
-        //ST - 9181 fix
         public virtual Bond addBond(Molecule molecule, Atom atom1, Atom atom2, Bond.BondTypeEnum order, Bond.StereoBondTypeEnum stereo)
         {
             return molecule.AddBond(atom1, atom2, order, stereo);
@@ -371,7 +370,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
                 else if (pickedAbbrev != null && pickedAbbrev != nearAbbrev)
                 {
-                    //ST-9181 fix
                     ArrayList freeAtSgrpsAtPicked = pickedAbbrev.GetFreeAttachmentGroups();
                     ArrayList freeAtSgrpsAtNear = nearAbbrev.GetFreeAttachmentGroups();
                     bool isSequence = pickedAbbrev.IsSequenceAbbreviation() && nearAbbrev.IsSequenceAbbreviation();
@@ -451,7 +449,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         if (pickedAttachGroup != null && nearAttachGroup != null)
                         {
                             Bond.BondTypeEnum bondType = this.BondOrder;
-                            //ST-9181
                             if (pickedAbbrev.IsSequenceAbbreviation() && nearAbbrev.IsSequenceAbbreviation())
                             {
                                 bondType = Bond.BondTypeEnum.SINGLE;
@@ -490,7 +487,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     {
                         if (!pickedAtom.HasBondToAtom(nearAtom))
                         {
-                            //ST 9181 fix
                             Bond.BondTypeEnum bondType = BondOrder;
                             if(pickedAtom.GetSequenceParent() != null && nearAtom.GetSequenceParent() != null)
                             {
@@ -568,7 +564,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             Fragment frag = (Fragment)this.pickedAtom.GetParent(Fragment.OTYPE);
                             this.newAtom = Atom.AddAtom(this.Editor.Molecule, frag, p);
 
-                            //ST-9181 fix
                             Bond.BondTypeEnum bondType = BondOrder;
                             // nearAtom is always null in this branch, so the single-bond override
                             // never applies to a free end.
@@ -946,7 +941,6 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // Releasing back onto the picked abbreviation or its own sequence unit cancels
                     // the operation.
                     if (o.GetRenderedSgroup() == this.pickedAbbrev || 
-                        //ST 9181 fix 
                         (this.pickedAbbrev.RelatedSeqUnit != null && 
                         o.GetRenderedOfType(typeof(SequenceUnit)) == this.pickedAbbrev.RelatedSeqUnit) 
                         || this.pickedAbbrev == this.nearAbbrev)
@@ -1238,7 +1232,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             // Later SetSequenceCrosslink calls change the abbreviations along with
                             // the molecule structure.
                             Disulfide.CreateDisulfide(pickedSequenceUnit, endSequenceUnit, this.Editor.Molecule, false);
-                        //ST-8791 perform sequence merge before molecule structure change
+                        //perform sequence merge before molecule structure change
                         //due to abbrevs are changed with the molecule structure change
                         if (Editor.Renderer.prefs.RenumberSequenceOnCrosslinking && pickedSequenceUnit.Sequence != endSequenceUnit.Sequence)
                                 Sequence.MergeSequenceID(pickedSequenceUnit.Sequence, endSequenceUnit.Sequence);
@@ -1297,7 +1291,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                     nearAbbrev, nearAbbrevAtom);
                             }
                         }
-                    //ST-9181 fix expand single monomers
+                    //expand single monomers
                     if (temporaryExpandeSeqList != null && temporaryExpandeSeqList.Count > 0)
                     {
                             bool doubleMonomerToExpand = false;
@@ -1463,7 +1457,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             SetAttachmentAtomsAndGroups(pickedAttach, nearAttach);
                             priorityNum = 4;
                         }
-                        else if (priorityNum > 5 && nearAbbrev.GetFreeAttachGroupWithLowestNum() == nearAttach)//ST 9181 fix
+                        else if (priorityNum > 5 && nearAbbrev.GetFreeAttachGroupWithLowestNum() == nearAttach)
                         {
                             SetAttachmentAtomsAndGroups(pickedAttach, nearAttach);                            
                             priorityNum = 5;

@@ -384,7 +384,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				if(almostNewBond!=null){
 					Sgroup parentSgroup = pickedAtom.GetAbbrevSgroupParent();
 					if(parentSgroup!=null){
-						Sgroup.UpdateSequenceStructure(parentSgroup, Editor.Molecule.Sgroups, Editor.Molecule); // update sequence structure fix 5351949
+						Sgroup.UpdateSequenceStructure(parentSgroup, Editor.Molecule.Sgroups, Editor.Molecule); // update sequence structure
 						parentSgroup.UpdateAttachmentInfoFrom(pickedAtom, almostNewBond, true);
 					}
 					Atom otherAtom = almostNewBond.GetOtherAtom(pickedAtom);

@@ -260,7 +260,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
              */
             if (obj != null
                 && ((System.Windows.Forms.Control.ModifierKeys & Keys.Control) == 0)
-                && !canvasObject.Selected //SBYO-76050
+                && !canvasObject.Selected
                 && (canvasObject.RealRenderedObject == null))
             {
                 Highlighting = false;
@@ -415,12 +415,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
             }
 
-            /// FBV_30472 not to highlight AtomTags (=ChemText) in DAT mode.
+            /// not to highlight AtomTags (=ChemText) in DAT mode.
             Node rdoChemText = canvasObject.GetRenderedOfType(typeof(ChemText));
 
             if (n != null)
             {
-                //FBV_29059 highlight S-groups in DAT mode
+                //highlight S-groups in DAT mode
                 if ("DAT".Equals(n.GetStringProperty(Sgroup.TYPE)))
                 {
                     ArrayList a_nonclonedType = n.ChildrenTypes;

@@ -629,7 +629,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					_rxnArr.PenStyle = _lin.PenStyle;
 					
 					// Setting a reasonable arrow head size and a spacing between 
-					// arrow head and shaft. FB 19170					
+					// arrow head and shaft.
 					_rxnArr.ArrowSize = 
 						new ChemGraphicsObject.ArrowSizeStruct(5.0d, 10.0d);
 					_rxnArr.ArrowShaftSpace = 
@@ -753,7 +753,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 					else if (_selColor.A == 0)
 					{
-						// FB 19019 - Selection is transparent. Turn transparent button on 
+						// Selection is transparent. Turn transparent button on 
 						// regardless of what was initially set
 						_col.whatIsSelected = MyColorPicker.WhatIsSelected.Transparent;
 					}

@@ -203,7 +203,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
         public override bool KeyPressed(KeyPressEventArgs ev, CanvasObject o)
         {
-            // ignore ctrl and alt modified keys (see CS_0036)
+            // ignore ctrl and alt modified keys
             if (((Control.ModifierKeys & (Keys.Control | Keys.Alt)) != 0))
             {
                 return false;
@@ -436,7 +436,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override bool KeyPressed(KeyPressEventArgs ev, Canvas canvas)
         {
-            // ignore ctrl and alt modified keys (see CS_0036)
+            // ignore ctrl and alt modified keys
             if (((Control.ModifierKeys & (Keys.Control | Keys.Alt)) != 0))
             {
                 return false;

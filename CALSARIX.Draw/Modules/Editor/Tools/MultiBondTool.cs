@@ -143,7 +143,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			Atom atom = o.GetRenderedAtom();
 
-			//**************<FB 18269 Add a sequence or chain by clicking on single abbreviation>**************
+			//**************<Add a sequence or chain by clicking on single abbreviation>**************
 			if (atom == null)
 			{
 				Sgroup sgroup = o.GetRenderedSgroup();
@@ -154,7 +154,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					initAtom = atom = sgroup.Atoms[0] as Atom;
 				}
 			}
-			//**************<FB 18269 Add a sequence or chain by clicking on single abbreviation>**************
+			//**************<Add a sequence or chain by clicking on single abbreviation>**************
 
 			if (atom != null)
 			{
@@ -367,7 +367,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				atomsExceedinglikelyValence = (changedObjects != null) ? Editor.GetExceededValenceAtoms(changedObjects) : null;
 			}
 
-			//**************<FB 18269 Add a sequence or chain by clicking on single abbreviation>**************
+			//**************<Add a sequence or chain by clicking on single abbreviation>**************
 
 			if (bondStack != null && bondStack.Count >= 1)
 			{
@@ -411,7 +411,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 				}
 			}
-			//**************<FB 18269 Add a sequence or chain by clicking on single abbreviation>**************
+			//**************<Add a sequence or chain by clicking on single abbreviation>**************
 			if (Editor.Molecule.IsAModel && bondStack != null && bondStack.Count >= 1)
 			{
 				Bond bond = bondStack.ToArray()[bondStack.Count - 1] as Bond;
@@ -491,7 +491,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					Editor.DoValenceChange(atomsExceedinglikelyValence);
 				}
 
-				//**************<FB 18269 Add a sequence or chain by clicking on single abbreviation>**************
+				//**************<Add a sequence or chain by clicking on single abbreviation>**************
 				if (pickedBond.AtomCount > 0)
 				{
 					foreach (Atom atom in pickedBond.Atoms)
@@ -502,7 +502,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 					}
 				}
-				//**************<FB 18269 Add a sequence or chain by clicking on single abbreviation>**************
+				//**************<Add a sequence or chain by clicking on single abbreviation>**************
 				return true;
 			}
 			else

@@ -1399,7 +1399,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // or bottom overshoot is measured from half the width or height.
                     if (point.X < 0)
                     {
-                        origin.X -= (point.X) * factor;// Proper scaling (see CS-169464)
+                        origin.X -= (point.X) * factor;// Proper scaling
                     }
                     else if (point.X > rect.Width)
                     {
@@ -1408,7 +1408,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                     if (point.Y < 0)
                     {
-                        origin.Y -= (point.Y) * factor;// Proper scaling (see CS-169464)
+                        origin.Y -= (point.Y) * factor;// Proper scaling
                     }
                     else if (point.Y > rect.Height)
                     {
