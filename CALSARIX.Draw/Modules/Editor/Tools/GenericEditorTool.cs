@@ -241,15 +241,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         {
             // Looks for the enclosing fragment first, then a fragment group, then a sequence; the
             // first one found wins.
-            ChemObject obj = (ChemObject)canvasObject.GetRenderedOfType(typeof(Fragment));
-            if (obj == null)
+            ChemObject enclosingObject = (ChemObject)canvasObject.GetRenderedOfType(typeof(Fragment));
+            if (enclosingObject == null)
             {
-                obj = (ChemObject)canvasObject.GetRenderedOfType(typeof(FragmentGroup));
+                enclosingObject = (ChemObject)canvasObject.GetRenderedOfType(typeof(FragmentGroup));
             }
 
-            if (obj == null)
+            if (enclosingObject == null)
             {
-                obj = (ChemObject)canvasObject.GetRenderedOfType(typeof(Sequence));
+                enclosingObject = (ChemObject)canvasObject.GetRenderedOfType(typeof(Sequence));
             }
 
             /*
@@ -258,7 +258,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
              * it's NOT a highlighted object
              * it's NOT a selected object
              */
-            if (obj != null
+            if (enclosingObject != null
                 && ((System.Windows.Forms.Control.ModifierKeys & Keys.Control) == 0)
                 && !canvasObject.Selected
                 && (canvasObject.RealRenderedObject == null))

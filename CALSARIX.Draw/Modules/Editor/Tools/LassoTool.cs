@@ -1036,28 +1036,28 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                     if (co.Selected)
                     {
-                        ChemGraphicsObject obj = GetChildObjectFromCanvasObject(co);
-                        if (obj is ChemObject)
+                        ChemGraphicsObject selectedChild = GetChildObjectFromCanvasObject(co);
+                        if (selectedChild is ChemObject)
                         {
                             // Atoms, bonds and Sgroups that belong to a fragment are dropped. A
                             // fragment or Rgroup is dropped only when its root group is selected,
                             // so only the top-level item stays selected.
-                            if (obj is Atom || obj is Bond ||
-                                (obj is Sgroup && obj.GetParent(Fragment.OTYPE) != null))
+                            if (selectedChild is Atom || selectedChild is Bond ||
+                                (selectedChild is Sgroup && selectedChild.GetParent(Fragment.OTYPE) != null))
                             {
                                 co.Unselect();
-                                obj.Selected = false;
+                                selectedChild.Selected = false;
                             }
-                            else if (obj is Fragment || obj is Rgroup)
+                            else if (selectedChild is Fragment || selectedChild is Rgroup)
                             {
-                                FragmentGroup fragGroup = FragmentGroup.GetRootFragmentGroup(obj);
+                                FragmentGroup fragGroup = FragmentGroup.GetRootFragmentGroup(selectedChild);
                                 if (fragGroup != null)
                                 {
                                     CanvasObject fragGroupCanvObj = canvas.GetFirstCanvasObjectForNode(fragGroup);
                                     if (fragGroupCanvObj != null && fragGroupCanvObj.Selected)
                                     {
                                         co.Unselect();
-                                        obj.Selected = false;
+                                        selectedChild.Selected = false;
                                     }
                                 }
                             }

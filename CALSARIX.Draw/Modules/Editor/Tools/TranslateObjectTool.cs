@@ -270,11 +270,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 CanvasObject current = (CanvasObject)canvasObjects[i];
                 if (current.Selected)
                 {
-                    ChemGraphicsObject obj = TranslateObjectTool.GetChemGraphicsObjectChild(
+                    ChemGraphicsObject child = TranslateObjectTool.GetChemGraphicsObjectChild(
                         current, findGroupForFragment, true);
-                    if (obj is ChemObject)
+                    if (child is ChemObject)
                     {
-                        ChemObject chemObject = (ChemObject)obj;
+                        ChemObject chemObject = (ChemObject)child;
                         if (chemObject is Fragment || chemObject is Bond)
                         {
                             if (chemObject is Fragment)
@@ -321,8 +321,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             }
                         }
                     }
-                    if (obj != null && !selectedChemGraphicsObjects.Contains(obj))
-                        selectedChemGraphicsObjects.Add(obj);
+                    if (child != null && !selectedChemGraphicsObjects.Contains(child))
+                        selectedChemGraphicsObjects.Add(child);
                 }
             }
             return selectedChemGraphicsObjects;
