@@ -95,9 +95,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 			
 			if (this.tools != null) {
 				for (int i = 0; i<this.tools.Count; i++) {
-					object o = this.tools[i];
-					if (o is GenericEditorTool) {
-						(o as GenericEditorTool).RunBeforeAction(sender, e) ;
+					object childTool = this.tools[i];
+					if (childTool is GenericEditorTool) {
+						(childTool as GenericEditorTool).RunBeforeAction(sender, e) ;
 					}
 				}
 			}
@@ -109,8 +109,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		public bool ContainsTool(GenericEditorTool t) {
 			if (this.tools != null) {
 				for (int i = 0; i < this.tools.Count; i++) {
-					object o = this.tools[i];
-					if (o == t || (o is MultiTool && (o as MultiTool).ContainsTool(t)))
+					object childTool = this.tools[i];
+					if (childTool == t || (childTool is MultiTool && (childTool as MultiTool).ContainsTool(t)))
 						return true;
 				}
 			}
@@ -134,9 +134,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 
 			if (this.tools != null) {
 				for (int i = 0; i<this.tools.Count; i++) {
-					object o = this.tools[i];
-					if (o is GenericEditorTool) {
-						(o as GenericEditorTool).RunAfterAction(sender, e) ;
+					object childTool = this.tools[i];
+					if (childTool is GenericEditorTool) {
+						(childTool as GenericEditorTool).RunAfterAction(sender, e) ;
 					}
 				}
 			}
@@ -148,9 +148,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		        // stay on the same module.
 		        if (this.tools != null) {
 		            for (int i = 0; i<this.tools.Count; i++) {
-		                object o = this.tools[i];
-		                if (o is GenericEditorTool) {
-		                    (o as GenericEditorTool).GenericEditor = value;
+		                object childTool = this.tools[i];
+		                if (childTool is GenericEditorTool) {
+		                    (childTool as GenericEditorTool).GenericEditor = value;
 		                }
 		            }
 		        }
@@ -1036,9 +1036,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				// res is tested on each pass. Tools after a failed Init are not initialised, and
 				// false is returned.
 				for (int i = 0; ((i < this.tools.Count) & (res == true)); i++) {
-					object o = this.tools[i];
-					if (o is GenericEditorTool) {
-						res = (o as GenericEditorTool).Init();
+					object childTool = this.tools[i];
+					if (childTool is GenericEditorTool) {
+						res = (childTool as GenericEditorTool).Init();
 					}
 				}
 			}
@@ -1050,9 +1050,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 			if (this.tools != null) {
 				// Like Init, this stops at the first child that returns false.
 				for (int i = 0; ((i < this.tools.Count) & (res == true)); i++) {
-					object o = this.tools[i];
-					if (o is GenericEditorTool) {
-						res = (o as GenericEditorTool).ReInit();
+					object childTool = this.tools[i];
+					if (childTool is GenericEditorTool) {
+						res = (childTool as GenericEditorTool).ReInit();
 					}
 				}
 			}
@@ -1062,9 +1062,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		public override void CleanUp() {
 			if (this.tools != null) {
 				for (int i = 0; i < this.tools.Count; i++) {
-					object o = this.tools[i];
-					if (o is GenericEditorTool) {
-						(o as GenericEditorTool).CleanUp();
+					object childTool = this.tools[i];
+					if (childTool is GenericEditorTool) {
+						(childTool as GenericEditorTool).CleanUp();
 					}
 				}
 			}

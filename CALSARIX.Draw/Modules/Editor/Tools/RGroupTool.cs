@@ -1032,10 +1032,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 for (var i = 0; i < selectedValues.Count; i++)
                 {
-                    var tmp = VectorUtil.GetIntFromArrayList(selectedValues, i);
+                    var rgroupIndex = VectorUtil.GetIntFromArrayList(selectedValues, i);
                     // Each stored number indexes inRGroup directly and must lie between 0 and
                     // maximumRGroups.
-                    inRGroup[tmp] = true;
+                    inRGroup[rgroupIndex] = true;
                 }
             }
 

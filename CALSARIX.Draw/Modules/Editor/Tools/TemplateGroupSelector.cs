@@ -234,9 +234,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
       widget.Component = this;
       Widget parent = Widget.GetParentWidget(widget);
       if (parent != null) {
-        Object o = parent.Component;
-        if (o is ResizableToolbar && Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic) {
-          ResizableToolbar t = o as ResizableToolbar;
+        Object parentComponent = parent.Component;
+        if (parentComponent is ResizableToolbar && Editor.prefs.DefaultTemplateStyle == TemplatesDisplayStyle.Classic) {
+          ResizableToolbar t = parentComponent as ResizableToolbar;
           t.Items.Add(Button);
           TopToolBar = t;
         }

@@ -1473,10 +1473,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             {
                 for(int j = retVals.Count - 1; j >= 0; j--)
                 {
-                    object temp = retVals[j];
-                    if(temp is ChemObject)
+                    object candidate = retVals[j];
+                    if(candidate is ChemObject)
                     {
-                        if(((ChemObject)temp).Molecule != Editor.Molecule)
+                        if(((ChemObject)candidate).Molecule != Editor.Molecule)
                         {
                             retVals.RemoveAt(j);
                         }
