@@ -109,14 +109,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             DataFieldName f = SelectedField;
             if (f == null) return;
             dialog.UnitLabel.Text = f.Unit;
-            bool list = f.Values != null;
-            if (list)
+            bool hasValueList = f.Values != null;
+            if (hasValueList)
             {
                 dialog.DataCombo.Items.Clear();
                 foreach (string v in f.Values) dialog.DataCombo.Items.Add(v);
             }
-            dialog.DataCombo.Visible = list;
-            dialog.DataTextbox.Visible = !list;
+            dialog.DataCombo.Visible = hasValueList;
+            dialog.DataTextbox.Visible = !hasValueList;
         }
 
         /// <summary>The operator is read when OK is pressed; choosing one only keeps the data box in view.</summary>

@@ -346,7 +346,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		  // depends on.
 		  string text = ((ToggleButton) event_sender).Text;
 
-		  int nums = 0;
+		  int repeatCount = 0;
 		  if (this.Editor != null)
 		  {
 			// The whole batch is one undo step, so undo reverts all atoms at once.
@@ -373,13 +373,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		  }
 		  else
 		  {
-			nums = int.Parse(text);
+			repeatCount = int.Parse(text);
 
 			for (int j = 0; j < selectedAtoms.Count; j++)
 			{
 			  Atom atom = (Atom) selectedAtoms[j];
 			  // Atoms without exactly two bonds are skipped silently inside createRelatedSgroup.
-			  createRelatedSgroup(TheCanvas, nums, atom);
+			  createRelatedSgroup(TheCanvas, repeatCount, atom);
 			  atom.SetSgroupChangedFlagExplicitely();
 			}
 		  }
