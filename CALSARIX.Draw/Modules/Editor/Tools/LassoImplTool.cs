@@ -143,11 +143,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject)
         {
-            bool b1 = base.MousePressed(e, canvasObject);
+            bool objectHandled = base.MousePressed(e, canvasObject);
 
             Canvas d = canvasObject.TheCanvas;
-            bool b2 = d != null ? MousePressed(e, d) : false;
-            return b1 || b2;
+            bool canvasHandled = d != null ? MousePressed(e, d) : false;
+            return objectHandled || canvasHandled;
         }
 
         public override bool IsSnap2GridEnabled()
