@@ -467,7 +467,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 Sgroup sg = (seqUnitList[0] as SequenceUnit).RelatedAbbrev;
                                 matchSeqUnitList.Add(sg.RelatedSeqUnit);
 
-                                string str = string.Empty;
+                                string expandedMolfile = string.Empty;
                                 ArrayList listOfAtomsToDel = null;
                                 string selString = this.Editor.GetSelectionAsMolfileString(matchSeqUnitList);
 
@@ -479,7 +479,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
                                 if (sg != null)
                                 {
-                                    str = this.Editor.GetAbbrevExpandedStructure(sg, sg.RelatedSeqUnit).MolfileString;
+                                    expandedMolfile = this.Editor.GetAbbrevExpandedStructure(sg, sg.RelatedSeqUnit).MolfileString;
                                 }
                                 if (listOfAtomsToDel != null)
                                 {
@@ -524,7 +524,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 if (matchedAbbrev.Count > 0)
                                 {
                                     MapResidueDialog matchResidueDlg = new MapResidueDialog(this.Editor,
-                                        seqUnitList[0] as SequenceUnit, matchedAbbrev, str);
+                                        seqUnitList[0] as SequenceUnit, matchedAbbrev, expandedMolfile);
                                     matchResidueDlg.ShowDialog();
                                     matchResidueDlg.Dispose();
                                 }
