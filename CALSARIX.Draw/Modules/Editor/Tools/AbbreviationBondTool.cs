@@ -899,9 +899,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Release over empty canvas never commits. A preview bond is destroyed and the block is
         /// aborted, then Refresh and EndUndoBlock run.
         /// </summary>
-        public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas)
+        public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
-            if (event_Renamed.Button == MouseButtons.Right || controlPressedOnMouseDown)
+            if (e.Button == MouseButtons.Right || controlPressedOnMouseDown)
             {
                 return false;
             }
@@ -919,7 +919,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     this.Editor.AbortUndoBlock();
                 }
             }
-            initialiseEditing(event_Renamed);
+            initialiseEditing(e);
             return false;
         }
 

@@ -270,7 +270,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// associated mouse-clicked Object.</p>
 		/// </param>
 		/// <returns>the boolean return Value of the Called Tool.</returns>
-		public override bool MousePressed(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject)
 		{
 			// Shift keeps the current selection. Clicking an already selected object also keeps
 			// it, so that object can be dragged as part of the group.
@@ -307,7 +307,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				}
 			}
 			
-			keyboardTool.MousePressed(event_Renamed, canvasObject);
+			keyboardTool.MousePressed(e, canvasObject);
 			
 			if (canvasObject != null && canvasObject.RenderedObject != null)
 			{
@@ -333,18 +333,18 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						// While dragging a fragment, only R-groups are treated as handled objects.
 						// Both MouseReleased overloads restore defaultSelection.
 						toolObjectTypes = selectRgroups;
-						return translateTool.MousePressed(event_Renamed, canvasObject);
+						return translateTool.MousePressed(e, canvasObject);
 					}
 
 					// A plain press on a fragment is treated like a press on empty canvas, so the
 					// drag that follows draws bonds or chains from that point.
-					return MousePressed (event_Renamed, canvasObject.TheCanvas);
+					return MousePressed (e, canvasObject.TheCanvas);
 				}
 			}
 			if (!isDragging)
 			{
 				bool ret;
-				ret = base.MousePressed(event_Renamed, canvasObject);
+				ret = base.MousePressed(e, canvasObject);
 				popupMenuOnScreenAtLastClick = false;
 				// The popup state of the previous gesture's tool is sampled before currentTool is
 				// cleared. The release handlers use it so that a click which only dismisses a menu
@@ -357,7 +357,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 				}
 				currentTool = null;
-				mousePressedEvent = event_Renamed;
+				mousePressedEvent = e;
 				ControlShiftDownDuringMousepressed = controlShiftPressed;
 				ShiftDownDuringMousepressed = shiftPressed;
 				canvasUnderMouse = null;
@@ -369,11 +369,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				}
 				mouseMovedSinceClick = false;
 				firstMouseMoveUsedSinceClick = false;
-				clickX = event_Renamed.X;
-				clickY = event_Renamed.Y;
+				clickX = e.X;
+				clickY = e.Y;
 				// A right press marks the mouse as already moved. The release then never treats it
 				// as a plain click that draws a bond.
-				if ( event_Renamed.Button == MouseButtons.Right )
+				if ( e.Button == MouseButtons.Right )
 				{
 					menuButtonDownOnClick = true;
 					mouseMovedSinceClick = true;
@@ -403,11 +403,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// associated mouse-clicked <c>Canvas</c>.</p>
 		/// </param>
 		/// <returns>the boolean return Value of the Called Tool.</returns>
-		public override bool MousePressed(MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MousePressed(MouseEventArgs e, Canvas canvas)
 		{
 			// A left or middle click on empty canvas clears the selection unless Shift is held.
 			// The flag records that a selection existed before clearing.
-			if (event_Renamed.Button != MouseButtons.Right && !shiftPressed == true)
+			if (e.Button != MouseButtons.Right && !shiftPressed == true)
 			{
 				if (Editor.Selection.Count > 0)
 				{
@@ -423,7 +423,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			else
 				multiBond_or_chainTool = multiBondTool;
 			
-			keyboardTool.MousePressed(event_Renamed, canvas);
+			keyboardTool.MousePressed(e, canvas);
 			popupMenuOnScreenAtLastClick = false;
 					if (lastReleasedTool != null && lastReleasedTool is IGetPopupVisible)
 					{
@@ -433,7 +433,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 					}
 			currentTool = null;
-			mousePressedEvent = event_Renamed;
+			mousePressedEvent = e;
 			ControlShiftDownDuringMousepressed = controlShiftPressed; 
 			ShiftDownDuringMousepressed = shiftPressed;
 			// Exactly one of canvasUnderMouse and canvasObjectUnderMouseOnClick is set per press.
@@ -443,10 +443,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			mouseMovedSinceClick = false;
 			firstMouseMoveUsedSinceClick = false;
 			ringClicked = false;
-			clickX = event_Renamed.X;
-			clickY = event_Renamed.Y;
+			clickX = e.X;
+			clickY = e.Y;
 
-			if ( event_Renamed.Button == MouseButtons.Right )
+			if ( e.Button == MouseButtons.Right )
 			{
 				menuButtonDownOnClick = true;
 				mouseMovedSinceClick = true;
@@ -472,7 +472,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// associated draged-over Object.</p>
 		/// </param>
 		/// <returns>the boolean return Value of the Called Tool.</returns>
-		public override bool MouseDragged(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MouseDragged(MouseEventArgs e, CanvasObject canvasObject)
 		{
 			// Dragging on any attachment-point atom is ignored, matching the guards in
 			// MousePressed and MouseReleased.
@@ -491,13 +491,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					if(isDragging)
 					{
-						return translateTool.MouseDragged(event_Renamed, canvasObject);
+						return translateTool.MouseDragged(e, canvasObject);
 					}
 				}
 			}
 			// A right-button drag that started with a right press only records movement. No
 			// sub-tool is started, so the menu decision stays with the release.
-			if ( menuButtonDownOnClick && event_Renamed.Button == MouseButtons.Right)
+			if ( menuButtonDownOnClick && e.Button == MouseButtons.Right)
 			{
 				mouseMovedSinceClick = true;
 				return false;
@@ -507,13 +507,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				// With a delta of 0, any drag event whose x or y has not decreased counts as
 				// movement.
-				if(event_Renamed.X - clickX >= MAX_MOUSE_MOVE_DELTA ||
-					event_Renamed.Y - clickY >= MAX_MOUSE_MOVE_DELTA)
+				if(e.X - clickX >= MAX_MOUSE_MOVE_DELTA ||
+					e.Y - clickY >= MAX_MOUSE_MOVE_DELTA)
 				{
 					mouseMovedSinceClick = true;
 				}
 			}
-			return MouseDragged(event_Renamed, canvasObject.TheCanvas);
+			return MouseDragged(e, canvasObject.TheCanvas);
 		}
 		/// <summary>
 		/// <p>This method is called by <c>Canvas</c> while Mouse is dragged
@@ -528,17 +528,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// associated drag-over <c>Canvas</c>.</p>
 		/// </param>
 		/// <returns>the boolean return Value of the Called Tool.</returns>
-		public override bool MouseDragged(MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseDragged(MouseEventArgs e, Canvas canvas)
 		{
 			// A fragment drag is sent to the fragment's own canvas object, whatever the pointer is
 			// over now.
 			if (isDragging && pickedFragment != null)
 			{
-				return translateTool.MouseDragged(event_Renamed, Editor.Renderer.GetFirstCanvasObjectForNode(pickedFragment));
+				return translateTool.MouseDragged(e, Editor.Renderer.GetFirstCanvasObjectForNode(pickedFragment));
 			}
 			if (! isDragging)
 			{
-				if ( menuButtonDownOnClick && event_Renamed.Button == MouseButtons.Right)
+				if ( menuButtonDownOnClick && e.Button == MouseButtons.Right)
 				{
 					mouseMovedSinceClick = true;
 					return false;
@@ -546,8 +546,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				menuButtonDownOnClick = false;
 				if (! mouseMovedSinceClick)
 				{
-					if(event_Renamed.X - clickX >= MAX_MOUSE_MOVE_DELTA ||
-						event_Renamed.Y - clickY >= MAX_MOUSE_MOVE_DELTA)
+					if(e.X - clickX >= MAX_MOUSE_MOVE_DELTA ||
+						e.Y - clickY >= MAX_MOUSE_MOVE_DELTA)
 					{
 						mouseMovedSinceClick = true;
 					}
@@ -625,7 +625,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if(currentTool != null)
 				{
 					mouseMovedSinceClick = true;
-					return currentTool.MouseDragged(event_Renamed, canvas);
+					return currentTool.MouseDragged(e, canvas);
 				}
 			}
 			return false;
@@ -643,7 +643,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// associated released-over Object.</p>
 		/// </param>
 		/// <returns>true if a modification hast to be performed in Document.</returns>
-		public override bool MouseReleased(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MouseReleased(MouseEventArgs e, CanvasObject canvasObject)
 		{
 			Chemistry.Atom chemAtom = canvasObject.GetRenderedAtom();
 
@@ -657,7 +657,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 
 			bool ret;
-			ret = base.MouseReleased(event_Renamed, canvasObject);
+			ret = base.MouseReleased(e, canvasObject);
 			Highlighting = true;
 			toolObjectTypes = defaultSelection;
 			// Ends a Ctrl fragment drag. The flags are cleared before translateTool gets the
@@ -668,7 +668,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				pickedFragment = null;
 				Canvas canvas = canvasObject.TheCanvas;
 				Editor.EditorCursor = Cursors.Default;
-				return translateTool.MouseReleased(event_Renamed, canvasObject);
+				return translateTool.MouseReleased(e, canvasObject);
 			}
 			// A plain release over an unhighlighted, unselected fragment atom without Ctrl is
 			// handled as a canvas release. The fragment stays whole instead of the atom being
@@ -682,18 +682,18 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					(Control.ModifierKeys & Keys.Control) == 0
 					)
 				{
-					return MouseReleased (event_Renamed, canvasObject.TheCanvas);
+					return MouseReleased (e, canvasObject.TheCanvas);
 				}
 			}
 			// The context menu is abandoned when the pointer moved 10 or more pixels right or down
 			// from the press. A shorter move over another object retargets the release to the
 			// pressed object.
-			if ( menuButtonDownOnClick && event_Renamed.Button == MouseButtons.Right)
+			if ( menuButtonDownOnClick && e.Button == MouseButtons.Right)
 			{
 				if(canvasObject != canvasObjectUnderMouseOnClick)
 				{
-					if(event_Renamed.X - clickX >= MAX_MOUSE_MOVE_DELTA_FOR_MENU ||
-						event_Renamed.Y - clickY >= MAX_MOUSE_MOVE_DELTA_FOR_MENU)
+					if(e.X - clickX >= MAX_MOUSE_MOVE_DELTA_FOR_MENU ||
+						e.Y - clickY >= MAX_MOUSE_MOVE_DELTA_FOR_MENU)
 					{
 						return ret;
 					}
@@ -734,7 +734,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 						
 						//in other cases deligate tool with canvasObject?
-						if (currentTool.MouseReleased(event_Renamed, canvasObject))
+						if (currentTool.MouseReleased(e, canvasObject))
 						{
 							ret = true;
 						}
@@ -755,7 +755,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						}
 						
 						//in other cases deligate tool with canvasObject?
-						if (currentTool.MouseReleased(event_Renamed, canvasObject))
+						if (currentTool.MouseReleased(e, canvasObject))
 						{
 							ret = true;
 						}
@@ -766,7 +766,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			else if (currentTool != null) 
 			{
 				// After a drag, the sub-tool chosen on the first drag event finishes the gesture.
-				ret = currentTool.MouseReleased(event_Renamed, canvasObject) || ret;
+				ret = currentTool.MouseReleased(e, canvasObject) || ret;
 			}
 
 			DealWithSequenceAsPickedAtom();
@@ -885,24 +885,24 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// associated released-over <c>Canvas</c>.</p>
 		/// </param>
 		/// <returns>true if a modification hast to be performed in Document.</returns>
-		public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
 		{
-			bool ret = base.MouseReleased(event_Renamed, canvas);
+			bool ret = base.MouseReleased(e, canvas);
 			Highlighting = true;
 			toolObjectTypes = defaultSelection;
 			if(isDragging && pickedFragment != null)
 			{
-				bool b = translateTool.MouseReleased(event_Renamed, Editor.Renderer.GetFirstCanvasObjectForNode(pickedFragment));
+				bool b = translateTool.MouseReleased(e, Editor.Renderer.GetFirstCanvasObjectForNode(pickedFragment));
 				isDragging = false;
 				pickedFragment = null;
 				return b;
 			}
-			if ( menuButtonDownOnClick && event_Renamed.Button == MouseButtons.Right)
+			if ( menuButtonDownOnClick && e.Button == MouseButtons.Right)
 			{
 				if(canvasObjectUnderMouseOnClick != null)
 				{
-					if(event_Renamed.X - clickX >= MAX_MOUSE_MOVE_DELTA_FOR_MENU ||
-						event_Renamed.Y - clickY >= MAX_MOUSE_MOVE_DELTA_FOR_MENU)
+					if(e.X - clickX >= MAX_MOUSE_MOVE_DELTA_FOR_MENU ||
+						e.Y - clickY >= MAX_MOUSE_MOVE_DELTA_FOR_MENU)
 					{
 						return ret;
 					}
@@ -922,13 +922,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				if (!popupMenuOnScreenAtLastClick
 					&& multiBond_or_chainTool.MousePressed(mousePressedEvent, canvas))//is drawing or bonding performed on atom
 				{
-					multiBond_or_chainTool.MouseReleased(event_Renamed, canvas);
+					multiBond_or_chainTool.MouseReleased(e, canvas);
 					ret = true;
 				}
 			} 
 			else if(!popupMenuOnScreenAtLastClick && currentTool != null) 
 			{
-				ret = currentTool.MouseReleased(event_Renamed, canvas) || ret;
+				ret = currentTool.MouseReleased(e, canvas) || ret;
 			}
 
 
@@ -976,9 +976,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// <c>Canvas</c> which received the keystroke.</p>
 		/// </param>
 		/// <returns>true if a modification hast to be performed in Document.</returns>
-		public override bool KeyDown(KeyEventArgs event_Renamed, Canvas canvas)
+		public override bool KeyDown(KeyEventArgs e, Canvas canvas)
 		{
-			if (event_Renamed.KeyCode == Keys.V)
+			if (e.KeyCode == Keys.V)
 			{
 				if (this.Editor != null)
 				{
@@ -1049,7 +1049,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 				}
 			}
-			else if (event_Renamed.KeyCode == Keys.H)
+			else if (e.KeyCode == Keys.H)
 			{
 				if (this.Editor != null)
 				{
@@ -1112,7 +1112,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			// Arrow-key moves are tried first. The base handler only sees the key when
 			// MoveWithArrowKey did not consume it. This includes V and H after a rotation.
-			return Editor.MoveWithArrowKey(event_Renamed, canvas) || (base.KeyDown(event_Renamed,canvas));
+			return Editor.MoveWithArrowKey(e, canvas) || (base.KeyDown(e,canvas));
 		}
 		/// <summary>
 		/// <p>this handles special keystrokes</p>

@@ -139,9 +139,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return;
         }
 
-		public override bool MouseReleased(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MouseReleased(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			return base.MouseReleased(event_Renamed, canvasObject);
+			return base.MouseReleased(e, canvasObject);
 		}
     }    
 }

@@ -194,7 +194,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return true;
 		}
 
-		public override bool MouseReleased(MouseEventArgs event_Renamed, CanvasObject o) 
+		public override bool MouseReleased(MouseEventArgs e, CanvasObject o) 
 		{
 			if(!this.isReactionOnDisplay((MoleculeRenderer)o.TheCanvas))
 				return false;

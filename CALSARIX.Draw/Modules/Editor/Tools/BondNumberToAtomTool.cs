@@ -173,7 +173,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// Each branch is wrapped in its own undo block so one menu choice undoes as a single step;
 		/// multi-end atoms are always skipped.
 		/// </summary>
-		public void  ActionPerformed(System.Object event_sender, System.EventArgs event_Renamed)
+		public void  ActionPerformed(System.Object event_sender, System.EventArgs e)
 		{
 			if (atoms == null)
 				return ;

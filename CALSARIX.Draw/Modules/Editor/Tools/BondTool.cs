@@ -751,11 +751,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Release on empty canvas after a drag: the multi-endpoint setup runs before the undo
         /// block closes so that it is part of the same undoable step.
         /// </summary>
-        public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas)
+        public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
             this.Editor.ClearTracingBond();
 
-            if (event_Renamed.Button == MouseButtons.Right || controlPressedOnMouseDown)
+            if (e.Button == MouseButtons.Right || controlPressedOnMouseDown)
             {
                 return false;
             }

@@ -41,7 +41,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     internal static string CUTBOND = "cutBond";
     internal static string PASTEBOND = "pasteBond";
     internal static string DUPLICATEBOND = "duplicateBond";
-    public override void AddMenuItemsToPopup(System.Collections.ArrayList currentMenuItems, EventArgs event_Renamed, CanvasObject canvasObject, Canvas canvas)
+    public override void AddMenuItemsToPopup(System.Collections.ArrayList currentMenuItems, EventArgs e, CanvasObject canvasObject, Canvas canvas)
     {
       if (currentMenuItems != null)
       {
@@ -141,9 +141,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
           }
         }
-        if (event_Renamed is MouseEventArgs)
+        if (e is MouseEventArgs)
         {
-          this.DisplayMenuItems(((MouseEventArgs)event_Renamed).X, ((MouseEventArgs)event_Renamed).Y, false);
+          this.DisplayMenuItems(((MouseEventArgs)e).X, ((MouseEventArgs)e).Y, false);
         }
         else
         {
@@ -151,7 +151,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
       }
     }
-    public override void menuItem_click(object event_sender, EventArgs event_Renamed)
+    public override void menuItem_click(object event_sender, EventArgs e)
     {
       if (event_sender is DrawMenuItem)
       {

@@ -276,12 +276,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Keeps the eraser cursor when
         /// the mouse leaves an object.
         /// </summary>
-        /// <param name="event_Renamed">MouseEventArgs</param>
+        /// <param name="e">MouseEventArgs</param>
         /// <param name="object_Renamed">The canvasObject.</param>
         /// <returns>The result of the lasso tool.</returns>
-        public override bool ObjectExited(MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+        public override bool ObjectExited(MouseEventArgs e, CanvasObject object_Renamed)
         {
-            bool ans = currentLassoTool.ObjectExited(event_Renamed, object_Renamed);
+            bool ans = currentLassoTool.ObjectExited(e, object_Renamed);
             Editor.EditorCursor = _eraser_cursor;
             return ans;
         }
