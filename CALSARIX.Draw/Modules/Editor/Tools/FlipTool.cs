@@ -125,13 +125,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		}
 
 		/// <summary> Handles key-up event </summary>
-		public override bool KeyUp(System.Windows.Forms.KeyEventArgs event_Renamed, Canvas canvas)
+		public override bool KeyUp(System.Windows.Forms.KeyEventArgs e, Canvas canvas)
 		{
 			// V and H act only when the last left press was on a bond. They rotate that bond's
 			// fragment until the bond is vertical or horizontal.
 			if (objectPressed is Bond)
 			{
-				if (event_Renamed.KeyCode == Keys.V)
+				if (e.KeyCode == Keys.V)
 				{
 					Bond selectedBond = objectPressed as Bond;
 					if (selectedBond != null)
@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						RotateBondAction.RotateFragmentAlignBond(selectedBond, "vertical", this.Editor, this.TheCanvas);
 					}
 				}
-				if (event_Renamed.KeyCode == Keys.H)
+				if (e.KeyCode == Keys.H)
 				{
 					Bond selectedBond = objectPressed as Bond;
 					if (selectedBond != null)
@@ -154,68 +154,68 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		}
 
 		/// <summary> Handles key-up event </summary>
-		public override bool KeyUp(System.Windows.Forms.KeyEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool KeyUp(System.Windows.Forms.KeyEventArgs e, CanvasObject canvasObject)
 		{
-			return KeyUp(event_Renamed, canvasObject.TheCanvas);			
+			return KeyUp(e, canvasObject.TheCanvas);			
 		}
 
 		/// <summary> Handles mouse down event </summary>
-		public override bool MousePressed(MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MousePressed(MouseEventArgs e, Canvas canvas)
 		{
 			// The right button is passed entirely to the rotate tool. Only the left button flips.
 			// Other buttons return false.
-			if ( event_Renamed.Button == MouseButtons.Right)
-				return rotateTool.MousePressedRotate(event_Renamed, canvas);
+			if ( e.Button == MouseButtons.Right)
+				return rotateTool.MousePressedRotate(e, canvas);
 
-            return ((event_Renamed.Button == MouseButtons.Left) && MousePressedFlip(event_Renamed, canvas));
+            return ((e.Button == MouseButtons.Left) && MousePressedFlip(e, canvas));
 		}
 
 		/// <summary> Handles mouse down event </summary>
-		public override bool MousePressed(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			if (event_Renamed.Button == MouseButtons.Right)
-				return rotateTool.MousePressedRotate(event_Renamed, canvasObject);
+			if (e.Button == MouseButtons.Right)
+				return rotateTool.MousePressedRotate(e, canvasObject);
 
-            return ((event_Renamed.Button == MouseButtons.Left) && MousePressedFlip(event_Renamed, canvasObject));
+            return ((e.Button == MouseButtons.Left) && MousePressedFlip(e, canvasObject));
 		}
 
 		/// <summary> Handles mouse up event </summary>
-		public override bool MouseReleased(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MouseReleased(MouseEventArgs e, CanvasObject canvasObject)
 		{
 			// The cursor is reset before dispatch, so it returns to the flip cursor even after a
 			// rotate drag.
 			canvasObject.TheCanvas.Cursor = flipCursor;
-			if (event_Renamed.Button == MouseButtons.Right)
-				return rotateTool.MouseReleasedRotate(event_Renamed, canvasObject);
-            return ((event_Renamed.Button == MouseButtons.Left) && MouseReleasedFlip(event_Renamed, canvasObject));
+			if (e.Button == MouseButtons.Right)
+				return rotateTool.MouseReleasedRotate(e, canvasObject);
+            return ((e.Button == MouseButtons.Left) && MouseReleasedFlip(e, canvasObject));
 		}
 
 		/// <summary> Handles mouse up event </summary>
-		public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
 		{
 			canvas.Cursor = flipCursor;
-			if (event_Renamed.Button == MouseButtons.Right)
-				return rotateTool.MouseReleasedRotate(event_Renamed, canvas);
+			if (e.Button == MouseButtons.Right)
+				return rotateTool.MouseReleasedRotate(e, canvas);
 
-            return (event_Renamed.Button == MouseButtons.Left) && MouseReleasedFlip(event_Renamed, canvas);
+            return (e.Button == MouseButtons.Left) && MouseReleasedFlip(e, canvas);
 		}
 
 		/// <summary> Handles mouse drag event </summary>
-		public override bool MouseDragged(MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseDragged(MouseEventArgs e, Canvas canvas)
 		{
-			if (event_Renamed.Button == MouseButtons.Right)
-				return rotateTool.MouseDraggedRotate(event_Renamed, canvas);
+			if (e.Button == MouseButtons.Right)
+				return rotateTool.MouseDraggedRotate(e, canvas);
 
-            return (event_Renamed.Button == MouseButtons.Left) && MouseDraggedFlip(event_Renamed, canvas);
+            return (e.Button == MouseButtons.Left) && MouseDraggedFlip(e, canvas);
 		}
 
 		/// <summary> Handles mouse drag event </summary>
-		public override bool MouseDragged(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MouseDragged(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			if (event_Renamed.Button == MouseButtons.Right)
-				return rotateTool.MouseDraggedRotate(event_Renamed, canvasObject);
+			if (e.Button == MouseButtons.Right)
+				return rotateTool.MouseDraggedRotate(e, canvasObject);
 
-            return (event_Renamed.Button == MouseButtons.Left) && MouseDraggedFlip(event_Renamed, canvasObject);
+            return (e.Button == MouseButtons.Left) && MouseDraggedFlip(e, canvasObject);
 		}
 
 		internal virtual void Preinit()
@@ -239,15 +239,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Handles canvas mouse down event for flipping object.
         /// Original FlipTool action.
         /// </summary>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// /// <param name="canvas">The canvas Canvas</param>
         /// <returns>bool</returns>
-		internal bool MousePressedFlip(MouseEventArgs event_Renamed, Canvas canvas)
+		internal bool MousePressedFlip(MouseEventArgs e, Canvas canvas)
 		{
 			TheCanvas = canvas;
 			objectPressed = null;
-			xpressed = event_Renamed.X;
-			ypressed = event_Renamed.Y;
+			xpressed = e.X;
+			ypressed = e.Y;
 
 			// Shift or Control keeps the current selection. Without either, the selection is
 			// cleared.
@@ -354,21 +354,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// <summary>
         /// Handles Mouse Released Up on Canvas Object
         /// </summary>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// <param name="canvasObject">The canvas object CanvasObject</param>
         /// <returns>bool</returns>
-		internal bool MouseReleasedFlip(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		internal bool MouseReleasedFlip(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			return MouseReleasedFlip(event_Renamed, canvasObject.TheCanvas);
+			return MouseReleasedFlip(e, canvasObject.TheCanvas);
 		}
 
         /// <summary>
         /// Handles mouse Released Up on Canvas
         /// </summary>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// <param name="canvas">The canvas Canvas</param>
         /// <returns>bool</returns>
-		internal bool MouseReleasedFlip(MouseEventArgs event_Renamed, Canvas canvas)
+		internal bool MouseReleasedFlip(MouseEventArgs e, Canvas canvas)
 		{
 			// All per-drag state is reset here. Without this the next drag would reuse the old
 			// boundaries, flip state and fragment centre.
@@ -414,10 +414,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// <summary>
         /// Handles mouse dragged event on canvas
         /// </summary>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// <param name="canvas">The canvas Canvas</param>
         /// <returns>bool</returns>
-		internal bool MouseDraggedFlip(MouseEventArgs event_Renamed, Canvas canvas)
+		internal bool MouseDraggedFlip(MouseEventArgs e, Canvas canvas)
 		{
             // Canvas-level drag handler. It only handles atoms and bonds, not fragments, and does
             // not refresh the view itself.
@@ -457,8 +457,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 				// Beyond the boundary the fragment is flipped once. Coming back inside flips it
 				// again, which restores it, because a mirror applied twice is the identity.
-				if ((imaginaryBoundaryX == boundingBox.Left && canvas.objectx((float) event_Renamed.X) < imaginaryBoundaryX)
-					|| (imaginaryBoundaryX == boundingBox.Right && canvas.objectx((float) event_Renamed.X) > imaginaryBoundaryX))
+				if ((imaginaryBoundaryX == boundingBox.Left && canvas.objectx((float) e.X) < imaginaryBoundaryX)
+					|| (imaginaryBoundaryX == boundingBox.Right && canvas.objectx((float) e.X) > imaginaryBoundaryX))
 				{
 					if (!hFlipped)
 					{	
@@ -474,8 +474,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					hFlipped = false;
 				}
 
-				if ((imaginaryBoundaryY == boundingBox.Bottom && canvas.objecty((float) event_Renamed.Y) < imaginaryBoundaryY)
-					|| (imaginaryBoundaryY == boundingBox.Top && canvas.objecty((float) event_Renamed.Y) > imaginaryBoundaryY))
+				if ((imaginaryBoundaryY == boundingBox.Bottom && canvas.objecty((float) e.Y) < imaginaryBoundaryY)
+					|| (imaginaryBoundaryY == boundingBox.Top && canvas.objecty((float) e.Y) > imaginaryBoundaryY))
 				{
 					if (!vFlipped)
 					{
@@ -493,7 +493,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			else if (objectPressed is Bond)
 			{
-				dirty = flipBond((Bond) objectPressed, event_Renamed);
+				dirty = flipBond((Bond) objectPressed, e);
 			}
 			
 			return dirty;
@@ -503,10 +503,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// <summary>
         /// Handles mouse dragged event on canvas Object
         /// </summary>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// <param name="canvasObject">The canvas object CanvasObject</param>
         /// <returns>bool</returns>
-		internal bool MouseDraggedFlip(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		internal bool MouseDraggedFlip(MouseEventArgs e, CanvasObject canvasObject)
 		{
 			// Object-level drag handler. Unlike the canvas version it also flips fragments,
 			// refreshes the canvas and re-applies the highlight.
@@ -540,8 +540,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 				}
 
-				if ((imaginaryBoundaryX == boundingBox.Left && TheCanvas.objectx((float) event_Renamed.X) < imaginaryBoundaryX)
-					|| (imaginaryBoundaryX == boundingBox.Right && TheCanvas.objectx((float) event_Renamed.X) > imaginaryBoundaryX))
+				if ((imaginaryBoundaryX == boundingBox.Left && TheCanvas.objectx((float) e.X) < imaginaryBoundaryX)
+					|| (imaginaryBoundaryX == boundingBox.Right && TheCanvas.objectx((float) e.X) > imaginaryBoundaryX))
 				{
 					if (!hFlipped)
 					{	
@@ -557,8 +557,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					hFlipped = false;
 				}
 
-				if ((imaginaryBoundaryY == boundingBox.Bottom && TheCanvas.objecty((float) event_Renamed.Y) < imaginaryBoundaryY)
-					|| (imaginaryBoundaryY == boundingBox.Top && TheCanvas.objecty((float) event_Renamed.Y) > imaginaryBoundaryY))
+				if ((imaginaryBoundaryY == boundingBox.Bottom && TheCanvas.objecty((float) e.Y) < imaginaryBoundaryY)
+					|| (imaginaryBoundaryY == boundingBox.Top && TheCanvas.objecty((float) e.Y) > imaginaryBoundaryY))
 				{
 					if (!vFlipped)
 					{
@@ -576,7 +576,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			else if (objectPressed is Bond)
 			{
-				dirty = flipBond((Bond) objectPressed, event_Renamed);
+				dirty = flipBond((Bond) objectPressed, e);
 			}
 			else if (objectPressed is Fragment)
 			{
@@ -603,7 +603,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				// The fragment should be mirrored exactly when the press point and the current
 				// pointer lie on opposite sides of the centre. Same side with a flip pending
 				// undoes it. Opposite side without one applies it.
-				if (((TheCanvas.objectx((float) xpressed) < imaginaryBoundaryX) && (TheCanvas.objectx((float) event_Renamed.X) < imaginaryBoundaryX)) || ((TheCanvas.objectx((float) xpressed) > imaginaryBoundaryX) && (TheCanvas.objectx((float) event_Renamed.X) > imaginaryBoundaryX)))
+				if (((TheCanvas.objectx((float) xpressed) < imaginaryBoundaryX) && (TheCanvas.objectx((float) e.X) < imaginaryBoundaryX)) || ((TheCanvas.objectx((float) xpressed) > imaginaryBoundaryX) && (TheCanvas.objectx((float) e.X) > imaginaryBoundaryX)))
 				{
 					if (hFlipped)
 					{
@@ -619,7 +619,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					hFlipped = true;
 				}
 
-				if (((TheCanvas.objecty((float) ypressed) < imaginaryBoundaryY) && (TheCanvas.objecty((float) event_Renamed.Y) < imaginaryBoundaryY)) || ((TheCanvas.objecty((float) ypressed) > imaginaryBoundaryY) && (TheCanvas.objecty((float) event_Renamed.Y) > imaginaryBoundaryY)))
+				if (((TheCanvas.objecty((float) ypressed) < imaginaryBoundaryY) && (TheCanvas.objecty((float) e.Y) < imaginaryBoundaryY)) || ((TheCanvas.objecty((float) ypressed) > imaginaryBoundaryY) && (TheCanvas.objecty((float) e.Y) > imaginaryBoundaryY)))
 				{
 					if (vFlipped)
 					{
@@ -673,10 +673,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		///<summary>
         ///Handles mousr entered event on object.
         ///</summary>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// <param name="object_Renamed">The canvas object CanvasObject</param>
         /// <returns>bool</returns>
-		public override bool ObjectEntered(MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool ObjectEntered(MouseEventArgs e, CanvasObject object_Renamed)
 		{
 			// During a flip only the pressed fragment is highlighted. Entering anything else
 			// returns false.
@@ -736,9 +736,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// flipBond method to flip the bond
         /// </summary>
         /// <param name="childBond">The child bond Bond</param>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// <returns>bool</returns>
-		private bool flipBond(Bond childBond, MouseEventArgs event_Renamed)
+		private bool flipBond(Bond childBond, MouseEventArgs e)
 		{
 			bool dirty = false;
 			Atom atom1 = childBond.GetAtom(0);
@@ -787,7 +787,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			if (!isFlipped)
 			{
 				// The pointer is below both perpendicular lines, on the reference atom's side.
-				if ((((-1 / slope) * TheCanvas.objectx((float) event_Renamed.X) + imaginaryVertex1) > (TheCanvas.objecty((float) event_Renamed.Y))) && (((-1 / slope) * TheCanvas.objectx((float) event_Renamed.X) + imaginaryVertex2) > (TheCanvas.objecty((float) event_Renamed.Y))))
+				if ((((-1 / slope) * TheCanvas.objectx((float) e.X) + imaginaryVertex1) > (TheCanvas.objecty((float) e.Y))) && (((-1 / slope) * TheCanvas.objectx((float) e.X) + imaginaryVertex2) > (TheCanvas.objecty((float) e.Y))))
 				{
 					flippedBondAtom = referenceAtom;
 					ArrayList flipAtoms = getSelectedPartOfAtoms(childBond, (Fragment) childBond.GetParent(Fragment.OTYPE), flippedBondAtom, true);
@@ -795,7 +795,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					dirty = true;
 					isFlipped = true;
 				}
-				else if ((((-1 / slope) * TheCanvas.objectx((float) event_Renamed.X) + imaginaryVertex1) < (TheCanvas.objecty((float) event_Renamed.Y))) && (((-1 / slope) * TheCanvas.objectx((float) event_Renamed.X) + imaginaryVertex2) < (TheCanvas.objecty((float) event_Renamed.Y))))
+				else if ((((-1 / slope) * TheCanvas.objectx((float) e.X) + imaginaryVertex1) < (TheCanvas.objecty((float) e.Y))) && (((-1 / slope) * TheCanvas.objectx((float) e.X) + imaginaryVertex2) < (TheCanvas.objecty((float) e.Y))))
 				{
 					flippedBondAtom = childBond.GetOtherAtom(referenceAtom);
 					ArrayList flipAtoms = getSelectedPartOfAtoms(childBond, (Fragment) childBond.GetParent(Fragment.OTYPE), flippedBondAtom, true);
@@ -804,7 +804,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					isFlipped = true;
 				}
 			}
-			else if (flippedBondAtom != null && ((((-1 / slope) * TheCanvas.objectx((float) event_Renamed.X) + imaginaryVertex1) >= (TheCanvas.objecty((float) event_Renamed.Y))) && (((-1 / slope) * TheCanvas.objectx((float) event_Renamed.X) + imaginaryVertex2) <= (TheCanvas.objecty((float) event_Renamed.Y)))))
+			else if (flippedBondAtom != null && ((((-1 / slope) * TheCanvas.objectx((float) e.X) + imaginaryVertex1) >= (TheCanvas.objecty((float) e.Y))) && (((-1 / slope) * TheCanvas.objectx((float) e.X) + imaginaryVertex2) <= (TheCanvas.objecty((float) e.Y)))))
 			{
 				ArrayList flipAtoms = getSelectedPartOfAtoms(childBond, (Fragment) childBond.GetParent(Fragment.OTYPE), flippedBondAtom, true);
 				flipPart(childBond, flipAtoms);

@@ -574,7 +574,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return false;
         }
 
-        public override bool MouseReleased(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+        public override bool MouseReleased(MouseEventArgs e, CanvasObject canvasObject)
         {
 
             // When called from a multi tool, the child object set by the multi tool is kept and
@@ -583,17 +583,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 childObject = canvasObject.RenderedObject;
             string keyName = string.Empty;//in c#, undefined is not acceptable
             //take current mouse event information to set keyName properly
-            if (event_Renamed.Button != MouseButtons.Left)
+            if (e.Button != MouseButtons.Left)
             {
                 keyName += "r";
             }
-            FireDialogWidget(event_Renamed, keyName + "mro");
+            FireDialogWidget(e, keyName + "mro");
             bool RenderedAtomTagCheck = true;
             // RenderedAtomTagCheck is always true, so the menu is added for every button.
-            if (!(event_Renamed.Button == MouseButtons.Left)
+            if (!(e.Button == MouseButtons.Left)
                | RenderedAtomTagCheck)
             {
-                AddMenuItems(keyName + "mro", event_Renamed, canvasObject, canvasObject.TheCanvas);
+                AddMenuItems(keyName + "mro", e, canvasObject, canvasObject.TheCanvas);
             }
             // Undoes the secondary highlights added on press and empties the list, so the next
             // press starts clean; returns true only when something was cleared.
@@ -614,16 +614,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             return false;
         }
-        public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas)
+        public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
             string keyName = string.Empty;//in c#, undefined is not acceptable
             //take current mouse event information to set keyName properly
-            if (event_Renamed.Button != MouseButtons.Left)
+            if (e.Button != MouseButtons.Left)
             {
                 keyName += "r";
             }
-            FireDialogWidget(event_Renamed, keyName + "mr");
-            AddMenuItems(keyName + "mr", event_Renamed, null, canvas);
+            FireDialogWidget(e, keyName + "mr");
+            AddMenuItems(keyName + "mr", e, null, canvas);
             if (parentCanvasObjects != null && parentCanvasObjects.Count > 0)
             {
                 for (int i = 0, pcf = parentCanvasObjects.Count; i < pcf; i++)
@@ -935,7 +935,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
         }
 
-        public virtual void AddMenuItemsToPopup(ArrayList currentMenuItems, EventArgs event_Renamed, CanvasObject canvasObject, Canvas canvas)
+        public virtual void AddMenuItemsToPopup(ArrayList currentMenuItems, EventArgs e, CanvasObject canvasObject, Canvas canvas)
         {
         }
 

@@ -198,7 +198,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return false;
         }
 
-        public override void menuItem_click(object source, EventArgs event_Renamed)
+        public override void menuItem_click(object source, EventArgs e)
         {
             if (source is Gui.DrawMenuItem || source is ToolStripMenuItem)
             {

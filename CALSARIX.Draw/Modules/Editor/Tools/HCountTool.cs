@@ -120,7 +120,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary> A button has been clicked.  Parse the button text and set the minimum or
 		/// maximum hydrogen count of the selected atoms.
 		/// </summary>
-		public void actionPerformed(Object source, EventArgs event_Renamed)
+		public void actionPerformed(Object source, EventArgs e)
 		{
 			if (atoms == null)
 			{

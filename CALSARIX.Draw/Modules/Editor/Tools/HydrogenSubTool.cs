@@ -77,7 +77,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			ActionPerformed(sender, e);
 		}
 
-        public void ActionPerformed(Object event_sender, EventArgs event_Renamed) {
+        public void ActionPerformed(Object event_sender, EventArgs e) {
             Object source = event_sender;
             if (source is DrawMenuItem)
             {

@@ -166,7 +166,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Palette click handler. It applies the button's Tag symbol to every atom in one undo
         /// block; the Off button has no Tag, so it clears the labels.
         /// </summary>
-        void ActionPerformed(System.Object event_sender, System.EventArgs event_Renamed)
+        void ActionPerformed(System.Object event_sender, System.EventArgs e)
         {
             var toggleButton = event_sender as ToggleButton;
             String command = toggleButton.Command;

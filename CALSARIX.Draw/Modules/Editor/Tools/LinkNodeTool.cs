@@ -331,7 +331,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		this.actionPerformed(sender, e);
 	  }
 
-	  public void actionPerformed(object event_sender, System.EventArgs event_Renamed)
+	  public void actionPerformed(object event_sender, System.EventArgs e)
 	  {
 		if (event_sender is DrawMenuItem)
 		{

@@ -83,7 +83,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 		}
 
-		private void ActionPerformed(object event_sender, EventArgs event_Renamed)
+		private void ActionPerformed(object event_sender, EventArgs e)
 		{
 			# region obtan selected style
 			ArrayList list = new ArrayList();
