@@ -235,7 +235,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Handles the three context-menu commands. Edit-basis opens a selection session that
         /// starts from the atom's current end points.
         /// </summary>
-        public override void menuItem_click(object source, EventArgs event_Renamed)
+        public override void menuItem_click(object source, EventArgs e)
         {
             if (source is DrawMenuItem)
             {
@@ -678,7 +678,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// After a mouse press selects an atom, its whole patch is selected too. Here only the
 		/// valid atoms from the last drag are added to the session's selection.
 		/// </summary>
-		public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas d) 
+		public override bool MouseReleased(MouseEventArgs e, Canvas d) 
 		{
 			Highlighting = true;
 			// This is the thing to handle patch selection. In addition to the mouse down processing, we also
@@ -721,7 +721,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// A shift-click on an atom that is already selected removes it. A click on an unselected
         /// atom adds it if it passes the same rules used for lasso selection.
         /// </summary>
-        public override Boolean MousePressed(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+        public override Boolean MousePressed(MouseEventArgs e, CanvasObject canvasObject)
         {
             // Clear patch selection leftovers: each time a single atom or bond is selected, we need to remember
             // it and its patch to allow removal of its selection while dragging. So at this place we need to clear

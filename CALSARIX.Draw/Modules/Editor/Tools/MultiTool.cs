@@ -241,7 +241,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mousePressed events
 		/// </summary>
-		public override bool MousePressed(MouseEventArgs event_Renamed, Canvas canvas) {
+		public override bool MousePressed(MouseEventArgs e, Canvas canvas) {
 			bool res = false;
 			bool popupTool = false;
 			
@@ -275,18 +275,18 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 						// other buttons. A tool with both, or with "always", gets every button.
 						if ((MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.LEFT_MOUSEPRESSED_ON_CANVAS)) &&
 						    (!(MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.RIGHT_MOUSEPRESSED_ON_CANVAS)))) {
-							if (event_Renamed.Button != MouseButtons.Left) 
+							if (e.Button != MouseButtons.Left) 
 								continue;
 						} else if ((!(MultiTool.HasTrigger((ArrayList) trigger, 
 						                                   MultiTool.LEFT_MOUSEPRESSED_ON_CANVAS))) 
 						           && (MultiTool.HasTrigger((ArrayList) trigger, 
 						                                    MultiTool.RIGHT_MOUSEPRESSED_ON_CANVAS))) {
-							if (event_Renamed.Button != MouseButtons.Right) 
+							if (e.Button != MouseButtons.Right) 
 								continue;
 						}
 						if (tool is GenericEditorTool) {
 							popupTool = true;
-							if (Event2ToolTransmitter.MousePressed((GenericEditorTool) tool, event_Renamed, canvas))
+							if (Event2ToolTransmitter.MousePressed((GenericEditorTool) tool, e, canvas))
 								res = true;
 						}
 					}
@@ -296,7 +296,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				// as &&. The popup is shown only when this is the menu tool and at least one child
 				// tool received the event.
 				if (this == GenericEditor.Control.MenuTool & popupTool)
-					pp.DisplayPopup(GenericEditor.DrawingPanel, event_Renamed.X, event_Renamed.Y);
+					pp.DisplayPopup(GenericEditor.DrawingPanel, e.X, e.Y);
 			}
 			return res;
 		}
@@ -304,7 +304,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseReleased events.
 		/// </summary>
-		public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas) {
+		public override bool MouseReleased(MouseEventArgs e, Canvas canvas) {
 			bool res = false;
 			bool popupTool = false;
 			
@@ -334,11 +334,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 
 						if ((HasTrigger((ArrayList) trigger, LEFT_MOUSERELEASED_ON_CANVAS)) &&
 						    (!(HasTrigger((ArrayList) trigger, RIGHT_MOUSERELEASED_ON_CANVAS)))) {
-							if (event_Renamed.Button != MouseButtons.Left) continue;
+							if (e.Button != MouseButtons.Left) continue;
 
 						} else if ((!(HasTrigger((ArrayList) trigger, LEFT_MOUSERELEASED_ON_CANVAS))) &&
 						           (HasTrigger((ArrayList) trigger, RIGHT_MOUSERELEASED_ON_CANVAS))) {
-							if (event_Renamed.Button != MouseButtons.Right) continue;
+							if (e.Button != MouseButtons.Right) continue;
 						}
 
 						GenericEditorTool getool;
@@ -346,7 +346,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 							// After a popup was hidden, the first non-right release that reaches a
 							// nested MultiTool clears the flag and ends the loop. No later tool
 							// gets the event and no popup is shown for that release.
-							if ((event_Renamed.Button != MouseButtons.Right) && popupJustHidden && (tool is MultiTool)) {
+							if ((e.Button != MouseButtons.Right) && popupJustHidden && (tool is MultiTool)) {
 								popupJustHidden = false;
 								break;
 							}
@@ -357,7 +357,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 							// object release from leaking in.
 							getool.childObject = null;
 							getool.TheCanvas = canvas;
-							getool.event_Renamed = event_Renamed;
+							getool.event_Renamed = e;
 							
 							// When an earlier tool already handled this release, the panel is
 							// repainted before the menu tool runs. The result is then reset, so
@@ -366,7 +366,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 								GenericEditor.DrawingPanel.Refresh();
 								res = false;
 							}
-							if (Event2ToolTransmitter.MouseReleased((GenericEditorTool) tool, event_Renamed, canvas))
+							if (Event2ToolTransmitter.MouseReleased((GenericEditorTool) tool, e, canvas))
 								res = true;
 							
 							// A child tool can set StopMultiLoop to end dispatch for this release.
@@ -381,7 +381,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				}
 
 				if (this == GenericEditor.Control.MenuTool & popupTool)
-					pp.DisplayPopup(GenericEditor.DrawingPanel, event_Renamed.X, event_Renamed.Y);
+					pp.DisplayPopup(GenericEditor.DrawingPanel, e.X, e.Y);
 			}
 			return res;
 		}
@@ -389,7 +389,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseMoved events.
 		/// </summary>
-		public override bool MouseMoved(MouseEventArgs event_Renamed, Canvas canvas) {
+		public override bool MouseMoved(MouseEventArgs e, Canvas canvas) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				IPopupMenu pp = (IPopupMenu)GenericEditor.Integrator;
@@ -400,7 +400,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.MOUSEMOVED_ON_CANVAS))) {
 						GenericEditorTool getool;
 						if ((getool = (tool as GenericEditorTool)) != null) {
-							if (Event2ToolTransmitter.MouseMoved((GenericEditorTool) tool, event_Renamed, canvas))
+							if (Event2ToolTransmitter.MouseMoved((GenericEditorTool) tool, e, canvas))
 								res = true;
 						}
 					}
@@ -419,7 +419,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseDoubleClick events.
 		/// </summary>
-		public override bool MouseDoubleClick(MouseEventArgs event_Renamed, Canvas canvas) {
+		public override bool MouseDoubleClick(MouseEventArgs e, Canvas canvas) {
 			bool res = false;
 			if ((this.tools != null))
             {
@@ -434,7 +434,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                     {
 						GenericEditorTool getool;
 						if ((getool = (tool as GenericEditorTool)) != null) {
-                            if (Event2ToolTransmitter.MouseDoubleClick((GenericEditorTool)tool, event_Renamed, canvas))
+                            if (Event2ToolTransmitter.MouseDoubleClick((GenericEditorTool)tool, e, canvas))
 								res = true;
                         }
                     }
@@ -446,7 +446,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseDragged events.
 		/// </summary>
-		public override bool MouseDragged(MouseEventArgs event_Renamed, Canvas canvas) {
+		public override bool MouseDragged(MouseEventArgs e, Canvas canvas) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -456,7 +456,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MOUSEDRAGGED_ON_CANVAS))) {
 						GenericEditorTool getool;
 						if ((getool = (tool as GenericEditorTool)) != null) {
-							if (Event2ToolTransmitter.MouseDragged((GenericEditorTool) tool, event_Renamed, canvas))
+							if (Event2ToolTransmitter.MouseDragged((GenericEditorTool) tool, e, canvas))
 								res = true;
 						}
                     }
@@ -512,7 +512,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles keyDown events.
 		/// </summary>
-		public override bool KeyDown(KeyEventArgs event_Renamed, Canvas canvas) {
+		public override bool KeyDown(KeyEventArgs e, Canvas canvas) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -522,7 +522,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					    (MultiTool.HasTrigger((ArrayList) trigger, 
 					                          MultiTool.KEYPRESSED_ON_CANVAS))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).KeyDown(event_Renamed, canvas))
+							if (((GenericEditorTool)tool).KeyDown(e, canvas))
 								res = true;
 						}
 					}
@@ -535,7 +535,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles keyUp events.
 		/// </summary>
-		public override bool KeyUp(KeyEventArgs event_Renamed, Canvas canvas) {
+		public override bool KeyUp(KeyEventArgs e, Canvas canvas) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -544,7 +544,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.KEYRELEASED_ON_CANVAS))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).KeyUp(event_Renamed, canvas))
+							if (((GenericEditorTool)tool).KeyUp(e, canvas))
 								res = true;
 						}
 					}
@@ -556,7 +556,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mousePressed events on an object.
 		/// </summary>
-		public override bool MousePressed(MouseEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool MousePressed(MouseEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			bool popupTool = false;
 			
@@ -592,27 +592,27 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 						                LEFT_MOUSEPRESSED_ON_OBJECT)) &&
 						    (!(HasTrigger((ArrayList) trigger, 
 						                  RIGHT_MOUSEPRESSED_ON_OBJECT)))) {
-							if (event_Renamed.Button != MouseButtons.Left) 
+							if (e.Button != MouseButtons.Left) 
 								continue;
 						} else if ((!(HasTrigger((ArrayList) trigger, 
 						                         LEFT_MOUSEPRESSED_ON_OBJECT))) &&
 						           (HasTrigger((ArrayList) trigger, 
 						                       RIGHT_MOUSEPRESSED_ON_OBJECT))) {
-							if (event_Renamed.Button != MouseButtons.Right) 
+							if (e.Button != MouseButtons.Right) 
 								continue;
 						}
 
 						if (tool is GenericEditorTool) {
 							popupTool = true;
-							((GenericEditorTool) tool).event_Renamed = event_Renamed;	// as on release: the popup tools read the event from this field
-							if (Event2ToolTransmitter.MousePressed((GenericEditorTool) tool, event_Renamed, object_Renamed))
+							((GenericEditorTool) tool).event_Renamed = e;	// as on release: the popup tools read the event from this field
+							if (Event2ToolTransmitter.MousePressed((GenericEditorTool) tool, e, object_Renamed))
 								res = true;
 						}
 					}
 				}
 
 				if (this == GenericEditor.Control.MenuTool & popupTool)
-					pp.DisplayPopup(GenericEditor.DrawingPanel, event_Renamed.X, event_Renamed.Y);   
+					pp.DisplayPopup(GenericEditor.DrawingPanel, e.X, e.Y);   
 			}
 			return res;
 		}
@@ -805,7 +805,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseMoved events.
 		/// </summary>
-		public override bool MouseMoved(MouseEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool MouseMoved(MouseEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -815,7 +815,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MOUSEMOVED_ON_OBJECT))) {
 						GenericEditorTool getool;
 						if ((getool = (tool as GenericEditorTool)) != null) {
-							if (Event2ToolTransmitter.MouseMoved((GenericEditorTool) tool, event_Renamed, object_Renamed))
+							if (Event2ToolTransmitter.MouseMoved((GenericEditorTool) tool, e, object_Renamed))
 								res = true;
 						}
 					}
@@ -827,7 +827,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseDoubleClick events.
 		/// </summary>
-		public override bool MouseDoubleClick(MouseEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool MouseDoubleClick(MouseEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu)))
             {
@@ -839,7 +839,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                     {
 						GenericEditorTool getool;
                         if ((getool = (tool as GenericEditorTool)) != null) {
-                            if (Event2ToolTransmitter.MouseDoubleClick((GenericEditorTool)tool, event_Renamed, object_Renamed))
+                            if (Event2ToolTransmitter.MouseDoubleClick((GenericEditorTool)tool, e, object_Renamed))
 								res = true;
                         }
                     }
@@ -851,7 +851,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseDragged events.
 		/// </summary>
-		public override bool MouseDragged(MouseEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool MouseDragged(MouseEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -861,7 +861,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MOUSEDRAGGED_ON_OBJECT))) {
 						GenericEditorTool getool;
                         if ((getool = (tool as GenericEditorTool)) != null) {
-                            if (Event2ToolTransmitter.MouseDragged((GenericEditorTool)tool, event_Renamed, object_Renamed))
+                            if (Event2ToolTransmitter.MouseDragged((GenericEditorTool)tool, e, object_Renamed))
 								res = true;
                         }
                     }
@@ -905,7 +905,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles ObjectEntered events.
 		/// </summary>
-		public override bool ObjectEntered(MouseEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool ObjectEntered(MouseEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
@@ -915,7 +915,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  OBJECTENTERED))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).ObjectEntered(event_Renamed, object_Renamed))
+							if (((GenericEditorTool)tool).ObjectEntered(e, object_Renamed))
 								res = true;
 						}
 					}
@@ -927,7 +927,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles ObjectExited events.
 		/// </summary>
-		public override bool ObjectExited(MouseEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool ObjectExited(MouseEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -936,7 +936,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.ALWAYS)) ||
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.OBJECTEXITED))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).ObjectExited(event_Renamed, object_Renamed))
+							if (((GenericEditorTool)tool).ObjectExited(e, object_Renamed))
 								res = true;
 						}
 					}
@@ -969,7 +969,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles keyDown events.
 		/// </summary>
-		public override bool KeyDown(KeyEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool KeyDown(KeyEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -978,7 +978,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  KEYPRESSED_ON_OBJECT))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).KeyDown(event_Renamed, object_Renamed))
+							if (((GenericEditorTool)tool).KeyDown(e, object_Renamed))
 								res = true;
 						}
 					}
@@ -990,7 +990,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles keyUp events.
 		/// </summary>
-		public override bool KeyUp(KeyEventArgs event_Renamed, CanvasObject object_Renamed) {
+		public override bool KeyUp(KeyEventArgs e, CanvasObject object_Renamed) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++)
@@ -1000,7 +1000,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  KEYRELEASED_ON_OBJECT))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).KeyUp(event_Renamed, object_Renamed))
+							if (((GenericEditorTool)tool).KeyUp(e, object_Renamed))
 								res = true;
 						}
 					}

@@ -71,14 +71,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 		}
 
-		public override bool MouseMoved(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseMoved(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
-			return CurrentTool.MouseMoved(event_Renamed, canvas);
+			return CurrentTool.MouseMoved(e, canvas);
 		}
 
-		public override bool MouseDragged(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseDragged(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
-			return CurrentTool.MouseDragged(event_Renamed, canvas);
+			return CurrentTool.MouseDragged(e, canvas);
 		}
 
 		public override bool MouseLeave(EventArgs events, Canvas canvas)
@@ -91,24 +91,24 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return CurrentTool.KeyPressed(ev, canvas);
 		}
 
-		public override bool KeyDown(KeyEventArgs event_Renamed, Canvas canvas)
+		public override bool KeyDown(KeyEventArgs e, Canvas canvas)
 		{
-			return CurrentTool.KeyDown(event_Renamed, canvas);
+			return CurrentTool.KeyDown(e, canvas);
 		}
 
-		public override bool KeyUp(KeyEventArgs event_Renamed, Canvas canvas)
+		public override bool KeyUp(KeyEventArgs e, Canvas canvas)
 		{
-			return CurrentTool.KeyUp(event_Renamed, canvas);
+			return CurrentTool.KeyUp(e, canvas);
 		}
 
-		public override bool MousePressed(MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool MousePressed(MouseEventArgs e, CanvasObject object_Renamed)
 		{
-			return CurrentTool.MousePressed(event_Renamed, object_Renamed);
+			return CurrentTool.MousePressed(e, object_Renamed);
 		}
 
-		public override bool MousePressed(MouseEventArgs event_Renamed, Canvas c)
+		public override bool MousePressed(MouseEventArgs e, Canvas c)
 		{
-			return CurrentTool.MousePressed(event_Renamed, c);
+			return CurrentTool.MousePressed(e, c);
 		}
 
 		public override bool MouseReleased(MouseEventArgs mouseEvent, CanvasObject canvasObject)
@@ -121,14 +121,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return CurrentTool.MouseReleased(mouseEvent, c);
 		}
 
-		public override bool MouseMoved(MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool MouseMoved(MouseEventArgs e, CanvasObject object_Renamed)
 		{
-			return CurrentTool.MouseMoved(event_Renamed, object_Renamed);
+			return CurrentTool.MouseMoved(e, object_Renamed);
 		}
 
-		public override bool MouseDragged(MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool MouseDragged(MouseEventArgs e, CanvasObject object_Renamed)
 		{
-			return CurrentTool.MouseDragged(event_Renamed, object_Renamed);
+			return CurrentTool.MouseDragged(e, object_Renamed);
 		}
 
 		public override bool MouseDragOver(DragEventArgs dragEvent, CanvasObject canvasObject)
@@ -141,14 +141,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return CurrentTool.MouseDragOver(dragEvent, canvas);
 		}
 
-		public override bool ObjectEntered(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool ObjectEntered(System.Windows.Forms.MouseEventArgs e, CanvasObject object_Renamed)
 		{
-			return CurrentTool.ObjectEntered(event_Renamed, object_Renamed);
+			return CurrentTool.ObjectEntered(e, object_Renamed);
 		}
 
-		public override bool ObjectExited(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool ObjectExited(System.Windows.Forms.MouseEventArgs e, CanvasObject object_Renamed)
 		{
-			return CurrentTool.ObjectExited(event_Renamed, object_Renamed);
+			return CurrentTool.ObjectExited(e, object_Renamed);
 		}
 
 		public override bool KeyPressed(KeyPressEventArgs ev, CanvasObject object_Renamed)
@@ -156,14 +156,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return CurrentTool.KeyPressed(ev, object_Renamed);
 		}
 
-		public override bool KeyDown(KeyEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool KeyDown(KeyEventArgs e, CanvasObject object_Renamed)
 		{
-			return CurrentTool.KeyDown(event_Renamed, object_Renamed);
+			return CurrentTool.KeyDown(e, object_Renamed);
 		}
 
-		public override bool KeyUp(KeyEventArgs event_Renamed, CanvasObject object_Renamed)
+		public override bool KeyUp(KeyEventArgs e, CanvasObject object_Renamed)
 		{
-			return CurrentTool.KeyUp(event_Renamed, object_Renamed);
+			return CurrentTool.KeyUp(e, object_Renamed);
 		}
 
 		public override bool ObjectIsHandled(CanvasObject canvasObject)

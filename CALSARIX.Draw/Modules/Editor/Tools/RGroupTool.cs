@@ -705,7 +705,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 DisplayMenuItems(0, 0, false);
         }
 
-        public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas)
+        public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
             CleanUp();
             updateEditorCanvas();
@@ -713,21 +713,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return true;
         }
 
-        public override bool MouseMoved(MouseEventArgs event_Renamed, CanvasObject object_Renamed)
+        public override bool MouseMoved(MouseEventArgs e, CanvasObject object_Renamed)
         {
-            return MouseMoved(event_Renamed, object_Renamed.TheCanvas);
+            return MouseMoved(e, object_Renamed.TheCanvas);
         }
 
         /// <summary>
         /// After removeMember or copyFragment, pickedFragment follows the mouse without a button
         /// held until the next release places it.
         /// </summary>
-        public override bool MouseMoved(MouseEventArgs event_Renamed, Canvas canvas)
+        public override bool MouseMoved(MouseEventArgs e, Canvas canvas)
         {
             if (pickedFragment != null)
             {
-                var currX = canvas.objectx(event_Renamed.X);
-                var currY = canvas.objecty(event_Renamed.Y);
+                var currX = canvas.objectx(e.X);
+                var currY = canvas.objecty(e.Y);
                 pickedFragment.Translate(currX - lastX, currY - lastY);
                 lastX = currX;
                 lastY = currY;
@@ -1126,7 +1126,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return dialog;
         }
 
-        public virtual void actionPerformed(object event_sender, EventArgs event_Renamed)
+        public virtual void actionPerformed(object event_sender, EventArgs e)
         {
         }
 

@@ -491,14 +491,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <summary>
         /// Mouse released
         /// </summary>
-        public override bool MouseReleased(MouseEventArgs event_Renamed, Canvas canvas)
+        public override bool MouseReleased(MouseEventArgs e, Canvas canvas)
         {
             // This overload ends the undo block without the distance test and without removing an
             // unbonded ring atom.
             if (pickedRingAtom != null)
             {
                 // Ignore right mouse clicks.
-                if (event_Renamed.Button == System.Windows.Forms.MouseButtons.Right) { return (false); }
+                if (e.Button == System.Windows.Forms.MouseButtons.Right) { return (false); }
 
                 if (Editor != null)
                     Editor.EndUndoBlock();

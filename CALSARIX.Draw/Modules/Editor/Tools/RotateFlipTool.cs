@@ -44,7 +44,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     {
     }
 
-    public override bool ObjectEntered(MouseEventArgs event_Renamed, Drawing.CanvasObject object_Renamed)
+    public override bool ObjectEntered(MouseEventArgs e, Drawing.CanvasObject object_Renamed)
     {
         // Highlighting is left unchanged while a flip is in progress.
         if (flipping)
@@ -57,13 +57,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (!object_Renamed.Selected)
                     Highlighting = false;
 
-        return base.ObjectEntered(event_Renamed, object_Renamed);
+        return base.ObjectEntered(e, object_Renamed);
     }
 
-    public override bool ObjectExited(MouseEventArgs event_Renamed, Drawing.CanvasObject object_Renamed)
+    public override bool ObjectExited(MouseEventArgs e, Drawing.CanvasObject object_Renamed)
     {
         Highlighting = true;
-        return base.ObjectExited(event_Renamed, object_Renamed);
+        return base.ObjectExited(e, object_Renamed);
     }
 
     /// <summary>

@@ -89,64 +89,64 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
         }
 
-		public override bool MousePressed(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MousePressed(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
-			if (event_Renamed.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
-				return MousePressedRotate(event_Renamed, canvas);
+				return MousePressedRotate(e, canvas);
 			}
 				
-			if (event_Renamed.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
-				return flipTool.MousePressedFlip (event_Renamed, canvas);
+				return flipTool.MousePressedFlip (e, canvas);
 			}
 				
 			return false;
 		}
 		
-		public override bool MousePressed(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MousePressed(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
 		{
-			if (event_Renamed.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
-				return MousePressedRotate(event_Renamed, canvasObject);
+				return MousePressedRotate(e, canvasObject);
 			}
 				
-			if (event_Renamed.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
-				return flipTool.MousePressedFlip (event_Renamed, canvasObject);
+				return flipTool.MousePressedFlip (e, canvasObject);
 			}
 				
 			return false;
 		}
 
-		public override bool MouseReleased(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MouseReleased(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
 		{
             Editor.EditorCursor = rotateCursor;
-			if (event_Renamed.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
-				return MouseReleasedRotate(event_Renamed, canvasObject);
+				return MouseReleasedRotate(e, canvasObject);
 			}
 				
-			if (event_Renamed.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
-				return flipTool.MouseReleasedFlip (event_Renamed, canvasObject);
+				return flipTool.MouseReleasedFlip (e, canvasObject);
 			}
 				
 			return false;
 		}
 		
 		
-		public override bool MouseReleased(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseReleased(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
             Editor.EditorCursor = rotateCursor;
-			if (event_Renamed.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
-				return MouseReleasedRotate(event_Renamed, canvas);
+				return MouseReleasedRotate(e, canvas);
 			}
 				
-			if (event_Renamed.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{ 
-				return flipTool.MouseReleasedFlip (event_Renamed, canvas);
+				return flipTool.MouseReleasedFlip (e, canvas);
 			}
 				
 			return false;
@@ -158,44 +158,44 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return true;
 		}
 
-		public override bool MouseDragged(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		public override bool MouseDragged(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
-			if (event_Renamed.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
-				return MouseDraggedRotate(event_Renamed, canvas);
+				return MouseDraggedRotate(e, canvas);
 			}
 				
-			if (event_Renamed.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
-				return flipTool.MouseDraggedFlip (event_Renamed, canvas);
+				return flipTool.MouseDraggedFlip (e, canvas);
 			}
 				
 			return false;
 		}
 		
-		public override bool MouseDragged(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool MouseDragged(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
 		{
-			if (event_Renamed.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
-				return MouseDraggedRotate(event_Renamed, canvasObject);
+				return MouseDraggedRotate(e, canvasObject);
 			}
 				
-			if (event_Renamed.Button == MouseButtons.Right)
+			if (e.Button == MouseButtons.Right)
 			{
-				return flipTool.MouseDraggedFlip (event_Renamed, canvasObject);
+				return flipTool.MouseDraggedFlip (e, canvasObject);
 			}
 				
 			return false;
 		}
 
-		internal bool MousePressedRotate(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		internal bool MousePressedRotate(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
 			MoleculeRenderer mr = (MoleculeRenderer) canvas;
 			TheCanvas = canvas;
             
 			objectPressed = null;
-			xpressed = event_Renamed.X;
-			ypressed = event_Renamed.Y;
+			xpressed = e.X;
+			ypressed = e.Y;
 
 			MoleculeRenderer.GetAtomCoordinateCenter(mr.Molecule);
 			Highlighting = false;
@@ -205,7 +205,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 BoundingBox bCanvasRectangle = rotationRectangle.BBox;
                 // Object y grows upward here, so a press is inside the rotation box when y lies
                 // above Bottom and below Top.
-                if (canvas.objecty(event_Renamed.Y) > bCanvasRectangle.Bottom && canvas.objecty(event_Renamed.Y) < bCanvasRectangle.Top && canvas.objectx(event_Renamed.X) > bCanvasRectangle.Left && canvas.objectx(event_Renamed.X) < bCanvasRectangle.Right)
+                if (canvas.objecty(e.Y) > bCanvasRectangle.Bottom && canvas.objecty(e.Y) < bCanvasRectangle.Top && canvas.objectx(e.X) > bCanvasRectangle.Left && canvas.objectx(e.X) < bCanvasRectangle.Right)
                 {
                     insideRectanglePressed = true;
                 }
@@ -217,8 +217,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				lasso = new CanvasPolygon(Color.Empty, canvas.ContrastingColor);
 				lasso.Selectable = false;
                 
-				double x = canvas.objectx(event_Renamed.X);
-				double y = canvas.objecty(event_Renamed.Y);
+				double x = canvas.objectx(e.X);
+				double y = canvas.objecty(e.Y);
 				Point3d pt = new Point3d(x, y);
 				lasso.AddPoint(pt);
 				// The lasso starts with two equal points so the last point can be dragged as the
@@ -251,7 +251,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return false;
 		}
 
-		internal bool MousePressedRotate(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		internal bool MousePressedRotate(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
 		{
 			if (canvasObject != null && canvasObject.RenderedObject != null)
 			{
@@ -268,8 +268,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				    }
 				}
 				
-				xpressed = event_Renamed.X;
-				ypressed = event_Renamed.Y;
+				xpressed = e.X;
+				ypressed = e.Y;
 				TheCanvas = canvasObject.TheCanvas;
 
                 mousePoint.Set(TheCanvas.objectx(xpressed), TheCanvas.objecty(ypressed), 0.0);
@@ -281,7 +281,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (rotationRectangle != null)
                 {
                     BoundingBox bCanvasRectangle = rotationRectangle.BBox;
-                    if (TheCanvas.objecty(event_Renamed.Y) > bCanvasRectangle.Bottom && TheCanvas.objecty(event_Renamed.Y) < bCanvasRectangle.Top && TheCanvas.objectx(event_Renamed.X) > bCanvasRectangle.Left && TheCanvas.objectx(event_Renamed.X) < bCanvasRectangle.Right)
+                    if (TheCanvas.objecty(e.Y) > bCanvasRectangle.Bottom && TheCanvas.objecty(e.Y) < bCanvasRectangle.Top && TheCanvas.objectx(e.X) > bCanvasRectangle.Left && TheCanvas.objectx(e.X) < bCanvasRectangle.Right)
                     {
                         insideRectanglePressed = true;
                     }
@@ -307,7 +307,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         // starts a lasso.
                         if (objectPressed is Fragment && !canvasObject.Highlighted)
                         {
-                            return MousePressedRotate(event_Renamed, TheCanvas);
+                            return MousePressedRotate(e, TheCanvas);
                         }
                         else if ((Control.ModifierKeys & (Keys.Shift | Keys.Control)) == 0)
                         {
@@ -382,7 +382,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return false;
 		}
 
-        internal bool MouseReleasedRotate(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject canvasObject)
+        internal bool MouseReleasedRotate(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
         {
             Molecule molecule = ((MoleculeRenderer)canvasObject.TheCanvas).Molecule;
             transTool.CleanUpAfterSnapTo(molecule);
@@ -411,13 +411,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
             }
             if (canvasObject != null) { 
-                return MouseReleasedRotate(event_Renamed, TheCanvas); 
+                return MouseReleasedRotate(e, TheCanvas); 
             } else { 
                 return true; 
             }
         }
 
-		internal bool MouseReleasedRotate(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		internal bool MouseReleasedRotate(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
 			double x, y, xPressed, yPressed;
 
@@ -434,8 +434,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     Editor.SelectObjects(((LassoImplTool)selectionTool).UnselectNonFragObject(lastSelectedObjects, Editor));
                 }
             }
-			x = event_Renamed.X;
-			y = event_Renamed.Y;
+			x = e.X;
+			y = e.Y;
 			xPressed = canvas.objectx(xpressed);
 			yPressed = canvas.objecty(ypressed);
 			// Releases that move less than 10 pixels on both axes count as a click: the rotation
@@ -583,7 +583,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return true;
 		}
 		
-		internal bool MouseDraggedRotate(System.Windows.Forms.MouseEventArgs event_Renamed, Canvas canvas)
+		internal bool MouseDraggedRotate(System.Windows.Forms.MouseEventArgs e, Canvas canvas)
 		{
 			if (!(rotating))
 			{
@@ -591,7 +591,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					// Negative screen coordinates are clamped to zero so the lasso stays within
 					// the canvas.
-					lasso.AddPoint(canvas.objectx(event_Renamed.X > 0 ? event_Renamed.X : 0), canvas.objecty(event_Renamed.Y > 0 ? event_Renamed.Y : 0));
+					lasso.AddPoint(canvas.objectx(e.X > 0 ? e.X : 0), canvas.objecty(e.Y > 0 ? e.Y : 0));
 					ArrayList encompased = canvas.FindObjectsContainedBy(lasso, true);
 					if (encompased != null)
 					{
@@ -698,7 +698,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				Point3d ptCenter = (Point3d) centerPoint.GetProperty(ChemGraphicsObject.XYZ);
 				Point3d ptPerp = new Point3d(ptCenter.x, ptCenter.y, -1);
-				Point3d ptCurrent = new Point3d(canvas.objectx(event_Renamed.X), canvas.objecty(event_Renamed.Y));
+				Point3d ptCurrent = new Point3d(canvas.objectx(e.X), canvas.objecty(e.Y));
 				
 				// Angle is measured from the previous mouse point, not from the press point, so
 				// each drag event yields only the increment since the last event; mousePoint is
@@ -829,7 +829,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			pCanvas.Add(rotationLabel, null);
 		}
 
-		internal bool MouseDraggedRotate(System.Windows.Forms.MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		internal bool MouseDraggedRotate(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
 		{
 			if (insideRectanglePressed && !(rotating))
 			{
@@ -1017,7 +1017,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				Highlighting = false;
                 toolObjectTypes = selectNone;
 			}
-			return MouseDraggedRotate(event_Renamed, canvasObject.TheCanvas);
+			return MouseDraggedRotate(e, canvasObject.TheCanvas);
 		}
 
         private void RemoveStereoObjects(ArrayList selection)
@@ -1161,9 +1161,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return base.KeyDown(ev, canvasObject);
 		}
 		
-		public override bool KeyUp(KeyEventArgs event_Renamed, Canvas canvas)
+		public override bool KeyUp(KeyEventArgs e, Canvas canvas)
 		{
-			if (event_Renamed.KeyCode == Keys.C)
+			if (e.KeyCode == Keys.C)
 			{
                 if (Editor != null)
                 {
@@ -1181,13 +1181,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     Editor.EndUndoBlock();
                 }
 			}
-            else if (event_Renamed.KeyCode == Keys.V)
+            else if (e.KeyCode == Keys.V)
             {
                 Bond bond = RotateBondAction.FindSingleSelectedBond(Editor);
                 if (bond != null)
                     RotateBondAction.RotateFragmentAlignBond(bond, "vertical", Editor, TheCanvas);
             }
-            else if (event_Renamed.KeyCode == Keys.H)
+            else if (e.KeyCode == Keys.H)
             {
                 Bond bond = RotateBondAction.FindSingleSelectedBond(Editor);
                 if (bond != null)
@@ -1198,9 +1198,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return true;
 		}
 
-		public override bool KeyUp(KeyEventArgs event_Renamed, CanvasObject canvasObject)
+		public override bool KeyUp(KeyEventArgs e, CanvasObject canvasObject)
 		{
-			return KeyUp(event_Renamed, canvasObject.TheCanvas);
+			return KeyUp(e, canvasObject.TheCanvas);
 		}
 
 		private bool isAllSelected(ArrayList atoms)

@@ -83,7 +83,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// the modified, crosslinked and mutated state, and the superatom class. Sequence items
         /// need the DIRCHANGE name or at least one DNA or RNA unit.
         /// </summary>
-        public override void AddMenuItemsToPopup(ArrayList currentMenuItems, EventArgs event_Renamed, CanvasObject canvasObject, Canvas canvas)
+        public override void AddMenuItemsToPopup(ArrayList currentMenuItems, EventArgs e, CanvasObject canvasObject, Canvas canvas)
         {
             if (currentMenuItems == null)
                 return;
@@ -354,9 +354,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
             // A context menu opened without a mouse event, such as from the keyboard, is shown at
             // 0,0.
-            if (event_Renamed is MouseEventArgs)
+            if (e is MouseEventArgs)
             {
-                DisplayMenuItems(((MouseEventArgs)event_Renamed).X, ((MouseEventArgs)event_Renamed).Y, false);
+                DisplayMenuItems(((MouseEventArgs)e).X, ((MouseEventArgs)e).Y, false);
             }
             else
             {
@@ -406,7 +406,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
 
         // See how we were clicked, and perform appropriate action
-        public override void menuItem_click(object event_sender, EventArgs event_Renamed)
+        public override void menuItem_click(object event_sender, EventArgs e)
         {
             SequenceUnit unit = childObject as SequenceUnit;
             ArrayList seqUnitList = (ArrayList)this.Editor.GetSelectedObjectsHash()[SequenceUnit.OTYPE];
