@@ -2581,9 +2581,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			
 		}	/*SearchProtectingTemplate()*/
 		
-		public override void AddMenuItemsToPopup(ArrayList currentMenuItems, EventArgs event_Renamed,  CanvasObject canvasObject, Canvas canvas)
+		public override void AddMenuItemsToPopup(ArrayList currentMenuItems, EventArgs e,  CanvasObject canvasObject, Canvas canvas)
 		{
-			base.AddMenuItemsToPopup(currentMenuItems,event_Renamed,canvasObject,canvas);
+			base.AddMenuItemsToPopup(currentMenuItems,e,canvasObject,canvas);
 		}
 		
 		public string MolType

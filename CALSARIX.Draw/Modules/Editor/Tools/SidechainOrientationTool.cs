@@ -401,8 +401,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// User has clicked a side chain orientation menu item.
         /// </summary>
         /// <param name="source"></param>
-        /// <param name="event_Renamed"></param>
-        public override void menuItem_click(System.Object source, System.EventArgs event_Renamed)
+        /// <param name="e"></param>
+        public override void menuItem_click(System.Object source, System.EventArgs e)
         {
             // Each click is one undo step; the transitions depend on the flags set by
             // UpdateMenuItemChecked when the menu was built.

@@ -217,8 +217,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// 
         /// </summary>
         /// <param name="event_sender"></param>
-        /// <param name="event_Renamed"></param>
-        public void ActionPerformed(Object event_sender, System.EventArgs event_Renamed)
+        /// <param name="e"></param>
+        public void ActionPerformed(Object event_sender, System.EventArgs e)
         {
 
             // With no atom selection the action applies to every atom in the molecule, matching

@@ -201,7 +201,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
         }
 
-        public override void menuItem_click(object source, EventArgs event_Renamed)
+        public override void menuItem_click(object source, EventArgs e)
         {
             if (source is DrawMenuItem)
             {

@@ -67,7 +67,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return this.dialog;
 		}
 
-        public void actionPerformed(Object event_sender, EventArgs event_Renamed)
+        public void actionPerformed(Object event_sender, EventArgs e)
 		{
             // Nothing happens when no atoms are selected, and that includes the refresh below.
             if (this.atoms == null) return;

@@ -162,7 +162,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <summary>
         /// Handles both the palette buttons and the valence menu item.
         /// </summary>
-        public void ActionPerformed(object event_sender, System.EventArgs event_Renamed)
+        public void ActionPerformed(object event_sender, System.EventArgs e)
         {
             if (atoms == null) return;
 
