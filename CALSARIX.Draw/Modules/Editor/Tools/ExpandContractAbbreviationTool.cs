@@ -3499,13 +3499,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Single-object form of the lookup. For an atom, the last super-atom parent in the list
         /// wins. For a bond, a result comes only from the fallback through its first atom.
         /// </summary>
-        public static Sgroup GetSuperSgroupParent(Node object_Renamed)
+        public static Sgroup GetSuperSgroupParent(Node node)
         {
             // Parents might be sgroups that are not superatom - but we care only about superatoms
             Sgroup returnSg = null;
-            if (object_Renamed is Bond)
+            if (node is Bond)
             {
-                ArrayList parents = object_Renamed.GetParentsOfType(Sgroup.OTYPE);
+                ArrayList parents = node.GetParentsOfType(Sgroup.OTYPE);
                 bool superfound = false;
                 if (parents != null)
                 {
@@ -3526,7 +3526,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 if (parents == null || !superfound)
                 {
                     // try getting atom's sg parent
-                    Sgroup sup = (Sgroup)((Bond)object_Renamed).GetAtom(0).GetParent(Sgroup.OTYPE);
+                    Sgroup sup = (Sgroup)((Bond)node).GetAtom(0).GetParent(Sgroup.OTYPE);
                     if (sup != null)
                     {
                         if ("SUP".Equals(sup.GetStringProperty(Sgroup.TYPE)))
@@ -3536,9 +3536,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
                 }
             }
-            else if (object_Renamed is Atom)
+            else if (node is Atom)
             {
-                ArrayList parents = object_Renamed.GetParentsOfType(Sgroup.OTYPE);
+                ArrayList parents = node.GetParentsOfType(Sgroup.OTYPE);
                 if (parents != null)
                 {
                     for (int i = 0; i < parents.Count; i++)
