@@ -277,11 +277,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// the mouse leaves an object.
         /// </summary>
         /// <param name="e">MouseEventArgs</param>
-        /// <param name="object_Renamed">The canvasObject.</param>
+        /// <param name="canvasObject">The canvasObject.</param>
         /// <returns>The result of the lasso tool.</returns>
-        public override bool ObjectExited(MouseEventArgs e, CanvasObject object_Renamed)
+        public override bool ObjectExited(MouseEventArgs e, CanvasObject canvasObject)
         {
-            bool ans = currentLassoTool.ObjectExited(e, object_Renamed);
+            bool ans = currentLassoTool.ObjectExited(e, canvasObject);
             Editor.EditorCursor = _eraser_cursor;
             return ans;
         }

@@ -674,15 +674,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         ///Handles mousr entered event on object.
         ///</summary>
         /// <param name="e">The event attributes. Type MouseEventArgs</param>
-        /// <param name="object_Renamed">The canvas object CanvasObject</param>
+        /// <param name="canvasObject">The canvas object CanvasObject</param>
         /// <returns>bool</returns>
-		public override bool ObjectEntered(MouseEventArgs e, CanvasObject object_Renamed)
+		public override bool ObjectEntered(MouseEventArgs e, CanvasObject canvasObject)
 		{
 			// During a flip only the pressed fragment is highlighted. Entering anything else
 			// returns false.
 			if (flipping)
 			{
-				Fragment frag = object_Renamed.GetRenderedFragment();
+				Fragment frag = canvasObject.GetRenderedFragment();
                 if (frag != null && frag == objectPressed)
                 {
                     Highlighting = true;
@@ -694,7 +694,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
             else
             {
-                if (object_Renamed.GetRenderedFragment() != null)
+                if (canvasObject.GetRenderedFragment() != null)
                 {
                     Highlighting = true;
                 }
@@ -702,7 +702,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             
             if (Highlighting)
             {
-                object_Renamed.Highlight = true;
+                canvasObject.Highlight = true;
                 return true;
             }
 

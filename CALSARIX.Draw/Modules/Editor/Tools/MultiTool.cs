@@ -556,7 +556,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mousePressed events on an object.
 		/// </summary>
-		public override bool MousePressed(MouseEventArgs e, CanvasObject object_Renamed) {
+		public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			bool popupTool = false;
 			
@@ -565,7 +565,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 			// eliminate empty rows if they exist...
 			if (this == GenericEditor.Control.MenuTool){
 				Molecule molecule = 
-					((MoleculeRenderer)object_Renamed.TheCanvas).Molecule;
+					((MoleculeRenderer)canvasObject.TheCanvas).Molecule;
 				if (molecule.IsReaction())
 					molecule.CleanUpReaction();
 			}
@@ -605,7 +605,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 						if (tool is GenericEditorTool) {
 							popupTool = true;
 							((GenericEditorTool) tool).event_Renamed = e;	// as on release: the popup tools read the event from this field
-							if (Event2ToolTransmitter.MousePressed((GenericEditorTool) tool, e, object_Renamed))
+							if (Event2ToolTransmitter.MousePressed((GenericEditorTool) tool, e, canvasObject))
 								res = true;
 						}
 					}
@@ -805,7 +805,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseMoved events.
 		/// </summary>
-		public override bool MouseMoved(MouseEventArgs e, CanvasObject object_Renamed) {
+		public override bool MouseMoved(MouseEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -815,7 +815,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MOUSEMOVED_ON_OBJECT))) {
 						GenericEditorTool getool;
 						if ((getool = (tool as GenericEditorTool)) != null) {
-							if (Event2ToolTransmitter.MouseMoved((GenericEditorTool) tool, e, object_Renamed))
+							if (Event2ToolTransmitter.MouseMoved((GenericEditorTool) tool, e, canvasObject))
 								res = true;
 						}
 					}
@@ -827,7 +827,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseDoubleClick events.
 		/// </summary>
-		public override bool MouseDoubleClick(MouseEventArgs e, CanvasObject object_Renamed) {
+		public override bool MouseDoubleClick(MouseEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu)))
             {
@@ -839,7 +839,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                     {
 						GenericEditorTool getool;
                         if ((getool = (tool as GenericEditorTool)) != null) {
-                            if (Event2ToolTransmitter.MouseDoubleClick((GenericEditorTool)tool, e, object_Renamed))
+                            if (Event2ToolTransmitter.MouseDoubleClick((GenericEditorTool)tool, e, canvasObject))
 								res = true;
                         }
                     }
@@ -851,7 +851,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles mouseDragged events.
 		/// </summary>
-		public override bool MouseDragged(MouseEventArgs e, CanvasObject object_Renamed) {
+		public override bool MouseDragged(MouseEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -861,7 +861,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MOUSEDRAGGED_ON_OBJECT))) {
 						GenericEditorTool getool;
                         if ((getool = (tool as GenericEditorTool)) != null) {
-                            if (Event2ToolTransmitter.MouseDragged((GenericEditorTool)tool, e, object_Renamed))
+                            if (Event2ToolTransmitter.MouseDragged((GenericEditorTool)tool, e, canvasObject))
 								res = true;
                         }
                     }
@@ -905,7 +905,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles ObjectEntered events.
 		/// </summary>
-		public override bool ObjectEntered(MouseEventArgs e, CanvasObject object_Renamed) {
+		public override bool ObjectEntered(MouseEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
@@ -915,7 +915,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  OBJECTENTERED))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).ObjectEntered(e, object_Renamed))
+							if (((GenericEditorTool)tool).ObjectEntered(e, canvasObject))
 								res = true;
 						}
 					}
@@ -927,7 +927,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles ObjectExited events.
 		/// </summary>
-		public override bool ObjectExited(MouseEventArgs e, CanvasObject object_Renamed) {
+		public override bool ObjectExited(MouseEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -936,7 +936,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.ALWAYS)) ||
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.OBJECTEXITED))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).ObjectExited(e, object_Renamed))
+							if (((GenericEditorTool)tool).ObjectExited(e, canvasObject))
 								res = true;
 						}
 					}
@@ -948,7 +948,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles keyPressed events.
 		/// </summary>
-		public override bool KeyPressed(KeyPressEventArgs ev, CanvasObject object_Renamed) {
+		public override bool KeyPressed(KeyPressEventArgs ev, CanvasObject canvasObject) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -957,7 +957,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  MultiTool.KEYPRESSED_ON_OBJECT))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).KeyPressed(ev, object_Renamed))
+							if (((GenericEditorTool)tool).KeyPressed(ev, canvasObject))
 								res = true;
 						}
 					}
@@ -969,7 +969,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles keyDown events.
 		/// </summary>
-		public override bool KeyDown(KeyEventArgs e, CanvasObject object_Renamed) {
+		public override bool KeyDown(KeyEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++) {
@@ -978,7 +978,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  KEYPRESSED_ON_OBJECT))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).KeyDown(e, object_Renamed))
+							if (((GenericEditorTool)tool).KeyDown(e, canvasObject))
 								res = true;
 						}
 					}
@@ -990,7 +990,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// Handles keyUp events.
 		/// </summary>
-		public override bool KeyUp(KeyEventArgs e, CanvasObject object_Renamed) {
+		public override bool KeyUp(KeyEventArgs e, CanvasObject canvasObject) {
 			bool res = false;
 			if ((this.tools != null) && ((GenericEditor.Integrator is IPopupMenu))) {
 				for (int i = 0; i < this.tools.Count; i++)
@@ -1000,7 +1000,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 					if ((MultiTool.HasTrigger((ArrayList) trigger,  ALWAYS)) || 
 					    (MultiTool.HasTrigger((ArrayList) trigger,  KEYRELEASED_ON_OBJECT))) {
 						if (tool is GenericEditorTool) {
-							if (((GenericEditorTool)tool).KeyUp(e, object_Renamed))
+							if (((GenericEditorTool)tool).KeyUp(e, canvasObject))
 								res = true;
 						}
 					}

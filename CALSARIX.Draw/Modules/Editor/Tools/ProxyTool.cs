@@ -101,9 +101,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return CurrentTool.KeyUp(e, canvas);
 		}
 
-		public override bool MousePressed(MouseEventArgs e, CanvasObject object_Renamed)
+		public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			return CurrentTool.MousePressed(e, object_Renamed);
+			return CurrentTool.MousePressed(e, canvasObject);
 		}
 
 		public override bool MousePressed(MouseEventArgs e, Canvas c)
@@ -121,14 +121,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return CurrentTool.MouseReleased(mouseEvent, c);
 		}
 
-		public override bool MouseMoved(MouseEventArgs e, CanvasObject object_Renamed)
+		public override bool MouseMoved(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			return CurrentTool.MouseMoved(e, object_Renamed);
+			return CurrentTool.MouseMoved(e, canvasObject);
 		}
 
-		public override bool MouseDragged(MouseEventArgs e, CanvasObject object_Renamed)
+		public override bool MouseDragged(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			return CurrentTool.MouseDragged(e, object_Renamed);
+			return CurrentTool.MouseDragged(e, canvasObject);
 		}
 
 		public override bool MouseDragOver(DragEventArgs dragEvent, CanvasObject canvasObject)
@@ -141,29 +141,29 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return CurrentTool.MouseDragOver(dragEvent, canvas);
 		}
 
-		public override bool ObjectEntered(System.Windows.Forms.MouseEventArgs e, CanvasObject object_Renamed)
+		public override bool ObjectEntered(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
 		{
-			return CurrentTool.ObjectEntered(e, object_Renamed);
+			return CurrentTool.ObjectEntered(e, canvasObject);
 		}
 
-		public override bool ObjectExited(System.Windows.Forms.MouseEventArgs e, CanvasObject object_Renamed)
+		public override bool ObjectExited(System.Windows.Forms.MouseEventArgs e, CanvasObject canvasObject)
 		{
-			return CurrentTool.ObjectExited(e, object_Renamed);
+			return CurrentTool.ObjectExited(e, canvasObject);
 		}
 
-		public override bool KeyPressed(KeyPressEventArgs ev, CanvasObject object_Renamed)
+		public override bool KeyPressed(KeyPressEventArgs ev, CanvasObject canvasObject)
 		{
-			return CurrentTool.KeyPressed(ev, object_Renamed);
+			return CurrentTool.KeyPressed(ev, canvasObject);
 		}
 
-		public override bool KeyDown(KeyEventArgs e, CanvasObject object_Renamed)
+		public override bool KeyDown(KeyEventArgs e, CanvasObject canvasObject)
 		{
-			return CurrentTool.KeyDown(e, object_Renamed);
+			return CurrentTool.KeyDown(e, canvasObject);
 		}
 
-		public override bool KeyUp(KeyEventArgs e, CanvasObject object_Renamed)
+		public override bool KeyUp(KeyEventArgs e, CanvasObject canvasObject)
 		{
-			return CurrentTool.KeyUp(e, object_Renamed);
+			return CurrentTool.KeyUp(e, canvasObject);
 		}
 
 		public override bool ObjectIsHandled(CanvasObject canvasObject)

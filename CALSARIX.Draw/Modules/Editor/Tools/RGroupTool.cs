@@ -713,9 +713,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return true;
         }
 
-        public override bool MouseMoved(MouseEventArgs e, CanvasObject object_Renamed)
+        public override bool MouseMoved(MouseEventArgs e, CanvasObject canvasObject)
         {
-            return MouseMoved(e, object_Renamed.TheCanvas);
+            return MouseMoved(e, canvasObject.TheCanvas);
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     {
     }
 
-    public override bool ObjectEntered(MouseEventArgs e, Drawing.CanvasObject object_Renamed)
+    public override bool ObjectEntered(MouseEventArgs e, Drawing.CanvasObject canvasObject)
     {
         // Highlighting is left unchanged while a flip is in progress.
         if (flipping)
@@ -52,18 +52,18 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         // Hovering an unselected object inside a fragment turns highlighting off. ObjectExited
         // turns it back on.
-        if (null != object_Renamed)
-            if (null != object_Renamed.GetRenderedFragment())
-                if (!object_Renamed.Selected)
+        if (null != canvasObject)
+            if (null != canvasObject.GetRenderedFragment())
+                if (!canvasObject.Selected)
                     Highlighting = false;
 
-        return base.ObjectEntered(e, object_Renamed);
+        return base.ObjectEntered(e, canvasObject);
     }
 
-    public override bool ObjectExited(MouseEventArgs e, Drawing.CanvasObject object_Renamed)
+    public override bool ObjectExited(MouseEventArgs e, Drawing.CanvasObject canvasObject)
     {
         Highlighting = true;
-        return base.ObjectExited(e, object_Renamed);
+        return base.ObjectExited(e, canvasObject);
     }
 
     /// <summary>

@@ -266,7 +266,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return false;
         }
 
-        public override bool MousePressed(MouseEventArgs e, CanvasObject object_Renamed)
+        public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject)
         {
             // Pressing on any canvas object also dismisses a visible dialog.
             if (dialog != null && dialog.Visible)
