@@ -1073,12 +1073,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 		/// <summary>
 		/// This is public and static, so other tools can test a stored trigger list the same way.
 		/// </summary>
-		public static bool HasTrigger(ArrayList trigger, int value_Renamed) {
+		public static bool HasTrigger(ArrayList trigger, int value) {
 			bool  res = false;
 			if (trigger != null) {
 				// This scans the whole list, even after a match. A null list means no triggers.
 				for (int i = 0; i <= (trigger.Count - 1);  i++) {
-					if ((int)trigger[i] == value_Renamed)
+					if ((int)trigger[i] == value)
 						res = true;
 				}
 			}
