@@ -77,11 +77,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			ActionPerformed(sender, e);
 		}
 
-        public void ActionPerformed(Object event_sender, EventArgs e) {
-            Object source = event_sender;
-            if (source is DrawMenuItem)
+        public void ActionPerformed(Object sender, EventArgs e) {
+            if (sender is DrawMenuItem)
             {
-                string name = ((DrawMenuItem)source).MenuName;
+                string name = ((DrawMenuItem)sender).MenuName;
 
                 // With nothing selected, the action covers every atom in the molecule.
                 if (atoms == null)
