@@ -544,12 +544,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       TheCanvas.UpdateContents();
     }
 
-    public void ActionPerformed(object event_sender, EventArgs cv)
+    public void ActionPerformed(object sender, EventArgs cv)
     {
-      if (event_sender is DrawMenuItem)
+      if (sender is DrawMenuItem)
       {
-        string menuName = ((DrawMenuItem)event_sender).MenuName;
-        string menuText = ((DrawMenuItem)event_sender).Text;
+        string menuName = ((DrawMenuItem)sender).MenuName;
+        string menuText = ((DrawMenuItem)sender).Text;
 
         if (menuName.Equals(AtomNameTool.SYMBOL))
         {
@@ -789,12 +789,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
         else if (menuName.Equals(AtomNameTool.LEFTATTACHMENTBOND))
         {
-          Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
+          Bond conBond = (sender as DrawMenuItem).Tag as Bond;
           AddAttachmentPoint(1, AttachmentPointSgroup.LeavingGroupPolarityEnum.Left, conBond);
         }
         else if (menuName.Equals(AtomNameTool.RIGHTATTACHMENTBOND))
         {
-          Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
+          Bond conBond = (sender as DrawMenuItem).Tag as Bond;
           AddAttachmentPoint(2, AttachmentPointSgroup.LeavingGroupPolarityEnum.Right, conBond);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND1))
@@ -808,7 +808,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           else
             selMolecule = Editor.Molecule;
 
-          Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
+          Bond conBond = (sender as DrawMenuItem).Tag as Bond;
           AddSideChainAttachmentPoint(3, AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross, conBond, selMolecule);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND2))
@@ -820,7 +820,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           else
             selMolecule = Editor.Molecule;
 
-          Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
+          Bond conBond = (sender as DrawMenuItem).Tag as Bond;
           AddSideChainAttachmentPoint(4, AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross, conBond, selMolecule);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND3))
@@ -832,7 +832,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           else
             selMolecule = Editor.Molecule;
 
-          Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
+          Bond conBond = (sender as DrawMenuItem).Tag as Bond;
           AddSideChainAttachmentPoint(5, AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross, conBond, selMolecule);
         }
         else if (menuName.Equals(AtomNameTool.CROSSATTACHMENTBOND4))
@@ -844,7 +844,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           else
             selMolecule = Editor.Molecule;
 
-          Bond conBond = (event_sender as DrawMenuItem).Tag as Bond;
+          Bond conBond = (sender as DrawMenuItem).Tag as Bond;
           // The fourth cross item uses attachment number 6, whereas its menu is shown only when
           // number 5 exists; the checks in the popup refer to the previous number, so each cross
           // point can be added only once the one before it is in place.
@@ -868,9 +868,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
           AddAttachmentAtom();
         }
       }
-      else if (event_sender is ToggleButton)
+      else if (sender is ToggleButton)
       {
-        ToggleButton button = (ToggleButton)event_sender;
+        ToggleButton button = (ToggleButton)sender;
         string buttonText = button.Text;
         if (buttonText.Equals("OK"))
         {

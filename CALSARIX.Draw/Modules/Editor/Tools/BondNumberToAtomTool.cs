@@ -173,13 +173,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// Each branch is wrapped in its own undo block so one menu choice undoes as a single step;
 		/// multi-end atoms are always skipped.
 		/// </summary>
-		public void  ActionPerformed(System.Object event_sender, System.EventArgs e)
+		public void  ActionPerformed(System.Object sender, System.EventArgs e)
 		{
 			if (atoms == null)
 				return ;
-			if (event_sender is Gui.DrawMenuItem)
+			if (sender is Gui.DrawMenuItem)
 			{
-				System.String menuName = ((Gui.DrawMenuItem) event_sender).MenuName;
+				System.String menuName = ((Gui.DrawMenuItem) sender).MenuName;
 				int newbondcount = 0;
 				// Ages every selected atom up before any change, including multi-end atoms that
 				// are left unmodified.

@@ -151,11 +151,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
       }
     }
-    public override void menuItem_click(object event_sender, EventArgs e)
+    public override void menuItem_click(object sender, EventArgs e)
     {
-      if (event_sender is DrawMenuItem)
+      if (sender is DrawMenuItem)
       {
-        string menuName = ((DrawMenuItem)event_sender).MenuName;
+        string menuName = ((DrawMenuItem)sender).MenuName;
         // Dispatch is by prefix, so "copyAtom" and "copyBond" run the same CopyAction as "copy".
         // The same holds for paste, cut and duplicate.
         if (menuName.StartsWith(CopyPasteTool.COPY))

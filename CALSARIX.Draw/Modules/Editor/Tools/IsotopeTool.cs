@@ -147,9 +147,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 		}
 
-	    public void ActionPerformed(Object event_sender, EventArgs ev) {
+	    public void ActionPerformed(Object sender, EventArgs ev) {
 	        
-	        Object source = event_sender;
+	        Object source = sender;
 	        if (atoms == null) {
 	            return;
 	        }
@@ -187,7 +187,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
 	        }
 	        else if (source is ToggleButton) {
-	            String label = ((ToggleButton)event_sender).Text;
+	            String label = ((ToggleButton)sender).Text;
 	            
 	            int value = 0;
                 if (Editor != null)

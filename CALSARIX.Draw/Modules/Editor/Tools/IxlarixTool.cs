@@ -166,9 +166,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// Palette click handler. It applies the button's Tag symbol to every atom in one undo
         /// block; the Off button has no Tag, so it clears the labels.
         /// </summary>
-        void ActionPerformed(System.Object event_sender, System.EventArgs e)
+        void ActionPerformed(System.Object sender, System.EventArgs e)
         {
-            var toggleButton = event_sender as ToggleButton;
+            var toggleButton = sender as ToggleButton;
             String command = toggleButton.Command;
             // Set the property for each atom in the selection list.
             this.Editor.BeginUndoBlock("set property for ixlarix " + command);

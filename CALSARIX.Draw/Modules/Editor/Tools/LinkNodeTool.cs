@@ -331,20 +331,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		this.actionPerformed(sender, e);
 	  }
 
-	  public void actionPerformed(object event_sender, System.EventArgs e)
+	  public void actionPerformed(object sender, System.EventArgs e)
 	  {
-		if (event_sender is DrawMenuItem)
+		if (sender is DrawMenuItem)
 		{
-		  if (((DrawMenuItem) event_sender).MenuName.Equals(REPEAT))
+		  if (((DrawMenuItem) sender).MenuName.Equals(REPEAT))
 		  {
 			createPaletteDialog(LinkNodes.LINKNODE_MAX_VALUE.PropertyName, "Repeat atom 1 to N");
 		  }
 		}
-		else if (event_sender is ToggleButton)
+		else if (sender is ToggleButton)
 		{
 		  // The button text is either "Off" or a number from 2 to 100, which int.Parse below
 		  // depends on.
-		  string text = ((ToggleButton) event_sender).Text;
+		  string text = ((ToggleButton) sender).Text;
 
 		  int repeatCount = 0;
 		  if (this.Editor != null)

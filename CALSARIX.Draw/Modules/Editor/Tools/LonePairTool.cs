@@ -83,14 +83,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 		}
 
-		private void ActionPerformed(object event_sender, EventArgs e)
+		private void ActionPerformed(object sender, EventArgs e)
 		{
 			# region obtan selected style
 			ArrayList list = new ArrayList();
 
-			if (event_sender is DrawMenuItem)
+			if (sender is DrawMenuItem)
 			{
-				string menuName = ((DrawMenuItem) event_sender).MenuName;
+				string menuName = ((DrawMenuItem) sender).MenuName;
 				// A menu name that matches none of the four constants leaves the style at 0.
 				int style = 0;
 				if (menuName.Equals(LINE))

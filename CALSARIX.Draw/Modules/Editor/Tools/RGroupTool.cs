@@ -1126,7 +1126,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             return dialog;
         }
 
-        public virtual void actionPerformed(object event_sender, EventArgs e)
+        public virtual void actionPerformed(object sender, EventArgs e)
         {
         }
 

@@ -406,13 +406,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         }
 
         // See how we were clicked, and perform appropriate action
-        public override void menuItem_click(object event_sender, EventArgs e)
+        public override void menuItem_click(object sender, EventArgs e)
         {
             SequenceUnit unit = childObject as SequenceUnit;
             ArrayList seqUnitList = (ArrayList)this.Editor.GetSelectedObjectsHash()[SequenceUnit.OTYPE];
-            if (event_sender is DrawMenuItem)
+            if (sender is DrawMenuItem)
             {
-                String mName = ((DrawMenuItem)event_sender).MenuName;
+                String mName = ((DrawMenuItem)sender).MenuName;
                 if (unit != null)
                 {
                     // Matching uses StartsWith, so order matters where one name is a prefix of

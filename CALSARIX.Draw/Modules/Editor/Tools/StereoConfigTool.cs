@@ -216,9 +216,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <summary>
         /// 
         /// </summary>
-        /// <param name="event_sender"></param>
+        /// <param name="sender"></param>
         /// <param name="e"></param>
-        public void ActionPerformed(Object event_sender, System.EventArgs e)
+        public void ActionPerformed(Object sender, System.EventArgs e)
         {
 
             // With no atom selection the action applies to every atom in the molecule, matching
@@ -231,9 +231,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 selectedAtoms = molecule.Atoms;
             }
 
-            if (event_sender is DrawMenuItem)
+            if (sender is DrawMenuItem)
             {
-                string actionCommand = ((DrawMenuItem)event_sender).MenuName;
+                string actionCommand = ((DrawMenuItem)sender).MenuName;
                 if (actionCommand.Equals(OFF))
                 {
                     if (Editor != null)

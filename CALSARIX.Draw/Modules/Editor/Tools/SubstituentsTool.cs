@@ -67,21 +67,21 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			return this.dialog;
 		}
 
-        public void actionPerformed(Object event_sender, EventArgs e)
+        public void actionPerformed(Object sender, EventArgs e)
 		{
             // Nothing happens when no atoms are selected, and that includes the refresh below.
             if (this.atoms == null) return;
-			if (event_sender is DrawMenuItem)
+			if (sender is DrawMenuItem)
 			{			
-				if(((DrawMenuItem) event_sender).MenuName.Equals(SUB))
+				if(((DrawMenuItem) sender).MenuName.Equals(SUB))
 				{
-					string txt = ((DrawMenuItem)event_sender).Text;
+					string txt = ((DrawMenuItem)sender).Text;
 					CreatePaletteDialog(txt);
 				}
 			}
-			else if (event_sender is ToggleButton)
+			else if (sender is ToggleButton)
 			{
-				string txt = ((ToggleButton) event_sender).Text;
+				string txt = ((ToggleButton) sender).Text;
 				int result=0;	
 				
 				// "Off" maps to 0 and "Any#" maps to -2. Any other label is a count from 1 to 15.

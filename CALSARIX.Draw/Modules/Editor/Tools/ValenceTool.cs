@@ -162,18 +162,18 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// <summary>
         /// Handles both the palette buttons and the valence menu item.
         /// </summary>
-        public void ActionPerformed(object event_sender, System.EventArgs e)
+        public void ActionPerformed(object sender, System.EventArgs e)
         {
             if (atoms == null) return;
 
-            if (event_sender is DrawMenuItem)
+            if (sender is DrawMenuItem)
             {
-                if (((DrawMenuItem)event_sender).MenuName.Equals(VALENCE))
+                if (((DrawMenuItem)sender).MenuName.Equals(VALENCE))
                     CreatePaletteDialog("Valence");
             }
-            else if (event_sender is ToggleButton)
+            else if (sender is ToggleButton)
             {
-                String s = ((ToggleButton)event_sender).Text;
+                String s = ((ToggleButton)sender).Text;
                 int val = 0;
                 // Maps the button text back to a value by searching symbols 0 to 15. If no symbol
                 // matches, val stays 0.
