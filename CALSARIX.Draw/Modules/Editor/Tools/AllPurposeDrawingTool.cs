@@ -1167,9 +1167,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// <returns>the boolean return Value of the Called Tool.</returns>
 		public override bool ObjectExited(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			bool ret1 = keyboardTool.ObjectExited(e, canvasObject);
-			bool ret2 = base.ObjectExited(e, canvasObject);
-			return ret1 || ret2;
+			bool keyboardHandled = keyboardTool.ObjectExited(e, canvasObject);
+			bool baseHandled = base.ObjectExited(e, canvasObject);
+			return keyboardHandled || baseHandled;
 		}
 
 		/*********************************************************

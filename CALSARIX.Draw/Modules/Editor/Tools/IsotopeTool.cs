@@ -400,9 +400,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					dialog.Controls.Add(button);
 				}
 
-				int z1 = (buttonPixelsw) * 5;
-				int z2 = (buttonPixelsh) * (endLoop + j + 1);
-				dialog.ClientSize = new Size(z1, z2);
+				int clientWidth = (buttonPixelsw) * 5;
+				int clientHeight = (buttonPixelsh) * (endLoop + j + 1);
+				dialog.ClientSize = new Size(clientWidth, clientHeight);
 
 				dialog.ResumeLayout(false);
 				dialog.ShowDialog();
