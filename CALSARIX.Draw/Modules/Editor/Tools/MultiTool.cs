@@ -190,15 +190,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 				triggerVal = new ArrayList();
 				string[] values = triggerString.Split(new char[] { ',' });
 				foreach (string v in values) {
-					int val = GetTriggerIntValue(v);
+					int parsedTrigger = GetTriggerIntValue(v);
 					// An "always" trigger wipes any triggers parsed before it and ends parsing, so
 					// the list becomes just [0]. For example, "mp,always,mr" is stored as [0].
-					if (val == 0) {
+					if (parsedTrigger == MultiTool.ALWAYS) {
 						triggerVal.Clear();
-						triggerVal.Add(val);
+						triggerVal.Add(parsedTrigger);
 						break;
-					} else if (val >= 0) {
-						triggerVal.Add(val);
+					} else if (parsedTrigger >= 0) {
+						triggerVal.Add(parsedTrigger);
 					}
 				}
 			}
