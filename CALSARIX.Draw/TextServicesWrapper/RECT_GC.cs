@@ -313,74 +313,70 @@ public class RECT_GC
 
     public virtual long GetRtfContents([MarshalAs(UnmanagedType.U1)] bool bSelection, [MarshalAs(UnmanagedType.U1)] bool bGetAsUnicode, Stream writeTo)
     {
-      int num1 = 2;
+      int baseFormat = 2;
       if (writeTo == null)
         throw new ArgumentException("Invalid argument System::IO::Stream^ writeTo");
       // 32770 is SFF_SELECTION (0x8000) combined with SF_RTF (2), so only the selection is
       // streamed out; 16 adds SF_UNICODE.
-      int num2 = !bSelection ? num1 | 0 : num1 | 32770;
-      int num3;
+      int rangeFormat = !bSelection ? baseFormat | 0 : baseFormat | 32770;
+      int uFormat;
       if (bGetAsUnicode)
-        num3 = num2 | 16;
+        uFormat = rangeFormat | 16;
       else
-        num3 = num2;
+        uFormat = rangeFormat;
 
-    int num = num3;
-      return this.PerformStreamTo(writeTo, num);
+      return this.PerformStreamTo(writeTo, uFormat);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool SetRtfContents(Stream readFrom, [MarshalAs(UnmanagedType.U1)] bool bIsUnicode)
     {
-      int num1 = 2;
+      int baseFormat = 2;
       if (readFrom == null)
         throw new ArgumentException("Invalid argument System::IO::Stream^ readFrom");
 
-    int num;
+    int uFormat;
     // 18 is SF_RTF (2) plus SF_UNICODE (16). With no selection flag, the incoming data replaces
     // the whole content.
     if (!bIsUnicode)
-        num = num1 | 0;
+        uFormat = baseFormat | 0;
     else
-        num = num1 | 18;
+        uFormat = baseFormat | 18;
 
-    int uFormat = num;
       return this.PerformStreamFrom(readFrom, uFormat);
     }
 
     public virtual long GetTextContents([MarshalAs(UnmanagedType.U1)] bool bSelection, [MarshalAs(UnmanagedType.U1)] bool bGetAsUnicode, Stream writeTo)
     {
-      int num1 = 1;
+      int baseFormat = 1;
       if (writeTo == null)
         throw new ArgumentException("Invalid argument System::IO::Stream^ writeTo");
       // 32769 is SFF_SELECTION (0x8000) combined with SF_TEXT (1). The 16 added below is
       // SF_UNICODE, so the text arrives as UTF-16 instead of ANSI.
-      int num2 = !bSelection ? num1 | 0 : num1 | 32769;
-      int num3;
+      int rangeFormat = !bSelection ? baseFormat | 0 : baseFormat | 32769;
+      int uFormat;
       if (bGetAsUnicode)
-        num3 = num2 | 16;
+        uFormat = rangeFormat | 16;
       else
-        num3 = num2;
+        uFormat = rangeFormat;
 
-    int num = num3;
-      return this.PerformStreamTo(writeTo, num);
+      return this.PerformStreamTo(writeTo, uFormat);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool SetTextContents(Stream readFrom, [MarshalAs(UnmanagedType.U1)] bool bIsUnicode)
     {
-      int num1 = 1;
+      int baseFormat = 1;
       if (readFrom == null)
         throw new ArgumentException("Invalid argument System::IO::Stream^ readFrom");
 
-    int num;
+    int uFormat;
     // 17 is SF_TEXT (1) plus SF_UNICODE (16). A Unicode stream must hold UTF-16 text.
     if (!bIsUnicode)
-        num = num1 | 0;
+        uFormat = baseFormat | 0;
     else
-        num = num1 | 17;
+        uFormat = baseFormat | 17;
 
-    int uFormat = num;
       return this.PerformStreamFrom(readFrom, uFormat);
     }
 
