@@ -288,14 +288,14 @@ public class RECT_GC
     {
       this.DoDisposeTextServices();
       this.DoDisposeTextHost();
-      GC.SuppressFinalize(( object ) this);
+      GC.SuppressFinalize(this);
     }
 
     private void FinalizeNative()
     {
       this.DoDisposeTextServices();
       this.DoDisposeTextHost();
-      GC.SuppressFinalize(( object ) this);
+      GC.SuppressFinalize(this);
     }
 
     /// <summary>

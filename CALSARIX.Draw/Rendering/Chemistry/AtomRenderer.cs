@@ -78,8 +78,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				if (atom.GetLeavingSgroupParent() != null) { return false; }
 				ArrayList frags = atom.GetParentsOfType(Fragment.OTYPE);
 				if (frags != null) {
-					foreach (object obj2 in frags) {
-						if (((Molecule) ((Fragment) obj2)).HasSequence()) { return false; }
+					foreach (Fragment frag in frags) {
+						if (frag.HasSequence()) { return false; }
 					}
 				}
 			}
