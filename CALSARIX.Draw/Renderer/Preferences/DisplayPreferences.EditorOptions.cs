@@ -392,8 +392,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
                     // This compares against the current unit value in points. When the call comes
                     // from BondLineThicknessWithUnit, the unit object was copied first, so the
                     // values match and it is not rewritten.
-                    double num = _bondThicknessWithUnit.NumberInPoint;
-                    if (value != num)
+                    double thicknessInPoint = _bondThicknessWithUnit.NumberInPoint;
+                    if (value != thicknessInPoint)
                     { 
                         // NumberInPoint differs from the new value, so the unit object is updated
                         // from the points value divided by 24 via SetValueInObjectUnit. For
@@ -913,8 +913,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
                     _textBorder = value;
                     // The text border in drawing units is the unit object's value in inches times
                     // 3. For example, 0.5 inch gives 1.5.
-                    double num = _textBordersWithUnit.NumberInInch * 3.0;
-                    if (value != num)
+                    double unitTextBorder = _textBordersWithUnit.NumberInInch * 3.0;
+                    if (value != unitTextBorder)
                     { 
                         // The raw value, not value / 3, is passed to SetValueInObjectUnit. The two
                         // sides only agree if the object unit follows that same scaling.

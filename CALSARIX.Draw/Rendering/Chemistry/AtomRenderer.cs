@@ -2698,7 +2698,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			// Reaction flags are written in dotted form. For example, inversion plus exact change
 			// gives ".inv,ext.", and a change flag of 1 adds "[RC]".
 			if (((invRetFlag != 0 || changeFlag != 0) || exactChangeFlag)) {
-				bool flag2 = false;
+				bool dotOpened = false;
 				if (invRetFlag != 0 && prefs.AtomRxnStereoMarkerDisplay) {
 					stringBuilder.Append(".");
 					if (invRetFlag == 1) {
@@ -2706,18 +2706,18 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					} else if (invRetFlag == 2) {
 						stringBuilder.Append("ret");
 					}
-					flag2 = true;
+					dotOpened = true;
 				}
 				if (exactChangeFlag) {
-					if (flag2) {
+					if (dotOpened) {
 						stringBuilder.Append(",");
 					} else {
 						stringBuilder.Append(".");
 					}
 					stringBuilder.Append("ext");
-					flag2 = true;
+					dotOpened = true;
 				}
-				if (flag2) {
+				if (dotOpened) {
 					stringBuilder.Append(".");
 				}
 				if (changeFlag != 0) {

@@ -377,10 +377,10 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 		{
 			if (obj is NumberUnit)
 			{
-				NumberUnit num = obj as NumberUnit;
+				NumberUnit other = obj as NumberUnit;
 				// Numbers within 0.0001 in the same unit count as equal, yet GetHashCode hashes
 				// the exact number, so equal values can hash differently.
-				return (Math.Abs(Number - num.Number) < 0.0001 && Unit == num.Unit);
+				return (Math.Abs(Number - other.Number) < 0.0001 && Unit == other.Unit);
 			}
 			return false;
 		}

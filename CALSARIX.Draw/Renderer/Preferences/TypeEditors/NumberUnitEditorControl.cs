@@ -95,19 +95,19 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 				}
 				else
 				{
-					double num;
+					double number;
 					if (Double.TryParse(
 						textBox1.Text,
 						System.Globalization.NumberStyles.Float,
 						System.Globalization.NumberFormatInfo.CurrentInfo,
-						out num))
+						out number))
 					{
 						// Returns the original object when nothing changed, so reference
 						// comparison by the caller sees no edit.
-						if (_numberUnit != null && _numberUnit.Number == num && _numberUnit.Unit == resultUnit)
+						if (_numberUnit != null && _numberUnit.Number == number && _numberUnit.Unit == resultUnit)
 							return _numberUnit;
 						else
-							return new NumberUnit(num, resultUnit);
+							return new NumberUnit(number, resultUnit);
 					}
 					else
 					{
