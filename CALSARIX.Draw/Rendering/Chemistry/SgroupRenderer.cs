@@ -175,8 +175,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		{
 			System.Collections.Generic.List<CanvasObject> list = null;
 
-			Sgroup mytest = (Sgroup)obj;
-			Color drawColor = mytest.PenColor;
+			Sgroup sgroup = (Sgroup)obj;
+			Color drawColor = sgroup.PenColor;
 			// Color.Empty means there is no pen colour of its own, so the foreground colour is
 			// used.
 			if (drawColor == Color.Empty)
@@ -204,19 +204,19 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			String type = obj.GetStringProperty(Sgroup.TYPE);
 			if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_SUP))
 			{
-				list = DrawAbbrev(mytest, drawColor);
+				list = DrawAbbrev(sgroup, drawColor);
 			}
 			else if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_DATA))
 			{
-				list = DrawDataSgroup(mytest, drawColor);
+				list = DrawDataSgroup(sgroup, drawColor);
 			}
 			else if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_LINKNODE))
 			{
-				list = DrawLinknodeSgroup(mytest, drawColor);
+				list = DrawLinknodeSgroup(sgroup, drawColor);
 			}
 			else
 			{
-				list = DrawStandardSgroup(mytest, drawColor);
+				list = DrawStandardSgroup(sgroup, drawColor);
 			}
 
 			return list;
@@ -1596,25 +1596,25 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			if (prefs.DataSGroupAutoLayout)
 			{
 				String fieldName = sgroup.GetStringProperty(Sgroup.FIELDDESCRIPTION);
-				String val = "COEFFICIENT";
-				String val2 = "CHARGE";
-				String val3 = "RADICAL";
+				String coefficientName = "COEFFICIENT";
+				String chargeName = "CHARGE";
+				String radicalName = "RADICAL";
 				// Both the exact upper-case and all-lower-case suffixes are accepted. Mixed case
 				// such as "Charge" is not matched.
-				if (fieldName.EndsWith(val) || fieldName.EndsWith(val.ToLower()))
+				if (fieldName.EndsWith(coefficientName) || fieldName.EndsWith(coefficientName.ToLower()))
 				{
-					str = val + " = " + str;
+					str = coefficientName + " = " + str;
 					bTweak = true;
 				}
-				else if (fieldName.EndsWith(val2) || fieldName.EndsWith(val2.ToLower()))
+				else if (fieldName.EndsWith(chargeName) || fieldName.EndsWith(chargeName.ToLower()))
 				{
-					str = val2 + " = " + str;
+					str = chargeName + " = " + str;
 					bTweak = true;
 				}
-				else if (fieldName.IndexOf(val3) >= 0 ||
-					fieldName.IndexOf(val3.ToLower()) >= 0)
+				else if (fieldName.IndexOf(radicalName) >= 0 ||
+					fieldName.IndexOf(radicalName.ToLower()) >= 0)
 				{
-					str = val3 + " = " + str;
+					str = radicalName + " = " + str;
 					bTweak = true;
 				}
 				// Auto-laid-out coefficient, charge and radical labels are switched to relative
