@@ -268,7 +268,7 @@ namespace CALSARIX.Draw.Rendering
                         {
                             TextRenderer.TextMetrics tm = tszhlp.getTextMetrics(g, wrk, fnt, x[depth], y[depth]);
                             
-                            // Fix issue - text vertical centre not aligning, 
+                            // Centre the text vertically, 
                             // which we want when rendering chemical formulae etc.
                             tm.Translate(0, -tm._box.Height / 2);
                             

@@ -521,7 +521,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				yShift = (cTextOneChar.Points[2].y - cTextOneChar.Points[1].y)/2D;
 				Point3d labelStrPoint = Point3d.Mid(p1, p2);
 
-				// jira 2801, 2879 up or down for align horizontally
+				// up or down for align horizontally
 				Point3d center = sgroup.Coordinate;
 				if (center == null)
 				{
