@@ -616,7 +616,7 @@ namespace CALSARIX.Draw.Renderer
 		{
 			get
 			{
-				return RosdalWriter.MakeBSDString(molecule, (string)null, false).ToString();
+				return RosdalWriter.MakeBSDString(molecule, null, false).ToString();
 			}
 		}
 
@@ -1373,13 +1373,13 @@ namespace CALSARIX.Draw.Renderer
 			this.ContextMenuStrip = cms;
 			_copyMenu = new System.Windows.Forms.ToolStripMenuItem();
 			_copyMenu.Text = "&Copy";
-			_copyMenu.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.C)));
+			_copyMenu.ShortcutKeys = (System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.C);
 			_copyMenu.Click += new System.EventHandler(this._copyMenu_Click);
 			this.ContextMenuStrip.Items.Add(_copyMenu);
 
 			_pasteMenu = new System.Windows.Forms.ToolStripMenuItem();
 			_pasteMenu.Text = "&Paste";
-			_pasteMenu.ShortcutKeys = ((System.Windows.Forms.Keys)((System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.V)));
+			_pasteMenu.ShortcutKeys = (System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.V);
 			_pasteMenu.Click += new System.EventHandler(this._pasteMenu_Click);
 			this.ContextMenuStrip.Items.Add(_pasteMenu);
 
@@ -1530,11 +1530,11 @@ namespace CALSARIX.Draw.Renderer
 						mySize = e.Graphics.MeasureString(DisplayOnEmpty, font);
 						if (mySize.Width > this.Width)
 						{
-							mySize.Width = (float)this.Width;
+							mySize.Width = this.Width;
 						}
 						if (mySize.Height > this.Height)
 						{
-							mySize.Height = (float)this.Height;
+							mySize.Height = this.Height;
 						}
 						float x = (float)(this.Width / 2 - mySize.Width / 2.0);
 						float y = (float)(this.Height / 2 - mySize.Height / 2.0);
@@ -1793,7 +1793,7 @@ namespace CALSARIX.Draw.Renderer
 					}
 				}
 				string molfileToCopy = MoleculeIO.GenerateMolfileString(copyMol, this.Preferences.molPrefs);
-				System.Drawing.Imaging.Metafile metafile = (System.Drawing.Imaging.Metafile)headlessRenderer.PaintMolecule(copyMol, StructureType.StructureHandle, hdc, width, height);
+				System.Drawing.Imaging.Metafile metafile = headlessRenderer.PaintMolecule(copyMol, StructureType.StructureHandle, hdc, width, height);
 
 				System.Drawing.Imaging.Metafile metafile2 = (System.Drawing.Imaging.Metafile)metafile.Clone();
 

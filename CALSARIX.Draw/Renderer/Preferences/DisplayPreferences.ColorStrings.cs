@@ -319,7 +319,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
             // Invariant culture keeps the saved text the same on every machine, so a file written
             // under one locale reads back under another. Known colors come out as their names,
             // such as "White", and Color.Empty comes out as an empty string.
-            return (string)System.ComponentModel.TypeDescriptor.GetConverter(typeof(Color)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, color);
+            return System.ComponentModel.TypeDescriptor.GetConverter(typeof(Color)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, color);
         }
 
         [Browsable(false)]
@@ -742,7 +742,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         /// </summary>
         private string _FontToString(System.Drawing.Font font)
         {
-            return (string)System.ComponentModel.TypeDescriptor.GetConverter(typeof(Font)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, font);
+            return System.ComponentModel.TypeDescriptor.GetConverter(typeof(Font)).ConvertToString(null, System.Globalization.CultureInfo.InvariantCulture, font);
         }
 
         /// <summary>

@@ -345,7 +345,7 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 				return new NumberUnit()
 					{
 						Number = Convert.ToDouble(parts[0], cultureInfo), 
-						UnitString = (string)parts[1]
+						UnitString = parts[1]
 					};
 			}
 			return null;
