@@ -111,7 +111,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
 
 			bool highlight = false;
-            HighlightInfo mg_highlight = ((Node)atom).GetParent(HighlightInfo.OTYPE) as HighlightInfo;
+            HighlightInfo mg_highlight = atom.GetParent(HighlightInfo.OTYPE) as HighlightInfo;
 			if(mg_highlight != null) {
                 highlight = true;
                 color = mg_highlight.HighlightColor;
@@ -129,7 +129,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			{
 				// A dotted ring bond on the parent atom turns radical display on for this atom,
 				// even when its own Radical is 0.
-				Atom patom = (Atom) ((Node) atom).GetParent(Atom.OTYPE);
+				Atom patom = (Atom) atom.GetParent(Atom.OTYPE);
 				if (patom != null) 
 				{
 					if (patom.Ring_Atom && patom.BondCount > 0) 
@@ -140,13 +140,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				}
 			}
 
-			bool spc_label = ((Node) atom).HasProperty(Atom.ALIAS);
+			bool spc_label = atom.HasProperty(Atom.ALIAS);
 			float font_height;
 			bool do_subfont= false;
 			bool forceLabelDisplay = AtomNeedsLabel(atom, atom.ImplicitHydrogenCount) && !atom.MultiEndAtom;
 			// The font size is carried in tenths so it fits an int. For example, 12.0 becomes 120
 			// here and is divided back to 12.0 before scaling.
-			int fsize= (int)(prefs.AtomLabelFontSize*10);
+			int fsize= prefs.AtomLabelFontSize*10;
 			FontFamily font_family = prefs.ChemLabelFont.FontFamily;
 			atom.GetFontFamilyAndSize(ref font_family, ref fsize);
 			// The label height follows the standard bond length, so text keeps its size relative
@@ -173,7 +173,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			}
 			else if (spc_label || forceLabelDisplay)
 			{
-				pos = (Point)atom.Xyz.Clone();
+				pos = atom.Xyz.Clone();
 
 				// A terminal atom on a non-horizontal double bond has its label shifted sideways
 				// by half the double-bond width. This keeps it centred between the two lines.
@@ -289,7 +289,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				double v = minmax[0].DistanceXY(minmax[1]) / 2;
 				double xpos = (minmax[0].x + minmax[1].x) / 2 + v * deltaPos.x;
 				double ypos = (minmax[0].y + minmax[1].y) / 2 + v * deltaPos.y;
-				float fontSize = 0.8f * a.ScaleFontToBondLength((float)(prefs.AtomLabelFontSize), prefs.StandardBondLength);
+				float fontSize = 0.8f * a.ScaleFontToBondLength(prefs.AtomLabelFontSize, prefs.StandardBondLength);
 				// "d" in the Symbol font is drawn as the delta mark. The sign is a separate,
 				// smaller text at 80% of the size, placed at its lower right.
 				FontFamily f = new FontFamily("Symbol");
@@ -485,7 +485,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			|| a.ExactChangeFlag || a.ChangeFlag != 0
 			|| radical != 0 || DisplayRadical
 			|| a.Rgroup_LabelLocation != null
-			|| ((Node) a).HasProperty(Atom.VALUE)
+			|| a.HasProperty(Atom.VALUE)
 			|| a.AtomNameList != null
 			|| a.HasBondsOfSameTypeInParallel()) {
 
@@ -1934,13 +1934,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
 			// Default angle is offset + step × turn. The element cases below replace it with tuned
 			// multiples so the pairs clear the bonds of that element.
-			double toret = angle_off + (hangle * (double)(i));
+			double toret = angle_off + (hangle * i);
 			if (a.Name.Equals(PTable.OxygenSymbol) && a.BondCount == 2 && a.BondCount == 2)
             {
 				Point p = GetLonePairsPos(a);
 				if (p.x != 1.0 || p.y != 0.0)
 				{
-					toret = angle_off + (hangle * (double)(i) * 4.2);
+					toret = angle_off + (hangle * i * 4.2);
 				}
 
 			}
@@ -1991,7 +1991,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 		private double GetFirstDirection(Atom a, double angle_off, double hangle, int i)
         {
-			double toret = angle_off + (hangle * (double)(i));
+			double toret = angle_off + (hangle * i);
 			if (a.Name.Equals(PTable.OxygenSymbol) && a.BondCount == 2)
 			{
 				Point p = GetLonePairsPos(a);
@@ -2555,7 +2555,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			int valence = atom.Valence;
 			if (valence == 0) { return null; }
 			if (!prefs.AtomValenceDisplay) { return null; }
-			if (((Node) atom).HasProperty(Atom.DONT_DISPLAYVALENCE)) { return null; }
+			if (atom.HasProperty(Atom.DONT_DISPLAYVALENCE)) { return null; }
 			return PTable.GetValenceSymbol(valence);
 		}
 
@@ -2592,8 +2592,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		}
 		private string CPSSValueString(Atom atom)
 		{
-			if (((Node) atom).HasProperty(Atom.VALUE) && !((Node) atom).HasProperty(Atom.DONT_DISPLAYVALUE)) {
-				return "<" + ((Node) atom).GetStringProperty(Atom.VALUE) + ">";
+			if (atom.HasProperty(Atom.VALUE) && !atom.HasProperty(Atom.DONT_DISPLAYVALUE)) {
+				return "<" + atom.GetStringProperty(Atom.VALUE) + ">";
 			}
 			return null;
 		}

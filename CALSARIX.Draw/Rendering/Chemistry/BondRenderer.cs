@@ -608,13 +608,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 if (((int)bond.Order > 1) && (prefs.HighlightBorder < prefs.DoubleBondWidth)) nm = Point3d.NormalToLine(p0.x, p0.y, p1.x, p1.y, (prefs.DoubleBondWidth + 0.05) * x0);
 
                 double mol_bond_length;
-                if (((ChemObject)bond.Fragment) != null)
+                if (bond.Fragment != null)
                 {
                     // ModeBondLength comes from the fragment if there is one, then the molecule,
                     // and otherwise the renderer's average.
-                    mol_bond_length = ((Molecule)bond.Fragment).ModeBondLength;
+                    mol_bond_length = bond.Fragment.ModeBondLength;
                 }
-                else if (((ChemObject)bond.Molecule) != null)
+                else if (bond.Molecule != null)
                 {
                     mol_bond_length = bond.Molecule.ModeBondLength;
                 }
@@ -1502,11 +1502,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 var nm = Point3d.NormalToLine(p0.x, p0.y, p1.x, p1.y, prefs.HighlightBorder * AverageBondLength);
 
                 double mol_bond_length;
-                if (((ChemObject)b.Fragment) != null)
+                if (b.Fragment != null)
                 {
-                    mol_bond_length = ((Molecule)b.Fragment).ModeBondLength;
+                    mol_bond_length = b.Fragment.ModeBondLength;
                 }
-                else if (((ChemObject)b.Molecule) != null)
+                else if (b.Molecule != null)
                 {
                     mol_bond_length = b.Molecule.ModeBondLength;
                 }
@@ -1919,11 +1919,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             if (order == Bond.BondTypeEnum.SINGLE || bnd.GetAtom(0).MultiEndAtomAllParents!=null)
             {
                 double mol_bond_length;
-                if (((ChemObject)bnd.Fragment) != null)
+                if (bnd.Fragment != null)
                 {
-                    mol_bond_length = ((Molecule)bnd.Fragment).ModeBondLength;
+                    mol_bond_length = bnd.Fragment.ModeBondLength;
                 }
-                else if (((ChemObject)bnd.Molecule) != null)
+                else if (bnd.Molecule != null)
                 {
                     mol_bond_length = bnd.Molecule.ModeBondLength;
                 }
@@ -2406,7 +2406,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             Point3d pp = Point3d.NormalToLine(pa.x, pa.y, pb.x, pb.y, (spacing + line_thickness) / 2);
             // The narrow end's half-width uses integer division. A thickness of 1 gives a sharp
             // point, and 5 gives 2.
-            Point3d pn = Point3d.NormalToLine(pb.x, pb.y, pa.x, pa.y, (double)(line_thickness / 2));
+            Point3d pn = Point3d.NormalToLine(pb.x, pb.y, pa.x, pa.y, line_thickness / 2);
             
             CanvasPolygon cPoly = null;
             if (bond.GetParent(HighlightInfo.OTYPE) == null)
@@ -2485,7 +2485,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             // and not inside the bond's contracted group.
             if(superSg == null || !superSg.HasChild(atom1))
             {
-                if (!molRenderer.HasVisibleObjects((Node)atom1))
+                if (!molRenderer.HasVisibleObjects(atom1))
                 {
                     ClipLineToAtomBonds(bond, atom1, f2, p1);
                     ClipLineToAtomBonds(bond, atom1, b1, p2);
@@ -2860,11 +2860,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 // non-stereo neighbour.
                 for (int k = 0; k < 3; k++)
                 {
-                    Bond bond = ((Atom)atom0).GetBond(k);
+                    Bond bond = atom0.GetBond(k);
                     {
                         if ((b != bond) && (bond.Stereo == Bond.StereoBondTypeEnum.Empty))
                         {
-                            Atom atom = bond.GetOtherAtom((Atom)atom0);
+                            Atom atom = bond.GetOtherAtom(atom0);
                             if (atom != null)
                             {
                                 Point3d ldp4 = new Point3d(atom.Xyz);
@@ -2883,11 +2883,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 for (int k = 0; k < 3; k++)
                 {
-                    Bond bond = ((Atom)atom1).GetBond(k);
+                    Bond bond = atom1.GetBond(k);
                     {
                         if ((b != bond) && (bond.Stereo == Bond.StereoBondTypeEnum.Empty))
                         {
-                            Atom atom = bond.GetOtherAtom((Atom)atom0);
+                            Atom atom = bond.GetOtherAtom(atom0);
                             if (atom != null)
                             {
                                 Point3d ldp4 = new Point3d(atom.Xyz);
@@ -2909,7 +2909,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             bool ihp = false;
             for (int k = 0; k < b1; k++)
             {
-                if ((((Atom)b.GetAtom(0))).GetBond(k).Stereo != Bond.StereoBondTypeEnum.Empty)
+                if (b.GetAtom(0).GetBond(k).Stereo != Bond.StereoBondTypeEnum.Empty)
                 {
                     ihs = true;
                     break;
@@ -2917,7 +2917,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             for (int k = 0; k < b2; k++)
             {
-                if ((((Atom)b.GetAtom(1))).GetBond(k).Stereo != Bond.StereoBondTypeEnum.Empty)
+                if (b.GetAtom(1).GetBond(k).Stereo != Bond.StereoBondTypeEnum.Empty)
                 {
                     ihp = true;
                     break;
@@ -3036,8 +3036,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     cLine.Points[1].Set(pb.x, pb.y, pb.z); 
                 }
 
-                Atom a0 = ((Atom) b.GetAtom(0));
-                Atom a1 = ((Atom) b.GetAtom(1));
+                Atom a0 = b.GetAtom(0);
+                Atom a1 = b.GetAtom(1);
                 Point3d unitVector = Point3d.Vector(a0.Xyz, a1.Xyz);
                 unitVector.Scale(0.125);
 
@@ -3159,7 +3159,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             unitVector.Scale(AverageBondLength);
             Point3d tip = new Point3d(pa);
             tip.Add(unitVector);
-            Point3d p1 = ((Atom) a).Xyz;
+            Point3d p1 = a.Xyz;
             int size = rbs.Count;
             for (int i = 0; i < size; i++)
             {
@@ -3236,7 +3236,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             // Resets both points from the current atom positions. Both atoms must be present.
             var p0 = sourceFoundation.GetAtom(0).Xyz;
             var p1 = sourceFoundation.GetAtom(1).Xyz;
-            canvasLine.Points = new[] {(Point3d) p0.Clone(), (Point3d) p1.Clone()};
+            canvasLine.Points = new[] {p0.Clone(), p1.Clone()};
         }
     }
 } 

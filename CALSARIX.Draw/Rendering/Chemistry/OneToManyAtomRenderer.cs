@@ -147,7 +147,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             // The fill is the outline colour at alpha 64 of 255, roughly a quarter of full
             // opacity, so the atoms underneath stay visible.
-            Color fillColor = Color.FromArgb(64, (int)outlineColor.R, (int)outlineColor.G, (int)outlineColor.B);
+            Color fillColor = Color.FromArgb(64, outlineColor.R, outlineColor.G, outlineColor.B);
             // While the alternatives are undefined, only a gradient bead is drawn and no bands are
             // added.
             if (!atom.MultiEndAtomDefined)
@@ -261,17 +261,17 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                             {
                                                 tail.RemoveAt(0);
                                                 tail.Reverse();
-                                                head.InsertRange(0, (IEnumerable<Atom>)tail);
+                                                head.InsertRange(0, tail);
                                             }
                                             else if (tail[tail.Count - 1] == head[0])
                                             {
                                                 tail.RemoveAt(tail.Count - 1);
-                                                head.InsertRange(0, (IEnumerable<Atom>)tail);
+                                                head.InsertRange(0, tail);
                                             }
                                             else if (tail[0] == head[head.Count - 1])
                                             {
                                                 head.RemoveAt(head.Count - 1);
-                                                head.AddRange((IEnumerable<Atom>)tail);
+                                                head.AddRange(tail);
                                             }
                                             else
                                             {
@@ -279,7 +279,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                                     continue;
                                                 head.RemoveAt(head.Count - 1);
                                                 tail.Reverse();
-                                                head.AddRange((IEnumerable<Atom>)tail);
+                                                head.AddRange(tail);
                                             }
                                             chains.RemoveAt(tailIndex);
                                             break;
@@ -311,7 +311,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                 int position;
                                 for (position = 0; position < chain.Count; ++position)
                                 {
-                                    if (Sgroup.ObjectInContractedAbbrev((Node)chain[position]))
+                                    if (Sgroup.ObjectInContractedAbbrev(chain[position]))
                                     {
                                         Sgroup abbrev = chain[position].GetAbbrevSgroupParent();
                                         // An abbreviation with no bonds counts as bonded.
@@ -323,7 +323,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                         {
                                             foreach (Bond bond in abbrev.Bonds)
                                             {
-                                                if (bond.HasChild((Node)chain[position]))
+                                                if (bond.HasChild(chain[position]))
                                                 {
                                                     bonded = true;
                                                     break;
@@ -332,8 +332,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                         }
                                         if (bonded)
                                         {
-                                            data[2 * count] = (double)abbrev.DataCoord.x;
-                                            data[2 * count + 1] = (double)abbrev.DataCoord.y;
+                                            data[2 * count] = abbrev.DataCoord.x;
+                                            data[2 * count + 1] = abbrev.DataCoord.y;
                                         }
                                         else
                                             --count;
@@ -377,7 +377,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                     {
                                         // The line width of twice the radius makes the band as
                                         // wide as the circle marks.
-                                        canvasObject = (CanvasObject)new CanvasLine(data[0], data[1], data[2], data[3], fillColor)
+                                        canvasObject = new CanvasLine(data[0], data[1], data[2], data[3], fillColor)
                                         {
                                             LineWidth = (int)(radius * 2.0)
                                         };
@@ -414,7 +414,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             List<CanvasObject> canvasObjectList = new List<CanvasObject>();
             CanvasGradientCircle canvasGradientCircle = new CanvasGradientCircle(a.Xyz.x, a.Xyz.y, LabelHeight, fillColor, prefs.ForeColor);
             canvasGradientCircle.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-            canvasObjectList.Add((CanvasObject)canvasGradientCircle);
+            canvasObjectList.Add(canvasGradientCircle);
             return canvasObjectList;
         }
 
@@ -427,7 +427,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             List<CanvasObject> canvasObjectList = new List<CanvasObject>();
             CanvasCircle canvasCircle = new CanvasCircle(a.Xyz.x, a.Xyz.y, LabelHeight, fillColor, outlineColor);
             canvasCircle.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-            canvasObjectList.Add((CanvasObject)canvasCircle);
+            canvasObjectList.Add(canvasCircle);
             return canvasObjectList;
         }
 
@@ -455,7 +455,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             canvasPolygon.FillColor = fillColor;
             canvasPolygon.OutlineColor = outlineColor;
             canvasPolygon.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-            canvasObjectList.Add((CanvasObject)canvasPolygon);
+            canvasObjectList.Add(canvasPolygon);
             return canvasObjectList;
         }
 
@@ -497,7 +497,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             canvasPolygon.FillColor = fillColor;
             canvasPolygon.OutlineColor = outlineColor;
             canvasPolygon.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-            canvasObjectList.Add((CanvasObject)canvasPolygon);
+            canvasObjectList.Add(canvasPolygon);
             return canvasObjectList;
         }
         /// <summary>
