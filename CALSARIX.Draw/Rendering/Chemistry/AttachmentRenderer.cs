@@ -170,7 +170,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         double x = 0.5 * (x1 + x2);
                         double y = 0.5 * (y1 + y2);
                         labelsAndLines.Add(molRenderer.GetText(a, this, x, y, (float)prefs.LabelHeight * SkcWriter.POINTS_PER_ANGSTROM,
-                            "\"", CanvasText.Center, prefs.ForeColor, (BoundingBox)null));
+                            "\"", CanvasText.Center, prefs.ForeColor, null));
                     }
                 }
                 labelsAndLines.Add(line);
@@ -215,7 +215,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             Point3d start = new Point3d(startX, startY);
             Point3d end = new Point3d(endX, endY);
 
-            Point3d offset = Point3d.NormalToLine(start.x, start.y, end.x, end.y, (double)thickness);
+            Point3d offset = Point3d.NormalToLine(start.x, start.y, end.x, end.y, thickness);
             Point3d unitVector = Point3d.UnitVector(start.x, start.y, end.x, end.y);
             double strokeWidth = prefs.WedgeWidth * SkcWriter.SKETCH_UNITS_PER_ANGSTROM;
             strokeWidth *= 0.7d;

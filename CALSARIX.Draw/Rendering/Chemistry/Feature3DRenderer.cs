@@ -208,7 +208,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			p0.Add(pl.xyz);
 			Point3d p1 = new Point3d(pl.o);
 			p1.Subtract(pl.xyz);
-			Point3d p = new Point3d(((ChemGraphicsObject) cobj0).Xyz);
+			Point3d p = new Point3d(cobj0.Xyz);
 			// t is the projection parameter of p on p0→p1, as in getLinePointDistance.
 			double t = ((p0.x - p.x) * (p0.x - p1.x) + (p0.y - p.y) * (p0.y - p1.y) +
 			            (p0.z - p.z) * (p0.z - p1.z)) / p0.Distancesq(p1);
@@ -262,7 +262,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				pl = feature.GetBasisObject(1) as Feature3D;
 			}
 
-			Point3d p = new Point3d(((ChemGraphicsObject) cobj0).Xyz);
+			Point3d p = new Point3d(cobj0.Xyz);
 			Point3d v = new Point3d(pl.xyz);
 			Point3d o = new Point3d(pl.o);
 			// t = (o - p)·v / |v|², so r = p + t·v is the foot of the perpendicular from p onto
@@ -315,7 +315,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 			Point3d p = new Point3d(point_Renamed is Feature3D
 				? (point_Renamed as Feature3D).xyz
-				: ((ChemGraphicsObject) point_Renamed).Xyz);
+				: point_Renamed.Xyz);
 			Point3d p0, v;
 			if (ln.IsLine)
 			{
@@ -371,19 +371,19 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			if (feature.BasisObjectCount == 1)
 			{
 				ChemObject cobj0 = feature.GetBasisObject(0);
-				canvasObjects.Add(addAtomText(feature, ((ChemGraphicsObject) cobj0).Xyz, new Point3d(1, 1)));
+				canvasObjects.Add(addAtomText(feature, cobj0.Xyz, new Point3d(1, 1)));
 				if (canvasObjects[0] != null) canvasObjects[0].Selectable = true;
 			}
 			else if (feature.BasisObjectCount == 2)
 			{
 				ChemObject cobj0 = feature.GetBasisObject(0);
 				ChemObject cobj1 = feature.GetBasisObject(1);
-				canvasObjects.AddRange(AddArrowLine(feature, ((ChemGraphicsObject) cobj0).Xyz,
-					((ChemGraphicsObject) cobj1).Xyz, 0, GetColor(feature)));
+				canvasObjects.AddRange(AddArrowLine(feature, cobj0.Xyz,
+					cobj1.Xyz, 0, GetColor(feature)));
 				canvasObjects.Add(addAtomText(feature,
-					Point3d.Mid(((ChemGraphicsObject) cobj0).Xyz, ((ChemGraphicsObject) cobj1).Xyz),
-					new Point3d(((ChemGraphicsObject) cobj0).Xyz.x - ((ChemGraphicsObject) cobj1).Xyz.x,
-						((ChemGraphicsObject) cobj0).Xyz.y - ((ChemGraphicsObject) cobj1).Xyz.y)));
+					Point3d.Mid(cobj0.Xyz, cobj1.Xyz),
+					new Point3d(cobj0.Xyz.x - cobj1.Xyz.x,
+						cobj0.Xyz.y - cobj1.Xyz.y)));
 			}
 
 			return canvasObjects;
@@ -556,7 +556,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 		private ArrayList getFragmentParentsOfBasicObject(Feature3D f, int ind)
 		{
-			ArrayList p1 = ((Node) f.GetBasisObject(ind)).GetParentsOfType(Fragment.OTYPE);
+			ArrayList p1 = f.GetBasisObject(ind).GetParentsOfType(Fragment.OTYPE);
 
 			if (p1 != null)
 			{

@@ -24,7 +24,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 if (obj.GetParent(ReactionArrow.OTYPE) != null) return false;
                 // With the sequence view on and not turned off for the moment, a fragment that has
                 // a sequence is left to that view instead.
-                if (((Molecule)(obj as Fragment)).HasSequence() && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView)
+                if ((obj as Fragment).HasSequence() && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView)
                 {
                     return false;
                 }

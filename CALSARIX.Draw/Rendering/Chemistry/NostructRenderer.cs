@@ -105,7 +105,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 fontSize *= CALSARIX.Draw.Chemistry.IO.SkcWriter.POINTS_PER_OBJECT_UNIT;
             }
-            Color penColor = ((ChemGraphicsObject)((NoStruct)textObj)).PenColor;
+            Color penColor = ((NoStruct)textObj).PenColor;
             if (penColor.IsEmpty)
             {
                 penColor = prefs.NoStructureTextColor;

@@ -35,7 +35,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			if (obj is RgroupLogicItem rLogicItem && ((rLogicItem.Occurence != null && rLogicItem.Occurence.Length > 0) || rLogicItem.RestH != 0))
 			{
 				shouldRender = true;
-				Rgroup rgroup = ((Node)rLogicItem).GetParent(Rgroup.OTYPE) as Rgroup;
+				Rgroup rgroup = rLogicItem.GetParent(Rgroup.OTYPE) as Rgroup;
 				// A group shows only the logic item it currently owns; any other item under it is
 				// skipped.
 				if (rgroup != null && rgroup.RgroupLogicItem != rLogicItem)

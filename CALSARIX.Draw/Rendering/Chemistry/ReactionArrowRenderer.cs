@@ -43,7 +43,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             //Arrow head orientation
             int lineIndicator = 0;
             bool isProcessArrow = false;
-            switch ((ArrowDirType)arrow.ArrowDir)
+            switch (arrow.ArrowDir)
             {
                 case ArrowDirType.AtFirst:
                     lineIndicator = 1;
@@ -78,7 +78,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 
             bool isFilled = false;
-            switch ((ArrowStyleType)arrow.ArrowStyle)
+            switch (arrow.ArrowStyle)
             {
                 case ArrowStyleType.FilledBow:
                     isFilled = true;
@@ -133,7 +133,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             double failOrient = -1;
             if (!isProcessArrow)
             {
-                switch ((FailedArrowType)arrow.FailedArrow)
+                switch (arrow.FailedArrow)
                 {
                     case FailedArrowType.None:
                         failOrient = 0.0f;
@@ -148,7 +148,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             SetFillStyle(line, arrow);
 
             // NONE sets isFilled for the head call, yet its shaft is not given the fill color.
-            if (isFilled && (ArrowStyleType)arrow.ArrowStyle != ArrowStyleType.FilledBlock)
+            if (isFilled && arrow.ArrowStyle != ArrowStyleType.FilledBlock)
             {
                 line.FillColor = line.OutlineColor;
             }

@@ -34,7 +34,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             var fontStyle = obj.GetFontStyle(prefs.ChemLabelFont.Style);
 
             if (size == 0)
-                size = (int)(prefs.AtomLabelFontSize * 10) + 80;
+                size = prefs.AtomLabelFontSize * 10 + 80;
             var fsize = (float)(size / 10.0);
             // The font is scaled relative to a 1 cm standard bond length, so the plus sign keeps
             // in proportion with the structure.

@@ -92,7 +92,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 var rgroup = RGroupSupport.GetRgroupNum(rgroupFragInfo, rgroupNum);
                 if (rgroup == null) continue;
-                var rFrags = ((Node)rgroup).GetChildrenOfType(Fragment.OTYPE);
+                var rFrags = rgroup.GetChildrenOfType(Fragment.OTYPE);
                 var rGroupFragOffsetY = rGroupFragHeights[rgroupNum] / 2;
                 // Rows without fragments still get 2.5 vertical offsets of height. Otherwise the
                 // row is lowered by half its tallest fragment here and by the other half after
@@ -101,12 +101,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 startPt.y += rgroupVerticalOffset;
 
                 // the x will get fixed inside while looping thru objects below
-                var rGroupNumberStartXY = (Point3d)(((Node)rgroup).GetProperty(ChemGraphicsObject.XYZ));
+                var rGroupNumberStartXY = (Point3d)(rgroup.GetProperty(ChemGraphicsObject.XYZ));
                 // Moves the rgroup node to the row start. Its logic item is moved by the same
                 // delta below so that the two stay together.
                 var xDelta = startPt.x - rGroupNumberStartXY.x;
                 var yDelta = startPt.y - rGroupNumberStartXY.y;
-                ((Node)rgroup).Translate(xDelta, yDelta);
+                rgroup.Translate(xDelta, yDelta);
                 double labelWidth = 0;
                 molRenderer.ValidateFoundationObject(rgroup);
                 var drawnObjects = GetCanvasObjectsForNode(rgroup);
@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 
                 //translate the logic items
-                var logicItem = (RgroupLogicItem)((Node)rgroup).GetChild(RgroupLogicItem.OTYPE);
+                var logicItem = (RgroupLogicItem)rgroup.GetChild(RgroupLogicItem.OTYPE);
                 if (logicItem != null)
                     logicItem.Translate(xDelta, yDelta);
 

@@ -27,7 +27,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             var rgroupObj = (Rgroup)rgroup;
             // The parent layout is validated first, so the label is drawn at its laid-out
             // position.
-            var rgroupFragInfo = ((Node)rgroupObj).GetParent(RgroupFragmentInfo.OTYPE) as RgroupFragmentInfo;
+            var rgroupFragInfo = rgroupObj.GetParent(RgroupFragmentInfo.OTYPE) as RgroupFragmentInfo;
             if (rgroupFragInfo != null)
                 molRenderer.ValidateFoundationObject(rgroupFragInfo);
 
@@ -48,7 +48,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             if (rgroupObj != null)
             {
-                var x = (Point3d)((Node)rgroupObj).GetProperty(ChemGraphicsObject.XYZ);
+                var x = (Point3d)rgroupObj.GetProperty(ChemGraphicsObject.XYZ);
                 var rgroupNumber = rgroupObj.Number;
                 var rgroupLogicFontSize =
                     prefs.RgLogicLabelSize * SkcWriter.POINTS_PER_ANGSTROM;

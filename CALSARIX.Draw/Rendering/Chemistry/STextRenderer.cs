@@ -28,7 +28,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
 
             // some rendering should move to the default
-            var color = ((ChemGraphicsObject) (ChemObject)textObj).PenColor;
+            var color = ((ChemObject)textObj).PenColor;
 
             if (color == Color.Empty)
             {

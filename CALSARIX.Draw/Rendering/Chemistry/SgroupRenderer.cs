@@ -83,7 +83,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					{
 						//check if the first atom in atom list has sequenceparent
 						Atom firstAtm = (sgroup.Atoms[0] as Atom);
-						if (firstAtm != null && firstAtm.Fragment != null && ((Molecule)firstAtm.Fragment).HasSequence())
+						if (firstAtm != null && firstAtm.Fragment != null && firstAtm.Fragment.HasSequence())
 							return false;
 					}
 				}
@@ -309,7 +309,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					// The width is a percentage of the bracket length. For example, a width of 10
 					// is passed as 0.1.
 					CanvasBracketRect cbr = new CanvasBracketRect(p1, p2, p4, p3, 
-						((double)bracketWidth) / 100.0, drawColor, sgroup.BracketStyle == SgroupRenderer.SGROUP_BRACKETSTYLE_CURVED,
+						bracketWidth / 100.0, drawColor, sgroup.BracketStyle == SgroupRenderer.SGROUP_BRACKETSTYLE_CURVED,
 						sgroup.PenWidth, sgroup.PenStyle);
 					cbr.Selectable = true;
 					cbr.LineWidth = sgroup.PenWidth;
@@ -533,11 +533,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 				if (typeStr != null)
 				{
-					canvasObjCol.Add(molRenderer.GetText(sgroup, this, (double)p2.x, (double)p2.y + (sign * yShift), prefs.SGroupDataFontSize, typeStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));					
+					canvasObjCol.Add(molRenderer.GetText(sgroup, this, p2.x, p2.y + (sign * yShift), prefs.SGroupDataFontSize, typeStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));					
 				}
 				if (configStr != null)
 				{
-					canvasObjCol.Add(molRenderer.GetText(sgroup, this, (double)p1.x, (double)p1.y + (sign * yShift), prefs.SGroupDataFontSize, configStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));					
+					canvasObjCol.Add(molRenderer.GetText(sgroup, this, p1.x, p1.y + (sign * yShift), prefs.SGroupDataFontSize, configStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));					
 				}
 			}	
 			else
@@ -559,11 +559,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 				if (typeStr != null)
 				{
-					canvasObjCol.Add(molRenderer.GetText(sgroup, this, (double)p1.x + xShift, (double)p1.y, prefs.SGroupDataFontSize, typeStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));
+					canvasObjCol.Add(molRenderer.GetText(sgroup, this, p1.x + xShift, p1.y, prefs.SGroupDataFontSize, typeStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));
 				}
 				if (configStr != null)
 				{
-					canvasObjCol.Add(molRenderer.GetText(sgroup, this, (double)p2.x + xShift, (double)p2.y, prefs.SGroupDataFontSize, configStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));
+					canvasObjCol.Add(molRenderer.GetText(sgroup, this, p2.x + xShift, p2.y, prefs.SGroupDataFontSize, configStr, CanvasText.VerticalCenter | CanvasText.Right, drawColor, null));
 				}
 			}
 			return canvasObjCol;
@@ -572,7 +572,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		protected internal virtual double CalcActualBracketWidthFromCoords(int iBracketWidth, Point3d p1, Point3d p2)
 		{
 			double dist = p1.Distance(p2);
-			double bw = (double) iBracketWidth;
+			double bw = iBracketWidth;
 			if (bw <= 0)
 			{
 				bw = 10.0;
@@ -1892,7 +1892,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			Point3d o2 = new Point3d();
 			if (al != null && al.Count > 0)
 			{
-				int count = (int)(al.Count);
+				int count = al.Count;
 				for (int i = 0; i < count; i++)
 				{
 					Atom atm = (Atom)al[i];

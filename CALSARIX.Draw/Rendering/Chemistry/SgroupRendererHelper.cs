@@ -316,13 +316,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			Point3d LeftTop, RightBottom, pt1;
 			Atom b = a.GetBond(0).GetOtherAtom(a);
 
-			Point3d vector = a.Xyz.Clone() as Point3d;
+			Point3d vector = a.Xyz.Clone();
 			vector.Subtract(b.Xyz);
 
-			Point3d secVector = a.Xyz.Clone() as Point3d;
+			Point3d secVector = a.Xyz.Clone();
 			secVector.Add(vector);
 
-			pt1 = a.Xyz.Clone() as Point3d;
+			pt1 = a.Xyz.Clone();
 			// The bracket sits 40% of a bond length beyond atom a, continuing the direction from
 			// its neighbour b.
 			pt1.x += (vector.x * 2 / 5);

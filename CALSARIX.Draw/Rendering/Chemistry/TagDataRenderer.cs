@@ -149,7 +149,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						// Automatic sprout placement needs an atom with at least two bonds, so
 						// that there are gaps between neighbours. Lone or single-bonded atoms and
 						// bonds use the bounding-box grid instead.
-						if (parent != null && dataSGroup.DataAlignment == DATA_SGROUP_ALIGNMENT_AUTO && parent is Atom && ((Atom)(parent as Atom)).BondCount > 1)
+						if (parent != null && dataSGroup.DataAlignment == DATA_SGROUP_ALIGNMENT_AUTO && parent is Atom && (parent as Atom).BondCount > 1)
 						{
 							// Validation runs before placement, so that positions and canvas
 							// objects are current when they are read.
@@ -215,8 +215,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 			if (obj is Atom)
 			{
-				Point3d xyz = ((Atom) (obj as Atom)).Xyz;
-				ArrayList bonds = ((Atom) (obj as Atom)).Bonds;
+				Point3d xyz = (obj as Atom).Xyz;
+				ArrayList bonds = (obj as Atom).Bonds;
 
 				if (bonds != null && bonds.Count > 0)
 				{
@@ -232,7 +232,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 						if (anotherAtom != null)
 						{
-							Point3d xyz1 = ((Atom)(anotherAtom as Atom)).Xyz;
+							Point3d xyz1 = anotherAtom.Xyz;
 							Point3d p2 = new Point3d(xyz.x, xyz.y + 5);
 							Point3d p3 = new Point3d(xyz.x, xyz.y, 1);
 							double angle = xyz.Angle(xyz1, p2, p3);
@@ -296,13 +296,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 					// Atom-map numbers and atom numbers already occupy space near the atom, so
 					// each one present adds a further factor of 1.6.
-					if (((Node)(obj as Atom)).HasProperty(Atom.ATOMATOMMAPPINGNUMBER) && prefs.AtomAtomDisplayMode != AtomAtomMappingDisplayMode.Off)
+					if ((obj as Atom).HasProperty(Atom.ATOMATOMMAPPINGNUMBER) && prefs.AtomAtomDisplayMode != AtomAtomMappingDisplayMode.Off)
 					{
 						offsetY *= 1.6;
 						offsetX *= 1.6;
 					}
 
-					if (((Node)(obj as Atom)).HasProperty(Atom.NUMBER))
+					if ((obj as Atom).HasProperty(Atom.NUMBER))
 					{
 						offsetY *= 1.6;
 						offsetX *= 1.6;
@@ -316,7 +316,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					// Atoms with no bonds: the label goes below and to the left of the atom's
 					// drawn label box, or below and to the left of its coordinates when no canvas
 					// object exists.
-					Atom labeledAtom = ((Atom) (obj as Atom));
+					Atom labeledAtom = obj as Atom;
 					molRenderer.ValidateFoundationObject(labeledAtom);
 					CanvasObject canvasObj = molRenderer.GetFirstCanvasObjectForNode(labeledAtom);
 					BoundingBox bb = canvasObj != null ? canvasObj.BBox : null;
@@ -478,14 +478,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		/// </summary>
 		private double GetAnglePosition(Atom atom)
 		{
-			Point3d xyz = ((Atom)(atom as Atom)).Xyz;
-			ArrayList bonds = ((Atom)atom).Bonds;
+			Point3d xyz = atom.Xyz;
+			ArrayList bonds = atom.Bonds;
 			int bondsCount = bonds.Count;
 			double[] bondAngles = new double[bondsCount];
 
 			for (int i = 0; i < bondsCount; i++)
 			{
-				Atom anotherAtom = ((Bond)bonds[i]).GetOtherAtom(((Atom) atom));
+				Atom anotherAtom = ((Bond)bonds[i]).GetOtherAtom(atom);
 
 				// The loop stops at the first bond with no other atom. Any later slots stay at 0
 				// and still take part in the sort.
@@ -494,7 +494,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					break;
 				}
 
-				Point3d xyz1 = ((Atom)(anotherAtom as Atom)).Xyz;
+				Point3d xyz1 = anotherAtom.Xyz;
 				Point3d p2 = new Point3d(xyz.x, xyz.y + 5);
 				Point3d p3 = new Point3d(xyz.x, xyz.y, 1);
 				double angle = xyz.Angle(xyz1, p2, p3);
