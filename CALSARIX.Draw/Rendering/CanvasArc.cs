@@ -89,8 +89,8 @@ namespace CALSARIX.Draw.Rendering
             if (!GetArcParameters(a, b, ref dang_calc_start, ref sweep_angle))
                 return;
 
-            double dang = ((double)0) * System.Math.PI / 180.0; // degree to radians
-            double sweep_angle2 = ((double)90) * System.Math.PI / 180.0;
+            double dang = 0 * System.Math.PI / 180.0; // degree to radians
+            double sweep_angle2 = 90 * System.Math.PI / 180.0;
 
             initBox = new BoundingBox();
             Point3d CenterPoint = Point3d.Mid(p1, p2);
@@ -268,7 +268,7 @@ namespace CALSARIX.Draw.Rendering
 
             Color real_color = shadowColor != Color.Empty ? shadowColor : OutlineColor;
 
-            TheCanvas.DrawPath(g, tmp_gp, LineWidthInPoints, real_color, LineStyle, GetDefaultDashPatternf((DashStyle)LineStyle, 1));
+            TheCanvas.DrawPath(g, tmp_gp, LineWidthInPoints, real_color, LineStyle, GetDefaultDashPatternf(LineStyle, 1));
 
 
             if (FirstArrowHead != null)

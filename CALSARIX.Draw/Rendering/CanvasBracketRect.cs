@@ -347,7 +347,7 @@ namespace CALSARIX.Draw.Rendering
 
 
             for (int i = 0; i < vgp.Length; i++)
-                TheCanvas.DrawPath(g, vgp[i], LineWidthInPoints, color, LineStyle, GetDefaultDashPatternf((DashStyle)LineStyle, 1));
+                TheCanvas.DrawPath(g, vgp[i], LineWidthInPoints, color, LineStyle, GetDefaultDashPatternf(LineStyle, 1));
 
             TheCanvas.RestoreSmoothMode(g);
         }

@@ -304,7 +304,7 @@ namespace CALSARIX.Draw.Rendering
 			bool ret_val = false;
 
 			rend.ShouldSetFocusToNextCreatedRichEdit = false;
-			re_ctrl = rend.HostInstaller.CreateTextControl((IWin32Window)canv.ParentComponent, MY_CONTROL_STYLE, string.Empty, false, text.AutoResizeFlag, bShouldSetFocusToCreatedRichEditAfterCreation, text) as CTxtWinHostF;
+			re_ctrl = rend.HostInstaller.CreateTextControl(canv.ParentComponent, MY_CONTROL_STYLE, string.Empty, false, text.AutoResizeFlag, bShouldSetFocusToCreatedRichEditAfterCreation, text) as CTxtWinHostF;
 
 			if (re_ctrl != null)
 			{

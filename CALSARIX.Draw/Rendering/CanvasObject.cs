@@ -467,7 +467,7 @@ namespace CALSARIX.Draw.Rendering
         {
             // Tags are stored interned, which lets the string overloads of hasTag and addTag agree
             // on the same instance.
-            if (VectorPropertyContainsItem(PROP_CANVASOBJ_TAGS, String.Intern((string)s)))
+            if (VectorPropertyContainsItem(PROP_CANVASOBJ_TAGS, String.Intern(s)))
                 return true;
             return false;
         }
@@ -475,7 +475,7 @@ namespace CALSARIX.Draw.Rendering
         public virtual bool HasTagLike(Object s) { return VectorPropertyContainsItemLike(PROP_CANVASOBJ_TAGS, s); }
 
         public virtual void AddTag(Object s) { AddItemToVectorProperty(PROP_CANVASOBJ_TAGS, s); }
-        public virtual void addTag(String s) { AddItemToVectorProperty(PROP_CANVASOBJ_TAGS, (Object)String.Intern(s)); }
+        public virtual void addTag(String s) { AddItemToVectorProperty(PROP_CANVASOBJ_TAGS, String.Intern(s)); }
 
         public virtual void Paint(Graphics g)
         {
@@ -492,9 +492,9 @@ namespace CALSARIX.Draw.Rendering
                 if (chemObj.CropCoords != null)
                 {
                     ChemGraphicsObject.SkRect cropCoords = chemObj.CropCoords;
-                    cropRect = new RectangleF((float)cropCoords.leftx, (float)cropCoords.topy,
-                        (float)(cropCoords.rightx - cropCoords.leftx),
-                        (float)(cropCoords.bottomy - cropCoords.topy));
+                    cropRect = new RectangleF(cropCoords.leftx, cropCoords.topy,
+                        cropCoords.rightx - cropCoords.leftx,
+                        cropCoords.bottomy - cropCoords.topy);
                     g.SetClip(cropRect);
                 }
             }

@@ -109,7 +109,7 @@ namespace CALSARIX.Draw.Rendering
 			}
 			// Integer division floors to a multiple of the rounding step, so with rounding 4 a
 			// size of 15 becomes 12; a step of zero throws.
-			size = ((int)(size / pixelRounding)) * pixelRounding;
+			size = size / pixelRounding * pixelRounding;
 			return size;
 		}
 		
@@ -142,7 +142,7 @@ namespace CALSARIX.Draw.Rendering
 					}
 					if(result == null)
 					{
-						result = new Font(faceNameCode, size, (FontStyle)style);
+						result = new Font(faceNameCode, size, style);
 					}
 					fonts.Add(key, result);			
 				}

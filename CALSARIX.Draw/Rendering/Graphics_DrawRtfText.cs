@@ -39,7 +39,7 @@ namespace CALSARIX.Draw.Rendering
 				// 100-pixel edge becomes 1500 twips.
 				int textdpi_to_useless_outdpi = 1440;
 				SafeNativeMethods.FORMATRANGE fmtRange = new SafeNativeMethods.FORMATRANGE();
-				double dpiconv = (double)textdpi_to_useless_outdpi / (double)dpi;
+				double dpiconv = textdpi_to_useless_outdpi / (double)dpi;
 
 				SafeNativeMethods.RECT rc;
 

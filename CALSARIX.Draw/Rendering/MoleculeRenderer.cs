@@ -458,7 +458,7 @@ namespace CALSARIX.Draw.Rendering
         /// <summary>The same with a tool tip text, which the canvas does not show.</summary>
         public CanvasText GetTextwithStyleAndFamily(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c,
             object toolTip, FontStyle style, FontFamily family)
-            => GetTextwithStyleAndFamily(n, r, x, y, size, text, justify, c, (BoundingBox)null, style, family);
+            => GetTextwithStyleAndFamily(n, r, x, y, size, text, justify, c, null, style, family);
 
         public CanvasText GetCenteredText(Node n, ObjectRenderer r, double x, double y, float size, string text, Color c)
             => GetText(n, r, x, y, size, text, CanvasText.Centre, c, null);
@@ -481,7 +481,7 @@ namespace CALSARIX.Draw.Rendering
 
         public CanvasComplexText GetComplexText(Node n, ObjectRenderer r, double x, double y, float size, string text, int justify, Color c,
             object toolTip, FontStyle style, FontFamily family)
-            => GetComplexText(n, r, x, y, size, text, justify, c, (BoundingBox)null, style, family);
+            => GetComplexText(n, r, x, y, size, text, justify, c, null, style, family);
 
         public CanvasLine GetLineObject(Node n, Color c)
         {

@@ -124,7 +124,7 @@ namespace CALSARIX.Draw.Rendering
             {
                 foreach (Atom a in Sg.Atoms)
                 {
-                    Node n = a as Node;
+                    Node n = a;
 
                     ChemText par1 = n.GetParent(ChemText.OTYPE) as ChemText;
                     if (par1 != null) SelectFoundationObject(par1);

@@ -412,7 +412,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
                  
 				// The raw PenWidth goes to the constructor, and the defaulted width is applied
 				// just after through LineWidth.
-				CanvasSpline spline = new CanvasSpline(x_obj.PolyPoints, pen_color, (int)x_obj.PenWidth, x_obj.PenStyle, false);
+				CanvasSpline spline = new CanvasSpline(x_obj.PolyPoints, pen_color, x_obj.PenWidth, x_obj.PenStyle, false);
                 spline.Selectable = true;
                 spline.LineWidth = pen_width;
                 spline.CanvasLayer = x_obj.ZLayer;

@@ -17,8 +17,8 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 	{
 		public const int MAX_ZOOM_NUMERATOR = 64;
 		public const int MAX_ZOOM_DENOMINATOR = 64;
-		public const double MAX_ZOOM_FACTOR = (double)MAX_ZOOM_DENOMINATOR;
-		public const double MIN_ZOOM_FACTOR = (1.0 / (double)MAX_ZOOM_NUMERATOR);
+		public const double MAX_ZOOM_FACTOR = MAX_ZOOM_DENOMINATOR;
+		public const double MIN_ZOOM_FACTOR = (1.0 / MAX_ZOOM_NUMERATOR);
 
 		ArrayList m_pArrayControlInfo = new ArrayList();
 		ArrayList m_pArrayHotkeyInfo = new ArrayList();
@@ -396,10 +396,10 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 					double delta;
 					double minDelta = 10 * dUpperLimit;
 					double prevMinDelta;
-					const uint _max=(uint)CHostInstaller.MAX_ZOOM_NUMERATOR;
+					const uint _max=CHostInstaller.MAX_ZOOM_NUMERATOR;
 					for (uint _dy = 1; _dy <= _max; _dy++) {
 						prevMinDelta = 10 * dUpperLimit;
-						const uint _max2 = (uint)CHostInstaller.MAX_ZOOM_NUMERATOR;
+						const uint _max2 = CHostInstaller.MAX_ZOOM_NUMERATOR;
 						for (uint _dx = 1; _dx < _max2; _dx++) {
 							double _div = (1.0 * _dx) / _dy;
 							//use absolute value of delta
@@ -931,7 +931,7 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 			int nDex = this.Count;
 			pCtrl = null;
 			for (int cnt = nDex - 1; cnt >= 0; cnt--) {
-				CTxtWinHost pHost = (CTxtWinHost)this[cnt];
+				CTxtWinHost pHost = this[cnt];
 				HitType currRes = pHost.HitTest(pt);
 
 				if (currRes != HitType.HIT_NONE) {
@@ -1023,7 +1023,7 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 			// Boxes are painted from first to last, so the active box at the end is painted on
 			// top.
 			for (int i = 0; i < total; i++) {
-				CTxtWinHost host = (CTxtWinHost)this.GetHstAtItem(i);
+				CTxtWinHost host = this.GetHstAtItem(i);
 				host.OnPaintReq(g, pUpdateRect);
 			}
 		}
@@ -1231,8 +1231,8 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 						// mouse position in lParam. That case is read here as F10, and Ctrl+F10
 						// (with or without Shift) is looked up among the registered hotkeys.
 						if (m.WParam == (IntPtr)61696 && m.LParam == IntPtr.Zero) {
-							bool shift = ((int)(Win32.GetKeyState((int)Win32.KeyBoardMessage.VK_SHIFT)) & 0x8000) != 0;
-							bool control = ((int)(Win32.GetKeyState((int)Win32.KeyBoardMessage.VK_CONTROL)) & 0x8000) != 0;
+							bool shift = (Win32.GetKeyState((int)Win32.KeyBoardMessage.VK_SHIFT) & 0x8000) != 0;
+							bool control = (Win32.GetKeyState((int)Win32.KeyBoardMessage.VK_CONTROL) & 0x8000) != 0;
 							if (control) {
 								CHotKeyInfo foundItem = this.FindHotkeyRegistered(
 									Keys.F10, shift, control);
@@ -1341,7 +1341,7 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 							// Any result from the box other than this one value means the box
 							// handled the message; that result is returned, and the message does
 							// not reach the original window procedure.
-							if (msgRet != (int)0x00040201) {
+							if (msgRet != 0x00040201) {
 								preventPassToWndProc = true;
 							}
 						}
@@ -1361,12 +1361,12 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 			// Mouse-down and system-command events are raised after the message has been
 			// processed, so handlers see the updated active box and focus.
 			switch (m.Msg) {
-				case (int)WM_LBUTTONDOWN:
+				case WM_LBUTTONDOWN:
 					if (focused && this.LMouseDownEvent != null) {
 						this.LMouseDownEvent(pActiveHost, ht, new Point(lx, ly));
 					}
 					break;
-				case (int)WM_RBUTTONDOWN:
+				case WM_RBUTTONDOWN:
 					if (raiseMouseDown && this.RMouseDownEvent != null) {
 						this.RMouseDownEvent(pCtrl, ht, new Point(lx, ly));
 					}
