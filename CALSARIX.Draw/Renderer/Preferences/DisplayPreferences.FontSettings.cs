@@ -249,8 +249,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         {
             get
             {
-                string ret = _FontToString(_chemLabelFont);
-                return ret;
+                return _FontToString(_chemLabelFont);
             }
             set
             {
@@ -313,8 +312,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         {
             get
             {
-                string ret = _FontToString(_configLabelFont);
-                return ret;
+                return _FontToString(_configLabelFont);
             }
             set
             {
@@ -376,8 +374,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         {
             get
             {
-                string ret = _FontToString(_sequenceLabelFont);
-                return ret;
+                return _FontToString(_sequenceLabelFont);
             }
             set
             {
