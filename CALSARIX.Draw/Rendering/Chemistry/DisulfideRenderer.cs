@@ -169,7 +169,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         // An amide or ester-like crosslink means N or O next to a carbonyl on one
                         // side and carbon on the other. N (type 7) gives the lactam colour and O
                         // (type 8) gives the lactone colour.
-                        if ((attchAtom1.IsToCarbonyl && attchAtom1.IsNorO && (attchAtom2.Type == 6) || (attchAtom2.IsToCarbonyl && attchAtom2.IsNorO && (attchAtom1.Type == 6))))
+                        if ((attchAtom1.IsToCarbonyl && attchAtom1.IsNorO && (attchAtom2.Type == PTable.C) || (attchAtom2.IsToCarbonyl && attchAtom2.IsNorO && (attchAtom1.Type == PTable.C))))
                         {
                             if (attchAtom1.Type == 7 || attchAtom2.Type == 7)
                             {

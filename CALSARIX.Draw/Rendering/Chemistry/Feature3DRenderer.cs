@@ -98,75 +98,75 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			int layerKey = 0;
 			switch (type)
 			{
-				case -7:
+				case Feature3D.CALSARIX3D_CENTROID:
 					canvasObjects = DrawCentroid(features, feature);
 					layerKey = 1;
 					break;
 
-				case -5:
+				case Feature3D.CALSARIX3D_PLANE:
 					canvasObjects = DrawPlane(features, feature);
 					break;
 
-				case -1:
+				case Feature3D.CALSARIX3D_TWO_POINT_DISTANCE_LINE:
 					canvasObjects = DrawPoint(features, feature);
 					layerKey = 1;
 					break;
 
-				case -2:
+				case Feature3D.CALSARIX3D_TWO_POINTS_DISTANCE_FRACTION:
 					canvasObjects = DrawPoint(features, feature);
 					layerKey = 1;
 					break;
 
-				case -3:
+				case Feature3D.CALSARIX3D_POINT_NORMAL_DISTANCE:
 					canvasObjects = DrawPointNormalDistnace(features, feature);
 					layerKey = 1;
 					break;
 
-				case -8:
+				case Feature3D.CALSARIX3D_NORMAL_LINE:
 					canvasObjects = DrawNormal(features, feature);
 					break;
 
-				case -16:
+				case Feature3D.CALSARIX3D_EXCLUSION_SPHERE:
 					canvasObjects = DrawExclusionSphere(features, feature);
 					break;
 
-				case -9:
+				case Feature3D.CALSARIX3D_TWO_POINT_RANGE:
 					canvasObjects = DrawTwoPointDistance(features, feature);
 					break;
 
-				case -12:
+				case Feature3D.CALSARIX3D_THREE_POINT_ANGLE:
 					canvasObjects = DrawThreePointAngle(features, feature);
 					break;
 
-				case -13:
+				case Feature3D.CALSARIX3D_TWO_LINE_ANGLE:
 					canvasObjects = DrawTwoLineAngle(features, feature);
 					break;
 
-				case -4:
+				case Feature3D.CALSARIX3D_BEST_FIT_LINE:
 					canvasObjects = DrawBestFitLine(features, feature);
 					break;
 
-				case -14:
+				case Feature3D.CALSARIX3D_TWO_PLANE_ANGLE:
 					canvasObjects = DrawTwoPlaneAngle(features, feature);
 					break;
 
-				case -15:
+				case Feature3D.CALSARIX3D_DIHEDRAL:
 					canvasObjects = DrawDihedral(features, feature);
 					break;
 
-				case 101:
+				case Feature3D.CALSARIX3D__ATOMS:
 					canvasObjects = DrawAtoms(features, feature);
 					break;
 
-				case -10:
+				case Feature3D.CALSARIX3D_POINE_LINE_RANGE:
 					canvasObjects = DrawPntLineDistance(features, feature);
 					break;
 
-				case -11:
+				case Feature3D.CALSARIX3D_POINT_PLANE_RANGE:
 					canvasObjects = DrawPntPlaneDistance(features, feature);
 					break;
 
-				case -6:
+				case Feature3D.CALSARIX3D_PLANE_ONE_POINT_LINE:
 					canvasObjects = DrawPlanePntLine(features, feature);
 					break;
 			}
@@ -431,7 +431,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			{
 				foreach (Feature3D f in features)
 				{
-					if ((f.Type == -10) && (f.BasisObjects.Contains(feature)))
+					if ((f.Type == Feature3D.CALSARIX3D_POINE_LINE_RANGE) && (f.BasisObjects.Contains(feature)))
 					{
 						return getLinePointDistance(f)[1];
 					}
@@ -512,7 +512,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			for (int i = 0; i < size; i++)
 			{
 				Feature3D f = (Feature3D) features[i];
-				if (f.Type == -9)
+				if (f.Type == Feature3D.CALSARIX3D_TWO_POINT_RANGE)
 				{
 					ChemObject e = f.GetBasisObject(0);
 					ChemObject s = f.GetBasisObject(1);

@@ -1341,7 +1341,7 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 							// Any result from the box other than this one value means the box
 							// handled the message; that result is returned, and the message does
 							// not reach the original window procedure.
-							if (msgRet != 0x00040201) {
+							if (msgRet != RichEd.S_MSG_KEY_IGNORED) {
 								preventPassToWndProc = true;
 							}
 						}
