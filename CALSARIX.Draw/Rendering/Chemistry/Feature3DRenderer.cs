@@ -293,29 +293,29 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		private Point3d[] getLinePointDistance(Feature3D feature)
 		{
 			Feature3D ln;
-			ChemObject point_Renamed;
+			ChemObject point;
 			if (feature.GetBasisObject(0) is Feature3D
 			    && ((feature.GetBasisObject(0) as Feature3D).IsLine ||
 			        (feature.GetBasisObject(0) as Feature3D).IsNormal))
 			{
 				ln = feature.GetBasisObject(0) as Feature3D;
-				point_Renamed = feature.GetBasisObject(1);
+				point = feature.GetBasisObject(1);
 			}
 			else if (feature.GetBasisObject(1) is Feature3D
 			         && ((feature.GetBasisObject(1) as Feature3D).IsLine ||
 			             (feature.GetBasisObject(1) as Feature3D).IsNormal))
 			{
 				ln = feature.GetBasisObject(1) as Feature3D;
-				point_Renamed = feature.GetBasisObject(0);
+				point = feature.GetBasisObject(0);
 			}
 			else
 			{
 				return null;
 			}
 
-			Point3d p = new Point3d(point_Renamed is Feature3D
-				? (point_Renamed as Feature3D).xyz
-				: point_Renamed.Xyz);
+			Point3d p = new Point3d(point is Feature3D
+				? (point as Feature3D).xyz
+				: point.Xyz);
 			Point3d p0, v;
 			if (ln.IsLine)
 			{
@@ -867,7 +867,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			return canvasObjects;
 		}
 
-		protected internal virtual List<CanvasObject> DrawEllipse(Node object_Renamed, Point3d center, Point3d normal,
+		protected internal virtual List<CanvasObject> DrawEllipse(Node node, Point3d center, Point3d normal,
 			double radius, Color color)
 		{
 			List<CanvasObject> arcAndRadius = new List<CanvasObject>();
@@ -900,7 +900,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			return arcAndRadius;
 		}
 
-		protected internal virtual Point3d DrawArc(Node object_Renamed, Point3d a, Point3d b, Point3d c, double radius,
+		protected internal virtual Point3d DrawArc(Node node, Point3d a, Point3d b, Point3d c, double radius,
 			Color color, List<CanvasObject> addTo)
 		{
 			Point3d p1 = Point3d.UnitVector(b, a);
@@ -972,7 +972,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			};
 		}
 
-		protected internal virtual List<CanvasObject> AddArrowLine(Node object_Renamed, Point3d a, Point3d b, int arrowHeads,
+		protected internal virtual List<CanvasObject> AddArrowLine(Node node, Point3d a, Point3d b, int arrowHeads,
 			Color color)
 		{
 			CanvasLine linemain = new CanvasLine(a.x, a.y, b.x, b.y, color);
@@ -1077,7 +1077,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			};
 		}
 
-		protected internal virtual List<CanvasObject> AddCross(Node object_Renamed, Color color, Point3d p, double size)
+		protected internal virtual List<CanvasObject> AddCross(Node node, Color color, Point3d p, double size)
 		{
 			List<CanvasObject> cross = new List<CanvasObject>();
 			CanvasLine line;
