@@ -55,9 +55,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             if (mappingAtoms != null)
             {
-              int num = atom.AtomAtomMappingNumber;
-              if (num != 0)
-                shouldRender = mappingAtoms.Contains(num);
+              int mappingNumber = atom.AtomAtomMappingNumber;
+              if (mappingNumber != 0)
+                shouldRender = mappingAtoms.Contains(mappingNumber);
             }
           }
         }
@@ -184,13 +184,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             foreach (object o  in b.Atoms)
             {
               Atom atom = (Atom)o;
-              int num = atom.AtomAtomMappingNumber;
+              int mappingNumber = atom.AtomAtomMappingNumber;
               // Mapping number 0 means the atom is unmapped, so it is kept out of the set;
               // duplicates are skipped so each number appears once.
-              if (num != 0)
+              if (mappingNumber != 0)
               {
-                if (!mappingAtoms.Contains(num))
-                  mappingAtoms.Add(num);
+                if (!mappingAtoms.Contains(mappingNumber))
+                  mappingAtoms.Add(mappingNumber);
               }
             }
           }

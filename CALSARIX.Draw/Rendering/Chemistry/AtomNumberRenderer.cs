@@ -97,11 +97,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             a.GetFontFamilyAndSize(ref family, ref fontTenths);
             double font_height = prefs.AtomLabelFontSize;
             
-            int num = a.Number;
+            int atomNumber = a.Number;
             // Zero or negative atom numbers are not drawn.
-            if (num > 0)
+            if (atomNumber > 0)
             {
-                string text = num.ToString();
+                string text = atomNumber.ToString();
                 CanvasText t = DrawAtomNum(a, color, text, font_height);
                 if (t != null) 
                     retValue.Add(t);

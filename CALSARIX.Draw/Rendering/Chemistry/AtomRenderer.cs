@@ -2615,14 +2615,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			if (((ringBondCount != 0) || (substitutionCount != 0 && Mode == ApplicationMode.Isis)) || unsaturated)
 			{
 				stringBuilder.Append("(");
-				bool flag = false;
+				bool needsComma = false;
 				if (Mode == ApplicationMode.ELM) {
 					if (ringBondCount != 0) {
 						if (ringBondCount == -2) {
 							stringBuilder.Append("Rn");
 						} else {
 							if (ringBondCount == -1) { ringBondCount = 0; }
-							flag = true;
+							needsComma = true;
 							stringBuilder.Append("Ch");
 						}
 					}
@@ -2640,13 +2640,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						valueAsISIS = "0";
                     }
 					stringBuilder.Append(valueAsISIS);
-					flag = true;
+					needsComma = true;
 				}
 
 
 				if (Mode == ApplicationMode.Isis && substitutionCount != 0)
 				{
-					if (flag) { stringBuilder.Append(","); }
+					if (needsComma) { stringBuilder.Append(","); }
 					stringBuilder.Append("s");
 					if (substitutionCount == -2)
 					{
@@ -2656,10 +2656,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					} else {
 						stringBuilder.Append(substitutionCount);
 					}
-					flag = true;
+					needsComma = true;
 				}
 				if (unsaturated) {
-					if (flag)
+					if (needsComma)
 					{
 						stringBuilder.Append(",");
 					}
