@@ -454,27 +454,27 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 // here do not change the caller's structure.
                 mol = mol.Copy;
 
-                MoleculeRenderer r5 = new MoleculeRenderer();
-                prefs.CopyTo(r5.prefs);
+                MoleculeRenderer measuringRenderer = new MoleculeRenderer();
+                prefs.CopyTo(measuringRenderer.prefs);
                 // The 2000x2000 canvas only has to be large enough for measuring; the size is read
                 // from the bounding box, not from the canvas.
-                r5.Resize(2000, 2000);
+                measuringRenderer.Resize(2000, 2000);
 
                 // scale to get 20 pixels/angstrom
-                r5.prefs.StructureScalingMode = StructureScalingMode.ScaleToStdBondAbs;
+                measuringRenderer.prefs.StructureScalingMode = StructureScalingMode.ScaleToStdBondAbs;
                 Fragment.PerceiveFragments(mol);
                 Fragment.UpdateFragmentGroup(mol, true);
-                r5.AddMolecule(mol, true);
-                r5.ScaleMolecule();
-                BoundingBox bb5 = r5.GetStructureBoundingBox();
-                width = (int)r5.screendistance(bb5.Width);
-                height = (int)r5.screendistance(bb5.Height);
+                measuringRenderer.AddMolecule(mol, true);
+                measuringRenderer.ScaleMolecule();
+                BoundingBox measuredBox = measuringRenderer.GetStructureBoundingBox();
+                width = (int)measuringRenderer.screendistance(measuredBox.Width);
+                height = (int)measuringRenderer.screendistance(measuredBox.Height);
                 // A negative width and height together mean the screen conversion failed, so the
                 // raw bounding box size is used instead.
                 if (width < 0 && height < 0)
                 {
-                    width = (int)bb5.Width;
-                    height = (int)bb5.Height;
+                    width = (int)measuredBox.Width;
+                    height = (int)measuredBox.Height;
                 }
             }
             catch
@@ -804,7 +804,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                     if (prefs.EmitGroup4TIFFiles)
                     {
                         // lock bits
-                        Bitmap bmp2 = bmp as Bitmap;
+                        Bitmap bitmap = bmp as Bitmap;
                         Bitmap bmpmono = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format1bppIndexed);
 
                         // The monochrome file is always tagged at 300 dpi, matching the 300 dpi
@@ -820,7 +820,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                                 // A pixel with brightness 0.7 or more gets a set bit and anything
                                 // darker gets a cleared bit, so light anti-aliased edges are
                                 // dropped rather than kept as black.
-                                SetIndexedPixel(x, y, bmd, !(bmp2.GetPixel(x, y).GetBrightness() < 0.7));
+                                SetIndexedPixel(x, y, bmd, !(bitmap.GetPixel(x, y).GetBrightness() < 0.7));
                             }
                         }
 
@@ -835,7 +835,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                         System.Drawing.Imaging.ImageCodecInfo ci = GetEncoderInfo("image/tiff");
                         bmpmono.Save(filename, ci, ep);
                         bmpmono.Dispose();
-                        bmp2.Dispose();
+                        bitmap.Dispose();
                         bmp.Dispose();
                         return true;
                     }
@@ -848,15 +848,15 @@ namespace CALSARIX.Draw.HeadlessRenderer
                 // Save.
                 if (prefs.ImageDPI != ImageDPI.Default && renderer.IsGeneratingTiffFile)
                 {
-                    using (Bitmap bmp2 = bmp as Bitmap)
+                    using (Bitmap bitmap = bmp as Bitmap)
                     {
                         System.Drawing.Imaging.ImageCodecInfo ci = GetEncoderInfo("image/tiff");
                         System.Drawing.Imaging.Encoder eParam = System.Drawing.Imaging.Encoder.ColorDepth;
                         EncoderParameters ep = new EncoderParameters(1);
                         EncoderParameter p2 = new EncoderParameter(eParam, 24L);
                         ep.Param[0] = p2;
-                        bmp2.SetResolution(prefs.ImageDPIValue, prefs.ImageDPIValue);
-                        bmp2.Save(filename, ci, ep);
+                        bitmap.SetResolution(prefs.ImageDPIValue, prefs.ImageDPIValue);
+                        bitmap.Save(filename, ci, ep);
                     }
                     bmp.Dispose();
                     return true;

@@ -134,14 +134,14 @@ namespace CALSARIX.Draw.Rendering
                 int height = y1 - y0;
 
                 //->Clipboard.DrawMetafile() is actually drawing the metafile here.
-                Array A = ClipboardAccess.Clipboard.DrawMetafile(skmetafile.Id, g.GetHdc(), x0, y0, width, height);
-                if (A != null)
+                Array drawnBox = ClipboardAccess.Clipboard.DrawMetafile(skmetafile.Id, g.GetHdc(), x0, y0, width, height);
+                if (drawnBox != null)
                 {
                     //->Compute the 'Coords' of the bounding box in object space.
-                    double a0 = TheCanvas.objectx((Int32)A.GetValue(0));
-                    double b0 = TheCanvas.objecty((Int32)A.GetValue(1));
-                    double a1 = a0 + TheCanvas.objectdistance((Int32)A.GetValue(2));
-                    double b1 = b0 + TheCanvas.objectdistance((Int32)A.GetValue(3));
+                    double a0 = TheCanvas.objectx((Int32)drawnBox.GetValue(0));
+                    double b0 = TheCanvas.objecty((Int32)drawnBox.GetValue(1));
+                    double a1 = a0 + TheCanvas.objectdistance((Int32)drawnBox.GetValue(2));
+                    double b1 = b0 + TheCanvas.objectdistance((Int32)drawnBox.GetValue(3));
                     skmetafile.Coords = new Point3d[]{new Point3d(a0, b0), new Point3d(a1, b1)};
                     // Marks the metafile as changed after its Coords are replaced.
                     skmetafile.AgeUp(); 
