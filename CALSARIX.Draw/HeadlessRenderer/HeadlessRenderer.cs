@@ -853,8 +853,7 @@ namespace CALSARIX.Draw.HeadlessRenderer
                         System.Drawing.Imaging.ImageCodecInfo ci = GetEncoderInfo("image/tiff");
                         System.Drawing.Imaging.Encoder eParam = System.Drawing.Imaging.Encoder.ColorDepth;
                         EncoderParameters ep = new EncoderParameters(1);
-                        EncoderParameter p2 = new EncoderParameter(eParam, 24L);
-                        ep.Param[0] = p2;
+                        ep.Param[0] = new EncoderParameter(eParam, 24L);
                         bitmap.SetResolution(prefs.ImageDPIValue, prefs.ImageDPIValue);
                         bitmap.Save(filename, ci, ep);
                     }
