@@ -893,7 +893,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 			string label = sgroup.GetStringProperty(Sgroup.TEXT);
 
-			// check AA, see CHMATERIAL-3116
+			// check AA
 			if (label == null || label.Length == 0)
 			{
 				if (sgroup.SuperatomClass.Equals(Sgroup.SUPERCLASS_AA) &&
@@ -904,7 +904,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				}
 			}
 
-			// BUG: 2500, LGRP should be ok with expanded abbreviation
+			// LGRP should be ok with expanded abbreviation
 			if (label.Length <= 0 && sgroup.SuperatomClass.Equals(Sgroup.SUPERCLASS_LGRP) && !sgroup.ExpandedFlag)
 			{
 				sgroup.ExpandedFlag = true;
@@ -1064,7 +1064,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						}
 					}
 
-					//PRO-4457: Sequence Editor : Modification marks need to be shown in red in the drawing window.
+					//Sequence Editor : Modification marks need to be shown in red in the drawing window.
 					if (sgroup.PenColor == Color.Empty && sgroup.IsSequenceAbbreviation()) 
 					{
 						if (sgroup.IsSequenceModified || (sgroup.RelatedSeqUnit != null && sgroup.RelatedSeqUnit.ModifiedFlag))
@@ -1662,8 +1662,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 				// Manually adjust for collisions and/or atoms and/or bonds under the layoutposition
 				//should consider labels by both graphics attribute and text content
-				// BUG: 2495
-				// (PRO-4862) When "Auto Layout for Data SGoups" option is checked, DATA Sgroup is not moved if data displaied
+				// When "Auto Layout for Data SGoups" option is checked, DATA Sgroup is not moved if data displaied
 				//            on an atom or a bond.
 				if (prefs.DataSGroupAutoLayout || sgroup.FieldDescription == "AttachmentInfo")
 				{
