@@ -1083,15 +1083,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						singleToken = false;
 					}
 
-					bool noAnnotationChanged = false;
+					bool useComplexText = false;
 					if (molRenderer._annotationPatterns != null && molRenderer._annotationPatterns.Count > 0 && label.Length > 0) {
-						string sonuc = molRenderer.ChangeAnnotation(label);
+						string annotatedLabel = molRenderer.ChangeAnnotation(label);
 						// A changed result is the only sign that an annotation pattern matched.
 						// When it did, the label is drawn as complex text.
-						if (!sonuc.Equals(label))
+						if (!annotatedLabel.Equals(label))
 						{
-							noAnnotationChanged = true;
-							label = sonuc;
+							useComplexText = true;
+							label = annotatedLabel;
 						}
 					}
 					label = GreekAlphabet.ReplaceSymbolWithUnicode(label);
@@ -1179,14 +1179,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 								label = CanvasComplexText.FormatAsChemicalFormula(label, true);
 							else
 								label = CanvasComplexText.FormatAsChemicalFormula(label);
-							noAnnotationChanged = true;
+							useComplexText = true;
 						}						
 						else if (subscriptToBackup < 0)
 						{
 							if (justify == MoleculeRenderer.CENTER_JUSTIFY_LABEL)
 							{
 								justify = MoleculeRenderer.LEFT_JUSTIFY_LABEL;
-								noAnnotationChanged = true;
+								useComplexText = true;
 							}
 							else if (justify == MoleculeRenderer.RIGHT_JUSTIFY_LABEL 
 								&& !label.ToLower().StartsWith("chair")
@@ -1200,7 +1200,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 								if (!label.Equals(newLabel))
 								{
 									label = newLabel;
-									noAnnotationChanged = true;
+									useComplexText = true;
 								}
 							}
 
@@ -1221,7 +1221,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 								if (!newLabel.Equals(label))
 								{
 									label = newLabel;
-									noAnnotationChanged = true;
+									useComplexText = true;
 								} 
 							}
 						}
@@ -1240,7 +1240,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     float tempDrawFontSize = (float)Math.Round(size / ((double)DEFAULT_SGRBRACKET_WIDTH));
 					// Complex text is used whenever markup or annotation may carry formatting.
 					// Plain text is used otherwise.
-					if (da != null || noAnnotationChanged)
+					if (da != null || useComplexText)
 					{
 						CanvasComplexText complexT = molRenderer.GetComplexText(sgroup, this, basisCoord.x, basisCoord.y, (float)tempDrawFontSize, label, justify, drawColor, null, fs, ff);						
 						// The shift is applied only for a positive offset. An offset of 0 would
