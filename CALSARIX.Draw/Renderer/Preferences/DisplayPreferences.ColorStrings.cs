@@ -170,7 +170,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
         private bool _sequenceToolIsCaseSensitive = true;
         private bool _displaySequenceBlockNumber = true;
         private bool _displaySequenceLineNumber = true;
-        private String _SCSRHUbLibraryName = string.Empty;
+        private String _SCSRHubLibraryName = string.Empty;
         private bool _AutoSyncMonomerLibarary = true;
         /// <summary>
         /// Same rule as the dash spacing: three times the inch value of the default.

@@ -1050,14 +1050,14 @@ namespace CALSARIX.Draw.Renderer.Preferences
         [Browsable(false)]
         public string SCSRHubLibraryName
         {
-            get { return _SCSRHUbLibraryName; }
+            get { return _SCSRHubLibraryName; }
             set
             {
                 // The value is a comma-separated list kept as one string. It is stored as given
                 // without splitting or trimming, and null is the default.
-                if (_SCSRHUbLibraryName != value)
+                if (_SCSRHubLibraryName != value)
                 {
-                    _SCSRHUbLibraryName = value;
+                    _SCSRHubLibraryName = value;
                     RaisePropertiesChangedEvent();
                 }
             }
