@@ -311,7 +311,7 @@ namespace CALSARIX.Draw.Rendering {
                     // snapping must keep this formula identical or snapped atoms fall off the
                     // drawn vertices.
                     Point3d pt = new Point3d(GridOrigin.x + j * (2 * GridSize * _cos30) + (i % 2 == 0 ? 0 : GridSize * _cos30), GridOrigin.y + i * GridSize * (_sin30 + 1));
-                    paintElment(g, pt, pen);
+                    paintElement(g, pt, pen);
                 }
             _owner.RestoreSmoothMode(g);
 
@@ -321,7 +321,7 @@ namespace CALSARIX.Draw.Rendering {
         /// Draws the three edges leaving vertex p (up-right, up-left, down). Together with the
         /// neighbouring vertices these make every hexagon edge appear once.
         /// </summary>
-        void paintElment(Graphics g, Point3d p, Pen pen) {
+        void paintElement(Graphics g, Point3d p, Pen pen) {
             // In Points mode each edge is drawn only as 1% stubs at both ends, so vertices show as
             // small stars instead of full lines.
             double sf = GridPaintStyle == PaintStyle.Lines ? 1 : .01;

@@ -978,12 +978,12 @@ namespace CALSARIX.Draw.Rendering
 				p2.y,false);
 		}
 
-		public CanvasPolygon MakeArrowHead(Point3d p1, Point3d p2, bool fliped) 
+		public CanvasPolygon MakeArrowHead(Point3d p1, Point3d p2, bool flipped) 
 		{
 			return this.MakeArrowHead(p1.x,
 				p1.y,
 				p2.x,
-				p2.y,fliped);
+				p2.y,flipped);
 		}
 
 		/// <summary>

@@ -31,10 +31,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						CanvasObject co = cos[j];
 						if (co != null)
 						{
-							BoundingBox cousedNodeBoundingBox = co.BBox;
-							if (cousedNodeBoundingBox != null)
+							BoundingBox nodeBoundingBox = co.BBox;
+							if (nodeBoundingBox != null)
 							{
-								fragmentBoundingBox.IncorporateBoundingBox(cousedNodeBoundingBox);
+								fragmentBoundingBox.IncorporateBoundingBox(nodeBoundingBox);
 							}
 						}
 					}
