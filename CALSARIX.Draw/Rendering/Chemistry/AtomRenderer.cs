@@ -1691,7 +1691,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					x -= 75;
 				}
 				float y = (float)(pos.y);
-				int y_pos = 10;
+				int y_pos = MoleculeRenderer.LeftCenter;
 				string str = string.Empty;
 				if (atom.LonePairStyle == 1)
 				{
@@ -1721,7 +1721,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		{
 			float x;
 			float y;
-			int y_pos = 10;
+			int y_pos = MoleculeRenderer.LeftCenter;
 			try
 			{
 				x = (float)pos.x;
@@ -1808,7 +1808,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					str = " :";
 				}
 				font_style = FontStyle.Bold;
-				CanvasText ctx = molRenderer.GetTextwithStyleAndFamily(atom, this, right_bound, y, font_height, str, 10, color, null, font_style, font_family);
+				CanvasText ctx = molRenderer.GetTextwithStyleAndFamily(atom, this, right_bound, y, font_height, str, MoleculeRenderer.LeftCenter, color, null, font_style, font_family);
 				returnedObjects.Add(ctx);
 				IncorporateBoundingBox(whole_bbox, ctx);
 			}
@@ -2336,7 +2336,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				hcount_str = "0";
 				paren_str = ")";
 			}
-			h_label = molRenderer.GetTextwithStyleAndFamily(atom, this, right_bound, y, font_height, hlabel, 10, color, null, font_style, font_family);
+			h_label = molRenderer.GetTextwithStyleAndFamily(atom, this, right_bound, y, font_height, hlabel, MoleculeRenderer.LeftCenter, color, null, font_style, font_family);
 			returnedObjects.Add(h_label);
 			IncorporateBoundingBox(h_bbox, h_label);
 			right_bound = (float)h_bbox.Right;
@@ -2348,7 +2348,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			}
 			if (paren_str != null)
 			{
-				paren = molRenderer.GetTextwithStyleAndFamily(atom, this, h_bbox.Right, y, font_height, paren_str, 10, color, null, font_style, font_family);
+				paren = molRenderer.GetTextwithStyleAndFamily(atom, this, h_bbox.Right, y, font_height, paren_str, MoleculeRenderer.LeftCenter, color, null, font_style, font_family);
 				returnedObjects.Add(paren);
 				IncorporateBoundingBox(h_bbox, paren);
 				right_bound = (float)h_bbox.Right;
@@ -2380,7 +2380,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			{
 				x = (float)whole_bbox.Left - font_height;
 				y = (float)(pos.y);
-				y_pos = 10;
+				y_pos = MoleculeRenderer.LeftCenter;
 			}
 			BoundingBox h_bbox = new BoundingBox();
 			float subfont_height = font_height * 0.75f;

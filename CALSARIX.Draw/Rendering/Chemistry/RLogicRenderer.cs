@@ -193,7 +193,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			double xr = xyz.x;
 			double yr = xyz.y;
 			// The text is drawn at 0.8 of the configured label size.
-			CanvasText rg = molRenderer.GetText(rgroupLogicItem, this, xr, yr, (float)(0.8 * yFontSize), strg, 9,penColor, nbbox);
+			CanvasText rg = molRenderer.GetText(rgroupLogicItem, this, xr, yr, (float)(0.8 * yFontSize), strg, CanvasText.TopLeft,penColor, nbbox);
 			rg.CanvasLayer = MoleculeRenderer.RGROUPNUMBER_LAYER;
 			rg.Selectable = true;
 			ret.Add(rg);

@@ -102,7 +102,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             // the empty bounding box.
             if (!string.IsNullOrEmpty(t))
             {
-                CanvasComplexText o = molRenderer.GetComplexText((ReagentText)textObj, this, where.x, where.y, sizeTenths, t, 8, color, null, style, family);
+                CanvasComplexText o = molRenderer.GetComplexText((ReagentText)textObj, this, where.x, where.y, sizeTenths, t, CanvasText.Left, color, null, style, family);
                 v.Add(o);
                 BoundingBox bb = o.BBox;
                 logicBoundingBox.IncorporateBoundingBox(bb);

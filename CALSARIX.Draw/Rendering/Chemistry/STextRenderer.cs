@@ -130,7 +130,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     var line = text.Substring(0, text.IndexOf(lineSeperator));
                     text = text.Substring(text.IndexOf(lineSeperator) + 1);
 
-                    ct = molRenderer.GetText(textObj, this, pt.x, pt.y, (float)fqsize, line, 8, color, null);
+                    ct = molRenderer.GetText(textObj, this, pt.x, pt.y, (float)fqsize, line, CanvasText.Left, color, null);
 
                     var cbbox = ct.BBox;
                     bbox.IncorporateBoundingBox(cbbox);
@@ -143,7 +143,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
                 if (text.Length > 0)
                 {
-                    ct = molRenderer.GetText(textObj, this, pt.x, pt.y, (float)fqsize, text, 8, color, null);
+                    ct = molRenderer.GetText(textObj, this, pt.x, pt.y, (float)fqsize, text, CanvasText.Left, color, null);
 
                     bbox.IncorporateBoundingBox(ct.BBox);
                     ctxts.Add(ct);
@@ -151,7 +151,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             else
             {
-                ct = molRenderer.GetText(textObj, this, pt.x, pt.y, (float)fqsize, text, 8, color, null);
+                ct = molRenderer.GetText(textObj, this, pt.x, pt.y, (float)fqsize, text, CanvasText.Left, color, null);
 
                 var cbbox = ct.BBox;
                 bbox.IncorporateBoundingBox(cbbox);
