@@ -1795,7 +1795,7 @@ namespace CALSARIX.Draw.Renderer
 				string molfileToCopy = MoleculeIO.GenerateMolfileString(copyMol, this.Preferences.molPrefs);
 				System.Drawing.Imaging.Metafile metafile = headlessRenderer.PaintMolecule(copyMol, StructureType.StructureHandle, hdc, width, height);
 
-				System.Drawing.Imaging.Metafile metafile2 = (System.Drawing.Imaging.Metafile)metafile.Clone();
+				System.Drawing.Imaging.Metafile metafileClone = (System.Drawing.Imaging.Metafile)metafile.Clone();
 
 				renderer.MatrixHelper.ControlScale = savedControlScale;
 
@@ -1823,18 +1823,18 @@ namespace CALSARIX.Draw.Renderer
 					thebytesSKC = SkcWriter.GenerateSkcByteArray(copyMol, this.Preferences.molPrefs, skc);
 
 				}
-				byte[] thebytes = Clipboard.GetEnghancedMetafileBytes(metafile); //name the data "EnhancedMetafile"
-				byte[] thebytes2 = Clipboard.GetWindowsMetafileBytes(metafile2); //name the data "Windows Metafile"
+				byte[] thebytesEMF = Clipboard.GetEnghancedMetafileBytes(metafile); //name the data "EnhancedMetafile"
+				byte[] thebytesWMF = Clipboard.GetWindowsMetafileBytes(metafileClone); //name the data "Windows Metafile"
 				byte[] asciiBytes = enc.GetBytes(molfileToCopy); //name the data "Text"
 
-				object[] thedata = new object[5] { thebytesSKC, thebytesMDLTXT, thebytes, thebytes2, asciiBytes };
+				object[] thedata = new object[5] { thebytesSKC, thebytesMDLTXT, thebytesEMF, thebytesWMF, asciiBytes };
 				if (!Clipboard.WriteToClipboard(thedata, this.Handle, DrawUtil.PortableMode))
 				{
 					MessageBox.Show("Unable to Copy to clipboard because the CALSARIXDrawObject component is missing.");
 				}
 				graphics.ReleaseHdc(hdc);
 				graphics.Dispose();
-				metafile2.Dispose();
+				metafileClone.Dispose();
 				metafile.Dispose();
 			}
 		}
