@@ -1877,10 +1877,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			{
 				foreach (object o in frl)
 				{
-					System.Collections.ArrayList frl2 = ((Fragment)o).GetChildrenOfType(Atom.OTYPE);
-					if (frl2 != null)
+					System.Collections.ArrayList fragmentAtoms = ((Fragment)o).GetChildrenOfType(Atom.OTYPE);
+					if (fragmentAtoms != null)
 					{
-						foreach (Atom atom in frl2)
+						foreach (Atom atom in fragmentAtoms)
 						{
 							if(!al.Contains(atom))
 								al.Add(atom);
@@ -1888,45 +1888,45 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					}
 				}
 			}
-			Point3d o2 = new Point3d();
+			Point3d centroid = new Point3d();
 			if (al != null && al.Count > 0)
 			{
 				int count = al.Count;
 				for (int i = 0; i < count; i++)
 				{
 					Atom atm = (Atom)al[i];
-					o2.Add(atm.Xyz);
+					centroid.Add(atm.Xyz);
 				}
 				// This is the mean of the atom coordinates after duplicates are removed. With no
 				// atoms it stays at the origin.
-				o2.Scale(1 / (double)count);
+				centroid.Scale(1 / (double)count);
 			}
-			return o2;
+			return centroid;
 		}
 
 		private System.Collections.ArrayList GetSgroupChildren(Sgroup sgroup)
 		{
-			System.Collections.ArrayList ia = sgroup.GetChildrenOfType(Atom.OTYPE);
-			System.Collections.ArrayList ia2 = sgroup.GetChildrenOfType(Bond.OTYPE);
-			System.Collections.ArrayList ia3 = sgroup.GetChildrenOfType(Fragment.OTYPE);
-			System.Collections.ArrayList ia4 = sgroup.GetChildrenOfType(Sgroup.OTYPE);
+			System.Collections.ArrayList childAtoms = sgroup.GetChildrenOfType(Atom.OTYPE);
+			System.Collections.ArrayList childBonds = sgroup.GetChildrenOfType(Bond.OTYPE);
+			System.Collections.ArrayList childFragments = sgroup.GetChildrenOfType(Fragment.OTYPE);
+			System.Collections.ArrayList childSgroups = sgroup.GetChildrenOfType(Sgroup.OTYPE);
 			System.Collections.ArrayList retVal = new System.Collections.ArrayList();
 			//the below attaches the data to the first bond, if not atom bonds exist
-			if (ia2 != null)
+			if (childBonds != null)
 			{
-				for (int i2 = 0, n = ia2.Count; i2 < n; i2++)
+				for (int i2 = 0, n = childBonds.Count; i2 < n; i2++)
 				{
-					if (retVal.IndexOf(ia2[i2]) < 0)
+					if (retVal.IndexOf(childBonds[i2]) < 0)
 					{
-						retVal.Add(ia2[i2]);
+						retVal.Add(childBonds[i2]);
 					}
 				}
 			}
-			if (ia != null)
+			if (childAtoms != null)
 			{
-				for (int c = 0, n2 = ia.Count; c < n2; c++)
+				for (int c = 0, n2 = childAtoms.Count; c < n2; c++)
 				{
-					Atom atom = (Atom)ia[c];
+					Atom atom = (Atom)childAtoms[c];
 					if (atom != null)
 					{
 						System.Collections.ArrayList bonds = atom.Bonds;
@@ -1950,23 +1950,23 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					}
 				}
 			}
-			if (ia3 != null)
+			if (childFragments != null)
 			{
-				for (int c = 0, n2 = ia3.Count; c < n2; c++)
+				for (int c = 0, n2 = childFragments.Count; c < n2; c++)
 				{
-					if (retVal.IndexOf(ia3[c]) < 0)
+					if (retVal.IndexOf(childFragments[c]) < 0)
 					{
-						retVal.Add(ia3[c]);
+						retVal.Add(childFragments[c]);
 					}
 				}
 			}
-			if (ia4 != null)
+			if (childSgroups != null)
 			{
-				for (int c = 0, n2 = ia4.Count; c < n2; c++)
+				for (int c = 0, n2 = childSgroups.Count; c < n2; c++)
 				{
-					if (retVal.IndexOf(ia4[c]) < 0)
+					if (retVal.IndexOf(childSgroups[c]) < 0)
 					{
-						retVal.Add(ia4[c]);
+						retVal.Add(childSgroups[c]);
 					}
 				}
 			}
