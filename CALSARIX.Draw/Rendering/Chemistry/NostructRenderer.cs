@@ -125,7 +125,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     // A carriage return just before each break is dropped from the line.
                     cur_line = noText.Substring(0, noText.IndexOf(invalid_structure_string)).TrimEnd('\r');
                     noText = noText.Substring(noText.IndexOf(invalid_structure_string) + 1);
-                    CanvasText textObj2 = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, cur_line, 8, fontFamily, FontStyle.Regular, penColor);
+                    CanvasText textObj2 = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, cur_line, CanvasText.Left, fontFamily, FontStyle.Regular, penColor);
 
                     textObj2.Selectable = false;
 
@@ -137,7 +137,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 }
                 if (noText.Length > 0)
                 {
-                    CanvasText lastText = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, noText, 8, fontFamily, FontStyle.Regular, penColor);
+                    CanvasText lastText = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, noText, CanvasText.Left, fontFamily, FontStyle.Regular, penColor);
                     lastText.Selectable = false;
                     objs.Add(lastText);
                     noBbox.IncorporateBoundingBox(lastText.BBox);
@@ -145,7 +145,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             else
             {
-                CanvasText textObj2 = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, noText, 8, fontFamily, FontStyle.Regular, penColor);
+                CanvasText textObj2 = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, noText, CanvasText.Left, fontFamily, FontStyle.Regular, penColor);
 
                 textObj2.Selectable = false;
                 objs.Add(textObj2);
