@@ -159,7 +159,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             // The label sits one average bond length above that corner, shifted right by the
             // configured offset.
             voffset.Translate(horOffset, this.AverageBondLength);
-            CanvasText canvasChiralText = new CanvasText(voffset.x, voffset.y, (float)resizedText, this.molRenderer, "Chiral", CanvasText.VerticalCenter | 8, fontFamily, fontStyle, chiralColor);
+            CanvasText canvasChiralText = new CanvasText(voffset.x, voffset.y, (float)resizedText, this.molRenderer, "Chiral", CanvasText.VerticalCenter | CanvasText.Left, fontFamily, fontStyle, chiralColor);
             canvasChiralText.CanvasLayer = MoleculeRenderer.CHIRAL_LAYER;
             canvasChiralText.Selectable = false;
             List<CanvasObject> retValue = new List<CanvasObject>();

@@ -195,7 +195,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             // The text is still created when blanked by the meso checks, so the flag keeps a
             // canvas object and a bounding box.
-            CanvasText ct = molRenderer.GetTextwithStyleAndFamily(stereoFlag, this, pt.x, pt.y, fqsize, text, CanvasText.VerticalCenter | 8, color, null, fontstyle, ffamily);
+            CanvasText ct = molRenderer.GetTextwithStyleAndFamily(stereoFlag, this, pt.x, pt.y, fqsize, text, CanvasText.VerticalCenter | CanvasText.Left, color, null, fontstyle, ffamily);
                          
             ct.Selectable = true;
             ct.AddTag("stereo flag");

@@ -54,7 +54,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     prefs.RgLogicLabelSize * SkcWriter.POINTS_PER_ANGSTROM;
                 var rgroupText = "R" + rgroupNumber + " = ";
                 var drawText = molRenderer.GetText(rgroupObj, this, x.x, x.y, (float)rgroupLogicFontSize,
-                                   rgroupText, CanvasText.VerticalCenter | 8, fgColor);
+                                   rgroupText, CanvasText.VerticalCenter | CanvasText.Left, fgColor);
                 drawText.CanvasLayer = MoleculeRenderer.RGROUPNUMBER_LAYER;
                 drawText.Selectable = false;
                 result.Add(drawText);

@@ -159,7 +159,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             if (isSpecialCase)
             {
                 complexLabel = molRenderer.GetComplexText (sequnit, this, targetPt.x - textWidth/4, targetPt.y + textWidth,
-                                                    fontSize, label, CanvasText.VerticalCenter | 8, lColor, toolTip, fStyle, fFamily);
+                                                    fontSize, label, CanvasText.VerticalCenter | CanvasText.Left, lColor, toolTip, fStyle, fFamily);
                 complexLabel.Selectable = true;
                 complexLabel.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                 objs.Add(complexLabel);
@@ -167,7 +167,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             else
             {
                 lablel = molRenderer.GetTextwithStyleAndFamily (sequnit, this, targetPt.x - textWidth/4, targetPt.y + textWidth,
-                                                    fontSize, label, CanvasText.VerticalCenter | 8, lColor, toolTip, fStyle, fFamily);
+                                                    fontSize, label, CanvasText.VerticalCenter | CanvasText.Left, lColor, toolTip, fStyle, fFamily);
                 lablel.Selectable = true;
                 lablel.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                 objs.Add(lablel);
