@@ -294,10 +294,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				// smaller text at 80% of the size, placed at its lower right.
 				FontFamily f = new FontFamily("Symbol");
 				CanvasText ca = molRenderer.GetTextwithStyleAndFamily(a, this, xpos, ypos,
-					fontSize, "d", 10, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, null, FontStyle.Regular, f);
+					fontSize, "d", MoleculeRenderer.LeftCenter, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, null, FontStyle.Regular, f);
 				objOut.Add(ca);
 				CanvasText plmin =  molRenderer.GetTextwithStyleAndFamily(a, this, ca.BBox.Right, ca.BBox.Bottom + ca.BBox.Height * 0.20f,
-					fontSize * 0.8f, a.Delta > 0 ? "+" : "-", 10, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, null, FontStyle.Regular, prefs.ChemLabelFont.FontFamily);
+					fontSize * 0.8f, a.Delta > 0 ? "+" : "-", MoleculeRenderer.LeftCenter, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, null, FontStyle.Regular, prefs.ChemLabelFont.FontFamily);
 				objOut.Add(plmin);
 				BoundingBox b = new BoundingBox();
 				b.IncorporateBoundingBox(ca.BBox);

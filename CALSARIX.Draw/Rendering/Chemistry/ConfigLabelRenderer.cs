@@ -161,7 +161,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             CanvasText cText1 = this.molRenderer.GetTextwithStyleAndFamily(cLabel,
                 this, textXYZ.x, textXYZ.y, (float)fontSize, text,
-                9, color,
+                CanvasText.TopLeft, color,
                 null, fontStyle, fontFamily);
             if (resetLabelPosition)
             {

@@ -259,7 +259,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     Point3d startPt = molRenderer.GetSequenceUnitPosition (seqUnit, seq, textWidth, spacing, blockSpacing, lineSpacing);
                     startPt.x -= spacing/2;
                     int index = (i-1) * this.prefs.SequenceGroupWrapSize + 1;
-                    CanvasText linesText = molRenderer.GetTextwithStyleAndFamily (seq, this, startPt.x, startPt.y, fontSize, index.ToString (), 33, selColor, null, fStyle, fFamily);
+                    CanvasText linesText = molRenderer.GetTextwithStyleAndFamily (seq, this, startPt.x, startPt.y, fontSize, index.ToString (), CanvasText.TopRight, selColor, null, fStyle, fFamily);
                     linesText.Selectable = true;
                     linesText.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                     rectP.Add (linesText); 
@@ -295,7 +295,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     Point3d startPt = molRenderer.GetSequenceUnitPosition (seqUnit, seq, textWidth, spacing, blockSpacing, lineSpacing);
                     startPt.y -= lineSpacing/2;
                     int index = i * prefs.SequenceGroupBlockSize;
-                    CanvasText blocksText = molRenderer.GetTextwithStyleAndFamily (seq, this, startPt.x, startPt.y, fontSize, index.ToString(), 9, selColor, null, fStyle, fFamily);
+                    CanvasText blocksText = molRenderer.GetTextwithStyleAndFamily (seq, this, startPt.x, startPt.y, fontSize, index.ToString(), CanvasText.TopLeft, selColor, null, fStyle, fFamily);
                     blocksText.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                     rectP.Add (blocksText);
                 }
