@@ -2044,15 +2044,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		private void AddOrbital(Atom a, List<CanvasObject> toReturn, double crr, Point dir, Point p)
         {
 			// Two circles of radius crr are placed on either side of p, perpendicular to dir.
-			CanvasCircle sel2 = new CanvasCircle(p.x + (dir.y * crr), p.y - (dir.x * crr), crr, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
-			sel2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-			sel2.Selectable = false;
-			toReturn.Add(sel2);
+			CanvasCircle orbitalCircle = new CanvasCircle(p.x + (dir.y * crr), p.y - (dir.x * crr), crr, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
+			orbitalCircle.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
+			orbitalCircle.Selectable = false;
+			toReturn.Add(orbitalCircle);
 
-			sel2 = new CanvasCircle(p.x - (dir.y * crr), p.y + (dir.x * crr), crr, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
-			sel2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-			sel2.Selectable = false;
-			toReturn.Add(sel2);
+			orbitalCircle = new CanvasCircle(p.x - (dir.y * crr), p.y + (dir.x * crr), crr, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
+			orbitalCircle.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
+			orbitalCircle.Selectable = false;
+			toReturn.Add(orbitalCircle);
 
 			// now add a small arc between them
 			Point pOld = new Point(p.x, p.y - (dir.x / 2));
@@ -2066,15 +2066,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		private void AddPairDots(Atom a, List<CanvasObject> toReturn, double crr, Point dir, Point p)
 		{
 			// Two dots of fixed radius 9: one at p and one offset by crr perpendicular to dir.
-			CanvasCircle sel2 = new CanvasCircle(p.x + (dir.y * crr), p.y - (dir.x * crr), 9 , a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
-			sel2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-			sel2.Selectable = false;
-			toReturn.Add(sel2);
+			CanvasCircle dot = new CanvasCircle(p.x + (dir.y * crr), p.y - (dir.x * crr), 9 , a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
+			dot.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
+			dot.Selectable = false;
+			toReturn.Add(dot);
 
-			sel2 = new CanvasCircle(p.x , p.y , 9, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
-			sel2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
-			sel2.Selectable = false;
-			toReturn.Add(sel2);
+			dot = new CanvasCircle(p.x , p.y , 9, a.PenColor.Equals(Color.Empty) ? Color.Black : a.PenColor, Color.Empty);
+			dot.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
+			dot.Selectable = false;
+			toReturn.Add(dot);
 		}
 		private void AddPairLine(Atom a, List<CanvasObject> toReturn, double crr, Point dir, Point p)
         {

@@ -125,14 +125,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     // A carriage return just before each break is dropped from the line.
                     cur_line = noText.Substring(0, noText.IndexOf(invalid_structure_string)).TrimEnd('\r');
                     noText = noText.Substring(noText.IndexOf(invalid_structure_string) + 1);
-                    CanvasText textObj2 = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, cur_line, CanvasText.Left, fontFamily, FontStyle.Regular, penColor);
+                    CanvasText lineText = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, cur_line, CanvasText.Left, fontFamily, FontStyle.Regular, penColor);
 
-                    textObj2.Selectable = false;
+                    lineText.Selectable = false;
 
-                    objs.Add(textObj2);
+                    objs.Add(lineText);
 
                     //Accumulate the bounding box
-                    BoundingBox bbox = textObj2.BBox;
+                    BoundingBox bbox = lineText.BBox;
                     noBbox.IncorporateBoundingBox(bbox);
                 }
                 if (noText.Length > 0)
@@ -145,14 +145,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             }
             else
             {
-                CanvasText textObj2 = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, noText, CanvasText.Left, fontFamily, FontStyle.Regular, penColor);
+                CanvasText labelText = new CanvasText(noxyz.x, noxyz.y, (float)fontSize, molRenderer, noText, CanvasText.Left, fontFamily, FontStyle.Regular, penColor);
 
-                textObj2.Selectable = false;
-                objs.Add(textObj2);
+                labelText.Selectable = false;
+                objs.Add(labelText);
 
 
                 //Accumulate the bounding box
-                BoundingBox bbox = textObj2.BBox;
+                BoundingBox bbox = labelText.BBox;
                 noBbox.IncorporateBoundingBox(bbox);
             }
             return GenerateNoStructureBoundingBox(objs, textObj, noBbox);
