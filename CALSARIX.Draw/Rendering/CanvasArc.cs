@@ -250,18 +250,18 @@ namespace CALSARIX.Draw.Rendering
             tmp_gp.AddArc((float)p1.x, (float)p1.y, frameWidth, frameHeight, (float)(dang_calc_start * 180.0 / System.Math.PI), (float)(sweep_angle * 180.0 / Math.PI));
 
 
-            Matrix tmpm2 = null;
+            Matrix rotation = null;
 
             if (centerOfRotation != null)
             {
 
-                tmpm2 = new Matrix(1, 0, 0, 1, 0, 0);
+                rotation = new Matrix(1, 0, 0, 1, 0, 0);
                 PointF tmp = new PointF((float)centerOfRotation.x, (float)centerOfRotation.y);
 
                 // The negated radian angle is turned into degrees for RotateAt.
-                tmpm2.RotateAt((float)(-angle * 180.0 / System.Math.PI), tmp);
+                rotation.RotateAt((float)(-angle * 180.0 / System.Math.PI), tmp);
 
-                tmp_gp.Transform(tmpm2);
+                tmp_gp.Transform(rotation);
             }
 
             // draw the object
@@ -278,10 +278,10 @@ namespace CALSARIX.Draw.Rendering
 
                 FirstArrowHead.PrepareObjectPath(gp);
 
-                if (tmpm2 != null)
+                if (rotation != null)
                 {
                     // Arrowheads get the same rotation so they stay on the rotated arc.
-                    gp.Transform(tmpm2);
+                    gp.Transform(rotation);
                 }
 
 
@@ -296,9 +296,9 @@ namespace CALSARIX.Draw.Rendering
 
                 LastArrowHead.PrepareObjectPath(gp);
 
-                if (tmpm2 != null)
+                if (rotation != null)
                 {
-                    gp.Transform(tmpm2);
+                    gp.Transform(rotation);
                 }
 
                 LastArrowHead.PaintObjectPath(g, gp, shadowColor);
@@ -334,17 +334,17 @@ namespace CALSARIX.Draw.Rendering
 
                 gp.AddArc((float)p1.x, (float)p1.y, frameWidth, frameHeight, (float)(dang_calc_start * 180.0 / System.Math.PI), (float)(sweep_angle * 180.0 / Math.PI));
 
-                Matrix tmpm2 = null;
+                Matrix rotation = null;
 
                 if (centerOfRotation != null)
                 {
 
-                    tmpm2 = new Matrix(1, 0, 0, 1, 0, 0);
+                    rotation = new Matrix(1, 0, 0, 1, 0, 0);
                     PointF tmp = new PointF((float)centerOfRotation.x, (float)centerOfRotation.y);
 
-                    tmpm2.RotateAt((float)(-angle * 180.0 / System.Math.PI), tmp);
+                    rotation.RotateAt((float)(-angle * 180.0 / System.Math.PI), tmp);
 
-                    gp.Transform(tmpm2);
+                    gp.Transform(rotation);
                 }
             }
 

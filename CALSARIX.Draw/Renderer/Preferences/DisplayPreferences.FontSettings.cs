@@ -1101,8 +1101,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
                     // whose inch measure times 3 equals the plain number. For example, 1/6 inch
                     // gives 0.5. The unit value is rewritten only when the two disagree, so the
                     // two forms stay in step.
-                    double d = (_sequenceSpacingWithUnit.NumberInInch * 3.0);
-                    if (value != d)
+                    double unitSequenceSpacing = (_sequenceSpacingWithUnit.NumberInInch * 3.0);
+                    if (value != unitSequenceSpacing)
                     {
                         _sequenceSpacingWithUnit.SetValueInObjectUnit(value);
                     }

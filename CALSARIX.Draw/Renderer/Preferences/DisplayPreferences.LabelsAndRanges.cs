@@ -760,10 +760,10 @@ namespace CALSARIX.Draw.Renderer.Preferences
                             throw new ArgumentException(@"Invalid range. Allowed values are 0 to 1,000 angstroms or 0 to 100%.");
                         }
                     }
-                    var fd = IsDistanceRangePercentage ? "%" : "";
+                    var percentSuffix = IsDistanceRangePercentage ? "%" : "";
                     // Stored text is rebuilt from the parsed number, so " 20.0 % " is not accepted
                     // (the space before % fails parsing), but "20.0%" is stored as "20%".
-                    _defaultDistanceRange = DefaultDistanceRangeVal.ToString() + fd;
+                    _defaultDistanceRange = DefaultDistanceRangeVal.ToString() + percentSuffix;
                     RaisePropertiesChangedEvent();
                 }
             }
@@ -851,10 +851,10 @@ namespace CALSARIX.Draw.Renderer.Preferences
                             throw new ArgumentException(@"Invalid range. Allowed values are 0 to 180 degrees or 0 to 100%.");
                         }
                     }
-                    var fd = IsAngleRangePercentage ? "%" : "";
+                    var percentSuffix = IsAngleRangePercentage ? "%" : "";
                     // Formats without a culture argument, so this uses the thread culture, as the
                     // getter and the parser do.
-                    _defaultAngleRange = DefaultAngleRangeVal.ToString() + fd;
+                    _defaultAngleRange = DefaultAngleRangeVal.ToString() + percentSuffix;
                     RaisePropertiesChangedEvent();
                 }
             }
@@ -955,8 +955,8 @@ namespace CALSARIX.Draw.Renderer.Preferences
                             throw new ArgumentException(@"Invalid range. Allowed values are 0 to 1,000 angstroms or 0 to 10,000%.");
                         }
                     }
-                    var fd = IsRMSRangePercentage ? "%" : "";
-                    _defaultRMSRange = DefaultRMSRangeVal.ToString() + fd;
+                    var percentSuffix = IsRMSRangePercentage ? "%" : "";
+                    _defaultRMSRange = DefaultRMSRangeVal.ToString() + percentSuffix;
                     RaisePropertiesChangedEvent();
                 }
             }

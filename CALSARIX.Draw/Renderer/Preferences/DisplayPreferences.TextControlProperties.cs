@@ -742,8 +742,8 @@ public partial class DisplayPreferences : IPreferences
         {
             // a writable copy: Mono's FontConverter hands back the read-only collection itself
             PropertyDescriptorCollection baseProps = new PropertyDescriptorCollection(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Cast<PropertyDescriptor>(base.GetProperties(context, value, attributes))));
-            PropertyDescriptor propToRemove = null;
-            PropertyDescriptor propToRemove2 = null;
+            PropertyDescriptor gdiCharSetProp = null;
+            PropertyDescriptor gdiVerticalFontProp = null;
 
             // Descriptors are only recorded during the loop and removed afterwards, because the
             // collection cannot be modified while it is being enumerated.
@@ -752,14 +752,14 @@ public partial class DisplayPreferences : IPreferences
                 // Hides the GDI charset and vertical-font sub-properties of a font in the property
                 // grid.
                 if (prop.Name.Equals("GdiCharSet"))
-                    propToRemove = prop;
+                    gdiCharSetProp = prop;
                 else if (prop.Name.Equals("GdiVerticalFont"))
-                    propToRemove2 = prop;
+                    gdiVerticalFontProp = prop;
             }
-            if (propToRemove != null)
-                baseProps.Remove(propToRemove);
-            if (propToRemove2 != null)
-                baseProps.Remove(propToRemove2);
+            if (gdiCharSetProp != null)
+                baseProps.Remove(gdiCharSetProp);
+            if (gdiVerticalFontProp != null)
+                baseProps.Remove(gdiVerticalFontProp);
             return baseProps;
         }
 

@@ -62,16 +62,16 @@ namespace CALSARIX.Draw.Renderer.Preferences
 		{
 			// A setting is hidden when it has no category, the default category, or the
 			// "__hidden__" category.
-			bool test = false;
+			bool hidden = false;
 			if (g == null)
-				test = true;
+				hidden = true;
 			else if (g.Category == null)
-				test = true;
+				hidden = true;
 			else if (CategoryAttribute.Default.Category.Equals(g.Category))
-				test = true;
+				hidden = true;
 			else if ("__hidden__".Equals(g.Category))
-				test = true;				
-			return test;
+				hidden = true;				
+			return hidden;
 		}
 
 		/// <summary>
