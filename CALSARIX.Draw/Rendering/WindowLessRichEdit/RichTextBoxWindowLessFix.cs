@@ -476,12 +476,12 @@ namespace CALSARIX.Draw.Rendering.WindowLessRichEdit
 							SetCharSuperSubEffect(RichEd.CFM_SUPERSCRIPT | RichEd.CFM_SUBSCRIPT, RichEd.CFE_SUPERSCRIPT);
 						}
 						if (formula_check_state != CheckState.Checked) {
-							string s_state;
-							GetRtf(false, false, out s_state);
+							string rtf_before;
+							GetRtf(false, false, out rtf_before);
 							SetCharSuperSubEffect(RichEd.CFM_SUPERSCRIPT | RichEd.CFM_SUBSCRIPT, RichEd.CFE_SUBSCRIPT);
-							string s_state2;
-							GetRtf(false, false, out s_state2);
-							s_state = s_state2;
+							string rtf_after;
+							GetRtf(false, false, out rtf_after);
+							rtf_before = rtf_after;
 						}
                     } else {
 						if (exponent_check_state == CheckState.Checked) {
