@@ -37,9 +37,9 @@ namespace CALSARIX.Draw.Rendering
 #region setdpi
 				// EM_FORMATRANGE takes its rectangles in twips, 1440 per inch. At 96 dpi a
 				// 100-pixel edge becomes 1500 twips.
-				int textdpi_to_useless_outdpi = 1440;
+				int twipsPerInch = 1440;
 				SafeNativeMethods.FORMATRANGE fmtRange = new SafeNativeMethods.FORMATRANGE();
-				double dpiconv = textdpi_to_useless_outdpi / (double)dpi;
+				double dpiconv = twipsPerInch / (double)dpi;
 
 				SafeNativeMethods.RECT rc;
 
