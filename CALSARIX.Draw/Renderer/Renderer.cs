@@ -1777,7 +1777,7 @@ namespace CALSARIX.Draw.Renderer
 				BoundingBox box = renderer.GetStructureBoundingBox();
 				Graphics graphics = this.CreateGraphics();
 				float savedControlScale = renderer.MatrixHelper.ControlScale;
-				renderer.MatrixHelper.ControlScale = (720.0f / (float)graphics.DpiX + 720.0f / (float)graphics.DpiY) / 2.0f;
+				renderer.MatrixHelper.ControlScale = (Canvas.OBJECTUNITSPERINCH / (float)graphics.DpiX + Canvas.OBJECTUNITSPERINCH / (float)graphics.DpiY) / 2.0f;
 				int width = (int)renderer.screendistance(box.Width);
 				int height = (int)renderer.screendistance(box.Height);
 				IntPtr hdc = graphics.GetHdc();

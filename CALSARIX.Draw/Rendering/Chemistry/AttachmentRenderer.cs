@@ -128,7 +128,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             {
                 double labelHeight = a.MarginWidth > 0 ?
                     (double)a.MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT :
-                    prefs.TextBorder * 720.0 / 3.0;
+                    prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3.0;
                 molRenderer.ClipLineToCanvasText(obstacles, basepoint, apos, labelHeight);
                 normBondLength = 0;
             }

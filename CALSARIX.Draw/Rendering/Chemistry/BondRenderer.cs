@@ -497,12 +497,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     p0 = new Point3d(p0);
                     // A cross bond leaves its label vertically. Clipping therefore aims at a point
                     // one average bond length straight above (in y) the end, not at the other end.
-                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(p0.x, p0.y + this.AverageBondLength), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(p0.x, p0.y + this.AverageBondLength), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
                 if (molRenderer.HasVisibleObjects(cobs1))
                 {
                     p1 = new Point3d(p1);
-                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(p1.x, p1.y + this.AverageBondLength), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(p1.x, p1.y + this.AverageBondLength), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
             }
             else if (isWrappingSequenceBond)
@@ -514,12 +514,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 if (molRenderer.HasVisibleObjects(cobs0))
                 {
                     p0 = new Point3d(p0);
-                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(left_to_right ? p0.x + this.AverageBondLength : p0.x - this.AverageBondLength, p0.y), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(left_to_right ? p0.x + this.AverageBondLength : p0.x - this.AverageBondLength, p0.y), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
                 if (molRenderer.HasVisibleObjects(cobs1))
                 {
                     p1 = new Point3d(p1);
-                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(left_to_right ? p1.x - this.AverageBondLength : p1.x + this.AverageBondLength, p1.y), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(left_to_right ? p1.x - this.AverageBondLength : p1.x + this.AverageBondLength, p1.y), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
             }
             else
@@ -529,13 +529,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     // The per-atom margin is stored in sketch units and converted to object units.
                     // Without a margin the default is TextBorder * 240; for example, 0.05 gives
                     // 12.
-                    double b0 = atom0.MarginWidth > 0 ? (double)atom0.MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * 720 / 3;
+                    double b0 = atom0.MarginWidth > 0 ? (double)atom0.MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3;
                     p0 = new Point3d(p0);
                     molRenderer.ClipLineToCanvasText(cobs0, p0, p1, b0);
                 }
                 if (HasVisibleNonAAMObjects(cobs1))
                 {
-                    double b0 = atom1.MarginWidth > 0 ? (double)atom1.MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * 720 / 3;
+                    double b0 = atom1.MarginWidth > 0 ? (double)atom1.MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3;
                     p1 = new Point3d(p1);
                     molRenderer.ClipLineToCanvasText(cobs1, p1, p0, b0);
                 }
@@ -1455,12 +1455,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 if (molRenderer.HasVisibleObjects(cobs0))
                 {
                     p0 = new Point3d(p0);
-                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(p0.x, p0.y + this.AverageBondLength), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(p0.x, p0.y + this.AverageBondLength), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
                 if (molRenderer.HasVisibleObjects(cobs1))
                 {
                     p1 = new Point3d(p1);
-                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(p1.x, p1.y + this.AverageBondLength), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(p1.x, p1.y + this.AverageBondLength), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
             }
             else if (isWrappingSequenceBond)
@@ -1470,25 +1470,25 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 if (molRenderer.HasVisibleObjects(cobs0))
                 {
                     p0 = new Point3d(p0);
-                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(left_to_right ? p0.x + this.AverageBondLength : p0.x - this.AverageBondLength, p0.y), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs0, p0, new Point3d(left_to_right ? p0.x + this.AverageBondLength : p0.x - this.AverageBondLength, p0.y), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
                 if (molRenderer.HasVisibleObjects(cobs1))
                 {
                     p1 = new Point3d(p1);
-                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(left_to_right ? p1.x - this.AverageBondLength : p1.x + this.AverageBondLength, p1.y), prefs.TextBorder * 720 / 3);
+                    molRenderer.ClipLineToCanvasText(cobs1, p1, new Point3d(left_to_right ? p1.x - this.AverageBondLength : p1.x + this.AverageBondLength, p1.y), prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3);
                 }
             }
             else
             {
                 if (HasVisibleNonAAMObjects(cobs0))
                 {
-                    var b0 = atom0.MarginWidth > 0 ? (double) atom0.MarginWidth/SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT: prefs.TextBorder * 720 / 3;
+                    var b0 = atom0.MarginWidth > 0 ? (double) atom0.MarginWidth/SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT: prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3;
                     p0 = new Point3d( p0 );
                     molRenderer.ClipLineToCanvasText(cobs0, p0, p1, b0);
                 }
                 if (HasVisibleNonAAMObjects(cobs1))
                 {
-                    var b0 = atom1.MarginWidth > 0 ? (double) atom1.MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * 720 / 3;
+                    var b0 = atom1.MarginWidth > 0 ? (double) atom1.MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3;
                     p1 = new Point3d( p1 );
                     molRenderer.ClipLineToCanvasText(cobs1, p1, p0, b0);
                 }
@@ -3074,12 +3074,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
                 if (molRenderer.HasVisibleObjects(f1set))
                 {
-                    double clipa = (b.GetAtom(0)).MarginWidth > 0 ? (double)b.GetAtom(0).MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * 720 / 3;
+                    double clipa = (b.GetAtom(0)).MarginWidth > 0 ? (double)b.GetAtom(0).MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3;
                     molRenderer.ClipLineToCanvasText(f1set, f1, f2, clipa);
                 }
                 if (molRenderer.HasVisibleObjects(f2set))
                 {
-                    double clipa = (b.GetAtom(1)).MarginWidth > 0 ? (double)b.GetAtom(1).MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * 720 / 3;
+                    double clipa = (b.GetAtom(1)).MarginWidth > 0 ? (double)b.GetAtom(1).MarginWidth / SkcWriter.SKETCH_UNITS_PER_OBJECT_UNIT : prefs.TextBorder * Canvas.OBJECTUNITSPERINCH / 3;
                     molRenderer.ClipLineToCanvasText(f2set, f2, f1, clipa);
                 }
 
