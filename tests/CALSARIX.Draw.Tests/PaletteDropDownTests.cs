@@ -7,7 +7,7 @@ using Xunit;
 
 namespace CALSARIX.Draw.Tests
 {
-    // Issue 23: a click on the arrow of a palette button below the first row opens its drop-down, and its Benzene is picked.
+    // A click on the arrow of a palette button below the first row opens its drop-down, and its Benzene is picked.
     public class PaletteDropDownTests
     {
         const BindingFlags Any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance;

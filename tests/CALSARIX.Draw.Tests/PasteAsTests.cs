@@ -5,7 +5,7 @@ using Xunit;
 
 namespace CALSARIX.Draw.Tests
 {
-    // Issue 25: Edit > Paste As > Structure with a SMILES on the clipboard inserts the structure.
+    // Edit > Paste As > Structure with a SMILES on the clipboard inserts the structure.
     public class PasteAsTests
     {
         [Fact]

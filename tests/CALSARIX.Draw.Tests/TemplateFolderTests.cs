@@ -4,7 +4,7 @@ using Xunit;
 
 namespace CALSARIX.Draw.Tests
 {
-    // Issue 23: deploying the templates copies the install folder's Rings into the user's template folder as Rings.
+    // Deploying the templates copies the install folder's Rings into the user's template folder as Rings.
     public class TemplateFolderTests
     {
         [Fact]
