@@ -38,23 +38,23 @@ namespace Seltezo.Draw.StructureResolver.NameService.DGWeb
         {
             try
             {
-                bool flag = false;
+                bool connectionExists = false;
                 System.Net.IPAddress[] addresses = System.Net.Dns.GetHostAddresses(Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default.ConnectionTestFQDN);
                 foreach (System.Net.IPAddress IpAddress in addresses)
                 {
                     if (IpAddress.ToString() == Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default.ConnectionTestIP) 
-                    { flag = true; 
+                    { connectionExists = true; 
                         break;
                     }
                 } 
 
-                if (flag == false && (addresses.GetLength(0)) > 0)
+                if (connectionExists == false && (addresses.GetLength(0)) > 0)
                 {
                     Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default.ConnectionTestIP = addresses[0].ToString();
                     Seltezo.Draw.StructureResolver.NameService.DGWeb.Properties.Settings.Default.Save();
-                    flag = true;
+                    connectionExists = true;
                 }
-                return flag;
+                return connectionExists;
             }
             catch { return false; }
         }
