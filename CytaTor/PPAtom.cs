@@ -386,8 +386,7 @@ namespace CytaTor {
             PPAtom_getLabel_JNA(m_handle, out outputData, out outputDataSize);
             // The conversion uses the length returned by the native call rather than scanning for
             // a terminator.
-            string toReturn = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return toReturn;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         //void AppendLabel (char * label);
@@ -528,8 +527,7 @@ namespace CytaTor {
             Int32 outputDataSize;
             // Same pointer-and-length pattern as GetLabel. The return code is ignored.
             PPAtom_getNonStandardType_JNA(m_handle, out outputData, out outputDataSize);
-            string toReturn = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return toReturn;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         //bool HasNonStandardType ();
@@ -889,8 +887,7 @@ namespace CytaTor {
             Int32 outputDataSize;
             // Same pointer-and-length pattern. testIndex is passed through unchecked.
             PPAtom_getTestDescription_JNA(m_handle, testIndex, out outputData, out outputDataSize);
-            string toReturn = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return toReturn;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         //char * GetTestString (int testIndex);
@@ -899,8 +896,7 @@ namespace CytaTor {
             Int32 outputDataSize;
             // Same pointer-and-length pattern as GetTestDescription.
             PPAtom_getTestString_JNA(m_handle, testIndex, out outputData, out outputDataSize);
-            string toReturn = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return toReturn;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
     //End of Atom::InterfaceClass wrapping
     }

@@ -140,8 +140,7 @@ namespace CytaTor
                 m_ppException.Throw();
 			// The result holds numFpIntegerBits integers copied from the native buffer; the name
 			// returned alongside it is not used here.
-			int[] fp = NativeUtils.GetIntArrayFromIntPtr(fpIntegerBits, numFpIntegerBits);
-            return fp;
+			return NativeUtils.GetIntArrayFromIntPtr(fpIntegerBits, numFpIntegerBits);
 		}
 
         public override int[] CalcFingerprint(Reaction rxn)
@@ -156,8 +155,7 @@ namespace CytaTor
                         out name, out nameLength, out fpIntegerBits, out numFpIntegerBits, m_ppException.GetHandle());
             if (ret == 0)
                 m_ppException.Throw();
-			int[] fp = NativeUtils.GetIntArrayFromIntPtr(fpIntegerBits, numFpIntegerBits);
-            return fp;
+			return NativeUtils.GetIntArrayFromIntPtr(fpIntegerBits, numFpIntegerBits);
 		}
 
 		public override string GetFingerprintName()

@@ -459,8 +459,7 @@ namespace CytaTor
         /// </summary>
         string GetColorStringFromRGB(int r, int g, int b)
         {
-            string colorString = String.Concat(r, ",", g, ",", b);
-            return colorString;
+            return String.Concat(r, ",", g, ",", b);
         }
 
         /// <summary>
@@ -492,8 +491,7 @@ namespace CytaTor
                 m_ppException.Throw();
             // Copies dataLength bytes from the native buffer into a new array, so the result does
             // not depend on native memory after this call returns.
-            byte[] imageBytes = NativeUtils.GetBytesFromIntPtr(ptr, dataLength);
-            return imageBytes;
+            return NativeUtils.GetBytesFromIntPtr(ptr, dataLength);
         }
 
         /// <summary>
@@ -521,8 +519,7 @@ namespace CytaTor
             if (ret == 0)
                 m_ppException.Throw();
             // Copies the native bytes into a managed array of length dataLength.
-            byte[] imageBytes = NativeUtils.GetBytesFromIntPtr(ptr, dataLength);
-            return imageBytes;
+            return NativeUtils.GetBytesFromIntPtr(ptr, dataLength);
         }
 
         public override void SetSVGFont(string svgFont)

@@ -163,22 +163,19 @@ namespace CytaTor
         public override string GetName()
         {
             PPCustomData_getName_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetValue()
         {
             PPCustomData_getValue_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetVariable()
         {
             PPCustomData_getVariable_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override double GetX()
@@ -212,8 +209,7 @@ namespace CytaTor
         public override string GetOwnerSgroupType(int ownerIndex)
         {
             PPCustomData_getOwnerSgroupType_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         /// <summary>
@@ -238,50 +234,43 @@ namespace CytaTor
         public override string GetQueryType()
         {
             PPCustomData_getQueryType_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetQueryOp()
         {
             PPCustomData_getQueryOp_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetFieldType()
         {
             PPCustomData_getFieldType_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetUnits()
         {
             PPCustomData_getUnits_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetDisplay()
         {
             PPCustomData_getDisplay_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetPlacement()
         {
             PPCustomData_getPlacement_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         public override string GetDisplayUnits()
         {
             PPCustomData_getDisplayUnits_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
         /// <summary>
@@ -291,8 +280,7 @@ namespace CytaTor
         public override string GetNumDisplayChars()
         {
             PPCustomData_getNumDisplayChars_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
-            String output = NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
-            return output;
+            return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
 

@@ -49,8 +49,7 @@ namespace CytaTor
             CaldaDexAPIException_GetReason(m_handle, out IntPtr reasonChar, out Int32 reasonLength);
             byte[] buffer = new byte[reasonLength];
             Marshal.Copy(reasonChar, buffer, 0, reasonLength);
-            var str = System.Text.Encoding.ASCII.GetString(buffer);
-            return str;
+            return System.Text.Encoding.ASCII.GetString(buffer);
         }
 
         public int GetHandle()

@@ -349,8 +349,7 @@ namespace CytaTor
 
 			// The same native write as WriteMoleculeBinary, but its output is turned into a
 			// string.
-			string sRet = NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
-			return sRet;
+			return NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
 		}    
 
 		public override string GetInChIKey() 
@@ -361,8 +360,7 @@ namespace CytaTor
 			// checked here, and m_ppException is not involved.
 			PPMolIO_GetInChIKey_JNA(m_handle, out bufferPtr, out bufferSize);
 
-			string sRet = NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
-			return sRet;
+			return NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
 		}    
 
 		public override string GetInChIAuxInfo() 
@@ -373,8 +371,7 @@ namespace CytaTor
 			// GetInChIKey.
 			PPMolIO_GetInChIAuxInfo_JNA(m_handle, out bufferPtr, out bufferSize);
 
-			string sRet = NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
-			return sRet;
+			return NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
 		}    
 
 		public override byte[] WriteReactionBinary(Reaction rxn, FormatType formatType) 
@@ -405,8 +402,7 @@ namespace CytaTor
 			if (ret == 0)
 				m_ppException.Throw();
 
-			string sRet = NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
-			return sRet;
+			return NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
 		}    
 
 		public override string WriteRDHeader() 
@@ -814,8 +810,7 @@ namespace CytaTor
 			if (ret == 0)
 				m_ppException.Throw();
 
-			string sRet = NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
-			return sRet;
+			return NativeUtils.GetStringFromIntPtr(bufferPtr, bufferSize);
 		}    
 
 		public override byte[] Base64DecodeData(string data) 

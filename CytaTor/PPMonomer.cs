@@ -126,13 +126,11 @@ namespace CytaTor
         /// </summary>
         public override int[] GetAtoms() {
             PPMonomer_getAtoms_JNA(m_handle, out IntPtr ptr, out int len);
-            int[] atoms = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return atoms;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
         public override int[] GetBonds() {
             PPMonomer_getBonds_JNA(m_handle, out IntPtr ptr, out int len);
-            int[] bonds = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return bonds;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
 
         /// <summary>

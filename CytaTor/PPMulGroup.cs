@@ -139,23 +139,19 @@ namespace CytaTor
         /// </summary>
         public override int[] GetInternalAtoms() {
             PPMulGroup_getInternalAtoms_JNA(m_handle, out IntPtr ptr, out int len);
-            int[] atoms = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return atoms;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
         public override int[] GetUniqueAtoms() {
             PPMulGroup_getUniqueAtoms_JNA(m_handle, out IntPtr ptr, out int len);
-            int[] atoms = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return atoms;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
         public override int[] GetInternalBonds() {
             PPMulGroup_getInternalBonds_JNA(m_handle, out IntPtr ptr, out int len);
-            int[] bonds = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return bonds;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
         public override int[] GetLinkBonds() {
             PPMulGroup_getLinkBonds_JNA(m_handle, out IntPtr ptr, out int len);
-            int[] bonds = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return bonds;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
 
         /// <summary>
@@ -182,8 +178,7 @@ namespace CytaTor
         public override string GetVariableRepeat(){
 
             PPMulGroup_getVariableRepeat_JNA(m_handle, out IntPtr ptr, out int len);
-            string result = NativeUtils.GetStringFromIntPtr(ptr, len);
-            return result;
+            return NativeUtils.GetStringFromIntPtr(ptr, len);
         }
 
         public override int GetNumBrackets() { return PPMulGroup_getNumBrackets(m_handle); }

@@ -116,8 +116,7 @@ namespace CytaTor
 			System.IntPtr valueStr;
 			int valueStrLen;
 			PPSCSRSeqAtom_getAtomLabel_JNA(m_handle, out valueStr, out valueStrLen);
-			string returnvalue = NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
-			return returnvalue;
+			return NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
 		}
 
 		public override string GetTemplateClass()
@@ -125,8 +124,7 @@ namespace CytaTor
 			System.IntPtr valueStr;
 			int valueStrLen;
 			PPSCSRSeqAtom_getTemplateClass_JNA(m_handle, out valueStr, out valueStrLen);
-			string returnvalue = NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
-			return returnvalue;
+			return NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
 		}
 
 		public override string GetAttachmentLabel(int index)
@@ -134,8 +132,7 @@ namespace CytaTor
 			System.IntPtr valueStr;
 			int valueStrLen;
 			PPSCSRSeqAtom_getAttachmentLabel_JNA(m_handle, index, out valueStr, out valueStrLen);
-			string returnvalue = NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
-			return returnvalue;
+			return NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
 		}
 
 		/// <summary>

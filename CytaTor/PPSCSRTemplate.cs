@@ -96,8 +96,7 @@ namespace CytaTor
 			System.IntPtr valueStr;
 			int valueStrLen;
 			PPSCSRTemplate_getTemplateClass_JNA(m_handle, out valueStr, out valueStrLen);
-			string returnvalue = NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
-			return returnvalue;
+			return NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
 		}
 
 		public override string GetName()
@@ -105,8 +104,7 @@ namespace CytaTor
 			System.IntPtr nameStr;
 			int nameStrLen;
 			PPSCSRTemplate_getName_JNA(m_handle, out nameStr, out nameStrLen);
-				string returnvalue = NativeUtils.GetStringFromIntPtr(nameStr, nameStrLen);
-			return returnvalue;
+				return NativeUtils.GetStringFromIntPtr(nameStr, nameStrLen);
 		}
 
 		public override string GetAltName()
@@ -114,8 +112,7 @@ namespace CytaTor
 			System.IntPtr altNameStr;
 			int altNameStrLen;
 			PPSCSRTemplate_getAltName_JNA(m_handle, out altNameStr, out altNameStrLen);
-			string returnvalue = NativeUtils.GetStringFromIntPtr(altNameStr, altNameStrLen);
-			return returnvalue;
+			return NativeUtils.GetStringFromIntPtr(altNameStr, altNameStrLen);
 		}
 	}
 }

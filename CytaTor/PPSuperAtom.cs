@@ -157,8 +157,7 @@ namespace CytaTor
             // The native side hands back a pointer and a length instead of a terminated string;
             // both are needed to build the managed copy.
             PPSuperAtom_getLabel_JNA(m_handle, out ptr, out len);
-            string str = NativeUtils.GetStringFromIntPtr(ptr, len);
-            return str;
+            return NativeUtils.GetStringFromIntPtr(ptr, len);
         }
 
         public override string GetClassName()
@@ -166,8 +165,7 @@ namespace CytaTor
             IntPtr ptr;
             int len;
             PPSuperAtom_getClassName_JNA(m_handle, out ptr, out len);
-            string str = NativeUtils.GetStringFromIntPtr(ptr, len);
-            return str;
+            return NativeUtils.GetStringFromIntPtr(ptr, len);
         }
 
         public override bool GetIsExpanded()
@@ -195,8 +193,7 @@ namespace CytaTor
             IntPtr ptr;
             int len;
             PPSuperAtom_getAtoms_JNA(m_handle, out ptr, out len);
-            int[] ret = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return ret;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
 
         public override int GetAtom(int index)
@@ -217,8 +214,7 @@ namespace CytaTor
             IntPtr ptr;
             int len;
             PPSuperAtom_getLinkBonds_JNA(m_handle, out ptr, out len);
-            int[] ret = NativeUtils.GetIntArrayFromIntPtr(ptr, len);
-            return ret;
+            return NativeUtils.GetIntArrayFromIntPtr(ptr, len);
         }
 
         public override int GetLinkBond(int index)
@@ -250,8 +246,7 @@ namespace CytaTor
             IntPtr ptr;
             int len;
             PPSuperAtom_getAttachmentPointLabel_JNA(m_handle, attachmentPointIndex, out ptr, out len);
-            string str = NativeUtils.GetStringFromIntPtr(ptr, len);
-            return str;
+            return NativeUtils.GetStringFromIntPtr(ptr, len);
         }
 
         /// <summary>

@@ -193,8 +193,7 @@ namespace CytaTor
 				m_ppException.Throw();
 
 			// Built from the native pointer and the count it returned.
-			int[] integerBits = NativeUtils.GetIntArrayFromIntPtr( bits, numBits );
-			return integerBits;
+			return NativeUtils.GetIntArrayFromIntPtr( bits, numBits );
 		}
 
 		public override int[] CalcFingerprint(Reaction rxn)
@@ -211,8 +210,7 @@ namespace CytaTor
 			if (0 == retVal)
 				m_ppException.Throw();
 
-			int[] integerBits = NativeUtils.GetIntArrayFromIntPtr(bits, numBits);
-			return integerBits;
+			return NativeUtils.GetIntArrayFromIntPtr(bits, numBits);
 		}
 
 		/// <summary>

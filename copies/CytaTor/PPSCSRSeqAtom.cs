@@ -138,22 +138,19 @@ namespace CytaTor
         public override string GetAtomLabel()
         {
             PPSCSRSeqAtom_getAtomLabel_JNA(m_handle, out IntPtr atomLabelStr, out int atomLabelStrLen);
-            String result = NativeUtils.GetStringFromIntPtr(atomLabelStr, atomLabelStrLen);
-            return result;
+            return NativeUtils.GetStringFromIntPtr(atomLabelStr, atomLabelStrLen);
         }
 
         public override string GetTemplateClass()
         {
             PPSCSRSeqAtom_getTemplateClass_JNA(m_handle, out IntPtr valueStr, out int valueStrLen);
-            String result = NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
-            return result;
+            return NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
         }
 
         public override string GetAttachmentLabel(int index)
         {
             PPSCSRSeqAtom_getAttachmentLabel_JNA(m_handle, index, out IntPtr labelStr, out int labelStrLen);
-            String result = NativeUtils.GetStringFromIntPtr(labelStr, labelStrLen);
-            return result;
+            return NativeUtils.GetStringFromIntPtr(labelStr, labelStrLen);
         }
 
         public override void SetAtomLabel(String labelStr)

@@ -103,20 +103,17 @@ namespace CytaTor
         public override String GetTemplateClass()
         {
             PPSCSRTemplate_getTemplateClass_JNA(m_handle, out IntPtr valueStr, out int valueStrLen);
-            String result = NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
-            return result;
+            return NativeUtils.GetStringFromIntPtr(valueStr, valueStrLen);
         }
         public override String GetName()
         {
             PPSCSRTemplate_getName_JNA(m_handle, out IntPtr nameStr, out int nameStrLen);
-            String result = NativeUtils.GetStringFromIntPtr(nameStr, nameStrLen);
-            return result;
+            return NativeUtils.GetStringFromIntPtr(nameStr, nameStrLen);
         }
         public override String GetAltName()
         {
             PPSCSRTemplate_getAltName_JNA(m_handle, out IntPtr altNameStr, out int altNameStrLen);
-            String result = NativeUtils.GetStringFromIntPtr(altNameStr, altNameStrLen);
-            return result;
+            return NativeUtils.GetStringFromIntPtr(altNameStr, altNameStrLen);
         }
     }
 }
