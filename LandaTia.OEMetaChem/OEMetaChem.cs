@@ -104,43 +104,35 @@ public class OEMetaChem {
   /// Native lookups that do not raise errors, so no pending-exception check follows them.
   /// </summary>
   public static uint OEGetLanguageFromString(string lang) {
-    uint ret = OEMetaChemPINVOKE.OEGetLanguageFromString(lang);
-    return ret;
+    return OEMetaChemPINVOKE.OEGetLanguageFromString(lang);
   }
 
   public static string OEGetLanguageString(uint lang) {
-    string ret = OEMetaChemPINVOKE.OEGetLanguageString(lang);
-    return ret;
+    return OEMetaChemPINVOKE.OEGetLanguageString(lang);
   }
 
   public static uint OEGetNameStyleFromString(string style) {
-    uint ret = OEMetaChemPINVOKE.OEGetNameStyleFromString(style);
-    return ret;
+    return OEMetaChemPINVOKE.OEGetNameStyleFromString(style);
   }
 
   public static string OEGetNameStyleString(uint style) {
-    string ret = OEMetaChemPINVOKE.OEGetNameStyleString(style);
-    return ret;
+    return OEMetaChemPINVOKE.OEGetNameStyleString(style);
   }
 
   public static uint OEGetCharSetFromString(string charset) {
-    uint ret = OEMetaChemPINVOKE.OEGetCharSetFromString(charset);
-    return ret;
+    return OEMetaChemPINVOKE.OEGetCharSetFromString(charset);
   }
 
   public static string OEGetCharSetString(uint charset) {
-    string ret = OEMetaChemPINVOKE.OEGetCharSetString(charset);
-    return ret;
+    return OEMetaChemPINVOKE.OEGetCharSetString(charset);
   }
 
   public static uint OEMetaChemGetLexichemVersion() {
-    uint ret = OEMetaChemPINVOKE.OEMetaChemGetLexichemVersion();
-    return ret;
+    return OEMetaChemPINVOKE.OEMetaChemGetLexichemVersion();
   }
 
   public static string OEMetaChemGetLexichemRelease() {
-    string ret = OEMetaChemPINVOKE.OEMetaChemGetLexichemRelease();
-    return ret;
+    return OEMetaChemPINVOKE.OEMetaChemGetLexichemRelease();
   }
 
   /// <summary>
@@ -179,38 +171,31 @@ public class OEMetaChem {
   /// handed to the native side unchanged.
   /// </summary>
   public static uint OEAddToDictionary(string insmi, string name, string delim) {
-    uint ret = OEMetaChemPINVOKE.OEAddToDictionary__SWIG_0(insmi, name, delim);
-    return ret;
+    return OEMetaChemPINVOKE.OEAddToDictionary__SWIG_0(insmi, name, delim);
   }
 
   public static uint OEAddToDictionary(string insmi, string name) {
-    uint ret = OEMetaChemPINVOKE.OEAddToDictionary__SWIG_1(insmi, name);
-    return ret;
+    return OEMetaChemPINVOKE.OEAddToDictionary__SWIG_1(insmi, name);
   }
 
   public static uint OEAddMolFileToDictionary(string molfile, string name) {
-    uint ret = OEMetaChemPINVOKE.OEAddMolFileToDictionary(molfile, name);
-    return ret;
+    return OEMetaChemPINVOKE.OEAddMolFileToDictionary(molfile, name);
   }
 
   public static uint OEAddToNameDictionary(string smi, string name, string delim) {
-    uint ret = OEMetaChemPINVOKE.OEAddToNameDictionary__SWIG_0(smi, name, delim);
-    return ret;
+    return OEMetaChemPINVOKE.OEAddToNameDictionary__SWIG_0(smi, name, delim);
   }
 
   public static uint OEAddToNameDictionary(string smi, string name) {
-    uint ret = OEMetaChemPINVOKE.OEAddToNameDictionary__SWIG_1(smi, name);
-    return ret;
+    return OEMetaChemPINVOKE.OEAddToNameDictionary__SWIG_1(smi, name);
   }
 
   public static uint OEAddToMolDictionary(string insmi, string name) {
-    uint ret = OEMetaChemPINVOKE.OEAddToMolDictionary(insmi, name);
-    return ret;
+    return OEMetaChemPINVOKE.OEAddToMolDictionary(insmi, name);
   }
 
   public static uint OEAddMolfileToDictionary(string molfile, string name) {
-    uint ret = OEMetaChemPINVOKE.OEAddMolfileToDictionary(molfile, name);
-    return ret;
+    return OEMetaChemPINVOKE.OEAddMolfileToDictionary(molfile, name);
   }
 
   /// <summary>
@@ -226,23 +211,19 @@ public class OEMetaChem {
   }
 
   public static string OEMetaChemGetRelease() {
-    string ret = OEMetaChemPINVOKE.OEMetaChemGetRelease();
-    return ret;
+    return OEMetaChemPINVOKE.OEMetaChemGetRelease();
   }
 
   public static uint OEMetaChemGetVersion() {
-    uint ret = OEMetaChemPINVOKE.OEMetaChemGetVersion();
-    return ret;
+    return OEMetaChemPINVOKE.OEMetaChemGetVersion();
   }
 
   public static string OEMetaChemGetArch() {
-    string ret = OEMetaChemPINVOKE.OEMetaChemGetArch();
-    return ret;
+    return OEMetaChemPINVOKE.OEMetaChemGetArch();
   }
 
   public static string OEMetaChemGetPlatform() {
-    string ret = OEMetaChemPINVOKE.OEMetaChemGetPlatform();
-    return ret;
+    return OEMetaChemPINVOKE.OEMetaChemGetPlatform();
   }
 
   public static bool OEAddMetaChemLicense(string key, string licensee, string site) {

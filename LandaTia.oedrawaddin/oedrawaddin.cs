@@ -84,14 +84,12 @@ public class oedrawaddin {
   /// overload without delim leaves the delimiter to native code.
   /// </summary>
   public static uint OEAddToDictionary(string insmi, string name, string delim) { 
-    uint ret = oedrawaddinPINVOKE.OEAddToDictionary__SWIG_0(insmi, name, delim);
-    return ret; 
+    return oedrawaddinPINVOKE.OEAddToDictionary__SWIG_0(insmi, name, delim); 
   }
 
 
   public static uint OEAddToDictionary(string insmi, string name) { 
-    uint ret = oedrawaddinPINVOKE.OEAddToDictionary__SWIG_1(insmi, name);
-    return ret; 
+    return oedrawaddinPINVOKE.OEAddToDictionary__SWIG_1(insmi, name); 
   }
 
 
@@ -99,32 +97,27 @@ public class oedrawaddin {
   /// Takes a structure file instead of a line notation; returns the same result codes.
   /// </summary>
   public static uint OEAddMolfileToDictionary(string molfile, string name) { 
-    uint ret = oedrawaddinPINVOKE.OEAddMolfileToDictionary(molfile, name);
-    return ret; 
+    return oedrawaddinPINVOKE.OEAddMolfileToDictionary(molfile, name); 
   }
 
 
   public static uint OEAddToNameDictionary(string smi, string name, string delim) { 
-    uint ret = oedrawaddinPINVOKE.OEAddToNameDictionary__SWIG_0(smi, name, delim);
-    return ret; 
+    return oedrawaddinPINVOKE.OEAddToNameDictionary__SWIG_0(smi, name, delim); 
   }
 
 
   public static uint OEAddToNameDictionary(string smi, string name) { 
-    uint ret = oedrawaddinPINVOKE.OEAddToNameDictionary__SWIG_1(smi, name);
-    return ret; 
+    return oedrawaddinPINVOKE.OEAddToNameDictionary__SWIG_1(smi, name); 
   }
 
 
   public static uint OEAddToMolDictionary(string insmi, string name) { 
-    uint ret = oedrawaddinPINVOKE.OEAddToMolDictionary(insmi, name);
-    return ret; 
+    return oedrawaddinPINVOKE.OEAddToMolDictionary(insmi, name); 
   }
 
 
   public static string OEDrawAddinGetRelease() { 
-    string ret = oedrawaddinPINVOKE.OEDrawAddinGetRelease();
-    return ret; 
+    return oedrawaddinPINVOKE.OEDrawAddinGetRelease(); 
   }
 
 
@@ -135,20 +128,17 @@ public class oedrawaddin {
   public static readonly int OE_OEDRAWADDIN_VERSION = oedrawaddinPINVOKE.OE_OEDRAWADDIN_VERSION_get();
 
   public static uint OEDrawAddinGetVersion() { 
-    uint ret = oedrawaddinPINVOKE.OEDrawAddinGetVersion();
-    return ret; 
+    return oedrawaddinPINVOKE.OEDrawAddinGetVersion(); 
   }
 
 
   public static string OEDrawAddinGetArch() { 
-    string ret = oedrawaddinPINVOKE.OEDrawAddinGetArch();
-    return ret; 
+    return oedrawaddinPINVOKE.OEDrawAddinGetArch(); 
   }
 
 
   public static string OEDrawAddinGetPlatform() { 
-    string ret = oedrawaddinPINVOKE.OEDrawAddinGetPlatform();
-    return ret; 
+    return oedrawaddinPINVOKE.OEDrawAddinGetPlatform(); 
   }
 
 

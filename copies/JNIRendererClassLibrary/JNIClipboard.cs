@@ -155,8 +155,7 @@ using System.IO;
                 sb.Append("\n");
             }
 
-            string ret = sb.ToString();
-            return ret;
+            return sb.ToString();
         }
 
         /// <summary>
