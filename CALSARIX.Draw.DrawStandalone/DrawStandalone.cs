@@ -448,7 +448,7 @@ namespace CALSARIX.Draw.DrawStandalone
                         // MOL-44133
                         DisplayPreferences prefs = new DisplayPreferences();
                         MoleculeRenderer renderer = new MoleculeRenderer();
-                        mol.ScaleModeBondLengthTo((double)prefs.StandardBondLength);
+                        mol.ScaleModeBondLengthTo(prefs.StandardBondLength);
                         mol.CenterSequence();
                         renderer.InitializeRenderers();
                         renderer.Type = Canvas.MainEditorType;
