@@ -957,9 +957,8 @@ namespace CALSARIX.Draw.DrawStandalone
                         Type callerType = oCaller.GetType();
                         // If the caller has no such property or the call fails, the answer is
                         // false.
-                        bool isPowerpoint = (bool) callerType.InvokeMember("CalledFromPowerpoint",
+                        return (bool) callerType.InvokeMember("CalledFromPowerpoint",
                             BindingFlags.GetProperty, null, oCaller, new object[] {});
-                        return isPowerpoint;
                     }
                     catch (Exception e)
                     {
