@@ -442,7 +442,7 @@ namespace CALSARIX.Draw.DrawStandalone
 
                     // Sequences are scaled, centred and laid out through a temporary renderer with
                     // the sequence view turned off. Other molecules are fitted through
-                    // GetFormatedMol.
+                    // GetFormattedMol.
                     if(mol.HasSequence())
                     {
                         // MOL-44133
@@ -461,7 +461,7 @@ namespace CALSARIX.Draw.DrawStandalone
                         renderer.Clear();
                     }
                     else
-                        mol = GetFormatedMol(mol);
+                        mol = GetFormattedMol(mol);
 
                     bytes = SkcWriter.GenerateSkcByteArray(mol,defaultMolPrefs);
                 }
@@ -473,7 +473,7 @@ namespace CALSARIX.Draw.DrawStandalone
             return bytes;
         }
 
-        private Molecule GetFormatedMol( Molecule mol )
+        private Molecule GetFormattedMol( Molecule mol )
         {
             try
             {
