@@ -206,10 +206,10 @@ public class JNIClipboard
             return true;
         try
         {
-            bool b = false;
+            bool present = false;
             if (CreateCALSARIXDrawOLEObj())
-                b = ((bool)objOLE.GetType().InvokeMember("IsClipboardFormatPresent", System.Reflection.BindingFlags.GetProperty, null, objOLE, new object[] { MDLSK }));
-            return b;
+                present = ((bool)objOLE.GetType().InvokeMember("IsClipboardFormatPresent", System.Reflection.BindingFlags.GetProperty, null, objOLE, new object[] { MDLSK }));
+            return present;
         }
         catch { }
         return false;

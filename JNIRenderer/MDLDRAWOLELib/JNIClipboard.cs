@@ -105,9 +105,9 @@ public class JNIClipboard
 	public byte[] ReadFromClipboard(UInt32 format)
 	{
 		byte[] contents = null;
-		bool b = CreateElnoLia();
+		bool created = CreateElnoLia();
 
-		if (!b)
+		if (!created)
 		{
 			return (null);
 		}
