@@ -42,7 +42,7 @@ internal partial class CRenditor : IDisposable
 		object[] args = { new string(binHexSketchString) };
 		// Set before the editor opens so BinHexSketchSet tells which property to read back
 		// afterwards.
-		_BinHexSketchSet = (byte)1;
+		_BinHexSketchSet = 1;
 		Invoker.BeginInvoke(new _FireEditorSketch(__FireEditorSketch), args);
 	}
 

@@ -767,7 +767,7 @@ namespace CALSARIX.Draw
             {
                 if (start != null)
                 {
-                    retVal = (Molecule)start.Copy;
+                    retVal = start.Copy;
 
                     ArrayList atoms = retVal.GetChildrenOfType(Atom.OTYPE);
                     if (atoms != null)
@@ -981,7 +981,7 @@ namespace CALSARIX.Draw
                 {
                     // The editor works on a copy, so m_Molecule only changes when the editor
                     // writes back through RenditorMolecule.
-                    Molecule copyStructure = this.m_Molecule != null ? (Molecule)this.m_Molecule.Copy : null;
+                    Molecule copyStructure = this.m_Molecule != null ? this.m_Molecule.Copy : null;
                     this.m_dummyForm = null;
                     // When configuration XML has arrived while the editor was open, the old
                     // DrawApp is discarded here so that InitializeDrawApp can rebuild it with the
@@ -1011,7 +1011,7 @@ namespace CALSARIX.Draw
                                 this.m_DrawApp.Hide();
                                 this.m_DrawApp.Preferences.CopyTo(this.m_DrawApp.Renditor.Preferences);
                                 this.m_DrawApp.VisibleChanged += m_eventHandler;
-                                this.m_DrawApp.Renditor = (IRenditor)this;
+                                this.m_DrawApp.Renditor = this;
                                 this.m_Preferences.CopyTo(this.m_DrawApp.Preferences);
                                 this.SetData(copyStructure);
                                 this.ShowDraw();
@@ -1023,7 +1023,7 @@ namespace CALSARIX.Draw
                         }
                         else
                         {
-                            this.m_DrawApp.Renditor = (IRenditor)this;
+                            this.m_DrawApp.Renditor = this;
                             this.Init_draw_BeforeShowing(copyStructure);
                             this.ShowDraw();
                         }
@@ -1085,9 +1085,9 @@ namespace CALSARIX.Draw
                 {
                     // The hidden form acts as the owner for ShowDialog. Editor initialization
                     // failures are logged, and m_DrawApp is left null.
-                    this.m_dummyForm = (Form)new Form();
+                    this.m_dummyForm = new Form();
                     DrawApp tmpDrawApp = new DrawApp(this, tmp);
-                    this.m_DrawApp = (DrawApp)tmpDrawApp;
+                    this.m_DrawApp = tmpDrawApp;
 
                 }
                 catch (Exception ex)
@@ -1311,7 +1311,7 @@ namespace CALSARIX.Draw
                 if ( Preferences != null )
                     Preferences.CopyTo(m_DrawApp.Preferences);
                 // A null m loads an empty editor.
-                Molecule copyMol = m != null ? (Molecule)m.Copy : new Molecule();
+                Molecule copyMol = m != null ? m.Copy : new Molecule();
 
                 ArrayList atoms = copyMol.GetChildrenOfType(Atom.OTYPE);
                 if (atoms != null)
@@ -1320,7 +1320,7 @@ namespace CALSARIX.Draw
                         atom.DisplayHydrogens = Atom.HDisplayEnum.ALL;
                 }
                 this.SetData(copyMol);
-                m_DrawApp.Renditor = (IRenditor)this;
+                m_DrawApp.Renditor = this;
 
 
 
@@ -1656,7 +1656,7 @@ namespace CALSARIX.Draw
             try
             {
                 // A null molecule throws here, and the method then returns false after logging.
-                Molecule copy = m_Molecule.Copy as Molecule;
+                Molecule copy = m_Molecule.Copy;
                 //Headless render
                 if (m_HeadlessRenderer == null)
                 {
@@ -2024,7 +2024,7 @@ namespace CALSARIX.Draw
                     if (logStream != null && logStream.CanWrite)
                     {
                         logStream.Seek(0, SeekOrigin.End);
-                        StreamWriter writer = new StreamWriter((Stream)logStream);
+                        StreamWriter writer = new StreamWriter(logStream);
                         if (writer != null)
                         {
                             writer.WriteLine("------------------------------");
