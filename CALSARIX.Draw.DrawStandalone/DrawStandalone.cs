@@ -383,11 +383,11 @@ namespace CALSARIX.Draw.DrawStandalone
 
                 // Hints 1 and 7 write SKC with default preferences. Hint 2 also embeds the
                 // serialised renderer preferences. Any other hint returns null.
-                if (hint == 1 || hint==7)
+                if (hint == MoleculeIO.HINT_MOLFILE || hint==MoleculeIO.HINT_CDX)
                 {
                     bytes = SkcWriter.GenerateSkcByteArray(rndr.Molecule, defaultMolPrefs);
                 }
-                else if (hint == 2)
+                else if (hint == MoleculeIO.HINT_SKC)
                 {
                     String strChemDrawPreferences = String.Empty;
 			
