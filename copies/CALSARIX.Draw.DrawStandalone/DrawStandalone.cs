@@ -277,9 +277,9 @@ namespace CALSARIX.Draw.DrawStandalone
                 rndr.IsBitmapFromOLE = false;
                 // SKC bytes are produced only for format hints 1, 2 and 7. For any other hint the
                 // method returns null while still leaving rndr loaded for the EMF call.
-                if (dataFormatHint == 2 ||
-                    dataFormatHint == 1 || 
-                    dataFormatHint == 7)
+                if (dataFormatHint == CALSARIX.Draw.Chemistry.IO.MoleculeIO.HINT_SKC ||
+                    dataFormatHint == CALSARIX.Draw.Chemistry.IO.MoleculeIO.HINT_MOLFILE || 
+                    dataFormatHint == CALSARIX.Draw.Chemistry.IO.MoleculeIO.HINT_CDX)
                     bs = CALSARIX.Draw.Chemistry.IO.SkcWriter.GenerateSkcByteArray(rndr.Molecule,defaultMolPrefs);
             } catch (Exception e)
             {
