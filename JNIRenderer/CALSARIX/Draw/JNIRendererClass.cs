@@ -263,7 +263,7 @@ namespace CALSARIX.Draw
                 if (theContents.Length > 0 && theHint != null && theHint.Length > 0)
                 {
                     theHint = theHint.ToLower();
-                    int theFileType = 0;
+                    int theFileType = MoleculeIO.HINT_UNKNOWN;
                     if (theHint.Equals("smiles") || theHint.Equals("smi"))
                     {
                         retVal = SetStructureFromSmiles(theContents);
@@ -280,7 +280,7 @@ namespace CALSARIX.Draw
                     {
                         if (theHint.Equals("mol") || theHint.Equals("rxn"))
                         {
-                            theFileType = 1;
+                            theFileType = MoleculeIO.HINT_MOLFILE;
                         }
                         else if (theHint.Equals("gzipmol") || theHint.Equals("gzipreaction"))
                         {
@@ -288,17 +288,17 @@ namespace CALSARIX.Draw
                             // null. The UTF-8 decode below then throws, and that exception is
                             // caught and logged as well.
                             theContents = this.GetUnGZipped(theContents);
-                            theFileType = 1;
+                            theFileType = MoleculeIO.HINT_MOLFILE;
                         }
                         else if (theHint.Equals("skc"))
                         {
-                            theFileType = 2;
+                            theFileType = MoleculeIO.HINT_SKC;
                         }
                     }
 
                     // A hint that matches no known format leaves the type at 0, so the call
                     // returns false and leaves the current molecule unchanged.
-                    if (theFileType != 0)
+                    if (theFileType != MoleculeIO.HINT_UNKNOWN)
                     {
                         if (m_MoleculeIO == null) { m_MoleculeIO = new MoleculeIO(); }
                         if (m_ByteArrayReader == null) { m_ByteArrayReader = new MolByteArrayReader(); }
@@ -307,7 +307,7 @@ namespace CALSARIX.Draw
                         Molecule tempMol;
                         // Only type 2 (skc) takes the byte path here, since nothing in this method
                         // ever sets type 7. Mol and rxn are decoded as UTF-8 text instead.
-                        if (theFileType == 7 || theFileType == 2)
+                        if (theFileType == MoleculeIO.HINT_CDX || theFileType == MoleculeIO.HINT_SKC)
                         {
                             m_ByteArrayReader.SetNewByteArray(theContents, 0, theContents.Length);
                             tempMol = m_MoleculeIO.ReadMolecule(m_ByteArrayReader, theFileType);
