@@ -184,7 +184,7 @@ namespace CALSARIX.Draw.JNIRenderer
 				if ( theContents.Length > 0 && theHint != null && theHint.Length > 0 )
 				{
 					theHint = theHint.ToLower();
-					int moleculeIOFormat = 0;
+					int moleculeIOFormat = MoleculeIO.HINT_UNKNOWN;
 				
 					if (theHint.Equals("smiles") || theHint.Equals("smi") )
 					{
@@ -202,24 +202,24 @@ namespace CALSARIX.Draw.JNIRenderer
 					}
 					else if ( theHint.Equals("mol") || theHint.Equals("rxn") )
 					{
-						moleculeIOFormat = 1;
+						moleculeIOFormat = MoleculeIO.HINT_MOLFILE;
 					}
 					else if ( theHint.Equals("gzipmol") || theHint.Equals("gzipreaction"))
 					{
 						// Gzipped molfiles and reactions are inflated first, then parsed exactly
 						// like plain "mol" and "rxn" text.
 						theContents = GetUnGZipped(theContents);
-						moleculeIOFormat = 1;
+						moleculeIOFormat = MoleculeIO.HINT_MOLFILE;
 					}
 					else if ( theHint.Equals("skc") )
 					{
-						moleculeIOFormat = 2;
+						moleculeIOFormat = MoleculeIO.HINT_SKC;
 					}
 
 
 					// A code of 0 means the hint matched nothing, so the current structure is left
 					// untouched.
-					if (moleculeIOFormat != 0)
+					if (moleculeIOFormat != MoleculeIO.HINT_UNKNOWN)
 					{
 						if( m_MoleculeIO == null )
 							m_MoleculeIO = new MoleculeIO();
@@ -234,8 +234,8 @@ namespace CALSARIX.Draw.JNIRenderer
 						// Code 2 ("skc") is binary and goes through the byte reader. Code 1
 						// (molfile or rxnfile text) is decoded as UTF-8 and goes through the char
 						// reader.
-						if (moleculeIOFormat == 7
-							|| moleculeIOFormat == 2)
+						if (moleculeIOFormat == MoleculeIO.HINT_CDX
+							|| moleculeIOFormat == MoleculeIO.HINT_SKC)
 						{
 							m_ByteArrayReader.SetNewByteArray(theContents,0,theContents.Length);
 							newMol = m_MoleculeIO.ReadMolecule(m_ByteArrayReader,moleculeIOFormat);
