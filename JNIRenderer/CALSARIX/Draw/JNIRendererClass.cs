@@ -1073,12 +1073,12 @@ namespace CALSARIX.Draw
             try
             {
                 //Check to see if we got a config XML from the web page first
-                System.IO.Stream tmp = null;
+                System.IO.Stream configStream = null;
                 if (this.m_ConfigXML != null)
                 {
                     // Configuration bytes received from the host take priority over the
                     // configuration file on disk.
-                    tmp = new System.IO.MemoryStream(m_ConfigXML, false);
+                    configStream = new System.IO.MemoryStream(m_ConfigXML, false);
                 }
 
                 try
@@ -1086,7 +1086,7 @@ namespace CALSARIX.Draw
                     // The hidden form acts as the owner for ShowDialog. Editor initialization
                     // failures are logged, and m_DrawApp is left null.
                     this.m_dummyForm = new Form();
-                    DrawApp tmpDrawApp = new DrawApp(this, tmp);
+                    DrawApp tmpDrawApp = new DrawApp(this, configStream);
                     this.m_DrawApp = tmpDrawApp;
 
                 }
@@ -1096,11 +1096,11 @@ namespace CALSARIX.Draw
                 }
 
 
-                if (tmp != null)
+                if (configStream != null)
                 {
                     // The stream is closed after the DrawApp constructor returns, so the
                     // constructor has to have finished reading it by then.
-                    tmp.Close();
+                    configStream.Close();
                 }
             }
             catch (Exception ex)
@@ -1230,8 +1230,8 @@ namespace CALSARIX.Draw
         {
             try
             {
-                EditorModule tmp = m_DrawApp.GetModule(typeof(EditorModule)) as EditorModule;
-                Canvas can = tmp.Renderer;
+                EditorModule editorModule = m_DrawApp.GetModule(typeof(EditorModule)) as EditorModule;
+                Canvas can = editorModule.Renderer;
                 // The scale is reset to actual size before the bounding box is measured. The
                 // translation computed below depends on that scale.
                 can.OverallScale = can.ActualSizeScale;
@@ -1285,7 +1285,7 @@ namespace CALSARIX.Draw
                     // The undo history is dropped so the user cannot undo back to whatever
                     // structure the editor held before this one. A failure here is ignored on
                     // purpose, so the rest of SetData still runs.
-                    tmp.UndoManager.DiscardAllEdits();
+                    editorModule.UndoManager.DiscardAllEdits();
                 }
                 catch (Exception)
                 {
