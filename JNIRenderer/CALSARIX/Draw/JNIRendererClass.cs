@@ -1086,8 +1086,7 @@ namespace CALSARIX.Draw
                     // The hidden form acts as the owner for ShowDialog. Editor initialization
                     // failures are logged, and m_DrawApp is left null.
                     this.m_dummyForm = new Form();
-                    DrawApp tmpDrawApp = new DrawApp(this, configStream);
-                    this.m_DrawApp = tmpDrawApp;
+                    this.m_DrawApp = new DrawApp(this, configStream);
 
                 }
                 catch (Exception ex)
