@@ -189,13 +189,13 @@ public class JNIClipboard
 			}
 			// last is advanced past the newline so the next line starts after it, e.g. "ab\ncd\n"
 			// gives records 2,"ab" and 2,"cd".
-			string temp = s.Substring(p, last++ - p);
+			string line = s.Substring(p, last++ - p);
 			// The cast keeps only the low byte, so lengths over 255 wrap; non-ASCII characters
 			// become '?'.
-			bw.Write ((Byte)temp.Length);
-			if (temp.Length > 0)
+			bw.Write ((Byte)line.Length);
+			if (line.Length > 0)
 			{
-				Byte[] byt=System.Text.Encoding.ASCII.GetBytes(temp);
+				Byte[] byt=System.Text.Encoding.ASCII.GetBytes(line);
 				bw.Write(byt);
 			}
 

@@ -1363,8 +1363,8 @@ namespace CALSARIX.Draw
                 {
                     System.Xml.Serialization.XmlSerializer er = PreferenceConverter.GetXmlSerializer();
                     DisplayPreferences newPrefs = null;
-                    MemoryStream tmpStream = new MemoryStream(value, false);
-                    if (tmpStream != null)
+                    MemoryStream prefsStream = new MemoryStream(value, false);
+                    if (prefsStream != null)
                     {
                         try
                         {
@@ -1372,7 +1372,7 @@ namespace CALSARIX.Draw
                             // deserializations apart.
                             lock (er)
                             {
-                                newPrefs = (DisplayPreferences)er.Deserialize(tmpStream);
+                                newPrefs = (DisplayPreferences)er.Deserialize(prefsStream);
                             }
                         }
                         catch (Exception ex)
@@ -1388,7 +1388,7 @@ namespace CALSARIX.Draw
                             m_Preferences = newPrefs;
                             retVal = true;
                         }
-                        tmpStream.Close();
+                        prefsStream.Close();
                     }
 
                 }
