@@ -24,24 +24,24 @@ namespace Seltezo.Draw.StructureResolver.NameService.NCICADDWeb
             // nothing is downloaded all three stay null rather than empty.
             var names = new string[3];
 
-            var html = string.Empty;
+            var xml = string.Empty;
             try
             {
-                WebClient u = new WebClient();
+                WebClient client = new WebClient();
                 // ChemText is escaped before being appended to the path; any download failure
-                // leaves html empty.
-                var responsedata = u.DownloadData(new Uri(url + Uri.EscapeDataString(ChemText) + "/smiles/xml"));
-                html = (new System.Text.ASCIIEncoding()).GetString(responsedata);
+                // leaves xml empty.
+                var responsedata = client.DownloadData(new Uri(url + Uri.EscapeDataString(ChemText) + "/smiles/xml"));
+                xml = (new System.Text.ASCIIEncoding()).GetString(responsedata);
             }
             catch
             {
             }
             try
             {
-                if (!string.IsNullOrEmpty(html))
+                if (!string.IsNullOrEmpty(xml))
                 {
                     var resultDom = new XmlDocument();
-                    var reader = XmlReader.Create(new System.IO.StringReader(html));
+                    var reader = XmlReader.Create(new System.IO.StringReader(xml));
                     try
                     {
                         resultDom.Load(reader);
@@ -74,14 +74,14 @@ namespace Seltezo.Draw.StructureResolver.NameService.NCICADDWeb
             var serviceStatus = new string[2];
             serviceStatus[0] = "No Service";
 
-            var html = string.Empty;
+            var xml = string.Empty;
             try
             {
-                WebClient u = new WebClient();
+                WebClient client = new WebClient();
                 // A fixed query for "CCC" probes reachability; any parseable XML reply counts as
                 // good service, whatever it contains.
-                var responsedata = u.DownloadData(new Uri(url + "CCC/smiles/xml"));
-                html = (new System.Text.ASCIIEncoding()).GetString(responsedata);
+                var responsedata = client.DownloadData(new Uri(url + "CCC/smiles/xml"));
+                xml = (new System.Text.ASCIIEncoding()).GetString(responsedata);
             }
             catch
             {
@@ -89,7 +89,7 @@ namespace Seltezo.Draw.StructureResolver.NameService.NCICADDWeb
             try
             {
                 var resultDom = new XmlDocument();
-                var reader = XmlReader.Create(new System.IO.StringReader(html));
+                var reader = XmlReader.Create(new System.IO.StringReader(xml));
                 try
                 {
                     resultDom.Load(reader);
