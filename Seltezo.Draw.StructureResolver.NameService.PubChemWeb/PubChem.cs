@@ -68,10 +68,8 @@ namespace Seltezo.Draw.StructureResolver.NameService.PubChemWeb
                     // SmilesToMolfile, yet slot 2 is set to "InChI".
                     string retrieved = pug_ws.GetStandardizedStructure(rid, FormatType.eFormat_SMILES);
                     System.Console.Out.WriteLine("InChI({0}): {1}", ChemText, retrieved);
-                    string strMolText = string.Empty;
-                    strMolText = SmilesToMolfile(retrieved);
                     
-                    retVal[0] = strMolText;
+                    retVal[0] = SmilesToMolfile(retrieved);
                     retVal[2] = "InChI";
                     retVal[1] = "PubChem";
                 }
