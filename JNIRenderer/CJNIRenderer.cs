@@ -209,22 +209,22 @@ public class CJNIRenderer
 
     static Assembly CurrentDomain_AssemblyResolve(Object sender, ResolveEventArgs args)
     {
-        string s;
+        string location;
         Assembly assembly = null;
         // Only the simple name is used, so version and public key in the requested name are
         // ignored; "Foo, Version=..." becomes "Foo.dll".
-        string n = new System.Reflection.AssemblyName(args.Name).Name + ".dll";
+        string dllName = new System.Reflection.AssemblyName(args.Name).Name + ".dll";
         try
         {
-            s = System.Reflection.Assembly.GetExecutingAssembly().CodeBase; // Gets the location/path of the code running now!!
+            location = System.Reflection.Assembly.GetExecutingAssembly().CodeBase; // Gets the location/path of the code running now!!
 
-            if (s.StartsWith("file:///"))
+            if (location.StartsWith("file:///"))
             {
-                s = s.Replace("file:///", System.String.Empty);
-                s = s.Substring(0, s.LastIndexOf("/") + 1);
-                s = s.Replace("/", "\\");
+                location = location.Replace("file:///", System.String.Empty);
+                location = location.Substring(0, location.LastIndexOf("/") + 1);
+                location = location.Replace("/", "\\");
 
-                assembly = Assembly.LoadFile(s + n);
+                assembly = Assembly.LoadFile(location + dllName);
             }
         }
         catch (System.Exception)
@@ -239,7 +239,7 @@ public class CJNIRenderer
             {
                 string deployDir = Environment.GetEnvironmentVariable("DRAW_DEPLOY_PATH");
 
-                assembly = Assembly.LoadFile(deployDir + "\\" + n);
+                assembly = Assembly.LoadFile(deployDir + "\\" + dllName);
             }
             catch (System.Exception)
             {
