@@ -109,7 +109,7 @@ internal partial class CRenditor : IDisposable
 			invoker = new Control();
 			// Reading Handle forces window handle creation on this thread, which is what binds
 			// later BeginInvoke calls to this thread and ends the wait in Invoker.
-			IntPtr h = invoker.Handle;
+			IntPtr invokerHandle = invoker.Handle;
 			Application.Run();
 		}
 		catch (Exception e)
