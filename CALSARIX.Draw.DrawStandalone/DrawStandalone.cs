@@ -402,8 +402,7 @@ namespace CALSARIX.Draw.DrawStandalone
                             xmlser.Serialize(stream,rndr.Preferences.molPrefs); 
                             stream.Position=0;
                             StreamReader reader = new StreamReader(stream);
-                            string contents=reader.ReadToEnd();
-                            strChemDrawPreferences = contents;
+                            strChemDrawPreferences = reader.ReadToEnd();
                         }
                     }
                     catch {} 
