@@ -380,8 +380,7 @@ namespace CALSARIX.Draw.Demo.HeadlessRenderer {
 					fileType = StructureType.CTFile;
 				}
 				using(StreamReader filestream = new StreamReader(openFileDialog.FileName,DrawUtil.Encoding)){
-					String sdString =  filestream.ReadToEnd();
-					StructureData = sdString;
+					StructureData = filestream.ReadToEnd();
 				}
 			}
 			this.Text = "DemoHeadlessRenderer - C#  " + filename;

@@ -314,8 +314,7 @@ namespace CALSARIX.Draw
                         }
                         else
                         {
-                            char[] theCharArray = System.Text.Encoding.UTF8.GetChars(theContents);
-                            m_CharArrayReader.NewCharArray = theCharArray;
+                            m_CharArrayReader.NewCharArray = System.Text.Encoding.UTF8.GetChars(theContents);
                             tempMol = m_MoleculeIO.ReadMolecule(m_CharArrayReader, theFileType);
                         }
                         // The molecule is replaced only after parsing and fragment perception
