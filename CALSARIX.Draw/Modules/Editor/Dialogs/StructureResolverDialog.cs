@@ -345,22 +345,22 @@ public class StructureResolverDialog : Form
                 try
                 {
                     strMolfilestring = null;
-                    bool flag = false;
-                    bool flag2 = InternetConnectionExists();
-                    bool flag3 = IntranetConnectionExists();
+                    bool found = false;
+                    bool internetAvailable = InternetConnectionExists();
+                    bool intranetAvailable = IntranetConnectionExists();
                     strChemText = strTextString;
                     AllowAvailabilityLookup = true;
                     CreateDictionaryEntry = true;
                     // Detection only runs for inputs under 600 characters and when settings were
                     // read; otherwise the result is false with no service tried, and the out flags
                     // keep their default of true.
-                    if (strTextString.Length < 600 && !flag && xmlSettings != "No Data")
+                    if (strTextString.Length < 600 && !found && xmlSettings != "No Data")
                     {
                         System.IO.TextReader reader = new System.IO.StringReader(xmlSettings);
                         System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
                         xmlDocument.Load(reader);
                         XmlNodeList xmlNodeList = xmlDocument.DocumentElement.SelectSingleNode("ChemTextDetectionSettings").SelectNodes("ChemText");
-                        string[] array = new string[3];
+                        string[] lookupResult = new string[3];
                         DynamicInvocation dynamicInvocation = new DynamicInvocation();
                         // First pass: only text types that are selected and have a non-empty
                         // "patterns" attribute. The first service that returns a real structure
@@ -369,20 +369,20 @@ public class StructureResolverDialog : Form
                         {
                             if (xmlNodeList.Item(i).Attributes.GetNamedItem("selected").InnerText.ToLower() == "true")
                             {
-                                bool flag4 = false;
+                                bool patternMatched = false;
                                 if (xmlNodeList.Item(i).Attributes.GetNamedItem("patterns").InnerText != "")
                                 {
                                     // Patterns are a lower-cased, comma-separated list. Any one
                                     // pattern matching sets the match flag.
-                                    string[] array2 = xmlNodeList.Item(i).Attributes.GetNamedItem("patterns").InnerText.ToLower().Split(new char[]
+                                    string[] patterns = xmlNodeList.Item(i).Attributes.GetNamedItem("patterns").InnerText.ToLower().Split(new char[]
                                     {
                                         System.Convert.ToChar(",")
                                     });
                                     try
                                     {
-                                        for (int j = 0; j < array2.Length; j++)
+                                        for (int j = 0; j < patterns.Length; j++)
                                         {
-                                            if (array2[j].StartsWith("number("))
+                                            if (patterns[j].StartsWith("number("))
                                             {
                                                 // "number(a to b)" matches all-digit input whose
                                                 // length lies between a and b inclusive; "number(n)"
@@ -391,78 +391,78 @@ public class StructureResolverDialog : Form
                                                 // matches and "1234" does not. Convert.ToInt16
                                                 // throws on bad or out-of-range numbers, which lands
                                                 // in the catch below.
-                                                string text = array2[j].Replace("number(", "").Replace(")", "");
-                                                if (text.ToLower().Contains("to"))
+                                                string numberSpec = patterns[j].Replace("number(", "").Replace(")", "");
+                                                if (numberSpec.ToLower().Contains("to"))
                                                 {
                                                     // IndexOf("to ") needs a space after "to"; without
                                                     // one it returns -1 and Substring throws, which the
                                                     // catch below reports as a pattern error.
-                                                    string s = text.Substring(0, text.IndexOf("to "));
-                                                    string s2 = text.Substring(text.IndexOf("to ") + 3);
-                                                    short num = System.Convert.ToInt16(s);
-                                                    short num2 = System.Convert.ToInt16(s2);
-                                                    if (IsNumber(strTextString) & (strTextString.Length <= num2 & strTextString.Length >= num))
+                                                    string s = numberSpec.Substring(0, numberSpec.IndexOf("to "));
+                                                    string s2 = numberSpec.Substring(numberSpec.IndexOf("to ") + 3);
+                                                    short minLength = System.Convert.ToInt16(s);
+                                                    short maxLength = System.Convert.ToInt16(s2);
+                                                    if (IsNumber(strTextString) & (strTextString.Length <= maxLength & strTextString.Length >= minLength))
                                                     {
-                                                        flag4 = true;
+                                                        patternMatched = true;
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    short num3 = System.Convert.ToInt16(text);
-                                                    if (IsNumber(strTextString) & (strTextString.Length == num3))
+                                                    short digitCount = System.Convert.ToInt16(numberSpec);
+                                                    if (IsNumber(strTextString) & (strTextString.Length == digitCount))
                                                     {
-                                                        flag4 = true;
+                                                        patternMatched = true;
                                                     }
                                                 }
                                             }
-                                            else if (array2[j].StartsWith("string("))
+                                            else if (patterns[j].StartsWith("string("))
                                             {
                                                 // "string(n)" matches any input of exactly n
                                                 // characters, digits or not.
-                                                short num4 = System.Convert.ToInt16(array2[j].Replace("string(", "").Replace(")", ""));
-                                                if (strTextString.Length == num4)
+                                                short charCount = System.Convert.ToInt16(patterns[j].Replace("string(", "").Replace(")", ""));
+                                                if (strTextString.Length == charCount)
                                                 {
-                                                    flag4 = true;
+                                                    patternMatched = true;
                                                 }
                                             }
-                                            else if (array2[j].Contains("%"))
+                                            else if (patterns[j].Contains("%"))
                                             {
                                                 // "%x%" is a contains test; Substring(1, Length
                                                 // - 2) strips both percent signs from the pattern.
-                                                if (array2[j].Length > 1 & array2[j].StartsWith("%") & array2[j].EndsWith("%"))
+                                                if (patterns[j].Length > 1 & patterns[j].StartsWith("%") & patterns[j].EndsWith("%"))
                                                 {
-                                                    if (strTextString.ToLower().Contains(array2[j].Substring(1, array2[j].Length - 2)))
+                                                    if (strTextString.ToLower().Contains(patterns[j].Substring(1, patterns[j].Length - 2)))
                                                     {
-                                                        flag4 = true;
+                                                        patternMatched = true;
                                                     }
                                                 }
-                                                else if (array2[j].StartsWith("%"))
+                                                else if (patterns[j].StartsWith("%"))
                                                 {
                                                     // "%x" is also a plain contains test, not an
                                                     // ends-with test. For the "casnumber" type, input
                                                     // holding a dash whose other characters are all
                                                     // digits (for example "50-00-0") matches even when
                                                     // the pattern text is absent.
-                                                    if (strTextString.ToLower().Contains(array2[j].Substring(1)))
+                                                    if (strTextString.ToLower().Contains(patterns[j].Substring(1)))
                                                     {
-                                                        flag4 = true;
+                                                        patternMatched = true;
                                                     }
                                                     else if (xmlNodeList.Item(i).Attributes.GetNamedItem("type").InnerText.ToLower() == "casnumber" && strTextString.Contains("-") & IsNumber(strTextString.Replace("-", "")))
                                                     {
-                                                        flag4 = true;
+                                                        patternMatched = true;
                                                     }
                                                 }
-                                                else if (array2[j].EndsWith("%"))
+                                                else if (patterns[j].EndsWith("%"))
                                                 {
                                                     // "x%" is likewise a contains test, not a
                                                     // starts-with test.
-                                                    if (flag4 || strTextString.ToLower().Contains(array2[j].Substring(0, array2[j].Length - 1)))
+                                                    if (patternMatched || strTextString.ToLower().Contains(patterns[j].Substring(0, patterns[j].Length - 1)))
                                                     {
-                                                        flag4 = true;
+                                                        patternMatched = true;
                                                     }
                                                     else
                                                     {
-                                                        flag4 = false;
+                                                        patternMatched = false;
                                                     }
                                                 }
                                             }
@@ -471,16 +471,16 @@ public class StructureResolverDialog : Form
                                     catch (System.Exception ex)
                                     {
                                         System.Windows.Forms.MessageBox.Show("Error during Pattern Match: " + ex.Message, "OBTAVIK Draw Structure Resolver", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                                        flag4 = false;
+                                        patternMatched = false;
                                     }
-                                    if (flag4 && xmlServices != "No Data")
+                                    if (patternMatched && xmlServices != "No Data")
                                     {
-                                        string text2 = xmlNodeList.Item(i).Attributes.GetNamedItem("type").InnerText.ToLower();
+                                        string textType = xmlNodeList.Item(i).Attributes.GetNamedItem("type").InnerText.ToLower();
                                         // Service names in the text type are space-separated and
                                         // lower-cased, and are compared against each service's
                                         // lower-cased "name". Empty entries from doubled spaces
                                         // are skipped.
-                                        string[] array3 = xmlNodeList.Item(i).Attributes.GetNamedItem("services").InnerText.ToLower().Split(new char[]
+                                        string[] serviceNames = xmlNodeList.Item(i).Attributes.GetNamedItem("services").InnerText.ToLower().Split(new char[]
                                         {
                                             ' '
                                         });
@@ -488,36 +488,36 @@ public class StructureResolverDialog : Form
                                         System.Xml.XmlDocument xmlDocument2 = new System.Xml.XmlDocument();
                                         xmlDocument2.Load(reader2);
                                         XmlNodeList xmlNodeList2 = xmlDocument2.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
-                                        foreach (string text3 in array3)
+                                        foreach (string serviceName in serviceNames)
                                         {
-                                            if (text3.Length == 0)
+                                            if (serviceName.Length == 0)
                                             {
                                                 continue;
                                             }
                                             for (int k = 0; k < xmlNodeList2.Count; k++)
                                             {
-                                                if (!text3.Equals(xmlNodeList2.Item(k).Attributes.GetNamedItem("name").InnerText.ToLower()))
+                                                if (!serviceName.Equals(xmlNodeList2.Item(k).Attributes.GetNamedItem("name").InnerText.ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                string text4 = xmlNodeList2.Item(k).Attributes.GetNamedItem("assembly").InnerText;
-                                                string text5 = xmlNodeList2.Item(k).Attributes.GetNamedItem("namespace").InnerText;
-                                                string text6 = xmlNodeList2.Item(k).Attributes.GetNamedItem("token").InnerText;
-                                                string text7 = xmlNodeList2.Item(k).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
+                                                string assembly = xmlNodeList2.Item(k).Attributes.GetNamedItem("assembly").InnerText;
+                                                string serviceNamespace = xmlNodeList2.Item(k).Attributes.GetNamedItem("namespace").InnerText;
+                                                string token = xmlNodeList2.Item(k).Attributes.GetNamedItem("token").InnerText;
+                                                string serviceType = xmlNodeList2.Item(k).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
                                                 // Internet or intranet services are skipped when the
                                                 // matching connectivity probe failed. Those probes
                                                 // run once per call, before any pattern is checked.
-                                                if (text7 == "internet" && !flag2)
+                                                if (serviceType == "internet" && !internetAvailable)
                                                 {
-                                                    flag = false;
+                                                    found = false;
                                                 }
-                                                else if (text7 == "intranet" && !flag3)
+                                                else if (serviceType == "intranet" && !intranetAvailable)
                                                 {
-                                                    flag = false;
+                                                    found = false;
                                                 }
                                                 else
                                                 {
-                                                    bool flag5 = false;
+                                                    bool serviceReady = false;
                                                     // A service is called only if the status grid has a
                                                     // row with its exact, case-sensitive name and the
                                                     // text "Good Service". Rows with empty cells are
@@ -526,54 +526,54 @@ public class StructureResolverDialog : Form
                                                     {
                                                         if (myStatus.dgvStatus.Rows[l].Cells[0].Value != null && myStatus.dgvStatus.Rows[l].Cells[1].Value != null && !(myStatus.dgvStatus.Rows[l].Cells[0].Value.ToString() != xmlNodeList2.Item(k).Attributes.GetNamedItem("name").InnerText) && !(myStatus.dgvStatus.Rows[l].Cells[1].Value.ToString() != "Good Service"))
                                                         {
-                                                            flag5 = true;
+                                                            serviceReady = true;
                                                             break;
                                                         }
                                                     }
-                                                    if (flag5)
+                                                    if (serviceReady)
                                                     {
                                                         // The result array is read as molfile, source and
                                                         // type at indexes 0, 1 and 2. An empty molfile, or
                                                         // one that parses to no structure, leaves this
                                                         // service unresolved and moves on to the next one.
-                                                        array = dynamicInvocation.invokeProcess("NameLookup", text4, text5, strTextString, text2, text6);
-                                                        if (array[0] != "")
+                                                        lookupResult = dynamicInvocation.invokeProcess("NameLookup", assembly, serviceNamespace, strTextString, textType, token);
+                                                        if (lookupResult[0] != "")
                                                         {
                                                             try
                                                             {
-                                                                if (!new CALSARIX.Draw.Chemistry.IO.MoleculeIO().ReadMoleculeFromString(array[0]).isNoStructure())
+                                                                if (!new CALSARIX.Draw.Chemistry.IO.MoleculeIO().ReadMoleculeFromString(lookupResult[0]).isNoStructure())
                                                                 {
-                                                                    flag = true;
-                                                                    strMolfilestring = array[0];
-                                                                    strSource = array[1];
-                                                                    strType = array[2];
+                                                                    found = true;
+                                                                    strMolfilestring = lookupResult[0];
+                                                                    strSource = lookupResult[1];
+                                                                    strType = lookupResult[2];
                                                                     // The service's own answers replace the defaults
                                                                     // only when a structure was accepted.
-                                                                    AllowAvailabilityLookup = dynamicInvocation.invokeProcess("AllowAvailabilityLookup", text4, text5);
-                                                                    CreateDictionaryEntry = dynamicInvocation.invokeProcess("CreateDictionaryEntry", text4, text5);
+                                                                    AllowAvailabilityLookup = dynamicInvocation.invokeProcess("AllowAvailabilityLookup", assembly, serviceNamespace);
+                                                                    CreateDictionaryEntry = dynamicInvocation.invokeProcess("CreateDictionaryEntry", assembly, serviceNamespace);
                                                                 }
                                                             }
                                                             catch
                                                             {
-                                                                flag = false;
+                                                                found = false;
                                                             }
                                                         }
                                                     }
                                                 }
                                             }
-                                            if (flag)
+                                            if (found)
                                             {
                                                 break;
                                             }
                                         }
-                                        if (flag)
+                                        if (found)
                                         {
                                             break;
                                         }
                                     }
                                 }
                             }
-                            if (flag)
+                            if (found)
                             {
                                 break;
                             }
@@ -582,7 +582,7 @@ public class StructureResolverDialog : Form
                         // "patterns" attribute are tried against services marked
                         // usepatternless="true". A service counts as listed when its name is a
                         // substring of the services text.
-                        if (!flag)
+                        if (!found)
                         {
                             for (int m = 0; m < xmlNodeList.Count; m++)
                             {
@@ -590,16 +590,16 @@ public class StructureResolverDialog : Form
                                 {
                                     if (xmlNodeList.Item(m).Attributes.GetNamedItem("selected").InnerText.ToLower() == "true" && xmlServices != "No Data")
                                     {
-                                        string text8 = xmlNodeList.Item(m).Attributes.GetNamedItem("type").InnerText.ToLower();
-                                        string text9 = xmlNodeList.Item(m).Attributes.GetNamedItem("services").InnerText.ToLower();
+                                        string textType = xmlNodeList.Item(m).Attributes.GetNamedItem("type").InnerText.ToLower();
+                                        string servicesText = xmlNodeList.Item(m).Attributes.GetNamedItem("services").InnerText.ToLower();
                                         System.IO.TextReader reader3 = new System.IO.StringReader(xmlServices);
                                         System.Xml.XmlDocument xmlDocument3 = new System.Xml.XmlDocument();
                                         xmlDocument3.Load(reader3);
                                         XmlNodeList xmlNodeList3 = xmlDocument3.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
-                                        bool flag6 = false;
+                                        bool warningShown = false;
                                         for (int n = 0; n < xmlNodeList3.Count; n++)
                                         {
-                                            if (!(xmlNodeList3.Item(n).Attributes.GetNamedItem("usepatternless").InnerText.ToLower() != "true") && text9.Contains(xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower()))
+                                            if (!(xmlNodeList3.Item(n).Attributes.GetNamedItem("usepatternless").InnerText.ToLower() != "true") && servicesText.Contains(xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower()))
                                             {
                                                 // Services whose names contain landatia, caldadexapi or
                                                 // csinline use local converters for the
@@ -609,92 +609,92 @@ public class StructureResolverDialog : Form
                                                 // characters listed in invalidCharacters.
                                                 if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("landatia"))
                                                 {
-                                                    if (text8 == "chemicalname")
+                                                    if (textType == "chemicalname")
                                                     {
-                                                        flag = LandaTiaName(strTextString);
+                                                        found = LandaTiaName(strTextString);
                                                     }
                                                 }
                                                 else if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("caldadexapi"))
                                                 {
-                                                    if (text8 == "smiles")
+                                                    if (textType == "smiles")
                                                     {
-                                                        flag = CaldaDexAPISmiles(strTextString);
+                                                        found = CaldaDexAPISmiles(strTextString);
                                                     }
                                                 }
                                                 else if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("csinline"))
                                                 {
-                                                    if (text8.Equals("chimestring"))
+                                                    if (textType.Equals("chimestring"))
                                                     {
-                                                        flag = ChimeString(strTextString);
+                                                        found = ChimeString(strTextString);
                                                     }
                                                 }
                                                 else if (!CheckInvalidCharacters(strTextString))
                                                 {
-                                                    string innerText = xmlNodeList3.Item(n).Attributes.GetNamedItem("assembly").InnerText;
-                                                    string innerText2 = xmlNodeList3.Item(n).Attributes.GetNamedItem("namespace").InnerText;
-                                                    string innerText3 = xmlNodeList3.Item(n).Attributes.GetNamedItem("token").InnerText;
-                                                    string text10 = xmlNodeList3.Item(n).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
-                                                    if (text10 == "internet" && !flag2)
+                                                    string assembly = xmlNodeList3.Item(n).Attributes.GetNamedItem("assembly").InnerText;
+                                                    string serviceNamespace = xmlNodeList3.Item(n).Attributes.GetNamedItem("namespace").InnerText;
+                                                    string token = xmlNodeList3.Item(n).Attributes.GetNamedItem("token").InnerText;
+                                                    string serviceType = xmlNodeList3.Item(n).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
+                                                    if (serviceType == "internet" && !internetAvailable)
                                                     {
-                                                        flag = false;
+                                                        found = false;
                                                     }
-                                                    else if (text10 == "intranet" && !flag3)
+                                                    else if (serviceType == "intranet" && !intranetAvailable)
                                                     {
-                                                        flag = false;
+                                                        found = false;
                                                     }
                                                     else
                                                     {
-                                                        bool flag7 = false;
+                                                        bool serviceReady = false;
                                                         DataGridView dgvStatus = myStatus.dgvStatus;
-                                                        for (int num5 = 0; num5 < dgvStatus.RowCount; num5++)
+                                                        for (int row = 0; row < dgvStatus.RowCount; row++)
                                                         {
                                                             // The warning is shown at most once per text type,
                                                             // on the first grid row with an empty name or status
                                                             // cell, and the lookup still goes ahead.
-                                                            if ((dgvStatus.Rows[num5].Cells[0].Value == null || dgvStatus.Rows[num5].Cells[1].Value == null) && !flag6)
+                                                            if ((dgvStatus.Rows[row].Cells[0].Value == null || dgvStatus.Rows[row].Cells[1].Value == null) && !warningShown)
                                                             {
-                                                                flag6 = true;
+                                                                warningShown = true;
                                                                 System.Windows.Forms.MessageBox.Show("Some web services are still initializing. The result may not be correct. You should try again later.", "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                                                             }
-                                                            if (dgvStatus.Rows[num5] != null && dgvStatus.Rows[num5].Cells[0] != null && dgvStatus.Rows[num5].Cells[0].Value != null && dgvStatus.Rows[num5].Cells[0].Value.ToString() == xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText && dgvStatus.Rows[num5].Cells[1].Value != null && dgvStatus.Rows[num5].Cells[1].Value.ToString() == "Good Service")
+                                                            if (dgvStatus.Rows[row] != null && dgvStatus.Rows[row].Cells[0] != null && dgvStatus.Rows[row].Cells[0].Value != null && dgvStatus.Rows[row].Cells[0].Value.ToString() == xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText && dgvStatus.Rows[row].Cells[1].Value != null && dgvStatus.Rows[row].Cells[1].Value.ToString() == "Good Service")
                                                             {
-                                                                flag7 = true;
+                                                                serviceReady = true;
                                                                 break;
                                                             }
                                                         }
-                                                        if (flag7)
+                                                        if (serviceReady)
                                                         {
-                                                            array = dynamicInvocation.invokeProcess("NameLookup", innerText, innerText2, strTextString, text8, innerText3);
-                                                            if (array[0] != "")
+                                                            lookupResult = dynamicInvocation.invokeProcess("NameLookup", assembly, serviceNamespace, strTextString, textType, token);
+                                                            if (lookupResult[0] != "")
                                                             {
                                                                 try
                                                                 {
-                                                                    if (!new CALSARIX.Draw.Chemistry.IO.MoleculeIO().ReadMoleculeFromString(array[0]).isNoStructure())
+                                                                    if (!new CALSARIX.Draw.Chemistry.IO.MoleculeIO().ReadMoleculeFromString(lookupResult[0]).isNoStructure())
                                                                     {
-                                                                        flag = true;
-                                                                        strMolfilestring = array[0];
-                                                                        strSource = array[1];
-                                                                        strType = array[2];
-                                                                        AllowAvailabilityLookup = dynamicInvocation.invokeProcess("AllowAvailabilityLookup", innerText, innerText2);
-                                                                        CreateDictionaryEntry = dynamicInvocation.invokeProcess("CreateDictionaryEntry", innerText, innerText2);
+                                                                        found = true;
+                                                                        strMolfilestring = lookupResult[0];
+                                                                        strSource = lookupResult[1];
+                                                                        strType = lookupResult[2];
+                                                                        AllowAvailabilityLookup = dynamicInvocation.invokeProcess("AllowAvailabilityLookup", assembly, serviceNamespace);
+                                                                        CreateDictionaryEntry = dynamicInvocation.invokeProcess("CreateDictionaryEntry", assembly, serviceNamespace);
                                                                     }
                                                                 }
                                                                 catch
                                                                 {
-                                                                    flag = false;
+                                                                    found = false;
                                                                 }
                                                             }
                                                         }
                                                     }
                                                 }
                                             }
-                                            if (flag)
+                                            if (found)
                                             {
                                                 break;
                                             }
                                         }
                                     }
-                                    if (flag)
+                                    if (found)
                                     {
                                         break;
                                     }
@@ -702,7 +702,7 @@ public class StructureResolverDialog : Form
                             }
                         }
                     }
-                    result = flag;
+                    result = found;
                 }
                 catch (System.Exception ex2)
                 {
@@ -792,28 +792,27 @@ public class StructureResolverDialog : Form
             {
                 try
                 {
-                    bool flag = false;
+                    bool found = false;
                     IPAddress[] hostAddresses = Dns.GetHostAddresses(Settings.Default.IntranetConnectionTestFQDN);
-                    IPAddress[] array = hostAddresses;
-                    foreach (IPAddress obj in array)
+                    foreach (IPAddress address in hostAddresses)
                     {
-                        string text = obj.ToString();
-                        if (text == Settings.Default.IntranetConnectionTestIP)
+                        string addressText = address.ToString();
+                        if (addressText == Settings.Default.IntranetConnectionTestIP)
                         {
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
                     // If the host resolves but none of its addresses equal the stored IP, the
                     // first address is saved as the new expected IP and the check passes. A lookup
                     // with no addresses, or an exception, gives false.
-                    if (!flag && hostAddresses.GetLength(0) > 0)
+                    if (!found && hostAddresses.GetLength(0) > 0)
                     {
                         Settings.Default.IntranetConnectionTestIP = hostAddresses[0].ToString();
                         Settings.Default.Save();
-                        flag = true;
+                        found = true;
                     }
-                    result = flag;
+                    result = found;
                 }
                 catch
                 {
@@ -1070,26 +1069,25 @@ public class StructureResolverDialog : Form
             {
                 return "";
             }
-            string text;
+            string trimmed;
             if (bKeepTrailingWhiteSpaces)
             {
-                text = txt.TrimStart();
+                trimmed = txt.TrimStart();
             }
             else
             {
-                text = (txt = txt.Trim());
+                trimmed = (txt = txt.Trim());
             }
-            string text2 = "";
-            string text3 = text;
-            for (int i = 0; i < text3.Length; i++)
+            string singleLine = "";
+            for (int i = 0; i < trimmed.Length; i++)
             {
-                char c = text3[i];
+                char c = trimmed[i];
                 if (c != '\r' && c != '\n')
                 {
-                    text2 += c;
+                    singleLine += c;
                 }
             }
-            return text2;
+            return singleLine;
         }
 
         private string TrimText(string txt)
@@ -1107,13 +1105,13 @@ public class StructureResolverDialog : Form
             // Writing the cleaned text back fires TextChanged again. The saved and restored
             // ignoretextchanged value keeps the nested call from running the reset logic twice,
             // and the caret is moved to the end.
-            string text = TrimText(ChemTexttextBox.Text, bKeepTrailingWhiteSpaces: true);
-            if (ChemTexttextBox.Text.CompareTo(text) != 0)
+            string trimmedText = TrimText(ChemTexttextBox.Text, bKeepTrailingWhiteSpaces: true);
+            if (ChemTexttextBox.Text.CompareTo(trimmedText) != 0)
             {
-                bool flag = ignoretextchanged;
+                bool wasIgnoring = ignoretextchanged;
                 ignoretextchanged = true;
-                ChemTexttextBox.Text = text;
-                ignoretextchanged = flag;
+                ChemTexttextBox.Text = trimmedText;
+                ignoretextchanged = wasIgnoring;
                 ChemTexttextBox.Select(ChemTexttextBox.Text.Length, 0);
             }
             // Any real edit clears the preview and the resolution fields and marks the text
@@ -1123,7 +1121,7 @@ public class StructureResolverDialog : Form
                 PreviewPanel.BackgroundImage = null;
                 TexttextBox.Text = (SourcetextBox.Text = (TypetextBox.Text = string.Empty));
                 resolved = false;
-                bool flag2 = (InsertButton.Enabled = (ClearButton.Enabled = (PreviewLabel.Visible = ChemTexttextBox.Text.Length > 0)));
+                InsertButton.Enabled = (ClearButton.Enabled = (PreviewLabel.Visible = ChemTexttextBox.Text.Length > 0));
                 AddToDictionaryButton.Enabled = false;
                 if (browser != null)
                 {
@@ -1164,20 +1162,20 @@ public class StructureResolverDialog : Form
         /// <param name="e">The event.</param>
         private void Preview_panel_click(object sender, System.EventArgs e)
         {
-            string text = TrimText(ChemTexttextBox.Text);
-            if (!string.IsNullOrEmpty(text))
+            string chemText = TrimText(ChemTexttextBox.Text);
+            if (!string.IsNullOrEmpty(chemText))
             {
-                Resolve(text);
+                Resolve(chemText);
                 if (mol != null && !mol.IsEmpty())
                 {
-                    string text2 = strChemText;
+                    string displayText = strChemText;
                     // Long text is cut to 30 characters plus "..." for display only; the full text
                     // is still passed on at insert.
                     if (strChemText.Length > 30)
                     {
-                        text2 = strChemText.Substring(0, 30) + "...";
+                        displayText = strChemText.Substring(0, 30) + "...";
                     }
-                    TexttextBox.Text = text2;
+                    TexttextBox.Text = displayText;
                     SourcetextBox.Text = strSource;
                     TypetextBox.Text = strType;
                     if (hlr == null)
@@ -1257,11 +1255,11 @@ public class StructureResolverDialog : Form
         /// </summary>
         private void button1_Click_2(object sender, System.EventArgs e)
         {
-            string text = StructureConverter.MolfileStringToSmilesString(strMolfilestring);
-            string text2 = CALSARIX.Draw.Chemistry.IO.LandaTiaIO.AddToDictionary(strChemText, text, strSource + "/" + strType);
-            if (!string.IsNullOrEmpty(text2))
+            string smiles = StructureConverter.MolfileStringToSmilesString(strMolfilestring);
+            string errorMessage = CALSARIX.Draw.Chemistry.IO.LandaTiaIO.AddToDictionary(strChemText, smiles, strSource + "/" + strType);
+            if (!string.IsNullOrEmpty(errorMessage))
             {
-                MsgBoxEx msgBoxEx = new MsgBoxEx(this, text2, "Add to Dictionary failed.", System.Windows.Forms.MessageBoxButtons.OKCancel, showDisclaimer: false);
+                MsgBoxEx msgBoxEx = new MsgBoxEx(this, errorMessage, "Add to Dictionary failed.", System.Windows.Forms.MessageBoxButtons.OKCancel, showDisclaimer: false);
                 msgBoxEx.ShowDialog(this);
             }
             else
