@@ -264,61 +264,61 @@ namespace CALSARIX.Draw.Modules.Editor
 				// Save is enabled only for an existing file without the read-only flag. Rename is
 				// also allowed for a file that does not exist on disk.
 				bool fileWritable = File.Exists(filepath) && ((File.GetAttributes(filepath) & FileAttributes.ReadOnly) == 0);
-				ToolStripItem item = new ToolStripMenuItem(savemenuitem +  filename);
-				item.Tag = savemenuitem;
-				item.Enabled = fileWritable;
-				item.Click +=new EventHandler(TabContextMenuClick);
+				ToolStripItem saveItem = new ToolStripMenuItem(savemenuitem +  filename);
+				saveItem.Tag = savemenuitem;
+				saveItem.Enabled = fileWritable;
+				saveItem.Click +=new EventHandler(TabContextMenuClick);
 
-				ToolStripItem item2 = new ToolStripMenuItem(savemenuitem +  filename + " as...");
-				item2.Tag = saveasmenuitem;
-				item2.Click +=new EventHandler(TabContextMenuClick);
+				ToolStripItem saveAsItem = new ToolStripMenuItem(savemenuitem +  filename + " as...");
+				saveAsItem.Tag = saveasmenuitem;
+				saveAsItem.Click +=new EventHandler(TabContextMenuClick);
 						
-				ToolStripItem item3 = new ToolStripMenuItem(renamemenuitem + filename + "...");
-				item3.Enabled =  fileWritable || !File.Exists(filepath);
-				item3.Tag = renamemenuitem;
-				item3.Click +=new EventHandler(TabContextMenuClick);
-				tabsmenustrip.Items.Add(item);
-				tabsmenustrip.Items.Add(item2);
-				tabsmenustrip.Items.Add(item3);
+				ToolStripItem renameItem = new ToolStripMenuItem(renamemenuitem + filename + "...");
+				renameItem.Enabled =  fileWritable || !File.Exists(filepath);
+				renameItem.Tag = renamemenuitem;
+				renameItem.Click +=new EventHandler(TabContextMenuClick);
+				tabsmenustrip.Items.Add(saveItem);
+				tabsmenustrip.Items.Add(saveAsItem);
+				tabsmenustrip.Items.Add(renameItem);
 
 				if (Integrator.IsStandalone)
 				{
-					ToolStripItem item4 = new ToolStripMenuItem(closemenuitem);
-					item4.Tag = closemenuitem;
-					item4.Click +=new EventHandler(TabContextMenuClick);
+					ToolStripItem closeItem = new ToolStripMenuItem(closemenuitem);
+					closeItem.Tag = closemenuitem;
+					closeItem.Click +=new EventHandler(TabContextMenuClick);
 
-					ToolStripItem item5 = new ToolStripMenuItem(closeallbutthismenuitem);
-					item5.Tag = closeallbutthismenuitem;
-					item5.Click +=new EventHandler(TabContextMenuClick);
+					ToolStripItem closeAllButThisItem = new ToolStripMenuItem(closeallbutthismenuitem);
+					closeAllButThisItem.Tag = closeallbutthismenuitem;
+					closeAllButThisItem.Click +=new EventHandler(TabContextMenuClick);
 
-					ToolStripItem item6 = new ToolStripMenuItem(closeallmenuitem);
-					item6.Tag = closeallmenuitem;
-					item6.Click +=new EventHandler(TabContextMenuClick);
+					ToolStripItem closeAllItem = new ToolStripMenuItem(closeallmenuitem);
+					closeAllItem.Tag = closeallmenuitem;
+					closeAllItem.Click +=new EventHandler(TabContextMenuClick);
 
-					tabsmenustrip.Items.Add(item4);
-					tabsmenustrip.Items.Add(item5);
-					tabsmenustrip.Items.Add(item6);
+					tabsmenustrip.Items.Add(closeItem);
+					tabsmenustrip.Items.Add(closeAllButThisItem);
+					tabsmenustrip.Items.Add(closeAllItem);
 					tabsmenustrip.Items.Add("-");
 
-					ToolStripItem item7 = new ToolStripMenuItem(newtabmenuitem);
-					item7.Tag = newtabmenuitem;
-					item7.Click +=new EventHandler(TabContextMenuClick);
-					tabsmenustrip.Items.Add(item7);
+					ToolStripItem newTabItem = new ToolStripMenuItem(newtabmenuitem);
+					newTabItem.Tag = newtabmenuitem;
+					newTabItem.Click +=new EventHandler(TabContextMenuClick);
+					tabsmenustrip.Items.Add(newTabItem);
 				}
 			}
 			else if (Integrator.IsStandalone)
 			{
-				ToolStripItem item = new ToolStripMenuItem(newtabmenuitem);
-				item.Tag = newtabmenuitem;
-				item.Click +=new EventHandler(TabContextMenuClick);
-				tabsmenustrip.Items.Add(item);
+				ToolStripItem newTabItem = new ToolStripMenuItem(newtabmenuitem);
+				newTabItem.Tag = newtabmenuitem;
+				newTabItem.Click +=new EventHandler(TabContextMenuClick);
+				tabsmenustrip.Items.Add(newTabItem);
 
 				tabsmenustrip.Items.Add("-");
-				ToolStripItem item3 = new ToolStripMenuItem(closeallmenuitem);
-				item3.Tag = closeallmenuitem;
-				item3.Click +=new EventHandler(TabContextMenuClick);
-				tabsmenustrip.Items.Add(item3);
-				item3.Enabled = HasTabs;
+				ToolStripItem closeAllItem = new ToolStripMenuItem(closeallmenuitem);
+				closeAllItem.Tag = closeallmenuitem;
+				closeAllItem.Click +=new EventHandler(TabContextMenuClick);
+				tabsmenustrip.Items.Add(closeAllItem);
+				closeAllItem.Enabled = HasTabs;
 			}
 			else e.Cancel = true;
 		}

@@ -486,26 +486,26 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         public virtual void MenuPopup(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool enabled = false;
 			if(CaldaDexAPIIO.Available && this.Editor != null && this.Editor.Molecule != null && !this.Editor.Molecule.IsEmpty() && !this.Editor.Molecule.isNoStructure())
             {
                 // With a selection, the item is enabled only if chemistry is selected. With no
                 // selection, the drawing needs at least one atom.
                 if (this.Editor.Selection.Count > 0)
                 {
-                    flag = this.Editor.ChemistrySelected();
+                    enabled = this.Editor.ChemistrySelected();
                 }
                 else
                 {
                     ArrayList atoms = this.Editor.Molecule.Atoms;
-                    flag = (atoms != null && atoms.Count > 0);
+                    enabled = (atoms != null && atoms.Count > 0);
                 }
             }
             // Enabled is assigned only when it changes, which avoids a redundant state change
             // every time the menu opens.
-            if (MenuItem.Enabled != flag)
+            if (MenuItem.Enabled != enabled)
             {
-                MenuItem.Enabled = flag;
+                MenuItem.Enabled = enabled;
             }
         }
     }
@@ -554,14 +554,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				try
 				{
 					mol = mol.Copy;
-					ArrayList arrayList = mol.GetChildrenOfType(Sgroup.OTYPE);
-					if (arrayList != null)
+					ArrayList sgroups = mol.GetChildrenOfType(Sgroup.OTYPE);
+					if (sgroups != null)
 					{
 						// The loop runs backwards because Destroy may take the group out of the
 						// collection being walked.
-						for (int num = arrayList.Count - 1; num >= 0; num--)
+						for (int i = sgroups.Count - 1; i >= 0; i--)
 						{
-							Sgroup sgroup = arrayList[num] as Sgroup;
+							Sgroup sgroup = sgroups[i] as Sgroup;
 							// Residue attachment order groups are removed before the key is built,
 							// so they do not affect the NEMA key.
 							if (sgroup != null && sgroup.FieldDescription.Equals("CALSARIX_RESIDUE_ATTACHMENT_ORDER"))
@@ -594,21 +594,21 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         public void MenuPopup(object sender, EventArgs e)
         {
-            bool flag = false;
+            bool enabled = false;
             if (this.Editor != null && this.Editor.Molecule != null && !this.Editor.Molecule.IsEmpty() && !this.Editor.Molecule.isNoStructure())
             {
                 if (this.Editor.Selection.Count > 0)
                 {
-                    flag = this.Editor.ChemistrySelected();
+                    enabled = this.Editor.ChemistrySelected();
                 }
                 else
                 {
-                    flag = (this.Editor.Molecule.AtomCount > 0);
+                    enabled = (this.Editor.Molecule.AtomCount > 0);
                 }
             }
-            if (MenuItem.Enabled != flag)
+            if (MenuItem.Enabled != enabled)
             {
-                MenuItem.Enabled = flag;
+                MenuItem.Enabled = enabled;
             }
         }
     }

@@ -182,14 +182,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         /// </summary>
         private ArrayList GetSelection()
         {
-            ArrayList obj = this.Editor.Selection;
+            ArrayList selection = this.Editor.Selection;
             // Only selections of exactly two objects are filtered; any other size is returned as
             // is.
-            if (obj != null && obj.Count > 0 && obj.Count == 2)
+            if (selection != null && selection.Count > 0 && selection.Count == 2)
             {
                 //TXJ-4, StereoCHem only work with tetrahedral centre and cis trans typ bonds.
                 bool bselect = true;
-                foreach (ChemObject ccObj in obj)
+                foreach (ChemObject ccObj in selection)
                 {
                     if (ccObj is Atom && (ccObj as Atom).IsStereoCenter()
                         || ccObj is Bond && (ccObj as Bond).Order == Bond.BondTypeEnum.DOUBLE)
@@ -207,7 +207,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
                 //TXJ-4, till here
             }
-            return obj;
+            return selection;
         }
 
         private void SetMenuItemState()
