@@ -798,33 +798,33 @@ namespace CALSARIX.Draw.Modules.Editor
             }
         }
 
-        private static void Parsexywh(string v2, out System.Drawing.Point loc, out System.Drawing.Size s)
+        private static void Parsexywh(string windowString, out System.Drawing.Point loc, out System.Drawing.Size s)
         {
             // "x=100,y=100,w=1400,h=793" splits into x,100,y,100,w,1400,h,793, and each key
             // consumes the token after it. Missing keys stay 0. A non-numeric value throws, which
             // the caller treats as a bad layout.
-            string[] ss = v2.Split('=', ',');
+            string[] ss = windowString.Split('=', ',');
             loc = new System.Drawing.Point();
             s = new System.Drawing.Size();
             for (int i = 0; i < ss.Length; i++)
             {
-                string s1 = ss[i];
-                if (s1.Equals("x"))
+                string token = ss[i];
+                if (token.Equals("x"))
                 {
                     i++;
                     loc.X = Convert.ToInt32(ss[i]);
                 }
-                else if (s1.Equals("y"))
+                else if (token.Equals("y"))
                 {
                     i++;
                     loc.Y = Convert.ToInt32(ss[i]);
                 }
-                else if (s1.Equals("w"))
+                else if (token.Equals("w"))
                 {
                     i++;
                     s.Width = Convert.ToInt32(ss[i]);
                 }
-                else if (s1.Equals("h"))
+                else if (token.Equals("h"))
                 {
                     i++;
                     s.Height = Convert.ToInt32(ss[i]);

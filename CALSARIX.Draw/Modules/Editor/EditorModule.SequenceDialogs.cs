@@ -280,7 +280,7 @@ namespace CALSARIX.Draw.Modules.Editor
             int addedX = 0;
             // Screen position of the mouse when the call starts; after each dialog it becomes that
             // dialog's location, so the next one is placed relative to it.
-            Point point1 = System.Windows.Forms.Control.MousePosition;
+            Point anchor = System.Windows.Forms.Control.MousePosition;
 
             foreach (SequenceUnit unit in seqUnits)
             {
@@ -423,19 +423,19 @@ namespace CALSARIX.Draw.Modules.Editor
                     if(addedX == 0)
                     {
                         // if it's the first one  to open, then just do not show it on the main area
-                        if (point1.X > my.Location.X + (my.Width) * 0.5)
+                        if (anchor.X > my.Location.X + (my.Width) * 0.5)
                         { 
                             //if the selected unit is in the main area, then it's hiding the window, so we move it to the other side
-                            viewStructureDialog.Location = new Point(my.Location.X + (int)(my.Width * 0.3) + addedX, point1.Y);
+                            viewStructureDialog.Location = new Point(my.Location.X + (int)(my.Width * 0.3) + addedX, anchor.Y);
                         }
                         else
                         {
-                            viewStructureDialog.Location = new Point(point1.X + addedX, point1.Y);
+                            viewStructureDialog.Location = new Point(anchor.X + addedX, anchor.Y);
                         }
                     }
                     else
                     {
-                        viewStructureDialog.Location = new Point(point1.X + addedX, point1.Y);
+                        viewStructureDialog.Location = new Point(anchor.X + addedX, anchor.Y);
                     }
 
                     //keep the dialog vertically within the main window
@@ -472,7 +472,7 @@ namespace CALSARIX.Draw.Modules.Editor
                         
                     }
 
-                    point1 = viewStructureDialog.Location;
+                    anchor = viewStructureDialog.Location;
                 }
 
                 if (!viewStructureDialog.Visible)

@@ -227,9 +227,9 @@ namespace CALSARIX.Draw.Modules.Editor
 			// Half the width difference between bounds and client area is taken as the border
 			// thickness; the rest of the height difference is the title or caption area at the
 			// top.
-			int num = (dockingArea.Width - clientRectangle.Width) / 2;
-			dockingArea.X += num;
-			dockingArea.Y += dockingArea.Height - clientRectangle.Height - num;
+			int borderWidth = (dockingArea.Width - clientRectangle.Width) / 2;
+			dockingArea.X += borderWidth;
+			dockingArea.Y += dockingArea.Height - clientRectangle.Height - borderWidth;
 			// Each visible docked child shrinks the free client area from its side; Fill and None
 			// children are ignored.
 			foreach (Control control in c.Controls) {

@@ -128,10 +128,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         /// </summary>
         private void RefreshStereoConfigurationLabels(Molecule mol)
         {
-            ArrayList arrayList = mol.GetChildrenOfType(ConfigLabel.OTYPE);
-            if (arrayList != null)
+            ArrayList configLabels = mol.GetChildrenOfType(ConfigLabel.OTYPE);
+            if (configLabels != null)
             {
-                foreach (var currentConfigLabel in arrayList)
+                foreach (var currentConfigLabel in configLabels)
                 {
                     ((ConfigLabel)currentConfigLabel).RemoveProperty(ChemGraphicsObject.XYZ);
                 }

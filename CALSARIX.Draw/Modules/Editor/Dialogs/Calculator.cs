@@ -103,16 +103,16 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             var selections = Editor.Selection;
             using (new CWaitCursor())
             {
-                ArrayList array = Editor.Selection;
+                ArrayList selection = Editor.Selection;
                 // Reset so a whole-drawing computation does not reuse a previous selection's
                 // count, which the decimal-place handlers also read.
                 _numConnections = 0;
                 Molecule molecule;
-                if (array.Count > 0)
+                if (selection.Count > 0)
                 {
                     // Cloned because LoadData may convert abbreviations on it. The connection
                     // count is taken against the editor's own drawing.
-                    molecule = Editor.GetSelectionAsMolecule(array).Clone() as Molecule;
+                    molecule = Editor.GetSelectionAsMolecule(selection).Clone() as Molecule;
                     _numConnections = GetNumberofConnections(molecule, Editor.Molecule); 
                 }
                 else
@@ -765,11 +765,11 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             // from the selection and may prompt about arrows.
             if (!_CalculateAsYouDraw && !IsDisposed)
             {
-                ArrayList array = Editor.Selection;
+                ArrayList selection = Editor.Selection;
                 Molecule molecule;
                 string selTraker = "ACCL";
-                if (array.Count > 0)
-                    molecule = Editor.GetSelectionAsMolecule(array).Clone() as Molecule;
+                if (selection.Count > 0)
+                    molecule = Editor.GetSelectionAsMolecule(selection).Clone() as Molecule;
                 else
                     molecule = Editor.Molecule.Clone() as Molecule;
                 // With no open tabs or an empty editor, every box is blanked and nothing is

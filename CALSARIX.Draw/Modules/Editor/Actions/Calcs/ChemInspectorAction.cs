@@ -290,25 +290,25 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                 // For example, "3 ..." gives a count of 3, and a count of 0 counts
                                 // as a pass. A result with no space is taken whole, and one that
                                 // is not a number counts as a pass.
-                                string num = (parsedResult != null && parsedResult.IndexOf(" ") >= 0) ? parsedResult.Substring(0, parsedResult.IndexOf(" ")) : parsedResult;
+                                string countText = (parsedResult != null && parsedResult.IndexOf(" ") >= 0) ? parsedResult.Substring(0, parsedResult.IndexOf(" ")) : parsedResult;
                                 int count;
-                                if (int.TryParse(num, out count) && count > 0)
+                                if (int.TryParse(countText, out count) && count > 0)
                                 {
                                     string calcScript = string.Empty;
                                     if (string.Intern(script) == string.Intern(VALCNTSCRPT))
                                     {
                                         calcScript = ChemInspectorAction.VALEXPTSCRPT;
-                                        resultStr = "Valence exceeded at " + int.Parse(num) + " atom(s).";
+                                        resultStr = "Valence exceeded at " + int.Parse(countText) + " atom(s).";
                                     }
                                     else if (string.Intern(script) == string.Intern(OLATOMCNTSCRPT))
                                     {
                                         calcScript = ChemInspectorAction.OLATOMEXPTSCRPT;
-                                        resultStr = "Overlapping at " + int.Parse(num) + " atom(s).";
+                                        resultStr = "Overlapping at " + int.Parse(countText) + " atom(s).";
                                     }
                                     else if (string.Intern(script) == string.Intern(OLBONDCNTSCRPT))
                                     {
                                         calcScript = ChemInspectorAction.OLBONDEXPTSCRPT;
-                                        resultStr = "Overlapping at " + int.Parse(num) + " bond(s).";
+                                        resultStr = "Overlapping at " + int.Parse(countText) + " bond(s).";
                                     }
 
                                     // The matching export script works on a copy of the snapshot,

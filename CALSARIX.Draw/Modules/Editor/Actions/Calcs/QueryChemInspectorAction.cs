@@ -263,25 +263,25 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                 // atoms" gives 3; a reply without a space is taken whole.
                                 int spaceIndex = returnValue.IndexOf(" ");
                                 string countvalence = spaceIndex >= 0 ? returnValue.Substring(0, spaceIndex) : returnValue;
-                                int num;
+                                int count;
                                 try
                                 {
-                                    num = Int32.Parse(countvalence);
+                                    count = Int32.Parse(countvalence);
                                 }
                                 catch
                                 {
                                     // A count that does not parse is treated as zero, so no
                                     // problem is reported.
-                                    num = 0;
+                                    count = 0;
                                 }
-                                if (num > 0)
+                                if (count > 0)
                                 {
                                     if (string.Intern(script) == string.Intern(VALCNTSCRPT))
-                                        result = "Valence exceeded at " + (num) + " atom(s).";
+                                        result = "Valence exceeded at " + (count) + " atom(s).";
                                     else if (string.Intern(script) == string.Intern(OLATOMCNTSCRPT))
-                                        result = "Overlapping at " + (num) + " atom(s).";
+                                        result = "Overlapping at " + (count) + " atom(s).";
                                     else if (string.Intern(script) == string.Intern(OLBONDCNTSCRPT))
-                                        result = "Overlapping at " + (num) + " bond(s).";
+                                        result = "Overlapping at " + (count) + " bond(s).";
                                 }
                             }
                             else if (string.Intern(script) == string.Intern(QUERYCHECKSCRPT))

@@ -235,10 +235,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 					DisplayPreferences prefs = this.Editor.Renderer.Preferences;
 					prefs.EnablePropertiesChangedEvent(false);
 					StructureScalingMode scalingMode = prefs.StructureScalingMode;
-					bool flag = false;
+					bool scalingChanged = false;
 					if (scalingMode != StructureScalingMode.ScaleToStdBondAbs)
 					{
-						flag = true;
+						scalingChanged = true;
 						prefs.StructureScalingMode = StructureScalingMode.ScaleToStdBondAbs;
 					}
 					double atomLabelWidth = this.Editor.Renderer.Preferences.AtomHighlightDotWidth;
@@ -247,7 +247,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 					this.Editor.Renderer.Reset(); // the canvas objects are drawn again with the dot width
 					this.FireActionPerformedEvent(this.Editor, action);
 					prefs.EnablePropertiesChangedEvent(false);
-					if (flag)
+					if (scalingChanged)
 					{
 						prefs.StructureScalingMode = scalingMode;
 					}

@@ -49,13 +49,13 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 			// suffixes.
 			foreach (object obj in _EditorModule.Selection)
 			{
-				CALSARIX.Draw.ChemGraphicsObject obj1 = obj as CALSARIX.Draw.ChemGraphicsObject;
-				if (obj1 != null)
+				CALSARIX.Draw.ChemGraphicsObject graphicsObject = obj as CALSARIX.Draw.ChemGraphicsObject;
+				if (graphicsObject != null)
 				{
-					if (obj1 is CALSARIX.Draw.Chemistry.Fragment)
+					if (graphicsObject is CALSARIX.Draw.Chemistry.Fragment)
 					{
 						i++;
-						molFile = GetKey((obj1 as CALSARIX.Draw.Chemistry.Fragment).MolfileString);
+						molFile = GetKey((graphicsObject as CALSARIX.Draw.Chemistry.Fragment).MolfileString);
 
 						// The user is asked once per run. On Yes, a repeat key gets the fragment's
 						// position appended, e.g. "C6H6" at position 3 becomes "C6H63". On No, the
@@ -72,7 +72,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
 						}
 						// A fragment with no key at all is dropped.
 						if (molFile != string.Empty)
-							fragmentDictionary[molFile] = (obj1 as CALSARIX.Draw.Chemistry.Fragment).GetMolfileString(_EditorModule.prefs.molPrefs);
+							fragmentDictionary[molFile] = (graphicsObject as CALSARIX.Draw.Chemistry.Fragment).GetMolfileString(_EditorModule.prefs.molPrefs);
 					}
 				}
 			}
