@@ -107,8 +107,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                         ((action as CancelEventArgs)).Cancel = true;
 
                     // Emptied after display; QueryCheck builds a new list on every run anyway.
-                    ArrayList arrayList = resultVector;
-                    arrayList.RemoveRange(0, arrayList.Count);
+                    resultVector.RemoveRange(0, resultVector.Count);
                 }
             }
         }

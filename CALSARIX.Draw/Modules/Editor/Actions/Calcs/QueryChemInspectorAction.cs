@@ -221,8 +221,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 
                     // The list is emptied after display so the next run starts without the old
                     // results.
-                    ArrayList arrayList = resultVector;
-                    arrayList.RemoveRange(0, arrayList.Count);
+                    resultVector.RemoveRange(0, resultVector.Count);
                 }
             }
         }
