@@ -297,7 +297,7 @@ namespace CALSARIX.Draw.Modules.Editor
 			if (result == DialogResult.OK) {
 				if (WarnColorSaving) {
 					// warning...
-					MsgBoxEx mb = new MsgBoxEx((Integrator as Form), "Color changes are saved in the preferences. You must save the preferences (Menu Options|Settings... , Save) for them to persist.", "Warning", 1);
+					MsgBoxEx mb = new MsgBoxEx((Integrator as Form), "Color changes are saved in the preferences. You must save the preferences (Menu Options|Settings... , Save) for them to persist.", "Warning", MsgBoxEx.OK);
 					mb.ShowDialog(this);
 					// Ticking the box on the message turns off this warning for later colour
 					// changes.
@@ -625,7 +625,7 @@ namespace CALSARIX.Draw.Modules.Editor
 											EndUndoBlock();
 										} catch {
 											AbortUndoBlock();
-											MsgBoxExSimple mb2 = new MsgBoxExSimple(Integrator as Form, "Structure update was unsuccessful. Please try again.", "Edit Residue", 0);
+											MsgBoxExSimple mb2 = new MsgBoxExSimple(Integrator as Form, "Structure update was unsuccessful. Please try again.", "Edit Residue", (int)MsgBoxExButType.OkCancel);
 											mb2.ShowDialog(this);
 
 											//Don't know why, it is necessary to set the tool to something else before putting the sequence tool back
@@ -649,18 +649,18 @@ namespace CALSARIX.Draw.Modules.Editor
 										OpenCustomModDialogAndSave(updatedMol, verifyResult, dr);
 									}
 								} else if (verifyResult == Sgroup.SequenceVerificationEnum.InvalideCrossLink) {
-									MsgBoxExSimple mb2 = new MsgBoxExSimple(Integrator as Form, "To remove crosslink, please cancel this and then use \"Remove CrossLink\" or continue editing the structure.", "Edit Residue", 0);
+									MsgBoxExSimple mb2 = new MsgBoxExSimple(Integrator as Form, "To remove crosslink, please cancel this and then use \"Remove CrossLink\" or continue editing the structure.", "Edit Residue", (int)MsgBoxExButType.OkCancel);
 									DialogResult dd = mb2.ShowDialog(this);
 									if (dd == DialogResult.OK)
 										return false;
 								} else {
-									MsgBoxExSimple mb3 = new MsgBoxExSimple(Integrator as Form, "There was invalid structure change. Please continue editing the structure or cancel this and try again.", "Edit Residue", 0);
+									MsgBoxExSimple mb3 = new MsgBoxExSimple(Integrator as Form, "There was invalid structure change. Please continue editing the structure or cancel this and try again.", "Edit Residue", (int)MsgBoxExButType.OkCancel);
 									DialogResult dd = mb3.ShowDialog(this);
 									if (dd == DialogResult.OK)
 										return false;
 								}
 							} else {
-								MsgBoxExSimple mb = new MsgBoxExSimple(Integrator as Form, "The original sequence structure cannot be found. Please try editing again.", "Edit Residue", 1);
+								MsgBoxExSimple mb = new MsgBoxExSimple(Integrator as Form, "The original sequence structure cannot be found. Please try editing again.", "Edit Residue", (int)MsgBoxExButType.Ok);
 								mb.ShowDialog(this);
 							}
 

@@ -128,7 +128,7 @@ namespace CALSARIX.Draw.Modules.Editor
       }
       if (erroronly == true)
       {
-        MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Error.", 1, false);
+        MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Error.", MsgBoxEx.OK, false);
         msgbox.ShowDialog(this);
         // On a name clash the add dialog stays open and Add stays disabled, so the user can change
         // the name.
@@ -136,7 +136,7 @@ namespace CALSARIX.Draw.Modules.Editor
       }
       if (dupstring != null)
       {
-        MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Warning.", 1, true);
+        MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Warning.", MsgBoxEx.OK, true);
         msgbox.ShowDialog(this);
       }
       Elements.Add(temp);
@@ -261,13 +261,13 @@ namespace CALSARIX.Draw.Modules.Editor
         }
         if (erroronly == true)
         {
-          MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Error.", 1, false);
+          MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Error.", MsgBoxEx.OK, false);
           msgbox.ShowDialog(this);
           return;
         }
         if (dupstring != null)
         {
-          MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Warning.", 1, true);
+          MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Warning.", MsgBoxEx.OK, true);
           msgbox.ShowDialog(this);
         }
         Elements.Add(temp);

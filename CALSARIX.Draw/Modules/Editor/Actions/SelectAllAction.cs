@@ -268,7 +268,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
                 if (contAbb)
                 {
-                    MsgBoxExSimple dlg = new MsgBoxExSimple(Editor.Integrator as Form, "Stereochemistry change will NOT be applied to structure under contracted abbreviation.", "Stereochemistry", 1);
+                    MsgBoxExSimple dlg = new MsgBoxExSimple(Editor.Integrator as Form, "Stereochemistry change will NOT be applied to structure under contracted abbreviation.", "Stereochemistry", (int)MsgBoxExButType.Ok);
                     dlg.ShowDialog(Editor);
                 }
             }
@@ -276,7 +276,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 if (Editor.Molecule.HasContractedAbbreviation())
                 {
-                    MsgBoxExSimple dlg = new MsgBoxExSimple(Editor.Integrator as Form, "Stereochemistry change will NOT be applied to structure under contracted abbreviation.", "Stereochemistry", 1);
+                    MsgBoxExSimple dlg = new MsgBoxExSimple(Editor.Integrator as Form, "Stereochemistry change will NOT be applied to structure under contracted abbreviation.", "Stereochemistry", (int)MsgBoxExButType.Ok);
                     dlg.ShowDialog(Editor);
                 }
             }
