@@ -70,7 +70,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 									// The offset between the old and new centers moves the new
 									// molecule back to where the old one was drawn.
 									pt.Subtract(pt2);
-									((Node)Editor.Molecule).Translate(pt.x,pt.y);
+									Editor.Molecule.Translate(pt.x,pt.y);
 
 									Editor.Renderer.Refresh();
 									// we need to create a new undoableEdit that can undo this

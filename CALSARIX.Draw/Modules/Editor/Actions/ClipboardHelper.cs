@@ -117,15 +117,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         o[1] = buffer;
         o[2] = bem;
         o[3] = bwm;
-        o[4] = (object)bstr;
+        o[4] = bstr;
       }
       else
       {
-        o[0] = (int)0;
-        o[1] = (int)0;
-        o[2] = (int)0;
-        o[3] = (int)0;
-        o[4] = (int)0;
+        o[0] = 0;
+        o[1] = 0;
+        o[2] = 0;
+        o[3] = 0;
+        o[4] = 0;
       }
       return o;
     }
@@ -166,8 +166,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
       while(ms.Position < ms.Length)
       {
         byte count = (byte)ms.ReadByte();
-        byte[] b = new byte[(int)count];
-        ms.Read(b, 0, (int)count);
+        byte[] b = new byte[count];
+        ms.Read(b, 0, count);
         string a = Encoding.ASCII.GetString(b);
         sb.Append(a);
         sb.Append("\n");

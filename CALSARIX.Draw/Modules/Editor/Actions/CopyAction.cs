@@ -85,7 +85,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // the drawing objects.
             if (textTool != null && textTool.IsInEditModeAndCanDelete())
             {
-                CTxtWinHost txtBox = (CTxtWinHost) this.Editor.GetActiveControl();
+                CTxtWinHost txtBox = this.Editor.GetActiveControl();
                 txtBox.Copy();
 
                 this.Editor.HandleClipboardChange(null, null);
@@ -163,7 +163,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     // entry name appears an odd number of times.
                     foreach (NodeProperty nodeProp in m.ChildrenTypes)
                     {
-                        if (((NodeProperty)nodeProp).PropertyName.Equals("chem_sk_text"))
+                        if (nodeProp.PropertyName.Equals("chem_sk_text"))
                             copyText = !copyText;
                     }
 
@@ -263,7 +263,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             TextTool textTool = this.Editor.GetTextToolIfActive();
             if (textTool != null && textTool.IsInEditModeAndCanDelete())
             {
-                CTxtWinHost txtBox = (CTxtWinHost)this.Editor.GetActiveControl();
+                CTxtWinHost txtBox = this.Editor.GetActiveControl();
                 txtBox.Cut();
 
                 this.Editor.HandleClipboardChange(null, null);

@@ -77,7 +77,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 		    }
 		    // Existing 3D features are redefined before the dialog opens, so that it works on
 		    // current feature data.
-		    Chemistry.Feature3D.DefineFeatures(((Nodes.Node)Editor.Molecule).GetChildrenOfType(Feature3D.OTYPE));
+		    Chemistry.Feature3D.DefineFeatures(Editor.Molecule.GetChildrenOfType(Feature3D.OTYPE));
             dialog.ShowDialog(Editor.Integrator as Form);		    		        
         }
 

@@ -100,7 +100,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
                 else
                 {
-                    ArrayList atoms = ((ChemObject)Editor.Molecule).Atoms;
+                    ArrayList atoms = Editor.Molecule.Atoms;
                     hasChemistry = (atoms != null && atoms.Count > 0);
                 }
             }

@@ -460,7 +460,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // trimming below runs only when that branch is skipped.
             if (verbose && string.IsNullOrEmpty(text))
             {
-                MessageBox.Show((IWin32Window)Editor, "Error occurred while converting structure to InChI string.\nAction cancelled.", "Error converting to InChI string", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(Editor, "Error occurred while converting structure to InChI string.\nAction cancelled.", "Error converting to InChI string", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             else if (!Editor.Renderer.prefs.InChiIncludeInChiInEqualsInInChIString && text.Length > 6)
             {
@@ -477,7 +477,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             Editor.Cursor = cursor;
             if (verbose && string.IsNullOrEmpty(text))
             {
-                MessageBox.Show((IWin32Window)Editor, "Error occurred while converting structure to InChI key.\nAction cancelled.", "Error converting to InChI key", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                MessageBox.Show(Editor, "Error occurred while converting structure to InChI key.\nAction cancelled.", "Error converting to InChI key", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             return text;
         }

@@ -42,7 +42,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         public override void ActionPerformed(object sender, EventArgs e)
         {
             Help.ShowHelp(
-                (Control)(this.GenericEditor.Integrator as Form), 
+                this.GenericEditor.Integrator as Form, 
                 htmlPath,
                 HelpNavigator.TableOfContents);
         }

@@ -95,7 +95,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         double yw = mr.objectdistance((int)o.GetValue(3));
         Point3d pt  = mr.GetPointInOpenQuadrant(xw, yw, 0.7);
         oleobj.Coords = new Point3d[2] {
-          pt.Clone() as Point3d, new Point3d(pt.x+xw, pt.y+yw)
+          pt.Clone(), new Point3d(pt.x+xw, pt.y+yw)
         };
 
         Editor.UnselectAll();

@@ -352,7 +352,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 							            MemoryStream ms = new MemoryStream();
 							            ser.Serialize(ms, this._editor.prefs.molPrefs);
 							            ms.Position = 0;
-							            sPrefsXml = (new StreamReader((Stream) ms)).ReadToEnd();
+							            sPrefsXml = (new StreamReader(ms)).ReadToEnd();
 							        }
 							    }
 							    catch

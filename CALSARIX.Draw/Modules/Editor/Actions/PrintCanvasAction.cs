@@ -78,7 +78,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (GenericEditor.DrawingPanel == null)
                 return;
 
-            Canvas canvas = (Canvas)GenericEditor.DrawingPanel.RendererCanvas;
+            Canvas canvas = GenericEditor.DrawingPanel.RendererCanvas;
             BoundingBox bounds = canvas.GetStructureBoundingBox();
             bool isContained = true;
             // Structure bounds are in object units, so the document size in inches is scaled by
@@ -182,15 +182,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 Rectangle adjRect = e.MarginBounds;
                 // Keeps the aspect ratio. For example, a 2:1 image on a 1:1 margin area keeps its
                 // width and gets half the height.
-                if (((double)image.Width / (double)image.Height) > ((double)adjRect.Width / (double)adjRect.Height))
+                if (((double)image.Width / image.Height) > ((double)adjRect.Width / adjRect.Height))
                 {
                     adjRect.Height = (int)(((double)image.Height /
-                                       (double)image.Width) * (double)adjRect.Width);
+                                       image.Width) * adjRect.Width);
                 }
                 else
                 {
                     adjRect.Width = (int)(((double)image.Width /
-                                      (double)image.Height) * (double)adjRect.Height);
+                                      image.Height) * adjRect.Height);
                 }
                 e.Graphics.DrawImage(image, adjRect);
 

@@ -94,7 +94,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 					if (sgroupsBeforeRedo != null && sgroupsAfterRedo!=null && sgroupsBeforeRedo.Count < sgroupsAfterRedo.Count)
 					{
 						if (helper == null)
-							helper = new SgroupRendererHelper((IMoleculeRendererHolder)Editor);
+							helper = new SgroupRendererHelper(Editor);
 						foreach (Sgroup sg in sgroupsAfterRedo)
 						{
 							if (!sgroupsBeforeRedo.Contains(sg) && !"DAT".Equals(sg.Type) && !("SUP".Equals(sg.Type) && Editor.Renderer.prefs.ShowSequenceView && sg.Fragment != null && sg.Fragment.HasSequence())) 

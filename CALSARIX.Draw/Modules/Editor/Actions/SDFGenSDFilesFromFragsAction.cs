@@ -38,7 +38,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     var chemObj = obj as ChemGraphicsObject;
                     if (chemObj != null && chemObj is Fragment)
                     {
-                        if (((Molecule) (chemObj as Fragment)).IsReaction())
+                        if ((chemObj as Fragment).IsReaction())
                         {
                             hasReaction = true;
                             break;

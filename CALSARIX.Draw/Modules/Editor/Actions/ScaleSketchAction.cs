@@ -172,7 +172,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 dlg.numericUpDownEx1.Minimum = Convert.ToDecimal(0.02);
                 dlg.numericUpDownEx1.Maximum = Convert.ToDecimal(25.0);
             }
-            dlg.numericUpDown1.SetValue((decimal)(100));
+            dlg.numericUpDown1.SetValue(100);
             dlg.numericUpDown1.suffix = " %";
             dlg.numericUpDown1.ForceUpdateEditText();
             dlg.numericUpDownEx1.SetValue(Convert.ToDecimal(old_scale));
@@ -282,7 +282,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
                         foreach (Fragment frag in listFragments)
                         {
-                            Node fragParent = (Node)frag.GetParent(Fragment.OTYPE);
+                            Node fragParent = frag.GetParent(Fragment.OTYPE);
                             // Nested fragments whose parent is also in the list are skipped,
                             // because the parent's resize already moves them.
                             if ((fragParent == null) || (!listFragments.Contains(fragParent)))

@@ -193,7 +193,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
             {
                 if (Editor.Renderer.Preferences.PromptInvalidValence && originalMolecule.AtomCount > 0)
                 {
-                    Editor.GetExceededValenceAtoms((ICollection)originalMolecule.Atoms);
+                    Editor.GetExceededValenceAtoms(originalMolecule.Atoms);
                 }
 
                 Editor.Molecule = originalMolecule;
@@ -355,15 +355,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                             // This assumes the molfile read back contains a
                                             // reaction arrow whenever the old molecule had one.
                                             // The old arrow's properties are copied onto it.
-                                            ReactionArrow newArrow = ((Node)m).GetChild(ReactionArrow.OTYPE) as ReactionArrow;
-                                            newArrow.CopyProperties((Node)arrow);
+                                            ReactionArrow newArrow = m.GetChild(ReactionArrow.OTYPE) as ReactionArrow;
+                                            newArrow.CopyProperties(arrow);
                                             newArrow.Layout = true;
                                         }
 
                                         //Some valences may have been fixed while reading the molfile
                                         if (Editor.Renderer.Preferences.PromptInvalidValence && m.AtomCount > 0)
                                         {
-                                            Editor.GetExceededValenceAtoms((ICollection)m.Atoms);
+                                            Editor.GetExceededValenceAtoms(m.Atoms);
                                         }
 
                                         Editor.Molecule = m;
@@ -380,7 +380,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                         {
                                             foreach (Chemistry.GraphicsObject go in graphicsToMove)
                                             {
-                                                m.AddChild((Node)go);
+                                                m.AddChild(go);
                                             }
                                         }
                                         Editor.Renderer.Refresh();
@@ -424,7 +424,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                     // Parse joins the messages with '/'. Each message becomes its
                                     // own numbered line, for example " 1) Structure has query
                                     // features".
-                                    string[] strlist = _result.Split((char)'/');
+                                    string[] strlist = _result.Split('/');
                                     int index = 0;
                                     foreach (string str in strlist)
                                     {

@@ -918,8 +918,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs {
                                                    Editor.Renderer.objecty(p.Y));
                     // Both corners start at the same point; AutoResizeFlag lets the text object
                     // grow to fit its content.
-                    Point3d[] trash = {(Point3d)location.Clone(),
-                                      (Point3d)location.Clone()};
+                    Point3d[] trash = {location.Clone(),
+                                      location.Clone()};
 
                     GraphicsSkText gsk = new GraphicsSkText();
                     gsk.Coords = trash;

@@ -184,7 +184,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
             var drawProtocolResults = new DrawProtocolResults();
 
             var Keys = new Hashtable();
-            var myIDictionary = (IDictionary)job.GlobalResultsMap;
+            var myIDictionary = job.GlobalResultsMap;
             foreach (string item in myIDictionary.Keys)
             {
                 Keys.Add(item ,myIDictionary[item]);

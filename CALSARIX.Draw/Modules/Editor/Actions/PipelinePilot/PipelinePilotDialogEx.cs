@@ -175,7 +175,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                     {
                         var plabel = new Label();
                         plabel.Text = pInfo.Name + ":";
-                        plabel.Location = new Point(4, (int)yval);
+                        plabel.Location = new Point(4, yval);
                         plabel.Size = new Size(200, 20);
                         plabel.AutoSize = true;
                         _ParameterPanel.Controls.Add(plabel);
@@ -185,10 +185,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                     {
                         var plabel = new Label();
                         plabel.Text = pInfo.Name + ":";
-                        plabel.Location = new Point(4, (int)yval);
+                        plabel.Location = new Point(4, yval);
                         plabel.Size = new Size(200, 20);
                         plabel.Font = new Font("Microsoft Sans Serif", 9.75F,
-                            FontStyle.Bold | FontStyle.Italic | FontStyle.Underline, GraphicsUnit.Point, (byte)(0));
+                            FontStyle.Bold | FontStyle.Italic | FontStyle.Underline, GraphicsUnit.Point, 0);
                         plabel.ForeColor = SystemColors.Highlight;
                         plabel.AutoSize = true;
                         _ParameterPanel.Controls.Add(plabel);
@@ -211,7 +211,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                         textbox.Name = pInfo.Name;
                         _InputParameterNames.Add(pInfo.Name);
                         textbox.Size = new Size(275, 20);
-                        textbox.Location = new Point(4, (int)yval);
+                        textbox.Location = new Point(4, yval);
                         textbox.TabIndex = tabIndex;
 
                         if (pInfo.Value.Length != 0)
@@ -227,7 +227,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                         combobox.Name = pInfo.Name;
                         _InputParameterNames.Add(pInfo.Name);
                         combobox.Size = new Size(275, 20);
-                        combobox.Location = new Point(4, (int)yval);
+                        combobox.Location = new Point(4, yval);
                         combobox.TabIndex = tabIndex;
                         combobox.DropDownStyle = ComboBoxStyle.DropDownList;
 
@@ -254,7 +254,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                         listBox.Name = pInfo.Name;
                         _InputParameterNames.Add(pInfo.Name);
                         listBox.Size = new Size(275, 90);
-                        listBox.Location = new Point(4, (int)yval);
+                        listBox.Location = new Point(4, yval);
                         listBox.TabIndex = tabIndex;
                         listBox.CheckOnClick = true;
                         listBox.IntegralHeight = true;
@@ -299,7 +299,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                         listBox.Name = pInfo.Name;
                         _InputParameterNames.Add(pInfo.Name);
                         listBox.Size = new Size(275, 90);
-                        listBox.Location = new Point(4, (int)yval);
+                        listBox.Location = new Point(4, yval);
                         listBox.TabIndex = tabIndex;
                         listBox.CheckOnClick = true;
                         listBox.IntegralHeight = true;
@@ -324,7 +324,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
 
 
                     var button = new Button();
-                    button.Location = new Point(284, (int)yval);
+                    button.Location = new Point(284, yval);
                     button.Anchor = AnchorStyles.Top | AnchorStyles.Right;
                     // The "_Help" suffix keeps the button's Name apart from its input control.
                     // Controls.Find in GetInputParameters must hit the input control, not the
@@ -400,7 +400,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
             // name.
             PipelinePilotResult = runningProtocol.Text;
 
-            runningProtocol.Location = new Point(4, (int)yval);
+            runningProtocol.Location = new Point(4, yval);
             runningProtocol.Size = new Size(200, 20);
             runningProtocol.AutoSize = true;
             _ResultsPanel.Controls.Add(runningProtocol);
@@ -450,7 +450,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                             button.Tag = new ResultButtonData { propertyValue = resultsValue };
                             button.Text = @"View SD File";
                             button.Size = new Size(93, 27);
-                            button.Location = new Point(4, (int)yval);
+                            button.Location = new Point(4, yval);
                             button.Image = Resources.SDFile_16x16;
                             button.TextImageRelation = TextImageRelation.ImageBeforeText;
                             button.AutoSize = true;
@@ -470,7 +470,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                             linkLabel.Text = uriSource;
                             linkLabel.Size = new Size(250, 30);
                             linkLabel.AutoSize = true;
-                            linkLabel.Location = new Point(4, (int)yval);
+                            linkLabel.Location = new Point(4, yval);
                             linkLabel.LinkClicked += resultFileLink_Clicked;
                             _ResultsPanel.Controls.Add(linkLabel);
                         }
@@ -483,7 +483,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                             else
                                 button.Text = @"Add Molecule To Canvas";
                             button.Size = new Size(98, 39);
-                            button.Location = new Point(4, (int)yval);
+                            button.Location = new Point(4, yval);
                             button.Image = Resources.molecule_16x16;
                             button.TextImageRelation = TextImageRelation.ImageBeforeText;
                             button.Click += copyStructureButton_Click;
@@ -493,7 +493,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                             buttonReplace.Tag = new ResultButtonData { propertyValue = resultsValue };
                             buttonReplace.Text = @"Replace Structure";
                             buttonReplace.Size = new Size(98, 39);
-                            buttonReplace.Location = new Point(108, (int)yval);
+                            buttonReplace.Location = new Point(108, yval);
                             buttonReplace.Image = Resources.replace;
                             buttonReplace.TextImageRelation = TextImageRelation.ImageBeforeText;
                             buttonReplace.Click += replaceStructureButton_Click;
@@ -513,7 +513,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
                             label.Text = $"{resultsName} = {resultsValue}";
                             label.Size = new Size(150, 30);
                             label.AutoSize = true;
-                            label.Location = new Point(4, (int)yval);
+                            label.Location = new Point(4, yval);
                             _ResultsPanel.Controls.Add(label);
                             // Only plain values are added to PipelinePilotResult and enable Add to
                             // Canvas. Molecules, links and SD files are not added. For example,
@@ -550,7 +550,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
             // corner points are the same and AutoResize sizes the box.
             Point p = this.Editor.DrawingPanel.PointToClient(MousePosition);
             Point3d p1Object = new Point3d(Editor.Renderer.objectx(p.X), Editor.Renderer.objecty(p.Y));
-            Point3d[] points = { (Point3d)p1Object.Clone(), (Point3d)p1Object.Clone() };
+            Point3d[] points = { p1Object.Clone(), p1Object.Clone() };
 
             var text = new GraphicsSkText
             {
