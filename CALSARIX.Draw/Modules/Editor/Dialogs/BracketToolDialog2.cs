@@ -774,7 +774,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 {
                     this.DisableCallbacks = true;
                     // BracketStyle is used as the combo index: 0 is square, 1 is round.
-                    this.BracketStyleComboBox.SelectedIndex = (int)sgroup.BracketStyle;
+                    this.BracketStyleComboBox.SelectedIndex = sgroup.BracketStyle;
                     this.DisableCallbacks = false;
                 }
                 this.ResumeLayout();

@@ -357,8 +357,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 // drawing coordinates. Both corners are the same point.
                 Point3d p = new Point3d(Editor.Renderer.objectx(mouseLoc.X), Editor.Renderer.objecty(mouseLoc.Y));
                 Point3d[] points = new Point3d[2];
-                points[0] = (Point3d)p.Clone();
-                points[1] = (Point3d)p.Clone();
+                points[0] = p.Clone();
+                points[1] = p.Clone();
                 GraphicsSkText txt = new GraphicsSkText
                 {
                     Coords = points,

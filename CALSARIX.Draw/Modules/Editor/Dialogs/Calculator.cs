@@ -1003,7 +1003,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     // are separate clones of the same point.
                     Point p = Editor.DrawingPanel.PointToClient(Control.MousePosition);
                     Point3d pt = new Point3d(Editor.Renderer.objectx(p.X), Editor.Renderer.objecty(p.Y));
-                    Point3d[] coords = new Point3d[] { (Point3d)pt.Clone(), (Point3d)pt.Clone() };
+                    Point3d[] coords = new Point3d[] { pt.Clone(), pt.Clone() };
                     GraphicsSkText textobj = new GraphicsSkText();
                     textobj.Coords = coords;
                     textobj.AutoResizeFlag = true;

@@ -428,7 +428,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		{
 			if (selection)
 			{
-				curSymbolCode.Text = "ALT-" + (from as SymbolLabel).getTextCode();
+				curSymbolCode.Text = "ALT-" + from.getTextCode();
 				// The preview uses three times the cell size, that is 30.
 				Font previewFont = createFont(from.Font.Name, SymbolLabel.REQUIREDFONTSIZE * 3);
 				if (previewFont != null && previewFont.Equals(curSymbolLabel.Font))

@@ -322,7 +322,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             this.textBox1.Enabled = true;
             if (!this._isEditMode)
             {
-                this.textBox1.Text = Math.Max(measureValue - magnitudeRange, (double)0) + " - " + (measureValue + magnitudeRange);
+                this.textBox1.Text = Math.Max(measureValue - magnitudeRange, 0) + " - " + (measureValue + magnitudeRange);
             }
             this.val2Label.Text = "Name";
             this.checkBox1.Enabled = false;
@@ -428,7 +428,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			{
 				// The suggestion uses the magnitude, so a measured -60° with a fixed 10° range
 				// suggests "50 - 70", with no sign or direction marker.
-				this.textBox1.Text = Math.Max(Math.Abs(measureValue) - magnitudeRange, (double) 0) + " - " +
+				this.textBox1.Text = Math.Max(Math.Abs(measureValue) - magnitudeRange, 0) + " - " +
 					(Math.Abs(measureValue) +
 					 magnitudeRange);
 			}
@@ -484,7 +484,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             }
             if (!this._isEditMode)
 			{
-                this.textBox1.Text = Math.Max(measureValue - magnitudeRange, (double)0) + " - " +
+                this.textBox1.Text = Math.Max(measureValue - magnitudeRange, 0) + " - " +
 					(measureValue +
                      magnitudeRange);
 			}

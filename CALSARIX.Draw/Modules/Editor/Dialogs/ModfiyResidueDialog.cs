@@ -59,7 +59,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             // The low part is cast to ushort first so a negative value fills only the low 16 bits
             // and does not sign-extend over the high word. For cx = 92 and cy = 104 the result is
             // 104 << 16 | 92 = 6815836.
-            return (int)(ushort)lowPart | (int)(highPart << 16);
+            return (ushort)lowPart | highPart << 16;
         }
 
         /// <summary>
@@ -643,7 +643,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 listview.MultiSelect = false;
                 // Thumbnails are 80x80, so 92x104 leaves 12 pixels between columns and 24 pixels
                 // under each image for the label text.
-                ListView_SetSpacing(listview, (short)92, (short)104);
+                ListView_SetSpacing(listview, 92, 104);
             }
         }
 

@@ -131,7 +131,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                int currentOffset = _NameRichTextBox.SelectionStart;
                int currentLength = _NameRichTextBox.SelectionLength;
 
-               for(int i = 0; i < (int)_NameRichTextBox.Text.Length; i++)
+               for(int i = 0; i < _NameRichTextBox.Text.Length; i++)
                {
                   _NameRichTextBox.SelectionStart = i;
                   _NameRichTextBox.SelectionLength = 1;
@@ -218,7 +218,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 
             int localStart = 0;
 
-            for(int i = 0; i < (int)_MarkupTextBox.Text.Length; i++)
+            for(int i = 0; i < _MarkupTextBox.Text.Length; i++)
             {
                // The attachment offset counts visible characters only, not markup characters.
                // "AB^C" gives 2.

@@ -510,7 +510,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     }
                     else
                     {
-                        image = _HeadlessRenderer.PaintMolecule((object)molfileString, StructureType.CTFile, 80, 80);
+                        image = _HeadlessRenderer.PaintMolecule(molfileString, StructureType.CTFile, 80, 80);
                     }
                     if (image != null)
                     {
@@ -938,7 +938,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             if (!_RendererFragList.ContainsKey(currentFrag)) return;
             try
             {
-                CALSARIX.Draw.Chemistry.Molecule reagentEditorMol = currentFrag as CALSARIX.Draw.Chemistry.Molecule;
+                CALSARIX.Draw.Chemistry.Molecule reagentEditorMol = currentFrag;
                 if (reagentEditorMol != null)
                 {
                     ArrayList childrenTypes = reagentEditorMol.ChildrenTypes;
@@ -1153,7 +1153,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                         if (!fragment.MolfileString.Equals(this._Renderer.MolfileString))
                         {
                             bUpdate = true;
-                            Image newImage = _HeadlessRenderer.PaintMolecule((object)this._Renderer.MolfileString, StructureType.CTFile, 40, 40);
+                            Image newImage = _HeadlessRenderer.PaintMolecule(_Renderer.MolfileString, StructureType.CTFile, 40, 40);
                             if (newImage != null)
                             {
                                 if (_StructureImageList != null)

@@ -717,7 +717,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             // LVM_SETICONSPACING expects in lParam. The ushort cast stops a negative low part from
             // sign-extending over the high word. Example: MakeLong(92, 104) = 104 << 16 | 92 =
             // 6815836, which is 0x0068005C.
-            return (int)(ushort)lowPart | (int)highPart << 16;
+            return (ushort)lowPart | highPart << 16;
         }
 
         /// <summary>

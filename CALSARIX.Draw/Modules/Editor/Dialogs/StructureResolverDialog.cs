@@ -854,7 +854,7 @@ public class StructureResolverDialog : Form
             {
                 try
                 {
-                    strMolfilestring = ((ChemObject)mio.ReadMoleculeFromIUPACName(strTextString)).MolfileString;
+                    strMolfilestring = mio.ReadMoleculeFromIUPACName(strTextString).MolfileString;
                 }
                 catch
                 {
@@ -866,7 +866,7 @@ public class StructureResolverDialog : Form
                 if (strMolfilestring == string.Empty)
                 {
                     strTextString = strTextString.ToLower().Replace("mehtyl", "methyl").Replace("choro", "chloro").Replace("cloro", "chloro").Replace("flouro", "fluoro");
-                    strMolfilestring = ((ChemObject)mio.ReadMoleculeFromIUPACName(strTextString)).MolfileString;
+                    strMolfilestring = mio.ReadMoleculeFromIUPACName(strTextString).MolfileString;
                 }
                 if (strMolfilestring != string.Empty)
                 {
@@ -897,7 +897,7 @@ public class StructureResolverDialog : Form
                 try
                 {
                     // Unlike ChimeString and LandaTiaName, this one does not update strChemText.
-                    strMolfilestring = ((ChemObject)mio.ReadMoleculeFromSmilesString(strTextString)).MolfileString;
+                    strMolfilestring = mio.ReadMoleculeFromSmilesString(strTextString).MolfileString;
                 }
                 catch
                 {
