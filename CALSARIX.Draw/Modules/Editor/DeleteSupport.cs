@@ -750,7 +750,7 @@ namespace CALSARIX.Draw.Modules.Editor
                     {
                         parent.DestroyOnly();
                     }
-                    Fragment.AddSgroupToFragment((ArrayList)editor.Molecule.GetChildrenOfType(Sgroup.OTYPE), editor.Molecule);
+                    Fragment.AddSgroupToFragment(editor.Molecule.GetChildrenOfType(Sgroup.OTYPE), editor.Molecule);
                 }
             }
 			return true;

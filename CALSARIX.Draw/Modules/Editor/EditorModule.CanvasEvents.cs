@@ -613,7 +613,7 @@ namespace CALSARIX.Draw.Modules.Editor {
         CanvasObject gr = (CanvasObject)plist[i];
         if (gr is CanvasGraphicsSkText)
         {
-          CTxtWinHostF text = (gr as CanvasGraphicsSkText).rich_edit as CTxtWinHostF;
+          CTxtWinHostF text = (gr as CanvasGraphicsSkText).rich_edit;
           if (text != null)
             text.SetBgColor(DrawingPanel.RendererCanvas.Background);
         }

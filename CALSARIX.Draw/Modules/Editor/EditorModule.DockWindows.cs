@@ -596,10 +596,10 @@ namespace CALSARIX.Draw.Modules.Editor
                             || g is GraphicsRectangle
                             || g is GraphicsRoundedRectangle
                             || g is GraphicsPolygon )
-                            c = ( (ChemGraphicsObject)g ).FillColor;
+                            c = g.FillColor;
                     }
                     else
-                        c = ( (ChemGraphicsObject)g ).PenColor;
+                        c = g.PenColor;
                     // An empty colour carries no information, and a match leaves the candidate as
                     // it is. Both are skipped so they do not end the search early.
                     if ( c == Color.Empty || c == color ) continue;

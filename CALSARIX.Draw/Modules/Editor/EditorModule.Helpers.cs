@@ -156,7 +156,7 @@ namespace CALSARIX.Draw.Modules.Editor
             }
             else
             {
-                ArrayList abbs = ((Node)mol).GetChildrenOfType(Sgroup.OTYPE);
+                ArrayList abbs = mol.GetChildrenOfType(Sgroup.OTYPE);
                 if (abbs != null && abbs.Count > 0)
                 {
                     // The list is cloned before entries are removed, so the child list of the

@@ -282,7 +282,7 @@ namespace CALSARIX.Draw.Modules.Editor
       public EditorModule()
         {
             EditorModulePtable = new CALSARIX.Draw.Chemistry.PTable("Editor");
-            MolIO = new CALSARIX.Draw.Chemistry.IO.MoleculeIO((CALSARIX.Draw.Chemistry.IPTableHolder)this);
+            MolIO = new CALSARIX.Draw.Chemistry.IO.MoleculeIO(this);
             Size = new Size(464, 304);
             Dock = System.Windows.Forms.DockStyle.Fill;
             try
@@ -708,7 +708,7 @@ namespace CALSARIX.Draw.Modules.Editor
             {
                 // SVG output goes through CaldaDexAPIIO from the molfile string; other extensions
                 // use the headless renderer with the device context.
-                retVal = CaldaDexAPIIO.CreateCalPicture(((CALSARIX.Draw.Chemistry.ChemObject)Molecule).MolfileString, filename, Molecule.IsReaction(), 4);
+                retVal = CaldaDexAPIIO.CreateCalPicture(Molecule.MolfileString, filename, Molecule.IsReaction(), 4);
             }
             else
             {
@@ -785,7 +785,7 @@ namespace CALSARIX.Draw.Modules.Editor
             retVal = editor.Integrator as Form;
             if (retVal == null)
             {
-                Control containerControl = editor as Control;
+                Control containerControl = editor;
                 if (containerControl == null)
                 {
                     containerControl = editor.Integrator as Control; 

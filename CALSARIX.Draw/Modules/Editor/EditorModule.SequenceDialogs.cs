@@ -672,7 +672,7 @@ namespace CALSARIX.Draw.Modules.Editor
                             {
                                 return null;
                             }
-                            m.PTableHolder = this as IPTableHolder;
+                            m.PTableHolder = this;
                             // With a main abbreviation the canvas is 240x260, otherwise 480x260.
                             // bigImage does not change the size here.
                             if (m.GetMainAbbrev() != null)

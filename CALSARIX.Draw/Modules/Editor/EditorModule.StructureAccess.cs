@@ -177,7 +177,7 @@ namespace CALSARIX.Draw.Modules.Editor
             {
                 Point3d p = Renderer.GetPointInOpenQuadrant(2, 2, 0.5);
                 GraphicsSkText t = new GraphicsSkText();
-                t.Coords = new Point3d[] { (Point3d)p.Clone(), (Point3d)p.Clone() };
+                t.Coords = new Point3d[] { p.Clone(), p.Clone() };
                 t.AutoResizeFlag = true;
                 t.rtf_text = @"{\rtf1\ansi " + text.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}").Replace("\n", @"\par ") + "}";
                 Molecule.AddChild(t);

@@ -499,7 +499,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 }
                 else
                 {
-                    MoleculeRendererContainer editor = (((Control)doc).Tag as ScrollableMoleculeRendererContainer).DrawingPanel;
+                    MoleculeRendererContainer editor = (doc.Tag as ScrollableMoleculeRendererContainer).DrawingPanel;
                     editor.UndoManager.StateChanged -= new StateChangedEventHandler(UndoManager_StateChanged);
                     editor.UndoManager.StateChanged -= new StateChangedEventHandler(UpdateNeedsSavingState);
                     // UndoManager is set to null after the handlers are removed, so later undo
@@ -517,7 +517,7 @@ namespace CALSARIX.Draw.Modules.Editor
                     SequenceStructureTab = null;
                     SequenceStructureUnit = null;
                     OriginalLayoutSystemOnMouseDown = null;
-                    MoleculeRendererContainer editor = (((Control)doc).Tag as ScrollableMoleculeRendererContainer).DrawingPanel;
+                    MoleculeRendererContainer editor = (doc.Tag as ScrollableMoleculeRendererContainer).DrawingPanel;
                     editor.UndoManager.StateChanged -= new StateChangedEventHandler(UndoManager_StateChanged);
                     editor.UndoManager.StateChanged -= new StateChangedEventHandler(UpdateNeedsSavingState);
                     editor.UndoManager = null;

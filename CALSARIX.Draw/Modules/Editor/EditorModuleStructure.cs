@@ -372,8 +372,8 @@ namespace CALSARIX.Draw.Modules.Editor {
                 center = new Point3d(0, 0);
             }
             // The visible window size, converted to object units.
-            double minwidth = c.objectdistance((float)c.width);
-            double minheight = c.objectdistance((float)c.height);
+            double minwidth = c.objectdistance(c.width);
+            double minheight = c.objectdistance(c.height);
             double documentwidthinobjectspace = c.DocumentWidth * Canvas.OBJECTUNITSPERINCH;
             double documentheightinobjectspace = c.DocumentHeight * Canvas.OBJECTUNITSPERINCH;
             // Runs only when the structure is larger than the page in either direction.
@@ -632,9 +632,9 @@ namespace CALSARIX.Draw.Modules.Editor {
             }
             else {
                 //scale the molecule to make is possible to display it all
-                double newwidth = c.objectdistance((float)c.width);
+                double newwidth = c.objectdistance(c.width);
                 newwidth = newwidth / bbox.Width;
-                double newheight = c.objectdistance((float)c.height);
+                double newheight = c.objectdistance(c.height);
                 newheight = newheight / bbox.Height;
                 c.MatrixHelper.ControlZoom = (float)Math.Min(newwidth, newheight);
                 // this causes setting Needs Saving

@@ -431,9 +431,9 @@ namespace CALSARIX.Draw.Modules.Editor
 				// Without a MatrixHelper the value maps linearly onto a travel of three document
 				// heights less one window height. For example, with Maximum 1000, LargeChange 100
 				// and SmallChange 10, the range is 910 and a value of 455 gives offset 0.5.
-				float yrange = (float)vscroll.Maximum - (float)vscroll.LargeChange + (float)vscroll.SmallChange;	// no more by '1'
-				float offset = (float)e.NewValue / yrange;
-				center.y = (0.0 - (mr.objectdistance((float)(mr.height / 2)) + (mr.DocumentHeight * 3 - mr.objectdistance((float)mr.height)) * offset));
+				float yrange = (float)vscroll.Maximum - vscroll.LargeChange + vscroll.SmallChange;	// no more by '1'
+				float offset = e.NewValue / yrange;
+				center.y = (0.0 - (mr.objectdistance(mr.height / 2) + (mr.DocumentHeight * 3 - mr.objectdistance(mr.height)) * offset));
 			}
 			}
             else if (sender == this.hscroll)
@@ -459,9 +459,9 @@ namespace CALSARIX.Draw.Modules.Editor
                 {
 				// This is the horizontal fallback and uses the same linear mapping over three
 				// document widths as the vertical one.
-				float xrange = (float)hscroll.Maximum - (float)hscroll.LargeChange + (float)hscroll.SmallChange;	// no more by '1'
-				float offset = (float)e.NewValue / xrange;
-				center.x = (0.0 - (mr.objectdistance((float)(mr.width / 2)) + (mr.DocumentWidth * 3 - mr.objectdistance((float)mr.width)) * offset));
+				float xrange = (float)hscroll.Maximum - hscroll.LargeChange + hscroll.SmallChange;	// no more by '1'
+				float offset = e.NewValue / xrange;
+				center.x = (0.0 - (mr.objectdistance(mr.width / 2) + (mr.DocumentWidth * 3 - mr.objectdistance(mr.width)) * offset));
 			}
 			}
 
@@ -509,10 +509,10 @@ namespace CALSARIX.Draw.Modules.Editor
                 else
                 {
                     float totalDocumentHeight = mr.screendistance(mr.DocumentHeight * MoleculeRenderer.OBJECTUNITSPERINCH);
-                    float windowHeight = (float)mr.height;
+                    float windowHeight = mr.height;
                     // The thumb is sized by the window-to-document ratio. For example, a 500 pixel
                     // window over a 2000 pixel document with Maximum 1000 gives LargeChange 250.
-                    vscroll.LargeChange = (int)(windowHeight * (float)vscroll.Maximum / totalDocumentHeight);
+                    vscroll.LargeChange = (int)(windowHeight * vscroll.Maximum / totalDocumentHeight);
                 }
 			}
 			
@@ -530,10 +530,10 @@ namespace CALSARIX.Draw.Modules.Editor
                 else
                 {
                     float totalDocumentWidth = mr.screendistance(mr.DocumentWidth * MoleculeRenderer.OBJECTUNITSPERINCH);
-                    float windowWidth = (float)mr.width;
+                    float windowWidth = mr.width;
                     // The thumb is sized by the window-to-document width ratio, the same way as
                     // for the vertical scrollbar.
-                    hscroll.LargeChange = (int)(windowWidth * (float)hscroll.Maximum / totalDocumentWidth);
+                    hscroll.LargeChange = (int)(windowWidth * hscroll.Maximum / totalDocumentWidth);
                 }
 			}
 
@@ -595,8 +595,8 @@ namespace CALSARIX.Draw.Modules.Editor
                 }
                 else
                 {
-                    double height = mr.objectdistance((float)(mr.height / 2));
-                    double newheight = mr.objectdistance((float)mr.height);
+                    double height = mr.objectdistance(mr.height / 2);
+                    double newheight = mr.objectdistance(mr.height);
                     double scaleFaktor = mr.DocumentHeight * 3;
                     // This is the inverse of the fallback mapping in the scroll handler. The
                     // result is clamped to the range the scrollbar accepts.
@@ -626,8 +626,8 @@ namespace CALSARIX.Draw.Modules.Editor
                 }
                 else
                 {
-                    double width = mr.objectdistance((float)(mr.width / 2));
-                    double newwidth = mr.objectdistance((float)mr.width);
+                    double width = mr.objectdistance(mr.width / 2);
+                    double newwidth = mr.objectdistance(mr.width);
                     double scaleFaktorX = mr.DocumentWidth * 3;
                     // This is the horizontal inverse mapping. Unlike the vertical one it truncates
                     // rather than rounds.
@@ -664,7 +664,7 @@ namespace CALSARIX.Draw.Modules.Editor
 					{
 						MoleculeRenderer mr = DrawingPanel.RendererCanvas as MoleculeRenderer;
 						Point3d center = mr.CenterOfDisplay;
-						Point3d newcenter = new Point3d(mr.objectdistance((float)(mr.width / 2)), -mr.objectdistance((float)(mr.height / 2)));
+						Point3d newcenter = new Point3d(mr.objectdistance(mr.width / 2), -mr.objectdistance(mr.height / 2));
 						mr.CenterOfDisplay = newcenter;
 					}
 				}

@@ -82,7 +82,7 @@ namespace CALSARIX.Draw.Modules.Editor
         Elements[CurrentEntry] as CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry;
       NametextBox.Text = entry.Name;
       structurepanel.BackgroundImage =
-        (Image)hlr.PaintMolecule(entry.SMILESString, CALSARIX.Draw.HeadlessRenderer.StructureType.Smiles,
+        hlr.PaintMolecule(entry.SMILESString, CALSARIX.Draw.HeadlessRenderer.StructureType.Smiles,
                                  structurepanel.Width, structurepanel.Height);
       Sourcelabel.Text = entry.Source;
     }
@@ -204,7 +204,7 @@ namespace CALSARIX.Draw.Modules.Editor
       // Value is one-based and CurrentEntry zero-based: Value 4 selects entry 3.
       if (CurrentEntry != IndexnumericUpDown.Value - 1)
       {
-        CurrentEntry = (int)(IndexnumericUpDown.Value - (decimal)1);
+        CurrentEntry = (int)(IndexnumericUpDown.Value - 1);
         RefreshEntry();
       }
     }

@@ -459,7 +459,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 ArrayList selections = (ArrayList)this.Editor.Selection.Clone();
                 foreach (Node nNode in selections)
                 {
-                    Node node = (Node)nNode;
+                    Node node = nNode;
 
                     GraphicsSkText sktext = nNode as GraphicsSkText;
                     // Objects in a fragment group, or inside one, are skipped and the user is
@@ -580,7 +580,7 @@ namespace CALSARIX.Draw.Modules.Editor
             {
                 foreach (Node nNode in selections)
                 {
-                    Node node = (Node)nNode;
+                    Node node = nNode;
 
                     GraphicsSkText sktext = nNode as GraphicsSkText;
                     if (node.TypeName.Equals(FragmentGroup.OTYPE) || node.GetParentsOfType(FragmentGroup.OTYPE) != null)
@@ -943,7 +943,7 @@ namespace CALSARIX.Draw.Modules.Editor
 
                     // is this an Atom Label?
                     if (atom.Size > 0)
-                        newPtVal = (int)System.Math.Round((double)atom.Size / (double)10);
+                        newPtVal = (int)System.Math.Round((double)atom.Size / 10);
                     else
                         newPtVal = this.Editor.Renderer.Preferences.AtomLabelFontSize;
                }
@@ -955,7 +955,7 @@ namespace CALSARIX.Draw.Modules.Editor
 
                     // is this an Sgroup?
                     if (sgroup.Size > 0)
-                        newPtVal = (int)System.Math.Round((double)sgroup.Size / (double)10);
+                        newPtVal = (int)System.Math.Round((double)sgroup.Size / 10);
                     else
                     {
                         if (String.Intern(sgroup.GetStringProperty(Sgroup.TYPE)) == String.Intern("DAT"))
@@ -971,14 +971,14 @@ namespace CALSARIX.Draw.Modules.Editor
 
                     // is this an Text?
                     if (text.Size > 0)
-                        newPtVal = (int)System.Math.Round((double)text.Size / (double)10);
+                        newPtVal = (int)System.Math.Round((double)text.Size / 10);
                     else
                         newPtVal = (int)(this.Editor.Renderer.Preferences.ChemLabelFont.Size * .67);
                 }
                 else if (config != null)
                 {
                     if (config.Size > 0)
-                        newPtVal = (int)System.Math.Round((double)config.Size / (double)10);
+                        newPtVal = (int)System.Math.Round((double)config.Size / 10);
                     else
                         newPtVal = (int)this.Editor.Renderer.Preferences.ConfigLabelFont.Size;
                 }
