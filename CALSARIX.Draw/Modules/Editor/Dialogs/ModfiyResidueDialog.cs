@@ -671,8 +671,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 TemplateEditor.RemoveAttachmentPoints(mol);
                 _HeadlessRenderer.Preferences.ShowSequenceView = false;
                 // 80x80 matches the ImageList.ImageSize set in PopulateListView.
-                var image = _HeadlessRenderer.PaintMolecule(mol, 80,80);
-                return image;
+                return _HeadlessRenderer.PaintMolecule(mol, 80,80);
             }
 
             return null;
