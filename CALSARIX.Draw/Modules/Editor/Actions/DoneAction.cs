@@ -572,10 +572,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 {
                     // Close without transfer to avoid OLE object to be embedded,
                     // if nothing changed.
-                    EditorModule em2 = appDrawApp.EditorModule;
-                    if (em2 != null)
+                    EditorModule editorModule = appDrawApp.EditorModule;
+                    if (editorModule != null)
                     {
-                        em2.firstactivation = true;
+                        editorModule.firstactivation = true;
                     }
                     // Cancel tells callers that no structure was returned.
                     ce.Cancel = true;
@@ -661,11 +661,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         // Per the original comment, this liquidation keeps the hook object in
                         // memory; the form is hidden rather than closed.
                         appDrawApp.LiquidateHook();
-                        EditorModule em3 = appDrawApp.EditorModule;
-                        if (em3 != null)
+                        EditorModule editorModule = appDrawApp.EditorModule;
+                        if (editorModule != null)
                         {
-                            em3.firstactivation = true;
-                            em3.SaveWindowsLocations();
+                            editorModule.firstactivation = true;
+                            editorModule.SaveWindowsLocations();
                         }
 
                         appDrawApp.DoCleaning();
@@ -707,11 +707,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         {
                             Log.Error(exc, "Unable to set preferences");
                         }
-                        EditorModule em6 = appDrawApp.EditorModule;
-                        if (em6 != null)
+                        EditorModule editorModule = appDrawApp.EditorModule;
+                        if (editorModule != null)
                         {
-                            em6.firstactivation = true;
-                            em6.SaveWindowsLocations();
+                            editorModule.firstactivation = true;
+                            editorModule.SaveWindowsLocations();
                         }
 
                         appDrawApp.Hide();

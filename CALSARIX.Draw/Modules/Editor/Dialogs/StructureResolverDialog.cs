@@ -356,25 +356,25 @@ public class StructureResolverDialog : Form
                     // keep their default of true.
                     if (strTextString.Length < 600 && !found && xmlSettings != "No Data")
                     {
-                        System.IO.TextReader reader = new System.IO.StringReader(xmlSettings);
-                        System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
-                        xmlDocument.Load(reader);
-                        XmlNodeList xmlNodeList = xmlDocument.DocumentElement.SelectSingleNode("ChemTextDetectionSettings").SelectNodes("ChemText");
+                        System.IO.TextReader settingsReader = new System.IO.StringReader(xmlSettings);
+                        System.Xml.XmlDocument settingsDocument = new System.Xml.XmlDocument();
+                        settingsDocument.Load(settingsReader);
+                        XmlNodeList chemTextNodes = settingsDocument.DocumentElement.SelectSingleNode("ChemTextDetectionSettings").SelectNodes("ChemText");
                         string[] lookupResult = new string[3];
                         DynamicInvocation dynamicInvocation = new DynamicInvocation();
                         // First pass: only text types that are selected and have a non-empty
                         // "patterns" attribute. The first service that returns a real structure
                         // ends all three loops through the chain of flag breaks.
-                        for (int i = 0; i < xmlNodeList.Count; i++)
+                        for (int i = 0; i < chemTextNodes.Count; i++)
                         {
-                            if (xmlNodeList.Item(i).Attributes.GetNamedItem("selected").InnerText.ToLower() == "true")
+                            if (chemTextNodes.Item(i).Attributes.GetNamedItem("selected").InnerText.ToLower() == "true")
                             {
                                 bool patternMatched = false;
-                                if (xmlNodeList.Item(i).Attributes.GetNamedItem("patterns").InnerText != "")
+                                if (chemTextNodes.Item(i).Attributes.GetNamedItem("patterns").InnerText != "")
                                 {
                                     // Patterns are a lower-cased, comma-separated list. Any one
                                     // pattern matching sets the match flag.
-                                    string[] patterns = xmlNodeList.Item(i).Attributes.GetNamedItem("patterns").InnerText.ToLower().Split(new char[]
+                                    string[] patterns = chemTextNodes.Item(i).Attributes.GetNamedItem("patterns").InnerText.ToLower().Split(new char[]
                                     {
                                         System.Convert.ToChar(",")
                                     });
@@ -447,7 +447,7 @@ public class StructureResolverDialog : Form
                                                     {
                                                         patternMatched = true;
                                                     }
-                                                    else if (xmlNodeList.Item(i).Attributes.GetNamedItem("type").InnerText.ToLower() == "casnumber" && strTextString.Contains("-") & IsNumber(strTextString.Replace("-", "")))
+                                                    else if (chemTextNodes.Item(i).Attributes.GetNamedItem("type").InnerText.ToLower() == "casnumber" && strTextString.Contains("-") & IsNumber(strTextString.Replace("-", "")))
                                                     {
                                                         patternMatched = true;
                                                     }
@@ -475,35 +475,35 @@ public class StructureResolverDialog : Form
                                     }
                                     if (patternMatched && xmlServices != "No Data")
                                     {
-                                        string textType = xmlNodeList.Item(i).Attributes.GetNamedItem("type").InnerText.ToLower();
+                                        string textType = chemTextNodes.Item(i).Attributes.GetNamedItem("type").InnerText.ToLower();
                                         // Service names in the text type are space-separated and
                                         // lower-cased, and are compared against each service's
                                         // lower-cased "name". Empty entries from doubled spaces
                                         // are skipped.
-                                        string[] serviceNames = xmlNodeList.Item(i).Attributes.GetNamedItem("services").InnerText.ToLower().Split(new char[]
+                                        string[] serviceNames = chemTextNodes.Item(i).Attributes.GetNamedItem("services").InnerText.ToLower().Split(new char[]
                                         {
                                             ' '
                                         });
-                                        System.IO.TextReader reader2 = new System.IO.StringReader(xmlServices);
-                                        System.Xml.XmlDocument xmlDocument2 = new System.Xml.XmlDocument();
-                                        xmlDocument2.Load(reader2);
-                                        XmlNodeList xmlNodeList2 = xmlDocument2.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
+                                        System.IO.TextReader servicesReader = new System.IO.StringReader(xmlServices);
+                                        System.Xml.XmlDocument servicesDocument = new System.Xml.XmlDocument();
+                                        servicesDocument.Load(servicesReader);
+                                        XmlNodeList serviceNodes = servicesDocument.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
                                         foreach (string serviceName in serviceNames)
                                         {
                                             if (serviceName.Length == 0)
                                             {
                                                 continue;
                                             }
-                                            for (int k = 0; k < xmlNodeList2.Count; k++)
+                                            for (int k = 0; k < serviceNodes.Count; k++)
                                             {
-                                                if (!serviceName.Equals(xmlNodeList2.Item(k).Attributes.GetNamedItem("name").InnerText.ToLower()))
+                                                if (!serviceName.Equals(serviceNodes.Item(k).Attributes.GetNamedItem("name").InnerText.ToLower()))
                                                 {
                                                     continue;
                                                 }
-                                                string assembly = xmlNodeList2.Item(k).Attributes.GetNamedItem("assembly").InnerText;
-                                                string serviceNamespace = xmlNodeList2.Item(k).Attributes.GetNamedItem("namespace").InnerText;
-                                                string token = xmlNodeList2.Item(k).Attributes.GetNamedItem("token").InnerText;
-                                                string serviceType = xmlNodeList2.Item(k).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
+                                                string assembly = serviceNodes.Item(k).Attributes.GetNamedItem("assembly").InnerText;
+                                                string serviceNamespace = serviceNodes.Item(k).Attributes.GetNamedItem("namespace").InnerText;
+                                                string token = serviceNodes.Item(k).Attributes.GetNamedItem("token").InnerText;
+                                                string serviceType = serviceNodes.Item(k).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
                                                 // Internet or intranet services are skipped when the
                                                 // matching connectivity probe failed. Those probes
                                                 // run once per call, before any pattern is checked.
@@ -524,7 +524,7 @@ public class StructureResolverDialog : Form
                                                     // skipped.
                                                     for (int l = 0; l < myStatus.dgvStatus.RowCount; l++)
                                                     {
-                                                        if (myStatus.dgvStatus.Rows[l].Cells[0].Value != null && myStatus.dgvStatus.Rows[l].Cells[1].Value != null && !(myStatus.dgvStatus.Rows[l].Cells[0].Value.ToString() != xmlNodeList2.Item(k).Attributes.GetNamedItem("name").InnerText) && !(myStatus.dgvStatus.Rows[l].Cells[1].Value.ToString() != "Good Service"))
+                                                        if (myStatus.dgvStatus.Rows[l].Cells[0].Value != null && myStatus.dgvStatus.Rows[l].Cells[1].Value != null && !(myStatus.dgvStatus.Rows[l].Cells[0].Value.ToString() != serviceNodes.Item(k).Attributes.GetNamedItem("name").InnerText) && !(myStatus.dgvStatus.Rows[l].Cells[1].Value.ToString() != "Good Service"))
                                                         {
                                                             serviceReady = true;
                                                             break;
@@ -584,22 +584,22 @@ public class StructureResolverDialog : Form
                         // substring of the services text.
                         if (!found)
                         {
-                            for (int m = 0; m < xmlNodeList.Count; m++)
+                            for (int m = 0; m < chemTextNodes.Count; m++)
                             {
-                                if (!(xmlNodeList.Item(m).Attributes.GetNamedItem("patterns").InnerText != ""))
+                                if (!(chemTextNodes.Item(m).Attributes.GetNamedItem("patterns").InnerText != ""))
                                 {
-                                    if (xmlNodeList.Item(m).Attributes.GetNamedItem("selected").InnerText.ToLower() == "true" && xmlServices != "No Data")
+                                    if (chemTextNodes.Item(m).Attributes.GetNamedItem("selected").InnerText.ToLower() == "true" && xmlServices != "No Data")
                                     {
-                                        string textType = xmlNodeList.Item(m).Attributes.GetNamedItem("type").InnerText.ToLower();
-                                        string servicesText = xmlNodeList.Item(m).Attributes.GetNamedItem("services").InnerText.ToLower();
-                                        System.IO.TextReader reader3 = new System.IO.StringReader(xmlServices);
-                                        System.Xml.XmlDocument xmlDocument3 = new System.Xml.XmlDocument();
-                                        xmlDocument3.Load(reader3);
-                                        XmlNodeList xmlNodeList3 = xmlDocument3.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
+                                        string textType = chemTextNodes.Item(m).Attributes.GetNamedItem("type").InnerText.ToLower();
+                                        string servicesText = chemTextNodes.Item(m).Attributes.GetNamedItem("services").InnerText.ToLower();
+                                        System.IO.TextReader servicesReader = new System.IO.StringReader(xmlServices);
+                                        System.Xml.XmlDocument servicesDocument = new System.Xml.XmlDocument();
+                                        servicesDocument.Load(servicesReader);
+                                        XmlNodeList serviceNodes = servicesDocument.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
                                         bool warningShown = false;
-                                        for (int n = 0; n < xmlNodeList3.Count; n++)
+                                        for (int n = 0; n < serviceNodes.Count; n++)
                                         {
-                                            if (!(xmlNodeList3.Item(n).Attributes.GetNamedItem("usepatternless").InnerText.ToLower() != "true") && servicesText.Contains(xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower()))
+                                            if (!(serviceNodes.Item(n).Attributes.GetNamedItem("usepatternless").InnerText.ToLower() != "true") && servicesText.Contains(serviceNodes.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower()))
                                             {
                                                 // Services whose names contain landatia, caldadexapi or
                                                 // csinline use local converters for the
@@ -607,21 +607,21 @@ public class StructureResolverDialog : Form
                                                 // Every other service is called through dynamic
                                                 // invocation, and only if the input has none of the
                                                 // characters listed in invalidCharacters.
-                                                if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("landatia"))
+                                                if (serviceNodes.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("landatia"))
                                                 {
                                                     if (textType == "chemicalname")
                                                     {
                                                         found = LandaTiaName(strTextString);
                                                     }
                                                 }
-                                                else if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("caldadexapi"))
+                                                else if (serviceNodes.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("caldadexapi"))
                                                 {
                                                     if (textType == "smiles")
                                                     {
                                                         found = CaldaDexAPISmiles(strTextString);
                                                     }
                                                 }
-                                                else if (xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("csinline"))
+                                                else if (serviceNodes.Item(n).Attributes.GetNamedItem("name").InnerText.ToLower().Contains("csinline"))
                                                 {
                                                     if (textType.Equals("chimestring"))
                                                     {
@@ -630,10 +630,10 @@ public class StructureResolverDialog : Form
                                                 }
                                                 else if (!CheckInvalidCharacters(strTextString))
                                                 {
-                                                    string assembly = xmlNodeList3.Item(n).Attributes.GetNamedItem("assembly").InnerText;
-                                                    string serviceNamespace = xmlNodeList3.Item(n).Attributes.GetNamedItem("namespace").InnerText;
-                                                    string token = xmlNodeList3.Item(n).Attributes.GetNamedItem("token").InnerText;
-                                                    string serviceType = xmlNodeList3.Item(n).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
+                                                    string assembly = serviceNodes.Item(n).Attributes.GetNamedItem("assembly").InnerText;
+                                                    string serviceNamespace = serviceNodes.Item(n).Attributes.GetNamedItem("namespace").InnerText;
+                                                    string token = serviceNodes.Item(n).Attributes.GetNamedItem("token").InnerText;
+                                                    string serviceType = serviceNodes.Item(n).Attributes.GetNamedItem("servicetype").InnerText.ToLower();
                                                     if (serviceType == "internet" && !internetAvailable)
                                                     {
                                                         found = false;
@@ -656,7 +656,7 @@ public class StructureResolverDialog : Form
                                                                 warningShown = true;
                                                                 System.Windows.Forms.MessageBox.Show("Some web services are still initializing. The result may not be correct. You should try again later.", "Warning", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                                                             }
-                                                            if (dgvStatus.Rows[row] != null && dgvStatus.Rows[row].Cells[0] != null && dgvStatus.Rows[row].Cells[0].Value != null && dgvStatus.Rows[row].Cells[0].Value.ToString() == xmlNodeList3.Item(n).Attributes.GetNamedItem("name").InnerText && dgvStatus.Rows[row].Cells[1].Value != null && dgvStatus.Rows[row].Cells[1].Value.ToString() == "Good Service")
+                                                            if (dgvStatus.Rows[row] != null && dgvStatus.Rows[row].Cells[0] != null && dgvStatus.Rows[row].Cells[0].Value != null && dgvStatus.Rows[row].Cells[0].Value.ToString() == serviceNodes.Item(n).Attributes.GetNamedItem("name").InnerText && dgvStatus.Rows[row].Cells[1].Value != null && dgvStatus.Rows[row].Cells[1].Value.ToString() == "Good Service")
                                                             {
                                                                 serviceReady = true;
                                                                 break;
