@@ -298,12 +298,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 // each time one is loaded.
                 if (mol != null)
                 {
-                    int ht2 = this.Editor.GetHint(loc);
+                    int hint = this.Editor.GetHint(loc);
                     this.Editor.Renderer.Reset();
                     // Hint values 2 and 3 take the actual-size path with paper settings from the
                     // file; every other hint goes through document fitting, which can refuse the
                     // structure.
-                    if (ht2 == 2 || ht2 == 3)
+                    if (hint == MoleculeIO.HINT_SKC || hint == MoleculeIO.HINT_TGF)
                     {
                         this.Editor.Renderer.OverallScale = this.Editor.Renderer.ActualSizeScale;
                         int paperKindRaw = mol.PaperKindRaw;
@@ -334,7 +334,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         bool isCL = e != null;
                         // The fit warning is suppressed for hint 7, the byte-array format read in
                         // GetMoleculeFromFile.
-                        bool showWarning = ht2 != 7;
+                        bool showWarning = hint != MoleculeIO.HINT_CDX;
 
                         // When fitting is refused the previous molecule is put back and the
                         // caller's cancel flag is set, so LoadThisFile skips its zoom and undo
@@ -353,7 +353,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         this.Editor.Molecule = mol;
                         // A UniProt entry read without the Cheshire engine holds only its residue letters: the sequence
                         // tool builds the residues from them, as from pasted sequence text.
-                        if ((ht2 == 8 || ht2 == 9) && mol.CheshireMolecule == null)
+                        if ((hint == MoleculeIO.HINT_UNIPROT_XML || hint == MoleculeIO.HINT_UNIPROT_FLAT) && mol.CheshireMolecule == null)
                         {
                             this.Editor.Molecule = new Molecule();
                             this.Editor.ActivateToolBarButton("Sequence Tool");
@@ -592,14 +592,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 int ret = 0;
 
-                int ht = this.Editor.GetHint(loc);
+                int hint = this.Editor.GetHint(loc);
 
                 MolGenericArrayReader reader = null;
                 // The file is always read as text, since the tool choice, sequence checks and
                 // granular test below all need the string, even for byte-based hints.
                 string strFile = Provider.LoadStringFromFileSystem(loc);
 
-                if (ht == 7)
+                if (hint == MoleculeIO.HINT_CDX)
                 {
                     Byte[] skcFile = Provider.LoadByteArrayFromFileSystem(loc);
                     MolByteArrayReader cReader = new MolByteArrayReader();
@@ -608,9 +608,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     cReader.SetNewByteArray(skcFile, 0, skcFile.Length);
                     reader = cReader;
                 }
-                else if (ht == 1 || ht == 5 || ht == 4 || ht == 3 ||
-                    ht == 9 || ht == 8 ||
-                    ht == 10 || ht == 11)
+                else if (hint == MoleculeIO.HINT_MOLFILE || hint == MoleculeIO.HINT_CHIME || hint == MoleculeIO.HINT_SMILES || hint == MoleculeIO.HINT_TGF ||
+                    hint == MoleculeIO.HINT_UNIPROT_FLAT || hint == MoleculeIO.HINT_UNIPROT_XML ||
+                    hint == MoleculeIO.HINT_HELM || hint == MoleculeIO.HINT_NAME)
                 {
                     char[] charArray = strFile.ToCharArray();
                     MolCharArrayReader cReader = new MolCharArrayReader();
@@ -622,7 +622,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     // Template or class markers, or hint 10, switch to the sequence tool unless it
                     // is already the default; otherwise the default tool is activated.
                     if (this.Editor.prefs.DefaultDrawingTool != DefaultDrawingTool.SequenceTool &&
-                        (strFile.Contains("TEMPLATE") || strFile.Contains("SCL") || strFile.Contains("CLASS") || ht == 10))
+                        (strFile.Contains("TEMPLATE") || strFile.Contains("SCL") || strFile.Contains("CLASS") || hint == MoleculeIO.HINT_HELM))
                     {
                         this.Editor.ActivateToolBarButton("Sequence Tool");
                     }
@@ -648,11 +648,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
 
                 // Normal file operation,not a URI
-                if (ht == 9 || ht == 8)
+                if (hint == MoleculeIO.HINT_UNIPROT_FLAT || hint == MoleculeIO.HINT_UNIPROT_XML)
                 {
                     mol = this.Editor.MolIO.ReadMolecule(loc.Filename, out ret);
                 }
-                else if (ht == 2)
+                else if (hint == MoleculeIO.HINT_SKC)
                 {
                     Byte[] skcFile = null;
 
@@ -673,7 +673,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
                 else
                 {
-                    mol = this.Editor.MolIO.ReadMolecule(reader, ht, out ret);
+                    mol = this.Editor.MolIO.ReadMolecule(reader, hint, out ret);
                 }
 
                 // Each failing code shows its own message, sets the cancel flag and clears the
