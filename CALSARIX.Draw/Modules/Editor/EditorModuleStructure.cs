@@ -686,7 +686,7 @@ namespace CALSARIX.Draw.Modules.Editor {
                 // centering was broken when displaying atom labels,
                 // center calculations now have to be based
                 // on the controlling rectangle and not
-                // the control rectangle (fix of bug #4343)
+                // the control rectangle
                 if (c.MatrixHelper != null) {
                     px = (c.MatrixHelper.PageRectangle.Right + c.MatrixHelper.PageRectangle.Left) / 2.0f;
                     if (bbox.Width > c.MatrixHelper.PageRectangle.Width

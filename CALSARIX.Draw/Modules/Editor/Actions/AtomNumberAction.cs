@@ -54,7 +54,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     return;
                 }
 
-                //SCR#66576 : Number Atoms should be disabled in Sequence Mode
+                //Number Atoms should be disabled in Sequence Mode
 
                 if (this.Editor.GetSequenceToolIfActive() != null && FragHasAnyAbbreviation())
                 {
@@ -71,7 +71,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     this.MenuItem.Enabled = false;
                     return;
                 }
-                //SCR#66576 : End
 
                 if (this.Editor.MoleculeHasContents)
                 {
@@ -210,7 +209,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             return false;
         }
 
-        //SCR#66576 : Number Atoms should be disabled in Sequence Mode
+        //Number Atoms should be disabled in Sequence Mode
         private bool FragHasAnyAbbreviation()
         {
             ArrayList children = this.Editor.Molecule.GetChildrenOfType(Fragment.OTYPE);
@@ -241,7 +240,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             }
             return false;
         }
-        //SCR#66576 : End
         #endregion
     }
 }

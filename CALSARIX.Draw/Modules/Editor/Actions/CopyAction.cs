@@ -455,7 +455,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
             }
 
-            // 112 JIRA 1495: Deleting a bond causes a ring to lose its aromaticity
+            // Deleting a bond causes a ring to lose its aromaticity
             // Refer: MolGraphics.Delete() -> this method just invoked for 1 specific purpose to get called on this context when the bond is dependent on the ring
             this.Editor.Molecule.FindRings();
             // Deleting a bond can break a ring, so rings are found again and their aromaticity is

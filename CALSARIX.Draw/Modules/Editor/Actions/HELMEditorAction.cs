@@ -50,7 +50,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
 
                 }
-                //SCR-74489 Call HELM Editor exe
+                //Call HELM Editor exe
                 if (File.Exists(sFolderpath))
                 {
                     if (!String.IsNullOrEmpty(sHELMData))

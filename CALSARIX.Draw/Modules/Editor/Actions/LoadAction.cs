@@ -109,7 +109,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 Form mainForm = (this.Editor.Integrator as Form);
 
-                // Bug 880353 - [web] "Close" button does not work
+                // [web] "Close" button does not work
                 SDFUtility f = new SDFUtility(this.Editor, file.Filename)
                 {
                     StartPosition = FormStartPosition.CenterScreen
@@ -148,7 +148,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     {
                         XmlSerializer serializer = PreferenceConverter.GetXmlSerializer();
                         DisplayPreferences preferences = null;
-                        // 929742 - [web]  Option to "Ignore the Chemdraw  preferences in CDX files" is not working
+                        // [web]  Option to "Ignore the Chemdraw  preferences in CDX files" is not working
                         perfString = Format.GeUpdatedPreferencesValues(perfString);
                         using (MemoryStream memoryStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(perfString)))
                         {
@@ -217,7 +217,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
             CancelEventArgs ce = new CancelEventArgs();
 
-            // 1062040 - [web] You can't import FP files
+            // [web] You can't import FP files
             using (new CWaitCursor())
             {
                 LoadFile(loc, ce);
@@ -310,17 +310,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
                         if (paperKindRaw > 0)
                         {
-                            // Bug#899450
                             this.Editor.SetPaperKind(paperKindRaw, mol.PaperLandscape);
                         }
 
-                        // 908197
                         this.Editor.ConvertColorToHighlight(mol);
-                        // Bug #913509 - [web] Unitary "Highlight Setting" for "Search Option" checkbox are missing
+                        // [web] Unitary "Highlight Setting" for "Search Option" checkbox are missing
                         // -Change the color when a new file is loaded in Sketcher
                         // -Change the color when a new file is draged\dropped in Sketcher
 
-                        // 934048 - Highlight color will not be renewed after a new structure opened
+                        // Highlight color will not be renewed after a new structure opened
                         mol.CheckForMesoMolecule();
                         this.Editor.Molecule = mol;
                         if (mol.IsReagentMolecule())
@@ -370,7 +368,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         }
                         Fragment.UpdateFragmentGroup(Editor.Molecule, false);
 
-                        // SD630820
                         if(this.Editor.Molecule.IsSequenceMolecule())
                         {
                             this.Editor.Molecule.BuildInternalSequenceStructure();
@@ -451,7 +448,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     Fragment.PerceiveFragments(mol);
                     if (this.Editor.AdjustStructureToDocument(mol, true, true))
                     {
-                        // 908197 - SketchState - CopyUsingDataContractSerializer(): no background color saved
+                        // SketchState - CopyUsingDataContractSerializer(): no background color saved
                         // change the color when a new file is loaded in Sketcher
 
 
@@ -546,7 +543,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
             if (newMol != null)
             {
-                // MAP 937778
                 if (DrawUtil.I4XLDonotPerceiveStereo)
                 {
                     // Force no stereo
@@ -660,7 +656,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
                     mol = LoadSKCFile(skcFile, out ret);
                 }
-                //SD502484
                 else if (HasGranularSequence(strFile) && CaldaDexAPIIO.Available)
                 {
                     ret = -1;
@@ -707,7 +702,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
                 else if (ret == -3)
                 {
-                    // For Bug #1002983
                     MessageBox.Show(this.Editor.Integrator as Form, "The file you are trying to load is empty. Action cancelled", this.Editor.Integrator.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     if (e != null)
                     {
@@ -716,12 +710,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
                     mol = null;
                 }
-                // Bug# 520543 - [web] Error message is not displayed in Editor when loading unsupported chrome document to Web Sketcher 
+                // [web] Error message is not displayed in Editor when loading unsupported chrome document to Web Sketcher 
                 // User will get a meaningful error message on [web] editor to inform user when not permitted
                 // Local file
                 else if (ret == -6)
                 {
-                    // Bug# 1023824
                     MessageBox.Show(this.Editor.Integrator as Form, "The file you are trying to load cannot be accessed. Action cancelled", this.Editor.Integrator.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     if (e != null)
                     {
@@ -733,7 +726,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 // Corrupted file
                 else if (ret == -1)
                 {
-                    // Bug# 1024328
                     MessageBox.Show(this.Editor.Integrator as Form, "The file you are trying to load is corrupted and cannot be read. Action cancelled", this.Editor.Integrator.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     if (e != null)
                     {
@@ -745,7 +737,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 // Unsupported local file
                 else if (ret == -5)
                 {
-                    // Bug# 1024328
                     MessageBox.Show(this.Editor.Integrator as Form, "The file you are trying to load cannot be read successfully. Action cancelled", this.Editor.Integrator.ApplicationName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     if (e != null)
                     {
@@ -808,9 +799,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         {
                             PageSettings pageSettings = this.Editor.PageSettings;
 
-                            if (this.Editor.ExtendCanvasSwitch != null && !this.Editor.ExtendCanvasSwitch.Checked && this.Editor.PageSettings != null && this.Editor.PageSettings.PaperSize.PaperName == "Custom A0") //605921
+                            if (this.Editor.ExtendCanvasSwitch != null && !this.Editor.ExtendCanvasSwitch.Checked && this.Editor.PageSettings != null && this.Editor.PageSettings.PaperSize.PaperName == "Custom A0")
                             {
-                                // Bug#603541
                                 int value = DrawUtil.GetPaperSizeRawByName(DrawUtil.GetUserKey("PaperSize"));
                                 // A missing or unknown paper size falls back to raw value 1.
                                 if (value < 1)
@@ -829,7 +819,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         }
                         catch (InvalidPrinterException)
                         {
-                            // don't worry aboute this bug#603541, after the action canceled
+                            // don't worry aboute this, after the action canceled
                         }
 
                     }
@@ -893,7 +883,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     // process.
                     if (!DrawUtil.SketchEnabled && bWarn)
                     {
-                        // Bug #478547 - [web] Set objectsLoadedFlag=false when more than one rection is loaded
+                        // [web] Set objectsLoadedFlag=false when more than one rection is loaded
                         ArrayList reactions = mol.GetChildrenOfType(ReactionArrow.OTYPE);
                         if (reactions != null && reactions.Count > 1)
                         {
@@ -921,7 +911,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             }
             catch (Exception error)
             {
-                // Bug SD605092 - Error is encountered when we tries to open an Invalid file
+                // Error is encountered when we tries to open an Invalid file
                 // Only the first line of the error message is shown.
                 string errMessage = error.Message;
                 // Only the first line of a multi-line error message is shown, such as "Bad header"

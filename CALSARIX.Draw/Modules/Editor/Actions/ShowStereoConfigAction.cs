@@ -187,7 +187,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // is.
             if (selection != null && selection.Count > 0 && selection.Count == 2)
             {
-                //TXJ-4, StereoCHem only work with tetrahedral centre and cis trans typ bonds.
+                //StereoCHem only work with tetrahedral centre and cis trans typ bonds.
                 bool bselect = true;
                 foreach (ChemObject ccObj in selection)
                 {
@@ -205,7 +205,6 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     this.Editor.UnselectAll();
                     return null;
                 }
-                //TXJ-4, till here
             }
             return selection;
         }

@@ -100,13 +100,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // 1.189, 1.414, 1.682 and then 2.0, which the rounding snaps to exactly 2.
             float z = RoundZoomFactor(canvas.MatrixHelper.ControlZoom * 1.1892071f);
             
-            //Fix for SCR 64093
             if (z <= 0)
                 z = 0.1f;
 
             // A step that would pass 8.0 is dropped instead of clamped, so the zoom stays at its
             // last value below the limit.
-            if (z <= zoomInLimit) //< = Fix SCR 64093
+            if (z <= zoomInLimit)
                 canvas.MatrixHelper.ControlZoom = z;
         }
 
@@ -163,13 +162,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 return;
             float z = RoundZoomFactor(canvas.MatrixHelper.ControlZoom / 1.1892071f);
 
-            //Fix for SCR 64093
             if (z <= 0)
                 z = 0.1f;
 
             // At the lower bound the step is dropped rather than clamped. From 0.1, for example,
             // 0.1 / 1.189 is about 0.084, which is below the limit, so nothing changes.
-            if (z >= zoomOutLimit) //< = Fix for SCR 64093
+            if (z >= zoomOutLimit)
                 canvas.MatrixHelper.ControlZoom = z;
 
 

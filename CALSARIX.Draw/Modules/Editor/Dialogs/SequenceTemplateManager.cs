@@ -1313,7 +1313,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				Sgroup superAbbr = molecule.GetMainAbbrevAll();
 				if( superAbbr != null )
 				{
-					if(superAbbr.ExpandedFlag && GetCurrentContent().Name != "LINKER")	//19593
+					if(superAbbr.ExpandedFlag && GetCurrentContent().Name != "LINKER")
 					{
 						if(!checkBox_attachments.Visible || checkBox_attachments.Checked)
 						{
@@ -1322,7 +1322,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 						}
 					}
 
-					if(GetCurrentContent().Name != "LINKER")	//19593
+					if(GetCurrentContent().Name != "LINKER")
 					{
 						{
 							foreach(Sgroup sg in molecule.Sgroups)
@@ -1666,7 +1666,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 			}
 			else
 			{
-                if (ToolbarTypeCombo.SelectedItem == null) //bug 16074
+                if (ToolbarTypeCombo.SelectedItem == null)
                 {
                     ToolbarTypeCombo.SelectedIndex = 0;
                 }
