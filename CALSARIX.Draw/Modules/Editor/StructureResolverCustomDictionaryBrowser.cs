@@ -103,14 +103,14 @@ namespace CALSARIX.Draw.Modules.Editor
       string source = "User added";
       DateTime date = DateTime.Now;
 
-      CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry temp =
+      CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry entry =
         new CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry(name, SMILES, source, date);
-      uint temp2 = CALSARIX.Draw.Chemistry.IO.LandaTiaIO.AddToDictionary(temp);
+      uint addResult = CALSARIX.Draw.Chemistry.IO.LandaTiaIO.AddToDictionary(entry);
       string dupstring = null;
       bool erroronly = false;
       // AddToDictionary codes: 1 duplicate name, 2 duplicate structure, 3 both. Any other value
       // adds with no message.
-      switch (temp2)
+      switch (addResult)
       {
         case 1:
           dupstring = "Error: Duplicate Name";
@@ -139,7 +139,7 @@ namespace CALSARIX.Draw.Modules.Editor
         MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Warning.", MsgBoxEx.OK, true);
         msgbox.ShowDialog(this);
       }
-      Elements.Add(temp);
+      Elements.Add(entry);
       adddialog.Close();
       Addbutton.Enabled = true;
       RefreshEntry();
@@ -239,11 +239,11 @@ namespace CALSARIX.Draw.Modules.Editor
       {
         // Entries store SMILES, so the resolved molfile is converted first.
         string smile = CALSARIX.Draw.StructureConversion.StructureConverter.MolfileStringToSmilesString(Dialog.strMolfilestring);
-        CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry temp = new Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry(Dialog.strChemText, smile, Dialog.strSource, DateTime.Now);
-        uint temp2 = CALSARIX.Draw.Chemistry.IO.LandaTiaIO.AddToDictionary(temp);
+        CALSARIX.Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry entry = new Draw.Chemistry.IO.LandaTiaCustomDictionaryEntry(Dialog.strChemText, smile, Dialog.strSource, DateTime.Now);
+        uint addResult = CALSARIX.Draw.Chemistry.IO.LandaTiaIO.AddToDictionary(entry);
         string dupstring = null;
         bool erroronly = false;
-        switch (temp2)
+        switch (addResult)
         {
           case 1:
             dupstring = "Error: Duplicate Name";
@@ -270,7 +270,7 @@ namespace CALSARIX.Draw.Modules.Editor
           MsgBoxEx msgbox = new MsgBoxEx(this, dupstring, "Add to Dictionary Warning.", MsgBoxEx.OK, true);
           msgbox.ShowDialog(this);
         }
-        Elements.Add(temp);
+        Elements.Add(entry);
         RefreshEntry();
       }
     }

@@ -543,7 +543,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         /// </summary>
         private Font GetFont(string strValue)
         {
-            Font font1 = new Font("Arial", 12);
+            Font font = new Font("Arial", 12);
             string[] strArray = strValue.Split(new char[] { ' ' });
             int iCount = Math.Max(strArray.Length, 3);
             string strAttribFont = strArray[0] != null ? string.Join(" ", strArray, 0, iCount - 2) : "Arial";
@@ -558,34 +558,34 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             switch (iNormal)
             {
                 case 0:
-                    font1 = new Font(strAttribFont, fSize);
+                    font = new Font(strAttribFont, fSize);
                     break;
                 case 1:
-                    font1 = new Font(strAttribFont, fSize, FontStyle.Bold);
+                    font = new Font(strAttribFont, fSize, FontStyle.Bold);
                     break;
                 case 2:
-                    font1 = new Font(strAttribFont, fSize, FontStyle.Italic);
+                    font = new Font(strAttribFont, fSize, FontStyle.Italic);
                     break;
                 case 3:
-                    font1 = new Font(strAttribFont, fSize, FontStyle.Bold | FontStyle.Italic);
+                    font = new Font(strAttribFont, fSize, FontStyle.Bold | FontStyle.Italic);
                     break;
                 case 4:
-                    font1 = new Font(strAttribFont, fSize, FontStyle.Underline);
+                    font = new Font(strAttribFont, fSize, FontStyle.Underline);
                     break;
                 case 5:
-                    font1 = new Font(strAttribFont, fSize, FontStyle.Bold | FontStyle.Underline);
+                    font = new Font(strAttribFont, fSize, FontStyle.Bold | FontStyle.Underline);
                     break;
                 case 6:
-                    font1 = new Font(strAttribFont, fSize, FontStyle.Italic | FontStyle.Underline);
+                    font = new Font(strAttribFont, fSize, FontStyle.Italic | FontStyle.Underline);
                     break;
                 case 7:
-                    font1 = new Font(strAttribFont, fSize, FontStyle.Bold | FontStyle.Italic | FontStyle.Underline);
+                    font = new Font(strAttribFont, fSize, FontStyle.Bold | FontStyle.Italic | FontStyle.Underline);
                     break;
                 default:
-                    font1 = new Font(strAttribFont, fSize);
+                    font = new Font(strAttribFont, fSize);
                     break;
             }
-            return font1;
+            return font;
         }
         #endregion Methods
     }

@@ -220,10 +220,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
         /// string.Compare with no options is case- and culture-sensitive, and two null results also
         /// compare equal.
         /// </summary>
-        private bool IsIdenticalStructure(Molecule mol1, Molecule mo2)
+        private bool IsIdenticalStructure(Molecule mol1, Molecule mol2)
         {
             string smiles1 = CaldaDexAPIIO.MoleculeToSMILES(mol1);
-            string smiles2 = CaldaDexAPIIO.MoleculeToSMILES(mo2);
+            string smiles2 = CaldaDexAPIIO.MoleculeToSMILES(mol2);
 
             if (string.Compare(smiles1, smiles2) == 0)
             {

@@ -1601,8 +1601,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				byte[] mols = Clipboard.ReadFromClipboard(Clipboard.MDLCT, DrawUtil.PortableMode);
 				if (mols != null)
 				{
-					string mol2 = Clipboard.BufferedMolfileToMolfile((new MemoryStream(mols)), DrawUtil.Encoding);
-					mol = Editor.MolIO.ReadMoleculeFromString(mol2);
+					string molfile = Clipboard.BufferedMolfileToMolfile((new MemoryStream(mols)), DrawUtil.Encoding);
+					mol = Editor.MolIO.ReadMoleculeFromString(molfile);
 				}
 
 				if(mol != null)
