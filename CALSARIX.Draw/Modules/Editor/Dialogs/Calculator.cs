@@ -767,7 +767,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             {
                 ArrayList selection = Editor.Selection;
                 Molecule molecule;
-                string selTraker = "ACCL";
+                string selTracker = "ACCL";
                 if (selection.Count > 0)
                     molecule = Editor.GetSelectionAsMolecule(selection).Clone() as Molecule;
                 else
@@ -784,7 +784,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     // Lines containing "ACCL" are dropped from both molfiles before comparing, so
                     // a change confined to those lines triggers no recompute. The cached string
                     // changes only when a recompute happens.
-                    if (string.IsNullOrEmpty(_LastProcessedMolString) || RemoveLinesContainingToken(_LastProcessedMolString, selTraker) != RemoveLinesContainingToken(molecule.MolfileString, selTraker))
+                    if (string.IsNullOrEmpty(_LastProcessedMolString) || RemoveLinesContainingToken(_LastProcessedMolString, selTracker) != RemoveLinesContainingToken(molecule.MolfileString, selTracker))
                     {
                         _LastProcessedMolString = molecule.MolfileString;
                         LoadData();

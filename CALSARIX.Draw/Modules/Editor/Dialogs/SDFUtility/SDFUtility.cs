@@ -471,18 +471,18 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             Dictionary<String, String> molProperties = new Dictionary<string, string>();
             List<String> sdfData = new List<string>();
 
-            List<Int32> sourcePostions = new List<int>();
+            List<Int32> sourcePositions = new List<int>();
 
             // ParseRange is bounded to 1..record count, and the indices are one-based. A repeated
             // index is skipped, so each record is written once, in order of first appearance. For
             // example, 3,1,2,3 writes 3,1,2.
             foreach (Int32 index in SDFHelper.ParseRange(range, 1, this._currentSDFStringArray.Length))
             {
-                if (sourcePostions.Contains(index))
+                if (sourcePositions.Contains(index))
                 {
                     continue;
                 }
-                sourcePostions.Add(index);
+                sourcePositions.Add(index);
 
                 // Converts the one-based position to an array index.
                 String tempMolfile = this._SDFHelper.GetMolFromRecord(this._currentSDFStringArray[index - 1]);
@@ -573,18 +573,18 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
         /// Returns one-based positions with repeats removed, keeping first-appearance order.
         /// Callers subtract 1 before indexing.
         /// </summary>
-        private List<Int32> GetSDFPostionsToExport(String range)
+        private List<Int32> GetSDFPositionsToExport(String range)
         {
-            List<Int32> sourcePostions = new List<int>();
+            List<Int32> sourcePositions = new List<int>();
             foreach (Int32 index in SDFHelper.ParseRange(range, 1, this._currentSDFStringArray.Length))
             {
-                if (sourcePostions.Contains(index))
+                if (sourcePositions.Contains(index))
                 {
                     continue;
                 }
-                sourcePostions.Add(index);
+                sourcePositions.Add(index);
             }
-            return sourcePostions;
+            return sourcePositions;
         }
 
         private void _SDToolBarQueryButton_Click(object sender, EventArgs e)
@@ -1138,7 +1138,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
                     this._MyProgress.progressBar1.Step = 1;
                     // Positions are one-based with repeats removed, so the bar's Maximum is the
                     // number of files to write.
-                    List<Int32> positions = this.GetSDFPostionsToExport(range);
+                    List<Int32> positions = this.GetSDFPositionsToExport(range);
                     this._MyProgress.progressBar1.Maximum = positions.Count;
                     this._MyProgress.Location = new Point(this.Location.X + this.Width / 2 - this._MyProgress.Width / 2,
                         this.Location.Y + this.Height / 2 - this._MyProgress.Height / 2);
