@@ -179,8 +179,7 @@ public class StructureResolverDialog : Form
         protected override void WndProc(ref System.Windows.Forms.Message m)
         {
             base.WndProc(ref m);
-            int msg = m.Msg;
-            if (msg == WM_CHANGECBCHAIN)
+            if (m.Msg == WM_CHANGECBCHAIN)
             {
                 if (m.WParam == _chainedWnd)
                 {
@@ -192,7 +191,7 @@ public class StructureResolverDialog : Form
                 }
                 return;
             }
-            if (msg != WM_DRAWCLIPBOARD)
+            if (m.Msg != WM_DRAWCLIPBOARD)
             {
                 return;
             }
@@ -832,10 +831,9 @@ public class StructureResolverDialog : Form
         /// </summary>
         public bool IsNumber(string input)
         {
-            string text = input;
-            for (int i = 0; i < text.Length; i++)
+            for (int i = 0; i < input.Length; i++)
             {
-                if (!System.Char.IsNumber(text[i]))
+                if (!System.Char.IsNumber(input[i]))
                 {
                     return false;
                 }
