@@ -65,7 +65,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
         private bool SaveIfNeeded()
         {
-            bool b = true;
+            bool proceed = true;
 
             // A prompt is only considered when the current molecule is empty or the host is not
             // standalone; a standalone editor with content opens a new tab instead, so nothing
@@ -86,16 +86,16 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         var action = this.Editor.GetAction(typeof(SaveStructureAction)) as SaveStructureAction;
                         if (action != null)
                         {
-                            b = action.SaveFile();
+                            proceed = action.SaveFile();
                         }
                     }
                     else if (result != DialogResult.No)
                     {
-                        b = false;
+                        proceed = false;
                     }
                 }
             }
-            return b;
+            return proceed;
         }
 
         /// <summary>

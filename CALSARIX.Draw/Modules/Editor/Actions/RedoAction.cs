@@ -142,14 +142,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 		private void RedoAction_StateChanged(object sender, EventArgs e)
 		{
 			DrawUndoManager2 manager = Editor.UndoManager;
-			bool b = manager.CanRedo;
+			bool canRedo = manager.CanRedo;
 			if (Component is ToolStripMenuItem)
 			{
-				((ToolStripMenuItem)Component).Enabled = b ;
+				((ToolStripMenuItem)Component).Enabled = canRedo ;
 			}
 			if (Component is ToolStripButton)
 			{
-				((ToolStripButton)Component).Enabled = b;
+				((ToolStripButton)Component).Enabled = canRedo;
 				((ToolStripButton)Component).ToolTipText = manager.RedoPresentationName;
 			}
 		}

@@ -442,9 +442,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         /// </summary>
         public void MenuPopup(object sender, EventArgs e)
         {
-            bool b = this.Editor.HasTabs;
-            this.MenuItem.Enabled = b;
-            if (b)
+            bool enabled = this.Editor.HasTabs;
+            this.MenuItem.Enabled = enabled;
+            if (enabled)
             {
                 bool check = false;
                 MoleculeRenderer mRenderer = this.Editor.Renderer;
