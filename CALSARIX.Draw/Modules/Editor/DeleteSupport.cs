@@ -727,7 +727,7 @@ namespace CALSARIX.Draw.Modules.Editor
 					}
 					// if the atom came from a sequence, it would have special type value .
 					// we just reset that to carbon.
-					if (atom.Type == 259
+					if (atom.Type == (int)ELEMENTS.STAR
 						&& atom.BondCount == 1)
 					{
 						atom.Type = 6;

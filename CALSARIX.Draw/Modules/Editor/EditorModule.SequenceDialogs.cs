@@ -790,7 +790,7 @@ namespace CALSARIX.Draw.Modules.Editor
                     // 259.
                     if (a.GetSequenceParent() == null && a.GetLeavingSgroupParent() == null)
                     {
-                        a.Type = 259;
+                        a.Type = (int)ELEMENTS.STAR;
                     }
                 }
             }

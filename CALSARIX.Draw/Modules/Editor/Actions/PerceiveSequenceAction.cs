@@ -1723,7 +1723,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
             // this Sgroup is just a wrapped atom whose name is substituted by
             // an abbreviation
 
-            theAtom.Symbol = Editor.EditorModulePtable.InstanceGetAtomSymbolFromType(259);
+            theAtom.Symbol = Editor.EditorModulePtable.InstanceGetAtomSymbolFromType((int)ELEMENTS.STAR);
             theAtom.Name = theAtom.Symbol;
             var wrapSg = new Sgroup();
             wrapSg.AddChild(theAtom);
