@@ -26,11 +26,11 @@ namespace CALSARIX.Draw.Modules
 		{
 			get
 			{
-				return value_Renamed;
+				return commandValue;
 			}
 			set
 			{
-				value_Renamed = value;
+				commandValue = value;
 			}
 
 		}
@@ -51,7 +51,7 @@ namespace CALSARIX.Draw.Modules
 			
 		}
 
-		private string value_Renamed = System.String.Empty;
+		private string commandValue = System.String.Empty;
 		private string cmd = System.String.Empty;
 		/// <summary>
 		/// The empty-string field defaults only apply before this runs. Whatever is passed here
@@ -61,7 +61,7 @@ namespace CALSARIX.Draw.Modules
 		{
                 widget = source;
                 cmd = command;
-                value_Renamed = val;
+                commandValue = val;
 		}
 	}
 }
