@@ -271,26 +271,26 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
             System.Text.StringBuilder RTF = new System.Text.StringBuilder();
 			System.Text.StringBuilder Keystring = new System.Text.StringBuilder();
 
-            Font temp_font = Editor.Renderer.prefs.TextControlInitialFont;
+            Font font = Editor.Renderer.prefs.TextControlInitialFont;
             // This builds a minimal RTF document in the drawing's initial text font. The font name
             // goes in verbatim.
-            RTF.Append("{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fswiss\\fcharset0 " + temp_font.Name);
+            RTF.Append("{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0\\fswiss\\fcharset0 " + font.Name);
             RTF.Append(";}}\\uc1\\pard\\f0");
-            if (temp_font.Bold)
+            if (font.Bold)
             {
                 RTF.Append("\\b");
             }
-            if (temp_font.Underline)
+            if (font.Underline)
             {
                 RTF.Append("\\ul");
             }
-            if (temp_font.Italic)
+            if (font.Italic)
             {
                 RTF.Append("\\i");
             }
             // \fs is measured in half-points, so a 10.5 pt font gives \fs21. The cast truncates,
             // so 10.25 pt also gives \fs20.
-            RTF.Append("\\fs" + (int)(temp_font.Size * 2) + " ");
+            RTF.Append("\\fs" + (int)(font.Size * 2) + " ");
 
             bool hasAtLeastOneChecked = false;
 

@@ -446,13 +446,13 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs.SDFUtility
             Dictionary<String, String> molProperties = new Dictionary<string, string>();
             List<String> sdfData = new List<string>();
 
-            foreach (String temp_record in this._currentSDFStringArray)
+            foreach (String record in this._currentSDFStringArray)
             {
-                String tempMolfile = this._SDFHelper.GetMolFromRecord(temp_record);
+                String tempMolfile = this._SDFHelper.GetMolFromRecord(record);
                 molProperties.Clear();
                 // Values from the file go in first, so the calculated values added below never
                 // replace a value the file already has.
-                this._SDFHelper.GetSDFData(temp_record, molProperties);
+                this._SDFHelper.GetSDFData(record, molProperties);
 
                 // When the service is on, this is called for every record. That is why the SD
                 // export asks for confirmation first.
