@@ -114,8 +114,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			else 
 			{
 				String shorted;
-				String temp = _dialogPrefFileName;
-				shorted = temp.Substring(temp.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+				String prefFileName = _dialogPrefFileName;
+				shorted = prefFileName.Substring(prefFileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 
 				_dialog.Text = _dialogDefaultTitle + shorted + (dialogprefmodified? " (modified)":"");
 			}
@@ -261,10 +261,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				sfd.FileName	=	Editor.InitialPreferencesFileName;
 			else
 			{	
-				string temp = _dialogPrefFileName;
-				if (temp.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase))
-					temp = Path.ChangeExtension(temp, ".xml");
-				sfd.FileName	=	temp.Substring(temp.LastIndexOf(Path.DirectorySeparatorChar) + 1);
+				string prefFileName = _dialogPrefFileName;
+				if (prefFileName.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase))
+					prefFileName = Path.ChangeExtension(prefFileName, ".xml");
+				sfd.FileName	=	prefFileName.Substring(prefFileName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 			}
 
 			DialogResult dr	=	sfd.ShowDialog(Editor.ParentForm);
@@ -362,10 +362,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
 				try
 				{	
-					string	temp	=	_dialogPrefFileName;
+					string	prefFileName	=	_dialogPrefFileName;
 					if (_dialogPrefFileName.EndsWith(".cfg", StringComparison.OrdinalIgnoreCase))
-						temp			=	Path.ChangeExtension(temp, ".xml");
-					using (Stream s1 = new FileStream(temp, FileMode.Create, FileAccess.Write))
+						prefFileName			=	Path.ChangeExtension(prefFileName, ".xml");
+					using (Stream s1 = new FileStream(prefFileName, FileMode.Create, FileAccess.Write))
 					{
 						_savePreferences(s1, prefs);		
 						Editor.HasPropertiesChanged	=	true;

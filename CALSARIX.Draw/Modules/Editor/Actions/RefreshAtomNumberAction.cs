@@ -58,10 +58,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // MaxAtomNumberInUse ends at 3.
             for (int index = 0; index < molecule.Atoms.Count; index++)
             {
-                Atom obj = (Atom)molecule.Atoms[index];
+                Atom atom = (Atom)molecule.Atoms[index];
 
-                obj.Number = index + 1;
-                obj.DisplayNumber = true;
+                atom.Number = index + 1;
+                atom.DisplayNumber = true;
 
                 Editor.DrawingPanel.RendererCanvas.MaxAtomNumberInUse++;
             }

@@ -104,11 +104,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 				// Loading mode and NeverResetOnAddMolecule keep the assignment from resetting the
 				// view. The previous flag value is restored right after.
 				Editor.IsLoadingFile = true;
-				bool val = Editor.Renderer.NeverResetOnAddMolecule;
+				bool neverResetOnAddMolecule = Editor.Renderer.NeverResetOnAddMolecule;
 				Editor.Renderer.NeverResetOnAddMolecule = true;
 
 				Editor.Molecule = cleanedMol;
-				Editor.Renderer.NeverResetOnAddMolecule = val;
+				Editor.Renderer.NeverResetOnAddMolecule = neverResetOnAddMolecule;
 
 				Point3d newCenter = Editor.Molecule.Center;
 
