@@ -687,14 +687,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 						String text = System.Windows.Forms.Clipboard.GetText();
 						popuptext = text;
 						Molecule mol;
-						String temp = this.FindTextFormat( text, out mol );
-						this.popupformat = temp;
+						String textFormat = this.FindTextFormat( text, out mol );
+						this.popupformat = textFormat;
 						this.popupmol = mol;
-						if( !String.IsNullOrEmpty( temp ) )
+						if( !String.IsNullOrEmpty( textFormat ) )
 						{
 							foreach( flavorstruct flavor in flavors )
 							{
-								if( flavor.format == temp )
+								if( flavor.format == textFormat )
 								{
 									name += flavor.name;
 									break;

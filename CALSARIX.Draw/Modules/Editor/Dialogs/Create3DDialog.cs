@@ -707,8 +707,8 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				{
                     // For a MidPoint, Distance is a fraction, so 0.25 shows as "25%". On OK the
                     // "%" keeps it a MidPoint.
-                    double temp = this.EditTool.Current3DObj.Distance;
-					this.textBox1.Text = (temp * 100) + "%";
+                    double fraction = this.EditTool.Current3DObj.Distance;
+					this.textBox1.Text = (fraction * 100) + "%";
 				}
 				else
 				{

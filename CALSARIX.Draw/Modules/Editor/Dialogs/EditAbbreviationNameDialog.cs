@@ -724,16 +724,16 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		/// <param name="e"></param>
 		private void SaveAsTemplateButton_Click(object sender, EventArgs e) {
 			string name = NameRichTextBox.Text;
-			string temp = NameRichTextBox.Text;
+			string abbrevName = NameRichTextBox.Text;
 			// set up illegal file name characters
 			char[] illegalFileNameChars = "./\\|<>*?\":".ToCharArray();
 			if ((name.Length > 0) && (name.IndexOfAny(illegalFileNameChars) <= -1)) {
 				if (NameRichTextBox.SelectionCharOffset == 0) {
 					if ((!MarkupTextBox.Text.Contains(SUB_TAG_BEGIN)) || (!MarkupTextBox.Text.Contains(SUPER_TAG_BEGIN))) {
-						temp = NameRichTextBox.Text + NORMAL_TAG_BEGIN;
+						abbrevName = NameRichTextBox.Text + NORMAL_TAG_BEGIN;
 					}
 				}
-				Tool.CreateTemplate_Click(name, temp, true, SketchRadioButton.Checked);
+				Tool.CreateTemplate_Click(name, abbrevName, true, SketchRadioButton.Checked);
 			}
 			else {
 				MessageBox.Show(ResourceFormatter.GetString("Edit_BadTemplName"), "Invalid Name : " + name );
