@@ -58,11 +58,11 @@ namespace CALSARIX.Draw.Modules
 			NodeProperty module = NodeProperty.Create("module");
 			// Any value other than exactly "horizontal", including a missing attribute, gives
 			// Vertical.
-			SplitterOrientation = (Orientation)
+			SplitterOrientation =
 				(
 				widget.GetAttributeValue("orientation").Equals("horizontal")
-				? (int)Orientation.Horizontal
-				: (int)Orientation.Vertical				
+				? Orientation.Horizontal
+				: Orientation.Vertical				
 				);
 
 			// A missing attribute yields an empty string, which Int32.Parse rejects with an
@@ -74,7 +74,7 @@ namespace CALSARIX.Draw.Modules
 			// Based on the panel's size before Dock is set. For example, Width 800 and Percent 30
 			// give 240.
 			splitter.SplitPosition = 
-				((int)SplitterOrientation == (int)Orientation.Horizontal)?
+				(SplitterOrientation == Orientation.Horizontal)?
 				this.Width* Percent/100
 				: this.Height* Percent/100;
 			splitter.SplitterMoved += new SplitterEventHandler(splitter_SplitterMoved);
@@ -229,7 +229,7 @@ namespace CALSARIX.Draw.Modules
 					}
 					else if((module1 as Control).Visible && (module2 as Control).Visible)
 					{
-						if((int)SplitterOrientation == (int)Orientation.Horizontal)
+						if(SplitterOrientation == Orientation.Horizontal)
 						{
 							(module1 as Control).Width = this.Width*Percent/100;
 						}
@@ -249,7 +249,7 @@ namespace CALSARIX.Draw.Modules
 					}
 					else if((module1 as Control).Visible && (module2 as Control).Visible)
 					{
-						if((int)SplitterOrientation == (int)Orientation.Horizontal)
+						if(SplitterOrientation == Orientation.Horizontal)
 						{
 							(module1 as Control).Width = this.Width*Percent/100;
 						}
@@ -278,8 +278,8 @@ namespace CALSARIX.Draw.Modules
 			// truncates; for example, SplitPosition 333 of Width 1000 gives 33.
 			if(splitter.SplitPosition > splitter.MinSize)
 			{
-				Percent = 100*splitter.SplitPosition/((int)SplitterOrientation == (int)Orientation.Horizontal?this.Width:this.Height);
-				if((int)SplitterOrientation == (int)Orientation.Horizontal)
+				Percent = 100*splitter.SplitPosition/(SplitterOrientation == Orientation.Horizontal?this.Width:this.Height);
+				if(SplitterOrientation == Orientation.Horizontal)
 				{
 					(module1 as Control).Width = this.Width*Percent/100;
 				}
