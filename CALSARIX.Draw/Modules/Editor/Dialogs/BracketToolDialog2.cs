@@ -1121,12 +1121,12 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 // negative number cannot be entered.
                 if (index >= 0 && t.Length > index + 1)
                 {
-                    string b = t.Substring(0, index);
-                    string e2 = t.Substring(index + 1, t.Length - index - 1);
-                    b = b.Trim();
-                    e2 = e2.Trim();
+                    string rangeStart = t.Substring(0, index);
+                    string rangeEnd = t.Substring(index + 1, t.Length - index - 1);
+                    rangeStart = rangeStart.Trim();
+                    rangeEnd = rangeEnd.Trim();
                     int n1, n2;
-                    if (!int.TryParse(b, out n1) || !int.TryParse(e2, out n2))
+                    if (!int.TryParse(rangeStart, out n1) || !int.TryParse(rangeEnd, out n2))
                     {
                         errorProvider2.SetError(MultipleVariableText, "Only number or number range(e.g. 3-5) is allowed");
                         formatValid = false;
@@ -1136,7 +1136,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     {
                         // The trimmed bounds are kept as typed, not rebuilt from the parsed
                         // numbers.
-                        newValue = newValue + b + "-" + e2;
+                        newValue = newValue + rangeStart + "-" + rangeEnd;
                     }
                 }
                 else
