@@ -1044,7 +1044,7 @@ namespace CALSARIX.Draw.Editor
 			}
 			if (index > -1)
 			{
-                    int idcount = (int)forms.Count;
+                    int idcount = forms.Count;
                     int startIndex = idcount - 1;
                     for (int i = startIndex; i >= 0; i--)
                     {
@@ -1815,10 +1815,10 @@ namespace CALSARIX.Draw.Editor
 				filename = value;
                 EditorModule em = GetModule(typeof(EditorModule)) as EditorModule;
                 string zoom = string.Empty;
-                if(em != null && em.Renderer != null && ((Canvas)em.Renderer).MatrixHelper != null)
+                if(em != null && em.Renderer != null && em.Renderer.MatrixHelper != null)
                 {
                     // Zoom 1.5 shows as " @ 150%".
-                    int iZoom = (int)Math.Round(((Canvas)em.Renderer).MatrixHelper.ControlZoom*100f);
+                    int iZoom = (int)Math.Round(em.Renderer.MatrixHelper.ControlZoom*100f);
                     zoom = " @ " + iZoom + "%";
                 }
 				// A null file name throws here; callers must pass a string, empty for none.

@@ -643,7 +643,7 @@ namespace CALSARIX.Draw.Gui
 				CALSARIX.Draw.Interfaces.IIntegrator editor = theEditor.Integrator;
 				// The dialog is owned by the editor's integrator only when that integrator is a
 				// Form. Otherwise ShowDialog gets a null owner.
-				if ((System.Object) editor is Form)
+				if (editor is Form)
 				{
 					owner = (Form) (System.Object) editor;
 				}

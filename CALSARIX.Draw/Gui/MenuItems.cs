@@ -642,7 +642,7 @@ namespace CALSARIX.Draw.Gui
             // high row it starts 4 px below the top.
             double destHeight = imgWidth;
 
-            double scaleFactor = (double)destHeight / (double)image.Width;
+            double scaleFactor = destHeight / (double)image.Width;
 
             double destWidth = ((double)image.Height) * scaleFactor;
 

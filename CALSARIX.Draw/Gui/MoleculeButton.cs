@@ -172,7 +172,7 @@ namespace CALSARIX.Draw.Gui
 
             if (file != null && IsSequenceDirectory(file) && (File.GetAttributes(file) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
             {
-                MessageBox.Show((IWin32Window)(tool.GenericEditor.Integrator as Form), "This template file is readonly. Please see administrator if you want to edit it.", "Edit Template", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(tool.GenericEditor.Integrator as Form, "This template file is readonly. Please see administrator if you want to edit it.", "Edit Template", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             if (drgevent.Data.GetDataPresent(typeof(Molecule)))
@@ -722,7 +722,7 @@ namespace CALSARIX.Draw.Gui
                 sequence = IsSequenceDirectory(file);
                 if (sequence && (File.GetAttributes(file) & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                 {
-                    MessageBox.Show((IWin32Window)(tool.GenericEditor.Integrator as Form), "This template file is readonly. Please see administrator if you want to edit it.", "Edit Template", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    MessageBox.Show(tool.GenericEditor.Integrator as Form, "This template file is readonly. Please see administrator if you want to edit it.", "Edit Template", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
             }
@@ -731,7 +731,7 @@ namespace CALSARIX.Draw.Gui
             // Templates with a main abbreviation can be edited only in enhanced template mode.
             if (!(this.tool as EditorTool).Editor.EnableEnhancedTemplateMode && mainAbbrev != null)
             {
-                MessageBox.Show((IWin32Window)(tool.GenericEditor.Integrator as Form), "This template includes enhanced format. Please see administrator if you want to edit it.", "Edit Template", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                MessageBox.Show(tool.GenericEditor.Integrator as Form, "This template includes enhanced format. Please see administrator if you want to edit it.", "Edit Template", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             TemplateEditor editor = null;
@@ -841,7 +841,7 @@ namespace CALSARIX.Draw.Gui
             catch (Exception)
             {
             }
-            if (uri != (Uri)null &&
+            if (uri != null &&
                 uri.Scheme == Uri.UriSchemeFile)
                 retFilename = uri.LocalPath;
 

@@ -243,7 +243,7 @@ namespace CALSARIX.Draw.Gui
 			// Pixel width of "0", used as the least spacing between tick marks.
 			int margin = (int)e.Graphics.MeasureString("0", f, Width, sf).Width;
 			// Pixels per unit, e.g. 40 for Width 340 over 8.5 units.
-			double mild_stepDouble = (double)n / ((double)max - (double)min);
+			double mild_stepDouble = (double)n / (max - min);
 			// Labels whole units from floor(min) up to, but not including, max.
 			for (int i = (int)Math.Floor(min) ; i < max ; i++) {
 				float xx = this.objecttoscreen(i);

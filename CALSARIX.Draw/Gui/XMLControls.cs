@@ -3111,7 +3111,7 @@ namespace CALSARIX.Draw.Gui
 		{
 			if (mto.Command == "symbol")
 			{
-				return new SymbolDropDownMenuItem( mto.GetAttributeValue("symbols") as String)
+				return new SymbolDropDownMenuItem( mto.GetAttributeValue("symbols"))
 				{
 					ToolTipText = mto.GetAttributeValue(TOOLTIP)
 				};

@@ -312,7 +312,7 @@ namespace CALSARIX.Draw.Renditor
         /// </summary>
         private void Init_draw_TheFirstTime(DrawApp justCreatedInstance)
         {
-            _draw = (DrawApp)justCreatedInstance;
+            _draw = justCreatedInstance;
             if (base.PreferencesFileName != null)
                 _draw.PreferencesFileName = base.PreferencesFileName;
 
@@ -374,7 +374,7 @@ namespace CALSARIX.Draw.Renditor
                 // closed.
                 _draw = (DrawApp)table[EditorTag];
 
-                Molecule m = Molecule != null ? (Molecule)Molecule.Copy : null;
+                Molecule m = Molecule != null ? Molecule.Copy : null;
 
                 // If the DrawApp for this EditorTag is already created and visible
                 if (_draw != null && _draw.Visible)
@@ -726,13 +726,13 @@ namespace CALSARIX.Draw.Renditor
         {
             get
             {
-                return (Molecule)this.Molecule;
+                return this.Molecule;
             }
             set
             {
                 if (value != null)
                 {
-                    Molecule m = (Molecule)value;
+                    Molecule m = value;
 
                     if (_draw != null)
                     {
@@ -743,7 +743,7 @@ namespace CALSARIX.Draw.Renditor
 
                         if (trans != null)
                         {
-                            ((Node)m).Translate(-trans.x, -trans.y);
+                            m.Translate(-trans.x, -trans.y);
                         }
                     }
 
@@ -804,7 +804,7 @@ namespace CALSARIX.Draw.Renditor
                     Point3d point = new Point3d((c.DocumentWidth * Canvas.OBJECTUNITSPERINCH) / 20.0, (c.DocumentHeight * Canvas.OBJECTUNITSPERINCH) / 20.0);
                     Point3d translation = new Point3d((point.x - center.x), (point.y - center.y));
                     _draw.RenditorTranslation = translation;
-                    ((Node)m).Translate(translation.x, translation.y);
+                    m.Translate(translation.x, translation.y);
                 }
                 else
                 {
@@ -825,7 +825,7 @@ namespace CALSARIX.Draw.Renditor
             em.ResetDocumentCount();
             em.FileName = null;
             em.AdjustZoomToDefault();
-            ((Canvas)em.Renderer).UpdateContents();
+            em.Renderer.UpdateContents();
         }
         [Description("Launches the Editor. For example, a web page button can have a JavaScript callback that starts the Editor without the end-user having to double-click the Renditor.")]
         public virtual void FireEditor()

@@ -105,7 +105,7 @@ namespace CALSARIX.Draw.SketchAPI
                 Fragment frag = (Fragment)Content;
                 if (frag != null && ((APISketch)Sketch).Renderer != null)
                 {
-                    foreach (CanvasObject co in ((Canvas)((APISketch)Sketch).Renderer).GetCanvasObjectsForNode(frag))
+                    foreach (CanvasObject co in ((APISketch)Sketch).Renderer.GetCanvasObjectsForNode(frag))
                     {
                         // The first polygon or rectangle drawn for the fragment is taken as its
                         // on-screen shape; null when none is found or no renderer exists.

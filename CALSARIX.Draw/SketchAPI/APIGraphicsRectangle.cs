@@ -113,7 +113,7 @@ namespace CALSARIX.Draw.SketchAPI
                 Node node = Content;
                 if (node != null && ((APISketch)Sketch).Renderer != null)
                 {
-                    foreach (CanvasObject co in ((Canvas)((APISketch)Sketch).Renderer).GetCanvasObjectsForNode(node))
+                    foreach (CanvasObject co in ((APISketch)Sketch).Renderer.GetCanvasObjectsForNode(node))
                     {
                         // The first polygon or rectangle drawn for this node is returned; null if
                         // none exists or no renderer is set.

@@ -118,7 +118,7 @@ namespace CALSARIX.Draw.SketchAPI
                 Node node = Content;
                 if (node != null && ((APISketch)Sketch).Renderer != null)
                 {
-                    foreach (CanvasObject co in ((Canvas)((APISketch)Sketch).Renderer).GetCanvasObjectsForNode(node))
+                    foreach (CanvasObject co in ((APISketch)Sketch).Renderer.GetCanvasObjectsForNode(node))
                     {
                         // The first polygon or rectangle for the node is used; null when absent or
                         // without a renderer.

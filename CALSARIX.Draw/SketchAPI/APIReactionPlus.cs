@@ -59,7 +59,7 @@ namespace CALSARIX.Draw.SketchAPI
                 {
                     // The on-screen shape is the first text object for the plus; this needs Parent
                     // and its Renderer to be set.
-                    ret = (CanvasText)((Canvas)Parent.Renderer).GetFirstCanvasObjectOfTypeForNode(m_content, typeof(CanvasText));
+                    ret = (CanvasText)Parent.Renderer.GetFirstCanvasObjectOfTypeForNode(m_content, typeof(CanvasText));
                 }
                 return ret;
             }

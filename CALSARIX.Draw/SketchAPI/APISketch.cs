@@ -570,7 +570,7 @@ namespace CALSARIX.Draw.SketchAPI
                             // GetChild with Fragment.OTYPE returns the first fragment child. The
                             // incoming fragment is merged into it instead of being added as a
                             // separate child.
-                            Fragment frag = (Fragment)m_molecule.GetChild(Fragment.OTYPE) as Fragment;
+                            Fragment frag = (Fragment)m_molecule.GetChild(Fragment.OTYPE);
 
                             //if there were no fragments in the original molecule
                             //we are in the situation of a nostruct in a new molecule

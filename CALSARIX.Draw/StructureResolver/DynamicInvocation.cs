@@ -61,7 +61,7 @@ namespace CALSARIX.Draw.StructureResolver
 									// Skips when "DG: " in element 1 and an empty element 2 agree.
 									// For example, ("DG: ", "") and ("X", "abc") skip, while ("DG:
 									// ", "abc") falls through and clears element 0.
-									if (((bool)"DG: ".Equals(((string[])retVal)[1])) == ((bool)(((string[])retVal)[2] == null || ((string[])retVal)[2].Length == 0)))
+									if ("DG: ".Equals(((string[])retVal)[1]) == (((string[])retVal)[2] == null || ((string[])retVal)[2].Length == 0))
 									{ 
 										continue;
 									}

@@ -127,8 +127,7 @@ namespace CALSARIX.Draw.StructureResolver
 								{
 									lstBox.Items.RemoveAt(j);
 									index = j + index < 0 ? 0 : j + index;
-									string ins_str = strTemp;
-									lstBox.Items.Insert(index,(object) ins_str );
+									lstBox.Items.Insert(index, strTemp);
 									break;
 								}
 							}
@@ -181,8 +180,7 @@ namespace CALSARIX.Draw.StructureResolver
 								{
 									lstBox.Items.RemoveAt(j);
 									index = j + index < 0? 0: j + index;
-									string ins_str = strTemp;
-									lstBox.Items.Insert(index,(object) ins_str );
+									lstBox.Items.Insert(index, strTemp);
 									break;
 								}
 							}

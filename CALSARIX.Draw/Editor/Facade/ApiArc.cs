@@ -27,7 +27,7 @@ namespace CALSARIX.Draw.Editor.Facade
                 PointF[] pts = null;
                 if (null != arc)
                 {
-                    Point3d[] coords = ((ChemGraphicsObject)arc).Coords;
+                    Point3d[] coords = arc.Coords;
                     pts = new PointF[coords.Length];
                     for (int i = 0; i < coords.Length; ++i)
                         pts[i] = new PointF((float)coords[i].x, (float)coords[i].y);
@@ -45,7 +45,7 @@ namespace CALSARIX.Draw.Editor.Facade
                 GraphicsArc arc = _chemgraphicobject as GraphicsArc;
                 if (null != arc)
                 {
-                    ((ChemGraphicsObject)arc).Coords = coords;
+                    arc.Coords = coords;
                 }
 
             }

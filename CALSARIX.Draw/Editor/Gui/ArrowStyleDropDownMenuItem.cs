@@ -84,9 +84,9 @@ namespace CALSARIX.Draw.Editor.Gui
             Array a1 = null;
             a1 = System.Enum.GetValues(typeof(ArrowStyleType));
             System.Collections.ArrayList ArrowStyleArray = new System.Collections.ArrayList();
-            ArrowStyleArray.AddRange(a1 as System.Collections.ICollection);
+            ArrowStyleArray.AddRange(a1);
             System.Collections.ArrayList FailedArrowArray = new System.Collections.ArrayList();
-            FailedArrowArray.AddRange(System.Enum.GetValues(typeof(FailedArrowType)) as System.Collections.ICollection);
+            FailedArrowArray.AddRange(System.Enum.GetValues(typeof(FailedArrowType)));
             Array directions = System.Enum.GetValues(typeof(ArrowDirType));
              ArrowStyleItem firstitem = null;
             firstitem = new ArrowStyleItem();
@@ -120,7 +120,7 @@ namespace CALSARIX.Draw.Editor.Gui
 
                     // The heading text must equal sKnownDirectionTitle for this direction, because
                     // AddOwnerDrawItem finds the submenu by that text.
-                    base.Items.Add(ArrowStyleMenu.sKnownDirectionTitle[(int)i1]);
+                    base.Items.Add(ArrowStyleMenu.sKnownDirectionTitle[i1]);
                 }
 
 

@@ -53,14 +53,14 @@ namespace CALSARIX.Draw.Editor.Gui {
         internal void PaintButton(int buttonheight) {
             //specifying a size of 18 gave weird results, apparently have to specify a larger size even though we then downsample at the very end
             Bitmap b = new Bitmap(imageheight, imageheight);    
-            Graphics g = Graphics.FromImage((Image)b);
+            Graphics g = Graphics.FromImage(b);
             SizeF s = g.MeasureString(this.Symbol, ButtonFont);
             // Widens the canvas to 1.2 times the measured text width when the symbol doesn't fit,
             // e.g. a 60 pixel wide symbol gets a 72 pixel canvas.
             if (s.Width * 1.2 > b.Width) {
                 b = new Bitmap((int)(s.Width * 1.2), imageheight);
                 g.Dispose();
-                g = Graphics.FromImage((Image)b);
+                g = Graphics.FromImage(b);
             }
             g.TextRenderingHint = TextRenderingHint.AntiAlias;
             // Falls back to black when no foreground colour was set.

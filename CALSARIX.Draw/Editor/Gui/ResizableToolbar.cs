@@ -61,7 +61,7 @@ namespace CALSARIX.Draw.Editor.Gui {
                     if (btn.Tag is Bitmap) {
                         Bitmap bmp = btn.Tag as Bitmap;
                         Bitmap b = new Bitmap(size, size);
-                        Graphics g = Graphics.FromImage((Image)b);
+                        Graphics g = Graphics.FromImage(b);
                         g.DrawImage(bmp, 0, 0, size, size);
                         g.Dispose();
                         (item as MenuButtonItem).Image = b;
@@ -91,7 +91,7 @@ namespace CALSARIX.Draw.Editor.Gui {
                 //preserve aspect ratio
                 int imagewidth = imageheight * i.Width / i.Height;
                 var im = new Bitmap(imagewidth, imageheight);
-                Graphics g = Graphics.FromImage((Image)im);
+                Graphics g = Graphics.FromImage(im);
                 g.DrawImage(i, 0, 0, imagewidth, imageheight);
                 g.Dispose();
                 (item as ImageItemBase).Image = im;

@@ -72,7 +72,7 @@ namespace CALSARIX.Draw.Editor.Gui{
 			HeldImage= ((ToolMenuItem)sender).HeldImage;
 			GenericTool = ((ToolMenuItem)sender).GenericTool;
 			Image = (sender as MenuButtonItem).Image;
-			ButtonText = ((MenuButtonItem)(sender as MenuButtonItem)).Text;
+			ButtonText = (sender as MenuButtonItem).Text;
 			PerformActivate();
 		}
 
@@ -85,7 +85,7 @@ namespace CALSARIX.Draw.Editor.Gui{
 			foreach (ToolMenuItem tmi in Items) {
 				if (tmi.GenericTool == genericEditorTool) {
 					GenericTool = tmi.GenericTool;
-					ToolTipText = ((ToolbarItemBase)tmi).ToolTipText;
+					ToolTipText = tmi.ToolTipText;
 					HeldImage = tmi.HeldImage;
 					Image = tmi.Image;
 					return;

@@ -59,7 +59,7 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
         // ReSharper disable once InconsistentNaming
         private void Paintgrid(object sender, PaintEventArgs e)
         {
-            ((Canvas) _renderer).Paint(e.Graphics);
+            _renderer.Paint(e.Graphics);
         }
 
         public void Init(DisplayPreferences prefs, MoleculeRenderer.GridType type, double size, bool useStdBondL,
