@@ -223,8 +223,8 @@ namespace CALSARIX.Draw.Gui
 				}
 			}
 		}
-		private Brush b1 = new SolidBrush(SystemColors.InactiveCaptionText);
-		private Brush b2 = new SolidBrush(SystemColors.InactiveCaption);
+		private Brush marginBrush = new SolidBrush(SystemColors.InactiveCaptionText);
+		private Brush offPaperBrush = new SolidBrush(SystemColors.InactiveCaption);
 
 		protected override void OnPaint(PaintEventArgs e)
 		{
@@ -315,35 +315,35 @@ namespace CALSARIX.Draw.Gui
 		{
 			base.OnPaintBackground(e);
 			e.Graphics.FillRectangle(Brushes.White, 0, 0, Width, Height);
-			e.Graphics.FillRectangle(b1, 0, 0, Width, 2);
-			e.Graphics.FillRectangle(b1, 0, 0, 2, Height);
-			e.Graphics.FillRectangle(b1, 0, Height - 2, Width, 2);
-			e.Graphics.FillRectangle(b1, Width - 2, 0, 2, Height);
+			e.Graphics.FillRectangle(marginBrush, 0, 0, Width, 2);
+			e.Graphics.FillRectangle(marginBrush, 0, 0, 2, Height);
+			e.Graphics.FillRectangle(marginBrush, 0, Height - 2, Width, 2);
+			e.Graphics.FillRectangle(marginBrush, Width - 2, 0, 2, Height);
 
 			// Painted after the border, so these fills cover it where they overlap. The paper
 			// shading goes before MinPaper and after MaxPaper, with the margin bands inside them.
 			if (Horizontal) {
-				e.Graphics.FillRectangle(b2, 0, 0, objecttoscreen(MinPaper), Height);
+				e.Graphics.FillRectangle(offPaperBrush, 0, 0, objecttoscreen(MinPaper), Height);
 			} else {
-				e.Graphics.FillRectangle(b2, 0, 0, Width, objecttoscreen(MinPaper));
+				e.Graphics.FillRectangle(offPaperBrush, 0, 0, Width, objecttoscreen(MinPaper));
 			}
 
 			if (Horizontal) {
-				e.Graphics.FillRectangle(b1, objecttoscreen(minPaper), 0, objecttoscreendistance(LeftMargin), Height);
+				e.Graphics.FillRectangle(marginBrush, objecttoscreen(minPaper), 0, objecttoscreendistance(LeftMargin), Height);
 			} else {
-				e.Graphics.FillRectangle(b1, 0, objecttoscreen(minPaper), Width, objecttoscreendistance(LeftMargin));
+				e.Graphics.FillRectangle(marginBrush, 0, objecttoscreen(minPaper), Width, objecttoscreendistance(LeftMargin));
 			}
 
 			if (Horizontal) {
-				e.Graphics.FillRectangle(b1, objecttoscreen(maxPaper - RightMargin), 0, objecttoscreendistance(RightMargin), Height);
+				e.Graphics.FillRectangle(marginBrush, objecttoscreen(maxPaper - RightMargin), 0, objecttoscreendistance(RightMargin), Height);
 			} else {
-				e.Graphics.FillRectangle(b1, 0, objecttoscreen(maxPaper - RightMargin), Width, objecttoscreendistance(RightMargin));
+				e.Graphics.FillRectangle(marginBrush, 0, objecttoscreen(maxPaper - RightMargin), Width, objecttoscreendistance(RightMargin));
 			}
 
 			if (Horizontal) {
-				e.Graphics.FillRectangle(b2, objecttoscreen(MaxPaper), 0, Width - objecttoscreen(MaxPaper), Height);
+				e.Graphics.FillRectangle(offPaperBrush, objecttoscreen(MaxPaper), 0, Width - objecttoscreen(MaxPaper), Height);
 			} else {
-				e.Graphics.FillRectangle(b2, 0, objecttoscreen(MaxPaper), Width, Height - objecttoscreen(MaxPaper));
+				e.Graphics.FillRectangle(offPaperBrush, 0, objecttoscreen(MaxPaper), Width, Height - objecttoscreen(MaxPaper));
 			}
 		}
 

@@ -81,10 +81,10 @@ namespace CALSARIX.Draw.Editor.Gui
         {
             HeldImage = Image = image;
 
-            Array a1 = null;
-            a1 = System.Enum.GetValues(typeof(ArrowStyleType));
+            Array arrowStyles = null;
+            arrowStyles = System.Enum.GetValues(typeof(ArrowStyleType));
             System.Collections.ArrayList ArrowStyleArray = new System.Collections.ArrayList();
-            ArrowStyleArray.AddRange(a1);
+            ArrowStyleArray.AddRange(arrowStyles);
             System.Collections.ArrayList FailedArrowArray = new System.Collections.ArrayList();
             FailedArrowArray.AddRange(System.Enum.GetValues(typeof(FailedArrowType)));
             Array directions = System.Enum.GetValues(typeof(ArrowDirType));
@@ -94,23 +94,23 @@ namespace CALSARIX.Draw.Editor.Gui
             // level.
             AddOwnerDrawItem(firstitem, new ArrowStyleMenu.ArrowProperty());
             // Starts at 1 because the first direction value is covered by the default entry above.
-            for (int i1 = 1; i1 < directions.Length; i1++)
+            for (int dirIndex = 1; dirIndex < directions.Length; dirIndex++)
             {
 
                 // Directions 4, 5 and 6 keep references to their headings so they can be enabled
                 // or disabled later; the rest are plain text headings.
-                if (i1 == 4)
+                if (dirIndex == 4)
                 {
                     EquilibriumTypeItem = new ArrowStyleItem(ArrowStyleMenu.sKnownDirectionTitle[4]);
                     base.Items.Add(EquilibriumTypeItem);
                 }
-                else if (i1 == 5)
+                else if (dirIndex == 5)
                 {
                     HalfEquilibriumTypeItem = new ArrowStyleItem(ArrowStyleMenu.sKnownDirectionTitle[5]);
                     base.Items.Add(HalfEquilibriumTypeItem);
 
                 }
-                else if (i1 == 6)
+                else if (dirIndex == 6)
                 {
                     failedArrowTypItem = new FailedArrowItem(ArrowStyleMenu.sKnownDirectionTitle[6]);
                     base.Items.Add(failedArrowTypItem);
@@ -120,13 +120,13 @@ namespace CALSARIX.Draw.Editor.Gui
 
                     // The heading text must equal sKnownDirectionTitle for this direction, because
                     // AddOwnerDrawItem finds the submenu by that text.
-                    base.Items.Add(ArrowStyleMenu.sKnownDirectionTitle[i1]);
+                    base.Items.Add(ArrowStyleMenu.sKnownDirectionTitle[dirIndex]);
                 }
 
 
 
 
-                if (i1 == 6)
+                if (dirIndex == 6)
                 {
 
                     // Walks the enum values backwards, so the submenu lists them in reverse
@@ -155,7 +155,7 @@ namespace CALSARIX.Draw.Editor.Gui
                         // AndEquilibrium and ResonanceType styles; every other direction lists all
                         // styles.
                         if (
-                        !(i1 == 4 || i1 == 5)
+                        !(dirIndex == 4 || dirIndex == 5)
                         || (
                         (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.Empty
                         &&
@@ -166,10 +166,10 @@ namespace CALSARIX.Draw.Editor.Gui
                          )
                         {
                             ArrowStyleType aStyle = (ArrowStyleType)ArrowStyleArray[i - 1];
-                            ArrowDirType aDir = (ArrowDirType)directions.GetValue(i1);
-                            ArrowStyleItem item1 = new ArrowStyleItem();
+                            ArrowDirType aDir = (ArrowDirType)directions.GetValue(dirIndex);
+                            ArrowStyleItem styleItem = new ArrowStyleItem();
 
-                            AddOwnerDrawItem(item1, new ArrowStyleMenu.ArrowProperty(aDir, aStyle));
+                            AddOwnerDrawItem(styleItem, new ArrowStyleMenu.ArrowProperty(aDir, aStyle));
                         }
 
 
