@@ -229,21 +229,21 @@ namespace CALSARIX.Draw.Gui
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			StringFormat sf;
-			int n, m;
+			int length, thickness;
 			if (Horizontal) {
 				sf = sfH;
-				n = Width;
-				m = Height;
+				length = Width;
+				thickness = Height;
 			} else {
 				sf = sfV;
-				n = Height;
-				m = Width;
+				length = Height;
+				thickness = Width;
 			}
 
 			// Pixel width of "0", used as the least spacing between tick marks.
 			int margin = (int)e.Graphics.MeasureString("0", f, Width, sf).Width;
 			// Pixels per unit, e.g. 40 for Width 340 over 8.5 units.
-			double mild_stepDouble = (double)n / (max - min);
+			double pixelsPerUnit = (double)length / (max - min);
 			// Labels whole units from floor(min) up to, but not including, max.
 			for (int i = (int)Math.Floor(min) ; i < max ; i++) {
 				float xx = this.objecttoscreen(i);
@@ -257,16 +257,16 @@ namespace CALSARIX.Draw.Gui
 					// Inches: half marks (j 4) need half a unit wider than the "0"; quarter marks
 					// (j 2, 6) and eighths (odd j) each need their own step wider. At 40 px per
 					// unit and a 6 px "0", halves and quarters show but eighths do not.
-					if (mild_stepDouble / 2 > margin) {
-						bool line4 = mild_stepDouble / 4 > margin;
-						bool line8 = mild_stepDouble / 8 > margin;
+					if (pixelsPerUnit / 2 > margin) {
+						bool line4 = pixelsPerUnit / 4 > margin;
+						bool line8 = pixelsPerUnit / 8 > margin;
 						for (int j = 1; j < 8; j++) {
 							if ((j == 2 || j == 6) && !line4)
 								continue;
 							if ((j == 1 || j == 3 || j == 5 || j == 7) && !line8)
 								continue;
-							float xs = (float)(xx + (double)mild_stepDouble * j / 8.0);
-							float ys = m / 2;
+							float xs = (float)(xx + (double)pixelsPerUnit * j / 8.0);
+							float ys = thickness / 2;
 							// Half-mark ticks are 6 px long and the rest 2 px, centred across the
 							// ruler.
 							float ye = j == 4 ? 3 : 1;
@@ -280,12 +280,12 @@ namespace CALSARIX.Draw.Gui
 				} else if (_unit == CALSARIX.Draw.Renderer.Preferences.Units.Cm) {
 					// Centimetres: the half mark shows once half a unit clears the "0"; the other
 					// tenths show only when a fifth of a unit does.
-					if (mild_stepDouble / 2 > margin) {
-						bool line5 = mild_stepDouble / 5 > margin;
+					if (pixelsPerUnit / 2 > margin) {
+						bool line5 = pixelsPerUnit / 5 > margin;
 						for (int j = 1; j < 10; j++) {
 							if (j == 5 || line5) {
-								float xs = (float)(xx + (double)mild_stepDouble * j / 10.0);
-								float ys = m / 2;
+								float xs = (float)(xx + (double)pixelsPerUnit * j / 10.0);
+								float ys = thickness / 2;
 								float ye = j == 5 ? 3 : 1;
 								if (Horizontal) {
 									e.Graphics.DrawLine(Pens.Black, xs, ys - ye, xs, ys + ye);
