@@ -265,7 +265,7 @@ namespace CALSARIX.Draw.Gui
 								continue;
 							if ((j == 1 || j == 3 || j == 5 || j == 7) && !line8)
 								continue;
-							float xs = (float)(xx + (double)pixelsPerUnit * j / 8.0);
+							float xs = (float)(xx + pixelsPerUnit * j / 8.0);
 							float ys = thickness / 2;
 							// Half-mark ticks are 6 px long and the rest 2 px, centred across the
 							// ruler.
@@ -284,7 +284,7 @@ namespace CALSARIX.Draw.Gui
 						bool line5 = pixelsPerUnit / 5 > margin;
 						for (int j = 1; j < 10; j++) {
 							if (j == 5 || line5) {
-								float xs = (float)(xx + (double)pixelsPerUnit * j / 10.0);
+								float xs = (float)(xx + pixelsPerUnit * j / 10.0);
 								float ys = thickness / 2;
 								float ye = j == 5 ? 3 : 1;
 								if (Horizontal) {

@@ -69,8 +69,7 @@ namespace CALSARIX.Draw.Editor.Facade
 						// fine, and equality follows the tag's own type.
 						if (tag.Equals(child.Tag))
 						{
-							ApiObject apiObject = ApiObjectFactory.GetAPIObject(child);
-							return apiObject;
+							return ApiObjectFactory.GetAPIObject(child);
 						}
 					}
 				}
