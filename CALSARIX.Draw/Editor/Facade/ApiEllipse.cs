@@ -37,20 +37,20 @@ namespace CALSARIX.Draw.Editor.Facade
                 // GraphicsEllipse.
                 CALSARIX.Draw.Chemistry.GraphicsEllipse ell =
                     _chemgraphicobject as CALSARIX.Draw.Chemistry.GraphicsEllipse;
-                System.Drawing.PointF[] cc = null;
+                System.Drawing.PointF[] points = null;
                 if (ell != null)
                 {
                     CALSARIX.Draw.Utils.Point3d[] co = ell.Coords;
                     // The result is a new array, so changing it does not move the ellipse until it
                     // is assigned back.
-                    cc = new System.Drawing.PointF[co.Length];
+                    points = new System.Drawing.PointF[co.Length];
                     for (int i = 0; i < co.Length; i++)
                     {
                         // Z is dropped and each double is narrowed to float.
-                        cc[i] = new System.Drawing.PointF((float)co[i].x, (float)co[i].y);
+                        points[i] = new System.Drawing.PointF((float)co[i].x, (float)co[i].y);
                     }
                 }
-                return cc;
+                return points;
             }
             // Unlike the polygon setter, there is no null check, so a null value throws before
             // anything is stored.

@@ -38,21 +38,21 @@ namespace CALSARIX.Draw.Editor.Facade
                 // The getter returns null for anything other than a GraphicsLine.
                 CALSARIX.Draw.Chemistry.GraphicsLine l =
                     _chemgraphicobject as CALSARIX.Draw.Chemistry.GraphicsLine;
-                System.Drawing.PointF[] cc = null;
+                System.Drawing.PointF[] points = null;
                 if (l != null)
                 {
                     CALSARIX.Draw.Utils.Point3d[] co = l.Coords;
                     // The caller gets a copy, so its edits are not stored until Coords is
                     // assigned.
-                    cc = new System.Drawing.PointF[co.Length];
+                    points = new System.Drawing.PointF[co.Length];
                     for (int i = 0; i < co.Length; i++)
                     {
-                        cc[i] = new
+                        points[i] = new
                           System.Drawing.PointF(
                           (float)co[i].x, (float)co[i].y);
                     }
                 }
-                return cc;
+                return points;
             }
             // A null value throws here; the factory always passes exactly the two end points.
             set

@@ -34,21 +34,21 @@ namespace CALSARIX.Draw.Editor.Facade
                 CALSARIX.Draw.Chemistry.GraphicsPolygon pg =
                     _chemgraphicobject as CALSARIX.Draw.Chemistry.GraphicsPolygon;
 
-                System.Drawing.PointF[] cc = null;
+                System.Drawing.PointF[] points = null;
                 if (pg != null)
                 {
                     // The getter returns null when the object is not a GraphicsPolygon; Z is
                     // discarded.
                     CALSARIX.Draw.Utils.Point3d[] co = pg.PolyPoints;
-                    cc = new System.Drawing.PointF[co.Length];
+                    points = new System.Drawing.PointF[co.Length];
                     for (int i = 0; i < co.Length; i++)
                     {
-                        cc[i] = new
+                        points[i] = new
                           System.Drawing.PointF(
                           (float)co[i].x, (float)co[i].y);
                     }
                 }
-                return cc;
+                return points;
             }
             set
             {

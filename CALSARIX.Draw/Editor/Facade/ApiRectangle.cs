@@ -38,21 +38,21 @@ namespace CALSARIX.Draw.Editor.Facade
                 // The getter returns null when the object is not a GraphicsRectangle.
                 CALSARIX.Draw.Chemistry.GraphicsRectangle rect =
                     _chemgraphicobject as CALSARIX.Draw.Chemistry.GraphicsRectangle;
-                System.Drawing.PointF[] cc = null;
+                System.Drawing.PointF[] points = null;
                 if (rect != null)
                 {
                     CALSARIX.Draw.Utils.Point3d[] co = rect.Coords;
                     // The caller receives a copy, so its edits are only applied by assigning
                     // Coords again.
-                    cc = new System.Drawing.PointF[co.Length];
+                    points = new System.Drawing.PointF[co.Length];
                     for (int i = 0; i < co.Length; i++)
                     {
-                        cc[i] = new
+                        points[i] = new
                           System.Drawing.PointF(
                           (float)co[i].x, (float)co[i].y);
                     }
                 }
-                return cc;
+                return points;
             }
             // A null value throws; the setter passes no count check, so the factory's two corners
             // are what is expected.

@@ -39,19 +39,19 @@ namespace CALSARIX.Draw.Editor.Facade
                 // The getter returns null for anything other than a GraphicsRoundedRectangle.
                 CALSARIX.Draw.Chemistry.GraphicsRoundedRectangle rect =
                     _chemgraphicobject as CALSARIX.Draw.Chemistry.GraphicsRoundedRectangle;
-                System.Drawing.PointF[] cc = null;
+                System.Drawing.PointF[] points = null;
                 if (rect != null)
                 {
                     CALSARIX.Draw.Utils.Point3d[] co = rect.Coords;
-                    cc = new System.Drawing.PointF[co.Length];
+                    points = new System.Drawing.PointF[co.Length];
                     for (int i = 0; i < co.Length; i++)
                     {
-                        cc[i] = new
+                        points[i] = new
                           System.Drawing.PointF(
                           (float)co[i].x, (float)co[i].y);
                     }
                 }
-                return cc;
+                return points;
             }
             set
             {

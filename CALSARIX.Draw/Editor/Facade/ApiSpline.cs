@@ -37,19 +37,19 @@ namespace CALSARIX.Draw.Editor.Facade
                 // The getter returns null when the object is not a GraphicsSpline.
                 CALSARIX.Draw.Chemistry.GraphicsSpline sp =
                     _chemgraphicobject as CALSARIX.Draw.Chemistry.GraphicsSpline;
-                System.Drawing.PointF[] cc = null;
+                System.Drawing.PointF[] points = null;
                 if (sp != null)
                 {
                     CALSARIX.Draw.Utils.Point3d[] co = sp.PolyPoints;
-                    cc = new System.Drawing.PointF[co.Length];
+                    points = new System.Drawing.PointF[co.Length];
                     for (int i = 0; i < co.Length; i++)
                     {
-                        cc[i] = new
+                        points[i] = new
                           System.Drawing.PointF(
                           (float)co[i].x, (float)co[i].y);
                     }
                 }
-                return cc;
+                return points;
             }
             set
             {
