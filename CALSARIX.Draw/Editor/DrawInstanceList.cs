@@ -399,14 +399,14 @@ namespace CALSARIX.Draw.Editor
 			}
 			else
 			{
-				int aslive = 0;
+				int userClosingCount = 0;
 				foreach(DrawApp instance in instances) 
 					if(instance.CloseReason == CloseReason.UserClosing)
-						aslive++;
+						userClosingCount++;
 
-				// The sender is still in the list and counted here, so aslive is at least 1 and
+				// The sender is still in the list and counted here, so userClosingCount is at least 1 and
 				// this branch runs on every user close.
-				if(aslive > 0)
+				if(userClosingCount > 0)
 				{
 					(sender as DrawApp).CloseReason = CloseReason.None;
 					instances.Remove(sender);

@@ -57,27 +57,27 @@ namespace CALSARIX.Draw.Gui
 					nrows = (n + ncols - 1) / ncols;
 				}
 			}
-			int itw_i = myContainer.Width - (insets.Left + insets.Right);
-			int ith_i = myContainer.Height - (insets.Top + insets.Bottom);
+			int cellWidth = myContainer.Width - (insets.Left + insets.Right);
+			int cellHeight = myContainer.Height - (insets.Top + insets.Bottom);
 
 			// Cell size is the inner area minus the gaps, shared equally. The integer division
 			// leaves any leftover pixels unused at the far edge. Without AutoResize, a Cols
 			// value of 0 is computed from Rows above.
-			itw_i = (itw_i - (ncols - 1) * _hGap) / ncols;
-			ith_i = (ith_i - (nrows - 1) * _vGap) / nrows;
+			cellWidth = (cellWidth - (ncols - 1) * _hGap) / ncols;
+			cellHeight = (cellHeight - (nrows - 1) * _vGap) / nrows;
 
 			if (ltr) 
 			{
-				for (int c = 0, x = insets.Left ; c < ncols ; c++, x += itw_i + _hGap) 
+				for (int c = 0, x = insets.Left ; c < ncols ; c++, x += cellWidth + _hGap) 
 				{
-					for (int r = 0, y = insets.Top ; r < nrows ; r++, y += ith_i + _vGap) 
+					for (int r = 0, y = insets.Top ; r < nrows ; r++, y += cellHeight + _vGap) 
 					{
 						// Controls fill the grid row by row, so index r * ncols + c. Cells past
 						// the last control stay empty.
 						int i = r * ncols + c;
 						if (i < n)
 						{
-							controls[i].SetBounds(x, y, itw_i, ith_i);
+							controls[i].SetBounds(x, y, cellWidth, cellHeight);
 						}
 					}
 				}
@@ -86,14 +86,14 @@ namespace CALSARIX.Draw.Gui
 			{
 				// In right-to-left mode, column 0 sits at the right edge and the columns step
 				// leftward.
-				for (int c = 0, x = myContainer.Width - insets.Right - itw_i ; c < ncols ; c++, x -= itw_i + _hGap) 
+				for (int c = 0, x = myContainer.Width - insets.Right - cellWidth ; c < ncols ; c++, x -= cellWidth + _hGap) 
 				{
-					for (int r = 0, y = insets.Top ; r < nrows ; r++, y += ith_i + _vGap) 
+					for (int r = 0, y = insets.Top ; r < nrows ; r++, y += cellHeight + _vGap) 
 					{
 						int i = r * ncols + c;
 						if (i < n)
 						{
-							controls[i].SetBounds(x, y, itw_i, ith_i);
+							controls[i].SetBounds(x, y, cellWidth, cellHeight);
 						}
 					}
 				}

@@ -567,9 +567,9 @@ namespace CALSARIX.Draw.Gui
         {
             try
             {
-                DirectoryInfo ddd = new DirectoryInfo(fileName);
+                DirectoryInfo directory = new DirectoryInfo(fileName);
 
-                if (ddd == null || !ddd.Exists || (ddd.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
+                if (directory == null || !directory.Exists || (directory.Attributes & FileAttributes.ReadOnly) == FileAttributes.ReadOnly)
                 {
                     return false;
                 }
@@ -869,20 +869,20 @@ namespace CALSARIX.Draw.Gui
         {
             // FileName must be the folder here, since Save calls this before appending the new
             // name.
-            DirectoryInfo ddd = new DirectoryInfo(FileName);
-            FileSystemInfo[] children = ddd.GetFileSystemInfos();
+            DirectoryInfo templateDir = new DirectoryInfo(FileName);
+            FileSystemInfo[] children = templateDir.GetFileSystemInfos();
             int maxnum = 0;
             foreach (FileSystemInfo de in children)
             {
                 if (de.Name.StartsWith("template"))
                 {
-                    int cc;
+                    int templateNumber;
                     // Takes the digits between "template" and the extension, so "template12.mol"
                     // gives 12 and the result is "template13.mol"; names with non-numeric middles
                     // are ignored.
-                    if (int.TryParse(de.Name.Substring(8, de.Name.Length - 8 - de.Extension.Length), out cc) && cc > maxnum)
+                    if (int.TryParse(de.Name.Substring(8, de.Name.Length - 8 - de.Extension.Length), out templateNumber) && templateNumber > maxnum)
                     {
-                        maxnum = cc;
+                        maxnum = templateNumber;
                     }
                 }
             }

@@ -1110,20 +1110,20 @@ namespace CALSARIX.Draw.Gui
 			// instance creation fails.
 			Type dynMenuProcessorClass = Type.GetType(widget.GetAttributeValue(CLASS));
 			object[] args = new object[] { ed, widget };
-			object dmo = Activator.CreateInstance(dynMenuProcessorClass, args);
+			object menuProcessor = Activator.CreateInstance(dynMenuProcessorClass, args);
 
 			// For a popup listener, the parent is assumed to be a ToolStripMenuItem. The listener
 			// is notified every time that parent drop-down opens.
-			if (dmo is IMenuPopupListener
+			if (menuProcessor is IMenuPopupListener
 				&& parent != null)
 			{
-				(dmo as IMenuPopupListener).MenuItem = mi;
+				(menuProcessor as IMenuPopupListener).MenuItem = mi;
 				(parent.Component as ToolStripMenuItem).DropDownOpening 
-					+= new EventHandler((dmo as IMenuPopupListener).MenuPopup);
+					+= new EventHandler((menuProcessor as IMenuPopupListener).MenuPopup);
 			}
 
 			// Check for dynamic menu item class
-			IDynamicMenu dynamicMenuListener = dmo as IDynamicMenu;
+			IDynamicMenu dynamicMenuListener = menuProcessor as IDynamicMenu;
 			if (dynamicMenuListener != null)
 			{
 				// Need at least one menuItem, because can't detect a popup event

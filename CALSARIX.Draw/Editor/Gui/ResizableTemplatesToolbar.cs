@@ -335,11 +335,11 @@ namespace CALSARIX.Draw.Editor.Gui
 
                 if (!k.Shift && (fGroup == null || !(fGroup is CALSARIX.Draw.Modules.Editor.Tools.MolTypeGroup)))
                 {
-                    bool Cond1 = Utils.DrawUtil.IsStructureEvent(e);
-                    bool Cond2 = e.Data.GetDataPresent(typeof(CALSARIX.Draw.Modules.Editor.Tools.PathTreeNode));
-                    bool Cond3 = e.Data.GetDataPresent(typeof(CALSARIX.Draw.Modules.Editor.Tools.PathListViewItem));
+                    bool isStructure = Utils.DrawUtil.IsStructureEvent(e);
+                    bool isPathTreeNode = e.Data.GetDataPresent(typeof(CALSARIX.Draw.Modules.Editor.Tools.PathTreeNode));
+                    bool isPathListViewItem = e.Data.GetDataPresent(typeof(CALSARIX.Draw.Modules.Editor.Tools.PathListViewItem));
 
-                    if (Cond1 || Cond2 || Cond3)
+                    if (isStructure || isPathTreeNode || isPathListViewItem)
                         e.Effect = DragDropEffects.Copy;
                 }
                 else
