@@ -21,7 +21,7 @@ namespace CALSARIX.Draw.SketchAPI
             GraphicsEllipse gr = new GraphicsEllipse();
             // The two points are opposite corners of the bounding box, e.g. origin (5,5) with size
             // (10,20) gives (5,5) and (15,25).
-            Point3d[] c = new Point3d[] { new Point3d((Double)((float)origin.X), (Double)((float)origin.Y)), new Point3d((Double)((float)(origin.X + size.Width)), (Double)(((float)origin.Y + size.Height))) };
+            Point3d[] c = new Point3d[] { new Point3d((Double)origin.X, (Double)origin.Y), new Point3d((Double)(origin.X + size.Width), (Double)(origin.Y + size.Height)) };
             gr.Coords = c;
             // Content is set before the setters below, which do nothing while Content is null.
             this.Content = gr;
