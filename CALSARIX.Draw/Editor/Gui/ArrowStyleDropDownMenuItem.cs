@@ -112,8 +112,8 @@ namespace CALSARIX.Draw.Editor.Gui
                 }
                 else if (dirIndex == 6)
                 {
-                    failedArrowTypItem = new FailedArrowItem(ArrowStyleMenu.sKnownDirectionTitle[6]);
-                    base.Items.Add(failedArrowTypItem);
+                    failedArrowTypeItem = new FailedArrowItem(ArrowStyleMenu.sKnownDirectionTitle[6]);
+                    base.Items.Add(failedArrowTypeItem);
                 }
                 else
                 {
@@ -135,14 +135,14 @@ namespace CALSARIX.Draw.Editor.Gui
                     {
                         FailedArrowType aStyle = (FailedArrowType)FailedArrowArray[i - 1];
                         // This overwrites the heading reference assigned above, so
-                        // failedArrowTypItem ends up pointing at the last failed-arrow entry
+                        // failedArrowTypeItem ends up pointing at the last failed-arrow entry
                         // added.
-                        failedArrowTypItem = new FailedArrowItem(aStyle.ToString());
-                        failedArrowTypItem.Tag = aStyle;
+                        failedArrowTypeItem = new FailedArrowItem(aStyle.ToString());
+                        failedArrowTypeItem.Tag = aStyle;
                         
                         // Failed-arrow entries are always added at the top level, not under the
                         // heading.
-                        AddOwnerDrawItem(failedArrowTypItem, new ArrowStyleMenu.ArrowProperty(aStyle));
+                        AddOwnerDrawItem(failedArrowTypeItem, new ArrowStyleMenu.ArrowProperty(aStyle));
 
 
                     }
@@ -184,7 +184,7 @@ namespace CALSARIX.Draw.Editor.Gui
 
         private ArrowStyleItem EquilibriumTypeItem;
         private ArrowStyleItem HalfEquilibriumTypeItem;
-        private FailedArrowItem failedArrowTypItem; 
+        private FailedArrowItem failedArrowTypeItem; 
         #endregion
 
 

@@ -198,18 +198,18 @@ namespace CALSARIX.Draw.Editor.Gui
 		private void ResizableTemplatesToolbar_ButtonClick(object sender, TD.SandBar.ToolBarItemEventArgs e)
 		{
 			
-			ToolbarItemBase actitm=e.Item;
+			ToolbarItemBase clickedItem=e.Item;
 			// Remembered for the double-click handler, which has no item argument.
-			lastButton = actitm;
-			if (actitm.Tag is CALSARIX.Draw.Modules.Editor.Tools.GenericEditorTool)
+			lastButton = clickedItem;
+			if (clickedItem.Tag is CALSARIX.Draw.Modules.Editor.Tools.GenericEditorTool)
 			{
-				CALSARIX.Draw.Modules.Editor.Tools.GenericEditorTool tool = actitm.Tag as CALSARIX.Draw.Modules.Editor.Tools.GenericEditorTool;
-				tool.Button=actitm as ButtonItemBase;
+				CALSARIX.Draw.Modules.Editor.Tools.GenericEditorTool tool = clickedItem.Tag as CALSARIX.Draw.Modules.Editor.Tools.GenericEditorTool;
+				tool.Button=clickedItem as ButtonItemBase;
 				editor.GenericTool = tool; 
 			}
-			else if (actitm.Tag is CALSARIX.Draw.Modules.Editor.Actions.EditorAction)
+			else if (clickedItem.Tag is CALSARIX.Draw.Modules.Editor.Actions.EditorAction)
 			{
-				(actitm.Tag as CALSARIX.Draw.Modules.Editor.Actions.GenericEditorAction).PerformAction(null,null);
+				(clickedItem.Tag as CALSARIX.Draw.Modules.Editor.Actions.GenericEditorAction).PerformAction(null,null);
 			}
 		}
 
