@@ -403,18 +403,18 @@ namespace Modules.Editor
                 // 100) into object coordinates, so the move stays the same on screen at any zoom.
                 // For example, at a scale of 2 control units per object unit, a 1-unit nudge
                 // becomes 0.5 in object space.
-                PointF nagenki = canvas.MatrixHelper.ObjectToControlCoordinate(new PointF(0f, 0f));
+                PointF stepPoint = canvas.MatrixHelper.ObjectToControlCoordinate(new PointF(0f, 0f));
                 if (ev.Control)
                 {
-                    nagenki.X += 100;
-                    nagenki.Y += 100;
+                    stepPoint.X += 100;
+                    stepPoint.Y += 100;
                 }
                 else
                 {
-                    nagenki.X += 1;
-                    nagenki.Y += 1;
+                    stepPoint.X += 1;
+                    stepPoint.Y += 1;
                 }
-                PointF to_objectcoord = canvas.MatrixHelper.ControlToObjectCoordinate(nagenki);
+                PointF to_objectcoord = canvas.MatrixHelper.ControlToObjectCoordinate(stepPoint);
                 double objx = to_objectcoord.X, objy = to_objectcoord.Y;
                 if (selobjs != null)
                 {
@@ -422,7 +422,7 @@ namespace Modules.Editor
                     // only opened when selobjs is not null, and it is always closed before
                     // returning true.
                     this.BeginUndoBlock("Translate");
-                    ArrayList connecteobjects = null;
+                    ArrayList connectedobjects = null;
                     foreach (ChemGraphicsObject s in selobjs)
                     {
                         CALSARIX.Draw.Chemistry.Fragment parent_fragment = s.GetParent(CALSARIX.Draw.Chemistry.Fragment.OTYPE) as CALSARIX.Draw.Chemistry.Fragment;
@@ -460,11 +460,11 @@ namespace Modules.Editor
                                         // The list is created lazily and holds each atom only
                                         // once, even when two selected bonds share an unselected
                                         // atom, so each is translated once.
-                                        if (connecteobjects == null) connecteobjects = new ArrayList();
-                                        if (sgroup != null && !connecteobjects.Contains(sgroup))
-                                            connecteobjects.Add(sgroup);//then the atom needs to be moved too
-                                        else if (sgroup == null && !connecteobjects.Contains((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(0)))
-                                            connecteobjects.Add((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(0));
+                                        if (connectedobjects == null) connectedobjects = new ArrayList();
+                                        if (sgroup != null && !connectedobjects.Contains(sgroup))
+                                            connectedobjects.Add(sgroup);//then the atom needs to be moved too
+                                        else if (sgroup == null && !connectedobjects.Contains((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(0)))
+                                            connectedobjects.Add((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(0));
                                     }
                                 }
                                 if (!selobjs.Contains((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1)))//and/or atom 2
@@ -472,11 +472,11 @@ namespace Modules.Editor
                                     CALSARIX.Draw.Chemistry.Sgroup sgroup = (s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1).GetContractedSuperParent();
                                     if (sgroup == null || !selobjs.Contains(sgroup))
                                     {
-                                        if (connecteobjects == null) connecteobjects = new ArrayList();
-                                        if (sgroup != null && !connecteobjects.Contains(sgroup))
-                                            connecteobjects.Add(sgroup);//then the atom needs to be moved too
-                                        else if (sgroup == null && !connecteobjects.Contains((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1)))
-                                            connecteobjects.Add((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1));
+                                        if (connectedobjects == null) connectedobjects = new ArrayList();
+                                        if (sgroup != null && !connectedobjects.Contains(sgroup))
+                                            connectedobjects.Add(sgroup);//then the atom needs to be moved too
+                                        else if (sgroup == null && !connectedobjects.Contains((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1)))
+                                            connectedobjects.Add((s as CALSARIX.Draw.Chemistry.Bond).GetAtom(1));
 
                                     }
                                 }
@@ -496,11 +496,11 @@ namespace Modules.Editor
                         }
                     }
                     //for unselected objects connected to a selected object
-                    if (connecteobjects != null)
+                    if (connectedobjects != null)
                     {
                         // Connected objects are moved after the loop, so the selected set is not
                         // changed while it is being iterated.
-                        foreach (ChemObject s in connecteobjects)
+                        foreach (ChemObject s in connectedobjects)
                         {
                             if (ev.KeyData == System.Windows.Forms.Keys.Left || ev.KeyData == System.Windows.Forms.Keys.Right || ev.Control && ev.KeyCode == System.Windows.Forms.Keys.Left || ev.Control && ev.KeyCode == Keys.Right)
                             {
