@@ -1944,7 +1944,7 @@ namespace CALSARIX.Draw.Editor
         }
 
 
-		#region IIntegtator Members
+		#region IIntegrator Members
 
 
         internal void DoCleaning()
@@ -2257,10 +2257,10 @@ namespace CALSARIX.Draw.Editor
 			}
 			
             EditorModule editmod = GetModule(typeof(EditorModule)) as EditorModule;
-            ClearAllAction clearacttion = editmod.GetAction(typeof(ClearAllAction)) as ClearAllAction;
-            if (clearacttion != null)
+            ClearAllAction clearaction = editmod.GetAction(typeof(ClearAllAction)) as ClearAllAction;
+            if (clearaction != null)
             {
-                clearacttion.ActionPerformed(null, null);
+                clearaction.ActionPerformed(null, null);
             }
             editmod.UndoManager.DiscardAllEdits();
 			editmod.ResetDocumentCount();

@@ -537,7 +537,7 @@ namespace CALSARIX.Draw.Gui
             DrawMenuItem menuItemItalics = new DrawMenuItem("Italic");
             DrawMenuItem menuItemUnderline = new DrawMenuItem("Underlined");
             DrawMenuItem menuItemSubscript = new DrawMenuItem("Subscript");
-            DrawMenuItem menuItemSupscript = new DrawMenuItem("Superscript");
+            DrawMenuItem menuItemSuperscript = new DrawMenuItem("Superscript");
             DrawMenuItem menuItemFormula = new DrawMenuItem("Formula");
 
             AddOwnerItem(menuItemBold);
@@ -546,7 +546,7 @@ namespace CALSARIX.Draw.Gui
             // This adds a normal menu item whose text is "-", not a ToolStripSeparator.
             DropDown.Items.Add(new ToolStripMenuItem("-")); //separator bar
             AddOwnerItem(menuItemSubscript);
-            AddOwnerItem(menuItemSupscript);
+            AddOwnerItem(menuItemSuperscript);
             AddOwnerItem(menuItemFormula);
         }
 

@@ -13,7 +13,7 @@ namespace CALSARIX.Draw.Gui
     public class InsertSymbolMenu : ContextMenuStrip
     {
         private static char ITEM_SEPARATOR = ';';
-        private static char VAL_DESC_SEPEARATOR = ':';
+        private static char VAL_DESC_SEPARATOR = ':';
         private static int ICON_WIDTH = 32;
         public delegate void IconUpdate(System.Drawing.Image icon);
         public event IconUpdate _IconUpdate;
@@ -47,7 +47,7 @@ namespace CALSARIX.Draw.Gui
         {
             foreach (string item in symbols.Split(ITEM_SEPARATOR))
             {
-                string[] temp = item.Split(VAL_DESC_SEPEARATOR);
+                string[] temp = item.Split(VAL_DESC_SEPARATOR);
                 if (temp != null && temp.Length == 2)
                     _items.Add(new InsertSymbolItem(temp[0], temp[1]));
             }
