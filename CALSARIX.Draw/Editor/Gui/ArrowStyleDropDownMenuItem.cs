@@ -283,7 +283,7 @@ namespace CALSARIX.Draw.Editor.Gui
             }
         }
 
-        internal void setPreselectedChoiceFArrom(int farrow)
+        internal void setPreselectedChoiceFArrow(int farrow)
         {
             setPreselectedChoice(Items, farrow);
         }

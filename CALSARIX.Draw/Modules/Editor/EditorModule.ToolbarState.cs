@@ -616,7 +616,7 @@ namespace CALSARIX.Draw.Modules.Editor
                 {
                     arrowStyleMenu.setPreselectedChoice(preselected_arrow_direction, preselected_arrow_style);
                     arrowStyleMenu.EnableEquilibriumArrows(have_equilibrium_arrows);
-                    arrowStyleMenu.setPreselectedChoiceFArrom(preselected_failed_arrow);
+                    arrowStyleMenu.setPreselectedChoiceFArrow(preselected_failed_arrow);
                     arrowStyleMenu.EnableMarkReaction(have_failed_arrows);
                 }
 
