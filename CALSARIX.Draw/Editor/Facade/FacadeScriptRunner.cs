@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Editor.Facade
     public class FacadeScriptRunner
     {
         private readonly EditorModule _editor = null;
-        private System.IO.StreamWriter w = null;
+        private System.IO.StreamWriter logWriter = null;
         private ApiObjectFactory _factory;
         private ApiStructure _structure;
         internal FacadeScriptRunner(EditorModule m)
@@ -116,10 +116,10 @@ namespace CALSARIX.Draw.Editor.Facade
             }
             // The log writer lives only for one RunScript call and is closed here, so a "logfile"
             // from an earlier script does not carry over.
-            if (null != w)
+            if (null != logWriter)
             {
-                w.Close();
-                w = null;
+                logWriter.Close();
+                logWriter = null;
             }
             // The whole script forms one undo block, so a single undo reverts everything it drew.
             // This call is skipped if an exception escapes the loop, for example when a null array
@@ -310,7 +310,7 @@ namespace CALSARIX.Draw.Editor.Facade
 
             // Throws NullReferenceException if no "logfile" came earlier in this script.
             // RunScript's catch then drops the line.
-            w.WriteLine(content);
+            logWriter.WriteLine(content);
         }
         /// <summary>
         /// Opens (or overwrites) the log file, and closes any writer already open so that only one
@@ -330,12 +330,12 @@ namespace CALSARIX.Draw.Editor.Facade
                 catch { }
             }
 
-            if (null != w)
+            if (null != logWriter)
             {
-                w.Close();
-                w = null;
+                logWriter.Close();
+                logWriter = null;
             }
-            w = new System.IO.StreamWriter(filename);
+            logWriter = new System.IO.StreamWriter(filename);
         }
         delegate void ExitDelegate();
         /// <summary>
