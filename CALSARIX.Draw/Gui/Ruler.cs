@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Gui
 			set { _ShowMousePosition = value; }
 		}
 
-		private Font f;
+		private Font labelFont;
 		private CALSARIX.Draw.Renderer.Preferences.Units _unit = CALSARIX.Draw.Renderer.Preferences.Units.Inch;
 		private bool _horizontal = true;
 		private bool _ShowMousePosition = true;
@@ -35,7 +35,7 @@ namespace CALSARIX.Draw.Gui
 			InitializeComponent();
 			Horizontal = horizontal ;
 
-			f = new Font(FontFamily.GenericSansSerif, 8);
+			labelFont = new Font(FontFamily.GenericSansSerif, 8);
 			sfH = new StringFormat();
 			editormodule = editor;
 
@@ -241,17 +241,17 @@ namespace CALSARIX.Draw.Gui
 			}
 
 			// Pixel width of "0", used as the least spacing between tick marks.
-			int margin = (int)e.Graphics.MeasureString("0", f, Width, sf).Width;
+			int margin = (int)e.Graphics.MeasureString("0", labelFont, Width, sf).Width;
 			// Pixels per unit, e.g. 40 for Width 340 over 8.5 units.
 			double pixelsPerUnit = (double)length / (max - min);
 			// Labels whole units from floor(min) up to, but not including, max.
 			for (int i = (int)Math.Floor(min) ; i < max ; i++) {
 				float xx = this.objecttoscreen(i);
-				SizeF sz = e.Graphics.MeasureString(i.ToString(), f, Width, sf);
+				SizeF sz = e.Graphics.MeasureString(i.ToString(), labelFont, Width, sf);
 				if (Horizontal) {
-					e.Graphics.DrawString(i.ToString(), f, Brushes.Black, xx - (sz.Width / 2), (Height - sz.Height) / 2, sf);
+					e.Graphics.DrawString(i.ToString(), labelFont, Brushes.Black, xx - (sz.Width / 2), (Height - sz.Height) / 2, sf);
 				} else {
-					e.Graphics.DrawString(i.ToString(), f, Brushes.Black, (Width - sz.Width) / 2, xx - (sz.Height / 2), sf);
+					e.Graphics.DrawString(i.ToString(), labelFont, Brushes.Black, (Width - sz.Width) / 2, xx - (sz.Height / 2), sf);
 				}
 				if (_unit == CALSARIX.Draw.Renderer.Preferences.Units.Inch) {
 					// Inches: half marks (j 4) need half a unit wider than the "0"; quarter marks

@@ -38,7 +38,7 @@ namespace CALSARIX.Draw.Editor.Gui
 		CALSARIX.Draw.Modules.Editor.GenericEditorModule editor;
 		internal CALSARIX.Draw.Modules.Editor.Tools.Group FolderGroup;
 		private CALSARIX.Draw.Modules.Editor.Dialogs.TemplateZoomDialog templateZoomDialog;
-		private Timer t;
+		private Timer hideTimer;
         public ResizableTemplatesToolbar(CALSARIX.Draw.Modules.Editor.GenericEditorModule Ed)
 			: base() 
 		{ 	
@@ -153,8 +153,8 @@ namespace CALSARIX.Draw.Editor.Gui
                         }
                     }
 					// A pending hide is cancelled because the cursor is back on a button.
-					if(t!=null)
-						t.Stop();
+					if(hideTimer!=null)
+						hideTimer.Stop();
 					if(templateZoomDialog.Visible==false)
 					{
 						templateZoomDialog.Show((System.Windows.Forms.Form)this.editor.Integrator);
@@ -168,22 +168,22 @@ namespace CALSARIX.Draw.Editor.Gui
 			}
 			else
 			{
-				if(t==null)
+				if(hideTimer==null)
 				{
-					t=new Timer();
-					t.Interval=250;
-					t.Tick+=new EventHandler(t_Tick);
+					hideTimer=new Timer();
+					hideTimer.Interval=250;
+					hideTimer.Tick+=new EventHandler(hideTimer_Tick);
 				}
-				t.Start();
+				hideTimer.Start();
 			}
 
 		}
 
         
-		private void t_Tick(object sender, EventArgs e)
+		private void hideTimer_Tick(object sender, EventArgs e)
 		{
 		
-			t.Stop();
+			hideTimer.Stop();
 			if(templateZoomDialog!=null)
 			{
 				if(templateZoomDialog.Visible)
