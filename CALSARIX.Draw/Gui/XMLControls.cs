@@ -2850,10 +2850,10 @@ namespace CALSARIX.Draw.Gui
 				// source. A loader that reports no source leaves the current set unchanged.
 				if (Chemistry.Sgroup.StandardAbbreviations == null || Chemistry.Sgroup.StandardAbbreviations.InitializedFrom == null)
 				{
-					StandardAbbreviationLoader tempStren = new StandardAbbreviationLoader(path);
-					if (tempStren != null && tempStren.InitializedFrom != null && tempStren.InitializedFrom.Length > 0)
+					StandardAbbreviationLoader abbreviationLoader = new StandardAbbreviationLoader(path);
+					if (abbreviationLoader != null && abbreviationLoader.InitializedFrom != null && abbreviationLoader.InitializedFrom.Length > 0)
 					{
-						Chemistry.Sgroup.StandardAbbreviations = tempStren;
+						Chemistry.Sgroup.StandardAbbreviations = abbreviationLoader;
 					}
 				}
 			}

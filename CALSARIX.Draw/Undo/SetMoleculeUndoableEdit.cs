@@ -23,11 +23,11 @@ namespace CALSARIX.Draw.Modules.Editor
             if (_editor == null || m == null) return;
             bool running = _editor.UndoManager != null && _editor.UndoManager.Running;
             // the view is kept, so the structure put back shows where it was drawn
-            bool never = _editor.Renderer.NeverResetOnAddMolecule;
+            bool neverReset = _editor.Renderer.NeverResetOnAddMolecule;
             _editor.Renderer.NeverResetOnAddMolecule = true;
             if (_editor.UndoManager != null) _editor.UndoManager.Running = false;
             try { _editor.Molecule = m; }
-            finally { if (_editor.UndoManager != null) _editor.UndoManager.Running = running; _editor.Renderer.NeverResetOnAddMolecule = never; }
+            finally { if (_editor.UndoManager != null) _editor.UndoManager.Running = running; _editor.Renderer.NeverResetOnAddMolecule = neverReset; }
             _editor.Refresh();
         }
     }
