@@ -85,9 +85,9 @@ namespace CALSARIX.Draw.Editor
 				return node;
 			//recurse; 
 			foreach (XmlNode child in node.ChildNodes) {
-				XmlNode temp = FindMenuBar(child);
-				if (temp != null)
-					return temp;
+				XmlNode menuBar = FindMenuBar(child);
+				if (menuBar != null)
+					return menuBar;
 			}
 			return null;
 		}
@@ -97,9 +97,9 @@ namespace CALSARIX.Draw.Editor
 				return node;
 			//recurse; 
 			foreach (XmlNode child in node.ChildNodes) {
-				XmlNode temp = FindPaletteBar(child);
-				if (temp != null)
-					return temp;
+				XmlNode paletteBar = FindPaletteBar(child);
+				if (paletteBar != null)
+					return paletteBar;
 			}
 			return null;
 		}

@@ -1050,9 +1050,9 @@ namespace CALSARIX.Draw.Editor
                     {
                         if (i != index)
                         {
-                            DrawApp temp = (DrawApp)forms[i];
-                            temp.BringToForeground();
-                            temp.Close();
+                            DrawApp otherForm = (DrawApp)forms[i];
+                            otherForm.BringToForeground();
+                            otherForm.Close();
                         }
                     }
 			}

@@ -47,9 +47,9 @@ namespace CALSARIX.Draw.Gui
         {
             foreach (string item in symbols.Split(ITEM_SEPARATOR))
             {
-                string[] temp = item.Split(VAL_DESC_SEPARATOR);
-                if (temp != null && temp.Length == 2)
-                    _items.Add(new InsertSymbolItem(temp[0], temp[1]));
+                string[] parts = item.Split(VAL_DESC_SEPARATOR);
+                if (parts != null && parts.Length == 2)
+                    _items.Add(new InsertSymbolItem(parts[0], parts[1]));
             }
             foreach (InsertSymbolItem item in _items)
             {
@@ -114,8 +114,8 @@ namespace CALSARIX.Draw.Gui
                     {
                         if (val[i + 1]=='u' || val[i + 1] == 'U')
                         {
-                            string temp = val.Substring(i + 2, 4);
-                            int code = int.Parse(temp, NumberStyles.HexNumber);
+                            string hexDigits = val.Substring(i + 2, 4);
+                            int code = int.Parse(hexDigits, NumberStyles.HexNumber);
                             _val += ((char)code).ToString();
                             // Together with the loop increment this skips the six characters of
                             // the escape.
