@@ -1044,8 +1044,7 @@ namespace CALSARIX.Draw.Editor
 			}
 			if (index > -1)
 			{
-                    int idcount = forms.Count;
-                    int startIndex = idcount - 1;
+                    int startIndex = forms.Count - 1;
                     for (int i = startIndex; i >= 0; i--)
                     {
                         if (i != index)
