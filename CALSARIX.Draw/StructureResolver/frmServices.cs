@@ -58,8 +58,8 @@ namespace CALSARIX.Draw.StructureResolver
                 TextReader textReader = new StringReader(strServices);
                 XmlDocument xDoc = new XmlDocument();
                 xDoc.Load(textReader);
-                XmlNodeList service_ = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
-                Count = service_.Count;
+                XmlNodeList serviceNodes = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
+                Count = serviceNodes.Count;
             }
 
             if (editMode && Count > 1) //HAD TO do this logic because sometimes only one service had been defined and this errored out
@@ -84,24 +84,24 @@ namespace CALSARIX.Draw.StructureResolver
                     XmlDocument xDoc = new XmlDocument();
                     xDoc.Load(textReader);
 
-                    XmlNodeList service_ = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
+                    XmlNodeList serviceNodes = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
 
                     // All ten attributes are read directly, so a Service element missing any of
                     // them fails here.
-                    txtServiceName.Text = service_.Item(position).Attributes.GetNamedItem("name").InnerText; //'Name
-                    txtProvider.Text = service_.Item(position).Attributes.GetNamedItem("provider").InnerText; //'Provider
-                    txtAssembly.Text = service_.Item(position).Attributes.GetNamedItem("assembly").InnerText; //'Assembly
-                    txtNameSpace.Text = service_.Item(position).Attributes.GetNamedItem("namespace").InnerText; //'NameSpace
-                    txtToken.Text = service_.Item(position).Attributes.GetNamedItem("token").InnerText; //'token
-                    chkPattern.Checked = Convert.ToBoolean(service_.Item(position).Attributes.GetNamedItem("usepatternless").InnerText); //'UsePatternless
-                    chkUpdates.Checked = Convert.ToBoolean(service_.Item(position).Attributes.GetNamedItem("userupdate").InnerText); //'AllowUserUpdate
+                    txtServiceName.Text = serviceNodes.Item(position).Attributes.GetNamedItem("name").InnerText; //'Name
+                    txtProvider.Text = serviceNodes.Item(position).Attributes.GetNamedItem("provider").InnerText; //'Provider
+                    txtAssembly.Text = serviceNodes.Item(position).Attributes.GetNamedItem("assembly").InnerText; //'Assembly
+                    txtNameSpace.Text = serviceNodes.Item(position).Attributes.GetNamedItem("namespace").InnerText; //'NameSpace
+                    txtToken.Text = serviceNodes.Item(position).Attributes.GetNamedItem("token").InnerText; //'token
+                    chkPattern.Checked = Convert.ToBoolean(serviceNodes.Item(position).Attributes.GetNamedItem("usepatternless").InnerText); //'UsePatternless
+                    chkUpdates.Checked = Convert.ToBoolean(serviceNodes.Item(position).Attributes.GetNamedItem("userupdate").InnerText); //'AllowUserUpdate
 
-                    chkUpdates.Enabled = !Convert.ToBoolean(service_.Item(position).Attributes.GetNamedItem("locked").InnerText); //'IsLocked
+                    chkUpdates.Enabled = !Convert.ToBoolean(serviceNodes.Item(position).Attributes.GetNamedItem("locked").InnerText); //'IsLocked
 
                     // The combo is a drop-down list of "Local", "Intranet" and "Internet".
-                    comboLocal.Text = service_.Item(position).Attributes.GetNamedItem("servicetype").InnerText;
+                    comboLocal.Text = serviceNodes.Item(position).Attributes.GetNamedItem("servicetype").InnerText;
 
-                    var value = service_.Item(position).Attributes.GetNamedItem("types").InnerText;
+                    var value = serviceNodes.Item(position).Attributes.GetNamedItem("types").InnerText;
                     // Types are read from Dialog.strServices, not the working copy, because only
                     // grid values for the current entry change and the type list itself is taken
                     // from the grid on save.
@@ -151,8 +151,8 @@ namespace CALSARIX.Draw.StructureResolver
                     XmlDocument xDoc = new XmlDocument();
                     xDoc.Load(textReader);
 
-                    XmlNodeList Types_ = xDoc.DocumentElement.SelectSingleNode("Types").SelectNodes("Type");
-                    for (int i = 0; i <= Types_.Count - 1; i++)
+                    XmlNodeList typeNodes = xDoc.DocumentElement.SelectSingleNode("Types").SelectNodes("Type");
+                    for (int i = 0; i <= typeNodes.Count - 1; i++)
                     {
                         // Rows are added only on the first load. Later navigation reuses the same
                         // rows by index, so grid row i must stay paired with Type element i. This
@@ -164,13 +164,13 @@ namespace CALSARIX.Draw.StructureResolver
                         // "types" holds the selected type names joined by single spaces, as the
                         // save methods write them. A row is checked when its name is one of the
                         // space-separated names in that string.
-                        if (Array.IndexOf(strTypes.Split(' '), Types_.Item(i).Attributes.GetNamedItem("name").InnerText) >= 0)
+                        if (Array.IndexOf(strTypes.Split(' '), typeNodes.Item(i).Attributes.GetNamedItem("name").InnerText) >= 0)
                             dgvTypes.Rows[i].Cells[0].Value = true;
                         else
                             dgvTypes.Rows[i].Cells[0].Value = false;
 
-                        dgvTypes.Rows[i].Cells[1].Value = Types_.Item(i).Attributes.GetNamedItem("name").InnerText;
-                        dgvTypes.Rows[i].Cells[2].Value = Types_.Item(i).Attributes.GetNamedItem("description").InnerText;
+                        dgvTypes.Rows[i].Cells[1].Value = typeNodes.Item(i).Attributes.GetNamedItem("name").InnerText;
+                        dgvTypes.Rows[i].Cells[2].Value = typeNodes.Item(i).Attributes.GetNamedItem("description").InnerText;
                     }
 
                     dgvTypes.ReadOnly = true;
@@ -186,12 +186,12 @@ namespace CALSARIX.Draw.StructureResolver
                     XmlDocument xDoc = new XmlDocument();
                     xDoc.Load(textReader);
 
-                    XmlNodeList Types_ = xDoc.DocumentElement.SelectSingleNode("Types").SelectNodes("Type");
-                    for (int i = 0; i <= Types_.Count - 1; i++)
+                    XmlNodeList typeNodes = xDoc.DocumentElement.SelectSingleNode("Types").SelectNodes("Type");
+                    for (int i = 0; i <= typeNodes.Count - 1; i++)
                     {
                         dgvTypes.Rows.Add();
-                        dgvTypes.Rows[i].Cells[1].Value = Types_.Item(i).Attributes.GetNamedItem("name").InnerText;
-                        dgvTypes.Rows[i].Cells[2].Value = Types_.Item(i).Attributes.GetNamedItem("description").InnerText;
+                        dgvTypes.Rows[i].Cells[1].Value = typeNodes.Item(i).Attributes.GetNamedItem("name").InnerText;
+                        dgvTypes.Rows[i].Cells[2].Value = typeNodes.Item(i).Attributes.GetNamedItem("description").InnerText;
                     }
                 }
             }
@@ -265,7 +265,7 @@ namespace CALSARIX.Draw.StructureResolver
                 XmlDocument xDoc = new XmlDocument();
                 xDoc.Load(textReader);
 
-                XmlNodeList service_ = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
+                XmlNodeList serviceNodes = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
 
                 string newStrTypes = "";
                 // The loop stops one row short because the grid still allows adding rows, so its
@@ -302,7 +302,7 @@ namespace CALSARIX.Draw.StructureResolver
 
                 // Entry order is preserved, so Position still addresses the same entry after the
                 // rewrite.
-                for (int i = 0; i < service_.Count; i++)
+                for (int i = 0; i < serviceNodes.Count; i++)
                 {
                     if (i == this.Position)
                     {
@@ -322,16 +322,16 @@ namespace CALSARIX.Draw.StructureResolver
                     else
                     {
                         xWriter.WriteStartElement("Service");
-                        xWriter.WriteAttributeString("name", service_.Item(i).Attributes.GetNamedItem("name").InnerText);
-                        xWriter.WriteAttributeString("provider", service_.Item(i).Attributes.GetNamedItem("provider").InnerText);
-                        xWriter.WriteAttributeString("types", service_.Item(i).Attributes.GetNamedItem("types").InnerText);
-                        xWriter.WriteAttributeString("assembly", service_.Item(i).Attributes.GetNamedItem("assembly").InnerText);
-                        xWriter.WriteAttributeString("namespace", service_.Item(i).Attributes.GetNamedItem("namespace").InnerText);
-                        xWriter.WriteAttributeString("usepatternless", service_.Item(i).Attributes.GetNamedItem("usepatternless").InnerText);
-                        xWriter.WriteAttributeString("token", service_.Item(i).Attributes.GetNamedItem("token").InnerText);
-                        xWriter.WriteAttributeString("servicetype", service_.Item(i).Attributes.GetNamedItem("servicetype").InnerText);
-                        xWriter.WriteAttributeString("userupdate", service_.Item(i).Attributes.GetNamedItem("userupdate").InnerText);
-                        xWriter.WriteAttributeString("locked", service_.Item(i).Attributes.GetNamedItem("locked").InnerText);
+                        xWriter.WriteAttributeString("name", serviceNodes.Item(i).Attributes.GetNamedItem("name").InnerText);
+                        xWriter.WriteAttributeString("provider", serviceNodes.Item(i).Attributes.GetNamedItem("provider").InnerText);
+                        xWriter.WriteAttributeString("types", serviceNodes.Item(i).Attributes.GetNamedItem("types").InnerText);
+                        xWriter.WriteAttributeString("assembly", serviceNodes.Item(i).Attributes.GetNamedItem("assembly").InnerText);
+                        xWriter.WriteAttributeString("namespace", serviceNodes.Item(i).Attributes.GetNamedItem("namespace").InnerText);
+                        xWriter.WriteAttributeString("usepatternless", serviceNodes.Item(i).Attributes.GetNamedItem("usepatternless").InnerText);
+                        xWriter.WriteAttributeString("token", serviceNodes.Item(i).Attributes.GetNamedItem("token").InnerText);
+                        xWriter.WriteAttributeString("servicetype", serviceNodes.Item(i).Attributes.GetNamedItem("servicetype").InnerText);
+                        xWriter.WriteAttributeString("userupdate", serviceNodes.Item(i).Attributes.GetNamedItem("userupdate").InnerText);
+                        xWriter.WriteAttributeString("locked", serviceNodes.Item(i).Attributes.GetNamedItem("locked").InnerText);
                         xWriter.WriteEndElement();
                     }
                 }
@@ -386,7 +386,7 @@ namespace CALSARIX.Draw.StructureResolver
                 XmlDocument xDoc = new XmlDocument();
                 xDoc.Load(textReader);
 
-                XmlNodeList service_ = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
+                XmlNodeList serviceNodes = xDoc.DocumentElement.SelectSingleNode("Services").SelectNodes("Service");
 
                 //add the typeselection string
                 string newStrTypes = "";
@@ -420,10 +420,10 @@ namespace CALSARIX.Draw.StructureResolver
 
                 // The loop runs one step past the last existing entry. That extra step appends the
                 // new service, so it always ends up last.
-                for (int i = 0; i <= service_.Count; i++)
+                for (int i = 0; i <= serviceNodes.Count; i++)
                 {
                     //Insert the new service
-                    if (i == service_.Count)
+                    if (i == serviceNodes.Count)
                     {
                         xWriter.WriteStartElement("Service");
                         xWriter.WriteAttributeString("name", this.txtServiceName.Text);
@@ -441,16 +441,16 @@ namespace CALSARIX.Draw.StructureResolver
                     else
                     {
                         xWriter.WriteStartElement("Service");
-                        xWriter.WriteAttributeString("name", service_.Item(i).Attributes.GetNamedItem("name").InnerText);
-                        xWriter.WriteAttributeString("provider", service_.Item(i).Attributes.GetNamedItem("provider").InnerText);
-                        xWriter.WriteAttributeString("types", service_.Item(i).Attributes.GetNamedItem("types").InnerText);
-                        xWriter.WriteAttributeString("assembly", service_.Item(i).Attributes.GetNamedItem("assembly").InnerText);
-                        xWriter.WriteAttributeString("namespace", service_.Item(i).Attributes.GetNamedItem("namespace").InnerText);
-                        xWriter.WriteAttributeString("usepatternless", service_.Item(i).Attributes.GetNamedItem("usepatternless").InnerText);
-                        xWriter.WriteAttributeString("token", service_.Item(i).Attributes.GetNamedItem("token").InnerText);
-                        xWriter.WriteAttributeString("servicetype", service_.Item(i).Attributes.GetNamedItem("servicetype").InnerText);
-                        xWriter.WriteAttributeString("userupdate", service_.Item(i).Attributes.GetNamedItem("userupdate").InnerText);
-                        xWriter.WriteAttributeString("locked", service_.Item(i).Attributes.GetNamedItem("locked").InnerText);
+                        xWriter.WriteAttributeString("name", serviceNodes.Item(i).Attributes.GetNamedItem("name").InnerText);
+                        xWriter.WriteAttributeString("provider", serviceNodes.Item(i).Attributes.GetNamedItem("provider").InnerText);
+                        xWriter.WriteAttributeString("types", serviceNodes.Item(i).Attributes.GetNamedItem("types").InnerText);
+                        xWriter.WriteAttributeString("assembly", serviceNodes.Item(i).Attributes.GetNamedItem("assembly").InnerText);
+                        xWriter.WriteAttributeString("namespace", serviceNodes.Item(i).Attributes.GetNamedItem("namespace").InnerText);
+                        xWriter.WriteAttributeString("usepatternless", serviceNodes.Item(i).Attributes.GetNamedItem("usepatternless").InnerText);
+                        xWriter.WriteAttributeString("token", serviceNodes.Item(i).Attributes.GetNamedItem("token").InnerText);
+                        xWriter.WriteAttributeString("servicetype", serviceNodes.Item(i).Attributes.GetNamedItem("servicetype").InnerText);
+                        xWriter.WriteAttributeString("userupdate", serviceNodes.Item(i).Attributes.GetNamedItem("userupdate").InnerText);
+                        xWriter.WriteAttributeString("locked", serviceNodes.Item(i).Attributes.GetNamedItem("locked").InnerText);
                         xWriter.WriteEndElement();
                     }
                 }
