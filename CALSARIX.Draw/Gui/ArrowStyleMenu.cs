@@ -218,21 +218,21 @@ namespace CALSARIX.Draw.Gui
 			ToolStripMenuItem item = null;
 			
             //adds submenus to menu for each arrow styles
-            itemNoneDirection = new ToolStripMenuItem(sKnownDirectionTitle[0]);
+            itemNoneDirection = new ToolStripMenuItem(sKnownDirectionTitle[(int)ArrowDirType.No]);
 			AddOwnerDrawItem(itemNoneDirection,new ArrowProperty());
 			// Index 0 (None) is skipped here because it was added above as a plain top-level item
 			// with no submenu.
 			for (int i = 1; i < myDirValues.Length; i++) {
-				if(i == 4) {
-					itemEquilibriumArrows= new ToolStripMenuItem(sKnownDirectionTitle[4]);
+				if(i == (int)ArrowDirType.Equilibrium) {
+					itemEquilibriumArrows= new ToolStripMenuItem(sKnownDirectionTitle[(int)ArrowDirType.Equilibrium]);
 					Items.Add(itemEquilibriumArrows);
 				}
-                else if(i==5) {
-					itemEquilibriumArrows2= new ToolStripMenuItem(sKnownDirectionTitle[5]);
+                else if(i==(int)ArrowDirType.HalfEquilibrium) {
+					itemEquilibriumArrows2= new ToolStripMenuItem(sKnownDirectionTitle[(int)ArrowDirType.HalfEquilibrium]);
 					Items.Add(itemEquilibriumArrows2);
 				}
-				else if(i==6) {
-					itemMarkReaction= new ToolStripMenuItem(sKnownDirectionTitle[6]);
+				else if(i==(int)ArrowDirType.MarkReaction) {
+					itemMarkReaction= new ToolStripMenuItem(sKnownDirectionTitle[(int)ArrowDirType.MarkReaction]);
 					Items.Add(itemMarkReaction);
 				}
 				else {
@@ -242,7 +242,7 @@ namespace CALSARIX.Draw.Gui
 				// The Mark Reaction submenu lists FailedArrowType values instead of arrow styles.
 				// Each item's Name is set so that the renderer can recognise the "Cross" and
 				// "None" entries by name.
-				if(i==6) {
+				if(i==(int)ArrowDirType.MarkReaction) {
 					ArrayList arrFailedArrowType = new ArrayList();
 					arrFailedArrowType.AddRange(Enum.GetValues(typeof(FailedArrowType)));
 					for (int j = 0; j < arrFailedArrowType.Count; j++) {
@@ -256,7 +256,7 @@ namespace CALSARIX.Draw.Gui
 					// for each arrow style, add a menu item and draw owner style bitmaps
 					for (int j = m_arrArrowStyle.Count; j > 0 ; j--) {
 						// Block styles are left out of both equilibrium submenus.
-						if((i == 4 || i == 5 ) && ((ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.Block ||
+						if((i == (int)ArrowDirType.Equilibrium || i == (int)ArrowDirType.HalfEquilibrium ) && ((ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.Block ||
 							(ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.FilledBlock ||
 							(ArrowStyleType)m_arrArrowStyle[j-1] == ArrowStyleType.OpenBlock))
 							continue;

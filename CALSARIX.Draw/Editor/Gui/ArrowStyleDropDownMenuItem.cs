@@ -99,20 +99,20 @@ namespace CALSARIX.Draw.Editor.Gui
 
                 // Directions 4, 5 and 6 keep references to their headings so they can be enabled
                 // or disabled later; the rest are plain text headings.
-                if (dirIndex == 4)
+                if (dirIndex == (int)ArrowDirType.Equilibrium)
                 {
-                    EquilibriumTypeItem = new ArrowStyleItem(ArrowStyleMenu.sKnownDirectionTitle[4]);
+                    EquilibriumTypeItem = new ArrowStyleItem(ArrowStyleMenu.sKnownDirectionTitle[(int)ArrowDirType.Equilibrium]);
                     base.Items.Add(EquilibriumTypeItem);
                 }
-                else if (dirIndex == 5)
+                else if (dirIndex == (int)ArrowDirType.HalfEquilibrium)
                 {
-                    HalfEquilibriumTypeItem = new ArrowStyleItem(ArrowStyleMenu.sKnownDirectionTitle[5]);
+                    HalfEquilibriumTypeItem = new ArrowStyleItem(ArrowStyleMenu.sKnownDirectionTitle[(int)ArrowDirType.HalfEquilibrium]);
                     base.Items.Add(HalfEquilibriumTypeItem);
 
                 }
-                else if (dirIndex == 6)
+                else if (dirIndex == (int)ArrowDirType.MarkReaction)
                 {
-                    failedArrowTypeItem = new FailedArrowItem(ArrowStyleMenu.sKnownDirectionTitle[6]);
+                    failedArrowTypeItem = new FailedArrowItem(ArrowStyleMenu.sKnownDirectionTitle[(int)ArrowDirType.MarkReaction]);
                     base.Items.Add(failedArrowTypeItem);
                 }
                 else
@@ -126,7 +126,7 @@ namespace CALSARIX.Draw.Editor.Gui
 
 
 
-                if (dirIndex == 6)
+                if (dirIndex == (int)ArrowDirType.MarkReaction)
                 {
 
                     // Walks the enum values backwards, so the submenu lists them in reverse
@@ -155,7 +155,7 @@ namespace CALSARIX.Draw.Editor.Gui
                         // AndEquilibrium and ResonanceType styles; every other direction lists all
                         // styles.
                         if (
-                        !(dirIndex == 4 || dirIndex == 5)
+                        !(dirIndex == (int)ArrowDirType.Equilibrium || dirIndex == (int)ArrowDirType.HalfEquilibrium)
                         || (
                         (ArrowStyleType)ArrowStyleArray[i - 1] != ArrowStyleType.Empty
                         &&
