@@ -645,7 +645,7 @@ namespace CALSARIX.Draw.Gui
 				// Form. Otherwise ShowDialog gets a null owner.
 				if (editor is Form)
 				{
-					owner = (Form) (System.Object) editor;
+					owner = (Form) editor;
 				}
 				
 				// Opening is skipped while the dialog is already visible. ShowDialog blocks until
