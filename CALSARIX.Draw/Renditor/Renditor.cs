@@ -292,7 +292,7 @@ namespace CALSARIX.Draw.Renditor
             {
                 // Message 2 is WM_DESTROY. The editor is closed only when this control still owns
                 // it, so an editor now serving another Renditor with the same tag survives.
-                if (m.Msg == 2 && _draw != null && (object)_draw.Renditor == (object)this)
+                if (m.Msg == 2 && _draw != null && _draw.Renditor == this)
                 {
                     _draw.Close(true);
                     _draw = null;
@@ -380,7 +380,7 @@ namespace CALSARIX.Draw.Renditor
                 if (_draw != null && _draw.Visible)
                 {
                     // If this Renditor doesn't currently "own" the DrawApp
-                    if ((object)_draw.Renditor != (object)this)
+                    if (_draw.Renditor != this)
                     {
                         // Before taking over, the previous owner gets the editor's current
                         // structure and its own preferences back, including its saved scaling
@@ -922,7 +922,7 @@ namespace CALSARIX.Draw.Renditor
             {
                 // Runs after the base is disposed. It closes an owned editor that is not in the
                 // table, such as one replaced on another thread.
-                if (_draw != null && (object)_draw.Renditor == (object)this)
+                if (_draw != null && _draw.Renditor == this)
                 {
                     if (!_draw.IsDisposed)
                         _draw.Close(true);

@@ -151,7 +151,7 @@ namespace CALSARIX.Draw.Editor.Facade
             else
             {
                 // Compare the underlying objects by reference.
-                return ((object)_chemgraphicobject == (object)((ApiObject)obj)._chemgraphicobject);
+                return (_chemgraphicobject == ((ApiObject)obj)._chemgraphicobject);
             }
         }
 
