@@ -22,16 +22,16 @@ namespace CALSARIX.Draw.Editor.Gui
 			Tag = "symbol";
 			Symbol = symbol;
 			Text = tooltip;
-            Bitmap bitmap1 = new Bitmap(32,32);
-            Graphics g1 = Graphics.FromImage(bitmap1);
-            Font font1 = new Font("Arial",24,GraphicsUnit.Pixel);
-            g1.DrawString(Symbol,font1,Brushes.Black,0,0);
-            font1.Dispose();
-            g1.Dispose();
-            this.Image = bitmap1;
+            Bitmap symbolBitmap = new Bitmap(32,32);
+            Graphics g = Graphics.FromImage(symbolBitmap);
+            Font symbolFont = new Font("Arial",24,GraphicsUnit.Pixel);
+            g.DrawString(Symbol,symbolFont,Brushes.Black,0,0);
+            symbolFont.Dispose();
+            g.Dispose();
+            this.Image = symbolBitmap;
             // The same bitmap serves as the displayed image and the held image, so disposing one
             // disposes the other.
-            this.HeldImage = bitmap1;
+            this.HeldImage = symbolBitmap;
 		}
 
 		
