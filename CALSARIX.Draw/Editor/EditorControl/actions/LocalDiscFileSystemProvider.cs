@@ -154,7 +154,7 @@ namespace CALSARIX.Draw.Editor.EditorControl.actions
 
 				// The default title is kept so a custom title from this call does not carry into
 				// the next one.
-				string initdltTitle = openFileDialog.Title;
+				string initialOpenTitle = openFileDialog.Title;
 				if (!string.IsNullOrEmpty(FileDialogTitle))
 				{
 					openFileDialog.Title = FileDialogTitle;
@@ -170,14 +170,14 @@ namespace CALSARIX.Draw.Editor.EditorControl.actions
                     {
                         if (!string.IsNullOrEmpty(FileDialogTitle))
                         {
-                            openFileDialog.Title = initdltTitle;
+                            openFileDialog.Title = initialOpenTitle;
                         }
                         return new FileLocation(openFileDialog.FileName, this);
                     }
 				}while(cea.Cancel);
 				if (!string.IsNullOrEmpty(FileDialogTitle))
 				{
-					openFileDialog.Title = initdltTitle;
+					openFileDialog.Title = initialOpenTitle;
 				}
 			}
 			else
@@ -193,7 +193,7 @@ namespace CALSARIX.Draw.Editor.EditorControl.actions
 
 				saveFileDialog.InitialDirectory = initdir;
 
-				string initsdltTitle = saveFileDialog.Title;
+				string initialSaveTitle = saveFileDialog.Title;
 				if (!string.IsNullOrEmpty(FileDialogTitle))
 				{
 					saveFileDialog.Title = FileDialogTitle;
@@ -208,14 +208,14 @@ namespace CALSARIX.Draw.Editor.EditorControl.actions
 					{
 						if (!string.IsNullOrEmpty(FileDialogTitle))
 						{
-							saveFileDialog.Title = initsdltTitle;
+							saveFileDialog.Title = initialSaveTitle;
 						}
 						return new FileLocation(saveFileDialog.FileName, this);
 					}
 				}while(cea.Cancel);
 				if (!string.IsNullOrEmpty(FileDialogTitle))
 				{
-					saveFileDialog.Title = initsdltTitle;
+					saveFileDialog.Title = initialSaveTitle;
 				}
 			}
 			// Reached only when the dialog is closed without OK.
