@@ -332,20 +332,20 @@ namespace CALSARIX.Draw.Gui
 				}
 			}
 
-			Widget obj = null;
+			Widget newWidget = null;
 
 			NodeProperty newNodeType = NodeProperty.Create(configNodeName, 4);
 			// Only "dialog" nodes get a DialogWidget, because InitDialog casts to it.
-			if (newNodeType == DIALOG)				{obj = new DialogWidget(newNodeType);}
-			else									{obj = new Widget(newNodeType);}
+			if (newNodeType == DIALOG)				{newWidget = new DialogWidget(newNodeType);}
+			else									{newWidget = new Widget(newNodeType);}
 
 			// InitWidgetTree walks children through Node.XML_CHILD_ORDER, so this flag keeps menus
 			// and toolbars in file order.
-			obj.MaintainXMLChildOrderFlag = true;
+			newWidget.MaintainXMLChildOrderFlag = true;
 
-			if (parentWidget != null) parentWidget.AddChild(obj);
-			obj.Node = configNode;
-			return obj;
+			if (parentWidget != null) parentWidget.AddChild(newWidget);
+			newWidget.Node = configNode;
+			return newWidget;
 		}
 
 		/// <summary>
