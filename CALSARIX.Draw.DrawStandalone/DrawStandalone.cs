@@ -211,8 +211,8 @@ namespace CALSARIX.Draw.DrawStandalone
 				{
 					RegisterForCOMClients();
 
-					// [EEC-1067] When activate with Ole, the application will not be shown  
-                    // [EEC-5450] System tray icon does not belong to Ole activated instance
+					// When activate with Ole, the application will not be shown  
+                    // System tray icon does not belong to Ole activated instance
                     if (args.Length > 0 &&  String.Compare(args[0], "-EMBEDDING", true) == 0)
 						oleReady = true;
 
@@ -290,7 +290,7 @@ namespace CALSARIX.Draw.DrawStandalone
 		}
 
 		/// <summary>
-		/// [EEC-5728] Draw: quick startup - JIT compilation and preload.
+		/// Draw: quick startup - JIT compilation and preload.
 		/// Root profile folder and default profile filename are set in code instead of registry.
 		/// </summary>
 		private static void StartProfile()
@@ -444,7 +444,6 @@ namespace CALSARIX.Draw.DrawStandalone
                     // GetFormattedMol.
                     if(mol.HasSequence())
                     {
-                        // MOL-44133
                         DisplayPreferences prefs = new DisplayPreferences();
                         MoleculeRenderer renderer = new MoleculeRenderer();
                         mol.ScaleModeBondLengthTo(prefs.StandardBondLength);
@@ -598,8 +597,8 @@ namespace CALSARIX.Draw.DrawStandalone
 		        rndr.Height = height;
 				rndr.Visible = false;
 				
-				//[EEC-2028] - Must not perceive in Excel on reload, else it will show just 2D structure 
-				DrawUtil.I4XLDonotPerceiveStereo = true; //[EEC-2043] Atom numbering problem from Excel
+				// Must not perceive in Excel on reload, else it will show just 2D structure 
+				DrawUtil.I4XLDonotPerceiveStereo = true; // Atom numbering problem from Excel
 
                 bool autoSize=rndr.AutoSizeStructure;
                 rndr.AutoSizeStructure=false;
@@ -941,7 +940,7 @@ namespace CALSARIX.Draw.DrawStandalone
                     }
                     catch (Exception e)
                     {
-                        Log.Error(e, "OnEditingFinished"); // EEC 120709
+                        Log.Error(e, "OnEditingFinished");
                     }
                 }
                 return false;
@@ -1014,7 +1013,7 @@ namespace CALSARIX.Draw.DrawStandalone
 
             oleDrawApp = app; //save diff reference to oleDrawApp
        
-            if (closingCount != instanceList.Size || !app.IsStandalone)  //[EEC-1043] in case of user close Draw,instance needs to be shut down
+            if (closingCount != instanceList.Size || !app.IsStandalone)  // in case of user close Draw,instance needs to be shut down
 			{			 
                 EditorModule edMod = app.GetModule(typeof(EditorModule)) as EditorModule;
 

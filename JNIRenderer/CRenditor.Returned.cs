@@ -1,4 +1,4 @@
-// The other half of the partial CRenditor, missing from 034 (written here from its caller): the
+// The other half of the partial CRenditor, missing from the source (written here from its caller): the
 // handler of Renditor.EditorReturned, which tells the DDE topic that fired the editor that it returned.
 internal partial class CRenditor
 {

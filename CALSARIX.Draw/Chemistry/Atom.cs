@@ -18,7 +18,7 @@ namespace CALSARIX.Draw.Chemistry
         public static NodeProperty OTYPE = NodeProperty.Create("atom");
         public const int DIRADICAL = 1;
         public const int CARBON_TYPE = PTable.C;
-        public const int ATOM_C = CARBON_TYPE; // the editor's (027) name
+        public const int ATOM_C = CARBON_TYPE; // the editor's name
         /// <summary>LonePairStyle values as the renderer draws them: 1 line, 2 two dots; 3 (orbital) is not drawn.</summary>
         public const int LP_Style_Off = 0, LP_Style_Line = 1, LP_Style_TwoPoint = 2, LP_Style_Orbital = 3;
         internal int idNumber;

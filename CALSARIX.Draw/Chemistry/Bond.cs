@@ -60,7 +60,7 @@ namespace CALSARIX.Draw.Chemistry
 			/// for reactants, supertopology in a reaction product
 			/// between topology and reaction topology</summary>
 			CHAIN = 2,
-			Any = Empty, Ring = RING, AsChain = CHAIN, // 029 renderer names
+			Any = Empty, Ring = RING, AsChain = CHAIN, // renderer names
 		}
         #endregion
 		#endregion
@@ -83,7 +83,7 @@ namespace CALSARIX.Draw.Chemistry
 			/// for reactants, supertopology in a reaction product
 			/// between topology and reaction topology</summary>
 			CHAIN = 2,
-			Unknown = Empty, AsRing = RING, AsChain = CHAIN, // 029 renderer names
+			Unknown = Empty, AsRing = RING, AsChain = CHAIN, // renderer names
 		}
         #endregion
 		#endregion
@@ -132,11 +132,11 @@ namespace CALSARIX.Draw.Chemistry
 		#endregion
         #region RXN_ORDER
 		public static NodeProperty RXN_ORDER = NodeProperty.Create("reaction order");
-		public static class RxnOrderEnum { public const int unknown = 0; } // the editor's (027) name for an unset Rxn_Order
+		public static class RxnOrderEnum { public const int unknown = 0; } // the editor's name for an unset Rxn_Order
 		#endregion
         #region RXN_AROMATIC
 		public static NodeProperty RXN_AROMATIC = NodeProperty.Create("reaction aromatic");
-		public static class RxnAromaticEnum { public const int unknown = 0; } // the editor's (027) name for an unset Rxn_Aromatic
+		public static class RxnAromaticEnum { public const int unknown = 0; } // the editor's name for an unset Rxn_Aromatic
 		#endregion
         #region QUERY
 		public static NodeProperty CURRENTQUERY = NodeProperty.Create("current query");
@@ -178,7 +178,7 @@ namespace CALSARIX.Draw.Chemistry
 			Empty = 0,
 			ANY = 1,
 			ALL = 2,
-			Hapto = ALL, // 029 renderer names
+			Hapto = ALL, // renderer names
 		}
 #endregion
 #endregion
@@ -213,7 +213,7 @@ namespace CALSARIX.Draw.Chemistry
 			MARKUSH = 1,
 			/// <summary>Ring Bond inorganic</summary>
 			INORGANIC = 2,
-			AROMATIC = 3, SPIROBOND = 4, // ring bond types the editor (027) tests for; nothing in 028 sets them
+			AROMATIC = 3, SPIROBOND = 4, // ring bond types the editor tests for; nothing in the chemistry model sets them
 		}
 #endregion
 		#endregion

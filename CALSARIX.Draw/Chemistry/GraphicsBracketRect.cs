@@ -114,7 +114,7 @@ namespace CALSARIX.Draw.Chemistry
 			None = -1,
 			Rect = 0,
 			Curve = 1,
-			INVISIBLE = None, // 029 renderer names
+			INVISIBLE = None, // renderer names
 		}
 
 		public GraphicsBracketRect()

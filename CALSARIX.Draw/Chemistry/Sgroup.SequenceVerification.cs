@@ -436,7 +436,7 @@ namespace CALSARIX.Draw.Chemistry
 								if (jsg.IsSequenceLinker() || IsSequenceLinker())
 									return jsg;
 
-								bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// SDV9389 -- cyclc dipeptides are weird
+								bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// cyclc dipeptides are weird
 
 								// A neighbour one step away in the chain, by sequence ID in the
 								// same fragment or by unit index, is an ordinary peptide link and
@@ -463,7 +463,7 @@ namespace CALSARIX.Draw.Chemistry
 										if (jsg.IsSequenceLinker() || IsSequenceLinker())
 											return jsg;
 
-										bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// SDV9389 -- cyclc dipeptides are weird
+										bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// cyclc dipeptides are weird
 
 										if (isCyclicDipeptide ||
 											((jsg.RelatedSeqUnit != null || jsg.SequenceID != 0 || SequenceID != 0) &&
@@ -566,7 +566,7 @@ namespace CALSARIX.Draw.Chemistry
 										residues.Add(jsg);
 								}
 
-								bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// SDV9389 -- cyclc dipeptides are weird
+								bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// cyclc dipeptides are weird
 
 								if ((isCyclicDipeptide || ((jsg.RelatedSeqUnit != null || jsg.SequenceID != 0 || SequenceID != 0) &&
 								    (jsg.Fragment != Fragment || Math.Abs(jsg.SequenceID - SequenceID) != 1))) &&
@@ -598,7 +598,7 @@ namespace CALSARIX.Draw.Chemistry
 												residues.Add(jsg);
 										}
 
-										bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// SDV9389 -- cyclc dipeptides are weird
+										bool isCyclicDipeptide = IsCyclicDiPeptide(this, jsg);	// cyclc dipeptides are weird
 
 										if (isCyclicDipeptide ||
 											((jsg.RelatedSeqUnit != null || jsg.SequenceID != 0 || SequenceID != 0) &&

@@ -12,6 +12,6 @@ namespace CALSARIX.Draw.Chemistry
 		Center,
 		Left,
 		Right,
-		alignGeneral = Empty, alignCenter = Center, alignLeft = Left, alignRight = Right, CENTER = Center, LEFT = Left, RIGHT = Right, // 029 renderer names
+		alignGeneral = Empty, alignCenter = Center, alignLeft = Left, alignRight = Right, CENTER = Center, LEFT = Left, RIGHT = Right, // renderer names
 	}
 }

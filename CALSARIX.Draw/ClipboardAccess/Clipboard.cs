@@ -16,7 +16,7 @@ namespace CALSARIX.Draw.ClipboardAccess
     /// OLE objects and metafiles, kept as byte buffers by object id. There is no OLE server here:
     /// embedded objects are kept and drawn as a framed box, and cannot be inserted or activated.
     /// Metafile bytes come from gdi32/gdiplus where those exist (Windows), otherwise null.
-    /// 012's JNIClipboard is the older, native-only copy of the format half of this class.
+    /// The bridge's MDLDRAWOLELib/JNIClipboard.cs is the older, native-only copy of the format half of this class.
     /// </summary>
     public static class Clipboard
     {

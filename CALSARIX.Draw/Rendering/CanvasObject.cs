@@ -430,7 +430,7 @@ namespace CALSARIX.Draw.Rendering
             MT_NE = MT_N | MT_E,
             MT_SE = MT_S | MT_E,
             MT_CENTER = 11,
-            NONE = -1, // "no marker", tested by the editor (027) lasso tool
+            NONE = -1, // "no marker", tested by the editor's lasso tool
         }
 
         public static int MT_MASK_N = 1;

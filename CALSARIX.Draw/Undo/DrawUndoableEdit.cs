@@ -11,7 +11,7 @@ namespace CALSARIX.Draw.Undo
 	/// </summary>
 	public class DrawUndoableEdit : AbstractUndoableEdit
 	{
-		/// <summary>The kinds of change (028 names; the 027 names are aliases of the same values).</summary>
+		/// <summary>The kinds of change (the chemistry model's names; the editor's names are aliases of the same values).</summary>
 		public enum Mode
 		{
 			NOT_SET, SET_PROPERTY, REMOVE_PROPERTY, ADD_CHILD, REMOVE_CHILD, ADD_CHILD_TYPE, REMOVE_CHILD_TYPE,

@@ -1,5 +1,5 @@
-// Host example standing in for the Java host with the native JNI half of 022's mixed-mode DLL, and
-// for the native DDE server of 034 (none of them in the repo). It does their part for the bridge:
+// Host example standing in for the Java host with the native JNI half of the bridge's mixed-mode DLL (CJNIRenderer), and
+// for the native DDE server of CRenditor (none of them in the repo). It does their part for the bridge:
 //   BridgeHost <in.mol> <out.png> [width height]
 //       JNI path: starts the renderer host thread, creates a JNIRendererClass through CJNIRenderer,
 //       sets the molfile, prints the structure as SMILES and writes it as a PNG.

@@ -1,5 +1,5 @@
 // Host example standing in for an OLE container (a word processor holding a sketch), which calls the
-// program's COM server class DrawStandalone (004); COM is not there under Mono, so the class is called
+// program's COM server class DrawStandalone; COM is not there under Mono, so the class is called
 // directly. It asks for the sketch's picture as an enhanced metafile and prints what each call gives:
 //   OleHost <in.mol>
 using System;

@@ -2,7 +2,7 @@
 // Pilot server are not available). It answers as a server that can't be reached: every
 // connection (constructor) fails with the WebException a refused connection gives, so the
 // callers take their own failed-connection paths. The endpoint URL stays the callers' setting.
-// Only the members 027 calls are here; none of the instance members can be reached.
+// Only the members the editor calls are here; none of the instance members can be reached.
 using System.Collections;
 using System.Net;
 

@@ -1,6 +1,6 @@
 // Stands in for the three web services the structure-resolver DLLs call (not reachable here):
-// DiscoveryGate (SOAP, 001 DG.cs), PubChem PUG (SOAP, 002 PubChem.cs) and the NCI/CADD Chemical
-// Identifier Resolver (HTTP GET, 006 NCICADDWeb.cs). One loopback HTTP server answers all three from the
+// DiscoveryGate (SOAP, DGWeb's DG.cs), PubChem PUG (SOAP, PubChem.cs) and the NCI/CADD Chemical
+// Identifier Resolver (HTTP GET, NCICADDWeb.cs). One loopback HTTP server answers all three from the
 // structures it holds in a data file (an SD file: molfile + NAME/CAS/SMILES/INCHI/INCHIKEY/PUBCHEM_CID/
 // DATASOURCE fields). Routes: /webservice/... (DG), /pug_soap/... (PUG), /chemical/structure/{id}/smiles/xml.
 // Start: mono ResolverServers.exe [port [datafile]]  (port 8765, structures.sdf beside the program).

@@ -1,7 +1,7 @@
-/* Stands in for the Windows user32.dll functions that the program's start (004 DrawStandalone) and the editor call
+/* Stands in for the Windows user32.dll functions that the program's start (DrawStandalone) and the editor call
    by P/Invoke, so that those calls run under Mono on Linux. Mono loads this library for
    [DllImport("user32.dll")] as libuser32.so from the folder of the calling assembly (other spellings
-   of the name through the dllmap in 004's App.config). Only the functions called are exported. */
+   of the name through the dllmap in DrawStandalone's App.config). Only the functions called are exported. */
 
 /* GetGuiResources: the count of GDI (uiFlags 0) or USER (uiFlags 1) objects a process holds. This
    system keeps no such objects, so the count is 0 (also what Windows returns when it cannot tell). */

@@ -17,7 +17,7 @@ namespace CALSARIX.Draw.Tests
         }
 
         // The host's loop ends when its main form, the Renditor's, is closed after the editor was used: the editor the
-        // Renditor's Dispose closes on the host's thread must not pump away the quit message (the 015 demo never ended).
+        // Renditor's Dispose closes on the host's thread must not pump away the quit message (the DemoRenditorSimple demo never ended).
         [Fact]
         public void HostLoopEndsWhenItsFormIsClosedAfterTheEditor()
         {

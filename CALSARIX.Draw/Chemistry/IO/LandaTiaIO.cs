@@ -7,7 +7,7 @@ using LandaTia.oedrawaddin;
 namespace CALSARIX.Draw.Chemistry.IO
 {
     /// <summary>
-    /// Name &lt;-&gt; structure through the LandaTia naming add-in (031, LandaTia.oedrawaddin), and
+    /// Name &lt;-&gt; structure through the LandaTia naming add-in (LandaTia.oedrawaddin), and
     /// the user's custom name dictionary that is handed to it (kept as an XML file).
     /// </summary>
     public static class LandaTiaIO

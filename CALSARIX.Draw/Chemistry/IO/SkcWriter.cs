@@ -152,7 +152,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 // on the original objects before the copy is taken.
                 mol = mol.Copy;
                 mol.DisableAgeUp = true;
-                // don't write anything if the polymer ends have connections to external structures (FOUND-9313)
+                // don't write anything if the polymer ends have connections to external structures
                 if (mol.SgroupCount > 0)
                 {
                     foreach (Sgroup sgroup in mol.GetChildrenOfType(Sgroup.OTYPE))

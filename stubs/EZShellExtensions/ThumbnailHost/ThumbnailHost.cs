@@ -1,4 +1,4 @@
-// Host example standing in for Explorer (not here): it does the shell's part for 010's thumbnail
+// Host example standing in for Explorer (not here): it does the shell's part for StructureFilePreview's thumbnail
 // handlers. It picks the handler class whose attributes name the file's extension, creates it, hands
 // it the file and the size, and writes the bitmap it returns to a PNG.
 //   ThumbnailHost <file.mol|.rxn|.skc|.cdx> <out.png> [size, default 96] [-provider]

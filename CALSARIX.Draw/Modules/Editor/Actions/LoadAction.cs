@@ -480,7 +480,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
         }
 
         /// <summary>
-        /// MAS1101 - Load CDX data from clipboard
+        /// Load CDX data from clipboard
         /// </summary>
         public bool LoadCDXFile(Byte[] cdxFile)
         {
@@ -791,7 +791,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         mol.ScaleModeBondLengthTo(this.Editor.Renderer.prefs.StandardBondLength);
                     }
 
-                    // MAP 1350 - [web][cs] canvas remains enlarged after unchecking 'Paste document settings' in 'Options' Page
+                    // canvas remains enlarged after unchecking 'Paste document settings' in 'Options' Page
                     // setPageSettings() needs updated page size
                     if (!loc.Filename.EndsWith(".skc", StringComparison.InvariantCultureIgnoreCase))
                     {

@@ -1,7 +1,7 @@
-// The rest of the DiscoveryGate web reference (wsdl.exe output; neither 001 nor 003 holds these parts):
-// the SOAP client with the four operations its callers use (DG.cs, 003's DGServiceHelper), the request/
+// The rest of the DiscoveryGate web reference (wsdl.exe output; neither DGWeb's other files nor DGServiceWrapper.cs hold these parts):
+// the SOAP client with the four operations its callers use (DG.cs, DGServiceHelper), the request/
 // result classes they read and write, and the base classes, enums and XmlInclude targets the proxy
-// classes of 001 and 003 name. Written from the callers; members only where used.
+// classes of DGWeb and DGServiceWrapper.cs name. Written from the callers; members only where used.
 namespace Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www {
     using System.Web.Services;
     using System.Web.Services.Description;
