@@ -266,7 +266,7 @@ namespace CALSARIX.Draw.Utils
         /// Stops at the first character that is not a digit of the base and returns what was read
         /// so far. A string with no digits gives 0.
         /// </summary>
-        private static long ParseLong(string s, int base_Renamed)
+        private static long ParseLong(string s, int radix)
         {
             int i = 0, sign = 1;
             long total = 0;
@@ -287,17 +287,17 @@ namespace CALSARIX.Draw.Utils
 
                 // The letter ranges are empty for bases up to 10. For base 16 they accept A-F and
                 // a-f, so "1f" gives 1*16+15 = 31.
-                if ('0' <= c && c < '0' + base_Renamed)
+                if ('0' <= c && c < '0' + radix)
                 {
-                    total = total * base_Renamed + c - '0';
+                    total = total * radix + c - '0';
                 }
-                else if ('A' <= c && c < 'A' + base_Renamed - 10)
+                else if ('A' <= c && c < 'A' + radix - 10)
                 {
-                    total = total * base_Renamed + c - 'A' + 10;
+                    total = total * radix + c - 'A' + 10;
                 }
-                else if ('a' <= c && c < 'a' + base_Renamed - 10)
+                else if ('a' <= c && c < 'a' + radix - 10)
                 {
-                    total = total * base_Renamed + c - 'a' + 10;
+                    total = total * radix + c - 'a' + 10;
                 }
                 else
                 {

@@ -45,30 +45,30 @@ namespace CALSARIX.Draw.Chemistry.IO
 		//-----------------------------------------
 
 		// This is the function that reads a molecule, reaction or rgroup file.
-		public virtual MoleculeIO.CTReadReport ReadMolfile(Molecule m, MolGenericArrayReader in_Renamed)
+		public virtual MoleculeIO.CTReadReport ReadMolfile(Molecule m, MolGenericArrayReader reader)
 		{ // interface for the rest of this class
 			rgroupNum = null;
 			multiSgroups = null;
 			pxaTable = null;
-			if (in_Renamed.ToString().Trim().Length <= 2)
+			if (reader.ToString().Trim().Length <= 2)
 			{
 				m = new Molecule();
 				return MoleculeIO.CTReadReport.EmptyData;
 			}
-			in_Renamed.AdvanceToNextLine();
+			reader.AdvanceToNextLine();
 
 			MoleculeIO.CTReadReport read_Report;
 
-			if (string.Intern(in_Renamed.GetCurLineSubString(0, 4)) == "$RXN")
+			if (string.Intern(reader.GetCurLineSubString(0, 4)) == "$RXN")
 			{
-				if (string.Intern(in_Renamed.GetCurLineSubString(5, 5)) == "V3000")
+				if (string.Intern(reader.GetCurLineSubString(5, 5)) == "V3000")
 				{
 					if (v3000reader == null)
 					{
 						v3000reader = new MoleculeReaderV3000Molfile(this);
 					}
 					MoleculeIO.CTReadReport result;
-					if (!v3000reader.ReadV3000Rxnfile(m, in_Renamed, out result))
+					if (!v3000reader.ReadV3000Rxnfile(m, reader, out result))
 					{
 						Console.WriteLine("error in rxn file reading");
 						read_Report = MoleculeIO.CTReadReport.Fail;
@@ -84,7 +84,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 				}
 				else
 				{
-					int rxn_Error = ReadRxnfile(m, in_Renamed);
+					int rxn_Error = ReadRxnfile(m, reader);
 					if (rxn_Error == -2)
 					{
 						read_Report = MoleculeIO.CTReadReport.Exist3D;
@@ -103,9 +103,9 @@ namespace CALSARIX.Draw.Chemistry.IO
 					}
 				}
 			}
-			else if (string.Intern(in_Renamed.GetCurLineSubString(0, 4)) == "$MDL")
+			else if (string.Intern(reader.GetCurLineSubString(0, 4)) == "$MDL")
 			{
-				int rg_Error = ReadRGfile(m, in_Renamed);
+				int rg_Error = ReadRGfile(m, reader);
 				if (rg_Error == -2)
 				{
 					read_Report = MoleculeIO.CTReadReport.Exist3D;
@@ -122,7 +122,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			}
 			else
 			{
-				read_Report = ReadSimpleMolfile(m, in_Renamed);
+				read_Report = ReadSimpleMolfile(m, reader);
 			}
 
 

@@ -987,9 +987,9 @@ namespace CALSARIX.Draw.Chemistry.IO
 		/// </param>
 		/// <param name="delim">delim to use.
 		/// </param>
-		private static bool CtCat(System.Text.StringBuilder buf, System.String value_Renamed, System.String key, System.String delim)
+		private static bool CtCat(System.Text.StringBuilder buf, System.String value, System.String key, System.String delim)
 		{
-			if (value_Renamed == null || value_Renamed.Length == 0)
+			if (value == null || value.Length == 0)
 				return false;
 
 			if (buf.Length > 0)
@@ -998,7 +998,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 			}
 
 			buf.Append(key);
-			buf.Append(value_Renamed);
+			buf.Append(value);
 
 			if (delim == CT_TEXTDLM)
 			{
@@ -1029,11 +1029,11 @@ namespace CALSARIX.Draw.Chemistry.IO
 		/// </param>
 		/// <param name="atomListVector">atom list vector.
 		/// </param>
-		///<param name="base_Renamed">"The Base".
+		///<param name="baseText">"The Base".
 		/// </param>
 		///<param name="option">option.
 		/// </param>
-		private static int CtMakeFragment(Molecule ct, Node compCT, int compno, Fragment fragCT, int fragno, int atomOffset, System.Collections.ArrayList atomListVector, System.Text.StringBuilder base_Renamed, int option)
+		private static int CtMakeFragment(Molecule ct, Node compCT, int compno, Fragment fragCT, int fragno, int atomOffset, System.Collections.ArrayList atomListVector, System.Text.StringBuilder baseText, int option)
 		{
 			int i, j;
 
@@ -1045,21 +1045,21 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 			bool verify_dim = false;
 
-			System.Text.StringBuilder холдер = new System.Text.StringBuilder();
+			System.Text.StringBuilder holder = new System.Text.StringBuilder();
 
-			CtCat(холдер, formula, CT_COEF, CT_COEF);
-			CtCat(холдер, assigned_FC, CT_FORMKEY, CT_TEXTDLM);
-			CtCat(холдер, assignedFC, CT_FCKEY, System.String.Empty);
-			CtCat(холдер, assignedFR, CT_FRKEY, System.String.Empty);
-			CtCat(холдер, label, System.String.Empty, System.String.Empty);
+			CtCat(holder, formula, CT_COEF, CT_COEF);
+			CtCat(holder, assigned_FC, CT_FORMKEY, CT_TEXTDLM);
+			CtCat(holder, assignedFC, CT_FCKEY, System.String.Empty);
+			CtCat(holder, assignedFR, CT_FRKEY, System.String.Empty);
+			CtCat(holder, label, System.String.Empty, System.String.Empty);
 
-			if (холдер.Length > 0)
+			if (holder.Length > 0)
 			{
-				холдер.Insert(0, CT_SPAREN);
-				холдер.Append(CT_EPAREN);
+				holder.Insert(0, CT_SPAREN);
+				holder.Append(CT_EPAREN);
 			}
 
-			base_Renamed.Append(холдер);
+			baseText.Append(holder);
 
 			System.Collections.Hashtable atomNumbers = System.Collections.Hashtable.Synchronized(new System.Collections.Hashtable());
 
@@ -1089,23 +1089,23 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 					int nsubs = atom.SubstitutionCount;
 
-					холдер.Length = 0;
+					holder.Length = 0;
 
-					CtMakeAtomData(ct, fragno, i, atom, холдер, option);
+					CtMakeAtomData(ct, fragno, i, atom, holder, option);
 
 					// A plain carbon with no property data and no substitution count is skipped
 					// when the fragment has more than one atom, since carbon is implied. Its
 					// number still appears in the bond list.
-					if (!(холдер.Length == 0 && isCSymbol && nchillen > 1 && nsubs == 0))
+					if (!(holder.Length == 0 && isCSymbol && nchillen > 1 && nsubs == 0))
 					{
 						if (needcomma)
 						{
-							base_Renamed.Append(CT_COMMA);
+							baseText.Append(CT_COMMA);
 						}
 						// Atom numbers are offset by the atoms already written in this component,
 						// so the numbering runs on across fragments. For example, the second
 						// fragment after a five-atom fragment starts at 6.
-						base_Renamed.Append("" + (i + 1 + atomOffset));
+						baseText.Append("" + (i + 1 + atomOffset));
 
 						if (!isCSymbol)
 						{
@@ -1115,12 +1115,12 @@ namespace CALSARIX.Draw.Chemistry.IO
 							{
 								if (atom.AtomListLogic)
 								{
-									base_Renamed.Append("~");
+									baseText.Append("~");
 								}
 
 								if (atomList.Count == 1)
 								{
-									base_Renamed.Append(atomList[0]);
+									baseText.Append(atomList[0]);
 								}
 								else
 								{
@@ -1128,7 +1128,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 									// definitions and referenced by index; they are appended after
 									// the component.
 									AddAtomListToVector(atomList, atomListVector);
-									base_Renamed.Append("A" + atomListVector.Count);
+									baseText.Append("A" + atomListVector.Count);
 								}
 							}
 							else
@@ -1145,7 +1145,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 									sym = "G" + sym.Substring(1, (sym.Length - 1) - (0));
 								}
 
-								base_Renamed.Append(sym);
+								baseText.Append(sym);
 							}
 						}
 						else
@@ -1153,35 +1153,35 @@ namespace CALSARIX.Draw.Chemistry.IO
 							System.String placeHolder = atom.GetStringProperty(Atom.ALIAS);
 
 							if (placeHolder != System.String.Empty)
-								base_Renamed.Append(placeHolder);
+								baseText.Append(placeHolder);
 						}
 
 						if (nsubs != 0)
 						{
-							base_Renamed.Append("*");
+							baseText.Append("*");
 
 							// A substitution count of -2 writes a bare "*" with no number.
 							if (nsubs != - 2)
 							{
-								base_Renamed.Append("" + nsubs);
+								baseText.Append("" + nsubs);
 							}
 						}
 
 						int rgroup = atom.RgroupAttachmentPoint;
 						if (rgroup == 1 || rgroup == 2)
 						{
-							base_Renamed.Append("&" + rgroup);
+							baseText.Append("&" + rgroup);
 						}
 						else if (rgroup == 3)
 						{
-							base_Renamed.Append("&1&2");
+							baseText.Append("&1&2");
 						}
 
-						if (холдер.Length > 0)
+						if (holder.Length > 0)
 						{
-							base_Renamed.Append(CT_SPAREN);
-							base_Renamed.Append(холдер);
-							base_Renamed.Append(CT_EPAREN);
+							baseText.Append(CT_SPAREN);
+							baseText.Append(holder);
+							baseText.Append(CT_EPAREN);
 						}
 
 						needcomma = true;
@@ -1201,9 +1201,9 @@ namespace CALSARIX.Draw.Chemistry.IO
 				{
 					Bond chbond = (Bond) bonds[j];
 
-					холдер.Length = 0;
+					holder.Length = 0;
 
-					CtMakeBondData(ct, fragno, verify_dim, chbond, холдер, atomNumbers);
+					CtMakeBondData(ct, fragno, verify_dim, chbond, holder, atomNumbers);
 
 					// A bond between atoms missing from atomNumbers would fail on the cast below,
 					// so every bond of the fragment must join atoms of that same fragment.
@@ -1215,62 +1215,62 @@ namespace CALSARIX.Draw.Chemistry.IO
 
 					if (needcomma)
 					{
-						base_Renamed.Append(CT_COMMA);
+						baseText.Append(CT_COMMA);
 					}
 
-					base_Renamed.Append("" + (atomOffset + leftindex));
+					baseText.Append("" + (atomOffset + leftindex));
 
 					switch (order)
 					{
 						case Bond.BondTypeEnum.SINGLE:
-							base_Renamed.Append(System.String.Empty + CT_MINUS);
+							baseText.Append(System.String.Empty + CT_MINUS);
 							break;
 
 						case Bond.BondTypeEnum.DOUBLE:
-							base_Renamed.Append(System.String.Empty + "=");
+							baseText.Append(System.String.Empty + "=");
 							break;
 
 						case Bond.BondTypeEnum.TRIPLE:
-							base_Renamed.Append(System.String.Empty + "#");
+							baseText.Append(System.String.Empty + "#");
 							break;
 
 						case Bond.BondTypeEnum.AROMATIC:
-							base_Renamed.Append(System.String.Empty + "=");
+							baseText.Append(System.String.Empty + "=");
 							break;
 
 						case Bond.BondTypeEnum.ANY:
-							base_Renamed.Append(System.String.Empty + "?");
+							baseText.Append(System.String.Empty + "?");
 							break;
 
 						case Bond.BondTypeEnum.SINGLE_OR_DOUBLE:
-							base_Renamed.Append(System.String.Empty + "=");
+							baseText.Append(System.String.Empty + "=");
 							break;
 
 						case Bond.BondTypeEnum.SINGLE_OR_AROMATIC:
-							base_Renamed.Append(System.String.Empty + "=");
+							baseText.Append(System.String.Empty + "=");
 							break;
 
 						case Bond.BondTypeEnum.DOUBLE_OR_AROMATIC:
-							base_Renamed.Append(System.String.Empty + "=");
+							baseText.Append(System.String.Empty + "=");
 							break;
 
 						case Bond.BondTypeEnum.DOUBLE_OR_TRIPLE:
-							base_Renamed.Append(System.String.Empty + "=");
+							baseText.Append(System.String.Empty + "=");
 							break;
 
 						default:
-							base_Renamed.Append(System.String.Empty + CT_MINUS);
+							baseText.Append(System.String.Empty + CT_MINUS);
 							break;
 					}
 
-					if (холдер.Length > 0)
+					if (holder.Length > 0)
 					{
-						base_Renamed.Append(CT_SPAREN);
-						base_Renamed.Append(холдер);
-						base_Renamed.Append(CT_EPAREN);
+						baseText.Append(CT_SPAREN);
+						baseText.Append(holder);
+						baseText.Append(CT_EPAREN);
 					}
 
-					base_Renamed.Append("" + (atomOffset + rightindex));
+					baseText.Append("" + (atomOffset + rightindex));
 					needcomma = true;
 				}
 			} // nbonds != 0
