@@ -4581,9 +4581,9 @@ namespace CALSARIX.Draw.Chemistry
                 ArrayList bonds = this.Bonds;
                 if (bonds != null)
                 {
-                    foreach (object obj2 in bonds)
+                    foreach (object bond in bonds)
                     {
-                        if (((Bond) obj2).GetOtherAtom(this).IsCarbonyl)
+                        if (((Bond) bond).GetOtherAtom(this).IsCarbonyl)
                         {
                             return true;
                         }
@@ -4601,9 +4601,9 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     return false;
                 }
-                foreach (object obj2 in this.Bonds)
+                foreach (object bond in this.Bonds)
                 {
-                    if (((Bond) obj2).Order != Bond.BondTypeEnum.SINGLE)
+                    if (((Bond) bond).Order != Bond.BondTypeEnum.SINGLE)
                     {
                         return false;
                     }

@@ -575,14 +575,14 @@ namespace CALSARIX.Draw.Chemistry
             {
                 flipY = false;
             }
-            ArrayList list1 = BracketPointList1;
+            ArrayList bracketPoints1 = BracketPointList1;
 
             // flip the node
-            if (list1 != null)
+            if (bracketPoints1 != null)
             {
-                for (int i = 0; i < list1.Count; i++)
+                for (int i = 0; i < bracketPoints1.Count; i++)
                 {
-                    Point3d p = DrawUtil.GetPoint3dFromArrayList(list1, i);
+                    Point3d p = DrawUtil.GetPoint3dFromArrayList(bracketPoints1, i);
                     if (flipY)
                     {
                         // Reflection about centerVal: y becomes 2*centerVal - y. For example,
@@ -596,14 +596,14 @@ namespace CALSARIX.Draw.Chemistry
                 }
             }
 
-            ArrayList list2 = BracketPointList2;
+            ArrayList bracketPoints2 = BracketPointList2;
 
             // flip the node
-            if (list2 != null)
+            if (bracketPoints2 != null)
             {
-                for (int i = 0; i < list2.Count; i++)
+                for (int i = 0; i < bracketPoints2.Count; i++)
                 {
-                    Point3d p = DrawUtil.GetPoint3dFromArrayList(list2, i);
+                    Point3d p = DrawUtil.GetPoint3dFromArrayList(bracketPoints2, i);
                     if (flipY)
                     {
                         p.Translate(0, -(p.y - centerVal) * 2);

@@ -19,10 +19,10 @@ namespace CALSARIX.Draw.Chemistry.IO {
             // The first character of Group is skipped and the rest parsed; a non-number gives -1,
             // while an empty Group throws.
             get {
-                String num = Group.Substring(1);
+                String digits = Group.Substring(1);
                 int number = -1;
-                if (Int32.TryParse(num, out number)) {
-                    number = Int32.Parse(num);
+                if (Int32.TryParse(digits, out number)) {
+                    number = Int32.Parse(digits);
                 }
                 return number;
             }
@@ -36,10 +36,10 @@ namespace CALSARIX.Draw.Chemistry.IO {
                 if (string.IsNullOrEmpty(IfThenGroup)) {
                     return 0;
                 }
-                String num = IfThenGroup.Substring(1);
+                String digits = IfThenGroup.Substring(1);
                 int number = 0;
-                if (Int32.TryParse(num, out number)) {
-                    number = Int32.Parse(num);
+                if (Int32.TryParse(digits, out number)) {
+                    number = Int32.Parse(digits);
                 }
                 return number;
             }

@@ -561,10 +561,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 				StringBuilder strb = new StringBuilder();
 				foreach (object obj in p)
 				{
-					object obj2 = obj;
-					if (obj2 is string) 
-						obj2 = "\"" + obj + "\""; 
-					strb.AppendFormat("{0} ", obj2);
+					object written = obj;
+					if (written is string) 
+						written = "\"" + obj + "\""; 
+					strb.AppendFormat("{0} ", written);
 				}
 				((TextWriter)writer).WriteLine("${0}: {1}", property.ToString("F"), strb.ToString());
 			}
