@@ -1236,15 +1236,15 @@ namespace CALSARIX.Draw.Chemistry {
             if (_basisList.Count == 3) //3 atoms/feature
             {
                 ArrayList coords = new ArrayList(3); //list to hold point coordinates
-                foreach (Node obj in _basisList)
+                foreach (Node basisObject in _basisList)
                 {
-                    if (obj is Atom)
+                    if (basisObject is Atom)
                     {
-                        coords.Add(((Atom)obj).Xyz);
+                        coords.Add(((Atom)basisObject).Xyz);
                     }
-                    else if (obj is Feature3D)
+                    else if (basisObject is Feature3D)
                     {
-                        coords.Add(((Feature3D)obj).xyz);
+                        coords.Add(((Feature3D)basisObject).xyz);
                     }
                 } //foreach
                 //calculate angle
@@ -1317,17 +1317,17 @@ namespace CALSARIX.Draw.Chemistry {
             {
                 Feature3D plane = null;
                 Feature3D normal = null;
-                foreach (Node obj in _basisList)
+                foreach (Node basisObject in _basisList)
                 {
-                    if (obj is Feature3D)
+                    if (basisObject is Feature3D)
                     {
-                        if ((obj as Feature3D).IsLine || (obj as Feature3D).IsNormal)
+                        if ((basisObject as Feature3D).IsLine || (basisObject as Feature3D).IsNormal)
                         {
-                            normal = (obj as Feature3D);
+                            normal = (basisObject as Feature3D);
                         }
-                        else if ((obj as Feature3D).IsPlane)
+                        else if ((basisObject as Feature3D).IsPlane)
                         {
-                            plane = (obj as Feature3D);
+                            plane = (basisObject as Feature3D);
                         }
                     }
 

@@ -945,8 +945,8 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         for (int i = 0; i < children.Count; i++)
                         {
-                            ChemObject obj = (ChemObject)children[i];
-                            center.Add(obj.Xyz);
+                            ChemObject child = (ChemObject)children[i];
+                            center.Add(child.Xyz);
                             count++;
                         }
                     }
@@ -999,10 +999,10 @@ namespace CALSARIX.Draw.Chemistry
                     {
                         for (int i = 0; i < children.Count; i++)
                         {
-                            ChemObject obj = (ChemObject)children[i];
-                            if (obj.Xyz != null)
+                            ChemObject child = (ChemObject)children[i];
+                            if (child.Xyz != null)
                             {
-                                center.Add(obj.Xyz);
+                                center.Add(child.Xyz);
                                 count++;
                             }
                         }
@@ -1013,9 +1013,9 @@ namespace CALSARIX.Draw.Chemistry
                     ArrayList children = this.GetChildrenOfType(type);
                     if (children != null && children.Count > 0)
                     {
-                        foreach (GraphicsObject obj in children)
+                        foreach (GraphicsObject child in children)
                         {
-                            center.Add(obj.ObjectCenter);
+                            center.Add(child.ObjectCenter);
                             count++;
                         }
                     }

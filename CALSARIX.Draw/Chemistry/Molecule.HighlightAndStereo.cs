@@ -721,8 +721,8 @@ namespace CALSARIX.Draw.Chemistry
                     for (int i = 0, len = children.Count; i < len; i++)
                     {
                         // Every entry must be a ChemObject, or the cast throws.
-                        ChemObject obj = (ChemObject)children[i];
-                        highlightInfo.AddChild(obj);
+                        ChemObject child = (ChemObject)children[i];
+                        highlightInfo.AddChild(child);
                     }
                 }
             }
@@ -748,8 +748,8 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     for (int i = 0, len = children.Count; i < len; i++)
                     {
-                        ChemObject obj = (ChemObject)children[i];
-                        highlightInfo.RemoveChild(obj);
+                        ChemObject child = (ChemObject)children[i];
+                        highlightInfo.RemoveChild(child);
                     }
                 }
             }

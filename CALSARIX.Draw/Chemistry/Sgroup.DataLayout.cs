@@ -68,9 +68,9 @@ namespace CALSARIX.Draw.Chemistry
         list = list.Clone() as ArrayList;
         for (int i = 0; i < list.Count; i++)
         {
-          object obj = list[i];
-          if (obj is ArrayList)
-            list[i] = (obj as ArrayList).Clone();
+          object entry = list[i];
+          if (entry is ArrayList)
+            list[i] = (entry as ArrayList).Clone();
         }
 
         // An entry is looked up first at the top level. Only if it is not there are the nested
@@ -81,13 +81,13 @@ namespace CALSARIX.Draw.Chemistry
         {
           for (int i = 0; i < list.Count; i++)
           {
-            object obj = list[i];
-            if (obj is ArrayList)
+            object entry = list[i];
+            if (entry is ArrayList)
             {
-              index = (obj as ArrayList).IndexOf(estrangedChild);
+              index = (entry as ArrayList).IndexOf(estrangedChild);
               if (index >= 0)
               {
-                (obj as ArrayList).RemoveAt(index);
+                (entry as ArrayList).RemoveAt(index);
                 break;
               }
             }

@@ -398,9 +398,9 @@ namespace CALSARIX.Draw.Chemistry
 
             if (fragments != null)
             {
-                foreach (object obj in fragments)
+                foreach (object fragment in fragments)
                 {
-                    if (SenseAntisenseSequenceConversion((Fragment)obj))
+                    if (SenseAntisenseSequenceConversion((Fragment)fragment))
                     {
                         ret = true;
                     }

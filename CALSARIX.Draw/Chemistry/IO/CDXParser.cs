@@ -410,15 +410,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 {
                     // Children are given the page's parent id, not the page id, so they attach to
                     // the enclosing fragment.
-                    var obj = ReadObject(binaryReader, tag, parentId);
-                    if (obj != null)
+                    var child = ReadObject(binaryReader, tag, parentId);
+                    if (child != null)
                     {
                         
-                        obj.Offset(graphics.BoundingRect.Location);
+                        child.Offset(graphics.BoundingRect.Location);
 
-                        if (obj is CDXFragment && (obj as CDXFragment).GroupType == CDXGroupType.Group)
+                        if (child is CDXFragment && (child as CDXFragment).GroupType == CDXGroupType.Group)
                         {
-                            OffsetChilds(obj as CDXFragment, graphics.BoundingRect.Location);
+                            OffsetChilds(child as CDXFragment, graphics.BoundingRect.Location);
                         }
                     }
                 }
@@ -3708,9 +3708,9 @@ namespace CALSARIX.Draw.Chemistry.IO
         /// </summary>
         private void ProcessCrossedBonds()
         {
-            foreach (CDXObject obj in fragments)
+            foreach (CDXObject fragment in fragments)
             {
-                foreach (CDXBond bond in (obj as CDXFragment).Bonds)
+                foreach (CDXBond bond in (fragment as CDXFragment).Bonds)
                 {
                     if (bond.CrossBonds.Count > 0)
                     {
@@ -3729,9 +3729,9 @@ namespace CALSARIX.Draw.Chemistry.IO
 
         private CDXBond GetCDXBond(uint id)
         {
-            foreach (CDXObject obj in fragments)
+            foreach (CDXObject fragment in fragments)
             {
-                foreach (CDXBond bond in (obj as CDXFragment).Bonds)
+                foreach (CDXBond bond in (fragment as CDXFragment).Bonds)
                 {
                     if (bond.ID == id)
                     {
@@ -3927,9 +3927,9 @@ namespace CALSARIX.Draw.Chemistry.IO
             CDXNode fragmentNode = null;
 
             //find the attached atoms to sgroup
-            foreach (CDXObject obj in fragments)
+            foreach (CDXObject fragment in fragments)
             {
-                foreach (CDXNode node in (obj as CDXFragment).Nodes)
+                foreach (CDXNode node in (fragment as CDXFragment).Nodes)
                 {
                     if ((int)node.ID == fragmentNodeID)
                     {
@@ -4028,9 +4028,9 @@ namespace CALSARIX.Draw.Chemistry.IO
                 return null;
             }
 
-            foreach (CDXObject obj in fragments)
+            foreach (CDXObject fragment in fragments)
             {
-                foreach (CDXNode node in (obj as CDXFragment).Nodes)
+                foreach (CDXNode node in (fragment as CDXFragment).Nodes)
                 {
                     if (node.ID == cdxFragment.ParentID)
                     {
@@ -4089,9 +4089,9 @@ namespace CALSARIX.Draw.Chemistry.IO
             }
 
             //find node and check;
-            foreach (CDXObject obj in fragments)
+            foreach (CDXObject fragment in fragments)
             {
-                foreach (CDXNode node in (obj as CDXFragment).Nodes)
+                foreach (CDXNode node in (fragment as CDXFragment).Nodes)
                 {
                     if (node.IsFragmentNode())
                     {
@@ -4188,11 +4188,11 @@ namespace CALSARIX.Draw.Chemistry.IO
 
             foreach (uint objectId in cdxBracket.ObjectIDs)
             {
-                foreach (Atom obj in mol.Atoms)
+                foreach (Atom atom in mol.Atoms)
                 {
-                    if (obj.RefId == objectId)
+                    if (atom.RefId == objectId)
                     {
-                        atomList.Add(obj);
+                        atomList.Add(atom);
                     }
                 }
             }

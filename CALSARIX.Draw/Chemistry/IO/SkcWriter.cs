@@ -515,17 +515,17 @@ namespace CALSARIX.Draw.Chemistry.IO
                 if (writesize)
                 {
                     Int16 size = 0;
-                    foreach (object obj in p)
+                    foreach (object value in p)
                     {
-                        if ((obj as string) != null)
+                        if ((value as string) != null)
                         {
                             // A string takes one length byte plus one byte per character, which
                             // matches the loop at 512 that writes each char truncated to one byte.
-                            size += (Int16)(1 + (obj as string).Length);
+                            size += (Int16)(1 + (value as string).Length);
                         }
                         else
                         {
-                            System.Type objtype = obj.GetType();
+                            System.Type objtype = value.GetType();
                             // For any other type, Marshal.SizeOf gives its byte count: bool counts
                             // as 4 here, while BinaryWriter writes it as 1.
                             size += (Int16)System.Runtime.InteropServices.Marshal.SizeOf(objtype);
@@ -533,23 +533,23 @@ namespace CALSARIX.Draw.Chemistry.IO
                     }
                     ((BinaryWriter)writer).Write((Int16)(sizeofshort + size));
                 }
-                foreach (object obj in p)
+                foreach (object value in p)
                 {
-                    if (obj is bool) 
-						((BinaryWriter)writer).Write((bool)obj);
-                    else if (obj is Int16) 
-						((BinaryWriter)writer).Write((Int16)obj);
-					else if (obj is System.Int32) 
-						((BinaryWriter)writer).Write((System.Int32)obj);
-					else if (obj is float) 
-						((BinaryWriter)writer).Write((float)obj);
-					else if (obj is Byte) 
-						((BinaryWriter)writer).Write((Byte)obj);
-					else if (obj is System.UInt32) 
-						((BinaryWriter)writer).Write((System.UInt32)obj);
-					else if (obj is string) 
+                    if (value is bool) 
+						((BinaryWriter)writer).Write((bool)value);
+                    else if (value is Int16) 
+						((BinaryWriter)writer).Write((Int16)value);
+					else if (value is System.Int32) 
+						((BinaryWriter)writer).Write((System.Int32)value);
+					else if (value is float) 
+						((BinaryWriter)writer).Write((float)value);
+					else if (value is Byte) 
+						((BinaryWriter)writer).Write((Byte)value);
+					else if (value is System.UInt32) 
+						((BinaryWriter)writer).Write((System.UInt32)value);
+					else if (value is string) 
 					{
-						string s = (string)obj;
+						string s = (string)value;
 						((BinaryWriter)writer).Write((byte)s.Length);
 						for (int i = 0; i < s.Length; i++)
 							((BinaryWriter)writer).Write((byte)s[i]);
@@ -559,11 +559,11 @@ namespace CALSARIX.Draw.Chemistry.IO
 			else if (WriterMode == Mode.Text)
 			{
 				StringBuilder strb = new StringBuilder();
-				foreach (object obj in p)
+				foreach (object value in p)
 				{
-					object written = obj;
+					object written = value;
 					if (written is string) 
-						written = "\"" + obj + "\""; 
+						written = "\"" + value + "\""; 
 					strb.AppendFormat("{0} ", written);
 				}
 				((TextWriter)writer).WriteLine("${0}: {1}", property.ToString("F"), strb.ToString());

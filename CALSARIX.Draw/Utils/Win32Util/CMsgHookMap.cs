@@ -123,9 +123,9 @@ namespace CALSARIX.Draw.Utils.Win32Util
             // A zero handle always yields null.
             if (handle != IntPtr.Zero)
             {
-                Object obj = mapHwndToHook[handle];
-                if (obj != null)
-                    pNativeHook = obj as CMyNativeHook;
+                Object hook = mapHwndToHook[handle];
+                if (hook != null)
+                    pNativeHook = hook as CMyNativeHook;
             }
 
             return pNativeHook;
