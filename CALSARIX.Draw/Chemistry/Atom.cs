@@ -4616,22 +4616,22 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                ArrayList list = null;
+                ArrayList parents = null;
                 if (this.GetParentsOfType(OTYPE) != null)
                 {
                     foreach (Atom atom in this.GetParentsOfType(OTYPE))
                     {
                         if (((atom.MultiEndAtom && atom.MultiEndAtomDefined) && (atom.GetParent(Bond.OTYPE) != null)) && (((Bond) atom.GetParent(Bond.OTYPE)).MultiEndPoints == Bond.MultiEndPointsEnum.ANY))
                         {
-                            if (list == null)
+                            if (parents == null)
                             {
-                                list = new ArrayList();
+                                parents = new ArrayList();
                             }
-                            list.Add(atom);
+                            parents.Add(atom);
                         }
                     }
                 }
-                return list;
+                return parents;
             }
         }
         //查找连线型MultiEndPoints 的所有父节点
@@ -4639,22 +4639,22 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                ArrayList list = null;
+                ArrayList parents = null;
                 if (this.GetParentsOfType(OTYPE) != null)
                 {
                     foreach (Atom atom in this.GetParentsOfType(OTYPE))
                     {
                         if (((atom.MultiEndAtom && atom.MultiEndAtomDefined) && (atom.GetParent(Bond.OTYPE) != null)) && (((Bond) atom.GetParent(Bond.OTYPE)).MultiEndPoints == Bond.MultiEndPointsEnum.ALL))
                         {
-                            if (list == null)
+                            if (parents == null)
                             {
-                                list = new ArrayList();
+                                parents = new ArrayList();
                             }
-                            list.Add(atom);
+                            parents.Add(atom);
                         }
                     }
                 }
-                return list;
+                return parents;
             }
         }
         //返回一个连线型类型的MultiEndPoints
@@ -4677,22 +4677,22 @@ namespace CALSARIX.Draw.Chemistry
         {
             get
             {
-                ArrayList list = null;
+                ArrayList parents = null;
                 if (this.GetParentsOfType(OTYPE) != null)
                 {
                     foreach (Atom atom in this.GetParentsOfType(OTYPE))
                     {
                         if (atom.MultiEndAtom && atom.MultiEndAtomDefined)
                         {
-                            if (list == null)
+                            if (parents == null)
                             {
-                                list = new ArrayList();
+                                parents = new ArrayList();
                             }
-                            list.Add(atom);
+                            parents.Add(atom);
                         }
                     }
                 }
-                return list;
+                return parents;
             }
         }
 

@@ -2085,35 +2085,35 @@ namespace CALSARIX.Draw.Chemistry
 
                     if (bObjs != null)
                     {
-                        ArrayList list = new ArrayList();
+                        ArrayList touchedFragments = new ArrayList();
                         foreach (Node n in bObjs)
                         {
                             Fragment f = n.GetParentInGivenParent(Fragment.OTYPE, molecule) as Fragment;
                             // only place the frag once into the list
-                            if (f != null && !list.Contains(f))
+                            if (f != null && !touchedFragments.Contains(f))
                             {
-                                list.Add(f);
+                                touchedFragments.Add(f);
                             }
                         }
 
                         // All fragments touched by a feature are merged into the first one found.
                         // The loop runs backwards with a bounds check because merging can change
                         // the list.
-                        if (list.Count > 1)
+                        if (touchedFragments.Count > 1)
                         {
-                            Fragment dominantFragment = list[0] as Fragment;
-                            for (int i = list.Count - 1; i >= 1; i--)
+                            Fragment dominantFragment = touchedFragments[0] as Fragment;
+                            for (int i = touchedFragments.Count - 1; i >= 1; i--)
                             {
-                                if (i < list.Count)
+                                if (i < touchedFragments.Count)
                                 {
-                                    Fragment f = list[i] as Fragment;
+                                    Fragment f = touchedFragments[i] as Fragment;
                                     AddFragment(dominantFragment, f);
                                 }
                             }
                         }
-                        if (list.Count >= 1)
+                        if (touchedFragments.Count >= 1)
                         {
-                            Fragment dominantFragment = list[0] as Fragment;
+                            Fragment dominantFragment = touchedFragments[0] as Fragment;
                             Node parent = obj.GetParentInGivenParent(Fragment.OTYPE, molecule);
                             // The feature is moved only when it is not already owned by the main
                             // fragment, and it is removed from any previous owner.

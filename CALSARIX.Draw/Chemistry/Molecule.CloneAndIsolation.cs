@@ -444,10 +444,10 @@ namespace CALSARIX.Draw.Chemistry
                             Sgroup sg = (Sgroup)sgroups[i];
                             if (sg.IsAbbreviationWithAttachmentInfo() && sg.AtomCount > 1)
                             {
-                                ArrayList list = sg.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
-                                if (list != null && list.Count > 0)
+                                ArrayList attachmentPoints = sg.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
+                                if (attachmentPoints != null && attachmentPoints.Count > 0)
                                 {
-                                    foreach (AttachmentPointSgroup attach in list)
+                                    foreach (AttachmentPointSgroup attach in attachmentPoints)
                                     {
                                         attach.RemoveOrphanAttachmentOrders();
                                         if (attach.AttachmentAtom != null)

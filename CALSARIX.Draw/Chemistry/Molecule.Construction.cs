@@ -438,16 +438,16 @@ namespace CALSARIX.Draw.Chemistry
 
 		public virtual Atom FindNearestAtom(Point3d p)
 		{
-			ArrayList list = GetChildrenOfType(Atom.OTYPE);
+			ArrayList atoms = GetChildrenOfType(Atom.OTYPE);
             Atom result = null;
             double dist = double.PositiveInfinity;
 
-            if (list != null)
+            if (atoms != null)
             {
-				int count = list.Count;
+				int count = atoms.Count;
 				for (int i = 0; i < count; i++)
 				{
-					Atom testatom = (Atom)list[i];
+					Atom testatom = (Atom)atoms[i];
 					// An atom lying exactly at p is skipped, so a search from an atom's own
 					// position returns some other atom. Atoms hidden in a contracted abbreviation
 					// are never returned. Compares squared 3D distances.
@@ -503,16 +503,16 @@ namespace CALSARIX.Draw.Chemistry
 
 		public virtual Atom FindNearestAtom2D(Point3d p)
 		{
-            ArrayList list = GetChildrenOfType(Atom.OTYPE);
+            ArrayList atoms = GetChildrenOfType(Atom.OTYPE);
             Atom result = null;
             double dist = double.PositiveInfinity;
 
-            if (list != null)
+            if (atoms != null)
             {
-				int count = list.Count;
+				int count = atoms.Count;
 				for (int i = 0; i < count; i++)
 				{
-					Atom testatom = (Atom)list[i];
+					Atom testatom = (Atom)atoms[i];
 					Point3d testPoint = testatom.Xyz;
 					if (testPoint != p)
 					{

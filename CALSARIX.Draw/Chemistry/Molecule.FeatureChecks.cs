@@ -129,10 +129,10 @@ namespace CALSARIX.Draw.Chemistry
         /// <returns></returns>
         public StereoGroup GetStereoGroup(StereoGroup.StereoGroupType type, int number)
         {
-            ArrayList list = GetChildrenOfType(StereoGroup.OTYPE);
-            if (list != null)
+            ArrayList stereoGroups = GetChildrenOfType(StereoGroup.OTYPE);
+            if (stereoGroups != null)
             {
-                foreach (StereoGroup child in list)
+                foreach (StereoGroup child in stereoGroups)
                 {
                     // The first StereoGroup matching both type and number is returned.
                     if (child.Type == type && child.Number == number)
@@ -560,9 +560,9 @@ namespace CALSARIX.Draw.Chemistry
                 {
                     foreach (Atom atom in Atoms)
                     {
-                        ArrayList list = atom.GetArrayListProperty(Atom.ATOMNAMELIST);
+                        ArrayList atomNames = atom.GetArrayListProperty(Atom.ATOMNAMELIST);
                         // More than 16 names needs V3000: 16 still fits, 17 does not.
-                        if (list != null && list.Count > 16)
+                        if (atomNames != null && atomNames.Count > 16)
                         {
                             return true;
                         }
@@ -1114,16 +1114,16 @@ namespace CALSARIX.Draw.Chemistry
         public virtual Collection GetCollection(string name, string subname)
         {
             Collection collection = null;
-            ArrayList list = GetChildrenOfType(Collection.OTYPE);
-            if (list != null)
+            ArrayList collections = GetChildrenOfType(Collection.OTYPE);
+            if (collections != null)
             {
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < collections.Count; i++)
                 {
                     // name and subname must not be null, since Equals is called on them. Matching
                     // is exact and the first match wins.
-                    if (name.Equals(((Collection)list[i]).Name) && subname.Equals(((Collection)list[i]).SubName))
+                    if (name.Equals(((Collection)collections[i]).Name) && subname.Equals(((Collection)collections[i]).SubName))
                     {
-                        collection = (Collection)list[i];
+                        collection = (Collection)collections[i];
                         break;
                     }
                 }
@@ -1143,19 +1143,19 @@ namespace CALSARIX.Draw.Chemistry
             // The list is created only on the first match, so the result is null when nothing
             // matches.
             ArrayList aList = null;
-            ArrayList list = GetChildrenOfType(Collection.OTYPE);
-            if (list != null)
+            ArrayList collections = GetChildrenOfType(Collection.OTYPE);
+            if (collections != null)
             {
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < collections.Count; i++)
                 {
                     // SubName only has to start with subname; Name must match exactly.
-                    if (name.Equals(((Collection)list[i]).Name) && ((Collection)list[i]).SubName.StartsWith(subname))
+                    if (name.Equals(((Collection)collections[i]).Name) && ((Collection)collections[i]).SubName.StartsWith(subname))
                     {
                         if (aList == null)
                         {
                             aList = new ArrayList();
                         }
-                        aList.Add(list[i]);
+                        aList.Add(collections[i]);
                     }
                 }
             }
@@ -1172,13 +1172,13 @@ namespace CALSARIX.Draw.Chemistry
         /// <returns></returns>
         public virtual void RemoveCollection(string name, string subname)
         {
-            ArrayList list = GetCollections(name, subname);
-            if (list != null)
+            ArrayList collections = GetCollections(name, subname);
+            if (collections != null)
             {
                 // The matches are destroyed from the end of the found list backwards.
-                for (int i = list.Count - 1; i >= 0; i--)
+                for (int i = collections.Count - 1; i >= 0; i--)
                 {
-                    ((Collection)list[i]).Destroy();
+                    ((Collection)collections[i]).Destroy();
                 }
             }
         }

@@ -1281,14 +1281,14 @@ namespace CALSARIX.Draw.Chemistry
 	public virtual bool IsRgroupDefined(int rgroupnum)
 	{
 		bool retval = false;
-		ArrayList list = Rgroups;
+		ArrayList rgroups = Rgroups;
 
-		if (list != null)
+		if (rgroups != null)
 		{
-			int size = list.Count;
+			int size = rgroups.Count;
 			for (int i = 0; i < size; i++)
 			{
-				if ( ((Rgroup)list[i]).Number == rgroupnum ) 
+				if ( ((Rgroup)rgroups[i]).Number == rgroupnum ) 
 				{
 					retval = true;
 					break;

@@ -337,9 +337,9 @@ namespace CALSARIX.Draw.Chemistry
             ArrayList attachList = GetChildrenOfType(AttachmentPointSgroup.OTYPE);
             if (attachList != null && attachList.Count > 0)
             {
-                ArrayList list = attachList.Clone() as ArrayList;
-                list.Sort(new AttachSgroupComparer());
-                foreach (AttachmentPointSgroup attachSgroup in list)
+                ArrayList sortedAttachments = attachList.Clone() as ArrayList;
+                sortedAttachments.Sort(new AttachSgroupComparer());
+                foreach (AttachmentPointSgroup attachSgroup in sortedAttachments)
                 {
                     names.Add(attachSgroup.AttachmentAtom);
                 }

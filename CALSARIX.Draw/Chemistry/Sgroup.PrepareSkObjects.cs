@@ -214,9 +214,9 @@ namespace CALSARIX.Draw.Chemistry
                 this.crossingBonds = new System.Collections.ArrayList();
                 this.crossingAtoms = new System.Collections.ArrayList();
                 this.crossingAtchs = new System.Collections.ArrayList();
-                System.Collections.ArrayList list = GetChildrenOfType(Atom.OTYPE);
+                System.Collections.ArrayList abbrevAtoms = GetChildrenOfType(Atom.OTYPE);
                 System.Collections.ArrayList fList = new System.Collections.ArrayList();
-                foreach (Atom atom in list)
+                foreach (Atom atom in abbrevAtoms)
                 {
                     // fList gets each distinct direct parent of the abbreviation's atoms, once.
                     if (!fList.Contains(atom.CNode))

@@ -225,10 +225,10 @@ namespace CALSARIX.Draw.Chemistry
 								SequenceUnit unitcysteine = unitList[i];
 								if ((unitcysteine != null) && (unitcysteine.GetDisulfide() != null))
 								{
-									ArrayList list = unitcysteine.GetParentsOfType(Disulfide.OTYPE);
-									if (list != null)
-										for (int k = list.Count - 1; k >= 0; k--)
-											(list[k] as Disulfide).Destroy();
+									ArrayList disulfides = unitcysteine.GetParentsOfType(Disulfide.OTYPE);
+									if (disulfides != null)
+										for (int k = disulfides.Count - 1; k >= 0; k--)
+											(disulfides[k] as Disulfide).Destroy();
 								}
 							}
 						}
@@ -346,13 +346,13 @@ namespace CALSARIX.Draw.Chemistry
 
 		public int GetNextAttachmentGroupID()
 		{
-			ArrayList list = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
+			ArrayList attachmentPoints = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
 			// The search starts from 65, so a result below 67 is never returned even when the
 			// residue has no attachment points or only lower IDs.
 			int id = 65;
-			if (list != null)
+			if (attachmentPoints != null)
 			{
-				foreach (AttachmentPointSgroup asg in list)
+				foreach (AttachmentPointSgroup asg in attachmentPoints)
 				{
 					if (id < asg.LeavingGroupID)
 					{
@@ -396,10 +396,10 @@ namespace CALSARIX.Draw.Chemistry
 		// finds the residue cross-linked to this one
 		public Sgroup GetOtherCrosslinkedResidue()
 		{
-			ArrayList list = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
-			if (list != null)
+			ArrayList attachmentPoints = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
+			if (attachmentPoints != null)
 			{
-				foreach (AttachmentPointSgroup asg in list)
+				foreach (AttachmentPointSgroup asg in attachmentPoints)
 				{
 					if ((asg.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) && (asg.AtomCount > 1))
 					{
@@ -514,10 +514,10 @@ namespace CALSARIX.Draw.Chemistry
 		public ArrayList GetListOfCrosslinkedResidue()
 		{
 			ArrayList residues = null;
-			ArrayList list = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
-			if (list != null)
+			ArrayList attachmentPoints = this.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
+			if (attachmentPoints != null)
 			{
-				foreach (AttachmentPointSgroup asg in list)
+				foreach (AttachmentPointSgroup asg in attachmentPoints)
 				{
 					if ((asg.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross) && (asg.AtomCount > 1))
 					{

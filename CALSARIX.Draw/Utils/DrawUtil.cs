@@ -225,9 +225,9 @@ namespace CALSARIX.Draw.Utils
         /// <summary>The molecules read from the dragged structure files (unreadable files are skipped).</summary>
         public static List<Molecule> GetMoleculesFromEvent(DragEventArgs e)
         {
-            List<Molecule> list = new List<Molecule>();
+            List<Molecule> molecules = new List<Molecule>();
             string[] files = DroppedFiles(e);
-            if (files == null) return list;
+            if (files == null) return molecules;
             MoleculeIO io = new MoleculeIO(PTable.DefaultPTableHolder);
             foreach (string f in files)
             {
@@ -236,10 +236,10 @@ namespace CALSARIX.Draw.Utils
                 if (m != null)
                 {
                     if (string.IsNullOrEmpty(m.Name)) m.Name = Path.GetFileNameWithoutExtension(f);
-                    list.Add(m);
+                    molecules.Add(m);
                 }
             }
-            return list;
+            return molecules;
         }
 
         #endregion

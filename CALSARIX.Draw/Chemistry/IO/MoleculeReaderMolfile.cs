@@ -521,12 +521,12 @@ namespace CALSARIX.Draw.Chemistry.IO
 							Atom atom = (Atom)atomList[j];
 							if (atom != null)
 							{
-								ArrayList list = atom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
-								if (list != null)
+								ArrayList labelLocations = atom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
+								if (labelLocations != null)
 								{
-									for (int k = 0; k < list.Count; k++)
+									for (int k = 0; k < labelLocations.Count; k++)
 									{
-										if (DrawUtil.GetIntFromArrayList(list, k) == rgNum)
+										if (DrawUtil.GetIntFromArrayList(labelLocations, k) == rgNum)
 										{
 											rg.AttachmentCount = atom.BondCount;
 										}
@@ -2293,8 +2293,8 @@ namespace CALSARIX.Draw.Chemistry.IO
 				// read in from the original, there may be a discrepancy between 
 				// src node and rgroup map names.  Eg: C instead of C1
 				string rgroupName = (string) atom.GetProperty(Atom.NAME);
-				ArrayList list = atom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
-				if (list != null && list.Count > 0)
+				ArrayList labelLocations = atom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
+				if (labelLocations != null && labelLocations.Count > 0)
 				{
 					rgroupName = rgroupName + "R" + value;
 				}
