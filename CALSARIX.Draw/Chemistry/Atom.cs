@@ -1184,8 +1184,8 @@ namespace CALSARIX.Draw.Chemistry
             // in 3..7. Example: type 30 gives 32 mod 8 = 0, so it is not accepted here.
             if (((this.Charge != 0) && (type > 20)) && (PTable.AtomCalcPtGroup(this) == 2))
             {
-                int num4 = Math.Abs((Math.Max(this.Type, 0) + 2) % 8);
-                if ((num4 >= 3) && (num4 <= 7))
+                int remainder = Math.Abs((Math.Max(this.Type, 0) + 2) % 8);
+                if ((remainder >= 3) && (remainder <= 7))
                 {
                     return true;
                 }

@@ -515,8 +515,8 @@ namespace CALSARIX.Draw.Chemistry
                     }
                     catch (Exception ex)
                     {
-                        string str = "error in stringToArrayList. String was *" + val + "* id was *" + value + "*";
-                        Log.Error(ex, str);
+                        string message = "error in stringToArrayList. String was *" + val + "* id was *" + value + "*";
+                        Log.Error(ex, message);
                         throw ex;
                     }
                 }

@@ -291,8 +291,8 @@ namespace CALSARIX.Draw.Chemistry
 							thatBond.Order = Bond.BondTypeEnum.SINGLE;
 						}
 						
-						int size2 = rings.Count;
-						for (int i = 0; i < size2; i++) 
+						int ringCount = rings.Count;
+						for (int i = 0; i < ringCount; i++) 
 						{
 							Ring r2 = (Ring)rings[i];
 							if (r != r2) 

@@ -99,10 +99,10 @@ namespace CALSARIX.Draw.Chemistry
 
 					// FieldType must not be null here. "N" is written as 1, "F" as 2 and "T" as 3.
 					// Empty or any other value is written as 4.
-					string str = this.FieldType;
+					string fieldType = this.FieldType;
 					//0:Name,1:Numeric 2:Formatted 3:Textnode:4 beginning with D skc:DatasetDescription
-					if(str.Length > 0){
-						switch(str){
+					if(fieldType.Length > 0){
+						switch(fieldType){
 							case "N":
 								w.WriteByteProperty(SkcWriter.SkPropertiesType.DataSgrpFieldType, 1);
 								break;

@@ -504,9 +504,9 @@ namespace CALSARIX.Draw.Chemistry.IO
                 message.AppendLine("Unsupported properties:");
             }
 
-            foreach (string str in unsupportedProperties)
+            foreach (string property in unsupportedProperties)
             {
-                message.AppendLine("  " + str);
+                message.AppendLine("  " + property);
             }
 
             return message.ToString();

@@ -602,15 +602,15 @@ namespace CALSARIX.Draw.Chemistry.IO
                 bool valid = true;
                 // The validity check runs on the generated HELM, not on the molecule, so a
                 // conversion that dropped information is caught here.
-                string str = CaldaDexAPIHelper.CheckForValidHelm(helmString, out valid);
+                string helmError = CaldaDexAPIHelper.CheckForValidHelm(helmString, out valid);
                 // A message alone does not throw; an exception is raised only when a message is
                 // present and valid is false. A false result with an empty message returns the
                 // HELM string unchanged.
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(helmError))
                 {
                     if (!valid)
                     {
-                        throw new ApplicationException(str);
+                        throw new ApplicationException(helmError);
                     }
                 }
             }

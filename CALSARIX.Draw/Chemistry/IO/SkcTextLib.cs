@@ -276,13 +276,13 @@ namespace CALSARIX.Draw.Chemistry.IO
                                         catch
                                         {
                                             // Non-ASCII: use the current encoding
-                                            var str = Encoding.Unicode.GetBytes(greek);
+                                            var unicodeBytes = Encoding.Unicode.GetBytes(greek);
                                             // Only the first two Unicode bytes, that is one UTF-16
                                             // unit, are converted.
-                                            var arr = Encoding.Convert(Encoding.Unicode, this.context.GetCurrentEncoding(), str, 0, 2);
-                                            for (int j = 0; j < arr.Length; j++)
+                                            var encodedBytes = Encoding.Convert(Encoding.Unicode, this.context.GetCurrentEncoding(), unicodeBytes, 0, 2);
+                                            for (int j = 0; j < encodedBytes.Length; j++)
                                             {
-                                                var tmp = arr[j];
+                                                var tmp = encodedBytes[j];
                                                 ab.Add(tmp);
                                             }
                                         }

@@ -731,10 +731,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 				WritePropertyTag(property);
 				// The length prefix is one byte, so only the first 256 possible lengths are stored
 				// exactly.
-				byte[] str = DrawUtil.Encoding.GetBytes(s);
-				((BinaryWriter)writer).Write((Int16)(sizeofshort + sizeofbyte + sizeofbyte * str.Length));
-				((BinaryWriter)writer).Write((byte)str.Length);
-				((BinaryWriter)writer).Write(str);
+				byte[] bytes = DrawUtil.Encoding.GetBytes(s);
+				((BinaryWriter)writer).Write((Int16)(sizeofshort + sizeofbyte + sizeofbyte * bytes.Length));
+				((BinaryWriter)writer).Write((byte)bytes.Length);
+				((BinaryWriter)writer).Write(bytes);
 			}
 			else if (WriterMode == Mode.Text)
 			{
