@@ -1201,10 +1201,10 @@ namespace CALSARIX.Draw.Chemistry
 			{
 				ans = true; // when last atom killed : destroy bond as well
 				int ct = 0;
-				ArrayList temp = lostChild.GetParentsOfType(Bond.OTYPE);
-				if (temp != null)
+				ArrayList parentBonds = lostChild.GetParentsOfType(Bond.OTYPE);
+				if (parentBonds != null)
 				{
-					foreach (Bond b in temp)
+					foreach (Bond b in parentBonds)
 					{
 						if (b != this)
 						{
@@ -1215,10 +1215,10 @@ namespace CALSARIX.Draw.Chemistry
 				}
 				foreach (Atom a1 in this.Atoms)
 				{
-					temp = a1.GetParentsOfType(Bond.OTYPE);
-					if (temp != null)
+					parentBonds = a1.GetParentsOfType(Bond.OTYPE);
+					if (parentBonds != null)
 					{
-						foreach (Bond b in temp)
+						foreach (Bond b in parentBonds)
 						{
 							if (b != this)
 							{

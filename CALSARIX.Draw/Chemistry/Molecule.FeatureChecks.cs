@@ -778,8 +778,8 @@ namespace CALSARIX.Draw.Chemistry
                 ArrayList fragments = this.GetChildrenOfType(Fragment.OTYPE);
                 if (fragments != null && fragments.Count > 0)
                 {
-                    ArrayList tmp = new ArrayList(fragments.Cast<Fragment>().Where(d => { return d.IsReagent; }).ToList());
-                    if (tmp != null && tmp.Count > 0)
+                    ArrayList reagents = new ArrayList(fragments.Cast<Fragment>().Where(d => { return d.IsReagent; }).ToList());
+                    if (reagents != null && reagents.Count > 0)
                     {
                         return true;
                     }

@@ -623,11 +623,11 @@ namespace CALSARIX.Draw.Chemistry
 				}
 				var vektor = new Point3d(leftEnd.LeavingAtom.Xyz);
 				vektor.Subtract(leftEnd.AttachmentAtom.Xyz);
-				double temp = vektor.y > 0 ? vektor.y : -vektor.y;
-				if (temp == 0)
+				double yDistance = vektor.y > 0 ? vektor.y : -vektor.y;
+				if (yDistance == 0)
 					return false;
 				else
-					return temp > yLimit;
+					return yDistance > yLimit;
 			}
 			return false;
 		}
@@ -644,11 +644,11 @@ namespace CALSARIX.Draw.Chemistry
 				}
 				var vektor = new Point3d(rightEnd.LeavingAtom.Xyz);
 				vektor.Subtract(rightEnd.AttachmentAtom.Xyz);
-				double temp = vektor.y > 0 ? vektor.y : -vektor.y;
-				if (temp == 0)
+				double yDistance = vektor.y > 0 ? vektor.y : -vektor.y;
+				if (yDistance == 0)
 					return false;
 				else
-					return temp > yLimit;
+					return yDistance > yLimit;
 			}
 			return false;
 		}

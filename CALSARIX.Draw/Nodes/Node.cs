@@ -1993,11 +1993,11 @@ namespace CALSARIX.Draw.Nodes {
 			}
 
 			if (propertyName == PROP_OBJECTTYPE) {
-				var tmp = TypeName;
+				var oldTypeName = TypeName;
 				TypeName = (NodeProperty) newPropertyValue;
 
 				if (UNDOABLE && isUndoable) {
-					undoManager.FireSetPropertyEvent(this, propertyName, tmp, newPropertyValue);
+					undoManager.FireSetPropertyEvent(this, propertyName, oldTypeName, newPropertyValue);
 				}
 			} else {
 				if (PropertiesHashtable == null) {

@@ -3096,46 +3096,46 @@ namespace CALSARIX.Draw.Chemistry.IO
 			if (sgroup != null)
 			{
 				// field description
-				string tmp = reader.GetCurLineSubString(readInBufferPtr, 30).Trim();
-				if (!tmp.Equals(string.Empty))
+				string field = reader.GetCurLineSubString(readInBufferPtr, 30).Trim();
+				if (!field.Equals(string.Empty))
 				{
-					if (tmp.Contains("SIDECHAIN:"))
+					if (field.Contains("SIDECHAIN:"))
 					{
-						sgroup.SetProperty(Sgroup.SIDECHAINORIENTATION, tmp.Substring(tmp.LastIndexOf(":")+1).Trim());
+						sgroup.SetProperty(Sgroup.SIDECHAINORIENTATION, field.Substring(field.LastIndexOf(":")+1).Trim());
 						sgroup.SetProperty(Sgroup.ISSIDECHAIN, true);
 					}
 					else
 					{
-						sgroup.SetProperty(Sgroup.FIELDDESCRIPTION, tmp);
+						sgroup.SetProperty(Sgroup.FIELDDESCRIPTION, field);
 					}
 				}
 				readInBufferPtr = readInBufferPtr + 30;
 				// field type
-				tmp = reader.GetCurLineSubString(readInBufferPtr, 2).Trim();
-				if (!tmp.Equals(string.Empty))
+				field = reader.GetCurLineSubString(readInBufferPtr, 2).Trim();
+				if (!field.Equals(string.Empty))
 				{
-					sgroup.SetProperty(Sgroup.FIELDTYPE, tmp);
+					sgroup.SetProperty(Sgroup.FIELDTYPE, field);
 				}
 				readInBufferPtr = readInBufferPtr + 2;
 				// property units
-				tmp = reader.GetCurLineSubString(readInBufferPtr, 20).Trim();
-				if (!tmp.Equals(string.Empty))
+				field = reader.GetCurLineSubString(readInBufferPtr, 20).Trim();
+				if (!field.Equals(string.Empty))
 				{
-					sgroup.SetProperty(Sgroup.FIELDUNIT, tmp);
+					sgroup.SetProperty(Sgroup.FIELDUNIT, field);
 				}
 				readInBufferPtr = readInBufferPtr + 20;
 				// query typ
-				tmp = reader.GetCurLineSubString(readInBufferPtr, 2).Trim();
-				if (!tmp.Equals(string.Empty))
+				field = reader.GetCurLineSubString(readInBufferPtr, 2).Trim();
+				if (!field.Equals(string.Empty))
 				{
-					sgroup.SetProperty(Sgroup.QUERYLINE, tmp);
+					sgroup.SetProperty(Sgroup.QUERYLINE, field);
 				}
 				readInBufferPtr = readInBufferPtr + 2;
 				// data operator
-				tmp = reader.GetCurLineSubString(readInBufferPtr, 10).Trim();
-				if (!tmp.Equals(string.Empty))
+				field = reader.GetCurLineSubString(readInBufferPtr, 10).Trim();
+				if (!field.Equals(string.Empty))
 				{
-					sgroup.SetProperty(Sgroup.DATAOPERATOR, tmp);
+					sgroup.SetProperty(Sgroup.DATAOPERATOR, field);
 				}
 			}
 		}
@@ -3146,8 +3146,8 @@ namespace CALSARIX.Draw.Chemistry.IO
 			Sgroup sgroup = GetSgroupOfNumberFromVector(sgroupsInMolfileOrder, index);
 			if (sgroup != null)
 			{
-				string tmp = sgroup.SuperatomClass;
-				sgroup.SuperatomClass = tmp + reader.GetCurLineSubString(10).Trim();
+				string superatomClass = sgroup.SuperatomClass;
+				sgroup.SuperatomClass = superatomClass + reader.GetCurLineSubString(10).Trim();
 			}
 		}
 

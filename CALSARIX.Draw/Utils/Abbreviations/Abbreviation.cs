@@ -519,10 +519,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                                             }
                                             else
                                             {
-                                                ArrayList tmp = new ArrayList();
-                                                tmp.Add((Abbreviation)_displayNameHash[anAbbreviation.DisplayName]);
-                                                tmp.Add(anAbbreviation);
-                                                _displayNameHash[anAbbreviation.DisplayName] = tmp;
+                                                ArrayList abbrevsWithName = new ArrayList();
+                                                abbrevsWithName.Add((Abbreviation)_displayNameHash[anAbbreviation.DisplayName]);
+                                                abbrevsWithName.Add(anAbbreviation);
+                                                _displayNameHash[anAbbreviation.DisplayName] = abbrevsWithName;
                                             }
                                         }
                                         else
@@ -541,10 +541,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                                                 }
                                                 else
                                                 {
-                                                    ArrayList tmp = new ArrayList();
-                                                    tmp.Add((string)_oneLetterHash[anAbbreviation.OneLetterDisplayName]);
-                                                    tmp.Add(anAbbreviation.DisplayName);
-                                                    _oneLetterHash[anAbbreviation.OneLetterDisplayName] = tmp;
+                                                    ArrayList namesWithLetter = new ArrayList();
+                                                    namesWithLetter.Add((string)_oneLetterHash[anAbbreviation.OneLetterDisplayName]);
+                                                    namesWithLetter.Add(anAbbreviation.DisplayName);
+                                                    _oneLetterHash[anAbbreviation.OneLetterDisplayName] = namesWithLetter;
                                                 }
                                             }
                                             else
@@ -599,10 +599,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                         }
                         else
                         {
-                            ArrayList tmp = new ArrayList();
-                            tmp.Add((Abbreviation)_displayNameHash[anAbbreviation.DisplayName]);
-                            tmp.Add(anAbbreviation);
-                            _displayNameHash[anAbbreviation.DisplayName] = tmp;
+                            ArrayList abbrevsWithName = new ArrayList();
+                            abbrevsWithName.Add((Abbreviation)_displayNameHash[anAbbreviation.DisplayName]);
+                            abbrevsWithName.Add(anAbbreviation);
+                            _displayNameHash[anAbbreviation.DisplayName] = abbrevsWithName;
                         }
                     }
                     else
@@ -621,10 +621,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                             }
                             else
                             {
-                                ArrayList tmp = new ArrayList();
-                                tmp.Add((string)_oneLetterHash[anAbbreviation.OneLetterDisplayName]);
-                                tmp.Add(anAbbreviation.DisplayName);
-                                _oneLetterHash[anAbbreviation.OneLetterDisplayName] = tmp;
+                                ArrayList namesWithLetter = new ArrayList();
+                                namesWithLetter.Add((string)_oneLetterHash[anAbbreviation.OneLetterDisplayName]);
+                                namesWithLetter.Add(anAbbreviation.DisplayName);
+                                _oneLetterHash[anAbbreviation.OneLetterDisplayName] = namesWithLetter;
                             }
                         }
                         else
@@ -696,10 +696,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                             }
                             else
                             {
-                                ArrayList tmp = new ArrayList();
-                                tmp.Add((Abbreviation)_displayNameHash[anAbbreviation.DisplayName]);
-                                tmp.Add(anAbbreviation);
-                                _displayNameHash[anAbbreviation.DisplayName] = tmp;
+                                ArrayList abbrevsWithName = new ArrayList();
+                                abbrevsWithName.Add((Abbreviation)_displayNameHash[anAbbreviation.DisplayName]);
+                                abbrevsWithName.Add(anAbbreviation);
+                                _displayNameHash[anAbbreviation.DisplayName] = abbrevsWithName;
                             }
                         }
                         else
@@ -719,10 +719,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                                 }
                                 else
                                 {
-                                    ArrayList tmp = new ArrayList();
-                                    tmp.Add((string)_oneLetterHash[anAbbreviation.OneLetterDisplayName]);
-                                    tmp.Add(anAbbreviation.DisplayName);
-                                    _oneLetterHash[anAbbreviation.OneLetterDisplayName] = tmp;
+                                    ArrayList namesWithLetter = new ArrayList();
+                                    namesWithLetter.Add((string)_oneLetterHash[anAbbreviation.OneLetterDisplayName]);
+                                    namesWithLetter.Add(anAbbreviation.DisplayName);
+                                    _oneLetterHash[anAbbreviation.OneLetterDisplayName] = namesWithLetter;
                                 }
                             }
                             else
@@ -752,10 +752,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                     }
                     else
                     {
-                        ArrayList tmp = new ArrayList();
-                        tmp.Add((Abbreviation)_displayNameHash[newAbbrev.DisplayName]);
-                        tmp.Add(newAbbrev);
-                        _displayNameHash[newAbbrev.DisplayName] = tmp;
+                        ArrayList abbrevsWithName = new ArrayList();
+                        abbrevsWithName.Add((Abbreviation)_displayNameHash[newAbbrev.DisplayName]);
+                        abbrevsWithName.Add(newAbbrev);
+                        _displayNameHash[newAbbrev.DisplayName] = abbrevsWithName;
                     }
                 }
                 else
@@ -775,10 +775,10 @@ namespace CALSARIX.Draw.Utils.Abbreviations
                         }
                         else
                         {
-                            ArrayList tmp = new ArrayList();
-                            tmp.Add((string)_oneLetterHash[newAbbrev.OneLetterDisplayName]);
-                            tmp.Add(newAbbrev.DisplayName);
-                            _oneLetterHash[newAbbrev.OneLetterDisplayName] = tmp;
+                            ArrayList namesWithLetter = new ArrayList();
+                            namesWithLetter.Add((string)_oneLetterHash[newAbbrev.OneLetterDisplayName]);
+                            namesWithLetter.Add(newAbbrev.DisplayName);
+                            _oneLetterHash[newAbbrev.OneLetterDisplayName] = namesWithLetter;
                         }
                     }
                     else
