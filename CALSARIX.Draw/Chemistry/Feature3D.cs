@@ -1334,8 +1334,8 @@ namespace CALSARIX.Draw.Chemistry {
                 }
                 if (normal != null) //normal
                 {
-                    object point2 = _basisList[0] == normal ? _basisList[1] : _basisList[0];
-                    Point3d pnt = point2 is Atom ? ((Atom)point2).Xyz : ((Feature3D)point2).xyz;
+                    object pointBasis = _basisList[0] == normal ? _basisList[1] : _basisList[0];
+                    Point3d pnt = pointBasis is Atom ? ((Atom)pointBasis).Xyz : ((Feature3D)pointBasis).xyz;
                     if (normal.IsLine)
                     {
                         // The line segment runs between the extreme projected basis points of the

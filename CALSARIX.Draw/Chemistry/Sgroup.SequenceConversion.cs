@@ -563,8 +563,8 @@ namespace CALSARIX.Draw.Chemistry
 					{
 						return retVal;
 					}
-					var startVektor = new Point3d(leftEnd.LeavingAtom.Xyz);
-					startVektor.Subtract(leftEnd.AttachmentAtom.Xyz);
+					var startVector = new Point3d(leftEnd.LeavingAtom.Xyz);
+					startVector.Subtract(leftEnd.AttachmentAtom.Xyz);
 					Sgroup attachPoint = leftEnd.LeavingAtom.GetAbbrevSgroupParent();
 					var tmpXYZ = attachPoint != null
 					             	? attachPoint.DataCoord
@@ -578,7 +578,7 @@ namespace CALSARIX.Draw.Chemistry
 					if (tmpXYZ.x > xMid)
 					{
 						// Avoid calc error during generate sketch in Analysis page.
-						if ((attachPoint != null && attachPoint.ExpandedFlag == false) || (startVektor.x > 0 && startVektor.x < 6 * (xLimit < 0 ? -xLimit : xLimit)))
+						if ((attachPoint != null && attachPoint.ExpandedFlag == false) || (startVector.x > 0 && startVector.x < 6 * (xLimit < 0 ? -xLimit : xLimit)))
 						{
 							retVal = true;
 						}
@@ -621,9 +621,9 @@ namespace CALSARIX.Draw.Chemistry
 				{
 					return false;
 				}
-				var vektor = new Point3d(leftEnd.LeavingAtom.Xyz);
-				vektor.Subtract(leftEnd.AttachmentAtom.Xyz);
-				double yDistance = vektor.y > 0 ? vektor.y : -vektor.y;
+				var vector = new Point3d(leftEnd.LeavingAtom.Xyz);
+				vector.Subtract(leftEnd.AttachmentAtom.Xyz);
+				double yDistance = vector.y > 0 ? vector.y : -vector.y;
 				if (yDistance == 0)
 					return false;
 				else
@@ -642,9 +642,9 @@ namespace CALSARIX.Draw.Chemistry
 				{
 					return false;
 				}
-				var vektor = new Point3d(rightEnd.LeavingAtom.Xyz);
-				vektor.Subtract(rightEnd.AttachmentAtom.Xyz);
-				double yDistance = vektor.y > 0 ? vektor.y : -vektor.y;
+				var vector = new Point3d(rightEnd.LeavingAtom.Xyz);
+				vector.Subtract(rightEnd.AttachmentAtom.Xyz);
+				double yDistance = vector.y > 0 ? vector.y : -vector.y;
 				if (yDistance == 0)
 					return false;
 				else
@@ -706,8 +706,8 @@ namespace CALSARIX.Draw.Chemistry
 					{
 						return retVal;
 					}
-					var vektor = new Point3d(leftEnd.AttachmentAtom.Xyz);
-					vektor.Subtract(leftEnd.LeavingAtom.Xyz);
+					var vector = new Point3d(leftEnd.AttachmentAtom.Xyz);
+					vector.Subtract(leftEnd.LeavingAtom.Xyz);
 					Sgroup attachPoint = leftEnd.LeavingAtom.GetAbbrevSgroupParent();
 					var tmpXYZ = attachPoint != null
 												? attachPoint.DataCoord
@@ -720,7 +720,7 @@ namespace CALSARIX.Draw.Chemistry
 					{
 						// Avoid calc error during generate sketch in Analysis page.
 						if ((attachPoint != null && attachPoint.ExpandedFlag == false) ||
-								(vektor.x > 0 && vektor.x < 6 * (xLimit < 0 ? -xLimit : xLimit)))
+								(vector.x > 0 && vector.x < 6 * (xLimit < 0 ? -xLimit : xLimit)))
 							retVal = true;
 					}
 

@@ -771,7 +771,7 @@ namespace CALSARIX.Draw.Chemistry
 				if (compare != null)
 				{
 					compare = compare.Clone() as Molecule;
-					Sgroup s1 = compare.GetMainAbbrev();
+					Sgroup compareAbbrev = compare.GetMainAbbrev();
 					ArrayList attachs = compare.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
 					if (attachs != null)
 					{
@@ -804,7 +804,7 @@ namespace CALSARIX.Draw.Chemistry
 							}
 							asg.Destroy();
 						}
-						if (!sgroup.IsNonDefaultStereoSequence && s1 != null && sgroup.BondCount != s1.BondCount)
+						if (!sgroup.IsNonDefaultStereoSequence && compareAbbrev != null && sgroup.BondCount != compareAbbrev.BondCount)
 							return true;
 					}
 

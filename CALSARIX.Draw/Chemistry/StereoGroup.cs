@@ -236,15 +236,15 @@ namespace CALSARIX.Draw.Chemistry
 			}
 		}
 
-		public static void SetCurrentNumber(int num, StereoGroupType groupType)
+		public static void SetCurrentNumber(int number, StereoGroupType groupType)
 		{
 			if (groupType == StereoGroupType.And)
 			{
-				currentANDNumber = num;
+				currentANDNumber = number;
 			}
 			else if (groupType == StereoGroupType.Or)
 			{
-				currentORNumber = num;
+				currentORNumber = number;
 			}
 		}
 
