@@ -321,11 +321,11 @@ namespace CALSARIX.Draw.Chemistry
                         // Ring children are not cloned directly from the molecule.
                         if (childtype != Ring.OTYPE)
                         {
-                            foreach (Node node0 in this.GetChildrenOfType(childtype))
+                            foreach (Node child in this.GetChildrenOfType(childtype))
                             {
-                                if (node0 is ChemGraphicsObject)
+                                if (child is ChemGraphicsObject)
                                 {
-                                    ChemGraphicsObject node = (ChemGraphicsObject)node0;
+                                    ChemGraphicsObject node = (ChemGraphicsObject)child;
                                     if (node != null)
                                     {
                                         //store relation
@@ -411,11 +411,11 @@ namespace CALSARIX.Draw.Chemistry
                     // RestoreProperties can resolve references to any node in IdTable.
                     foreach (NodeProperty childtype in clone.ChildrenTypes)
                     {
-                        foreach (Node node0 in clone.GetChildrenOfType(childtype))
+                        foreach (Node child in clone.GetChildrenOfType(childtype))
                         {
-                            if (node0 is ChemGraphicsObject)
+                            if (child is ChemGraphicsObject)
                             {
-                                ChemGraphicsObject node = (ChemGraphicsObject)node0;
+                                ChemGraphicsObject node = (ChemGraphicsObject)child;
                                 if (node != null)
                                 {
                                     node.RestoreProperties(IdTable);
