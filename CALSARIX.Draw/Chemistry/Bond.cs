@@ -1455,7 +1455,7 @@ namespace CALSARIX.Draw.Chemistry
 				ArrayList atoms = atom.GetChildrenOfType(Atom.OTYPE);
 				if (atoms != null)
 				{
-					for (int ct = 0, desido = atoms.Count; ct < desido; ct++)
+					for (int ct = 0, count = atoms.Count; ct < count; ct++)
 					{
 						((Atom)atoms[ct]).Translate(xtrans, ytrans);
 					}

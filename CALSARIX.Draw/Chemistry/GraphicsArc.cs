@@ -189,9 +189,9 @@ namespace CALSARIX.Draw.Chemistry
 			// swapped.
 			if (Math.Sin(RotationAngle + 0.7853981633974483) * Math.Cos(RotationAngle + 0.7853981633974483) < 0)
 			{
-				double aa = ratiox;
+				double swap = ratiox;
 				ratiox = ratioy;
-				ratioy = aa;
+				ratioy = swap;
 			}
 			// Each end point moves to origin + ratio * (point - origin); e.g. origin 0, x 10,
 			// ratio 2 gives deltax 10.

@@ -247,14 +247,14 @@ namespace CALSARIX.Draw.Chemistry
 					// The lookup returns a ring holding this bond that is no longer in the list,
 					// meaning it is already done or was never listed. A double bond that would put
 					// two doubles on one atom of that ring is made single.
-					Ring tmp = GetOtherRingContainingBond(rings, thatBond);
-					if (tmp != null) 
+					Ring otherRing = GetOtherRingContainingBond(rings, thatBond);
+					if (otherRing != null) 
 					{
-						Bond thist = GetNextRingBond(thatBond, thisAtom, tmp);
-						Bond nextt = GetNextRingBond(thatBond, thatAtom, tmp);
+						Bond thisNext = GetNextRingBond(thatBond, thisAtom, otherRing);
+						Bond thatNext = GetNextRingBond(thatBond, thatAtom, otherRing);
 						if (thatBond.Order == Bond.BondTypeEnum.DOUBLE &&
-							(thist.Order == Bond.BondTypeEnum.DOUBLE ||
-							nextt.Order == Bond.BondTypeEnum.DOUBLE)) 
+							(thisNext.Order == Bond.BondTypeEnum.DOUBLE ||
+							thatNext.Order == Bond.BondTypeEnum.DOUBLE)) 
 						{
 							thatBond.Order = Bond.BondTypeEnum.SINGLE;
 						}
@@ -273,7 +273,7 @@ namespace CALSARIX.Draw.Chemistry
 		 
 						Ring ir = thisBond.GetOtherRing(r);
 						
-						bool inAromativeRing = (ir != null && ir.PropAromatic);
+						bool inAromaticRing = (ir != null && ir.PropAromatic);
 
 						Ring nextR = nextBond.GetOtherRing(r);
 						bool notInAromaticRing = (nextR != null && nextR.PropAromatic);
@@ -282,7 +282,7 @@ namespace CALSARIX.Draw.Chemistry
 						// The bond becomes double only when the previous bond is single, neither
 						// neighbouring bond is shared with another aromatic ring, and both atoms
 						// have free valence.
-						if(!inAromativeRing && thisBond.Order == Bond.BondTypeEnum.SINGLE && !notInAromaticRing && !(thisAtom.FreeValence() < 1) && atomFreeVal) 
+						if(!inAromaticRing && thisBond.Order == Bond.BondTypeEnum.SINGLE && !notInAromaticRing && !(thisAtom.FreeValence() < 1) && atomFreeVal) 
 						{
 							thatBond.Order = Bond.BondTypeEnum.DOUBLE;
 						}

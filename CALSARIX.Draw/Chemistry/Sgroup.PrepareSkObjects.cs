@@ -426,9 +426,9 @@ namespace CALSARIX.Draw.Chemistry
                                     // The exact order (inner, outer) wins and ends the search. The
                                     // reversed order is used only while no exact match has been
                                     // seen.
-                                    if (tmpAtm1.GetParentsOfType(AttachmentPointSgroup.OTYPE) is System.Collections.ArrayList tmpal)
+                                    if (tmpAtm1.GetParentsOfType(AttachmentPointSgroup.OTYPE) is System.Collections.ArrayList attachPoints)
                                     {
-                                        foreach (AttachmentPointSgroup atc in tmpal)
+                                        foreach (AttachmentPointSgroup atc in attachPoints)
                                         {
                                             if (atc.AtomCount >= 2)
                                             {

@@ -109,8 +109,8 @@ namespace CALSARIX.Draw.Utils
             greekword = string.Empty;
             for (int i = 0; i < 26; i++)
             {
-                string regestr = "(?<![a-zA-Z])" + name[i] + "(?![a-zA-Z])";
-                if (Regex.Match(text, regestr).Success)
+                string pattern = "(?<![a-zA-Z])" + name[i] + "(?![a-zA-Z])";
+                if (Regex.Match(text, pattern).Success)
                 {
                     greekword = name[i];
                     return true;

@@ -948,7 +948,7 @@ namespace CALSARIX.Draw.Chemistry.IO
             ushort styleRunCount = binaryReader.ReadUInt16();
             for (int i = 0; i < styleRunCount; i++)
             {
-                var styleStrat = binaryReader.ReadUInt16();
+                var styleStart = binaryReader.ReadUInt16();
                 var fontId = binaryReader.ReadUInt16();
                 var fontFace = binaryReader.ReadUInt16();
                 // Font size is stored in twentieths of a point, so 200 gives 10. Integer division
@@ -956,7 +956,7 @@ namespace CALSARIX.Draw.Chemistry.IO
                 var fontSize = (ushort)(binaryReader.ReadUInt16() / 20);
                 var contentType = (ushort)(binaryReader.ReadUInt16() - 2);//0-normal,1-symbol,2-gree,3-greek;
                 var style = new CDXText.FontStyle(fontId, fontFace, fontSize, contentType);
-                cdxText.AddStyleRun(styleStrat, style);
+                cdxText.AddStyleRun(styleStart, style);
             }
             // A text length smaller than its header gives a negative count, and ReadBytes then
             // throws.
@@ -3437,11 +3437,11 @@ namespace CALSARIX.Draw.Chemistry.IO
                         if ((b.Atoms[0] as Atom).Equals(internalAtom))
                         {
                             //find proper bond atom
-                            int startExtConnecionPointIndex = extConnectionPointIDs.Count > 1 ? extConnectionPointIDs[1] : extConnectionPointIDs[0];
+                            int startExtConnectionPointIndex = extConnectionPointIDs.Count > 1 ? extConnectionPointIDs[1] : extConnectionPointIDs[0];
                             Atom bondAtom = null;
                             foreach (Atom cdAtom in atoms)
                             {
-                                if (cdAtom.RefId == startExtConnecionPointIndex)
+                                if (cdAtom.RefId == startExtConnectionPointIndex)
                                 {
                                     bondAtom = cdAtom;
                                     break;

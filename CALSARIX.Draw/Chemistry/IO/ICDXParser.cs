@@ -141,8 +141,8 @@ namespace CALSARIX.Draw.Chemistry.IO
         /// </summary>
         /// <param name="binaryReader">メモリーストリーム</param>
         /// <param name="parentid">親オブジェクトのID</param>
-        /// <param name="griupType">グループオブジェクトタイプ</param>
-        protected virtual CDXFragment ReadFragment(BinaryReader binaryReader, uint parentid, CDXGroupType griupType)
+        /// <param name="groupType">グループオブジェクトタイプ</param>
+        protected virtual CDXFragment ReadFragment(BinaryReader binaryReader, uint parentid, CDXGroupType groupType)
         {
             // The parent id and group type are passed through so a reader can place the fragment
             // under its owning object; the base version ignores both and returns null.
