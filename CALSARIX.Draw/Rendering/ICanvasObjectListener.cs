@@ -11,25 +11,25 @@ namespace CALSARIX.Draw.Rendering
 
 	public interface ICanvasObjectListener
 	{
-		bool MouseDoubleClick(MouseEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool MousePressed(MouseEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool MouseReleased(MouseEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool MouseMoved(MouseEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool MouseDragged(MouseEventArgs event_Renamed, CanvasObject object_Renamed);
+		bool MouseDoubleClick(MouseEventArgs e, CanvasObject canvasObject);
+		bool MousePressed(MouseEventArgs e, CanvasObject canvasObject);
+		bool MouseReleased(MouseEventArgs e, CanvasObject canvasObject);
+		bool MouseMoved(MouseEventArgs e, CanvasObject canvasObject);
+		bool MouseDragged(MouseEventArgs e, CanvasObject canvasObject);
 		/// <summary>
 		/// ObjectEntered and ObjectExited are overloaded on MouseEventArgs and DragEventArgs, one
 		/// pair for hover and one for drag.
 		/// </summary>
-		bool ObjectEntered(MouseEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool ObjectExited(MouseEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool MouseDragEnter(DragEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool MouseDragDrop(DragEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool MouseDragOver(DragEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool ObjectEntered(DragEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool ObjectExited(DragEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool KeyPressed(KeyPressEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool KeyDown(KeyEventArgs event_Renamed, CanvasObject object_Renamed);
-		bool KeyUp(KeyEventArgs event_Renamed, CanvasObject object_Renamed);
+		bool ObjectEntered(MouseEventArgs e, CanvasObject canvasObject);
+		bool ObjectExited(MouseEventArgs e, CanvasObject canvasObject);
+		bool MouseDragEnter(DragEventArgs e, CanvasObject canvasObject);
+		bool MouseDragDrop(DragEventArgs e, CanvasObject canvasObject);
+		bool MouseDragOver(DragEventArgs e, CanvasObject canvasObject);
+		bool ObjectEntered(DragEventArgs e, CanvasObject canvasObject);
+		bool ObjectExited(DragEventArgs e, CanvasObject canvasObject);
+		bool KeyPressed(KeyPressEventArgs e, CanvasObject canvasObject);
+		bool KeyDown(KeyEventArgs e, CanvasObject canvasObject);
+		bool KeyUp(KeyEventArgs e, CanvasObject canvasObject);
 		/// <summary>
 		/// This takes no event args and reports whether the listener deals with the given object.
 		/// </summary>
