@@ -23,7 +23,7 @@ namespace CALSARIX.Draw.Rendering
         /// </summary>
         internal MoleculeRenderer molRenderer;
 
-        public abstract List<CanvasObject> GetCanvasObjects(CALSARIX.Draw.Nodes.Node obj);
+        public abstract List<CanvasObject> GetCanvasObjects(CALSARIX.Draw.Nodes.Node node);
         public CALSARIX.Draw.Renderer.Preferences.DisplayPreferences prefs => molRenderer.prefs;
 
         /// <summary>
@@ -104,21 +104,21 @@ namespace CALSARIX.Draw.Rendering
         /// may be time consuming shared computations that impact multiple APIGraphics objects, but not all of them do. This method
         /// is called to determine if Draw is needed for a given APIGraphics object.
         /// </summary>
-        /// <param name="obj">The object  being drawn.</param>
+        /// <param name="node">The object  being drawn.</param>
         /// <returns>True if the object is a member of the target class</returns>
-        public virtual bool ShouldRender(CALSARIX.Draw.Nodes.Node obj) => obj.TypeName == this.renderObjectType;
+        public virtual bool ShouldRender(CALSARIX.Draw.Nodes.Node node) => node.TypeName == this.renderObjectType;
 
         /// <summary>
-        /// Must be called after any validity check.  If the obj is not 'Selectable' after validity check, then make sure that
+        /// Must be called after any validity check.  If the node is not 'Selectable' after validity check, then make sure that
         /// the canvas objects are not selectable.
         /// </summary>
-        public void ResetSelectableIfProhibited(CALSARIX.Draw.Nodes.Node obj)
+        public void ResetSelectableIfProhibited(CALSARIX.Draw.Nodes.Node node)
         {
             // Any node that fails canSelect gets every one of its canvas objects made
             // unselectable, including objects registered by other renderers.
-            if (!ChemGraphicsObject.canSelect(obj))
+            if (!ChemGraphicsObject.canSelect(node))
             {
-                List<CanvasObject> cos = GetCanvasObjectsForNode(obj);
+                List<CanvasObject> cos = GetCanvasObjectsForNode(node);
                 if (cos != null)
                 {
                     foreach (var ob in cos)
@@ -133,29 +133,29 @@ namespace CALSARIX.Draw.Rendering
         /// This method forces the renderer to validate APIGraphics objects.
         /// A simple (if inefficient) implementation puts this method in an override of GetCanvasObjects.
         /// </summary>
-        /// <param name="obj">The object associated with the canvas object being validated.</param>
+        /// <param name="node">The object associated with the canvas object being validated.</param>
         /// <param name="valid">Out array to hold the result of separate validation for translation, rotation, and scaling</param>
-        public virtual void ForceValidateFoundationObject(CALSARIX.Draw.Nodes.Node obj, bool[] valid)
+        public virtual void ForceValidateFoundationObject(CALSARIX.Draw.Nodes.Node node, bool[] valid)
         {
             // Existing canvas objects from this renderer are destroyed before the node is
             // re-registered and rebuilt, so a forced validation never leaves stale shapes beside
             // the new ones.
-            RemoveCanvasParents(obj);
-            molRenderer.RegisterFoundationObject(obj);
-            List<CanvasObject> cos = GetCanvasObjects(obj);
-            AddToCanvasObjects(obj, cos);
+            RemoveCanvasParents(node);
+            molRenderer.RegisterFoundationObject(node);
+            List<CanvasObject> cos = GetCanvasObjects(node);
+            AddToCanvasObjects(node, cos);
             // This runs last because the freshly built canvas objects would otherwise keep
             // whatever Selectable value GetCanvasObjects gave them.
-            ResetSelectableIfProhibited(obj);
+            ResetSelectableIfProhibited(node);
         }
 
-        protected void AddToCanvasObjects(CALSARIX.Draw.Nodes.Node obj, List<CanvasObject> canvasObjects)
+        protected void AddToCanvasObjects(CALSARIX.Draw.Nodes.Node node, List<CanvasObject> canvasObjects)
         {
             // Empty or null lists are skipped so nothing is registered with the molecule renderer
             // for a node that draws no shapes.
             if (canvasObjects?.Count > 0)
             {
-                molRenderer.AddToCanvasObjects(obj, canvasObjects, this);
+                molRenderer.AddToCanvasObjects(node, canvasObjects, this);
             }
         }
 
@@ -163,12 +163,12 @@ namespace CALSARIX.Draw.Rendering
         /// This method determines if the APIGraphics Object is valid. 
         /// This is only needed if there is no object validity registration mechanism between the renderer and the molecule.
         /// </summary>
-        /// <param name="obj">The object associated with the canvas object being validated.</param>
+        /// <param name="node">The object associated with the canvas object being validated.</param>
         /// <param name="valid_out">If valid, the method returns true; if false it returns false.</param>
         /// <returns>boolean value of valid_out.</returns>
-        public bool IsFoundationObjectValid(CALSARIX.Draw.Nodes.Node obj, bool[] valid_out)
+        public bool IsFoundationObjectValid(CALSARIX.Draw.Nodes.Node node, bool[] valid_out)
         {
-            List<CanvasObject> cos = GetCanvasObjectsForNode(obj);
+            List<CanvasObject> cos = GetCanvasObjectsForNode(node);
             // Only ages 0 and 1 are compared, so valid_out needs at least two elements; any
             // further elements are left untouched.
             for (int i = 0; i < 2; i++) valid_out[i] = true;
@@ -188,7 +188,7 @@ namespace CALSARIX.Draw.Rendering
                             // A shape is stale for age i when the age stored at its last
                             // validation differs from the node's current age i; one mismatch on
                             // any owned shape makes the whole result false.
-                            if (co.child_ages[i] != obj.GetAge(i))
+                            if (co.child_ages[i] != node.GetAge(i))
                             {
                                 valid_out[i] = false;
                                 retVal = false;
@@ -213,10 +213,10 @@ namespace CALSARIX.Draw.Rendering
         /// This method is used to make an APIGraphics object as valid.
         /// This is only needed if there is no object validity registration mechanism between this renderer and the molecule.
         /// </summary>
-        /// <param name="obj">The object associated with the canvas object being validated.</param>
-        public void MakeFoundationObjectValid(CALSARIX.Draw.Nodes.Node obj)
+        /// <param name="node">The object associated with the canvas object being validated.</param>
+        public void MakeFoundationObjectValid(CALSARIX.Draw.Nodes.Node node)
         {
-            List<CanvasObject> cos = GetCanvasObjectsForNode(obj);
+            List<CanvasObject> cos = GetCanvasObjectsForNode(node);
             if (cos != null)
             {
                 foreach (CanvasObject co in cos)
@@ -227,19 +227,19 @@ namespace CALSARIX.Draw.Rendering
                         // the next IsFoundationObjectValid call returns true until the node's age
                         // changes.
                         for (int i = 0; i < 2; i++)
-                            co.child_ages[i] = obj.GetAge(i);
+                            co.child_ages[i] = node.GetAge(i);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// This method requests the renderer to destroy all of its APIGraphics objects that are associated with the specified obj.
+        /// This method requests the renderer to destroy all of its APIGraphics objects that are associated with the specified node.
         /// </summary>
-        /// <param name="obj">The object with which the canvas objects are to be disassociated.</param>
-        public void RemoveCanvasParents(CALSARIX.Draw.Nodes.Node obj)
+        /// <param name="node">The object with which the canvas objects are to be disassociated.</param>
+        public void RemoveCanvasParents(CALSARIX.Draw.Nodes.Node node)
         {
-            List<CanvasObject> canvasObjectsList = GetCanvasObjectsForNode(obj);
+            List<CanvasObject> canvasObjectsList = GetCanvasObjectsForNode(node);
             if (canvasObjectsList == null) { return; }
             // Iterates over a copy because Destroy may remove the object from the list held by the
             // molecule renderer.

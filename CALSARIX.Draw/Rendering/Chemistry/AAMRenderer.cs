@@ -27,7 +27,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
       mappingAtoms = null;
     }
 
-    public override bool ShouldRender(Node obj)
+    public override bool ShouldRender(Node node)
     {
       bool shouldRender = false;
 
@@ -37,7 +37,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
       if (displayFlag != AtomAtomMappingDisplayMode.Off)
       {
 
-        Atom atom = obj as Atom;
+        Atom atom = node as Atom;
 
         if ((atom != null) && (!atom.Ring_Atom) && (!Sgroup.ObjectInContractedAbbrev(atom, prefs.DisplaySulfurInCysSequence)))
         {
@@ -99,10 +99,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
     /// <summary>
     /// This function returns a list of objects to be drawn on the canvas.  These objects may contain or be children of other canvas objects.
     /// </summary>
-    public override List<CanvasObject> GetCanvasObjects(Node obj)
+    public override List<CanvasObject> GetCanvasObjects(Node node)
     {
       List<CanvasObject> obs = new List<CanvasObject>();
-      Atom atom = (Atom)obj;
+      Atom atom = (Atom)node;
       molRenderer.ValidateFoundationObject(atom);
       ArrayList bonds = atom.Bonds;
       if (bonds != null)
@@ -115,7 +115,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
       {
         drawColor = molRenderer.prefs.ForeColor;
       }
-      HighlightInfo hinf = obj.GetParent(HighlightInfo.OTYPE) as HighlightInfo;
+      HighlightInfo hinf = node.GetParent(HighlightInfo.OTYPE) as HighlightInfo;
       if (hinf != null)
       {
         Color overrideColor = hinf.HighlightColor;

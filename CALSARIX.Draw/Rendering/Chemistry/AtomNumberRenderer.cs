@@ -23,10 +23,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Tells whether this renderer should render the supplied object.
         /// Should be overridden by subclasses to add additional behavior.
         /// </summary>
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
             bool retVal = false;
-            Atom atom = obj as Atom;
+            Atom atom = node as Atom;
             Molecule mol = molRenderer.Molecule;
 
             // Ring atoms and atoms inside contracted abbreviations never get numbers; other atoms
@@ -57,10 +57,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             return tString;
         }
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
             List<CanvasObject> retValue = new List<CanvasObject>();
-            Atom a = (Atom)obj;
+            Atom a = (Atom)node;
             // The atom and its bonds are validated first so their canvas objects exist for the
             // placement search.
             molRenderer.ValidateFoundationObject(a);

@@ -61,9 +61,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			
 		}
 
-		public override bool ShouldRender(Node obj)
+		public override bool ShouldRender(Node node)
 		{
-			Atom atom = obj as Atom;
+			Atom atom = node as Atom;
 			if (atom == null) { return false; }
 
 			// check for single atom and sequence views
@@ -90,10 +90,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				&& !Sgroup.ObjectInContractedAbbrev(atom, prefs.DisplaySulfurInCysSequence);
 		}
 
-		public override List<CanvasObject> GetCanvasObjects(Node obj)
+		public override List<CanvasObject> GetCanvasObjects(Node node)
 		{
 			List<CanvasObject> objects = new List<CanvasObject>();
-			Atom atom = (Atom) obj;
+			Atom atom = (Atom) node;
 			Color color = molRenderer.prefs.ForeColor;
 
 			// Colour precedence: pen colour, then element colour. A highlight overrides both, an
@@ -103,7 +103,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				color = atom.PenColor;
             else if (prefs.ColorAtomsByType)
             {
-                AtomicElement el = (obj as Atom).ParentMoleculePTable.InstanceElementAt(atom.Type);
+                AtomicElement el = (node as Atom).ParentMoleculePTable.InstanceElementAt(atom.Type);
                 if (el != null && el.SymbolColor != Color.Empty)
                 {
                     color = el.SymbolColor;

@@ -31,17 +31,17 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Skips atoms without an R-group attachment point, and atoms hidden inside a contracted
         /// abbreviation.
         /// </summary>
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            Atom atom = obj as Atom;
+            Atom atom = node as Atom;
             if (atom == null)
                 return false;
             return atom.RgroupAttachmentPoint != 0 && !Sgroup.ObjectInContractedAbbrev(atom, prefs.DisplaySulfurInCysSequence);
         }
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            Atom atom = (Atom)obj;
+            Atom atom = (Atom)node;
 
             List<CanvasObject> labelsAndLines = null;
             int ap = atom.RgroupAttachmentPoint;

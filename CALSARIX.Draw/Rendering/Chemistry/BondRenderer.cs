@@ -96,9 +96,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// missing atom, and bonds hidden by sequence view, contracted abbreviations, radical pi
         /// display, leaving-group, terminal-group, internal-group or wrapping/cyclic preferences.
         /// </summary>
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            var b = obj as Bond;
+            var b = node as Bond;
             if (b == null) return false;
 
             // A bond counts as part of a sequence if either it or its first atom has a sequence
@@ -272,10 +272,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// invisible pick outline, the bond lines, labels, reaction-centre marks, the R-group quote
         /// mark and the stereo-care box.
         /// </summary>
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
             var canvasObjects = new List<CanvasObject>();
-            var bond = (Bond) obj;
+            var bond = (Bond) node;
             Atom atom0 = bond.GetAtom(0);
             Atom atom1 = bond.GetAtom(1);
             // A bond with a missing atom is destroyed here and yields no objects. This is the only

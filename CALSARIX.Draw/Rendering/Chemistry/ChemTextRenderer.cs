@@ -30,9 +30,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Tells whether this renderer should render the supplied object.
         /// Should be overridden by subclasses to add additional behavior.
         /// </summary>
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            ChemText text = obj as ChemText;
+            ChemText text = node as ChemText;
             if (text == null)
                 return false;
 
@@ -70,11 +70,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             return true;
         }
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
             List<CanvasObject> retValue = new List<CanvasObject>();
 
-            ChemText text = (ChemText)obj;
+            ChemText text = (ChemText)node;
             if (!DoDisplay(text))
                 return retValue;
 

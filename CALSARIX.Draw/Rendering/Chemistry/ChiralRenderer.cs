@@ -23,10 +23,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Tells whether this renderer should render the supplied object.
         /// Should be overridden by subclasses to add additional behavior.
         /// </summary>
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
             // The chiral flag is drawn only in classic stereo label mode.
-            return ( obj is Chiral && prefs.ClassicStereoLabelsDisplayMode);
+            return ( node is Chiral && prefs.ClassicStereoLabelsDisplayMode);
         }
 
        

@@ -37,11 +37,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// <summary>
         /// Render config label.
         /// </summary>
-        /// <param name="obj">Node object.</param>
+        /// <param name="node">Node object.</param>
         /// <returns>boolean</returns>
-        override public bool ShouldRender(Node obj)
+        override public bool ShouldRender(Node node)
         {
-            ConfigLabel cLabel = obj as ConfigLabel;
+            ConfigLabel cLabel = node as ConfigLabel;
             if (cLabel == null)
                 return false;
             ChemObject parent = cLabel.GetAtomOrBondChild();
@@ -72,11 +72,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// <summary>
         /// Method returns canvas objects in to list. 
         /// </summary>
-        /// <param name="obj">Node object.</param>
+        /// <param name="node">Node object.</param>
         /// <returns>list</returns>
-        override public List<CanvasObject> GetCanvasObjects(Node obj)
+        override public List<CanvasObject> GetCanvasObjects(Node node)
         {
-            ConfigLabel cLabel = (ConfigLabel)obj;
+            ConfigLabel cLabel = (ConfigLabel)node;
             // An empty label produces null rather than an empty list.
             if (cLabel.Text.Length <= 0)
                 return null;

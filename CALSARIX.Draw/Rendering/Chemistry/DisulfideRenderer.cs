@@ -36,15 +36,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             lineSpacing = prefs.SequenceLineSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM;
         }
 
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            if (!(obj is Disulfide) || !prefs.ShowSequenceView || prefs.TemporaryTurnOffSequenceView)
+            if (!(node is Disulfide) || !prefs.ShowSequenceView || prefs.TemporaryTurnOffSequenceView)
             {
                 return false;
             }
 
             // A link missing either end cannot be routed, so it is not rendered.
-            if ((obj as Disulfide).Start == null || (obj as Disulfide).Stop == null)
+            if ((node as Disulfide).Start == null || (node as Disulfide).Stop == null)
             {
                 return false;
             }
@@ -52,9 +52,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             return true;
         }
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            Disulfide disulfide = obj as Disulfide;
+            Disulfide disulfide = node as Disulfide;
             return RendererDisulfide(disulfide);
         }
 

@@ -12,9 +12,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
         }
 
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            return obj is FragmentStereo && (obj as FragmentStereo).Visible;
+            return node is FragmentStereo && (node as FragmentStereo).Visible;
         }
     }
 }

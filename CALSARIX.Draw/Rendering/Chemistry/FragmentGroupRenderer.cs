@@ -15,9 +15,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            FragmentGroup fg = (FragmentGroup)obj;
+            FragmentGroup fg = (FragmentGroup)node;
             // The box is a hidden, selectable eight-point polygon, so the group can be picked on
             // the canvas without a drawn outline.
             CanvasPolygon bboxroundcorner = new CanvasFGBox();

@@ -16,15 +16,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
         }
 
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            if (base.ShouldRender(obj))
+            if (base.ShouldRender(node))
             {
                 // A fragment inside a reaction arrow is never drawn by this renderer.
-                if (obj.GetParent(ReactionArrow.OTYPE) != null) return false;
+                if (node.GetParent(ReactionArrow.OTYPE) != null) return false;
                 // With the sequence view on and not turned off for the moment, a fragment that has
                 // a sequence is left to that view instead.
-                if ((obj as Fragment).HasSequence() && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView)
+                if ((node as Fragment).HasSequence() && prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView)
                 {
                     return false;
                 }
@@ -33,13 +33,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
             return false;
         }
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
             //Create an empty color
             Color highlightColor = Color.Empty;
 
             //If there is a highlight color for this object, use it
-            HighlightInfo hInfo = obj.GetParent(HighlightInfo.OTYPE) as HighlightInfo;
+            HighlightInfo hInfo = node.GetParent(HighlightInfo.OTYPE) as HighlightInfo;
             // A highlight entry without its own color falls back to the preference color, so any
             // highlight draws a visible box.
             if (hInfo != null)
@@ -73,7 +73,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             //Make rectangle ends on top of everything else
             bboxis.CanvasLayer = 0;
             //Unless it's a child
-            Node par = obj.GetParent(Fragment.OTYPE);
+            Node par = node.GetParent(Fragment.OTYPE);
             // Each enclosing fragment raises the layer by one, so a nested fragment's box sits
             // above its parent's and is hit first when selecting.
             while (par != null)
@@ -86,7 +86,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             objs.Add(bboxis);
 
             // The points added above must exist before this fills them by index 0 to 7.
-            this.UpdateBoundingRectangle((Fragment)obj, bboxis);
+            this.UpdateBoundingRectangle((Fragment)node, bboxis);
 
             return objs;
         }

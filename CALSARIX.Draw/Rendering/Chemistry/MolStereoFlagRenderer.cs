@@ -48,9 +48,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             lineSpacing = prefs.SequenceLineSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM;
         }
 
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            return obj is StereoFlag && (obj as StereoFlag).Visible;
+            return node is StereoFlag && (node as StereoFlag).Visible;
         }
 
         public override List<CanvasObject> GetCanvasObjects(Node node)

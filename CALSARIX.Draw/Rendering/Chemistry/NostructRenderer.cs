@@ -16,11 +16,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
         }
 
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
             // Placeholder text appears only for a NoStruct node and only while the no-structure
             // display preference is on.
-            if (!(obj is NoStruct)) return false;
+            if (!(node is NoStruct)) return false;
             if (!prefs.NoStructureDisplay) return false;
             return true;
         }

@@ -23,10 +23,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// translucent band over each chain of the alternative positions it may attach to. A
         /// Markush set shares one band, drawn only by the first atom of that set.
         /// </summary>
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
             List<CanvasObject> list = new List<CanvasObject>();
-            Atom atom = (Atom) obj;
+            Atom atom = (Atom) node;
             Color outlineColor = Color.Empty;
             Fragment fragment = null;
             // Bond length is taken from the fragment that owns the atom's first child atom. When
@@ -504,11 +504,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Draws only multi-end atoms. One-to-any atoms are always drawn, while one-to-all atoms
         /// are drawn only while their alternatives are undefined.
         /// </summary>
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            if (!(obj is Atom))
+            if (!(node is Atom))
                 return false;
-            Atom atom = obj as Atom;
+            Atom atom = node as Atom;
             return atom.MultiEndAtom && (atom.HasOneToAnyBond || atom.HasOneToAllBond && !atom.MultiEndAtomDefined);
         }
     }

@@ -26,13 +26,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		/// The renderer must at least be interested to render objects of certain type defined in its constructor.
 		/// This method should also determine if the object has the properties which must be rendered.
 		/// </summary>
-		/// <param name="obj"></param>
+		/// <param name="node"></param>
 		/// <returns></returns>
-		public override bool ShouldRender(Node obj)
+		public override bool ShouldRender(Node node)
 		{
 			bool shouldRender = false;
 			// Only items with an occurrence rule or a RestH flag produce a label.
-			if (obj is RgroupLogicItem rLogicItem && ((rLogicItem.Occurence != null && rLogicItem.Occurence.Length > 0) || rLogicItem.RestH != 0))
+			if (node is RgroupLogicItem rLogicItem && ((rLogicItem.Occurence != null && rLogicItem.Occurence.Length > 0) || rLogicItem.RestH != 0))
 			{
 				shouldRender = true;
 				Rgroup rgroup = rLogicItem.GetParent(Rgroup.OTYPE) as Rgroup;
@@ -60,12 +60,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		/// this is the workhorse of the O*Renderer. All the processing of how to convert from the object model to canvas objects
 		/// happens here.
 		/// </summary>
-		/// <param name="obj"></param>
+		/// <param name="node"></param>
 		/// <returns></returns>
-		public override System.Collections.Generic.List<CanvasObject> GetCanvasObjects(Node obj)
+		public override System.Collections.Generic.List<CanvasObject> GetCanvasObjects(Node node)
 		{
 			System.Collections.Generic.List<CanvasObject> ret = new System.Collections.Generic.List<CanvasObject>();
-			RgroupLogicItem rgroupLogicItem = (RgroupLogicItem)obj;
+			RgroupLogicItem rgroupLogicItem = (RgroupLogicItem)node;
 
 			//parent fragment must first establish it's atoms if any before
 			//rgroup may be drawn

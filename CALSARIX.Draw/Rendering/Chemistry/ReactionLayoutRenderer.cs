@@ -24,11 +24,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
         }
 
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
             // Only arrows still flagged for layout are processed; GetCanvasObjects clears the
             // flag, so each layout pass runs once.
-            return (obj is ReactionArrow && (obj as ReactionArrow).Layout);
+            return (node is ReactionArrow && (node as ReactionArrow).Layout);
         }
 
         /// <summary>

@@ -26,9 +26,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Tells whether this renderer should render the supplied object.
         /// Should be overridden by subclasses to add additional behavior.
         /// </summary>
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            return obj is ReagentText;
+            return node is ReagentText;
         }
 
 

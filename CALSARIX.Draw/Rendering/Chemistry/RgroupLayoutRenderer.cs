@@ -22,9 +22,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         {
         }
 
-        public override bool ShouldRender(Node obj)
+        public override bool ShouldRender(Node node)
         {
-            return (obj is RgroupFragmentInfo && (obj as RgroupFragmentInfo).Layout);
+            return (node is RgroupFragmentInfo && (node as RgroupFragmentInfo).Layout);
         }
 
         public override List<CanvasObject> GetCanvasObjects(Node rgroupFragInfo)

@@ -33,18 +33,18 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             lineSpacing = prefs.SequenceLineSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM;
         }
 
-        public override bool ShouldRender (Node obj)
+        public override bool ShouldRender (Node node)
         {
             // Draws only while the molecule is being dragged and the sequence view is enabled.
-            if (!( obj is Sequence && molRenderer.isDragging)) return false;
+            if (!( node is Sequence && molRenderer.isDragging)) return false;
             else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
                      (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.None && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
             else return false;
         }
 
-        public override List<CanvasObject> GetCanvasObjects (Node obj)
+        public override List<CanvasObject> GetCanvasObjects (Node node)
         {
-            Sequence seq = (Sequence)obj;
+            Sequence seq = (Sequence)node;
 
             List<CanvasObject> objs = new List<CanvasObject> ();
             

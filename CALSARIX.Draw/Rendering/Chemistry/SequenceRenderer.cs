@@ -38,17 +38,17 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             lineSpacing = prefs.SequenceLineSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM;
         }
 
-        public override bool ShouldRender (Node obj)
+        public override bool ShouldRender (Node node)
         {
-            if (!( obj is Sequence )) return false;
+            if (!( node is Sequence )) return false;
             else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
                      (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.None && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
             else return false;
         }
 
-        public override List<CanvasObject> GetCanvasObjects (Node obj)
+        public override List<CanvasObject> GetCanvasObjects (Node node)
         {
-            Sequence seq = (Sequence)obj;
+            Sequence seq = (Sequence)node;
             // An empty sequence produces nothing, so later indexing of the last unit cannot go out
             // of range.
             if (seq.SequenceList == null || seq.SequenceList.Count <= 0) return null;

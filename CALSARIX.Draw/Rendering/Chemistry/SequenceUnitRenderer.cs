@@ -42,9 +42,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Units render only when the molecule forces the sequence view on, or defers to the
         /// program setting while that setting is on and not temporarily switched off.
         /// </summary>
-        public override bool ShouldRender (Node obj)
+        public override bool ShouldRender (Node node)
         {
-            if (!( obj is SequenceUnit )) return false;
+            if (!( node is SequenceUnit )) return false;
             else if ( molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.SequenceView ||
                      (molRenderer.Molecule.SequenceView == Molecule.SequenceViewEnum.None && (prefs.ShowSequenceView && !prefs.TemporaryTurnOffSequenceView))) return true;
 
@@ -55,9 +55,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// Builds the canvas objects for one residue. Highlights come first, then the label, the
         /// end-group text, the mutation background and a hidden selection outline.
         /// </summary>
-        public override List<CanvasObject> GetCanvasObjects (Node obj)
+        public override List<CanvasObject> GetCanvasObjects (Node node)
         {
-            SequenceUnit sequnit = (SequenceUnit)obj;
+            SequenceUnit sequnit = (SequenceUnit)node;
             String label = sequnit.Name;
 
             // A sequence with no origin is given one of two unit spacings across and one line

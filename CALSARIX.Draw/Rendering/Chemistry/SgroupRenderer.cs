@@ -50,9 +50,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		/// or not depending on its properties.
 		/// If the type of data sgroup is equal to CALSARIX_RESIDUE_ATTACHMENT_ORDER or
 		/// CALSARIX_STARATOM_NAME, this node should not be rendered. Otherwise it should be rendered.
-		public override bool ShouldRender(Node obj)
+		public override bool ShouldRender(Node node)
 		{
-			Sgroup sgroup = obj as Sgroup;
+			Sgroup sgroup = node as Sgroup;
 			if (sgroup == null)
 			{
 				return false;
@@ -88,7 +88,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					}
 				}
 
-				String type = obj.GetStringProperty(Sgroup.TYPE);
+				String type = node.GetStringProperty(Sgroup.TYPE);
 				// Interning both sides makes == an ordinal value comparison here.
 				if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_SUP))
 				{
@@ -134,7 +134,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					}
 					else
 					{
-						String fieldDescription = obj.GetStringProperty(Sgroup.FIELDDESCRIPTION);
+						String fieldDescription = node.GetStringProperty(Sgroup.FIELDDESCRIPTION);
 
 						if (DONT_RENDER_DATA_ARRAY.Contains(fieldDescription))
 						{
@@ -171,11 +171,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		}
 
 		/// Returns a list of CanvasObjects that render the superatom.
-		public override System.Collections.Generic.List<CanvasObject> GetCanvasObjects(Node obj)
+		public override System.Collections.Generic.List<CanvasObject> GetCanvasObjects(Node node)
 		{
 			System.Collections.Generic.List<CanvasObject> list = null;
 
-			Sgroup sgroup = (Sgroup)obj;
+			Sgroup sgroup = (Sgroup)node;
 			Color drawColor = sgroup.PenColor;
 			// Color.Empty means there is no pen colour of its own, so the foreground colour is
 			// used.
@@ -183,7 +183,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				drawColor = this.molRenderer.prefs.ForeColor;
 
 			// check highlight color
-			HighlightInfo hinfo = obj.GetParent(HighlightInfo.OTYPE) as HighlightInfo;
+			HighlightInfo hinfo = node.GetParent(HighlightInfo.OTYPE) as HighlightInfo;
 			if (hinfo != null)
 			{
 				Color hc = hinfo.HighlightColor;
@@ -201,7 +201,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 
 
-			String type = obj.GetStringProperty(Sgroup.TYPE);
+			String type = node.GetStringProperty(Sgroup.TYPE);
 			if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_SUP))
 			{
 				list = DrawAbbrev(sgroup, drawColor);

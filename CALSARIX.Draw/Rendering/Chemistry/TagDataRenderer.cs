@@ -56,12 +56,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		/// <summary>
 		/// Determines whether an object will be rendered or not by this renderer.
 		/// </summary>
-		/// <param name="obj">the TagData class</param>
+		/// <param name="node">the TagData class</param>
 		/// <returns>the result of the check whether the given object is a TagData</returns>
-		public override bool ShouldRender(Node obj)
+		public override bool ShouldRender(Node node)
 		{
 			// Accepts only TagData nodes. Every other node type is left to other renderers.
-			return obj is TagData;
+			return node is TagData;
 		}
 
 		/// <summary>

@@ -20,9 +20,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsArc x_obj = (GraphicsArc)obj;
+			GraphicsArc x_obj = (GraphicsArc)node;
 
             Point3d[] coords = x_obj.Coords;
             Point3d[] endpts = x_obj.EndPoints;
@@ -278,9 +278,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsCircularArc x_obj = (GraphicsCircularArc)obj;
+			GraphicsCircularArc x_obj = (GraphicsCircularArc)node;
 
             List<CanvasObject> ret = new List<CanvasObject>();
 
@@ -337,9 +337,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsLine x_obj = (GraphicsLine)obj;
+			GraphicsLine x_obj = (GraphicsLine)node;
 			var coords = x_obj.Coords;
 
             Color pen_color = x_obj.PenColor;
@@ -385,9 +385,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsSpline x_obj = (GraphicsSpline)obj;
+            GraphicsSpline x_obj = (GraphicsSpline)node;
 
             Color pen_color;
             int pen_width;

@@ -12,10 +12,10 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 	class GraphicsMetafileRenderer : GraphicsObjectRenderer
 	{ public GraphicsMetafileRenderer() : base(SketchMetafile.OTYPE) { } 
 
-		public override List<CanvasObject> GetCanvasObjects(Node obj)
+		public override List<CanvasObject> GetCanvasObjects(Node node)
 		{
 			List<CanvasObject> ret = new List<CanvasObject>();
-			SketchMetafile obj_m = (SketchMetafile)obj;
+			SketchMetafile obj_m = (SketchMetafile)node;
 			CanvasMetafile cmeta = new CanvasMetafile(obj_m);
 			cmeta.CanvasLayer = obj_m.ZLayer;
 			Point3d[] ps = obj_m.Coords;

@@ -13,10 +13,10 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 	{
 		public GraphicsOleObjRenderer() : base(OleObj.OTYPE) { }
 
-		public override List<CanvasObject> GetCanvasObjects(Node obj)
+		public override List<CanvasObject> GetCanvasObjects(Node node)
 		{
 			List<CanvasObject> ret = new List<CanvasObject>();
-			OleObj obj_m = (OleObj)obj;
+			OleObj obj_m = (OleObj)node;
 			CanvasOleObject coo = new CanvasOleObject(obj_m);
 			coo.CanvasLayer = obj_m.ZLayer;
 

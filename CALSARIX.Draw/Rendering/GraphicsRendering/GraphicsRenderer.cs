@@ -20,11 +20,11 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         {
         }
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
 			List<CanvasObject> ret = new List<CanvasObject>();
 
-			GraphicsBracketRect x_obj = (GraphicsBracketRect)obj;
+			GraphicsBracketRect x_obj = (GraphicsBracketRect)node;
 
             Color pen_color = x_obj.PenColor;
             if (pen_color == Color.Empty)
@@ -71,9 +71,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsRectangle x_obj = (GraphicsRectangle)obj;
+            GraphicsRectangle x_obj = (GraphicsRectangle)node;
 
             Color pen_color = x_obj.PenColor;
             if (pen_color == Color.Empty)
@@ -119,9 +119,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsRectanglePictureBox x_obj = (GraphicsRectanglePictureBox)obj;
+            GraphicsRectanglePictureBox x_obj = (GraphicsRectanglePictureBox)node;
 
             Color pen_color = x_obj.PenColor;
             if (pen_color == Color.Empty)
@@ -164,9 +164,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsEllipse x_obj = (GraphicsEllipse)obj;
+			GraphicsEllipse x_obj = (GraphicsEllipse)node;
 
             Point3d[] coords = x_obj.Coords;
 
@@ -218,9 +218,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsRoundedRectangle x_obj = (GraphicsRoundedRectangle)obj;
+            GraphicsRoundedRectangle x_obj = (GraphicsRoundedRectangle)node;
 
             Point3d[] coords = x_obj.Coords;
 			// The corner curve value is wrapped as a point and passed as the corner arc diameter.
@@ -265,9 +265,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         }
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsPolygon x_obj = (GraphicsPolygon)obj;
+			GraphicsPolygon x_obj = (GraphicsPolygon)node;
 
             Point3d[] coords = x_obj.PolyPoints;
 
@@ -419,11 +419,11 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         /// An existing text item is updated in place; only when none exists does the base rebuild
         /// it.
         /// </summary>
-        public override void ForceValidateFoundationObject(Node obj, bool[] valid)
+        public override void ForceValidateFoundationObject(Node node, bool[] valid)
         {
 			try
 			{
-				GraphicsSkText x_obj = (GraphicsSkText)obj;
+				GraphicsSkText x_obj = (GraphicsSkText)node;
 
 				CanvasGraphicsSkText to = molRenderer.GetCanvasGraphicsSkTextOf(x_obj);
 
@@ -454,7 +454,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 				}
 				else
 				{
-					base.ForceValidateFoundationObject(obj, valid);
+					base.ForceValidateFoundationObject(node, valid);
 				}
 			}
 			catch
@@ -470,11 +470,11 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 		}
 
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
             List<CanvasObject> ret = new List<CanvasObject>();
 
-            GraphicsSkText x_obj = (GraphicsSkText)obj;
+            GraphicsSkText x_obj = (GraphicsSkText)node;
             // Set before the edit control is built so that control set-up does not feed
             // coordinates back into the model; it is not cleared here.
             x_obj.lock_coords_update = true;

@@ -12,10 +12,10 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
             : base(GraphicsSmoothSpline.OTYPE)
         { }
 
-        public override List<CanvasObject> GetCanvasObjects(Node obj)
+        public override List<CanvasObject> GetCanvasObjects(Node node)
         {
             List<CanvasObject> res = new List<CanvasObject>();
-            GraphicsSmoothSpline gso = (GraphicsSmoothSpline)obj;
+            GraphicsSmoothSpline gso = (GraphicsSmoothSpline)node;
 
             Color penColor = gso.PenColor;
             // An empty colour means none was set, so the preference foreground colour is used.
