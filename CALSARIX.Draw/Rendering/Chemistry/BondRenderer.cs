@@ -3227,11 +3227,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
         // Deal with canvas changes that occurred after bond has been drawn.
         // Otherwise bond will not move with its atoms.
-        public void ValidatePosition(CanvasObject obj, Node source)
+        public void ValidatePosition(CanvasObject canvasObject, Node source)
         {
             var sourceFoundation = source as Bond;
 
-            var canvasLine = obj as CanvasLine;
+            var canvasLine = canvasObject as CanvasLine;
             if (sourceFoundation == null || canvasLine == null) return;
             // Resets both points from the current atom positions. Both atoms must be present.
             var p0 = sourceFoundation.GetAtom(0).Xyz;

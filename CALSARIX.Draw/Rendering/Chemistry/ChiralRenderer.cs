@@ -173,13 +173,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 offset = new Point3d(double.NegativeInfinity);
                 if (retValue.Count > 0)
                 {
-                    foreach (CanvasObject obj in retValue)
+                    foreach (CanvasObject canvasObject in retValue)
                     {
-                        if (obj.Points != null)
+                        if (canvasObject.Points != null)
                         {
-                            for (int i = 0; i < obj.Points.Length; i++)
+                            for (int i = 0; i < canvasObject.Points.Length; i++)
                             {
-                                Point3d point = obj.Points[i];
+                                Point3d point = canvasObject.Points[i];
                                 boxMin.Min(point);
                                 offset.Max(point);
                             }

@@ -25,24 +25,24 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// <returns>list of CanvasObjects</returns>
         public override List<CanvasObject> GetCanvasObjects(Node plusObject)
         {
-            var obj = (ReactionPlus)plusObject;
+            var reactionPlus = (ReactionPlus)plusObject;
             // Sizes are in tenths of a point, so 0 means unset and falls back to the label font
             // size plus 8 pt.
-            var size = obj.Size * 10;
+            var size = reactionPlus.Size * 10;
             var fontFamily = prefs.ChemLabelFont.FontFamily;
-            obj.GetFontFamilyAndSize(ref fontFamily, ref size);
-            var fontStyle = obj.GetFontStyle(prefs.ChemLabelFont.Style);
+            reactionPlus.GetFontFamilyAndSize(ref fontFamily, ref size);
+            var fontStyle = reactionPlus.GetFontStyle(prefs.ChemLabelFont.Style);
 
             if (size == 0)
                 size = prefs.AtomLabelFontSize * 10 + 80;
             var fsize = (float)(size / 10.0);
             // The font is scaled relative to a 1 cm standard bond length, so the plus sign keeps
             // in proportion with the structure.
-            if (obj != null)
-                fsize = obj.ScaleFontToBondLength(fsize, defaultStandardBondLengthWithUnit.NumberInDecipoint);
+            if (reactionPlus != null)
+                fsize = reactionPlus.ScaleFontToBondLength(fsize, defaultStandardBondLengthWithUnit.NumberInDecipoint);
 
-            var coordinate = obj.Coordinate;
-            var penColor = obj.PenColor;
+            var coordinate = reactionPlus.Coordinate;
+            var penColor = reactionPlus.PenColor;
             // An unset pen colour falls back to the drawing foreground.
             if (penColor == Color.Empty)
                 penColor = molRenderer.prefs.ForeColor;

@@ -114,8 +114,8 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 {
                     for (int j = 0; j < drawnObjects.Count; j++)
                     {
-                        var obj = drawnObjects[j];
-                        var objBox = obj.BBox;
+                        var drawnObject = drawnObjects[j];
+                        var objBox = drawnObject.BBox;
                         if (objBox != null)
                         {
                             if (objBox.Right - objBox.Left > labelWidth)
@@ -125,7 +125,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                             var offsetBetweenRandObject = new Point3d(startPt);
                             var objectOffsetY = new Point3d(objBox.Left, ((objBox.Top + objBox.Bottom) / 2));
                             offsetBetweenRandObject.Subtract(objectOffsetY);
-                            obj.Translate(offsetBetweenRandObject.x, offsetBetweenRandObject.y);
+                            drawnObject.Translate(offsetBetweenRandObject.x, offsetBetweenRandObject.y);
                         }
 
                     }

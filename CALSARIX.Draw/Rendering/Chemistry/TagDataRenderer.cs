@@ -206,17 +206,17 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		/// Places the label in the widest angular gap between the atom's bonds, at a distance set
 		/// by the data font size. The result is shifted by posX and posY.
 		/// </summary>
-		private Point3d GetDecentSproutPosition(double posX, double posY, ChemObject obj)
+		private Point3d GetDecentSproutPosition(double posX, double posY, ChemObject parent)
 		{
 			Point3d point = new Point3d();
 			// The font size is converted from points to object units and used as the offset
 			// distance.
 			double fontSize = prefs.SGroupDataFontSize / SkcWriter.POINTS_PER_OBJECT_UNIT;
 
-			if (obj is Atom)
+			if (parent is Atom)
 			{
-				Point3d xyz = (obj as Atom).Xyz;
-				ArrayList bonds = (obj as Atom).Bonds;
+				Point3d xyz = (parent as Atom).Xyz;
+				ArrayList bonds = (parent as Atom).Bonds;
 
 				if (bonds != null && bonds.Count > 0)
 				{
@@ -228,7 +228,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					// keep an angle of 0.
 					for (int i = 0, m = bondsCount; i < m; i++)
 					{
-						Atom anotherAtom = ((Bond)bonds[i]).GetOtherAtom(((Atom) obj));
+						Atom anotherAtom = ((Bond)bonds[i]).GetOtherAtom(((Atom) parent));
 
 						if (anotherAtom != null)
 						{
@@ -296,13 +296,13 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 					// Atom-map numbers and atom numbers already occupy space near the atom, so
 					// each one present adds a further factor of 1.6.
-					if ((obj as Atom).HasProperty(Atom.ATOMATOMMAPPINGNUMBER) && prefs.AtomAtomDisplayMode != AtomAtomMappingDisplayMode.Off)
+					if ((parent as Atom).HasProperty(Atom.ATOMATOMMAPPINGNUMBER) && prefs.AtomAtomDisplayMode != AtomAtomMappingDisplayMode.Off)
 					{
 						offsetY *= 1.6;
 						offsetX *= 1.6;
 					}
 
-					if ((obj as Atom).HasProperty(Atom.NUMBER))
+					if ((parent as Atom).HasProperty(Atom.NUMBER))
 					{
 						offsetY *= 1.6;
 						offsetX *= 1.6;
@@ -316,7 +316,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 					// Atoms with no bonds: the label goes below and to the left of the atom's
 					// drawn label box, or below and to the left of its coordinates when no canvas
 					// object exists.
-					Atom labeledAtom = obj as Atom;
+					Atom labeledAtom = parent as Atom;
 					molRenderer.ValidateFoundationObject(labeledAtom);
 					CanvasObject canvasObj = molRenderer.GetFirstCanvasObjectForNode(labeledAtom);
 					BoundingBox bb = canvasObj != null ? canvasObj.BBox : null;
@@ -353,9 +353,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 			if (objs != null)
 			{
-				foreach (CanvasObject obj in objs)
+				foreach (CanvasObject canvasObject in objs)
 				{
-					BoundingBox objBox = obj.BBox;
+					BoundingBox objBox = canvasObject.BBox;
 
 					if (objBox != null)
 					{
