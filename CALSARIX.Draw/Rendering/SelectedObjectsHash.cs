@@ -66,10 +66,10 @@ namespace CALSARIX.Draw.Rendering
         /// <summary>
         /// Notifies UI objects are selected
         /// </summary>
-        /// <param name="obj"></param>
-        public void CanvasObjectSelected(CALSARIX.Draw.Rendering.CanvasObject obj)
+        /// <param name="canvasObject"></param>
+        public void CanvasObjectSelected(CALSARIX.Draw.Rendering.CanvasObject canvasObject)
         {
-            CALSARIX.Draw.Nodes.Node rendered_object = obj.RenderedObject;
+            CALSARIX.Draw.Nodes.Node rendered_object = canvasObject.RenderedObject;
             if (rendered_object != null)
             {
                 // Only the node is queued here. It is expanded into its related objects at the
@@ -82,8 +82,8 @@ namespace CALSARIX.Draw.Rendering
         /// <summary>
         /// Notifies none of the objects are currently selected
         /// </summary>
-        /// <param name="obj"></param>
-        public void CanvasObjectUnselected(CALSARIX.Draw.Rendering.CanvasObject obj)
+        /// <param name="canvasObject"></param>
+        public void CanvasObjectUnselected(CALSARIX.Draw.Rendering.CanvasObject canvasObject)
         {
             // The argument is not used. Any unselect just bumps the age, which forces a full
             // rebuild on the next read.
@@ -200,19 +200,19 @@ namespace CALSARIX.Draw.Rendering
         /// list for different types of objects, like atoms. Not terribly complex
         /// but error prone since foundation object hierarchy can change arbitrarily
         /// </summary>
-        /// <param name="obj"></param>
-        private void SelectFoundationObject(CALSARIX.Draw.Nodes.Node obj) 
+        /// <param name="node"></param>
+        private void SelectFoundationObject(CALSARIX.Draw.Nodes.Node node) 
         {
             // Nodes inside a contracted abbreviation are left out, except normal atoms whose
             // sequence parent is a Cys sequence.
-            if (Sgroup.ObjectInContractedAbbrev(obj))
+            if (Sgroup.ObjectInContractedAbbrev(node))
             {
                 // HACK: in documents sequences the isostope notation can be part
                 // of the sequence unit in a contracted abbreviation and it still has to be selectable
                 bool mustBeSelected = false;
-                if (obj is Atom && ((obj as Atom).Type < PTable.UNQ))
+                if (node is Atom && ((node as Atom).Type < PTable.UNQ))
                 {
-                    Sgroup seqGroup = (obj as Atom).GetSequenceParent();
+                    Sgroup seqGroup = (node as Atom).GetSequenceParent();
                     if (seqGroup != null && seqGroup.IsCysSequence)
                         mustBeSelected = true;
                 }
@@ -223,40 +223,40 @@ namespace CALSARIX.Draw.Rendering
 
             // The IndexOf checks keep both collections free of duplicates and are linear scans.
             // The recursion below still runs for a node that was already present.
-            if (objectsList.IndexOf(obj) < 0) objectsList.Add(obj);
+            if (objectsList.IndexOf(node) < 0) objectsList.Add(node);
 
-            NodeProperty typeName = obj.TypeName;
+            NodeProperty typeName = node.TypeName;
             if (objectsHash[typeName] != null)
             {
                 ArrayList objects = (ArrayList)(objectsHash[typeName]);
-                if (objects.IndexOf(obj) < 0)
-                    objects.Add(obj);
+                if (objects.IndexOf(node) < 0)
+                    objects.Add(node);
             } 
             else
             {
                 ArrayList value = new ArrayList();
-                value.Add(obj);
+                value.Add(node);
                 objectsHash[typeName] = value;
             }
 
             // now process special objects that hold references to other objects
-            Fragment frag = obj as Fragment;
+            Fragment frag = node as Fragment;
             if (frag != null) SelectFragment(frag);
 
-            FragmentGroup fg = obj as FragmentGroup;
+            FragmentGroup fg = node as FragmentGroup;
             if (fg != null) SelectFragmentGroup(fg);
 
-            Sgroup sg = obj as Sgroup;
+            Sgroup sg = node as Sgroup;
             // Only "SUP" groups pull in the ChemText and ConfigLabel parents of their atoms.
             if (sg != null && sg.Type == "SUP") SelectAbbreviation(sg);
 
-            if (obj is Atom)
+            if (node is Atom)
             {
-                ChemText par = obj.GetParent(ChemText.OTYPE) as ChemText;
+                ChemText par = node.GetParent(ChemText.OTYPE) as ChemText;
                 // For a multi-end atom, every Sgroup parent is selected too.
-                if ((obj as Atom).MultiEndAtom)
+                if ((node as Atom).MultiEndAtom)
                 {
-                    ArrayList multi_unit = obj.GetParentsOfType(Sgroup.OTYPE);
+                    ArrayList multi_unit = node.GetParentsOfType(Sgroup.OTYPE);
                     if (multi_unit != null)
                     {
                         foreach (Sgroup multi_gr in multi_unit)
@@ -266,12 +266,12 @@ namespace CALSARIX.Draw.Rendering
 
                 if (par != null) SelectFoundationObject(par);
             }
-            if (obj is ChemText)
+            if (node is ChemText)
             {
-                StereoGroup par = obj.GetParent(StereoGroup.OTYPE) as StereoGroup;
+                StereoGroup par = node.GetParent(StereoGroup.OTYPE) as StereoGroup;
                 if (par != null) SelectFoundationObject(par);
             }
-            if (obj is Sequence) SelectSequence(obj as Sequence);
+            if (node is Sequence) SelectSequence(node as Sequence);
         }
         #endregion
 
@@ -310,11 +310,11 @@ namespace CALSARIX.Draw.Rendering
                 // With no canvas objects the collections stay empty, and the queue is kept.
                 if (co == null) return;
 
-                foreach (CALSARIX.Draw.Rendering.CanvasObject obj in co)
+                foreach (CALSARIX.Draw.Rendering.CanvasObject canvasObject in co)
                 {
-                    if (obj.Selected)
+                    if (canvasObject.Selected)
                     {
-                        CALSARIX.Draw.Nodes.Node rendered_object = obj.RenderedObject;
+                        CALSARIX.Draw.Nodes.Node rendered_object = canvasObject.RenderedObject;
                         if (rendered_object != null)
                             SelectFoundationObject(rendered_object);
                     }
@@ -327,8 +327,8 @@ namespace CALSARIX.Draw.Rendering
                 if (ages_last_read[AGESLOT_SELECT] != ages[AGESLOT_SELECT])
                 {
                     // walk the selection queue looking for selected objects
-                    foreach (CALSARIX.Draw.Nodes.Node obj in selected_objects_queue)
-                        SelectFoundationObject(obj);
+                    foreach (CALSARIX.Draw.Nodes.Node node in selected_objects_queue)
+                        SelectFoundationObject(node);
                 }
             }
 
