@@ -31,11 +31,11 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 		/// <summary>
 		/// Instanciate the object 
 		/// </summary>
-		/// <param name="num">numeric value</param>
+		/// <param name="number">numeric value</param>
 		/// <param name="unit">unit</param>
-		public NumberUnit(double num, Units unit)
+		public NumberUnit(double number, Units unit)
 		{
-			_number = num;
+			_number = number;
 			_unit = unit;
 		}
 
@@ -66,13 +66,13 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 		/// <summary>
 		/// Instanciate the object with an empty flag
 		/// </summary>
-		/// <param name="num">numeric value</param>
+		/// <param name="number">numeric value</param>
 		/// <param name="unit">unit</param>
 		/// <param name="empty">true if the value is empty</param>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public NumberUnit(double num, Units unit, bool empty)
+		public NumberUnit(double number, Units unit, bool empty)
 		{
-			_number = num;
+			_number = number;
 			_unit = unit;
 			Empty = empty;
 		}

@@ -42,15 +42,15 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors {
             }
         }
 
-        public NumberUnitV2(bool dyn, double num, Units unit ) {
-            _number = num;
+        public NumberUnitV2(bool dyn, double number, Units unit ) {
+            _number = number;
             _unit = unit;
             _dynamic = dyn;
 
         }
 
-        public NumberUnitV2(double num, Units unit) {
-            _number = num;
+        public NumberUnitV2(double number, Units unit) {
+            _number = number;
             _unit = unit;
             _dynamic = false;
         }
@@ -76,9 +76,9 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors {
 		}
 
 		[EditorBrowsable( EditorBrowsableState.Never )]
-		public NumberUnitV2( double num, Units unit, bool empty )
+		public NumberUnitV2( double number, Units unit, bool empty )
 		{
-			_number = num;
+			_number = number;
 			_unit = unit;
 			_dynamic = false;
 			this.Empty = empty;
