@@ -275,15 +275,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				}
 			}
 
-			ArrayList list1 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST1);
-			ArrayList list2 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST2);
-			if(list1 == null || list1.Count < 2 || list2 == null || list2.Count < 2)
+			ArrayList bracketPoints1 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST1);
+			ArrayList bracketPoints2 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST2);
+			if(bracketPoints1 == null || bracketPoints1.Count < 2 || bracketPoints2 == null || bracketPoints2.Count < 2)
 			{
 				// Brackets are computed and stored again when either point list is missing or has
 				// fewer than two points. The lists are read back from the properties afterwards.
 				BracketHelper.UpdateBracketsPosition(sgroup);
-				list1 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST1);
-				list2 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST2);	
+				bracketPoints1 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST1);
+				bracketPoints2 = sgroup.GetArrayListProperty(Sgroup.BRACKETPOINTLIST2);	
 			}			
 
 			Point3d upperRightPoint = new Point3d(System.Double.MinValue, 0);
@@ -291,7 +291,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			int brIdx1 = -1;
 
 			Point3d p1 = default(Point3d), p2 = default(Point3d);
-			if (list1 != null)
+			if (bracketPoints1 != null)
 			{
 				int bracketWidth = sgroup.BracketWidth;
 				if (bracketWidth <= 0)
@@ -300,12 +300,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				}
 				// Exactly two points in each list means one rectangular bracket pair. In that case
 				// the list entries are the corners, not endpoints of separate brackets.
-				if (list1.Count == 2 && list2.Count == 2)
+				if (bracketPoints1.Count == 2 && bracketPoints2.Count == 2)
 				{					
-					p1 = list1[0] as Point3d;
-					p2 = list2[0] as Point3d;
-					Point3d p3 = list1[1] as Point3d;
-					Point3d p4 = list2[1] as Point3d;					
+					p1 = bracketPoints1[0] as Point3d;
+					p2 = bracketPoints2[0] as Point3d;
+					Point3d p3 = bracketPoints1[1] as Point3d;
+					Point3d p4 = bracketPoints2[1] as Point3d;					
 					// The width is a percentage of the bracket length. For example, a width of 10
 					// is passed as 0.1.
 					CanvasBracketRect cbr = new CanvasBracketRect(p1, p2, p4, p3, 
@@ -337,10 +337,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				}
 				else
 				{
-					for (int i = 0; i < list1.Count; i++)
+					for (int i = 0; i < bracketPoints1.Count; i++)
 					{
-						p1 = VectorUtil.GetPoint3dFromArrayList(list1, i);
-						p2 = VectorUtil.GetPoint3dFromArrayList(list2, i);
+						p1 = VectorUtil.GetPoint3dFromArrayList(bracketPoints1, i);
+						p2 = VectorUtil.GetPoint3dFromArrayList(bracketPoints2, i);
 						int style = sgroup.BracketStyle;
 						// draws the bracket.
 
@@ -393,11 +393,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
 			if(brIdx1 >= 0)
 			{
-				p1 = VectorUtil.GetPoint3dFromArrayList(list1, brIdx1);
-				p2 = VectorUtil.GetPoint3dFromArrayList(list2, brIdx1);
+				p1 = VectorUtil.GetPoint3dFromArrayList(bracketPoints1, brIdx1);
+				p2 = VectorUtil.GetPoint3dFromArrayList(bracketPoints2, brIdx1);
 
 				//Draw labels.
-				if (list1.Count > 1)
+				if (bracketPoints1.Count > 1)
 				{
 					canvasObjCol.AddRange(DrawLabels(sgroup, p1, p2, drawColor));
 				}
