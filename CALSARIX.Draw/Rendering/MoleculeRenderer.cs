@@ -243,7 +243,7 @@ namespace CALSARIX.Draw.Rendering
         public void AddToCanvasObjects(Node n, List<CanvasObject> objects, ObjectRenderer r)
         {
             RegisterFoundationObject(n);
-            List<CanvasObject> list = _nodeObjects[n];
+            List<CanvasObject> nodeObjects = _nodeObjects[n];
             foreach (CanvasObject co in objects)
             {
                 if (co == null) continue;
@@ -251,7 +251,7 @@ namespace CALSARIX.Draw.Rendering
                 if (co.RenderedObject == null) co.RenderedObject = n;
                 co.child_ages[0] = n.GetAge(0);
                 co.child_ages[1] = n.GetAge(1);
-                if (!list.Contains(co)) list.Add(co);
+                if (!nodeObjects.Contains(co)) nodeObjects.Add(co);
                 Add(co, r);
                 if ((n as ChemGraphicsObject)?.Selected == true) co.Select();   // a rebuilt object of a selected node stays selected
             }

@@ -75,7 +75,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 return null;
             }
            
-            List<CanvasObject> list = new List<CanvasObject>();
+            List<CanvasObject> canvasObjects = new List<CanvasObject>();
 
             Color lineColor = disulfide.PenColor;
             if (lineColor == Color.Empty)
@@ -247,9 +247,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     line2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                     line3.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
 
-                    list.Add(line1);
-                    list.Add(line2);
-                    list.Add(line3);
+                    canvasObjects.Add(line1);
+                    canvasObjects.Add(line2);
+                    canvasObjects.Add(line3);
                 }
                 else if (Math.Abs(su1LineNumber - su2LineNumber) == 1)
                 {
@@ -276,9 +276,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     line2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                     line3.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
 
-                    list.Add(line1);
-                    list.Add(line2);
-                    list.Add(line3);
+                    canvasObjects.Add(line1);
+                    canvasObjects.Add(line2);
+                    canvasObjects.Add(line3);
                 }
                 else
                 {
@@ -337,11 +337,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         line4.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                         line5.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
 
-                        list.Add(line1);
-                        list.Add(line2);
-                        list.Add(line3);
-                        list.Add(line4);
-                        list.Add(line5);
+                        canvasObjects.Add(line1);
+                        canvasObjects.Add(line2);
+                        canvasObjects.Add(line3);
+                        canvasObjects.Add(line4);
+                        canvasObjects.Add(line5);
                     }
                     else
                     {
@@ -394,11 +394,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         line4.LineWidth = lineWidth;
                         line5.LineWidth = lineWidth;
 
-                        list.Add(line1);
-                        list.Add(line2);
-                        list.Add(line3);
-                        list.Add(line4);
-                        list.Add(line5);
+                        canvasObjects.Add(line1);
+                        canvasObjects.Add(line2);
+                        canvasObjects.Add(line3);
+                        canvasObjects.Add(line4);
+                        canvasObjects.Add(line5);
                     }
                 }
             }
@@ -455,15 +455,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                             {
                                 CanvasLine line = molRenderer.GetStyledLine(disulfide, this, lineColor, firstRight.x, firstRight.y, lastLeft.x, lastLeft.y);
                                 line.LineWidth = lineWidth;
-                                list.Add(line);
-                                return list;
+                                canvasObjects.Add(line);
+                                return canvasObjects;
                             }
                             else if (r2Pt.x > r1Pt.x && su2.Index == 0 && su1.Index == (seq1.SequenceList.Count - 1))
                             {
                                 CanvasLine line = molRenderer.GetStyledLine(disulfide, this, lineColor, lastRight.x, lastRight.y, firstLeft.x, firstLeft.y);
                                 line.LineWidth = lineWidth;
-                                list.Add(line);
-                                return list;
+                                canvasObjects.Add(line);
+                                return canvasObjects;
                             }
                         }
                     }
@@ -489,9 +489,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 line2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                 line3.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
 
-                list.Add(line1);
-                list.Add(line2);
-                list.Add(line3);
+                canvasObjects.Add(line1);
+                canvasObjects.Add(line2);
+                canvasObjects.Add(line3);
             }
             else if (r1Pt.y < r2Pt.y && su1.IsInLastLine(prefs.SequenceGroupWrapSize) && su2.IsInFirstLine(prefs.SequenceGroupWrapSize) || r1Pt.y > r2Pt.y && su1.IsInFirstLine(prefs.SequenceGroupWrapSize) && su2.IsInLastLine(prefs.SequenceGroupWrapSize))
             {
@@ -539,9 +539,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 line2.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
                 line3.CanvasLayer = MoleculeRenderer.ATOM_LAYER;
 
-                list.Add(line1);
-                list.Add(line2);
-                list.Add(line3);
+                canvasObjects.Add(line1);
+                canvasObjects.Add(line2);
+                canvasObjects.Add(line3);
             }
             else
             {
@@ -599,11 +599,11 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                     line4.LineWidth = lineWidth;
                     line5.LineWidth = lineWidth;
 
-                    list.Add(line1);
-                    list.Add(line2);
-                    list.Add(line3);
-                    list.Add(line4);
-                    list.Add(line5);
+                    canvasObjects.Add(line1);
+                    canvasObjects.Add(line2);
+                    canvasObjects.Add(line3);
+                    canvasObjects.Add(line4);
+                    canvasObjects.Add(line5);
 
                 }
                 else
@@ -803,15 +803,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         line6.LineWidth = lineWidth;
                         line7.LineWidth = lineWidth;
 
-                        list.Add(line1);
-                        list.Add(line2);
-                        list.Add(line3);
+                        canvasObjects.Add(line1);
+                        canvasObjects.Add(line2);
+                        canvasObjects.Add(line3);
                         // Segments 6 and 7 are added before 4 and 5. List order follows this
                         // sequence, so a change here reorders the output segments.
-                        list.Add(line6);
-                        list.Add(line7);
-                        list.Add(line4);
-                        list.Add(line5);
+                        canvasObjects.Add(line6);
+                        canvasObjects.Add(line7);
+                        canvasObjects.Add(line4);
+                        canvasObjects.Add(line5);
                     }
                     else
                     {
@@ -832,16 +832,16 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         line3.LineWidth = lineWidth;
                         line4.LineWidth = lineWidth;
                         line5.LineWidth = lineWidth;
-                        list.Add(line1);
-                        list.Add(line2);
-                        list.Add(line3);
-                        list.Add(line4);
-                        list.Add(line5);
+                        canvasObjects.Add(line1);
+                        canvasObjects.Add(line2);
+                        canvasObjects.Add(line3);
+                        canvasObjects.Add(line4);
+                        canvasObjects.Add(line5);
                     }
                 }
 
             }
-            return list;
+            return canvasObjects;
 
         }
 
@@ -853,7 +853,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// </summary>
         private ArrayList GetOverlappedDisulfides(Sequence thisSeq, int lineNum)
         {
-            ArrayList list = null;
+            ArrayList overlappedDisulfides = null;
             ArrayList crosslinks = Renderer.Molecule.GetChildrenOfType(Disulfide.OTYPE);
             if (crosslinks != null)
             {
@@ -874,26 +874,26 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                     (r1LineNumber < r2LineNumber - 1 && (r1LineNumber + 1 == lineNum || r2LineNumber == lineNum)) ||
                                     (r2LineNumber < r1LineNumber - 1 && (r2LineNumber + 1 == lineNum || r1LineNumber == lineNum)))
                                 {
-                                    if (list == null)
+                                    if (overlappedDisulfides == null)
                                     {
-                                        list = new ArrayList();
+                                        overlappedDisulfides = new ArrayList();
                                     }
-                                    list.Add(crosslink);
+                                    overlappedDisulfides.Add(crosslink);
                                 }
                             }
                             else if (r1.Sequence == thisSeq && r1LineNumber == lineNum || r2.Sequence == thisSeq && r2LineNumber == lineNum)
                             {
-                                if (list == null)
+                                if (overlappedDisulfides == null)
                                 {
-                                    list = new ArrayList();
+                                    overlappedDisulfides = new ArrayList();
                                 }
-                                list.Add(crosslink);
+                                overlappedDisulfides.Add(crosslink);
                             }
                         }
                     }
                 }
             }
-            return list;
+            return overlappedDisulfides;
         }
 
         /// <summary>
@@ -902,7 +902,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
         /// </summary>
         private ArrayList GetInterSequenceOverlappedDisulfides(Sequence seq1, Sequence seq2)
         {
-            ArrayList list = null;
+            ArrayList overlappedDisulfides = null;
             ArrayList crosslinks = Renderer.Molecule.GetChildrenOfType(Disulfide.OTYPE);
             if (crosslinks != null)
             {
@@ -916,17 +916,17 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                         {
                             if (r1.Sequence == seq2 || r2.Sequence == seq2)
                             {
-                                if (list == null)
+                                if (overlappedDisulfides == null)
                                 {
-                                    list = new ArrayList();
+                                    overlappedDisulfides = new ArrayList();
                                 }
-                                list.Add(crosslink);
+                                overlappedDisulfides.Add(crosslink);
                             }
                         }
                     }
                 }
             }
-            return list;
+            return overlappedDisulfides;
         }
 
         public int GetBlockColumnToLeft(int colNum, Sequence seq)

@@ -173,7 +173,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 		/// Returns a list of CanvasObjects that render the superatom.
 		public override System.Collections.Generic.List<CanvasObject> GetCanvasObjects(Node node)
 		{
-			System.Collections.Generic.List<CanvasObject> list = null;
+			System.Collections.Generic.List<CanvasObject> canvasObjects = null;
 
 			Sgroup sgroup = (Sgroup)node;
 			Color drawColor = sgroup.PenColor;
@@ -204,22 +204,22 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			String type = node.GetStringProperty(Sgroup.TYPE);
 			if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_SUP))
 			{
-				list = DrawAbbrev(sgroup, drawColor);
+				canvasObjects = DrawAbbrev(sgroup, drawColor);
 			}
 			else if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_DATA))
 			{
-				list = DrawDataSgroup(sgroup, drawColor);
+				canvasObjects = DrawDataSgroup(sgroup, drawColor);
 			}
 			else if (String.Intern(type) == String.Intern(Sgroup.SUBTYPE_LINKNODE))
 			{
-				list = DrawLinknodeSgroup(sgroup, drawColor);
+				canvasObjects = DrawLinknodeSgroup(sgroup, drawColor);
 			}
 			else
 			{
-				list = DrawStandardSgroup(sgroup, drawColor);
+				canvasObjects = DrawStandardSgroup(sgroup, drawColor);
 			}
 
-			return list;
+			return canvasObjects;
 		}
 				
 
@@ -1323,7 +1323,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
         private System.Collections.Generic.List<string> GetTemplates(string folderPath, bool IsPersonal = true)
         {
-            System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> templateNames = new System.Collections.Generic.List<string>();
 
             try
             {
@@ -1344,10 +1344,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 
                     if (templates != null && templates.Length > 0)
                     {
-                        list = templates.ToList();
+                        templateNames = templates.ToList();
                         // The names are sorted for a stable order. Contains below does not depend
                         // on the order.
-                        list.Sort();
+                        templateNames.Sort();
                     }
                 }
             }
@@ -1356,7 +1356,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                 Log.Error(ex);
             }
 
-            return list;
+            return templateNames;
         }
 
         private bool IsAnyUserTemplateDefined(string text)
