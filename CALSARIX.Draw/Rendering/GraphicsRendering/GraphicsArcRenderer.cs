@@ -22,18 +22,18 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsArc x_obj = (GraphicsArc)node;
+			GraphicsArc graphicsArc = (GraphicsArc)node;
 
-            Point3d[] coords = x_obj.Coords;
-            Point3d[] endpts = x_obj.EndPoints;
+            Point3d[] coords = graphicsArc.Coords;
+            Point3d[] endpts = graphicsArc.EndPoints;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = graphicsArc.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = graphicsArc.PenWidth;
             if (pen_width < 1)
             {
                 // The cast applies before the multiply, so a thickness of 1.5 gives 1 * 10 = 10,
@@ -44,8 +44,8 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
             CanvasArc arc = new CanvasArc(
                 coords[0], coords[1], 
                 endpts[0], endpts[1],
-                x_obj.CenterOfRotation, x_obj.RotationAngle, 
-                pen_color, pen_width, x_obj.PenStyle);
+                graphicsArc.CenterOfRotation, graphicsArc.RotationAngle, 
+                pen_color, pen_width, graphicsArc.PenStyle);
 
 
             // an arc spanning the entire plane cannot be rendered
@@ -58,17 +58,17 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
             arc.Selectable = true;
 
-            arc.CanvasLayer = x_obj.ZLayer;
+            arc.CanvasLayer = graphicsArc.ZLayer;
 
             List<CanvasObject> ret = new List<CanvasObject>();
 
             // The returned arrowhead list is dropped here; only the settings this call makes on
             // the arc itself take effect.
-            PrepareArrowHeads(x_obj, arc);
+            PrepareArrowHeads(graphicsArc, arc);
 
             ret.Add(arc);
 
-            List<CanvasObject> failed_arrows = PrepareFailedArrow(x_obj, arc);
+            List<CanvasObject> failed_arrows = PrepareFailedArrow(graphicsArc, arc);
             if (failed_arrows != null && failed_arrows.Count > 0)
             {
                 ret.AddRange(failed_arrows);
@@ -280,20 +280,20 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsCircularArc x_obj = (GraphicsCircularArc)node;
+			GraphicsCircularArc circularArc = (GraphicsCircularArc)node;
 
             List<CanvasObject> ret = new List<CanvasObject>();
 
-            Point3d[] coords = x_obj.Coords;
-            Point3d[] arc_points = x_obj.CircArcPoints;
+            Point3d[] coords = circularArc.Coords;
+            Point3d[] arc_points = circularArc.CircArcPoints;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = circularArc.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = circularArc.PenWidth;
             if (pen_width < 1)
             {
                 pen_width = (int)prefs.LineThickness * 10;
@@ -302,18 +302,18 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
             CanvasCircularArc arc = new CanvasCircularArc(
                 coords[0], coords[1], arc_points[0], 
                 arc_points[1], arc_points[2], 
-                pen_color, pen_width, x_obj.PenStyle);
+                pen_color, pen_width, circularArc.PenStyle);
 
             arc.Selectable = true;
-            arc.DrawAsLine = x_obj.DrawAsLine;
+            arc.DrawAsLine = circularArc.DrawAsLine;
 
-            arc.CanvasLayer = x_obj.ZLayer;
+            arc.CanvasLayer = circularArc.ZLayer;
             ret.Add(arc);
 
             // Only the settings made on the arc matter; the returned arrowhead list is not added.
-            PrepareArrowHeads(x_obj, arc);
+            PrepareArrowHeads(circularArc, arc);
 
-            List<CanvasObject> failed_arrows = PrepareFailedArrow(x_obj, arc);
+            List<CanvasObject> failed_arrows = PrepareFailedArrow(circularArc, arc);
             if (failed_arrows != null && failed_arrows.Count > 0)
             {
                 ret.AddRange(failed_arrows);
@@ -339,30 +339,30 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsLine x_obj = (GraphicsLine)node;
-			var coords = x_obj.Coords;
+			GraphicsLine graphicsLine = (GraphicsLine)node;
+			var coords = graphicsLine.Coords;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = graphicsLine.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            var p1 = x_obj.Coords[0];
-            var p2 = x_obj.Coords[1];
+            var p1 = graphicsLine.Coords[0];
+            var p2 = graphicsLine.Coords[1];
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = graphicsLine.PenWidth;
             if (pen_width < 1)
             {
                 pen_width = (int)prefs.LineThickness * 10;
             }
 
-            CanvasGraphicsLine line = new CanvasGraphicsLine(p1.x, p1.y, p2.x, p2.y, pen_color, pen_width, x_obj.PenStyle);
+            CanvasGraphicsLine line = new CanvasGraphicsLine(p1.x, p1.y, p2.x, p2.y, pen_color, pen_width, graphicsLine.PenStyle);
             line.Selectable = true;
-            line.CanvasLayer = x_obj.ZLayer;
+            line.CanvasLayer = graphicsLine.ZLayer;
 
             // Arrowhead items come first in the list and the line itself last.
-            List<CanvasObject> ret = PrepareArrowHeads(x_obj, line);
+            List<CanvasObject> ret = PrepareArrowHeads(graphicsLine, line);
 			ret.Add(line);
 
 			return ret;
@@ -387,24 +387,24 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsSpline x_obj = (GraphicsSpline)node;
+            GraphicsSpline graphicsSpline = (GraphicsSpline)node;
 
             Color pen_color;
             int pen_width;
 
             // Smoothed splines become one CanvasSpline; otherwise the points are drawn as a
             // polyline that also gets arrowhead items.
-            if (x_obj.Poly_Smoothed)
+            if (graphicsSpline.Poly_Smoothed)
             {
                 List<CanvasObject> ret1 = new List<CanvasObject>();
 
-                pen_color = x_obj.PenColor;
+                pen_color = graphicsSpline.PenColor;
                 if (pen_color == Color.Empty)
                 {
                     pen_color = molRenderer.prefs.ForeColor;
                 }
 
-                pen_width = x_obj.PenWidth;
+                pen_width = graphicsSpline.PenWidth;
                 if (pen_width < 1)
                 {
                     pen_width = (int)prefs.LineThickness * 10;
@@ -412,13 +412,13 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
                  
 				// The raw PenWidth goes to the constructor, and the defaulted width is applied
 				// just after through LineWidth.
-				CanvasSpline spline = new CanvasSpline(x_obj.PolyPoints, pen_color, x_obj.PenWidth, x_obj.PenStyle, false);
+				CanvasSpline spline = new CanvasSpline(graphicsSpline.PolyPoints, pen_color, graphicsSpline.PenWidth, graphicsSpline.PenStyle, false);
                 spline.Selectable = true;
                 spline.LineWidth = pen_width;
-                spline.CanvasLayer = x_obj.ZLayer;
+                spline.CanvasLayer = graphicsSpline.ZLayer;
 
                 // The arrowhead list is dropped here, unlike the polyline branch below.
-                PrepareArrowHeads(x_obj, spline);
+                PrepareArrowHeads(graphicsSpline, spline);
 
                 ret1.Add(spline);
 
@@ -426,23 +426,23 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
             }
 
 
-            pen_color = x_obj.PenColor;
+            pen_color = graphicsSpline.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            pen_width = x_obj.PenWidth;
+            pen_width = graphicsSpline.PenWidth;
             if (pen_width < 1)
             {
                 pen_width = (int)prefs.LineThickness * 10;
             }
 
-            GenericCanvasLine line = new CanvasGraphicsLine(x_obj.PolyPoints, pen_color, pen_width, x_obj.PenStyle);
+            GenericCanvasLine line = new CanvasGraphicsLine(graphicsSpline.PolyPoints, pen_color, pen_width, graphicsSpline.PenStyle);
             line.Selectable = true;
-            line.CanvasLayer = x_obj.ZLayer;
+            line.CanvasLayer = graphicsSpline.ZLayer;
 
-            List<CanvasObject> ret2 = PrepareArrowHeads(x_obj, line);
+            List<CanvasObject> ret2 = PrepareArrowHeads(graphicsSpline, line);
 			ret2.Add(line);
 
 			return ret2;

@@ -15,10 +15,10 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 		public override List<CanvasObject> GetCanvasObjects(Node node)
 		{
 			List<CanvasObject> ret = new List<CanvasObject>();
-			SketchMetafile obj_m = (SketchMetafile)node;
-			CanvasMetafile cmeta = new CanvasMetafile(obj_m);
-			cmeta.CanvasLayer = obj_m.ZLayer;
-			Point3d[] ps = obj_m.Coords;
+			SketchMetafile metafile = (SketchMetafile)node;
+			CanvasMetafile cmeta = new CanvasMetafile(metafile);
+			cmeta.CanvasLayer = metafile.ZLayer;
+			Point3d[] ps = metafile.Coords;
 			double minx = System.Math.Min(ps[0].x, ps[1].x);
 			double miny = System.Math.Min(ps[0].y, ps[1].y);
 
@@ -40,7 +40,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 					SelectMarkStyle = CanvasObject.SELECT_MARK_STYLE.BOUNDING_RECTANGLE,
 					Selectable = true,
 					Visible = false,
-					CanvasLayer = obj_m.ZLayer
+					CanvasLayer = metafile.ZLayer
 				};
             
             // The metafile goes before its selection rectangle so the list order matches the OLE

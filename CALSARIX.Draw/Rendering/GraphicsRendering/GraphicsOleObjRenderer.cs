@@ -16,13 +16,13 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 		public override List<CanvasObject> GetCanvasObjects(Node node)
 		{
 			List<CanvasObject> ret = new List<CanvasObject>();
-			OleObj obj_m = (OleObj)node;
-			CanvasOleObject coo = new CanvasOleObject(obj_m);
-			coo.CanvasLayer = obj_m.ZLayer;
+			OleObj oleObj = (OleObj)node;
+			CanvasOleObject coo = new CanvasOleObject(oleObj);
+			coo.CanvasLayer = oleObj.ZLayer;
 
 			ret.Add(coo);
 
-			Point3d[] ps = obj_m.Coords;
+			Point3d[] ps = oleObj.Coords;
 			// Corners are normalised with min and max so the two coordinates may come in either
 			// order.
 			double minx = System.Math.Min(ps[0].x, ps[1].x);
@@ -49,7 +49,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
                     SelectMarkStyle = CanvasObject.SELECT_MARK_STYLE.BOUNDING_RECTANGLE,
                     Selectable = true,
                     Visible = false,
-                    CanvasLayer = obj_m.ZLayer
+                    CanvasLayer = oleObj.ZLayer
                 };
                 ret.Add(cr);
 

@@ -24,34 +24,34 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         {
 			List<CanvasObject> ret = new List<CanvasObject>();
 
-			GraphicsBracketRect x_obj = (GraphicsBracketRect)node;
+			GraphicsBracketRect bracketRect = (GraphicsBracketRect)node;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = bracketRect.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = bracketRect.PenWidth;
             if (pen_width < 1)
             {
                 pen_width = (int)prefs.LineThickness * 10;
             }
 
             CanvasBracketRect white_space = new CanvasBracketRect(
-                x_obj.Coords[0], x_obj.Coords[1], 
-                x_obj.Coords[2], x_obj.Coords[3], 
-                x_obj.ArmsLength, pen_color, x_obj.Style == 
+                bracketRect.Coords[0], bracketRect.Coords[1], 
+                bracketRect.Coords[2], bracketRect.Coords[3], 
+                bracketRect.ArmsLength, pen_color, bracketRect.Style == 
                 GraphicsBracketRect.BracketStyle.INVISIBLE, 
                 pen_width, 
-                x_obj.PenStyle);
+                bracketRect.PenStyle);
 
             white_space.Selectable = true;
             // Full edit lets every handle be selected; otherwise only the enclosing box is.
-            white_space.SelectionState = x_obj.bFullEdit ? 
+            white_space.SelectionState = bracketRect.bFullEdit ? 
                 CanvasBracketRect.SELECTION_STATE.ALL : 
                 CanvasBracketRect.SELECTION_STATE.BOX_ONLY;
-            white_space.CanvasLayer = x_obj.ZLayer;
+            white_space.CanvasLayer = bracketRect.ZLayer;
             ret.Add(white_space);
 
 			return ret;
@@ -73,15 +73,15 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsRectangle x_obj = (GraphicsRectangle)node;
+            GraphicsRectangle rectangle = (GraphicsRectangle)node;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = rectangle.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = rectangle.PenWidth;
             // These box shapes measure the threshold and default in object units, not the *10
             // scale used by the other renderers; the default is rounded, not truncated.
             if (pen_width < (0.1d / SkcWriter.POINTS_PER_OBJECT_UNIT))
@@ -89,17 +89,17 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
                 pen_width = (int)Math.Round(prefs.LineThickness / SkcWriter.POINTS_PER_OBJECT_UNIT);
             }
 
-            Point3d[] coords = x_obj.Coords;
+            Point3d[] coords = rectangle.Coords;
 
             CanvasGraphicsRectangle cr = new CanvasGraphicsRectangle(coords[0], 
-				coords[1], x_obj.RotationAngle, x_obj.IsSingleSelected, 
-				x_obj.FillColor, pen_color, pen_width, x_obj.PenStyle);
+				coords[1], rectangle.RotationAngle, rectangle.IsSingleSelected, 
+				rectangle.FillColor, pen_color, pen_width, rectangle.PenStyle);
 
 			// Called after construction, so the fill style can override the fill colour passed in.
-			SetFillStyle(cr, x_obj);
+			SetFillStyle(cr, rectangle);
 
 			cr.Selectable = true;
-            cr.CanvasLayer = x_obj.ZLayer;
+            cr.CanvasLayer = rectangle.ZLayer;
 
 
 			return new List<CanvasObject>() { cr };
@@ -121,30 +121,30 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsRectanglePictureBox x_obj = (GraphicsRectanglePictureBox)node;
+            GraphicsRectanglePictureBox pictureBox = (GraphicsRectanglePictureBox)node;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = pictureBox.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = pictureBox.PenWidth;
             if (pen_width < (0.1d / SkcWriter.POINTS_PER_OBJECT_UNIT))
             {
                 pen_width = (int)Math.Round(prefs.LineThickness / SkcWriter.POINTS_PER_OBJECT_UNIT);
             }
 
-            Point3d[] coords = x_obj.Coords;
+            Point3d[] coords = pictureBox.Coords;
 
-            CanvasGraphicsRectanglePictureBox cr = new CanvasGraphicsRectanglePictureBox(x_obj.FillImage, coords[0],
-				coords[1], x_obj.RotationAngle, x_obj.IsSingleSelected, 
-				x_obj.FillColor, pen_color, pen_width, x_obj.PenStyle);
+            CanvasGraphicsRectanglePictureBox cr = new CanvasGraphicsRectanglePictureBox(pictureBox.FillImage, coords[0],
+				coords[1], pictureBox.RotationAngle, pictureBox.IsSingleSelected, 
+				pictureBox.FillColor, pen_color, pen_width, pictureBox.PenStyle);
 
-			SetFillStyle(cr, x_obj);
+			SetFillStyle(cr, pictureBox);
 
 			cr.Selectable = true;
-            cr.CanvasLayer = x_obj.ZLayer;
+            cr.CanvasLayer = pictureBox.ZLayer;
 
 
 			return new List<CanvasObject>() { cr };
@@ -166,17 +166,17 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsEllipse x_obj = (GraphicsEllipse)node;
+			GraphicsEllipse ellipse = (GraphicsEllipse)node;
 
-            Point3d[] coords = x_obj.Coords;
+            Point3d[] coords = ellipse.Coords;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = ellipse.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = ellipse.PenWidth;
             if (pen_width < 1)
             {
                 pen_width = (int)prefs.LineThickness * 10;
@@ -185,20 +185,20 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
             // The rotation is kept only when the width and height of the box differ by more than
             // 0.1; near-circles are drawn unrotated.
             float rotation_angle = Math.Abs(Math.Abs(coords[0].x - coords[1].x) - Math.Abs(coords[0].y - coords[1].y)) > 0.1f 
-				? x_obj.RotationAngle : 0;
+				? ellipse.RotationAngle : 0;
 
             // The corners are normalised to min/max, so the two stored points can be in any order.
             CanvasEllipse ce = new CanvasEllipse(new Point3d(Math.Min(coords[0].x, 
 				coords[1].x), Math.Min(coords[0].y, coords[1].y)), 
 				new Point3d(Math.Max(coords[0].x, coords[1].x), 
 				Math.Max(coords[0].y, coords[1].y)), rotation_angle, 
-				x_obj.IsSingleSelected, x_obj.FillColor, pen_color, pen_width, 
-				x_obj.PenStyle);
+				ellipse.IsSingleSelected, ellipse.FillColor, pen_color, pen_width, 
+				ellipse.PenStyle);
 
-			SetFillStyle(ce, x_obj);
+			SetFillStyle(ce, ellipse);
             ce.Selectable = true;
 
-            ce.CanvasLayer = x_obj.ZLayer;
+            ce.CanvasLayer = ellipse.ZLayer;
 
             return new List<CanvasObject>() { ce };
         }
@@ -220,33 +220,33 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-            GraphicsRoundedRectangle x_obj = (GraphicsRoundedRectangle)node;
+            GraphicsRoundedRectangle roundedRectangle = (GraphicsRoundedRectangle)node;
 
-            Point3d[] coords = x_obj.Coords;
+            Point3d[] coords = roundedRectangle.Coords;
 			// The corner curve value is wrapped as a point and passed as the corner arc diameter.
-			Point3d arc_diameter = new Point3d(x_obj.RoundedRectCurve);
+			Point3d arc_diameter = new Point3d(roundedRectangle.RoundedRectCurve);
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = roundedRectangle.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = roundedRectangle.PenWidth;
             if (pen_width < 1)
             {
                 pen_width = (int)prefs.LineThickness * 10;
             }
 
             CanvasRoundedRectangle rr = new CanvasRoundedRectangle(coords[0], 
-				coords[1], arc_diameter, x_obj.RotationAngle, 
-				x_obj.IsSingleSelected, x_obj.FillColor, pen_color, 
-				pen_width, x_obj.PenStyle);
+				coords[1], arc_diameter, roundedRectangle.RotationAngle, 
+				roundedRectangle.IsSingleSelected, roundedRectangle.FillColor, pen_color, 
+				pen_width, roundedRectangle.PenStyle);
 
-			SetFillStyle(rr, x_obj);
+			SetFillStyle(rr, roundedRectangle);
 
 			rr.Selectable = true;
-            rr.CanvasLayer = x_obj.ZLayer;
+            rr.CanvasLayer = roundedRectangle.ZLayer;
 
             return new List<CanvasObject>() { rr };
         }
@@ -267,31 +267,31 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 
         public override List<CanvasObject> GetCanvasObjects(Node node)
         {
-			GraphicsPolygon x_obj = (GraphicsPolygon)node;
+			GraphicsPolygon polygon = (GraphicsPolygon)node;
 
-            Point3d[] coords = x_obj.PolyPoints;
+            Point3d[] coords = polygon.PolyPoints;
 
-            Color pen_color = x_obj.PenColor;
+            Color pen_color = polygon.PenColor;
             if (pen_color == Color.Empty)
             {
                 pen_color = molRenderer.prefs.ForeColor;
             }
 
-            int pen_width = x_obj.PenWidth;
+            int pen_width = polygon.PenWidth;
             if (pen_width < 1)
             {
                 pen_width = (int)prefs.LineThickness * 10;
             }
 
             // The width and line style are not constructor arguments; they are set afterwards.
-            CanvasGraphicsPolygon gp = new CanvasGraphicsPolygon(coords, x_obj.FillColor, 
-				pen_color, x_obj.Poly_Smoothed);
+            CanvasGraphicsPolygon gp = new CanvasGraphicsPolygon(coords, polygon.FillColor, 
+				pen_color, polygon.Poly_Smoothed);
 
-			SetFillStyle(gp, x_obj);
+			SetFillStyle(gp, polygon);
             gp.LineWidth = pen_width;
 
-            gp.LineStyle = x_obj.PenStyle;
-            gp.CanvasLayer = x_obj.ZLayer;
+            gp.LineStyle = polygon.PenStyle;
+            gp.CanvasLayer = polygon.ZLayer;
             gp.Selectable = true;
 
             return new List<CanvasObject>() { gp };
@@ -423,9 +423,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         {
 			try
 			{
-				GraphicsSkText x_obj = (GraphicsSkText)node;
+				GraphicsSkText skText = (GraphicsSkText)node;
 
-				CanvasGraphicsSkText to = molRenderer.GetCanvasGraphicsSkTextOf(x_obj);
+				CanvasGraphicsSkText to = molRenderer.GetCanvasGraphicsSkTextOf(skText);
 
 				if (to != null)
 				{
@@ -435,9 +435,9 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 						return;
 					}
 
-					Validate(x_obj, to);
+					Validate(skText, to);
 
-					Point3d[] coords = x_obj.Coords;
+					Point3d[] coords = skText.Coords;
 					to.UpdatePoints(coords[0].x, coords[0].y, coords[1].x, coords[1].y);
 
 					if (to.Selected)
@@ -448,7 +448,7 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
 						to.Select();
 					}
 
-					to.CanvasLayer = x_obj.ZLayer;
+					to.CanvasLayer = skText.ZLayer;
 
 					return;
 				}
@@ -474,28 +474,28 @@ namespace CALSARIX.Draw.Rendering.GraphicsRendering
         {
             List<CanvasObject> ret = new List<CanvasObject>();
 
-            GraphicsSkText x_obj = (GraphicsSkText)node;
+            GraphicsSkText skText = (GraphicsSkText)node;
             // Set before the edit control is built so that control set-up does not feed
             // coordinates back into the model; it is not cleared here.
-            x_obj.lock_coords_update = true;
+            skText.lock_coords_update = true;
 
             using (new CWaitCursor())
             {
-                Point3d[] coords = x_obj.Coords;
+                Point3d[] coords = skText.Coords;
                 CanvasGraphicsSkText sktext = new CanvasGraphicsSkText(coords[0].x, coords[0].y, coords[1].x, coords[1].y);
-                sktext.CanvasLayer = x_obj.ZLayer;
+                sktext.CanvasLayer = skText.ZLayer;
 
                 sktext.TheCanvas = molRenderer;
 
                 // If the control cannot be made, the partial item is destroyed and nothing is
                 // drawn.
-                if (!sktext.CreateEditCtrlForTextObject(x_obj) || sktext.rich_edit == null)
+                if (!sktext.CreateEditCtrlForTextObject(skText) || sktext.rich_edit == null)
                 {
                     sktext.Destroy();
                     return ret;
                 }
 
-                Validate(x_obj, sktext);
+                Validate(skText, sktext);
                 ret.Add(sktext);
 
                 if (molRenderer.HostInstaller.AllowEditFlag)
