@@ -154,10 +154,10 @@ namespace CALSARIX.Draw.Rendering
 
             // Handles are built unrotated and then turned by -angle, the same sense the paint
             // matrix uses.
-            foreach (Point3d tmp in Points)
-                tmp.RotateAround(centerOfRotationToUse, -angle);
-            foreach (Point3d tmp in Outline)
-                tmp.RotateAround(centerOfRotationToUse, -angle);
+            foreach (Point3d point in Points)
+                point.RotateAround(centerOfRotationToUse, -angle);
+            foreach (Point3d point in Outline)
+                point.RotateAround(centerOfRotationToUse, -angle);
 
             ResetBoundingBox();
 
@@ -256,10 +256,10 @@ namespace CALSARIX.Draw.Rendering
             {
 
                 rotation = new Matrix(1, 0, 0, 1, 0, 0);
-                PointF tmp = new PointF((float)centerOfRotation.x, (float)centerOfRotation.y);
+                PointF rotationCenter = new PointF((float)centerOfRotation.x, (float)centerOfRotation.y);
 
                 // The negated radian angle is turned into degrees for RotateAt.
-                rotation.RotateAt((float)(-angle * 180.0 / System.Math.PI), tmp);
+                rotation.RotateAt((float)(-angle * 180.0 / System.Math.PI), rotationCenter);
 
                 tmp_gp.Transform(rotation);
             }
@@ -340,9 +340,9 @@ namespace CALSARIX.Draw.Rendering
                 {
 
                     rotation = new Matrix(1, 0, 0, 1, 0, 0);
-                    PointF tmp = new PointF((float)centerOfRotation.x, (float)centerOfRotation.y);
+                    PointF rotationCenter = new PointF((float)centerOfRotation.x, (float)centerOfRotation.y);
 
-                    rotation.RotateAt((float)(-angle * 180.0 / System.Math.PI), tmp);
+                    rotation.RotateAt((float)(-angle * 180.0 / System.Math.PI), rotationCenter);
 
                     gp.Transform(rotation);
                 }

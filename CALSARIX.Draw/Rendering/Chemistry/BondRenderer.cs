@@ -1261,14 +1261,14 @@ namespace CALSARIX.Draw.Rendering.Chemistry
             if (bonds != null)
             {
                 // This builds a color off of the bond colors that lead into the bond atom
-                foreach (Bond tmp in bonds)
+                foreach (Bond ringBond in bonds)
                 {
-                    if (tmp.PenColor == Color.Empty)
+                    if (ringBond.PenColor == Color.Empty)
                         return Color.Empty;
 
                     if (drawColor == Color.Empty)
-                        drawColor = tmp.PenColor;
-                    else if (drawColor.ToArgb() != tmp.PenColor.ToArgb())
+                        drawColor = ringBond.PenColor;
+                    else if (drawColor.ToArgb() != ringBond.PenColor.ToArgb())
                         return Color.Empty;
                 }
             }
@@ -2427,15 +2427,15 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                 {   
                                     drawColor = prefs.StereoAndColor;
                                     int number = sg.Number;
-                                    object[] temp = StereoGroup.GetGroupNumberList(molRenderer.Molecule, StereoGroup.StereoGroupType.Or);
-                                    if (temp!=null && temp.Length > 0)
+                                    object[] groupNumbers = StereoGroup.GetGroupNumberList(molRenderer.Molecule, StereoGroup.StereoGroupType.Or);
+                                    if (groupNumbers!=null && groupNumbers.Length > 0)
                                     {
-                                        for (int i2 = 0, lighting = 1; i2 < temp.Length; i2++)
+                                        for (int i2 = 0, lighting = 1; i2 < groupNumbers.Length; i2++)
                                         {
                                             // Lightening stops at this group's position in the
                                             // molecule's list or after 4 steps, so colours stay
                                             // visible in molecules with many groups.
-                                            if (((int)temp[i2] == number) || (lighting >= 5)) break;
+                                            if (((int)groupNumbers[i2] == number) || (lighting >= 5)) break;
                                             drawColor = ControlPaint.Light(drawColor);
                                             lighting++;
                                         }
@@ -2445,12 +2445,12 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                 {
                                     drawColor = prefs.StereoOrColor;
                                     int number = sg.Number;
-                                    object[] temp = StereoGroup.GetGroupNumberList(molRenderer.Molecule, StereoGroup.StereoGroupType.And);
-                                    if (temp!=null && temp.Length >0)
+                                    object[] groupNumbers = StereoGroup.GetGroupNumberList(molRenderer.Molecule, StereoGroup.StereoGroupType.And);
+                                    if (groupNumbers!=null && groupNumbers.Length >0)
                                     {
-                                        for (int i2 = 0, lighting = 1; i2 < temp.Length; i2++)
+                                        for (int i2 = 0, lighting = 1; i2 < groupNumbers.Length; i2++)
                                         {
-                                            if (((int)temp[i2] == number) || (lighting >= 5)) break;
+                                            if (((int)groupNumbers[i2] == number) || (lighting >= 5)) break;
                                             drawColor = ControlPaint.Light(drawColor);
                                             lighting++;
                                         }
