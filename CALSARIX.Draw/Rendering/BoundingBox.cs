@@ -75,11 +75,11 @@ namespace CALSARIX.Draw.Rendering {
         /// </summary>
         public bool HasInfiniteBound {
             get {
-                bool val = false;
+                bool hasInfinite = false;
                 if (double.IsInfinity(left) || double.IsInfinity(right) || double.IsInfinity(top) || double.IsInfinity(bottom)) {
-                    val = true;
+                    hasInfinite = true;
                 }
-                return val;
+                return hasInfinite;
             }
         }
 
