@@ -72,9 +72,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 						{
 							keysconverter = new KeysConverter();
 						}
-						Object obj = keysconverter.ConvertFromInvariantString( shortcut );
-						if( obj is Keys )
-							flavor.shortcut = (Keys)obj;
+						Object shortcutKeys = keysconverter.ConvertFromInvariantString( shortcut );
+						if( shortcutKeys is Keys )
+							flavor.shortcut = (Keys)shortcutKeys;
 						else
 							flavor.shortcut = Keys.None;
 					}
@@ -105,13 +105,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			Image image = null;
 			Molecule mol = null;
 			String format = String.Empty;
-			DataObject obj = System.Windows.Forms.Clipboard.GetDataObject() as DataObject;
+			DataObject dataObject = System.Windows.Forms.Clipboard.GetDataObject() as DataObject;
 			// A native structure counts only when the clipboard holds no image and no text, so a
 			// copy that also carries text falls through to text detection here; mi_Click and
 			// MenuPopup drop the image test and still take the structure path.
-			if( obj != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() &&
-					!obj.ContainsImage() && !obj.ContainsText() &&
-					( obj.GetDataPresent("MDLCT") | obj.GetDataPresent("MDLSK") ) )
+			if( dataObject != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() &&
+					!dataObject.ContainsImage() && !dataObject.ContainsText() &&
+					( dataObject.GetDataPresent("MDLCT") | dataObject.GetDataPresent("MDLSK") ) )
 			{
 				popupformat = format = "structure";
 				PasteAction pasteAction = (PasteAction)_editor.GetAction(typeof(PasteAction), true );
@@ -247,10 +247,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			System.Drawing.Image image = System.Windows.Forms.Clipboard.GetImage();
 			Molecule mol = null;
 			String format = String.Empty;
-			DataObject obj = System.Windows.Forms.Clipboard.GetDataObject() as DataObject;
-			if( obj != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() &&
-					!obj.ContainsText() &&
-					( obj.GetDataPresent("MDLCT") | obj.GetDataPresent("MDLSK") ) )
+			DataObject dataObject = System.Windows.Forms.Clipboard.GetDataObject() as DataObject;
+			if( dataObject != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() &&
+					!dataObject.ContainsText() &&
+					( dataObject.GetDataPresent("MDLCT") | dataObject.GetDataPresent("MDLSK") ) )
 			{
 				popupformat = format = "structure";
 				PasteAction pasteAction = (PasteAction)_editor.GetAction(typeof(PasteAction), true );
@@ -601,17 +601,17 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			String name = String.Empty;
 		    if( _editor.HasTabs )
 		    {
-		        DataObject obj = System.Windows.Forms.Clipboard.GetDataObject() as DataObject;
-		        if( obj != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() &&
-		                !obj.ContainsText() &&
-		                ( obj.GetDataPresent("MDLCT") | obj.GetDataPresent("MDLSK") ) )
+		        DataObject dataObject = System.Windows.Forms.Clipboard.GetDataObject() as DataObject;
+		        if( dataObject != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() &&
+		                !dataObject.ContainsText() &&
+		                ( dataObject.GetDataPresent("MDLCT") | dataObject.GetDataPresent("MDLSK") ) )
 		        {
 		            name = "Structure";
 		            popupformat = "structure";
 		            PasteAction pasteAction = (PasteAction)_editor.GetAction(typeof(PasteAction), true );
 		            this.popupmol = pasteAction.GetMolFromClipboard(false);
 		        }
-				else if( obj != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() && !obj.ContainsText() )
+				else if( dataObject != null && CALSARIX.Draw.ClipboardAccess.Clipboard.CanPasteFrom() && !dataObject.ContainsText() )
 				{
 					try
 					{
@@ -627,9 +627,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
 					// An image is used only when no structure could be read; name then becomes the
 					// bitmap flavor name.
-					if( (popupmol == null || popupmol.IsEmpty()) && obj != null && ( obj.ContainsImage() || CALSARIX.Draw.ClipboardAccess.Clipboard.CheckForAnyImagePath( obj, true ) ) )
+					if( (popupmol == null || popupmol.IsEmpty()) && dataObject != null && ( dataObject.ContainsImage() || CALSARIX.Draw.ClipboardAccess.Clipboard.CheckForAnyImagePath( dataObject, true ) ) )
 					{
-						popupimage = obj.GetImage();
+						popupimage = dataObject.GetImage();
 						popupformat = "bitmap";
 						String format = "bitmap";
 						if( !String.IsNullOrEmpty(format) )
@@ -647,11 +647,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				}
 				else
 				{
-					if( obj != null && ( obj.ContainsImage() || CALSARIX.Draw.ClipboardAccess.Clipboard.CheckForAnyImagePath( obj, true ) ) )
+					if( dataObject != null && ( dataObject.ContainsImage() || CALSARIX.Draw.ClipboardAccess.Clipboard.CheckForAnyImagePath( dataObject, true ) ) )
 					{
 						String format = String.Empty;
 						popupimage = null;
-						if( obj.ContainsText() )
+						if( dataObject.ContainsText() )
 						{
 							String text = System.Windows.Forms.Clipboard.GetText();
 							popuptext = text;
@@ -666,7 +666,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 						}
 						if( String.IsNullOrEmpty( format ) )
 						{
-							popupimage = obj.GetImage();
+							popupimage = dataObject.GetImage();
 							popupformat = "bitmap";
 							format = "bitmap";
 						}
