@@ -109,40 +109,40 @@ namespace CALSARIX.Draw.Modules.Editor {
       if (HasAnyFormatsToApply) {
         Molecule molecule = this.Molecule;
         if (molecule != null && !molecule.IsEmpty()) {
-          ArrayList list = new ArrayList();
+          ArrayList fragments = new ArrayList();
           BeginUndoBlock("Format Painter");
           foreach (object item in Selection) {
-            ChemGraphicsObject obj = item as ChemGraphicsObject;
-            if (obj != null) {
+            ChemGraphicsObject graphicsObject = item as ChemGraphicsObject;
+            if (graphicsObject != null) {
               // apply bond format
               if (FormatSettings.PenColor != Color.Black)
-                obj.PenColor = FormatSettings.PenColor;
-              obj.PenWidth = FormatSettings.PenWidth;
-              obj.PenStyle = FormatSettings.PenStyle;
+                graphicsObject.PenColor = FormatSettings.PenColor;
+              graphicsObject.PenWidth = FormatSettings.PenWidth;
+              graphicsObject.PenStyle = FormatSettings.PenStyle;
               // The width unit is set on the molecule, not per object, so the last captured unit
               // applies to every object in it.
               molecule.PenWidthUnit = FormatSettings.PenWidthUnit;
 
               //apply atom format
-              if (obj is Atom) {
+              if (graphicsObject is Atom) {
                 if (FormatSettings.AtomPenColor != Color.Black) {
-                  (obj as Atom).PenColor = FormatSettings.AtomPenColor;
-                  (obj as Atom).SetColorToAtomsOfMultiEndAtomGroup(FormatSettings.AtomPenColor);
+                  (graphicsObject as Atom).PenColor = FormatSettings.AtomPenColor;
+                  (graphicsObject as Atom).SetColorToAtomsOfMultiEndAtomGroup(FormatSettings.AtomPenColor);
                 }
 
                 // The explicit-carbon flag only changes carbon atoms. Heteroatoms are always
                 // labelled.
-                if ((obj as Atom).Name == "C")
-                  (obj as Atom).Cexplicit = FormatSettings.AtomCarbonExplicit;
+                if ((graphicsObject as Atom).Name == "C")
+                  (graphicsObject as Atom).Cexplicit = FormatSettings.AtomCarbonExplicit;
 
-                (obj as Atom).DisplayHydrogens = FormatSettings.AtomDisplayHydrogens;
-                (obj as Atom).HPosition = FormatSettings.AtomHPosition;
-                (obj as Atom).Size = FormatSettings.AtomSize;
+                (graphicsObject as Atom).DisplayHydrogens = FormatSettings.AtomDisplayHydrogens;
+                (graphicsObject as Atom).HPosition = FormatSettings.AtomHPosition;
+                (graphicsObject as Atom).Size = FormatSettings.AtomSize;
               }
 
               //collect fragments for assigning average bond length
-              if (obj is Fragment)
-                list.Add(item);
+              if (graphicsObject is Fragment)
+                fragments.Add(item);
             }
           }
 
@@ -152,7 +152,7 @@ namespace CALSARIX.Draw.Modules.Editor {
             double left = boundingbox.Left;
             // The anchor pairs Left with Bottom, as ScaleFragmentModeBondLengthTo expects.
             double top = boundingbox.Bottom;
-            molecule.ScaleFragmentModeBondLengthTo(list, FormatSettings.AverageBondLength, left, top);
+            molecule.ScaleFragmentModeBondLengthTo(fragments, FormatSettings.AverageBondLength, left, top);
           }
 
           RefreshStructure();
@@ -620,19 +620,19 @@ namespace CALSARIX.Draw.Modules.Editor {
       }
     }
 
-    public void SetGraphicObjectDefaults(ChemGraphicsObject obj) {
-      if (obj is GraphicsShape) {
-        ((GraphicsShape)obj).FillStyle = graphicsFillStyle;
+    public void SetGraphicObjectDefaults(ChemGraphicsObject graphicsObject) {
+      if (graphicsObject is GraphicsShape) {
+        ((GraphicsShape)graphicsObject).FillStyle = graphicsFillStyle;
       }
 
       // A fill style of NONE forces a transparent fill whatever background colour is selected.
       if (graphicsFillStyle == ChemGraphicsObject.FillStyles.NONE) {
-        obj.FillColor = System.Drawing.Color.Transparent;
+        graphicsObject.FillColor = System.Drawing.Color.Transparent;
       } else {
-        obj.FillColor = graphicsBGColor;
+        graphicsObject.FillColor = graphicsBGColor;
       }
 
-      obj.Transparent = graphicsTransparent;
+      graphicsObject.Transparent = graphicsTransparent;
     }
   }
 }

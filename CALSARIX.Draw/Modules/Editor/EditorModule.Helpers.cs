@@ -205,11 +205,11 @@ namespace CALSARIX.Draw.Modules.Editor
                         Bond bond = null;
                         if (firstbonds != null)
                         {
-                            foreach (Bond obj in firstbonds)
+                            foreach (Bond firstBond in firstbonds)
                             {
-                                if (next.HasChild(obj))
+                                if (next.HasChild(firstBond))
                                 {
-                                    bond = obj;
+                                    bond = firstBond;
                                     break;
                                 }
                             }

@@ -568,16 +568,16 @@ namespace CALSARIX.Draw.Modules.Editor
         /// Only atoms, bonds and Sgroups become the current object. Anything else, including null,
         /// clears it.
         /// </summary>
-        public void SetCurrentObject(CALSARIX.Draw.Rendering.CanvasObject obj)
+        public void SetCurrentObject(CALSARIX.Draw.Rendering.CanvasObject canvasObject)
         {
             currentObject = null;
-            if (obj != null && obj.RenderedObject != null)
+            if (canvasObject != null && canvasObject.RenderedObject != null)
             {
-                if (obj.RenderedObject is CALSARIX.Draw.Chemistry.Atom ||
-                    obj.RenderedObject is CALSARIX.Draw.Chemistry.Bond ||
-                    obj.RenderedObject is CALSARIX.Draw.Chemistry.Sgroup)
+                if (canvasObject.RenderedObject is CALSARIX.Draw.Chemistry.Atom ||
+                    canvasObject.RenderedObject is CALSARIX.Draw.Chemistry.Bond ||
+                    canvasObject.RenderedObject is CALSARIX.Draw.Chemistry.Sgroup)
                 {
-                    currentObject = obj.RenderedObject as CALSARIX.Draw.Chemistry.ChemObject;
+                    currentObject = canvasObject.RenderedObject as CALSARIX.Draw.Chemistry.ChemObject;
                 }
             }
 

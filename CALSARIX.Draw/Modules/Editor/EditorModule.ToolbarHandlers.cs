@@ -306,17 +306,17 @@ namespace Modules.Editor
                 this.SelectObject(n);
             }
         }
-        public void SelectObject(Node obj)
+        public void SelectObject(Node node)
         {
             // A null node is ignored, so callers may pass the results of failed lookups.
-            if (obj == null) return;
+            if (node == null) return;
 
             // The model flag is set even when the renderer has no canvas objects for the node.
-            if (obj is ChemGraphicsObject)
-                (obj as ChemGraphicsObject).Selected = true;
-            bool is_graphics_shape = obj is CALSARIX.Draw.Chemistry.GraphicsShape;
+            if (node is ChemGraphicsObject)
+                (node as ChemGraphicsObject).Selected = true;
+            bool is_graphics_shape = node is CALSARIX.Draw.Chemistry.GraphicsShape;
 
-            var canvasobjects = Renderer.GetCanvasObjectsForNode(obj);
+            var canvasobjects = Renderer.GetCanvasObjectsForNode(node);
             if (canvasobjects != null)
             {
                 foreach (CanvasObject o in canvasobjects)
@@ -331,21 +331,21 @@ namespace Modules.Editor
                             // shape before Select, so the handles are drawn correctly.
                             CanvasGraphicsShape c = o as CanvasGraphicsShape;
                             if (c != null)
-                                c.IsSingleSelected = (obj as CALSARIX.Draw.Chemistry.GraphicsShape).IsSingleSelected;
+                                c.IsSingleSelected = (node as CALSARIX.Draw.Chemistry.GraphicsShape).IsSingleSelected;
                         }
                         o.Select();
                     }
                 }
             }
         }
-        public void UnselectObject(Node obj)
+        public void UnselectObject(Node node)
         {
-            if (obj == null) return;
+            if (node == null) return;
 
-            if (obj is ChemGraphicsObject)
-                (obj as ChemGraphicsObject).Selected = false;
+            if (node is ChemGraphicsObject)
+                (node as ChemGraphicsObject).Selected = false;
 
-            var canvasobjects = Renderer.GetCanvasObjectsForNode(obj);
+            var canvasobjects = Renderer.GetCanvasObjectsForNode(node);
             if (canvasobjects != null)
             {
                 foreach (CanvasObject o in canvasobjects)
@@ -374,11 +374,11 @@ namespace Modules.Editor
                     var canvasobjects = Renderer.GetCanvasObjectsForNode(o);
                     if (canvasobjects != null)
                     {
-                        foreach (CanvasObject obj in canvasobjects)
+                        foreach (CanvasObject canvasObject in canvasobjects)
                         {
-                            if (obj != null && obj.Selected)
+                            if (canvasObject != null && canvasObject.Selected)
                             {
-                                obj.Unselect();
+                                canvasObject.Unselect();
                             }
                         }
                     }
@@ -654,20 +654,20 @@ namespace Modules.Editor
                         {
                             foreach (object o in selected)
                             {
-                                ChemGraphicsObject obj = o as ChemGraphicsObject;
-                                if (obj != null)
+                                ChemGraphicsObject graphicsObject = o as ChemGraphicsObject;
+                                if (graphicsObject != null)
                                 {
                                     if (lastToolbarCommand == FGCOLOR)
                                     {
                                         // Auto clears the pen colour to Color.Empty so the default
                                         // colour is used; atoms also pass the picked colour on to
                                         // the other atoms of a multi-end atom group.
-                                        obj.PenColor = Color.Empty;
-                                        if (obj is Atom)
-                                            (obj as Atom).SetColorToAtomsOfMultiEndAtomGroup(sc);
+                                        graphicsObject.PenColor = Color.Empty;
+                                        if (graphicsObject is Atom)
+                                            (graphicsObject as Atom).SetColorToAtomsOfMultiEndAtomGroup(sc);
                                     }
                                     else if (lastToolbarCommand == BGCOLOR)
-                                        obj.FillColor = Color.Empty;
+                                        graphicsObject.FillColor = Color.Empty;
                                 }
                             }	//foreach
                         }
@@ -675,12 +675,12 @@ namespace Modules.Editor
                         {
                             foreach (object o in selected)
                             {
-                                GraphicsObject obj = o as GraphicsObject;
+                                GraphicsObject graphicsObject = o as GraphicsObject;
                                 GraphicsShape shape = o as GraphicsShape;
-                                if (obj != null)
+                                if (graphicsObject != null)
                                 {
                                     if (lastToolbarCommand == FGCOLOR)
-                                        obj.PenColor = Color.Transparent;
+                                        graphicsObject.PenColor = Color.Transparent;
                                     else if (lastToolbarCommand == BGCOLOR)
                                     {
                                         // A transparent background applies only to shapes, and
@@ -698,18 +698,18 @@ namespace Modules.Editor
                         {
                             foreach (object o in selected)
                             {
-                                ChemGraphicsObject obj = o as ChemGraphicsObject;
+                                ChemGraphicsObject graphicsObject = o as ChemGraphicsObject;
                                 GraphicsShape shape = o as GraphicsShape;
                                 GraphicsSkText skText = o as GraphicsSkText;
                                 if (lastToolbarCommand == FGCOLOR)
                                 {
                                     if (skText != null)
                                         skText.PenColor = cp.selectedColor;
-                                    else if (obj != null)
+                                    else if (graphicsObject != null)
                                     {
-                                        obj.PenColor = cp.selectedColor;
-                                        if (obj is Atom)
-                                            (obj as Atom).SetColorToAtomsOfMultiEndAtomGroup(cp.selectedColor);
+                                        graphicsObject.PenColor = cp.selectedColor;
+                                        if (graphicsObject is Atom)
+                                            (graphicsObject as Atom).SetColorToAtomsOfMultiEndAtomGroup(cp.selectedColor);
                                     }
                                 }
                                 else if (lastToolbarCommand == BGCOLOR)

@@ -38,14 +38,14 @@ namespace CALSARIX.Draw.Modules.Editor
         {
             // Iterates a copy of the selection, so changing object properties cannot alter the
             // list being walked.
-            ArrayList list = (ArrayList)Selection.Clone();
+            ArrayList selectionCopy = (ArrayList)Selection.Clone();
 
             // Every change made inside this block undoes as one user step. The finally clause
             // always closes the block, even if a setter throws, so later edits never join it.
             BeginUndoBlock("fill style");
             try
             {
-                foreach (Node n in list)
+                foreach (Node n in selectionCopy)
                 {
                     if (IsFillStyleChangeable(n))
                     {
@@ -479,24 +479,24 @@ namespace CALSARIX.Draw.Modules.Editor
                     textControlModule.DisableTextControls();
 
                 UTSDelegate getLineStyle = new UTSDelegate(
-                    delegate (ChemGraphicsObject obj)
+                    delegate (ChemGraphicsObject graphicsObject)
                     {
-                        if (IsLineStyleChangeable(obj))
+                        if (IsLineStyleChangeable(graphicsObject))
                         {
                             if (preselected_line_style == -2)
-                                preselected_line_style = (int)obj.PenStyle;
-                            else if (preselected_line_style != (int)obj.PenStyle)
+                                preselected_line_style = (int)graphicsObject.PenStyle;
+                            else if (preselected_line_style != (int)graphicsObject.PenStyle)
                                 preselected_line_style = -1;
                         }
 
                         // A pen width of 0 means the object uses the preference default. Widths
                         // are compared in tenths of a point: a 0.6 pt default becomes 6, and the
                         // cast truncates any further fraction.
-                        int thickness = obj.PenWidth;
+                        int thickness = graphicsObject.PenWidth;
                         if (thickness == 0)
-                            if (obj is Bond)
+                            if (graphicsObject is Bond)
                                 thickness = (int)(Renderer.Preferences.BondLineThicknessWithUnit.NumberInPoint * 10);
-                            else if (obj is ReactionArrow)
+                            else if (graphicsObject is ReactionArrow)
                                 thickness = (int)(Renderer.Preferences.ArrowShaftThicknessWithUnit.NumberInPoint * 10);
                             else
                                 thickness = (int)(Renderer.Preferences.LineThicknessWithUnit.NumberInPoint * 10);
@@ -509,33 +509,33 @@ namespace CALSARIX.Draw.Modules.Editor
                     }
                 );
                 UTSDelegate getFillStyle = new UTSDelegate(
-                    delegate (ChemGraphicsObject obj)
+                    delegate (ChemGraphicsObject graphicsObject)
                     {
-                        if (IsFillStyleChangeable(obj))
+                        if (IsFillStyleChangeable(graphicsObject))
                         {
                             if (preselected_fill_style == -2)
-                                preselected_fill_style = (int)obj.FillStyle;
-                            else if (preselected_fill_style != (int)obj.FillStyle)
+                                preselected_fill_style = (int)graphicsObject.FillStyle;
+                            else if (preselected_fill_style != (int)graphicsObject.FillStyle)
                                 preselected_fill_style = -1;
                         }
                     }
                 );
 
                 UTSDelegate getArrowStyle = new UTSDelegate(
-                    delegate (ChemGraphicsObject obj)
+                    delegate (ChemGraphicsObject graphicsObject)
                     {
                         if (preselected_arrow_style == -2)
-                            preselected_arrow_style = (int)obj.ArrowStyle;
-                        else if (preselected_arrow_style != (int)obj.ArrowStyle)
+                            preselected_arrow_style = (int)graphicsObject.ArrowStyle;
+                        else if (preselected_arrow_style != (int)graphicsObject.ArrowStyle)
                             preselected_arrow_style = -1;
                         if (preselected_arrow_direction == -2)
-                            preselected_arrow_direction = (int)obj.ArrowDir;
-                        else if (preselected_arrow_direction != (int)obj.ArrowDir)
+                            preselected_arrow_direction = (int)graphicsObject.ArrowDir;
+                        else if (preselected_arrow_direction != (int)graphicsObject.ArrowDir)
                             preselected_arrow_direction = -1;
                         // Unlike the other styles, the failed-arrow value is never marked as
                         // mixed. It ends as the value of the last arrow-style object visited.
-                        if (preselected_failed_arrow != (int)obj.FailedArrow)
-                            preselected_failed_arrow = (int)obj.FailedArrow;
+                        if (preselected_failed_arrow != (int)graphicsObject.FailedArrow)
+                            preselected_failed_arrow = (int)graphicsObject.FailedArrow;
                     }
                 );
 
