@@ -32,14 +32,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 {
                     if (i < selList.Count)
                     {
-                        Nodes.Node obj = selList[i] as Nodes.Node;
-                        if (obj is Feature3D)
+                        Nodes.Node node = selList[i] as Nodes.Node;
+                        if (node is Feature3D)
                         {
-                            ((Feature3D)obj).Destroy();
+                            ((Feature3D)node).Destroy();
                         }
-                        else if ((obj is Atom) && ((Atom)obj).FixedPosition)
+                        else if ((node is Atom) && ((Atom)node).FixedPosition)
                         {
-                            ((Atom)obj).FixedPosition = false;                            
+                            ((Atom)node).FixedPosition = false;                            
                         }
                     }
                 }

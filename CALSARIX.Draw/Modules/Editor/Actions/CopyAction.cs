@@ -422,24 +422,24 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     // Resets the flag for this delete run, so a group message shown by an earlier
                     // delete does not hold back the one for this run.
                     DeleteSupport.IsMsgShownForGroup = false;
-                    foreach (CanvasObject obj in selObjects)
+                    foreach (CanvasObject canvasObject in selObjects)
                     {
                         // An earlier pass can destroy an object that is still listed, so each one
                         // is checked against the molecule again before it is destroyed; a missing
                         // one is skipped.
-                        if (obj != null && obj.RenderedObject != null &&
-                            Editor.Molecule.HasChild(obj.RenderedObject))
+                        if (canvasObject != null && canvasObject.RenderedObject != null &&
+                            Editor.Molecule.HasChild(canvasObject.RenderedObject))
                             // may get a child that has been destroyed in one of the previous loop passes
                         {
-                            if ((obj.RenderedObject is Sgroup) && ((obj.RenderedObject as Sgroup).ExpandedFlag))
+                            if ((canvasObject.RenderedObject is Sgroup) && ((canvasObject.RenderedObject as Sgroup).ExpandedFlag))
                             {
                                 if (expandedCOs == null)
                                     expandedCOs = new ArrayList();
-                                expandedCOs.Add(obj);
+                                expandedCOs.Add(canvasObject);
                             }
                             else
                             {
-                                DeleteSupport.DestroyNodeChildren(obj, this.Editor);
+                                DeleteSupport.DestroyNodeChildren(canvasObject, this.Editor);
                             }
                         }
                     }
@@ -484,20 +484,20 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 for (int i = 0, sz = objects.Count; i < sz; ++i)
                 {
-                    CanvasObject obj = (CanvasObject)objects[i];
-                    if (obj.Selected)
+                    CanvasObject canvasObject = (CanvasObject)objects[i];
+                    if (canvasObject.Selected)
                     {
-                        Node ro = obj.RenderedObject;  // gets shared representation
+                        Node ro = canvasObject.RenderedObject;  // gets shared representation
 
                         // objects.Contains(obj) is always true here, since obj was just taken from
                         // objects. Only the check on the rendered node filters anything.
-                        if (objects.Contains(obj)
+                        if (objects.Contains(canvasObject)
                             && ro != null
                             && !handledRenderObjects.Contains(ro))
                         {
                             // Several canvas objects can share one rendered node. Only the first
                             // selected one is kept, so the same node is never destroyed twice.
-                            ret.Add(obj);
+                            ret.Add(canvasObject);
                             handledRenderObjects.Add(ro);
                         }
                     }

@@ -206,15 +206,15 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             return false;
         }
 
-        private bool isReferencePosition(Nodes.Node obj)
+        private bool isReferencePosition(Nodes.Node node)
         {
-            if (obj is Chemistry.Atom)
+            if (node is Chemistry.Atom)
             {
                 return true;
             }
-            else if (obj is Chemistry.Feature3D)
+            else if (node is Chemistry.Feature3D)
             {
-                if (((Chemistry.Feature3D)obj).IsPoint || ((Chemistry.Feature3D)obj).IsCentroid)
+                if (((Chemistry.Feature3D)node).IsPoint || ((Chemistry.Feature3D)node).IsCentroid)
                 {
                     return true;
                 }
@@ -240,9 +240,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (Editor.Selection != null)
             {
                 int planeNo = 0;
-                foreach (Nodes.Node obj in Editor.Selection)
+                foreach (Nodes.Node node in Editor.Selection)
                 {
-                    if ((obj is Chemistry.Feature3D) && (((Chemistry.Feature3D)obj).IsNormal))
+                    if ((node is Chemistry.Feature3D) && (((Chemistry.Feature3D)node).IsNormal))
                     {
                         planeNo++;
                     }

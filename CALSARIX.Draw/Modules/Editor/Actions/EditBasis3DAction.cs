@@ -64,13 +64,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         ChemObject removeAtom = _current3DObj.GetBasisObject(0);
                         if (this.Editor.Selection != null)
                         {
-                            foreach (Node obj in this.Editor.Selection)
+                            foreach (Node selectedNode in this.Editor.Selection)
                             {
                                 // Duplicates are skipped, so each atom appears once in the stored
                                 // list.
-                                if (obj is Atom && !atoms.Contains(obj) && obj != removeAtom)
+                                if (selectedNode is Atom && !atoms.Contains(selectedNode) && selectedNode != removeAtom)
                                 {
-                                    atoms.Add(obj);
+                                    atoms.Add(selectedNode);
                                 }
                             }
                         }
@@ -104,13 +104,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
                         if (this.Editor.Selection != null)
                         {
-                            foreach (Node obj in this.Editor.Selection)
+                            foreach (Node selectedNode in this.Editor.Selection)
                             {
                                 // Only atoms and other features become basis children; every other
                                 // kind of selected node is ignored.
-                                if (obj is Atom || obj is Feature3D)
+                                if (selectedNode is Atom || selectedNode is Feature3D)
                                 {
-                                    _current3DObj.AddChild(Feature3DBasisObject.OTYPE, obj);
+                                    _current3DObj.AddChild(Feature3DBasisObject.OTYPE, selectedNode);
                                 }
                             }
                         }
@@ -131,22 +131,22 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     _current3DObj = null;
                     if (this.Editor.Selection != null)
                     {
-                        foreach (Node obj in this.Editor.Selection)
+                        foreach (Node selectedNode in this.Editor.Selection)
                         {
                             // When several features are selected, the last one in selection order
                             // is the one edited.
-                            if (obj is Feature3D)
+                            if (selectedNode is Feature3D)
                             {
-                                _current3DObj = obj as Feature3D;
+                                _current3DObj = selectedNode as Feature3D;
                             }
                         }
                     }
                     if (_current3DObj != null)
                     {
                         //unselect all and select the basis objects of the found 3Dobject
-                        foreach (Node obj in this.Editor.Selection)
+                        foreach (Node selectedNode in this.Editor.Selection)
                         {
-                            this.Editor.UnselectObject(obj);
+                            this.Editor.UnselectObject(selectedNode);
                         }
 
                         if (_current3DObj != null)
@@ -217,16 +217,16 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     {
                         if (this.Editor.Selection != null)
                         {
-                            foreach (Node obj in this.Editor.Selection)
+                            foreach (Node selectedNode in this.Editor.Selection)
                             {
-                                if (obj is Atom)
+                                if (selectedNode is Atom)
                                 {
                                     atomCnt++;
                                 }
-                                else if (obj is Feature3D)
+                                else if (selectedNode is Feature3D)
                                 {
                                     //accept Centroids and points as basis
-                                    if ((obj as Feature3D).IsPoint || (obj as Feature3D).IsCentroid)
+                                    if ((selectedNode as Feature3D).IsPoint || (selectedNode as Feature3D).IsCentroid)
                                     {
                                         atomCnt++;
                                         continue;
@@ -253,9 +253,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     {
                         if (this.Editor.Selection != null)
                         {
-                            foreach (Node obj in this.Editor.Selection)
+                            foreach (Node selectedNode in this.Editor.Selection)
                             {
-                                if (obj is Atom)
+                                if (selectedNode is Atom)
                                 {
                                     atomCnt++;
                                 }
@@ -286,11 +286,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     _current3DObj = null;
                     if (this.Editor.Selection != null)
                     {
-                        foreach (Node obj in this.Editor.Selection)
+                        foreach (Node selectedNode in this.Editor.Selection)
                         {
-                            if (obj is Feature3D)
+                            if (selectedNode is Feature3D)
                             {
-                                _current3DObj = obj as Feature3D;
+                                _current3DObj = selectedNode as Feature3D;
                             }
                         }
                     }

@@ -58,36 +58,36 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             int nodeCounter = 0;
             if (mol.GetChildrenOfType(NodeProperty.OBJECTTYPE_BOND) != null)
             {
-                foreach (ChemGraphicsObject obj in mol.GetChildrenOfType(NodeProperty.OBJECTTYPE_BOND))
+                foreach (ChemGraphicsObject bond in mol.GetChildrenOfType(NodeProperty.OBJECTTYPE_BOND))
 
                 {
                     // The first bond sets each pen value; any later mismatch resets that single
                     // value to its default, so only styling shared by every bond survives.
                     if (nodeCounter == 0)
                     {
-                        formats.PenWidth = obj.PenWidth;
-                        formats.PenColor = obj.PenColor;
-                        formats.PenStyle = obj.PenStyle;
-                        formats.PenWidthUnit = obj.PenWidthUnit;
+                        formats.PenWidth = bond.PenWidth;
+                        formats.PenColor = bond.PenColor;
+                        formats.PenStyle = bond.PenStyle;
+                        formats.PenWidthUnit = bond.PenWidthUnit;
                     }
                     else
                     {
-                        if (formats.PenWidth != obj.PenWidth)
+                        if (formats.PenWidth != bond.PenWidth)
                         {
                             formats.PenWidth = 0;
                         }
 
-                        if (formats.PenColor != obj.PenColor)
+                        if (formats.PenColor != bond.PenColor)
                         {
                             formats.PenColor = Color.Black;
                         }
 
-                        if (formats.PenStyle != obj.PenStyle)
+                        if (formats.PenStyle != bond.PenStyle)
                         {
                             formats.PenStyle = System.Drawing.Drawing2D.DashStyle.Solid;
                         }
 
-                        if (formats.PenWidthUnit != obj.PenWidthUnit)
+                        if (formats.PenWidthUnit != bond.PenWidthUnit)
                         {
                             formats.PenWidthUnit = ChemGraphicsObject.PenWidthUnits.Points;
                         }

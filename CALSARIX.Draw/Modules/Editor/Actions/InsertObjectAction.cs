@@ -119,11 +119,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
           Molecule fragment = a.GetMoleculeFromFile(new FileLocation(str, Provider), null);
           if (fragment != null)
           {
-            System.Collections.ArrayList list;
+            System.Collections.ArrayList pastedObjects;
             Point3d ptCent;
             // False means the file held nothing to insert; the user is told and nothing else
             // happens.
-            if (!StructureHoverTool.AppendStructureToEditor(fragment, Editor, out list, out ptCent))
+            if (!StructureHoverTool.AppendStructureToEditor(fragment, Editor, out pastedObjects, out ptCent))
             {
               MsgBoxEx mb = new MsgBoxEx(Editor.Integrator as Form, ResourceFormatter.GetString("Insert_Empty_Structure"),
               "Insert structure", MsgBoxIcon.Information, false);
@@ -149,10 +149,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
               // Moves the appended objects so their centre lands under the mouse before the hover
               // tool takes over placement.
-              TranslateObjectTool.TranslateChemGraphicsObjects(list, null, Editor, (mouse_x - ref_x), (mouse_y - ref_y));
+              TranslateObjectTool.TranslateChemGraphicsObjects(pastedObjects, null, Editor, (mouse_x - ref_x), (mouse_y - ref_y));
               Editor.Renderer.Refresh();
 
-              StructureHoverTool t = new StructureHoverTool(Editor.GenericTool, fragment, list, mouse_loc.X, mouse_loc.Y);
+              StructureHoverTool t = new StructureHoverTool(Editor.GenericTool, fragment, pastedObjects, mouse_loc.X, mouse_loc.Y);
               Editor.GenericTool = t;
 
               // warn user if more than one arrow is present

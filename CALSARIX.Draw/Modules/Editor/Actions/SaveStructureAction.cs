@@ -153,9 +153,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 if (noStructList != null && noStructList.Count > 0)
                 {
                     bool noStructNotInRGroup = false;
-                    foreach (NoStruct obj in noStructList)
+                    foreach (NoStruct noStruct in noStructList)
                     {
-                        Fragment fra = obj.GetParent(Fragment.OTYPE) as Fragment;
+                        Fragment fra = noStruct.GetParent(Fragment.OTYPE) as Fragment;
                         // A no-structure object counts as outside an R-group when it has no
                         // fragment parent or its fragment is not inside an R-group.
                         if (fra == null || fra.GetParent(Rgroup.OTYPE) == null)

@@ -73,13 +73,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                         ArrayList objects = currentMol.GetChildrenOfType(type);
                         if (objects != null)
                         {
-                            foreach (Node obj in objects)
+                            foreach (Node node in objects)
                             {
                                 bool selectObj = false;
 
                                 // This cast throws if the parent of that type is not a Fragment.
-                                Fragment v = (Fragment)obj.GetParent(Fragment.OTYPE);
-                                if (obj.TypeName == ReactionPlus.OTYPE)
+                                Fragment v = (Fragment)node.GetParent(Fragment.OTYPE);
+                                if (node.TypeName == ReactionPlus.OTYPE)
                                 {
                                     selectObj = true;
                                 }
@@ -88,11 +88,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     selectObj = true;
                                 }
                                 // Members of a FragmentGroup are not selected individually.
-                                if (obj.GetParent(FragmentGroup.OTYPE) == null)
+                                if (node.GetParent(FragmentGroup.OTYPE) == null)
                                 {
                                     if (selectObj)
                                     {
-                                        Editor.SelectObject(obj);
+                                        Editor.SelectObject(node);
                                     }
                                 }
 

@@ -38,21 +38,21 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 Feature3D _current3DObj = null;
                 //remember old object
-                foreach (Node obj in this.Editor.Selection)
+                foreach (Node selectedNode in this.Editor.Selection)
                 {
                     // The first feature in selection order wins, unlike EditBasis3DAction, which
                     // takes the last one.
-                    if (obj is Feature3D)
+                    if (selectedNode is Feature3D)
                     {
-                        _current3DObj = obj as Feature3D;
+                        _current3DObj = selectedNode as Feature3D;
                         break;
                     }
                 }
 
                 //unselect all and select the basis objects of the found 3Dobject
-                foreach (Node obj in this.Editor.Selection)
+                foreach (Node selectedNode in this.Editor.Selection)
                 {
-                    this.Editor.UnselectObject(obj);
+                    this.Editor.UnselectObject(selectedNode);
                 }
 
                 if (_current3DObj != null)
@@ -92,9 +92,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (this.Editor.Selection != null)
             {
                 int count3dObj = 0;
-                foreach (Node obj in this.Editor.Selection)
+                foreach (Node selectedNode in this.Editor.Selection)
                 {
-                    if (obj is Feature3D)
+                    if (selectedNode is Feature3D)
                     {
                         count3dObj++;
                     }

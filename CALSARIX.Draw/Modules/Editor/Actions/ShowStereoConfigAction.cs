@@ -32,18 +32,18 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             List = GetSelection();
             if (List != null && List.Count > 0)
             {
-                foreach (Node obj in List)
+                foreach (Node node in List)
                 {
                     // Atoms inside a contracted super-parent are left unchanged.
-                    if (obj is Atom && (obj as Atom).GetContractedSuperParent() == null)
+                    if (node is Atom && (node as Atom).GetContractedSuperParent() == null)
                     {
-                        (obj as Atom).ShowConfiguration = newShowFlag;
+                        (node as Atom).ShowConfiguration = newShowFlag;
                         if (!changed)
                             changed = true;
                     }
-                    else if (obj is Bond && (obj as Bond).AtomCount > 0 && (obj as Bond).GetAtom(0).GetContractedSuperParent() == null)
+                    else if (node is Bond && (node as Bond).AtomCount > 0 && (node as Bond).GetAtom(0).GetContractedSuperParent() == null)
                     {
-                        (obj as Bond).ShowConfiguration = newShowFlag;
+                        (node as Bond).ShowConfiguration = newShowFlag;
                         if (!changed)
                             changed = true;
                     }
@@ -90,17 +90,17 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                     bool foundLabel = false;
                     if (List != null && List.Count > 0)
                     {
-                        foreach (Node obj in List)
+                        foreach (Node node in List)
                         {
-                            if (obj is Atom && (obj as Atom).GetContractedSuperParent() == null)
+                            if (node is Atom && (node as Atom).GetContractedSuperParent() == null)
                             {
-                                if ((obj as Atom).GetStereoConfig().Length > 0)
+                                if ((node as Atom).GetStereoConfig().Length > 0)
                                 {
                                     foundLabel = true;
                                     break;
                                 }
                             }
-                            else if (obj is Bond && (obj as Bond).AtomCount > 0 && (obj as Bond).GetAtom(0).GetContractedSuperParent() == null && (obj as Bond).GetStereoConfig().Length > 0)
+                            else if (node is Bond && (node as Bond).AtomCount > 0 && (node as Bond).GetAtom(0).GetContractedSuperParent() == null && (node as Bond).GetStereoConfig().Length > 0)
                             {
                                 foundLabel = true;
                                 break;
@@ -299,12 +299,12 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             // otherwise it is checked if any label is shown.
             if (selObj != null && selObj.Count > 0)
             {
-                foreach (Node obj in selObj)
+                foreach (Node node in selObj)
                 {
-                    if (obj is Atom && (obj as Atom).GetContractedSuperParent() == null && (obj as Atom).IsStereoCenter())
+                    if (node is Atom && (node as Atom).GetContractedSuperParent() == null && (node as Atom).IsStereoCenter())
                     {
                         menuItem.Enabled = true;
-                        if ((obj as Atom).ShowConfiguration == false)
+                        if ((node as Atom).ShowConfiguration == false)
                         {
                             menuItem.Checked = false;
                             return;
@@ -314,11 +314,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                             bOneConfigShown = true;
                         }
                     }
-                    else if (obj is Bond && (obj as Bond).AtomCount > 0 && (obj as Bond).GetAtom(0).GetContractedSuperParent() == null
-                        && (obj as Bond).IsPossibleEZ)
+                    else if (node is Bond && (node as Bond).AtomCount > 0 && (node as Bond).GetAtom(0).GetContractedSuperParent() == null
+                        && (node as Bond).IsPossibleEZ)
                     {
                         menuItem.Enabled = true;
-                        if ((obj as Bond).ShowConfiguration == false)
+                        if ((node as Bond).ShowConfiguration == false)
                         {
                             menuItem.Checked = false;
                             return;
@@ -328,9 +328,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                             bOneConfigShown = true;
                         }
                     }
-                    else if (obj is Fragment)
+                    else if (node is Fragment)
                     {
-                        Fragment f = obj as Fragment;
+                        Fragment f = node as Fragment;
                         if (f.AtomCount > 0)
                         {
                             foreach (Atom a in f.Atoms)
@@ -404,9 +404,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 menuItem.Checked = false;
         }
 
-        private bool HasVisibleConfigLabel(Node obj)
+        private bool HasVisibleConfigLabel(Node node)
         {
-            ConfigLabel cl = obj.GetParent(ConfigLabel.OTYPE) as ConfigLabel;
+            ConfigLabel cl = node.GetParent(ConfigLabel.OTYPE) as ConfigLabel;
             if (cl != null)
             {
                 if (cl.Visible)
