@@ -453,8 +453,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 				// HighlightInfo, nothing is done.
 				for (int i = objectList.Count - 1; i >= 0; i--)
 				{
-					ChemObject obj = objectList[i] as ChemObject;
-					hi.RemoveChild(obj);
+					ChemObject chemObject = objectList[i] as ChemObject;
+					hi.RemoveChild(chemObject);
 				}
 			}
 		}
@@ -480,8 +480,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 			}
 			for (int i = objectList.Count - 1; i >= 0; i--)
 			{
-				ChemObject obj = objectList[i] as ChemObject;
-				hi.AddChild(obj);
+				ChemObject chemObject = objectList[i] as ChemObject;
+				hi.AddChild(chemObject);
 			}
 		}
 
@@ -571,11 +571,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 			{
 				for (int i = 0; i < objList.Count; i++)
 				{
-					ChemObject obj = objList[i] as ChemObject;
+					ChemObject chemObject = objList[i] as ChemObject;
 					// Each atom or bond gets its zero-based position in the child list as a DAT
 					// Sgroup value, e.g. the third atom gets "2". This value is the only link
 					// between the exported copy and the live molecule.
-					AddToData(obj, TEMPDATAFIELD, i.ToString(), mol);
+					AddToData(chemObject, TEMPDATAFIELD, i.ToString(), mol);
 				}
 			}
 
@@ -700,11 +700,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 		/// if the given object is Sgroup, the DAT Sgroup is added as child.
 		/// if not, the give object is added as child of DAT Sgroup.
 		/// </summary>
-		/// <param name="obj">Object to add to the DAT field</param>
+		/// <param name="chemObject">Object to add to the DAT field</param>
 		/// <param name="fieldname">Field name</param>
 		/// <param name="data">Data</param>
 		/// <param name="mol">Molecule</param>
-		private void AddToData(ChemObject obj, string fieldname, string data, Molecule mol)
+		private void AddToData(ChemObject chemObject, string fieldname, string data, Molecule mol)
 		{
 			Sgroup dat = new Sgroup();
 			// The Sgroup is attached to the molecule before any fields are set. A zero coordinate
@@ -715,13 +715,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 			dat.DataText = data;
 			dat.DataCoord = new Point3d();
 
-			if (obj is Sgroup)
+			if (chemObject is Sgroup)
 			{
-				obj.AddChild(dat);
+				chemObject.AddChild(dat);
 			}
 			else
 			{
-				dat.AddChild(obj);
+				dat.AddChild(chemObject);
 			}
 		}
 

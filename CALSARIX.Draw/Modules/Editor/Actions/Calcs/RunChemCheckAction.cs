@@ -335,7 +335,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
             }
         }
 
-        private void AddToData(ChemObject obj, string fieldname, string data, Molecule mol)
+        private void AddToData(ChemObject chemObject, string fieldname, string data, Molecule mol)
         {
             Sgroup sgroup = new Sgroup();
             mol.AddChild(sgroup);
@@ -345,13 +345,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
             sgroup.DataCoord = new CALSARIX.Draw.Utils.Point3d();
             // An sgroup target becomes the parent of the tag. Atoms and bonds instead become
             // children of the tag sgroup, which GetChild(type) relies on later.
-            if (obj is Sgroup)
+            if (chemObject is Sgroup)
             {
-                obj.AddChild(sgroup);
+                chemObject.AddChild(sgroup);
             }
             else
             {
-                sgroup.AddChild(obj);
+                sgroup.AddChild(chemObject);
             }
 
         }
@@ -784,10 +784,10 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                             {
                                 // Matching relies on both molecules numbering children of this
                                 // type in the same order.
-                                ChemObject obj = FindCurrentObject(Editor.Molecule, sgroup.DataText,type);
-                                if (obj != null)
+                                ChemObject chemObject = FindCurrentObject(Editor.Molecule, sgroup.DataText,type);
+                                if (chemObject != null)
                                 {
-                                    highlightedList.Add(obj);
+                                    highlightedList.Add(chemObject);
                                 }
                             }
                         }
@@ -860,8 +860,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
             {
                 for (int i = objectList.Count - 1; i >= 0; i--)
                 {
-                    ChemObject obj = objectList[i] as ChemObject;
-                    hiliteNode.RemoveChild(obj);
+                    ChemObject chemObject = objectList[i] as ChemObject;
+                    hiliteNode.RemoveChild(chemObject);
                 }
             }
         }
@@ -890,8 +890,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
             }
             for (int i = objectList.Count - 1; i >= 0; i--)
             {
-                ChemObject obj = objectList[i] as ChemObject;
-                hiliteNode.AddChild(obj);
+                ChemObject chemObject = objectList[i] as ChemObject;
+                hiliteNode.AddChild(chemObject);
             }
         }
 

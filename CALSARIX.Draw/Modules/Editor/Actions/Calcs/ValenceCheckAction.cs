@@ -128,8 +128,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
 
 								if (tempObjList.Count > 0)
 								{
-									foreach (GraphicsObject obj in tempObjList)
-										mol2.AddChild(obj);
+									foreach (GraphicsObject graphicsObject in tempObjList)
+										mol2.AddChild(graphicsObject);
 								}
 								this.Editor.Renderer.Refresh();
 							}
