@@ -1138,22 +1138,22 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 		/// <summary>
 		/// Set and Verify properties
 		/// </summary>
-		/// <param name="obj">Feature3D type Data</param>
-		public void Set3DProperties(Feature3D obj)
+		/// <param name="feature">Feature3D type Data</param>
+		public void Set3DProperties(Feature3D feature)
 		{
             // The entered text decides the point kind. A "%" after the first character makes it a
             // MidPoint, and no "%" makes it a Point, so changing units in the box changes the
             // stored type.
-            if (obj.Type == Feature3DCommon.Point && this.Value.IndexOf("%") > 0)
+            if (feature.Type == Feature3DCommon.Point && this.Value.IndexOf("%") > 0)
 			{
-				obj.Type = Feature3DCommon.MidPoint;
+				feature.Type = Feature3DCommon.MidPoint;
 			}
-            else if (obj.Type == Feature3DCommon.MidPoint && this.Value.IndexOf("%") < 0)
+            else if (feature.Type == Feature3DCommon.MidPoint && this.Value.IndexOf("%") < 0)
 			{
-				obj.Type = Feature3DCommon.Point;
+				feature.Type = Feature3DCommon.Point;
 			}
 
-			switch (obj.Type)
+			switch (feature.Type)
 			{
 				case Feature3DCommon.Torsion:
 				case Feature3DCommon.Angle_2Atoms:
@@ -1163,55 +1163,55 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 					// - 10" becomes minimum 10 and maximum 40.
 					if (this.Val1 < this.Val2)
 					{
-						obj.Minimum_Angle = this.Val1;
-						obj.Maximum_Angle = this.Val2;
+						feature.Minimum_Angle = this.Val1;
+						feature.Maximum_Angle = this.Val2;
 					}
 					else
 					{
-						obj.Minimum_Angle = this.Val2;
-						obj.Maximum_Angle = this.Val1;
+						feature.Minimum_Angle = this.Val2;
+						feature.Maximum_Angle = this.Val1;
 					}
-					if (obj.Type == Feature3DCommon.Torsion)
+					if (feature.Type == Feature3DCommon.Torsion)
 					{
                         // The direction flag is stored as 1 or 0.
-                        obj.AngDir = this.AngDir ? 1 : 0;
+                        feature.AngDir = this.AngDir ? 1 : 0;
 					}
 					break;
 				case Feature3DCommon.Point:
 				case Feature3DCommon.TempPoint:
-					obj.Distance = this.Val1;
+					feature.Distance = this.Val1;
 					break;
 				case Feature3DCommon.MidPoint:
 					// A percentage is stored as a fraction: "50%" gives Val1 50 and Distance 0.5.
 					// ProcessPoint multiplies by 100 again for display.
-					obj.Distance = this.Val1 / 100;
+					feature.Distance = this.Val1 / 100;
 					break;
 				case Feature3DCommon.Distance_2Atoms:
 				case Feature3DCommon.Distance_3Atoms:
 				case Feature3DCommon.Distance_4Atoms:
 					if (this.Val1 < this.Val2)
 					{
-						obj.Minimum_Distance = this.Val1;
-						obj.Maximum_Distance = this.Val2;
+						feature.Minimum_Distance = this.Val1;
+						feature.Maximum_Distance = this.Val2;
 					}
 					else
 					{
-						obj.Minimum_Distance = this.Val2;
-						obj.Maximum_Distance = this.Val1;
+						feature.Minimum_Distance = this.Val2;
+						feature.Maximum_Distance = this.Val1;
 					}
 					break;
 				case Feature3DCommon.Line:
 				case Feature3DCommon.Plane:
-					obj.Deviation = this.Val1;
+					feature.Deviation = this.Val1;
 					break;
 				case Feature3DCommon.ExcSphere:
-                    obj.IgnoreUnconnectedAtoms = this.AllowNonQueryAtoms ? 1 : 0;
-					obj.Radius = this.Val1;
+                    feature.IgnoreUnconnectedAtoms = this.AllowNonQueryAtoms ? 1 : 0;
+					feature.Radius = this.Val1;
 					break;
 				case Feature3DCommon.Atom:
                     // Both properties receive the same text as it stands in the box.
-                    obj.Constraint = this.textBox1.Text;
-                    obj.Atom_Query = this.textBox1.Text;
+                    feature.Constraint = this.textBox1.Text;
+                    feature.Atom_Query = this.textBox1.Text;
 					break;
 				case Feature3DCommon.Normal:
 				case Feature3DCommon.Centroid:
@@ -1222,7 +1222,7 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 					// it is non-empty.
 					if (this.Value != string.Empty)
 					{
-						obj.SetProperty(Feature3D.CONSTRAINT, this.Value);
+						feature.SetProperty(Feature3D.CONSTRAINT, this.Value);
 					}
 					break;
 			}
