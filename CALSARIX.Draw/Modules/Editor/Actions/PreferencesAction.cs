@@ -142,8 +142,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				XmlSerializer reader = PreferenceConverter.GetXmlSerializer();
 				DisplayPreferences prefs = null;
 				bool success = false;
-				string ex = string.Empty;
-				string str = string.Empty;
+				string exceptionMessage = string.Empty;
+				string errorMessage = string.Empty;
 				string cfgError = string.Empty;
 				try
 				{
@@ -185,8 +185,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				}
 				catch(Exception ex1)
 				{
-					ex	=	ex1.Message;
-					str	=	string.Format(strFailedReadingError, ofd.FileName, ex);
+					exceptionMessage	=	ex1.Message;
+					errorMessage	=	string.Format(strFailedReadingError, ofd.FileName, exceptionMessage);
 					Log.Error(ex1);
 				}
 				// A mapper error is shown as is; any other failure shows the formatted read error
@@ -197,7 +197,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				}
 				else if (!success)
 				{
-					MessageBox.Show(str, strErrTitleLoad, MessageBoxButtons.OK, MessageBoxIcon.Warning);	
+					MessageBox.Show(errorMessage, strErrTitleLoad, MessageBoxButtons.OK, MessageBoxIcon.Warning);	
 				}
 					
 			}
@@ -271,8 +271,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			if (dr == DialogResult.OK)
 			{
 				bool	success	=	false;
-				string	ex;
-				string	str		=	string.Empty;
+				string	exceptionMessage;
+				string	errorMessage		=	string.Empty;
 			
 				try
 				{
@@ -284,8 +284,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				}
 				catch (Exception ex1)
 				{
-					ex			=	ex1.Message;
-					str			=	string.Format(strFailedWritingError, ex);
+					exceptionMessage			=	ex1.Message;
+					errorMessage			=	string.Format(strFailedWritingError, exceptionMessage);
 					Log.Error(ex1);
 				}
 
@@ -297,7 +297,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 					_setDialogTitle();
 				}
 				else
-					MessageBox.Show(str, strErrTitleSave, MessageBoxButtons.OK, MessageBoxIcon.Warning);	
+					MessageBox.Show(errorMessage, strErrTitleSave, MessageBoxButtons.OK, MessageBoxIcon.Warning);	
 			}
 			if(_dialog != null && _dialog.Visible)
 				_dialog.Focus();
@@ -357,8 +357,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 			if (_dialogPrefFileName != null)
 			{
 				bool	write		=	false;
-				string	ex;
-				string	str			=	string.Empty;
+				string	exceptionMessage;
+				string	errorMessage			=	string.Empty;
 
 				try
 				{	
@@ -374,18 +374,18 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 				}
 				catch (Exception ex1)
 				{
-					ex	=	ex1.Message;
-					str	=	string.Format(strFailedWritingError, ex);	
+					exceptionMessage	=	ex1.Message;
+					errorMessage	=	string.Format(strFailedWritingError, exceptionMessage);	
 					Log.Error(ex1);
 				}
 	
 				if (!write)
 				{
 					if (!bProposeToDifferenFileIfFailed)
-						MessageBox.Show(str, strErrTitleSave, MessageBoxButtons.OK, MessageBoxIcon.Warning);	
+						MessageBox.Show(errorMessage, strErrTitleSave, MessageBoxButtons.OK, MessageBoxIcon.Warning);	
 					else
 					{
-						DialogResult dr	=	MessageBox.Show(str + strProposeDifferentFile, strErrTitleSave, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+						DialogResult dr	=	MessageBox.Show(errorMessage + strProposeDifferentFile, strErrTitleSave, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 						if (dr == DialogResult.Yes)
 							e.Cancel	=	true;
 					}
