@@ -112,11 +112,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
       }
       else if (ret is string)
       {
-        string str = ret as string;
+        string fileName = ret as string;
         LoadAction a = Editor.GetAction(typeof(LoadAction), true) as LoadAction;
         if (a != null)
         {
-          Molecule fragment = a.GetMoleculeFromFile(new FileLocation(str, Provider), null);
+          Molecule fragment = a.GetMoleculeFromFile(new FileLocation(fileName, Provider), null);
           if (fragment != null)
           {
             System.Collections.ArrayList pastedObjects;

@@ -144,9 +144,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 if (molecule.AtomCount > 0)
                 {
-                    foreach (object obj in molecule.Atoms)
+                    foreach (object atom in molecule.Atoms)
                     {
-                        if (((ChemGraphicsObject)obj).HasQueryFeature)
+                        if (((ChemGraphicsObject)atom).HasQueryFeature)
                         {
                             return true;
                         }
@@ -154,9 +154,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 }
                 if (molecule.BondCount > 0)
                 {
-                    foreach (object obj in molecule.Bonds)
+                    foreach (object bond in molecule.Bonds)
                     {
-                        if (((ChemGraphicsObject)obj).HasQueryFeature)
+                        if (((ChemGraphicsObject)bond).HasQueryFeature)
                         {
                             return true;
                         }

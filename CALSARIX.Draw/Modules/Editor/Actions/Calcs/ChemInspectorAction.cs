@@ -153,13 +153,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                                 // brackets. For example, "Query (SSSQUERY)" becomes "Query
                                 // (RSSQUERY)" when a reaction arrow is present. If the label has
                                 // no "(", IndexOf returns -1, and the prefix is empty.
-                                string str = text.Substring(0, text.IndexOf("(") + 1);
+                                string label = text.Substring(0, text.IndexOf("(") + 1);
                                 if (arrow == null)
-                                    str += "SSSQUERY)";
+                                    label += "SSSQUERY)";
                                 else
-                                    str += "RSSQUERY)";
+                                    label += "RSSQUERY)";
 
-                                ((RadioButton)comp).Text = str;
+                                ((RadioButton)comp).Text = label;
                                 ((RadioButton)comp).Checked = true;
                                 // Checking the radio button and sending its command at once starts
                                 // the query check list without a user click.
@@ -171,13 +171,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.Calcs
                             if (comp is RadioButton)
                             {
                                 string text = ((RadioButton)comp).Text;
-                                string str = text.Substring(0, text.IndexOf("(") + 1);
+                                string label = text.Substring(0, text.IndexOf("(") + 1);
                                 if (arrow == null)
-                                    str += "RCG_SPECIFIC)";
+                                    label += "RCG_SPECIFIC)";
                                 else
-                                    str += "RXNCARTRIDGE)";
+                                    label += "RXNCARTRIDGE)";
 
-                                ((RadioButton)comp).Text = str;
+                                ((RadioButton)comp).Text = label;
                             }
                         }
                     }
