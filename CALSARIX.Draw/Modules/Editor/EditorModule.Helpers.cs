@@ -449,7 +449,7 @@ namespace CALSARIX.Draw.Modules.Editor
             return mol;
         }
 
-        private delegate void UTSDelegate(ChemGraphicsObject obj);
+        private delegate void UTSDelegate(ChemGraphicsObject graphicsObject);
 
         /// <summary>
         /// Does nothing in Never mode. In Ask mode the user chooses; in any other mode conversion
