@@ -859,9 +859,9 @@ namespace CALSARIX.Draw.Modules.Editor
                         //             01234567890123456789012
                         string g = t.Substring(i0 + 14+1, e - 2 - i0 - 14-1);
                         bool found = false;
-                        foreach (TD.SandBar.ToolBar res in bars)
+                        foreach (TD.SandBar.ToolBar toolbar in bars)
                         {
-                            if (res is CALSARIX.Draw.Editor.Gui.ResizableToolbar && res.Text.Length > 0 && res.Text.Equals(g))
+                            if (toolbar is CALSARIX.Draw.Editor.Gui.ResizableToolbar && toolbar.Text.Length > 0 && toolbar.Text.Equals(g))
                             {
                                 found = true;
                                 break;
@@ -876,27 +876,27 @@ namespace CALSARIX.Draw.Modules.Editor
             }
             // replace bar names with guids
 
-            foreach (TD.SandBar.ToolBar res in bars)
+            foreach (TD.SandBar.ToolBar toolbar in bars)
             {
-                if (!(res is CALSARIX.Draw.Editor.Gui.ResizableToolbar) || res.Text == null || res.Text.Length <= 0) continue;
+                if (!(toolbar is CALSARIX.Draw.Editor.Gui.ResizableToolbar) || toolbar.Text == null || toolbar.Text.Length <= 0) continue;
 
-                Guid guid = res.Guid;
+                Guid guid = toolbar.Guid;
 
                 // A toolbar whose text is absent from the saved layout is new since that layout
                 // was saved, so abbreviation and sequence toolbars are flagged to get an initial
                 // placement.
-                if (s.IndexOf(res.Text) < 0)
+                if (s.IndexOf(toolbar.Text) < 0)
                 {
                     // new toolbar
-                    if (res is Dialogs.AbbreviationToolStrip)
-                        (res as Dialogs.AbbreviationToolStrip).NeedInitialLocation = true;
-                    else if (res is Dialogs.SequenceToolStrip)
-                        (res as Dialogs.SequenceToolStrip).NeedInitialLocation = true;
+                    if (toolbar is Dialogs.AbbreviationToolStrip)
+                        (toolbar as Dialogs.AbbreviationToolStrip).NeedInitialLocation = true;
+                    else if (toolbar is Dialogs.SequenceToolStrip)
+                        (toolbar as Dialogs.SequenceToolStrip).NeedInitialLocation = true;
                 }
                 // Plain text replacement: each toolbar's text must not occur inside another
                 // toolbar's text or elsewhere in the layout string, or the wrong part would be
                 // rewritten.
-                s = s.Replace(res.Text, guid.ToString());
+                s = s.Replace(toolbar.Text, guid.ToString());
             }
 
             s = s.Replace(leftSandBarDockGuid, leftSandBarDock.Guid.ToString());

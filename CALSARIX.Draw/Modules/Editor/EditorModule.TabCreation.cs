@@ -44,8 +44,8 @@ namespace CALSARIX.Draw.Modules.Editor
 				Point3d pastedCenter;
 				// Returns false when nothing could be appended; in that case no translation or
 				// tool swap happens and the method falls through to return false.
-				bool bb = StructureHoverTool.AppendStructureToEditor(mol, this, out pastedObjects, out pastedCenter);
-				if (bb) {
+				bool appended = StructureHoverTool.AppendStructureToEditor(mol, this, out pastedObjects, out pastedCenter);
+				if (appended) {
 					Renderer.Refresh();
 					Point mouseControlPoint = this.DrawingPanel.PointToClient(System.Windows.Forms.Control.MousePosition);
 					// Converts the cursor from panel pixels to object coordinates, so the pasted
