@@ -814,19 +814,19 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 
         private void UpdateSgroupRepeatPattern(Sgroup sgroup)
         {
-            string @value;
+            string connectivity;
             switch (this.PolymerRepeatPatternComboBox.SelectedIndex)
             {
                 case 0:
                 // A box with nothing selected (-1) falls back to head to tail.
                 default:
-                    @value = "HT";
+                    connectivity = "HT";
                     break;
                 case 1:
-                    @value = "HH";
+                    connectivity = "HH";
                     break;
                 case 2:
-                    @value = "EU";
+                    connectivity = "EU";
                     break;
             }
             radioButtonNoFlip.Enabled = radioButtonFlip.Enabled = PolymerRepeatPatternComboBox.SelectedIndex != 2;
@@ -839,9 +839,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                     return;
                 }
             }
-            else if (!@value.Equals(sgroup.Connectivity))
+            else if (!connectivity.Equals(sgroup.Connectivity))
             {
-                sgroup.Connectivity = @value;
+                sgroup.Connectivity = connectivity;
             }
         }
 
