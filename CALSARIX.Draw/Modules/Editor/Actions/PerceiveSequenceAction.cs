@@ -453,11 +453,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                 // back. This keeps another caller from swapping the target between those steps.
                 // Monitor.Enter with the ref flag plus the finally block releases it only if it
                 // was really taken.
-                var __lockObject = editor.EditorCheshireAccess.SyncRootInstance;
-                var __lockWasTaken = false;
+                var syncRoot = editor.EditorCheshireAccess.SyncRootInstance;
+                var lockTaken = false;
 
                 try {
-                    System.Threading.Monitor.Enter(__lockObject, ref __lockWasTaken);
+                    System.Threading.Monitor.Enter(syncRoot, ref lockTaken);
 
                     result = editor.EditorCheshireAccess.SetTargetInstance(fromMol);
 
@@ -484,7 +484,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                     }
                 }
                 finally {
-                    if (__lockWasTaken) System.Threading.Monitor.Exit(__lockObject);
+                    if (lockTaken) System.Threading.Monitor.Exit(syncRoot);
                 }
             }
 
@@ -602,11 +602,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                             // a given abbreviation can only have one main Sgroup
                             sgbp.Text = TAG_STRING + nextName + ":" + sgbp.DisplayName;
 
-                            var __lockObject = Editor.EditorCheshireAccess.SyncRootInstance;
-                            var __lockWasTaken = false;
+                            var syncRoot = Editor.EditorCheshireAccess.SyncRootInstance;
+                            var lockTaken = false;
 
                             try {
-                                System.Threading.Monitor.Enter(__lockObject, ref __lockWasTaken);
+                                System.Threading.Monitor.Enter(syncRoot, ref lockTaken);
 
                                 // The molecule is handed over through a script variable, and the
                                 // add function is then run under the same lock, so the variable
@@ -636,8 +636,8 @@ namespace CALSARIX.Draw.Modules.Editor.Actions {
                                 }
                             }
                             finally {
-                                if (__lockWasTaken)
-                                    System.Threading.Monitor.Exit(__lockObject);
+                                if (lockTaken)
+                                    System.Threading.Monitor.Exit(syncRoot);
                             }
                         }
                     }
