@@ -347,11 +347,11 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 
 		/// <summary>
 		/// Writes to the current dialog file, with ".cfg" changed to ".xml". Returns false only
-		/// when the write threw. With bProposeToDifferenFileIfFailed a Yes answer sets e.Cancel,
+		/// when the write threw. With bProposeToDifferentFileIfFailed a Yes answer sets e.Cancel,
 		/// which the caller reads as a request for Save As. With no current file nothing is written
 		/// and true is returned.
 		/// </summary>
-		private bool _savePreferences(bool bProposeToDifferenFileIfFailed, CancelEventArgs e, DisplayPreferences prefs)
+		private bool _savePreferences(bool bProposeToDifferentFileIfFailed, CancelEventArgs e, DisplayPreferences prefs)
 		{
 			bool	success		=	true;
 			if (_dialogPrefFileName != null)
@@ -381,7 +381,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
 	
 				if (!write)
 				{
-					if (!bProposeToDifferenFileIfFailed)
+					if (!bProposeToDifferentFileIfFailed)
 						MessageBox.Show(errorMessage, strErrTitleSave, MessageBoxButtons.OK, MessageBoxIcon.Warning);	
 					else
 					{
