@@ -260,13 +260,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// <summary>
         /// Handles Canvas Object Pressed/Mouse Down
         /// </summary>
-        /// <param name="event_Renamed">The event attributes. Type MouseEventArgs</param>
+        /// <param name="e">The event attributes. Type MouseEventArgs</param>
         /// <param name="canvasObject">The canvas object CanvasObject</param>
         /// <returns>bool</returns>
-		internal bool MousePressedFlip(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+		internal bool MousePressedFlip(MouseEventArgs e, CanvasObject canvasObject)
 		{
-			xpressed = event_Renamed.X;
-			ypressed = event_Renamed.Y;
+			xpressed = e.X;
+			ypressed = e.Y;
 
 			// Only presses on a rendered node start a flip. Otherwise false is returned and
 			// flipping stays false.

@@ -369,7 +369,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
         }
 
-        public override bool MousePressed(MouseEventArgs event_Renamed, CanvasObject canvasObject)
+        public override bool MousePressed(MouseEventArgs e, CanvasObject canvasObject)
         {
 
             DeterminePickedObject(canvasObject);
@@ -377,14 +377,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             // e.g. a right press on an object gives "rmpo".
             string keyName = string.Empty;//in c#, undefined is not acceptable
             //take current mouse event information to set keyName properly
-            if (event_Renamed.Button != MouseButtons.Left)
+            if (e.Button != MouseButtons.Left)
             {
                 keyName += "r";
             }
 
             // Dialog widgets fire before the menu is assembled for the same trigger key.
-            FireDialogWidget(event_Renamed, keyName + "mpo");
-            AddMenuItems(keyName + "mpo", event_Renamed, canvasObject, canvasObject.TheCanvas);
+            FireDialogWidget(e, keyName + "mpo");
+            AddMenuItems(keyName + "mpo", e, canvasObject, canvasObject.TheCanvas);
             // 정보를 전달 받아 자신의 부모에 Highlight 처리한다.
             Node n = canvasObject.GetRenderedSgroup();
             Atom atom = canvasObject.GetRenderedAtom();
