@@ -162,9 +162,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         ArrayList al = tempAtom.GetAbbrevSgroupParents();
                         if (al != null && al.Count > 0)
                         {
-                            foreach (object obj in al)
+                            foreach (object abbrevSgroup in al)
                             {
-                                if ((obj as Sgroup).GetAttachmentPointSgroup(tempAtom) != null)
+                                if ((abbrevSgroup as Sgroup).GetAttachmentPointSgroup(tempAtom) != null)
                                 {
                                     this.pickedAtom = tempAtom;
                                     break;

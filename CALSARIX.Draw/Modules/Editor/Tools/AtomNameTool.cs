@@ -290,9 +290,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							ArrayList abbrevSgroupList = selAtom.GetAbbrevSgroupParents();
 							if (abbrevSgroupList != null && abbrevSgroupList.Count > 0)
 							{
-								foreach (object obj in abbrevSgroupList)
+								foreach (object abbrevSgroup in abbrevSgroupList)
 								{
-									if (((Sgroup)obj).GetAttachmentPointSgroup(selAtom) != null)
+									if (((Sgroup)abbrevSgroup).GetAttachmentPointSgroup(selAtom) != null)
 									{
 										hasAttachmentPoint = true;
 										break;

@@ -103,9 +103,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
                     {
                         ((Molecule) pickedBond.GetParent(Molecule.OTYPE)).MakeRingsAromatic();
                     }
-                    foreach (object obj in pickedBond.Atoms)
+                    foreach (object atom in pickedBond.Atoms)
                     {
-                        ((Atom) obj).AgeUp();
+                        ((Atom) atom).AgeUp();
                     }
                     b = true;
                     // Over-valence atoms are collected before the canvas refresh and corrected

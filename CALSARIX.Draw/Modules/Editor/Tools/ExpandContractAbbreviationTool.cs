@@ -1126,10 +1126,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 }
             }
         }
-        private Sgroup GetContractedSuperParent(Node obj)
+        private Sgroup GetContractedSuperParent(Node node)
         {
             Sgroup sg = null;
-            ArrayList sgList = obj.GetParentsOfType(Sgroup.OTYPE);
+            ArrayList sgList = node.GetParentsOfType(Sgroup.OTYPE);
             if (sgList != null)
             {
                 for (int i = 0; i < sgList.Count; i++)

@@ -83,10 +83,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// </summary>
 		public override CanvasObject shCreateObjectOutline(MouseInfo inf)
 		{
-			GraphicsObject obj = shCreateObject(inf); // object to draw
-			if (obj != null && obj is GraphicsPolygon)
+			GraphicsObject shape = shCreateObject(inf); // object to draw
+			if (shape != null && shape is GraphicsPolygon)
 			{ // the outline is a polyline
-			    return getCanvasObject((obj as GraphicsPolygon).PolyPoints);
+			    return getCanvasObject((shape as GraphicsPolygon).PolyPoints);
 			}
 			return null;
 		}

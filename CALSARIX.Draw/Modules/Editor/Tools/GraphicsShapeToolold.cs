@@ -404,9 +404,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /*@Doc@
         Performs resize of GraphicsShape, called on dragging occures
         @Doc@*/
-        protected void DoResize(CALSARIX.Draw.Rendering.Canvas canvas, Node obj)
+        protected void DoResize(CALSARIX.Draw.Rendering.Canvas canvas, Node node)
         {
-            CALSARIX.Draw.Chemistry.GraphicsObject gobj = obj as GraphicsObject;
+            CALSARIX.Draw.Chemistry.GraphicsObject gobj = node as GraphicsObject;
             if (gobj == null)
                 return;
 

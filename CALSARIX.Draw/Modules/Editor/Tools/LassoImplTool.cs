@@ -293,9 +293,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 	{
 		ArrayList fragmentList = new ArrayList();
 		ArrayList selectedObjList = editor.Selection.Clone() as ArrayList;
-	foreach(object obj in lastSelectedObjects)
+	foreach(object canvasObject in lastSelectedObjects)
 	{
-			Fragment frag = GetFragParent((CanvasObject)obj);
+			Fragment frag = GetFragParent((CanvasObject)canvasObject);
 			
 			if(frag != null && !fragmentList.Contains(frag))
 			{

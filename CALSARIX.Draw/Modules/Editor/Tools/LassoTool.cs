@@ -1565,9 +1565,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     ArrayList chainobjects = Editor.FindChainObjects(chain);
                     if (chainobjects != null && chainobjects.Count > 0)
                     {
-                        foreach (CanvasObject obj in chainobjects)
+                        foreach (CanvasObject chainObject in chainobjects)
                         {
-                            obj.Highlight = true;
+                            chainObject.Highlight = true;
                         }
                     }
                     if (!Editor.IsSequeneViewOpen)
@@ -1688,9 +1688,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     ArrayList chainobjects = Editor.FindChainObjects(chain);
                     if (chainobjects != null && chainobjects.Count > 0)
                     {
-                        foreach (CanvasObject obj in chainobjects)
+                        foreach (CanvasObject chainObject in chainobjects)
                         {
-                            obj.Highlight = false;
+                            chainObject.Highlight = false;
                         }
                     }
                 }

@@ -40,12 +40,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
 				int style = -1;
 				int lpnum = 0;
-				foreach(Node obj in selectedObjs)
+				foreach(Node node in selectedObjs)
 				{
-					if (obj is Atom)
+					if (node is Atom)
 					{
-						style = ((Atom) obj).LonePairStyle;
-						lpnum = ((Atom) obj).LonePairs;
+						style = ((Atom) node).LonePairStyle;
+						lpnum = ((Atom) node).LonePairs;
 						break;
 					}
 				}

@@ -129,29 +129,29 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
             // arc turning on itself from an arc rotated with others around the shared centre.
             int SelfRotate = rotated_objects.Count;
 
-            foreach (Node obj in rotated_objects) {
-                CanvasObject co = editor.Renderer.GetFirstCanvasObjectForNode(obj);
+            foreach (Node rotatedNode in rotated_objects) {
+                CanvasObject co = editor.Renderer.GetFirstCanvasObjectForNode(rotatedNode);
 
-                if (!(obj is Fragment) && !(obj is FragmentGroup)) {
+                if (!(rotatedNode is Fragment) && !(rotatedNode is FragmentGroup)) {
 
-                    if (obj is GraphicsArc) {
-                        if (SelfRotate > 1 && Math.Abs(((GraphicsArc)obj).SelfRotate) == 1) {//check if this self rotate was set before, to avoid unexpected result
-                            ((GraphicsArc)obj).CenterOfRotation = center;
+                    if (rotatedNode is GraphicsArc) {
+                        if (SelfRotate > 1 && Math.Abs(((GraphicsArc)rotatedNode).SelfRotate) == 1) {//check if this self rotate was set before, to avoid unexpected result
+                            ((GraphicsArc)rotatedNode).CenterOfRotation = center;
                         }
 
-                        ((GraphicsArc)obj).SelfRotate = SelfRotate;
+                        ((GraphicsArc)rotatedNode).SelfRotate = SelfRotate;
 
                     }
 
                     // The step is in degrees and negated before conversion to radians, so a step
                     // of 90 turns the object by -pi/2 about the centre.
-                    obj.Rotate(center, -a * Math.PI / 180);
+                    rotatedNode.Rotate(center, -a * Math.PI / 180);
                 }
 
                 // Ring atoms whose own node is not selected still follow a rotated child; the list
                 // keeps each atom once, so it moves once per step even when several of its
                 // children were rotated.
-                Atom at = (Atom)obj.GetParent(Atom.OTYPE);
+                Atom at = (Atom)rotatedNode.GetParent(Atom.OTYPE);
                 if (at != null && !rotated_objects.Contains(at) && at.Ring_Atom) {
                     if (ringAtoms == null) {
                         ringAtoms = new ArrayList();

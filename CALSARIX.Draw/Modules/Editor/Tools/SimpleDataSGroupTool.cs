@@ -805,14 +805,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             int s = selectedAtomsAndBonds.Count;
             for (int i = 0; i < s; i++)
             {
-                CALSARIX.Draw.Nodes.Node obj = (CALSARIX.Draw.Nodes.Node)selectedAtomsAndBonds[i];
-                if (obj is Atom && !sgroup.HasChild(obj))
+                CALSARIX.Draw.Nodes.Node node = (CALSARIX.Draw.Nodes.Node)selectedAtomsAndBonds[i];
+                if (node is Atom && !sgroup.HasChild(node))
                 {
-                    sgroup.AddChild((Atom)obj);
+                    sgroup.AddChild((Atom)node);
                 }
-                else if (obj is Bond && !sgroup.HasChild(obj))
+                else if (node is Bond && !sgroup.HasChild(node))
                 {
-                    Bond bond = (Bond)obj;
+                    Bond bond = (Bond)node;
                     sgroup.AddChild(bond);
                     // A bond with exactly two atoms brings both of its atoms into the group as
                     // well.
@@ -822,9 +822,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         sgroup.AddChild(bond.GetAtom(1));
                     }
                 }
-                else if (obj is Sgroup && !sgroup.HasChild(obj))
+                else if (node is Sgroup && !sgroup.HasChild(node))
                 {
-                    ((Sgroup)obj).AddChild(sgroup);
+                    ((Sgroup)node).AddChild(sgroup);
                 }
             }
         }

@@ -141,11 +141,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 // -1 means no fragment was found or the fragments disagree, and then no choice is
                 // checked; modes 1, 2 and 3 check abs, and and or.
                 int commonMode = -1;
-                foreach (Node obj in selectedObjs)
+                foreach (Node node in selectedObjs)
                 {
-                    if (obj is Fragment)
+                    if (node is Fragment)
                     {
-                        StereoFlag stereo = ((Fragment)obj).StereoFlag;
+                        StereoFlag stereo = ((Fragment)node).StereoFlag;
                         if (commonMode < 0)
                             commonMode = (int)stereo.StereoMode;
                         else if (commonMode != (int)stereo.StereoMode)

@@ -2186,7 +2186,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		/// True when the object is one of the dragged items or a child of a dragged fragment or
 		/// bond. Such atoms are never fusion partners.
 		/// </summary>
-		private bool IsMovingObject(ChemObject obj)
+		private bool IsMovingObject(ChemObject chemObject)
 		{
 			if(chemGraphicsObjects != null)
 			{
@@ -2195,13 +2195,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					ChemGraphicsObject cGO = (ChemGraphicsObject)chemGraphicsObjects[i];
 					if(cGO is Fragment)
 					{
-						if(cGO.Equals(obj) 
-						   || (cGO as Fragment).HasChild(obj))
+						if(cGO.Equals(chemObject) 
+						   || (cGO as Fragment).HasChild(chemObject))
 						{
 							return true;
 						}
 					}
-					else if(cGO is Atom && cGO.Equals(obj))
+					else if(cGO is Atom && cGO.Equals(chemObject))
 					{
 						return true;
 					}
@@ -2210,7 +2210,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			else if(chemGraphicsObject is Fragment)
 			{
 				Fragment frag = (Fragment)chemGraphicsObject;
-				if(frag.Equals(obj) || frag.HasChild(obj))
+				if(frag.Equals(chemObject) || frag.HasChild(chemObject))
 				{
 					return true;
 				}
@@ -2218,12 +2218,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			else if(chemGraphicsObject is Bond)
 			{
 				Bond bond = (Bond)chemGraphicsObject;
-				if(bond.Equals(obj) || bond.HasChild(obj))
+				if(bond.Equals(chemObject) || bond.HasChild(chemObject))
 				{
 					return true;
 				}
 			}
-			else if(chemGraphicsObject is Atom && ((Atom)chemGraphicsObject).Equals(obj))
+			else if(chemGraphicsObject is Atom && ((Atom)chemGraphicsObject).Equals(chemObject))
 			{
 				return true;
 			}
