@@ -97,15 +97,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
             DeleteAtomAtomMappingTool.RemoveMapping(canvas, atom);
 			// remove all properties but the basic atom properties
-			ArrayList list = atom.Properties;
+			ArrayList properties = atom.Properties;
 			string atomName = atom.GetStringProperty(Atom.NAME);
-			if (list != null)
+			if (properties != null)
 			{
 				// The loop runs backwards because removing a property shrinks the list being
 				// iterated.
-				for (int i = list.Count - 1; i >= 0; i--)
+				for (int i = properties.Count - 1; i >= 0; i--)
 				{
-					NodeProperty child = (NodeProperty)list[i];
+					NodeProperty child = (NodeProperty)properties[i];
 					
 					// Font and pen formatting, the atom name, rgroup properties and stereo
 					// care-box properties are kept; everything else is removed.

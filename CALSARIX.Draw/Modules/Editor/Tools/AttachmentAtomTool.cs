@@ -69,11 +69,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				{
 					if (ap.AtomCount <= 1 || null != ap.LeavingAtom.GetLeavingSgroupParent ())
 					{
-						ArrayList list = new ArrayList ();
-						list.Add (canvasObject);
+						ArrayList selection = new ArrayList ();
+						selection.Add (canvasObject);
 						// The hit object is selected before the edit event fires, so listeners see
 						// it as the selection.
-						renderer.Select (list);
+						renderer.Select (selection);
 
 						FireEditEvent (hitAtom, e);
 						ret = true;

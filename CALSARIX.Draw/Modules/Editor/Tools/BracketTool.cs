@@ -369,9 +369,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             if (stayInList) break;
                             if (parent.GetChildrenOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE) != null)
                             {
-                                ArrayList list = parent.GetChildrenOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
-                                if (list != null)
-                                    foreach (CALSARIX.Draw.Chemistry.Sgroup leftOver in list)
+                                ArrayList sgroups = parent.GetChildrenOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
+                                if (sgroups != null)
+                                    foreach (CALSARIX.Draw.Chemistry.Sgroup leftOver in sgroups)
                                     {
                                         if (stayInList) break;
                                         if (sgroup.InsideBonds != null && leftOver.InsideBonds != null)
@@ -931,10 +931,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         if (b == bond2) return true;
                         if (b != bond1)
                         {
-                            ArrayList list = b.GetParentsOfType(Sgroup.OTYPE);
+                            ArrayList parentSgroups = b.GetParentsOfType(Sgroup.OTYPE);
                             bool otherSgroup = true;
-                            if (list != null)
-                                foreach (Sgroup sg in list)
+                            if (parentSgroups != null)
+                                foreach (Sgroup sg in parentSgroups)
                                 {
                                     if (sg == sgroup) break;
                                     if (sgroups.Contains(sg))

@@ -86,7 +86,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		private void ActionPerformed(object sender, EventArgs e)
 		{
 			# region obtan selected style
-			ArrayList list = new ArrayList();
+			ArrayList atoms = new ArrayList();
 
 			if (sender is DrawMenuItem)
 			{
@@ -114,12 +114,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					this.Editor.BeginUndoBlock("Atom Lone Pair set to " + menuName);
 				// With no atoms selected, the style is applied to every atom in the molecule.
 				// TheCanvas must then be a MoleculeRenderer.
-				list = (ArrayList) selectedObjectsHash[Atom.OTYPE];
-                if (list == null) list = ((MoleculeRenderer)TheCanvas).Molecule.Atoms;
+				atoms = (ArrayList) selectedObjectsHash[Atom.OTYPE];
+                if (atoms == null) atoms = ((MoleculeRenderer)TheCanvas).Molecule.Atoms;
 
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < atoms.Count; i++)
 				{
-					Atom currentAtm = (Atom) list[i];
+					Atom currentAtm = (Atom) atoms[i];
 					currentAtm.LonePairStyle = style;
 
                     // set the lone pair number to zero when assigning an inactive lonepair state handle to an atom

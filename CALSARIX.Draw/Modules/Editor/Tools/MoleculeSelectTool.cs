@@ -211,17 +211,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             /// <summary>Find all canvas objects in the given canvas inside of the list.</summary>
             protected override ArrayList FindCanvasObjectsInRectangle(Canvas d)
             {
-                ArrayList list = d.FindObjectsContainedBy(this.rectangle, true);
+                ArrayList containedObjects = d.FindObjectsContainedBy(this.rectangle, true);
                 ArrayList chemObjectList = new ArrayList();
 
                 // Only keep non-fragment-related chemObjects
-                if (list != null)
+                if (containedObjects != null)
                 {
                     // Walks the list from the end, so the returned list holds the kept objects in
                     // reverse order of the canvas result.
-                    for (int i = list.Count - 1; 0 <= i; i--)
+                    for (int i = containedObjects.Count - 1; 0 <= i; i--)
                     {
-                        CALSARIX.Draw.Rendering.CanvasObject coCurrent = (CALSARIX.Draw.Rendering.CanvasObject)list[i];
+                        CALSARIX.Draw.Rendering.CanvasObject coCurrent = (CALSARIX.Draw.Rendering.CanvasObject)containedObjects[i];
                         ChemGraphicsObject cgoCurrent = GetChildObjectFromCanvasObject(coCurrent);
                         // A canvas object with no chemistry node behind it is kept; anything that
                         // sits inside a fragment (atoms, bonds and other fragment children) is

@@ -455,7 +455,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         private void DisplayChooseRgDialog(Atom atom, Canvas canvas)
         {
             PropertiesDialog chooseRGroupDialog = null;
-            var list = atom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
+            var labelLocations = atom.GetArrayListProperty(Atom.RGROUP_LABELLOCATION);
             Rgroup rGroupParent = null;
             if (atom.GetParent(Fragment.OTYPE) != null &&
                 atom.GetParent(Fragment.OTYPE).GetParent(Rgroup.OTYPE) is Rgroup)
@@ -463,7 +463,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 rGroupParent = atom.GetParent(Fragment.OTYPE).GetParent(Rgroup.OTYPE) as Rgroup;
             }
 
-            chooseRGroupDialog = createRGroupPanel(false, list, rGroupParent);
+            chooseRGroupDialog = createRGroupPanel(false, labelLocations, rGroupParent);
             if (chooseRGroupDialog != null)
             {
                 if (chooseRGroupDialog.ShowDialog() == DialogResult.OK)

@@ -95,10 +95,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
 
             // load abbreviation pallet
-            ArrayList list = w.GetChildrenOfType(XMLControls.ABBREVIATIONGROUP);
-            if (list != null)
+            ArrayList abbrevGroups = w.GetChildrenOfType(XMLControls.ABBREVIATIONGROUP);
+            if (abbrevGroups != null)
             {
-                foreach (Widget w1 in list)
+                foreach (Widget w1 in abbrevGroups)
                 {
                     InitAbbreviationGroup(w1, editor);
                     if (w1.Component != null && w1.Component is CALSARIX.Draw.Modules.Editor.Dialogs.AbbreviationToolStrip
@@ -683,10 +683,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Chain c = FindChain(sequenceUnit);
                 if (c != null)
                 {
-                    ArrayList list = Editor.FindChainObjects(c);
-                    if (list != null && list.Count > 0)
+                    ArrayList chainObjects = Editor.FindChainObjects(c);
+                    if (chainObjects != null && chainObjects.Count > 0)
                     {
-                        foreach (CanvasObject node in list)
+                        foreach (CanvasObject node in chainObjects)
                         {
                             node.Highlight = true;
                         }
@@ -714,10 +714,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Chain c = canvasObject.RealRenderedObject as Chain;
                 if (c != null)
                 {
-                    ArrayList list = Editor.FindChainObjects(c);
-                    if (list != null && list.Count > 0)
+                    ArrayList chainObjects = Editor.FindChainObjects(c);
+                    if (chainObjects != null && chainObjects.Count > 0)
                     {
-                        foreach (CanvasObject node in list)
+                        foreach (CanvasObject node in chainObjects)
                         {
                             node.Highlight = true;
                         }
@@ -743,10 +743,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Chain c = FindChain(sequenceUnit);
                 if (c != null)
                 {
-                    ArrayList list = Editor.FindChainObjects(c);
-                    if (list != null && list.Count > 0)
+                    ArrayList chainObjects = Editor.FindChainObjects(c);
+                    if (chainObjects != null && chainObjects.Count > 0)
                     {
-                        foreach (CanvasObject node in list)
+                        foreach (CanvasObject node in chainObjects)
                         {
                             node.Highlight = false;
                         }
@@ -760,10 +760,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 Chain c = canvasObject.RealRenderedObject as Chain;
                 if (c != null)
                 {
-                    ArrayList list = Editor.FindChainObjects(c);
-                    if (list != null && list.Count > 0)
+                    ArrayList chainObjects = Editor.FindChainObjects(c);
+                    if (chainObjects != null && chainObjects.Count > 0)
                     {
-                        foreach (CanvasObject node in list)
+                        foreach (CanvasObject node in chainObjects)
                         {
                             node.Highlight = false;
                         }
@@ -780,10 +780,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (curSequence != null)
             {
                 int index = curSequence.SequenceList.IndexOf(unit);
-                ArrayList list = curSequence.GetChildrenOfType(Chain.OTYPE);
-                if (list != null)
+                ArrayList chains = curSequence.GetChildrenOfType(Chain.OTYPE);
+                if (chains != null)
                 {
-                    foreach (Chain c in list)
+                    foreach (Chain c in chains)
                     {
                         // Collects every chain whose start..stop index range on the unit's
                         // sequence covers the unit. A Start or Stop that is absent from

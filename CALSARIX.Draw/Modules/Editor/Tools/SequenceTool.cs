@@ -440,10 +440,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			if( seqBond==null)
 				return null;
-			ArrayList list=seqBond.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
-			if( list!=null)
+			ArrayList parentSgroups=seqBond.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
+			if( parentSgroups!=null)
 			{
-				foreach( Sgroup s in list)
+				foreach( Sgroup s in parentSgroups)
 				{
 					if( "SUP".Equals(s.Type))
 					{
@@ -457,7 +457,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 				}
 				// check leaving group
-				foreach( Sgroup s in list)
+				foreach( Sgroup s in parentSgroups)
 				{
 					if( "LGRP".Equals(s.SuperatomClass))
 						return s;
@@ -469,10 +469,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		{
 			if( seqBond==null)
 				return null;
-			ArrayList list=seqBond.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
-			if( list!=null)
+			ArrayList parentSgroups=seqBond.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
+			if( parentSgroups!=null)
 			{
-				foreach( Sgroup s in list)
+				foreach( Sgroup s in parentSgroups)
 				{
 					if( "SUP".Equals(s.Type))
 					{
@@ -486,7 +486,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					}
 				}
 				// check leaving group
-				foreach( Sgroup s in list)
+				foreach( Sgroup s in parentSgroups)
 				{
 					if( "LGRP".Equals(s.SuperatomClass))
 						return s;
@@ -996,15 +996,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 		
 		public void RemoveSequenceBond(Bond deleteBond, Sgroup sgroupToDelete)
 		{
-			ArrayList list=deleteBond.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
+			ArrayList parentSgroups=deleteBond.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
 			ArrayList residuesToCheck=null;
 			bool bIsCrossSequenceBond=Sgroup.IsCrossSequenceBond(deleteBond);
-			if( list!=null)
+			if( parentSgroups!=null)
 			{
 				//---------------------------
 				// 1. get list of abbrev
 				//
-				foreach( CALSARIX.Draw.Chemistry.Sgroup s in list)
+				foreach( CALSARIX.Draw.Chemistry.Sgroup s in parentSgroups)
 				{
 					if("SUP".Equals(s.Type))
 					{
@@ -1012,7 +1012,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 						if( senseClass!=null && senseClass.Length>0 && !senseClass.Equals("LGRP"))
 						{
 							if( residuesToCheck==null)
-								residuesToCheck=new ArrayList(list.Count);
+								residuesToCheck=new ArrayList(parentSgroups.Count);
 							residuesToCheck.Add(s);
 						}
 					}
@@ -3325,10 +3325,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							Bond b=allBonds[i] as Bond;
 							fuseAtom=TemplateSupport.GetFuseAtom(templateMol2Add);
 							Sgroup.UpdateAttachAtomAtBond(b,a,fuseAtom);
-							ArrayList list=fuseAtom.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
-							if( list!=null)
+							ArrayList parentSgroups=fuseAtom.GetParentsOfType(CALSARIX.Draw.Chemistry.Sgroup.OTYPE);
+							if( parentSgroups!=null)
 							{
-								foreach( CALSARIX.Draw.Chemistry.Sgroup s in list)
+								foreach( CALSARIX.Draw.Chemistry.Sgroup s in parentSgroups)
 									if( s.Type.Equals("SUP") && !s.HasChild(b))
 										s.AddChild(b);
 							}
@@ -3606,10 +3606,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				bondToBeRemoved=Edit.AddBond(this.Editor.Molecule,previousLeftAtom,nextRightAtom,Bond.BondTypeEnum.SINGLE);
 			if( previousLeftAtom!=null)
 			{
-				ArrayList list=previousLeftAtom.GetParentsOfType(AttachmentPointSgroup.OTYPE);
-				if( list!=null)
+				ArrayList attachmentSgroups=previousLeftAtom.GetParentsOfType(AttachmentPointSgroup.OTYPE);
+				if( attachmentSgroups!=null)
 				{
-					foreach( AttachmentPointSgroup s in list)
+					foreach( AttachmentPointSgroup s in attachmentSgroups)
 					{
 						if(s.AttachmentAtom==previousLeftAtom && s.AtomCount>1 && abbrevToRemove.HasChild(s.LeavingAtom))
 						{
@@ -3622,10 +3622,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			}
 			if( nextRightAtom!=null)
 			{
-				ArrayList list=nextRightAtom.GetParentsOfType(AttachmentPointSgroup.OTYPE);
-				if( list!=null)
+				ArrayList attachmentSgroups=nextRightAtom.GetParentsOfType(AttachmentPointSgroup.OTYPE);
+				if( attachmentSgroups!=null)
 				{
-					foreach( AttachmentPointSgroup s in list)
+					foreach( AttachmentPointSgroup s in attachmentSgroups)
 					{
 						if(s.AttachmentAtom==nextRightAtom && s.AtomCount>1 && abbrevToRemove.HasChild(s.LeavingAtom))
 						{

@@ -1470,9 +1470,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     // Begin text-button related operations
     public static void DoFormulaCommand_SelectedObjects(EditorModule editor)
     {
-      ArrayList list = editor.Selection;
+      ArrayList selection = editor.Selection;
       bool bSetFormulaMode = true;
-      foreach (object obj in list)
+      foreach (object obj in selection)
       {
         GraphicsSkText pGSkText = obj as GraphicsSkText;
         if (pGSkText != null && editor != null && editor.Renderer != null)
@@ -1491,7 +1491,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       editor.BeginUndoBlock("toggle formula");
       try
       {
-        foreach (object obj in list)
+        foreach (object obj in selection)
         {
           GraphicsSkText pGSkText = obj as GraphicsSkText;
           if (pGSkText != null && editor != null && editor.Renderer != null)
@@ -1534,10 +1534,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
     /// </summary>
     public static bool DoFontCommand_SelectedObjects(EditorModule editor, string command)
     {
-      ArrayList list = editor.Selection;
+      ArrayList selection = editor.Selection;
       bool bSetAllFonts = true;
       Hashtable hash = new Hashtable();
-      foreach (object obj in list)
+      foreach (object obj in selection)
       {
         GraphicsSkText pGSkText = obj as GraphicsSkText;
         if (pGSkText != null
@@ -1623,7 +1623,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       editor.BeginUndoBlock(str_undo_font_style);
       try
       {
-        foreach (object obj in list)
+        foreach (object obj in selection)
         {
           GraphicsSkText pGSkText = obj as GraphicsSkText;
           ChemObject chemObj = obj as ChemObject;
