@@ -1463,22 +1463,22 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 				ArrayList sgroupList = template.GetChildrenOfType(Sgroup.OTYPE);
 				if (sgroupList != null)
 				{
-					foreach (Sgroup sgroup1 in sgroupList)
+					foreach (Sgroup templateSgroup in sgroupList)
 					{
 						// A superatom group in the template that already covers all template atoms
 						// is reused rather than building a new one.
-						if (sgroup1.Type == "SUP")
+						if (templateSgroup.Type == "SUP")
 						{
 							int atomCount = template.AtomCount;
-							if (sgroup1.AtomCount >= atomCount)
+							if (templateSgroup.AtomCount >= atomCount)
 							{
-								sgroup1.ExpandedFlag = isExpanded;
-								canvasMol.AddChild (sgroup1);
+								templateSgroup.ExpandedFlag = isExpanded;
+								canvasMol.AddChild (templateSgroup);
 								if (origTemplate.Name != null && origTemplate.Name.Length > 0)
 								{
-									sgroup1.Text = origTemplate.Name;
+									templateSgroup.Text = origTemplate.Name;
 								}
-								return sgroup1;
+								return templateSgroup;
 							}
 						}
 					}

@@ -307,12 +307,12 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				for (int i = 0; i < atoms.Count; i++)
 				{
-					Atom atom1 = (Atom)atoms[i];
+					Atom selectedAtom = (Atom)atoms[i];
 					if (commonIso==int.MinValue)
-						commonIso=atom1.Isotope;
+						commonIso=selectedAtom.Isotope;
 					else
 					{
-						if (commonIso!=int.MaxValue && commonIso!=atom1.Isotope)
+						if (commonIso!=int.MaxValue && commonIso!=selectedAtom.Isotope)
 						{
 							commonIso=int.MaxValue;
 						}

@@ -1042,9 +1042,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             CALSARIX.Draw.Utils.Point3d pt1 = bondAtom1.Xyz;
             CALSARIX.Draw.Utils.Point3d pt2 = bondAtom2.Xyz;
 
-            CanvasObject bond0 = Editor.Renderer.GetFirstCanvasObjectForNode(bond);
+            CanvasObject bondCanvasObject = Editor.Renderer.GetFirstCanvasObjectForNode(bond);
 
-            BoundingBox box = bond0.BBox;
+            BoundingBox box = bondCanvasObject.BBox;
             double xCenterClick = box.Left + (box.Width / 2);
             double yCenterClick = box.Bottom + (box.Height / 2);
             double slopeBond = ((pt1.y - pt2.y) / (pt1.x - pt2.x));
@@ -1350,10 +1350,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							}
 							else if (item is Bond)
 							{
-							    ChemGraphicsObject bond0 = ((Bond)item).GetAtom(0);
-							    Atom bond1 = ((Bond)item).GetAtom(1);
-							    double xBondCenter = (bond0.Xyz.x + bond1.Xyz.x) / 2;
-							    double yBondCenter = (bond0.Xyz.y + bond1.Xyz.y) / 2;
+							    ChemGraphicsObject atom0 = ((Bond)item).GetAtom(0);
+							    Atom atom1 = ((Bond)item).GetAtom(1);
+							    double xBondCenter = (atom0.Xyz.x + atom1.Xyz.x) / 2;
+							    double yBondCenter = (atom0.Xyz.y + atom1.Xyz.y) / 2;
 							    Point3d bondCenter = new Point3d(xBondCenter, yBondCenter);
 							    COM.Add(bondCenter);
 							    n++;
