@@ -798,9 +798,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					bool found = false;
 					if (aps != null && aps.Count > 0)
 					{
-						foreach (object o in aps)
+						foreach (object ap in aps)
 						{
-							if (((AttachmentPointSgroup)o).AttachmentAtom == pickedAtom)
+							if (((AttachmentPointSgroup)ap).AttachmentAtom == pickedAtom)
 							{
 								found = true;
 								break;
@@ -824,9 +824,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 								{
 									//if otheratom has AP attachment point anyway, don't use it.
 									bool atomHasAttachment = false;
-									foreach (object o in aps)
+									foreach (object ap in aps)
 									{
-										if(((AttachmentPointSgroup)o).LeavingAtom == otherAtom)
+										if(((AttachmentPointSgroup)ap).LeavingAtom == otherAtom)
 										{
 											atomHasAttachment = true;
 											break;

@@ -1364,20 +1364,20 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 			{
 				if (bonds != null)
 				{
-					foreach (object o in bonds)
-						((Bond)o).Newly_Added = true;
+					foreach (object bond in bonds)
+						((Bond)bond).Newly_Added = true;
 				}
 
 				if (bonds != null)
 				{
-					foreach (object o in bonds)
-						((Bond)o).ValenceCheck(true);
+					foreach (object bond in bonds)
+						((Bond)bond).ValenceCheck(true);
 				}
 
 				if (bonds != null)
 				{
-					foreach (object o in bonds)
-						((Bond)o).Newly_Added = false;
+					foreach (object bond in bonds)
+						((Bond)bond).Newly_Added = false;
 				}
 			}
 

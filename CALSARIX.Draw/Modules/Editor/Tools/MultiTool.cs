@@ -75,8 +75,8 @@ namespace CALSARIX.Draw.Modules.Editor.Tools {
 			if (tools != null) {
 				// A child that is not a GenericEditorTool gives null from the "as" cast and throws
 				// here.
-				foreach (object o in tools) {
-					(o as GenericEditorTool).Dispose(); 
+				foreach (object tool in tools) {
+					(tool as GenericEditorTool).Dispose(); 
 				}
 				tools = null;
 			}
