@@ -263,17 +263,17 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 throw new Exception("Class " + toolClassName + " not found in " + assemblyPath + Environment.NewLine + ListClasses(a));
             }
 
-            Object[] constructor = new object[0];
+            Object[] constructorArgs = new object[0];
             // The add-in class must have a public parameterless constructor.
-            Object o = Activator.CreateInstance(type, constructor);
+            Object instance = Activator.CreateInstance(type, constructorArgs);
             // The XML node is assigned before Init so the add-in can read its configuration during
             // initialisation.
-            if (o is CALSARIX.Draw.Interfaces.IXmlNodeHolder)
-                ((CALSARIX.Draw.Interfaces.IXmlNodeHolder)o).Node = n;
+            if (instance is CALSARIX.Draw.Interfaces.IXmlNodeHolder)
+                ((CALSARIX.Draw.Interfaces.IXmlNodeHolder)instance).Node = n;
 
-			if (o != null && o is CALSARIX.Draw.Interfaces.ITool)
+			if (instance != null && instance is CALSARIX.Draw.Interfaces.ITool)
 			{
-				this.addIn = (CALSARIX.Draw.Interfaces.ITool)o;
+				this.addIn = (CALSARIX.Draw.Interfaces.ITool)instance;
 				this.addIn.Init(this.Editor);
 			}
 			else

@@ -44,11 +44,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         for (int i = 0; i < currentMenuItems.Count; i++)
         {
           System.ComponentModel.Component c = (System.ComponentModel.Component)currentMenuItems[i];
-          string text = string.Empty;
+          string menuName = string.Empty;
 
           if (c is DrawMenuItem)
           {
-            text = (c as DrawMenuItem).MenuName;
+            menuName = (c as DrawMenuItem).MenuName;
           }
 
           // The selection test does not depend on the menu item, so either every item is offered
