@@ -1649,7 +1649,7 @@ namespace CALSARIX.Draw.Gui
 
 				//Instantiating an action.
 				Type t = null;
-				object obj = null;
+				object actionInstance = null;
 				try
 				{
 
@@ -1669,8 +1669,8 @@ namespace CALSARIX.Draw.Gui
 						// the same file or exec reuses the existing instance.
 						if (this.editorActions[className] == null)
 						{
-							obj = Activator.CreateInstance(t, objArr);
-							this.editorActions[className] = obj;
+							actionInstance = Activator.CreateInstance(t, objArr);
+							this.editorActions[className] = actionInstance;
 						}
 						else if (fileName != null || execString != null)
 						{
@@ -1680,20 +1680,20 @@ namespace CALSARIX.Draw.Gui
 							{
 								if (fileName != null)
 								{
-									obj = ((Hashtable)masterObj)[fileName];
-									if (obj == null)
+									actionInstance = ((Hashtable)masterObj)[fileName];
+									if (actionInstance == null)
 									{
-										obj = Activator.CreateInstance(t, objArr);
-										((Hashtable)masterObj)[fileName] = obj;
+										actionInstance = Activator.CreateInstance(t, objArr);
+										((Hashtable)masterObj)[fileName] = actionInstance;
 									}
 								}
 								else
 								{
-									obj = ((Hashtable)masterObj)[execString];
-									if (obj == null)
+									actionInstance = ((Hashtable)masterObj)[execString];
+									if (actionInstance == null)
 									{
-										obj = Activator.CreateInstance(t, objArr);
-										((Hashtable)masterObj)[execString] = obj;
+										actionInstance = Activator.CreateInstance(t, objArr);
+										((Hashtable)masterObj)[execString] = actionInstance;
 									}
 								}
 							}
@@ -1731,20 +1731,20 @@ namespace CALSARIX.Draw.Gui
 								{
 									// Same file or exec as the stored instance, so both menu
 									// entries share that one action.
-									obj = masterObj;
+									actionInstance = masterObj;
 								}
 								else
 								{
 									Hashtable table = Hashtable.Synchronized(new Hashtable());
 									table[masterFileXorExec] = masterObj;
-									obj = Activator.CreateInstance(t, objArr);
+									actionInstance = Activator.CreateInstance(t, objArr);
 									if (fileName != null)
 									{
-										table[fileName] = obj;
+										table[fileName] = actionInstance;
 									}
 									else
 									{
-										table[execString] = obj;
+										table[execString] = actionInstance;
 									}
 									this.editorActions.Remove(className);
 									this.editorActions[className] = table;
@@ -1752,7 +1752,7 @@ namespace CALSARIX.Draw.Gui
 							}
 							else
 							{
-								obj = Activator.CreateInstance(t, objArr);
+								actionInstance = Activator.CreateInstance(t, objArr);
 							}
 						}
 						else
@@ -1760,7 +1760,7 @@ namespace CALSARIX.Draw.Gui
 							// An entry with neither file nor exec gets whatever is stored, which
 							// can be a Hashtable. A Hashtable is not a GenericEditorAction, so
 							// such an entry ends up with a null action.
-							obj = this.editorActions[className];
+							actionInstance = this.editorActions[className];
 						}
 					}
 					else // not a Cheshire Action, so create normally.
@@ -1771,7 +1771,7 @@ namespace CALSARIX.Draw.Gui
 						}
 						else
 						{
-							obj = Activator.CreateInstance(t, objArr);
+							actionInstance = Activator.CreateInstance(t, objArr);
 						}
 					}
 				}
@@ -1787,9 +1787,9 @@ namespace CALSARIX.Draw.Gui
 
 				// Anything that is not a GenericEditorAction, or an instance that failed to be
 				// created, leaves action null. The menu item is still built, but disabled.
-				if (obj != null && obj is GenericEditorAction)
+				if (actionInstance != null && actionInstance is GenericEditorAction)
 				{
-					action = (GenericEditorAction)obj;
+					action = (GenericEditorAction)actionInstance;
 					// Registering the action with the editor keeps its keystroke working even when
 					// no menu item is built for it.
 					ed.AddAction(action); // for keystrokes in case there is no menu item for some actions
@@ -1927,7 +1927,7 @@ namespace CALSARIX.Draw.Gui
 						mi.Tag = action;
 						// The item is disabled when the enabled attribute is false or when the
 						// action class could not be created.
-						mi.Enabled = (isEnabled && (obj != null));
+						mi.Enabled = (isEnabled && (actionInstance != null));
 						mi.Visible = isVisible;
 						// Set before the item is added: Mono registers a menu shortcut only then.
 						if (shortcutKeys != Keys.None)
@@ -2863,9 +2863,9 @@ namespace CALSARIX.Draw.Gui
 		{
 			// A widget with child elements gets its own Panel, with its own layout, to hold them.
 			// If the widget is already a Panel, that panel is used.
-			ArrayList list = mto.GetChildrenOfType(Node.XML_CHILD_ORDER);
+			ArrayList children = mto.GetChildrenOfType(Node.XML_CHILD_ORDER);
 
-			if (list != null && list.Count > 0)
+			if (children != null && children.Count > 0)
 			{
 				if (!(mto.Component is Panel))
 				{
@@ -2912,30 +2912,30 @@ namespace CALSARIX.Draw.Gui
 				}
 			}
 
-			Object obj = mto.Component;
-			if (obj != null)
+			Object component = mto.Component;
+			if (component != null)
 			{
-				if (obj is Control)
+				if (component is Control)
 				{
 					String vis = mto.GetAttributeValue(VISIBLE);
 					if (vis != null && vis.Length > 0)
 					{
-						(obj as Control).Visible = vis.StringToBoolean();
+						(component as Control).Visible = vis.StringToBoolean();
 					}
 					String compEnabled = mto.GetAttributeValue(ENABLED);
 					if (compEnabled != null && compEnabled.Length > 0)
 					{
-						(obj as Control).Enabled = compEnabled.StringToBoolean();
+						(component as Control).Enabled = compEnabled.StringToBoolean();
 					}
 					String widthStr = mto.GetAttributeValue(WIDTH);
 					if (widthStr != null && widthStr.Length > 0)
 					{
-						(obj as Control).Width= Int32.Parse(widthStr);
+						(component as Control).Width= Int32.Parse(widthStr);
 					}
 					String heightStr = mto.GetAttributeValue(HEIGHT);
 					if (heightStr != null && heightStr.Length > 0)
 					{
-						(obj as Control).Height = Int32.Parse(heightStr);
+						(component as Control).Height = Int32.Parse(heightStr);
 					}
 
 					String text = mto.GetAttributeValue(TEXT);
@@ -2948,20 +2948,20 @@ namespace CALSARIX.Draw.Gui
 
 					// Text from the XML, or the name when no text is given, is set only if the
 					// control has no text yet. Text a caller set before InitWidget is kept.
-					if ((obj as Control).Text == null || (obj as Control).Text.Length <= 0)
+					if ((component as Control).Text == null || (component as Control).Text.Length <= 0)
 					{
-						(obj as Control).Text = text;
+						(component as Control).Text = text;
 					}
 
 					String widgetColor = mto.GetAttributeValue(BGCOLOR);
 					if (widgetColor != null && widgetColor.Length > 0)
 					{
-						(obj as Control).BackColor = widgetColor.StringToColor();
+						(component as Control).BackColor = widgetColor.StringToColor();
 					}
 					String foreColor = mto.GetAttributeValue(FGCOLOR);
 					if (foreColor != null && foreColor.Length > 0)
 					{
-						(obj as Control).ForeColor = foreColor.StringToColor();
+						(component as Control).ForeColor = foreColor.StringToColor();
 					}
 				}
 			}
@@ -3133,43 +3133,43 @@ namespace CALSARIX.Draw.Gui
 		{
 			// switch the type of the control between different types.
 			// Often these include images that may be Tool components in the Palette.
-			Component obj = null;
+			Component control = null;
 			String type = mto.GetAttributeValue(TYPE);
 			String cmd = mto.GetAttributeValue(COMMAND);
 			if (type != null && type.Length > 0 && cmd != null && cmd.Length > 0)
 			{
 				if (type.Equals(TOOLBARBUTTON))
 				{
-					obj = InitToolBarButton(mto);
+					control = InitToolBarButton(mto);
 				}
 				else if (type.Equals(COMBOBOX.PropertyName))
 				{
-					obj = InitComboBox(mto, ed, false);
+					control = InitComboBox(mto, ed, false);
 				}
 				else if (type.Equals(TOOLSTRIPBUTTON))
 				{
-					obj = InitSandBarButton(mto);
+					control = InitSandBarButton(mto);
 				}
 				else if (type.Equals(TOOLSTRIPDDBUTTON))
 				{
-					obj = InitToolStripDDButton(mto);
+					control = InitToolStripDDButton(mto);
 				}
 				else if (type.Equals(TOOLSTRIPSPLITBUTTON))
 				{
-					obj = InitSandBarSplitButton(mto, ed);
+					control = InitSandBarSplitButton(mto, ed);
 				}
 				else
 				{
 					MessageBox.Show("unknown type");
 				}
 
-				if (obj != null)
+				if (control != null)
 				{
 					// The "new" command is disabled when the editor is hosted rather than
 					// standalone.
-					if (obj is ToolButton && "new".Equals(cmd) && !ed.Integrator.IsStandalone)
+					if (control is ToolButton && "new".Equals(cmd) && !ed.Integrator.IsStandalone)
 					{
-						(obj as ToolButton).Enabled = false;
+						(control as ToolButton).Enabled = false;
 					}
 					Widget parentWidget;
 					parentWidget = Widget.GetParentWidget(mto);
@@ -3180,13 +3180,13 @@ namespace CALSARIX.Draw.Gui
 						// climbing after adding the item.
 						if (parentWidget.Component is IControlHolder)
 						{
-							(parentWidget.Component as IControlHolder).AddControl(obj, cmd);
+							(parentWidget.Component as IControlHolder).AddControl(control, cmd);
 							break;
 						}
-						else if (parentWidget.Component is System.Windows.Forms.ToolBar && obj is ToolBarButton)
+						else if (parentWidget.Component is System.Windows.Forms.ToolBar && control is ToolBarButton)
 						{
 							System.Windows.Forms.ToolBar tb = parentWidget.Component as System.Windows.Forms.ToolBar;
-							ToolBarButton tbb = obj as ToolBarButton;
+							ToolBarButton tbb = control as ToolBarButton;
 							tb.Buttons.Add(tbb);
 							if (tbb.Tag != null && tbb.Tag is Image)
 							{
@@ -3206,19 +3206,19 @@ namespace CALSARIX.Draw.Gui
 							// string.
 							tbb.Tag = cmd;
 						}
-						else if (parentWidget.Component is TD.SandBar.ToolBar && obj is TD.SandBar.ToolbarItemBase)
+						else if (parentWidget.Component is TD.SandBar.ToolBar && control is TD.SandBar.ToolbarItemBase)
 						{
 							TD.SandBar.ToolBar tb = parentWidget.Component as TD.SandBar.ToolBar;
-							TD.SandBar.ToolbarItemBase tbb = obj as TD.SandBar.ToolbarItemBase;
+							TD.SandBar.ToolbarItemBase tbb = control as TD.SandBar.ToolbarItemBase;
 							tb.Items.Add(tbb);
 							tbb.Tag = cmd;
 						}
 						else if (parentWidget.Component is ToolStrip)
 						{
-							if (obj is ToolStripButton || obj is ToolStripDropDownButton || obj is ToolStripSplitButton)
+							if (control is ToolStripButton || control is ToolStripDropDownButton || control is ToolStripSplitButton)
 							{
 								ToolStrip tb = parentWidget.Component as ToolStrip;
-								ToolStripItem tbb = obj as ToolStripItem;
+								ToolStripItem tbb = control as ToolStripItem;
 								tb.Items.Add(tbb);
 								if (tbb.Tag != null && tbb.Tag is Image)
 								{
