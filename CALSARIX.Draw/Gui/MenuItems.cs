@@ -735,7 +735,7 @@ namespace CALSARIX.Draw.Gui
 
         // Measure method for image menu items
         [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-        private void MeasureImageMenuItem(object obj, System.Windows.Forms.MeasureItemEventArgs miea)
+        private void MeasureImageMenuItem(object sender, System.Windows.Forms.MeasureItemEventArgs miea)
         {
             SizeF text = miea.Graphics.MeasureString(Text, menuFont, 1000, strfmt);
 

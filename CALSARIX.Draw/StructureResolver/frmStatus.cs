@@ -160,9 +160,9 @@ namespace CALSARIX.Draw.StructureResolver
         /// Runs on the worker thread. If anything throws, strStatus stays an array of nulls and the
         /// row ends up as No Service.
         /// </summary>
-        private object[] UpdateStatus(object obj)
+        private object[] UpdateStatus(object argument)
         {
-            object[] args = (object[])obj;
+            object[] args = (object[])argument;
             XmlNode node = (XmlNode)args[0];
 
 			string[] strStatus = new string[2];
