@@ -1655,7 +1655,7 @@ namespace CALSARIX.Draw.Gui
 
 
 					t = Type.GetType(className);
-					object[] objArr = { ed, widget };
+					object[] constructorArgs = { ed, widget };
 
 					// if it is a Cheshire Action we are only going to
 					// have one of these at a time and check for
@@ -1669,7 +1669,7 @@ namespace CALSARIX.Draw.Gui
 						// the same file or exec reuses the existing instance.
 						if (this.editorActions[className] == null)
 						{
-							actionInstance = Activator.CreateInstance(t, objArr);
+							actionInstance = Activator.CreateInstance(t, constructorArgs);
 							this.editorActions[className] = actionInstance;
 						}
 						else if (fileName != null || execString != null)
@@ -1683,7 +1683,7 @@ namespace CALSARIX.Draw.Gui
 									actionInstance = ((Hashtable)masterObj)[fileName];
 									if (actionInstance == null)
 									{
-										actionInstance = Activator.CreateInstance(t, objArr);
+										actionInstance = Activator.CreateInstance(t, constructorArgs);
 										((Hashtable)masterObj)[fileName] = actionInstance;
 									}
 								}
@@ -1692,7 +1692,7 @@ namespace CALSARIX.Draw.Gui
 									actionInstance = ((Hashtable)masterObj)[execString];
 									if (actionInstance == null)
 									{
-										actionInstance = Activator.CreateInstance(t, objArr);
+										actionInstance = Activator.CreateInstance(t, constructorArgs);
 										((Hashtable)masterObj)[execString] = actionInstance;
 									}
 								}
@@ -1737,7 +1737,7 @@ namespace CALSARIX.Draw.Gui
 								{
 									Hashtable table = Hashtable.Synchronized(new Hashtable());
 									table[masterFileXorExec] = masterObj;
-									actionInstance = Activator.CreateInstance(t, objArr);
+									actionInstance = Activator.CreateInstance(t, constructorArgs);
 									if (fileName != null)
 									{
 										table[fileName] = actionInstance;
@@ -1752,7 +1752,7 @@ namespace CALSARIX.Draw.Gui
 							}
 							else
 							{
-								actionInstance = Activator.CreateInstance(t, objArr);
+								actionInstance = Activator.CreateInstance(t, constructorArgs);
 							}
 						}
 						else
@@ -1771,7 +1771,7 @@ namespace CALSARIX.Draw.Gui
 						}
 						else
 						{
-							actionInstance = Activator.CreateInstance(t, objArr);
+							actionInstance = Activator.CreateInstance(t, constructorArgs);
 						}
 					}
 				}
@@ -1869,14 +1869,14 @@ namespace CALSARIX.Draw.Gui
 					try
 					{
 						oType = Type.GetType(listenerClass);
-						object[] objArr = { ed, widget };
+						object[] constructorArgs = { ed, widget };
 
 						// Listeners share the editorActions table with actions and are created
 						// once per class name. Every action that names the same listener class
 						// gets the same instance.
 						if (this.editorActions[listenerClass] == null)
 						{
-							propListener = Activator.CreateInstance(oType, objArr);
+							propListener = Activator.CreateInstance(oType, constructorArgs);
 							this.editorActions[listenerClass] = propListener;
 						}
 						else
