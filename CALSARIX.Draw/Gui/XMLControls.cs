@@ -2045,8 +2045,8 @@ namespace CALSARIX.Draw.Gui
 					}
 					if (t != null)
 					{
-						object[] objArr = { editor, widget };
-						toolInstance =(GenericEditorTool)Activator.CreateInstance(t, objArr);
+						object[] constructorArgs = { editor, widget };
+						toolInstance =(GenericEditorTool)Activator.CreateInstance(t, constructorArgs);
 					}
 					else
 					{
@@ -2975,8 +2975,8 @@ namespace CALSARIX.Draw.Gui
 				try
 				{
 					oType = Type.GetType(listenerClass);
-					object[] objArr = { editor, mto };
-					propListener = Activator.CreateInstance(oType, objArr);
+					object[] constructorArgs = { editor, mto };
+					propListener = Activator.CreateInstance(oType, constructorArgs);
 				}
 				catch (Exception)
 				{
