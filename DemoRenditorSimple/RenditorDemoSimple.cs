@@ -110,7 +110,7 @@ namespace DemoRenditorSimple
 			Application.Run(new RenditorDemoSimple());
 		}
 
-		private void renditor_StructureChanged(object obj, System.EventArgs e)
+		private void renditor_StructureChanged(object sender, System.EventArgs e)
 		{
 			molfileDisplayForm.Molstring.Text = renditor.MolfileString;
 			// Setting Visible re-shows the window even after the user closed it.
