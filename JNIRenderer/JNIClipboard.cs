@@ -218,14 +218,14 @@ public class JNIClipboard
     {
         try
         {
-            byte[] o = null;
+            byte[] buffer = null;
             if (!CreateCALSARIXDrawOLEObj())
                 return null;
-            o = (byte[])objOLE.GetType().InvokeMember("MetafilePrivateData", System.Reflection.BindingFlags.GetProperty, null, objOLE, null);
+            buffer = (byte[])objOLE.GetType().InvokeMember("MetafilePrivateData", System.Reflection.BindingFlags.GetProperty, null, objOLE, null);
             // Falls back to the enhanced metafile data when the plain metafile data is null.
-            if (o == null)
-                o = (byte[])objOLE.GetType().InvokeMember("EnhancedMetafilePrivateData", System.Reflection.BindingFlags.GetProperty, null, objOLE, null);
-            return o;
+            if (buffer == null)
+                buffer = (byte[])objOLE.GetType().InvokeMember("EnhancedMetafilePrivateData", System.Reflection.BindingFlags.GetProperty, null, objOLE, null);
+            return buffer;
         }
         catch { }
         return null;
