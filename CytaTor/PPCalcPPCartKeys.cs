@@ -159,8 +159,8 @@ namespace CytaTor
             {
                 // The cast throws InvalidCastException for any Molecule that is not a PPMolecule;
                 // the catch below turns that into an SEHException.
-                PPMolecule mol2 = (PPMolecule)mol;
-                retVal = PPCalcPPCartKeys_SetMolecule_JNA( m_handle, mol2.GetHandle(), m_ppException.GetHandle() );
+                PPMolecule ppMol = (PPMolecule)mol;
+                retVal = PPCalcPPCartKeys_SetMolecule_JNA( m_handle, ppMol.GetHandle(), m_ppException.GetHandle() );
             }
             catch (Exception exception)
             {
@@ -180,8 +180,8 @@ namespace CytaTor
             int retVal;
             try
             {
-                PPReaction rxn2 = (PPReaction)rxn;
-                retVal = PPCalcPPCartKeys_SetReaction_JNA(m_handle, rxn2.GetHandle(), m_ppException.GetHandle());
+                PPReaction ppRxn = (PPReaction)rxn;
+                retVal = PPCalcPPCartKeys_SetReaction_JNA(m_handle, ppRxn.GetHandle(), m_ppException.GetHandle());
             }
             catch (Exception exception)
             {

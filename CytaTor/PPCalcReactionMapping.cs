@@ -66,8 +66,8 @@ namespace CytaTor
             int mcssTimeReached;
             // This cast is outside any try, so a non-PPReaction Reaction throws
             // InvalidCastException directly.
-            PPReaction rxn2 = (PPReaction)rxn;
-            int retVal = PPCalcReactionMapping_CalcReactionMappings_JNA( m_handle, rxn2.GetHandle(), mappingTime, out mappingTimeReached, maxTimePerMCSSCall, out mcssTimeReached, m_ppException.GetHandle() );
+            PPReaction ppRxn = (PPReaction)rxn;
+            int retVal = PPCalcReactionMapping_CalcReactionMappings_JNA( m_handle, ppRxn.GetHandle(), mappingTime, out mappingTimeReached, maxTimePerMCSSCall, out mcssTimeReached, m_ppException.GetHandle() );
             if (retVal == 0)
                 m_ppException.Throw();
         }

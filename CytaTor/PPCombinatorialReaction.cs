@@ -87,8 +87,8 @@ namespace CytaTor
             int retVal;
             try
             {
-                PPReaction rxn2 = (PPReaction)rxn;
-                retVal = PPCombinatorialReaction_AddReaction_JNA(m_handle, rxn2.GetHandle(), m_ppException.GetHandle());
+                PPReaction ppRxn = (PPReaction)rxn;
+                retVal = PPCombinatorialReaction_AddReaction_JNA(m_handle, ppRxn.GetHandle(), m_ppException.GetHandle());
             }
             catch (Exception exception)
             {
@@ -106,8 +106,8 @@ namespace CytaTor
             int retVal;
             try
             {
-                PPMolecule mol2 = (PPMolecule)mol;
-                retVal = PPCombinatorialReaction_AddTarget_JNA(m_handle, mol2.GetHandle(), m_ppException.GetHandle());
+                PPMolecule ppMol = (PPMolecule)mol;
+                retVal = PPCombinatorialReaction_AddTarget_JNA(m_handle, ppMol.GetHandle(), m_ppException.GetHandle());
             }
             catch (Exception exception)
             {
@@ -170,8 +170,8 @@ namespace CytaTor
             {
                 // The caller supplies and owns the PPMolecule, and its contents are replaced with
                 // the i-th product.
-                PPMolecule mol2 = (PPMolecule)mol;
-                retVal = PPCombinatorialReaction_GetIthOutputMolecule_JNA(m_handle, i, mol2.GetHandle(), m_ppException.GetHandle());
+                PPMolecule ppMol = (PPMolecule)mol;
+                retVal = PPCombinatorialReaction_GetIthOutputMolecule_JNA(m_handle, i, ppMol.GetHandle(), m_ppException.GetHandle());
             }
             catch (Exception exception)
             {
