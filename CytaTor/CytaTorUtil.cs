@@ -29,15 +29,15 @@ namespace CytaTor
         /// </summary>
         public static int[] GetVersionNumbers()
         {
-            int num1, num2, num3, num4;
+            int firstNumber, secondNumber, thirdNumber, fourthNumber;
             // The native return code is ignored, so the four values are whatever the out
             // parameters hold after the call.
-            ppGetVersionNumbers_JNA(out num1, out num2, out num3, out num4);
+            ppGetVersionNumbers_JNA(out firstNumber, out secondNumber, out thirdNumber, out fourthNumber);
             int[] returnArray = new int[4];
-            returnArray[0] = num1;
-            returnArray[1] = num2;
-            returnArray[2] = num3;
-            returnArray[3] = num4;
+            returnArray[0] = firstNumber;
+            returnArray[1] = secondNumber;
+            returnArray[2] = thirdNumber;
+            returnArray[3] = fourthNumber;
             return returnArray;
         }
 
