@@ -225,12 +225,12 @@ namespace CytaTor
 			// The version is read with no success check or exception handle, so this call reports
 			// no failure.
 			int nemaKeyVersion = PPMolPropCalc_GetNEMAKeyVersion(m_handle);
-			String nemaKey2 = nemaKeyVersion.ToString();
-			nemaKey2 += ":";
+			String nemaKeyWithVersion = nemaKeyVersion.ToString();
+			nemaKeyWithVersion += ":";
 			// The key is formed as version, then a colon, then the key; with version 3 and key ABC
 			// the result is "3:ABC". If GetNEMAKey throws, no string is returned.
-			nemaKey2 += GetNEMAKey(mol);
-			return nemaKey2;
+			nemaKeyWithVersion += GetNEMAKey(mol);
+			return nemaKeyWithVersion;
 		}
 		
 		#endregion

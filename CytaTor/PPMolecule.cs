@@ -1500,9 +1500,9 @@ class PPMolecule : Molecule {
 	/// owns it and should dispose it, because it is separate from this molecule.
 	/// </summary>
 	public override Molecule GetRGroupFragment(int rgroupIndex, int fragIndex) {
-		PPMolecule mol1 = new PPMolecule();
-		PPMolecule_getRGroupFragment(m_handle, rgroupIndex, fragIndex, mol1.GetHandle());
-		return mol1;
+		PPMolecule fragment = new PPMolecule();
+		PPMolecule_getRGroupFragment(m_handle, rgroupIndex, fragIndex, fragment.GetHandle());
+		return fragment;
 	}
 
 	public override void DeleteRGroups() {
