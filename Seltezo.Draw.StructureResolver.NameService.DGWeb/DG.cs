@@ -77,8 +77,8 @@ namespace Seltezo.Draw.StructureResolver.NameService.DGWeb
                     _ws = new Seltezo.Draw.StructureResolver.NameService.DGWeb.com.discoverygate.www.DiscoveryGate();
                     var req = GetSingleRowServiceRequest(key);
                     var act = new com.discoverygate.www.getServiceInformation() { arg0 = req };
-                    var uw = _ws.getServiceInformation(act);
-                    com.discoverygate.www.MoleculeRetrievalFlags[] mflags = uw.@return.moleculeFlags;
+                    var response = _ws.getServiceInformation(act);
+                    com.discoverygate.www.MoleculeRetrievalFlags[] mflags = response.@return.moleculeFlags;
                     // Any IDENTIFICATION flag in the service's reply counts as a working service.
                     // A null flag array throws and is reported through result[1].
                     foreach (var mflag in mflags)
