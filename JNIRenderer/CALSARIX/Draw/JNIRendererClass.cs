@@ -402,14 +402,14 @@ namespace CALSARIX.Draw
             {
                 if (original != null)
                 {
-                    MemoryStream msKopie = new MemoryStream ();
-		            System.IO.Compression.GZipStream sw = new System.IO.Compression.GZipStream(msKopie,System.IO.Compression.CompressionMode.Compress,true);
-                    sw.Write (original,0,original.Length);
-                    sw.Close();
-                    msKopie.Position = 0;
-                    retObject = new byte[msKopie.Length];
-                    msKopie.Read(retObject, 0, (int)msKopie.Length);
-                    msKopie.Close();
+                    MemoryStream byteStream = new MemoryStream ();
+		            System.IO.Compression.GZipStream gzipStream = new System.IO.Compression.GZipStream(byteStream,System.IO.Compression.CompressionMode.Compress,true);
+                    gzipStream.Write (original,0,original.Length);
+                    gzipStream.Close();
+                    byteStream.Position = 0;
+                    retObject = new byte[byteStream.Length];
+                    byteStream.Read(retObject, 0, (int)byteStream.Length);
+                    byteStream.Close();
                 }
             }
             catch (Exception ex)
@@ -1360,7 +1360,7 @@ namespace CALSARIX.Draw
             {
                 if (value != null && value.Length > 0)
                 {
-                    System.Xml.Serialization.XmlSerializer er = PreferenceConverter.GetXmlSerializer();
+                    System.Xml.Serialization.XmlSerializer serializer = PreferenceConverter.GetXmlSerializer();
                     DisplayPreferences newPrefs = null;
                     MemoryStream prefsStream = new MemoryStream(value, false);
                     if (prefsStream != null)
@@ -1369,9 +1369,9 @@ namespace CALSARIX.Draw
                         {
                             // The serializer may be shared, so the lock keeps concurrent
                             // deserializations apart.
-                            lock (er)
+                            lock (serializer)
                             {
-                                newPrefs = (DisplayPreferences)er.Deserialize(prefsStream);
+                                newPrefs = (DisplayPreferences)serializer.Deserialize(prefsStream);
                             }
                         }
                         catch (Exception ex)
