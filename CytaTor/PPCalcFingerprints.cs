@@ -150,8 +150,8 @@ namespace CytaTor
             IntPtr fpIntegerBits;
             int numFpIntegerBits;
             // Like the molecule overload, this only accepts reactions that carry a native handle.
-            PPReaction ppMol = (PPReaction)rxn;
-            int ret = PPCalcFingerprints_CalculateIntegerFingerprintForReaction_JNA(m_handle, ppMol.GetHandle(),
+            PPReaction ppRxn = (PPReaction)rxn;
+            int ret = PPCalcFingerprints_CalculateIntegerFingerprintForReaction_JNA(m_handle, ppRxn.GetHandle(),
                         out name, out nameLength, out fpIntegerBits, out numFpIntegerBits, m_ppException.GetHandle());
             if (ret == 0)
                 m_ppException.Throw();
