@@ -48,7 +48,10 @@ namespace CALSARIX.Draw.Renderer
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public int GetInterfaceSafetyOptions(ref Guid riid, ref int pdwSupportedOptions, ref int pdwEnabledOptions)
 		{
-			pdwSupportedOptions = INTERFACESAFE_FOR_UNTRUSTED_CALLER | INTERFACESAFE_FOR_UNTRUSTED_DATA;
+			// The control reads local files and preferences by names its caller gives, so it is
+			// neither safe for untrusted callers nor for untrusted data.
+			pdwSupportedOptions = 0;
+			pdwEnabledOptions = 0;
 			return pdwSupportedOptions;
 		}
 
