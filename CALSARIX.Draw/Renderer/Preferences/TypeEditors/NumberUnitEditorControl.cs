@@ -87,10 +87,10 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors
 				Units resultUnit = GetUnit(comboBox1.SelectedIndex);
 				if (textBox1.Text == String.Empty)
 				{
-					// Blank text sets Empty on the held instance itself, which changes the
-					// caller's object, and returns that instance.
+					// Blank text returns an empty copy of the held instance, leaving the
+					// caller's object as it was.
 					if (_numberUnit != null)
-						_numberUnit.Empty = true;
+						return new NumberUnit(_numberUnit.Number, _numberUnit.Unit, true);
 					return _numberUnit;
 				}
 				else
