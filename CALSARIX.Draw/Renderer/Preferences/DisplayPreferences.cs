@@ -317,9 +317,7 @@ namespace CALSARIX.Draw.Renderer.Preferences
             switch (t)
             {
                 case ChemGraphicsObject.ArrowSizeType.Centimeters: return Units.Cm;
-                // Inch maps to Decipoint here, and UnitsToArrowSizeType throws on Decipoint, so
-                // these two conversions do not round-trip for Inch.
-                case ChemGraphicsObject.ArrowSizeType.Inches: return Units.Decipoint;
+                case ChemGraphicsObject.ArrowSizeType.Inches: return Units.Inch;
                 // Decipoint, Point and any unknown size type all serialize as Point.
                 case ChemGraphicsObject.ArrowSizeType.Default: case ChemGraphicsObject.ArrowSizeType.Points: default: return Units.Point;
             }
