@@ -222,7 +222,8 @@ namespace CALSARIX.Draw.Utils
             {
                 // Every wrapper shares this one map, so enum converters read it too and no
                 // resource lookup is done per property.
-                GlobalizedPropertyDescriptor newGlobalizedProp = new GlobalizedPropertyDescriptor(oldProp, _map);
+                // Bound to the runtime type, as the map's keys are, also for a property declared in a base class.
+                GlobalizedPropertyDescriptor newGlobalizedProp = new GlobalizedPropertyDescriptor(TypeDescriptor.CreateProperty(_obj.GetType(), oldProp), _map);
 
                 if (!ShouldFilterThatDescriptor(newGlobalizedProp))
                 {
@@ -250,7 +251,7 @@ namespace CALSARIX.Draw.Utils
             foreach (PropertyDescriptor oldProp in props)
             {
                 // The filter attributes are also attached to each wrapper.
-                GlobalizedPropertyDescriptor newGlobalizedProp = new GlobalizedPropertyDescriptor(oldProp, attributes, _map);
+                GlobalizedPropertyDescriptor newGlobalizedProp = new GlobalizedPropertyDescriptor(TypeDescriptor.CreateProperty(_obj.GetType(), oldProp), attributes, _map);
 
                 if (!ShouldFilterThatDescriptor(newGlobalizedProp))
                 {
