@@ -37,11 +37,11 @@ namespace CytaTor
         [DllImport("ppchemapi.dll")]
         private static extern int PPCustomData_getOwnerType(int handle, int ownerIndex);
         /// <summary>
-        /// Unlike the other _JNA string getters this one returns an int and takes no owner index,
-        /// so GetOwnerSgroupType cannot pass its argument through.
+        /// Unlike the other _JNA string getters this one returns an int and, like the other owner
+        /// getters, takes the owner index.
         /// </summary>
         [DllImport("ppchemapi.dll")]
-        private static extern int PPCustomData_getOwnerSgroupType_JNA(int handle, out IntPtr outputData, out int outputDataSize);
+        private static extern int PPCustomData_getOwnerSgroupType_JNA(int handle, int ownerIndex, out IntPtr outputData, out int outputDataSize);
         [DllImport("ppchemapi.dll")]
         private static extern int PPCustomData_getOwnerIndex(int handle, int ownerIndex);
         [DllImport("ppchemapi.dll")]
@@ -204,11 +204,11 @@ namespace CytaTor
         }
 
         /// <summary>
-        /// ownerIndex is accepted but not forwarded; the native call receives only the handle.
+        /// ownerIndex selects which owner to ask about; its range is bounded by GetNumOwners.
         /// </summary>
         public override string GetOwnerSgroupType(int ownerIndex)
         {
-            PPCustomData_getOwnerSgroupType_JNA(m_handle, out IntPtr outputData, out Int32 outputDataSize);
+            PPCustomData_getOwnerSgroupType_JNA(m_handle, ownerIndex, out IntPtr outputData, out Int32 outputDataSize);
             return NativeUtils.GetStringFromIntPtr(outputData, outputDataSize);
         }
 
