@@ -112,13 +112,13 @@ namespace CALSARIX.Draw.Modules.Editor.Actions.PipelinePilot
         }
 
         /// <summary>
-        /// Each new molfile rebuilds the list. Null or empty input leaves it empty and keeps the
-        /// previous _protocolPath.
+        /// Each new molfile rebuilds the list. Null or empty input, or no helper (setup cancelled),
+        /// leaves it empty and keeps the previous _protocolPath.
         /// </summary>
         private void PopulatePullDown()
         {
             comboProtocols.Items.Clear();
-            if (!string.IsNullOrEmpty(_molfileString))
+            if (!string.IsNullOrEmpty(_molfileString) && _ppHelper != null)
             {
                 // Reactions and molecules use separate protocol lists and folders, so the input
                 // type decides both.
