@@ -250,6 +250,10 @@ namespace CALSARIX.Draw.Editor
 									currentMenu.InsertBefore(child, currNode);
 							}
 						}
+						// A position past the last action (the limit counts every element child)
+						// appends, as n + 1 does.
+						if (j < position)
+							currentMenu.AppendChild(child);
 					}
 				}
 				// Process any children of the newly inserted or existing menu
@@ -328,6 +332,10 @@ namespace CALSARIX.Draw.Editor
 							currentMenu.InsertBefore(doc.ImportNode(addIn, false), currNode);
 					}
 				}
+				// A position past the last action (the limit counts every element child)
+				// appends, as n + 1 does.
+				if (j < position)
+					currentMenu.AppendChild(doc.ImportNode(addIn, false));
 			}
 		}
 
@@ -381,6 +389,10 @@ namespace CALSARIX.Draw.Editor
 								currentParent.InsertBefore(doc.ImportNode(addIn, false), currNode);
 						}
 					}
+					// A position past the last tool, multitool or palette (the limit counts every
+					// element child) appends, as n + 1 does.
+					if (j < position)
+						currentParent.AppendChild(doc.ImportNode(addIn, false));
 				}
 
 			}
