@@ -184,27 +184,31 @@ namespace CALSARIX.Draw.Editor.EditorControl.dialogs
             {
                 case 0:
                     // Minimum and Maximum are set before Value so the new value fits the new
-                    // range.
+                    // range. The size is read and _size put in the new unit first, because a
+                    // limit that moves the old value fires ValueChanged, which writes into _size.
+                    decimal sizeInPoint = (decimal) _size.NumberInPoint;
+                    _size.ConvertUnit(Units.Point);
                     numericUpDown1.Minimum = (decimal) minSizeNum.NumberInPoint;
                     numericUpDown1.Maximum = (decimal) maxSizeNum.NumberInPoint;
-                    numericUpDown1.Value = (decimal) _size.NumberInPoint;
-                    _size.Unit = Units.Point;
+                    numericUpDown1.Value = sizeInPoint;
                     numericUpDown1.Increment = 1;
                     numericUpDown1.DecimalPlaces = 0;
                     break;
                 case 1:
+                    decimal sizeInCm = (decimal) _size.NumberInCm;
+                    _size.ConvertUnit(Units.Cm);
                     numericUpDown1.Minimum = (decimal) minSizeNum.NumberInCm;
                     numericUpDown1.Maximum = (decimal) maxSizeNum.NumberInCm;
-                    numericUpDown1.Value = (decimal) _size.NumberInCm;
-                    _size.Unit = Units.Cm;
+                    numericUpDown1.Value = sizeInCm;
                     numericUpDown1.Increment = 0.1M;
                     numericUpDown1.DecimalPlaces = 2;
                     break;
                 case 2:
+                    decimal sizeInInch = (decimal) _size.NumberInInch;
+                    _size.ConvertUnit(Units.Inch);
                     numericUpDown1.Minimum = (decimal) minSizeNum.NumberInInch;
                     numericUpDown1.Maximum = (decimal) maxSizeNum.NumberInInch;
-                    numericUpDown1.Value = (decimal) _size.NumberInInch;
-                    _size.Unit = Units.Inch;
+                    numericUpDown1.Value = sizeInInch;
                     numericUpDown1.Increment = 0.1M;
                     numericUpDown1.DecimalPlaces = 2;
                     break;
