@@ -906,8 +906,11 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                                 // A "+" typed on either bound sets the direction flag. Both
                                 // strings are non-empty here because they parsed. ProcessDihedral
                                 // writes "+" before non-negative bounds when the stored AngDir is
-                                // 1, so accepting the edit text unchanged keeps the flag.
-                                if ((num1Str[0] == '+') || (num2Str[0] == '+'))
+                                // 1, so accepting the edit text unchanged keeps the flag. Two
+                                // negative bounds can carry no "+", so an edited feature keeps
+                                // its flag then.
+                                if ((num1Str[0] == '+') || (num2Str[0] == '+')
+                                    || (val1 < 0 && val2 < 0 && this._isEditMode && this.EditTool.Current3DObj.AngDir == 1))
 								{
                                     this._angDir = true;
 								}
