@@ -8,6 +8,8 @@ using CALSARIX.Draw.Gui;
 using CALSARIX.Draw.Interfaces;
 using CALSARIX.Draw.Modules.Editor.Tools;
 using CALSARIX.Draw.Chemistry;
+using CALSARIX.Draw.Renderer.Preferences;
+using CALSARIX.Draw.Renderer.Preferences.TypeEditors;
 
 namespace CALSARIX.Draw.Modules.Editor.Dialogs
 {
@@ -503,6 +505,10 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
 				// by equality, so icon paths must be unique or a later row would resolve to an
 				// earlier row's settings.
 				int pos = Array.IndexOf(types, selectedButton.Tag);
+				// Offsets 5 and 6 are the row's head width and height in points; -1 keeps the
+				// preference sizes.
+				arrowtoolinstance.headWidth = (int) types[pos+5] > 0 ? new NumberUnit((int) types[pos+5], Units.Point) : null;
+				arrowtoolinstance.headLength = (int) types[pos+6] > 0 ? new NumberUnit((int) types[pos+6], Units.Point) : null;
 				// Offset 7 in each row is the tool name that decides which tool instance is made
 				// current; a row whose name matches none of these branches leaves the proxy's
 				// current tool unchanged.

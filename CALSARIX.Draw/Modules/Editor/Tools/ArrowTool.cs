@@ -29,6 +29,10 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
         /// failedStyle is never read from the widget, so every arrow drawn by this tool gets NONE.
         /// </summary>
         internal FailedArrowType failedStyle = FailedArrowType.None;
+        /// <summary>
+        /// Head width and length an arrow toolbar row sets; null keeps the preference sizes.
+        /// </summary>
+        internal NumberUnit headWidth, headLength;
         internal static readonly NodeProperty[] toolObjectTypes = new NodeProperty[] {ReactionArrow.OTYPE};
 
         public ArrowTool (GenericEditorModule editor, Widget w)
@@ -401,13 +405,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             if (ChemGraphicsObject.ArrowNeededShaftSpace(r.ArrowDir, r.ArrowStyle))
             {
                 r.ArrowShaftSpace = ArrowSettings.NumberUnitsToSizeStruct(this.Editor.prefs.ArrowDoubleShaftSpacingWithUnit);
-                NumberUnit tempLength = new NumberUnit(this.Editor.prefs.ArrowHeadWidthWithUnit);
+                NumberUnit tempLength = new NumberUnit(headWidth ?? this.Editor.prefs.ArrowHeadWidthWithUnit);
                 tempLength.ConvertUnit(this.Editor.prefs.ArrowDoubleShaftSpacingWithUnit.Unit);
                 NumberUnit arrowwidth = new NumberUnit(this.Editor.prefs.ArrowDoubleShaftSpacingWithUnit.Number + tempLength.Number, this.Editor.prefs.ArrowDoubleShaftSpacingWithUnit.Unit);
-                r.ArrowSize = ArrowSettings.NumberUnitsToArrowSizeStruct(arrowwidth, this.Editor.prefs.ArrowHeadLengthWithUnit);
+                r.ArrowSize = ArrowSettings.NumberUnitsToArrowSizeStruct(arrowwidth, headLength ?? this.Editor.prefs.ArrowHeadLengthWithUnit);
             }
             else
-                r.ArrowSize = ArrowSettings.NumberUnitsToArrowSizeStruct(this.Editor.prefs.ArrowHeadWidthWithUnit, this.Editor.prefs.ArrowHeadLengthWithUnit);
+                r.ArrowSize = ArrowSettings.NumberUnitsToArrowSizeStruct(headWidth ?? this.Editor.prefs.ArrowHeadWidthWithUnit, headLength ?? this.Editor.prefs.ArrowHeadLengthWithUnit);
         }
 
 		/// <summary> create the arrow.</summary>
