@@ -449,7 +449,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 										parms[0] = s.Trim();
 									}
 								}
-								modificationScripts.Add("ModifyResidue(" + pos + ",\"" + parms[0] + "\");");
+								modificationScripts.Add("ModifyResidue(" + pos + ",\"" + EscapeScriptString(parms[0]) + "\");");
 							}
 							else
 							{
@@ -474,7 +474,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 							if (pos > 0)
 							{
 								string[] parms = ((featureAttributes["description"] as string)).Split(';');
-								modificationScripts.Add("GlycosylateResidue("+pos+",\"" + parms[0] + "\");");
+								modificationScripts.Add("GlycosylateResidue("+pos+",\"" + EscapeScriptString(parms[0]) + "\");");
 							}
 							else
 							{
@@ -499,7 +499,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 							if (pos > 0)
 							{
 								string[] parms = ((featureAttributes["description"] as string)).Split(';');
-								modificationScripts.Add("AddLipidToResidue(" + pos + ",\"" + parms[0] + "\");");
+								modificationScripts.Add("AddLipidToResidue(" + pos + ",\"" + EscapeScriptString(parms[0]) + "\");");
 							}
 							else
 							{
@@ -563,7 +563,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 							{
 								parms[0] = "";
 							}
-							crosslinkScripts.Add("CrosslinkResidues(" + featurePosition[BEGIN_TAG] + "," + featurePosition[END_TAG] + ",\"" + parms[0] + "\");");
+							crosslinkScripts.Add("CrosslinkResidues(" + featurePosition[BEGIN_TAG] + "," + featurePosition[END_TAG] + ",\"" + EscapeScriptString(parms[0]) + "\");");
 
 						}
 						else if (featurePosition.ContainsKey(POSITION_TAG))
@@ -579,7 +579,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 							{
 								parms[0] = "";
 							}
-							crosslinkScripts.Add("CrosslinkResidues(" + featurePosition[POSITION_TAG] + ", -1,\"" + parms[0] + "\");");
+							crosslinkScripts.Add("CrosslinkResidues(" + featurePosition[POSITION_TAG] + ", -1,\"" + EscapeScriptString(parms[0]) + "\");");
 						}
 						else
 						{
@@ -599,7 +599,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 						if (featurePosition.ContainsKey(POSITION_TAG))
 						{
 							string parms = PrepareSgroupValue(featureAttributes);
-							chainScripts.Add("NonterminalResidue(" + featurePosition[POSITION_TAG] + ", \"" + "feature" + "\", \"" + parms + "\");");
+							chainScripts.Add("NonterminalResidue(" + featurePosition[POSITION_TAG] + ", \"" + "feature" + "\", \"" + EscapeScriptString(parms) + "\");");
 						}
 						parserState = ParserStatesEnum.ENTRY;
 					}
@@ -611,7 +611,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 						if (featurePosition.ContainsKey(BEGIN_TAG) && featurePosition.ContainsKey(END_TAG))
 						{
 							string parms = PrepareSgroupValue(featureAttributes);
-							chainScripts.Add("NonconsecutiveResidues(" + featurePosition[BEGIN_TAG] + ", " + featurePosition[END_TAG] + ", \""+ "feature" + "\", \"" + parms + "\");");
+							chainScripts.Add("NonconsecutiveResidues(" + featurePosition[BEGIN_TAG] + ", " + featurePosition[END_TAG] + ", \""+ "feature" + "\", \"" + EscapeScriptString(parms) + "\");");
 						}
 						parserState = ParserStatesEnum.ENTRY;
 					}
@@ -729,7 +729,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 								if (!encounteredError)
 								{
 									string value = PrepareSgroupValue(featureAttributes);
-									modificationScripts.Add("ProcessMutation(" + begin + ", " + end + ", \"" + original + "\", \"" + variation + "\", \"" + value + "\");");
+									modificationScripts.Add("ProcessMutation(" + begin + ", " + end + ", \"" + EscapeScriptString(original) + "\", \"" + EscapeScriptString(variation) + "\", \"" + EscapeScriptString(value) + "\");");
 								}
 							}
 							catch
@@ -750,19 +750,19 @@ namespace CALSARIX.Draw.Chemistry.IO
 							modificationScripts.Add("ResetVariation()");
 							for (int i = 0; i != variations.Count; i++)
 							{
-								modificationScripts.Add("AddVariation(\"" + variations[i] + "\");");
+								modificationScripts.Add("AddVariation(\"" + EscapeScriptString(variations[i]) + "\");");
 							}
 							string value = PrepareSgroupValue(featureAttributes);
 							string[] type = (featureAttributes[TYPE_TAG] as string).Split(':');
 							if(featurePosition.ContainsKey(POSITION_TAG))
 							{
 								modificationScripts.Add("CreateVariation(" + featurePosition[POSITION_TAG] + "," + featurePosition[POSITION_TAG] + 
-									", \"" + type[0] + "\", \"" + value + "\");");
+									", \"" + EscapeScriptString(type[0]) + "\", \"" + EscapeScriptString(value) + "\");");
 							}
 							else if(featurePosition.ContainsKey(BEGIN_TAG) && featurePosition.ContainsKey(END_TAG))
 							{
 								modificationScripts.Add("CreateVariation(" + featurePosition[BEGIN_TAG] + "," + featurePosition[END_TAG] + 
-									", \"" + type[0] + "\", \"" + value + "\");");
+									", \"" + EscapeScriptString(type[0]) + "\", \"" + EscapeScriptString(value) + "\");");
 							}
 							else
 							{
@@ -782,19 +782,19 @@ namespace CALSARIX.Draw.Chemistry.IO
 							modificationScripts.Add("ResetVariation()");
 							for (int i = 0; i != variations.Count; i++)
 							{
-								modificationScripts.Add("AddVariation(\"" + variations[i] + "\");");
+								modificationScripts.Add("AddVariation(\"" + EscapeScriptString(variations[i]) + "\");");
 							}
 							string value = PrepareSgroupValue(featureAttributes);
 							string[] type = (featureAttributes[TYPE_TAG] as string).Split(':');
 							if(featurePosition.ContainsKey(POSITION_TAG))
 							{
 								modificationScripts.Add("CreateVariation(" + featurePosition[POSITION_TAG] + "," + featurePosition[POSITION_TAG] + 
-									", \"" + type[0] + "\", \"" + value + "\");");
+									", \"" + EscapeScriptString(type[0]) + "\", \"" + EscapeScriptString(value) + "\");");
 							}
 							else if(featurePosition.ContainsKey(BEGIN_TAG) && featurePosition.ContainsKey(END_TAG))
 							{
 								modificationScripts.Add("CreateVariation(" + featurePosition[BEGIN_TAG] + "," + featurePosition[END_TAG] + 
-									", \"" + type[0] + "\", \"" + value + "\");");
+									", \"" + EscapeScriptString(type[0]) + "\", \"" + EscapeScriptString(value) + "\");");
 							}
 							else
 							{
@@ -814,19 +814,19 @@ namespace CALSARIX.Draw.Chemistry.IO
 							modificationScripts.Add("ResetVariation()");
 							for (int i = 0; i != variations.Count; i++)
 							{
-								modificationScripts.Add("AddVariation(\"" + variations[i] + "\");");
+								modificationScripts.Add("AddVariation(\"" + EscapeScriptString(variations[i]) + "\");");
 							}
 							string value = PrepareSgroupValue(featureAttributes);
 							string[] type = (featureAttributes[TYPE_TAG] as string).Split(':');
 							if(featurePosition.ContainsKey(POSITION_TAG))
 							{
 								modificationScripts.Add("CreateVariation(" + featurePosition[POSITION_TAG] + "," + featurePosition[POSITION_TAG] + 
-									", \"" + type[0] + "\", \"" + value + "\");");
+									", \"" + EscapeScriptString(type[0]) + "\", \"" + EscapeScriptString(value) + "\");");
 							}
 							else if(featurePosition.ContainsKey(BEGIN_TAG) && featurePosition.ContainsKey(END_TAG))
 							{
 								modificationScripts.Add("CreateVariation(" + featurePosition[BEGIN_TAG] + "," + featurePosition[END_TAG] + 
-									", \"" + type[0] + "\", \"" + value + "\");");
+									", \"" + EscapeScriptString(type[0]) + "\", \"" + EscapeScriptString(value) + "\");");
 							}
 							else
 							{
@@ -1004,11 +1004,11 @@ namespace CALSARIX.Draw.Chemistry.IO
 				}
 				if (position.ContainsKey(BEGIN_TAG) && position.ContainsKey(END_TAG))
 				{
-					sgroupScripts.Add("CreateDataSgroup(" + position[BEGIN_TAG] + "," + position[END_TAG] + ", \"" + type + "\", \"" + value + "\");");
+					sgroupScripts.Add("CreateDataSgroup(" + position[BEGIN_TAG] + "," + position[END_TAG] + ", \"" + EscapeScriptString(type) + "\", \"" + EscapeScriptString(value) + "\");");
 				}
 				else if (position.ContainsKey(POSITION_TAG))
 				{
-					sgroupScripts.Add("CreateDataSgroup(" + position[POSITION_TAG] + ", " + position[POSITION_TAG] + ", \"" + type + "\", \"" + value + "\");");
+					sgroupScripts.Add("CreateDataSgroup(" + position[POSITION_TAG] + ", " + position[POSITION_TAG] + ", \"" + EscapeScriptString(type) + "\", \"" + EscapeScriptString(value) + "\");");
 				}
 				else
 				{
@@ -1039,14 +1039,19 @@ namespace CALSARIX.Draw.Chemistry.IO
 			return value.ToString();
 		}
 
+		protected static string EscapeScriptString(string str)
+		{
+			return str.Replace("\\", "\\\\").Replace("\"", "\\\"");
+		}
+
 		protected void ProcessName(string str)
 		{
-			modificationScripts.Add("ProcessName(\"" + str + "\");");
+			modificationScripts.Add("ProcessName(\"" + EscapeScriptString(str) + "\");");
 		}
 
 		protected void ProcessAccessionNumber(string str)
 		{
-			modificationScripts.Add("ProcessAccessionNumber(\"" + str + "\");");
+			modificationScripts.Add("ProcessAccessionNumber(\"" + EscapeScriptString(str) + "\");");
 		}
 
 		private void NewSeqCreateChain(int begin, int end, string type, string name)
