@@ -578,7 +578,7 @@ namespace CALSARIX.Draw.Chemistry.IO
 					int saved = context.stateStack.Count;
 					if (saved > 0) context.stateStack.Add(new State(context.GetCurrentState()));
 					bool ok = p.parse() && base.parse();
-					if (saved > 0) context.stateStack.RemoveRange(saved, context.stateStack.Count - saved);
+					context.stateStack.RemoveRange(saved, context.stateStack.Count - saved);
 					return ok;
 				}
 
