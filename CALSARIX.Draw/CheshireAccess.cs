@@ -145,13 +145,11 @@ namespace CALSARIX.Draw
                 // again on the next read.
                 if(!isInChIInitialized)
                 {
-                    // If GetCheshire has returned null, the RunScript call below throws a
-                    // NullReferenceException.
                     if (cheshire == null)
                     {
                         cheshire = GetCheshire( out isInitialized );
                     }
-                    isInChIInitialized = cheshire.RunScript( CheshireScripts.VelnorioDrawInChI );
+                    isInChIInitialized = cheshire != null && cheshire.RunScript( CheshireScripts.VelnorioDrawInChI );
                     if( isInChIInitialized )
                     {
                         // This runs only after the InChI script has loaded, because it calls a
@@ -218,7 +216,7 @@ namespace CALSARIX.Draw
                     {
                         cheshire = GetCheshire( out isInitialized );
                     }
-                    isFormulaInitialized = cheshire.RunScript(CheshireScripts.CALSARIXEnhancedFormula);
+                    isFormulaInitialized = cheshire != null && cheshire.RunScript(CheshireScripts.CALSARIXEnhancedFormula);
                     if (isFormulaInitialized)
                     {
                         // Formula output is switched to RTF markup right after the formula script
