@@ -2504,9 +2504,9 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 			else if(pos == Atom.HPositionEnum.RIGHT)
 				return HYDROGEN_RIGHT;
 			else if(pos == Atom.HPositionEnum.BOTTOM)
-				return HYDROGEN_ABOVE;
-			else if(pos == Atom.HPositionEnum.TOP)
 				return HYDROGEN_BELOW;
+			else if(pos == Atom.HPositionEnum.TOP)
+				return HYDROGEN_ABOVE;
 			else if (a.BondCount == 1)
 			{
 				Point asp =
