@@ -68,15 +68,16 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                                                                    prefs.SequenceLineSpacing * SkcWriter.SKETCH_UNITS_PER_ANGSTROM);
             }
 
-            // Longer labels widen the spacing by 30 sketch units, and only while it is at most
-            // 120. The field persists between calls and is reset only by PreRenderHook, so several
-            // long labels in one pass can each add 30 until it passes 120.
-            if (label.Length > 10 && spacing <= 120)  spacing += 30;
+            // Longer labels widen this unit's spacing by 30 sketch units, and only while it is at
+            // most 120. The field set by PreRenderHook is left as it is, so the units after it keep
+            // the pass's spacing.
+            double unitSpacing = spacing;
+            if (label.Length > 10 && unitSpacing <= 120)  unitSpacing += 30;
             
             float fontSize = prefs.SequenceLabelFont.Size;
             // A unit with no sequence gets no position, so the null check on the next line returns
             // no objects for it.
-            Point3d targetPt = sequnit.Sequence != null ? molRenderer.GetSequenceUnitPosition (sequnit, sequnit.Sequence, textWidth, spacing, blockSpacing, lineSpacing) : null;
+            Point3d targetPt = sequnit.Sequence != null ? molRenderer.GetSequenceUnitPosition (sequnit, sequnit.Sequence, textWidth, unitSpacing, blockSpacing, lineSpacing) : null;
             if (label.Length <= 0 || targetPt == null) return null;
 
             String toolTip = null;
@@ -130,7 +131,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
                             break;
                         }
                 }
-                Point3d position = molRenderer.GetSequenceUnitPosition (sequnit, sequnit.Sequence, textWidth, spacing, blockSpacing, lineSpacing);
+                Point3d position = molRenderer.GetSequenceUnitPosition (sequnit, sequnit.Sequence, textWidth, unitSpacing, blockSpacing, lineSpacing);
                 CanvasRectangle temporaryCrosslinkHighlight = new CanvasRectangle (position.x - temporaryHighlightBorder, position.y,
                                                                                    position.x + textWidth + temporaryHighlightBorder/2, position.y + temporaryHighlightHeight + temporaryHighlightBorder,
                                                                                    crossLinkColor, crossLinkColor);
