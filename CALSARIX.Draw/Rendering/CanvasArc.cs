@@ -31,14 +31,14 @@ namespace CALSARIX.Draw.Rendering
         /// Points[0..7].
         /// </summary>
         static MarkerType[] _8points = new MarkerType[] {
-        MarkerType.MT_NE,
-        MarkerType.MT_N,
         MarkerType.MT_NW,
-        MarkerType.MT_W,
-        MarkerType.MT_SW,
-        MarkerType.MT_S,
-        MarkerType.MT_SE,
+        MarkerType.MT_N,
+        MarkerType.MT_NE,
         MarkerType.MT_E,
+        MarkerType.MT_SE,
+        MarkerType.MT_S,
+        MarkerType.MT_SW,
+        MarkerType.MT_W,
         };
 
         public CanvasArc(Color c, int penwidth, DashStyle penstyle)
