@@ -15,7 +15,7 @@ namespace CALSARIX.Draw.Rendering
     {
         private Point3d p1 = null, p2 = null, p3 = null, p4 = null, p5 = null;
 
-        private static MarkerType[] _p4 = new MarkerType[] { MarkerType.MT_NE, MarkerType.MT_NW, MarkerType.MT_SW, MarkerType.MT_SE };
+        private static MarkerType[] _p4 = new MarkerType[] { MarkerType.MT_NW, MarkerType.MT_NE, MarkerType.MT_SE, MarkerType.MT_SW };
 
         private bool _basline;
 

@@ -72,7 +72,7 @@ namespace CALSARIX.Draw.Rendering
 
         private static MarkerType[] _4points = new MarkerType[]
        {
-            MarkerType.MT_NE, MarkerType.MT_NW, MarkerType.MT_SW, MarkerType.MT_SE,
+            MarkerType.MT_NW, MarkerType.MT_NE, MarkerType.MT_SE, MarkerType.MT_SW,
        };
 
         public override MarkerType getMarkerType4Point(int idx)

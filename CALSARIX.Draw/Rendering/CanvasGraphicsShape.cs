@@ -54,13 +54,13 @@ namespace CALSARIX.Draw.Rendering
 
         private static MarkerType[] _4points = new MarkerType[]
         {
-            MarkerType.MT_NE, MarkerType.MT_NW, MarkerType.MT_SW, MarkerType.MT_SE,
+            MarkerType.MT_NW, MarkerType.MT_NE, MarkerType.MT_SE, MarkerType.MT_SW,
         };
 
         private static MarkerType[] _8points = new MarkerType[]
         {
-            MarkerType.MT_NE, MarkerType.MT_N, MarkerType.MT_NW, MarkerType.MT_W,
-            MarkerType.MT_SW, MarkerType.MT_S, MarkerType.MT_SE, MarkerType.MT_E
+            MarkerType.MT_NW, MarkerType.MT_N, MarkerType.MT_NE, MarkerType.MT_E,
+            MarkerType.MT_SE, MarkerType.MT_S, MarkerType.MT_SW, MarkerType.MT_W
         };
 
         public override MarkerType getMarkerType4Point(int idx)

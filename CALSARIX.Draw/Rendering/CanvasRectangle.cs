@@ -127,25 +127,25 @@ namespace CALSARIX.Draw.Rendering
                 return new Point3d (mi._obj.BBox.Center.x, mi._obj.BBox.Bottom);
 
             case MarkerType.MT_NE:
-                return new Point3d (mi._obj.BBox.Left, mi._obj.BBox.Bottom);
-
-            case MarkerType.MT_NW:
                 return new Point3d (mi._obj.BBox.Right, mi._obj.BBox.Bottom);
 
+            case MarkerType.MT_NW:
+                return new Point3d (mi._obj.BBox.Left, mi._obj.BBox.Bottom);
+
             case MarkerType.MT_E:
-                return new Point3d (mi._obj.BBox.Left, mi._obj.BBox.Center.y);
+                return new Point3d (mi._obj.BBox.Right, mi._obj.BBox.Center.y);
 
             case MarkerType.MT_W:
-                return new Point3d (mi._obj.BBox.Right, mi._obj.BBox.Center.y);
+                return new Point3d (mi._obj.BBox.Left, mi._obj.BBox.Center.y);
 
             case MarkerType.MT_S:
                 return new Point3d (mi._obj.BBox.Center.x, mi._obj.BBox.Top);
 
             case MarkerType.MT_SE:
-                return new Point3d (mi._obj.BBox.Left, mi._obj.BBox.Top);
+                return new Point3d (mi._obj.BBox.Right, mi._obj.BBox.Top);
 
             case MarkerType.MT_SW:
-                return new Point3d (mi._obj.BBox.Right, mi._obj.BBox.Top);
+                return new Point3d (mi._obj.BBox.Left, mi._obj.BBox.Top);
 
             default:
                 return null;

@@ -26,10 +26,10 @@ namespace CALSARIX.Draw.Rendering
         /// Points[_curvePoints.Length].
         /// </summary>
         private static CanvasObject.MarkerType[] _8points = {
-            MarkerType.MT_NE, MarkerType.MT_N,
-            MarkerType.MT_NW, MarkerType.MT_W,
-            MarkerType.MT_SW, MarkerType.MT_S,
-            MarkerType.MT_SE, MarkerType.MT_E
+            MarkerType.MT_NW, MarkerType.MT_N,
+            MarkerType.MT_NE, MarkerType.MT_E,
+            MarkerType.MT_SE, MarkerType.MT_S,
+            MarkerType.MT_SW, MarkerType.MT_W
         };
 
 		public virtual bool SplineClosed {

@@ -211,7 +211,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     // square. TR and BL move along one diagonal and the other corners along the
                     // other. For example, dV (3,-5) gives (3,3) or (3,-3).
                     double min = Math.Min(Math.Abs(inf.dV.x), Math.Abs(inf.dV.y));
-                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MT_NE || controlmarker._type == CanvasObject.MarkerType.MT_SW) ?
+                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MT_NW || controlmarker._type == CanvasObject.MarkerType.MT_SE) ?
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? min : -min) :
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? -min : min);
                     // Arc points are mapped from the old box into the new one, so the arc scales
@@ -242,7 +242,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else
                 {
                     double min = Math.Min(Math.Abs(inf.dV.x), Math.Abs(inf.dV.y));
-                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MT_NE || controlmarker._type == CanvasObject.MarkerType.MT_SW) ?
+                    Point3d dv = (controlmarker._type == CanvasObject.MarkerType.MT_NW || controlmarker._type == CanvasObject.MarkerType.MT_SE) ?
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? min : -min) :
                                     new Point3d(inf.dV.x > 0 ? min : -min, inf.dV.x > 0 ? -min : min);
                     crds = TransformRect(arc.Coords, dv, controlmarker._type);

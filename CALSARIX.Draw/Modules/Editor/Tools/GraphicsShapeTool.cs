@@ -437,11 +437,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             }
             if (((int)type & CanvasObject.MT_MASK_E) != 0)
             {
-                pos1.x += dv.x;
+                pos2.x += dv.x;
             }
             else if (((int)type & CanvasObject.MT_MASK_W) != 0)
             {
-                pos2.x += dv.x;
+                pos1.x += dv.x;
             }
 
             
