@@ -86,15 +86,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 {
                     dialog.NumberText = string.Empty;
                 }
-                if( dialog.ShowDialog( this.Editor.Integrator as DrawApp ) == System.Windows.Forms.DialogResult.OK )
+                int number;
+                // Text that is not a number, such as an emptied field, sets nothing.
+                if( dialog.ShowDialog( this.Editor.Integrator as DrawApp ) == System.Windows.Forms.DialogResult.OK && int.TryParse( dialog.NumberText, out number ) )
                 {
                     if( this.Editor != null )
                         this.Editor.BeginUndoBlock( "set atom number" );
                     Atom atom = (Atom)atoms[0];
 
-                    // Convert.ToInt32 throws on text that is not a number, and then EndUndoBlock
-                    // is never reached.
-                    atom.Number = Convert.ToInt32( dialog.NumberText );
+                    atom.Number = number;
                     atom.DisplayNumber = true;
                     //Disaplay atom numbers on given molecule
                     this.Editor.DrawingPanel.RendererCanvas.DisplayAtomNumber = true;
