@@ -1023,7 +1023,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 							}
 							else if(Editor.Renderer.prefs.DisplayTerminalGroup ==
 						 CALSARIX.Draw.Renderer.Preferences.InternalTerminalGroupDisplay.ShortForm
-						 && atom.GetParent(Sgroup.OTYPE) !=null && (atom as Sgroup).IsSequenceAbbreviation()) 
+						 && atom is Sgroup && (atom as Sgroup).IsSequenceAbbreviation()) 
 							{
 								ArrayList aList=atom.GetChildrenOfType(AttachmentPointSgroup.OTYPE);
 								if(aList!=null && aList.Count > 0)
