@@ -1462,7 +1462,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                             SetAttachmentAtomsAndGroups(pickedAttach, nearAttach);                            
                             priorityNum = 5;
                         }
-                        else
+                        else if (priorityNum > 6)
                         {
                             // Any direction-matched pair outranks all non-matching pairs, so rank
                             // 6 is taken even when ranks 7 to 11 have already been assigned.
