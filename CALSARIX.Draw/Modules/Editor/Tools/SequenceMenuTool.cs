@@ -1220,15 +1220,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                 else
                 {
                     int insertAt = -1;
-                    // The loop does not break, so insertAt ends at the last element with a larger
-                    // index. In a list kept ascending that is the last slot, not the first.
-                    // Example: with [2,5,7], adding 3 gives insertAt = 2, which puts 3 before 7
-                    // and leaves the list out of order.
+                    // The unit goes before the first element with a larger index, which keeps the
+                    // list ascending. Example: with [2,5,7], adding 3 gives insertAt = 1.
                     foreach (SequenceUnit su1 in sortedList)
                     {
                         if (su1.SequenceIndex > su.SequenceIndex)
                         {
                             insertAt = sortedList.IndexOf(su1);
+                            break;
                         }
                     }
                     if (insertAt >= 0)
