@@ -203,7 +203,7 @@ namespace CALSARIX.Draw.Rendering
 
                 TheCanvas.SetSmoothMode(g);
                 createGP();
-                if (FillBrushType != BrushType.Solid)
+                if (FillBrushType != BrushType.None)
                 {
                     // transparency
                     if (RenderedObject != null)
