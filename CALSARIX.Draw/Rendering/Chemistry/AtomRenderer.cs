@@ -2623,7 +2623,7 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 						} else {
 							if (ringBondCount == -1) { ringBondCount = 0; }
 							needsComma = true;
-							stringBuilder.Append("Ch");
+							stringBuilder.Append("Ch" + ringBondCount);
 						}
 					}
 				}
