@@ -3054,8 +3054,8 @@ namespace CALSARIX.Draw.Chemistry.IO
                     var points = new Point3d[count];
                     // Closed curves: every third point is kept as an anchor, and two points
                     // between anchors are sampled from a cubic Bézier at t=0.33 and 0.66, wrapping
-                    // around the end.
-                    for (int i = 0; i * 3 < count; i++)
+                    // around the end. Points left over past the last full three are kept as stored.
+                    for (int i = 0; i * 3 + 2 < count; i++)
                     {
                         points[i * 3] = p[i * 3 + 1];
                         points[i * 3 + 1] = new Point3d();
@@ -3065,9 +3065,9 @@ namespace CALSARIX.Draw.Chemistry.IO
                         points[i * 3 + 2].x = bezier(p[i * 3 + 1].x, p[i * 3 + 1 + 1].x, p[(i * 3 + 2) % count].x, p[(i * 3 + 3) % count].x, t1);
                         points[i * 3 + 2].y = bezier(p[i * 3 + 1].y, p[i * 3 + 1 + 1].y, p[(i * 3 + 2) % count].y, p[(i * 3 + 3) % count].y, t1);
                     }
-                    if ((count % 3) != 0)
+                    for (int j = count - count % 3; j < count; j++)
                     {
-                        points[count - 1] = new Point3d(p[count]);
+                        points[j] = new Point3d(p[j]);
                     }
 
                     (graphics as GraphicsPolygon).PolyPoints = points;
