@@ -236,10 +236,10 @@ namespace CALSARIX.Draw.Chemistry.IO
 								int pos=1;
 								i+=2;
 								while(i+pos < l && Char.IsDigit(body[i+pos])) pos++;
-								// Only digits are scanned here, so a leading minus ends the run at
-								// length 1 and Convert fails on "-"; negative values are never
-								// accepted.
+								// The scan starts after the first character, so a leading minus is
+								// kept; a negative value is RTF's signed form of a code above 32767.
 								int val = Convert.ToInt32(body.Substring(i,pos), 10);
+								if (val < 0) val += 65536;
 								ch = Convert.ToChar(val);
 								string ustr = ch.ToString();
 								// Greek letters are replaced by their name wrapped in dots, so the
