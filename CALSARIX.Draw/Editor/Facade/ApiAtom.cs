@@ -438,10 +438,6 @@ namespace CALSARIX.Draw.Editor.Facade
 			}
 		}
 
-		/// <summary>
-		/// A value also goes into HydrogenCount_Min, and clearing with null removes only
-		/// STEREO_CONFIG, leaving that minimum in place.
-		/// </summary>
 		public int? Stereo_Config
 		{
 			get
@@ -458,8 +454,7 @@ namespace CALSARIX.Draw.Editor.Facade
 				{
 					if( value.HasValue )
 					{
-						// Chained assignment: both fields receive the same value.
-						atom.Stereo_Config = atom.HydrogenCount_Min = value.Value;
+						atom.Stereo_Config = value.Value;
 					}
 					else
 						atom.RemoveProperty( Atom.STEREO_CONFIG );
