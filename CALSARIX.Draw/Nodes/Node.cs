@@ -605,11 +605,11 @@ namespace CALSARIX.Draw.Nodes {
 
 
 		/// <summary>
-		/// The test is IsAssignableFrom on the parent's type, so it is true when `type` is the
-		/// parent's type or a subclass of it.
+		/// The test is IsAssignableFrom on `type`, so it is true when a parent is of `type` or of a
+		/// subclass of it.
 		/// </summary>
 		public bool HaveParentsOfType(Type type) {
-			if (singleParent != null && singleParent.GetType().IsAssignableFrom(type)) {
+			if (singleParent != null && type.IsAssignableFrom(singleParent.GetType())) {
 				return true;
 			}
 
@@ -624,13 +624,13 @@ namespace CALSARIX.Draw.Nodes {
 					continue;
 				}
 				if (child is Node) {
-					if (child.GetType().IsAssignableFrom(type)) {
+					if (type.IsAssignableFrom(child.GetType())) {
 						return true;
 					}
 				} else {
 					var childVect = child as ArrayList;
 					foreach (Node child_ in childVect) {
-						if (child_.GetType().IsAssignableFrom(type)) {
+						if (type.IsAssignableFrom(child_.GetType())) {
 							return true;
 						}
 					}
