@@ -333,14 +333,14 @@ namespace CALSARIX.Draw.Chemistry
 					foreach (FragmentStereo stereo in stereos)
 					{
 						Node par = stereo.Fragment;
-						if (par != null && par.GetParent(Rgroup.OTYPE) == null)
+						if (par != null && par.GetParent(Rgroup.OTYPE) == null && stereo.StereoMode != StereoModeEnum.Empty)
 						{
 							if (orAndNumber < 0)
 								orAndNumber = stereo.OrAndNumber;
 							else if (orAndNumber != stereo.OrAndNumber)
 							{
-								// Unlike the loop above, any differing number gives Mixed here,
-								// including a negative one.
+								// Fragments with no stereo groups are skipped, as in the mode count
+								// above; any other differing number gives Mixed here.
 								tmpRgStereoMode = StereoModeEnum.Mixed;
 								break;
 							}
