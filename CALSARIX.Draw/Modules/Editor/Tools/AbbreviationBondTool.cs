@@ -1247,13 +1247,15 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         }
                         // Crosslink conversion runs when either end has REMOVE_ATOM or NONE
                         // polarity, or when both ends share the same polarity. A pair with two
-                        // different polarities, neither REMOVE_ATOM nor NONE, keeps the plain bond
+                        // different polarities, neither REMOVE_ATOM nor NONE, or with an end that
+                        // has no attachment point (a one-atom abbreviation), keeps the plain bond
                         // and gets no SetSequenceCrosslink or lactam/lactone step.
-                        if (pickedAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross ||
+                        if (pickedAttachGroup != null && nearAttachGroup != null &&
+                            (pickedAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross ||
                             pickedAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.None ||
                             nearAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.Cross ||
                             nearAttachGroup.LeavingGroupPolarity == AttachmentPointSgroup.LeavingGroupPolarityEnum.None ||
-                            nearAttachGroup.LeavingGroupPolarity == pickedAttachGroup.LeavingGroupPolarity)
+                            nearAttachGroup.LeavingGroupPolarity == pickedAttachGroup.LeavingGroupPolarity))
                         {
                             if (this.pickedSequenceUnit != null && this.endSequenceUnit != null)
                             {
