@@ -1087,6 +1087,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         if (this.nearAbbrev != null && this.newBond !=null && o.GetRenderedSgroup() != this.nearAbbrev)
                         {
                             DetachNewBond();
+                            this.Editor.AbortUndoBlock();
                             initialiseEditing(e);
                             return false;
                         }
