@@ -1109,11 +1109,11 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                         {
                             if (nearAttachGroup != null)
                             {
-                                abbrev.UpdateAttachmentInfo(this.nearAttachGroup, this.newBond, true);
+                                a.GetAbbrevSgroupParent().UpdateAttachmentInfo(this.nearAttachGroup, this.newBond, true);
                             }
                             else
                             {
-                                abbrev.UpdateAttachmentInfoFrom(a, this.newBond, true);
+                                a.GetAbbrevSgroupParent().UpdateAttachmentInfoFrom(a, this.newBond, true);
                             }
                         }
                     }
