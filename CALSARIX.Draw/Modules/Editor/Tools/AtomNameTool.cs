@@ -509,9 +509,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             tempAtom.GetProperty(Atom.ATOMNAMELIST);
       }
 
-      // The result of the dialog is not checked; cancelling still applies whatever selection it
-      // holds.
-      atomSelectionDlg.ShowDialog();
+      // Cancelling or closing the dialog leaves the atoms as they are.
+      if (atomSelectionDlg.ShowDialog() != DialogResult.OK)
+        return;
       string atomName = null;
       int atomicNumber = 0;
 
