@@ -1262,10 +1262,14 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
       }
 
       // The sequence parent of the atom comes first; the molecule's main abbreviation is used only
-      // when the atom has none.
+      // when the atom has none, and is made first, as for a left or right point, when there is none.
       Sgroup mainabbrev = conAtom.GetSequenceParent();
 			if (mainabbrev == null)
-				mainabbrev = molecule.GetMainAbbrev();
+			{
+				if (molecule.GetMainAbbrevOrSgroupWithNoAtoms() == null)
+					MakeStructureReady(molecule);
+				mainabbrev = molecule.GetMainAbbrevOrSgroupWithNoAtoms();
+			}
 
       Atom conAtom2 = conBond.GetOtherAtom(conAtom);
       AttachmentPointSgroup apSgroup = new AttachmentPointSgroup();
