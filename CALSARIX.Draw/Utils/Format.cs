@@ -426,8 +426,8 @@ namespace CALSARIX.Draw.Utils
         /// <summary>formats a double precision floating-point number</summary>
         public virtual string Form(double x)
         {
-            // Values outside the int range produce an empty string.
-            if (x > 2147483647 || x < -2147483648)
+            // Infinities produce an empty string.
+            if (double.IsInfinity(x))
             {
                 return string.Empty;
             }
@@ -551,7 +551,7 @@ namespace CALSARIX.Draw.Utils
 
             // Carries a fraction that rounded up to 1. For example, 2.999 with precision 2 gives
             // fraction "00" with overflow 1, so whole becomes 3 and the result is "3.00".
-            if (overflow > 0) r = (int.Parse(r) + overflow).ToString();
+            if (overflow > 0) r = (long.Parse(r) + overflow).ToString();
 
             return r + r1;
         }
@@ -619,7 +619,7 @@ namespace CALSARIX.Draw.Utils
 
             // Scales d into the mantissa by counting powers of ten in ex. mult is the factor that
             // brings d to that mantissa.
-            while (tmp > 10)
+            while (tmp >= 10)
             {
                 ex++;
                 tmp /= 10;
