@@ -291,7 +291,7 @@ namespace CALSARIX.Draw.Renderer.Preferences.TypeEditors {
         [EditorBrowsable(EditorBrowsableState.Never)]
         public override int GetHashCode()
         {
-	        return base.GetHashCode()+Number.GetHashCode()+UnitString.GetHashCode()+Dynamic.GetHashCode();
+	        return Number.GetHashCode()+UnitString.GetHashCode()+Dynamic.GetHashCode();
         }
 
         [EditorBrowsable( EditorBrowsableState.Never )]
