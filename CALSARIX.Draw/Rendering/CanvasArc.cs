@@ -75,7 +75,7 @@ namespace CALSARIX.Draw.Rendering
 
             if (cor != null)
             {
-                centerOfRotation = cor;
+                centerOfRotation = new Point3d(cor);
             }
 
             double dang_calc_start = 0;
@@ -373,6 +373,10 @@ namespace CALSARIX.Draw.Rendering
 
             TheCanvas.TransformPoint2d(p1);
             TheCanvas.TransformPoint2d(p2);
+            TheCanvas.TransformPoint2d(p3);
+            TheCanvas.TransformPoint2d(p4);
+            if (centerOfRotation != null)
+                TheCanvas.TransformPoint2d(centerOfRotation);
 
             // Points moved, so the cached hit path no longer matches.
             if (gp != null)
