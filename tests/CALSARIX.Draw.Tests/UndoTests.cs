@@ -119,5 +119,42 @@ namespace CALSARIX.Draw.Tests
             });
             Assert.Contains("Unnamed", title);
         }
+
+        // A drag with the Move tool released with Ctrl held (Ctrl skips fusion) ends like any drag: undo takes it back, and
+        // the tool moves the next atom dragged (the drag's undo block was left open, so undo passed it by, and the tool kept
+        // its drag state).
+        [Fact]
+        public void ACtrlReleasedDragIsUndoneAndTheMoveToolMovesAgain()
+        {
+            double start = 0, undone = 0, movedAgain = 0;
+            EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
+            {
+                var em = draw.EditorModule;
+                em.GenericTool = em.GetTool(typeof(TranslateObjectTool));
+                Atom atom = (Atom)em.Molecule.Atoms[0];
+                var keys = (byte[])typeof(System.Windows.Forms.Control).Assembly.GetType("System.Windows.Forms.X11Keyboard")
+                    .GetField("key_state_table", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .GetValue(typeof(System.Windows.Forms.Control).Assembly.GetType("System.Windows.Forms.XplatUIX11")
+                    .GetField("Keyboard", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+                Action<byte> drag = ctrl =>
+                {
+                    int x = (int)em.Renderer.screenx(atom.Xyz.x), y = (int)em.Renderer.screeny(atom.Xyz.y);
+                    keys[0x11] = ctrl; // VK_CONTROL held or not
+                    EditorTests.Mouse(em.DrawingPanel, "OnMouseMove", x, y);
+                    EditorTests.Mouse(em.DrawingPanel, "OnMouseDown", x, y);
+                    for (int i = 1; i <= 4; i++) EditorTests.Mouse(em.DrawingPanel, "OnMouseMove", x + 10 * i, y);
+                    EditorTests.Mouse(em.DrawingPanel, "OnMouseUp", x + 40, y);
+                    keys[0x11] = 0;
+                };
+                start = atom.Xyz.x;
+                drag(0x80);
+                em.GetAction(typeof(UndoAction)).ActionPerformed(null, EventArgs.Empty);
+                undone = atom.Xyz.x;
+                drag(0);
+                movedAgain = atom.Xyz.x;
+            });
+            Assert.Equal(start, undone, 3);
+            Assert.True(movedAgain > undone + 1, undone + " " + movedAgain);
+        }
     }
 }

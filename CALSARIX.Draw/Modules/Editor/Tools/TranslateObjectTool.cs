@@ -1362,9 +1362,16 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 					e = new MouseEventArgs(e.Button, e.Clicks, pressedAt.X, e.Y, e.Delta);
 			}
 			base.MouseReleased(e, canvas);
-			// Ctrl release skips fusion, valence checks, undo closing and the drag reset.
+			// Ctrl release skips fusion and valence checks, but still ends the drag and closes its undo block.
 			if ((System.Windows.Forms.Control.ModifierKeys & Keys.Control) == Keys.Control)
+			{
+				dragging = false;
+				Editor.Renderer.isDragging = false;
+				toolObjectTypes = null;
+				this.Highlighting = true;
+				Editor.EndUndoBlock();
 				return true;
+			}
 			Molecule mol = ((CALSARIX.Draw.Rendering.MoleculeRenderer)canvas).Molecule;
 			CleanUpAfterSnapTo(mol);
 			ArrayList retVals = new ArrayList();
