@@ -589,10 +589,13 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
             } 
             _currentObject = shChangeObject(_mouseinfo, _currentMarker, _currentObject);
             // A resize that shrinks the diagonal below the minimum distance destroys the object
-            // instead of leaving a degenerate shape.
+            // instead of leaving a degenerate shape, and ends the gesture, so the release selects
+            // nothing.
             if(shObjectSize(_currentObject) < SkcWriter.MIN_OBJECT_DISTANCE)
             {
                 _currentObject.Destroy();
+                _currentObject = null;
+                _mouseinfo = null;
             }
             if (this.Editor != null)
             {
