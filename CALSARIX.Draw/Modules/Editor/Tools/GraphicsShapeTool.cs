@@ -769,7 +769,7 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
 
         public override bool MouseDoubleClick(MouseEventArgs e, CanvasObject o)
         {
-            return base.MouseDoubleClick(e, o.TheCanvas);
+            return MouseDoubleClick(e, o.TheCanvas);
         }
         public override bool MousePressed(MouseEventArgs e, Canvas canvas)
         {
