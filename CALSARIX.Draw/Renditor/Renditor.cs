@@ -906,11 +906,11 @@ namespace CALSARIX.Draw.Renditor
         {
             if (disposing)
             {
-                // The shared editor under this tag is closed even if another Renditor with the
+                // The shared editor under this tag is closed unless another Renditor with the
                 // same tag is using it.
                 if (EditorTag != null)
                 {
-                    if (table[EditorTag] != null)
+                    if (table[EditorTag] != null && (((DrawApp)table[EditorTag]).Renditor ?? this) == this)
                     {
                         ((DrawApp)table[EditorTag]).Close(true);
                         table.Remove(EditorTag);

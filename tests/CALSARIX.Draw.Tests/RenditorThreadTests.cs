@@ -38,5 +38,23 @@ namespace CALSARIX.Draw.Tests
             start.Dispose();
             Assert.True(ended);
         }
+
+        // Two Renditors given the same EditorTag share one editor: disposing the one that is not editing leaves the other's
+        // open editor, and its File > Done gives the edited structure back (the disposal closed the shared editor).
+        [Fact]
+        public void DisposingARenditorKeepsTheEditorAnotherWithTheSameTagIsUsing()
+        {
+            bool open = false, returned = false;
+            EditorTests.InRenditorEditor(EditorTests.Ethane, draw =>
+            {
+                new CALSARIX.Draw.Renditor.Renditor { EditorTag = "shared" }.Dispose();
+                open = !draw.IsDisposed && draw.Visible;
+                EditorTests.Mouse(draw.EditorModule.DrawingPanel, "OnMouseDown", 20, 20);
+                EditorTests.Mouse(draw.EditorModule.DrawingPanel, "OnMouseMove", 60, 30);
+                EditorTests.Mouse(draw.EditorModule.DrawingPanel, "OnMouseUp", 80, 32);
+            }, (renditor, validated) => returned = validated && renditor.MolfileString.Contains("  4  2"), renditor => renditor.EditorTag = "shared");
+            Assert.True(open);
+            Assert.True(returned);
+        }
     }
 }
