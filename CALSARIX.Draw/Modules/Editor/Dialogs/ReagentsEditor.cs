@@ -914,9 +914,9 @@ namespace CALSARIX.Draw.Modules.Editor.Dialogs
                 }
                 catch (Exception ex)
                 {
-                    // On failure the field is pointed at the copy taken before editing. The error
-                    // goes up to SaveReagents, which reports it and returns false.
-                    this._CurrentMolecule = cloneMolecule;
+                    // On failure the editor and the field are given back the copy taken before
+                    // editing. The error goes up to SaveReagents, which reports it and returns false.
+                    this._Editor.Molecule = this._CurrentMolecule = cloneMolecule;
                     bMoleculeChanged = false;
                     throw ex;
                 }
