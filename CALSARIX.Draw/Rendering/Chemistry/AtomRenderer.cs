@@ -2113,10 +2113,10 @@ namespace CALSARIX.Draw.Rendering.Chemistry
 				}
 			}
 			
-			// Nothing is drawn at near-zero scale, and the caller's AddRange receives null.
+			// Nothing is drawn at near-zero scale, and the caller's AddRange receives an empty list.
 			if (molRenderer.OverallScale < 0.001)
 			{
-				return null;
+				return atom_objects;
 			}
 			Sgroup ParentSequence = atom.GetSequenceParent();
 			// Sulfur in a collapsed Cys sequence is drawn at the position the sequence gives it.
