@@ -78,7 +78,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     case "ARROW_LENGTH":
                                         // Only stores the number; the length is set once
                                         // ARROW_LEN_UNITS is read.
-                                        strCurrentValue = GetDoubleValue(strValue).ToString();
+                                        strCurrentValue = GetDoubleValue(strValue).ToString(CultureInfo.InvariantCulture);
                                         break;
                                     case "ARROW_LEN_UNITS":
                                         try
@@ -86,7 +86,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                             // strLblName is reused here to hold the unit text,
                                             // defaulting to points when empty.
                                             strLblName = string.IsNullOrEmpty(strValue) ? "pt" : strValue;
-                                            varLocalPrefs.RxnArrowLength = GetConvertedValue(Convert.ToDouble(strCurrentValue), strLblName);
+                                            varLocalPrefs.RxnArrowLength = GetConvertedValue(Convert.ToDouble(strCurrentValue, CultureInfo.InvariantCulture), strLblName);
                                         }
                                         catch (Exception ex)
                                         {
@@ -96,7 +96,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                         break;
 
                                     case "STDBONDLEN":
-                                        strCurrentValue = GetDoubleValue(strValue).ToString();
+                                        strCurrentValue = GetDoubleValue(strValue).ToString(CultureInfo.InvariantCulture);
                                         break;
                                     case "STDBONDLENUNITS":
                                         try
@@ -115,14 +115,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     case "3D_ROTATEANGLE":
                                         // An empty value keeps the current increment; any fraction
                                         // is rounded to an int.
-                                        double d3dangleValue = string.IsNullOrEmpty(strValue) ? varLocalPrefs.Rotation3DIncrement : Convert.ToDouble(strValue);
+                                        double d3dangleValue = string.IsNullOrEmpty(strValue) ? varLocalPrefs.Rotation3DIncrement : Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                                         varLocalPrefs.Rotation3DIncrement = Convert.ToInt32(d3dangleValue);
                                         break;
                                     case "3D_MEASURE":
                                         varLocalPrefs.DisplayMeasuredValueFor3D = GetBooleanValue(strValue);
                                         break;
                                     case "3D_DISTANCEDELTA":
-                                        varLocalPrefs.DefaultDistanceRangeVal = string.IsNullOrEmpty(strValue) ? 0 : Convert.ToDouble(strValue);
+                                        varLocalPrefs.DefaultDistanceRangeVal = string.IsNullOrEmpty(strValue) ? 0 : Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                                         break;
                                     case "3D_DISTDLTAPRCNT":
                                         // The distance value must be read first so the percent
@@ -132,14 +132,14 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                             varLocalPrefs.DefaultDistanceRange = varLocalPrefs.DefaultDistanceRangeVal + "%";
                                         break;
                                     case "3D_ANGLEDELTA":
-                                        varLocalPrefs.DefaultAngleRangeVal = string.IsNullOrEmpty(strValue) ? varLocalPrefs.DefaultAngleRangeVal : Convert.ToDouble(strValue);
+                                        varLocalPrefs.DefaultAngleRangeVal = string.IsNullOrEmpty(strValue) ? varLocalPrefs.DefaultAngleRangeVal : Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                                         break;
                                     case "3D_ANGLDLTAPRCNT":
                                         if (strValue.ToUpper().Equals("YES"))
                                             varLocalPrefs.DefaultAngleRange = (varLocalPrefs.DefaultAngleRangeVal + "%");
                                         break;
                                     case "3D_TOLERANCE":
-                                        varLocalPrefs.DefaultRMSRangeVal = string.IsNullOrEmpty(strValue) ? varLocalPrefs.DefaultRMSRangeVal : Convert.ToDouble(strValue);
+                                        varLocalPrefs.DefaultRMSRangeVal = string.IsNullOrEmpty(strValue) ? varLocalPrefs.DefaultRMSRangeVal : Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
                                         break;
                                     case "3D_TOLERPRCNT":
                                         if (strValue.ToUpper().Equals("YES"))
@@ -211,7 +211,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                                     case "BONDSPACING":
                                         try
                                         {
-                                            double dBondSpacing = string.IsNullOrEmpty(strValue) ? 0 : double.Parse(strValue);
+                                            double dBondSpacing = string.IsNullOrEmpty(strValue) ? 0 : double.Parse(strValue, CultureInfo.InvariantCulture);
                                             // The file stores spacing as a percent, so 50 becomes
                                             // a DoubleBondWidth of 0.5.
                                             dBondSpacing = dBondSpacing / 100;
@@ -389,7 +389,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             {
                 // The value is scaled with the same /10 and unit conversion as the arrow length
                 // before being tagged with its unit.
-                varNumberUnit = new NumberUnitV2(GetConvertedValue(Convert.ToDouble(strCurrentValue), strUnits), GetUnits(strUnits));
+                varNumberUnit = new NumberUnitV2(GetConvertedValue(Convert.ToDouble(strCurrentValue, CultureInfo.InvariantCulture), strUnits), GetUnits(strUnits));
             }
             catch
             { throw; }
@@ -400,7 +400,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             NumberUnit varNumberUnit = null;
             try
             {
-                varNumberUnit = new NumberUnit(GetConvertedValue(Convert.ToDouble(strCurrentValue), strUnits), GetUnits(strUnits));
+                varNumberUnit = new NumberUnit(GetConvertedValue(Convert.ToDouble(strCurrentValue, CultureInfo.InvariantCulture), strUnits), GetUnits(strUnits));
             }
             catch
             { throw; }
@@ -418,7 +418,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
                 string[] strArray = strLine.Split(new char[] { ' ' });
                 string strValue = strArray[1] != null ? strArray[1].ToString() : "0";
                 string strUnits = strArray[2] != null ? strArray[2].ToString() : "Pt";
-                varNumberUnit = new NumberUnit(Convert.ToDouble(strValue), GetUnits(strUnits));
+                varNumberUnit = new NumberUnit(Convert.ToDouble(strValue, CultureInfo.InvariantCulture), GetUnits(strUnits));
             }
             catch
             {
@@ -446,7 +446,7 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             try
             {
                 // Any parse failure yields 0.
-                dVal = string.IsNullOrEmpty(strValue) || Convert.ToDouble(strValue) == 0 ? 0 : Convert.ToDouble(strValue);
+                dVal = string.IsNullOrEmpty(strValue) || Convert.ToDouble(strValue, CultureInfo.InvariantCulture) == 0 ? 0 : Convert.ToDouble(strValue, CultureInfo.InvariantCulture);
             }
             catch { }
             return dVal;
@@ -456,9 +456,9 @@ namespace CALSARIX.Draw.Modules.Editor.Actions
             if (string.IsNullOrEmpty(strSpaceValue))
                 return 0;
 
-            if (Convert.ToDouble(strSpaceValue) == 0)
+            if (Convert.ToDouble(strSpaceValue, CultureInfo.InvariantCulture) == 0)
                 return 0;
-            double dVal = Convert.ToDouble(strSpaceValue);
+            double dVal = Convert.ToDouble(strSpaceValue, CultureInfo.InvariantCulture);
             // 1 cm is 28.3464567 points and 1 inch is 72 points; for example, 2 cm becomes 56.69.
             // Other units are returned unchanged.
             if (strSpaceUnits.ToUpper().Equals("CM"))
