@@ -883,8 +883,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                     }
 
                     // The bond to the old leaving atom is re-anchored on parentAtom before
-                    // destroyAtom is destroyed, so that bond is not lost with the atom.
-                    Bond b2 = destroyAtom.GetBondTo(destroyAp.LeavingAtom);
+                    // destroyAtom is destroyed, so that bond is not lost with the atom. Without an
+                    // attachment point at destroyAtom there is no such bond to re-anchor.
+                    Bond b2 = destroyAp == null ? null : destroyAtom.GetBondTo(destroyAp.LeavingAtom);
                     if (b2 != null)
                     {
                         b2.ReplaceChild(destroyAtom, parentAtom);
