@@ -1012,6 +1012,9 @@ namespace CALSARIX.Draw.Modules.Editor.Tools
                                 AttachmentPointSgroup attPoint = pickedAbbrev.GetAttachmentPointSgroup(AtID);
                                 if (attPoint != this.pickedAttachGroup)
                                 {
+                                    // Drag steps after the first clear pickedAbbrevAtom: a bond drawn out to a free
+                                    // end atom is then known by its other atom.
+                                    if (this.pickedAbbrevAtom == null && this.newAtom != null) this.pickedAbbrevAtom = this.newBond.GetOtherAtom(this.newAtom);
                                     if (this.pickedAbbrevAtom != null)
                                     {
                                         this.newBond.ReplaceChild(this.pickedAbbrevAtom, attPoint.AttachmentAtom);
